@@ -1,0 +1,7 @@
+namespace CyleRix.StrategyProfit.Events
+{
+    /// <summary>
+    /// Raised to open column editing.
+    /// </summary>
+    public delegate void EditColumnEventHandler();
+}

@@ -1,0 +1,40 @@
+using BrideVo.Common;
+using BrideVo.Script;
+using XQScriptParser.Object;
+
+namespace XQScriptParser.Node
+{
+    /// <summary>
+    /// Parse-tree node for CurrentDate(). It takes no back reference or arguments of its own, and
+    /// translates to a BIF call that passes only the runtime context.
+    /// </summary>
+    internal class SECurrentDate : SEBuiltinFunctionBase
+    {
+        public SECurrentDate(ELParserImp Parser, string strFuncName, SENodeList args)
+            : base(Parser, null)
+        {
+            this.InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+        }
+
+        public SECurrentDate(SECurrentDate node)
+            : base(node)
+        {
+        }
+
+        // NODE-TRANSLATING METHOD
+        public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
+        {
+            return string.Format("{0}::{1}(this)",
+               Category.BIF, // Class Name
+               FunctionLiteral // Function Name
+               );
+        }
+        public override string GetELCode()
+        {
+            // The EL code is fixed text and does not depend on FunctionLiteral.
+            return "CurrentDate()";
+        }
+
+        public override SENode Clone() { return new SECurrentDate(this); }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using BrideVo.Script;
+using BrideVo.Common;
+using XQScriptParser.Object;
+
+namespace XQScriptParser.Node
+{
+    class SEInStr : SEBuiltinFunctionBase
+    {
+        public SEInStr(ELParserImp Parser, string strFuncName, SENodeList args)
+            : base(Parser, null)
+        {
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+
+            // 마지막 인자 오류 검증
+            if (Arguments.Count > 2 && Arguments[2].Type != ELType.Number)
+            {
+                throw new ELException("E1037", Arguments[2].LineNumber, Arguments[2].LinePosition, NodeName, 3, ELType.Number);
+            }
+        }
+
+        public SEInStr(SEInStr node)
+            : base(node)
+        {
+        }
+
+        public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
+        {
+            // The call is always emitted with three arguments, with 1 filling in for a missing
+            // third.
+            if (Arguments.Count == 2)
+            {
+                return string.Format("{0}::{1}({2}, {3}, 1)", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab));
+            }
+            else
+            {
+                return string.Format("{0}::{1}({2}, {3}, {4})", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab), Arguments[2].NodeTranslate(translator, bBreak, nTab));
+            }
+        }
+
+        /// <summary>
+        /// Node의 소스 획득 메서드.
+        /// </summary>
+        /// <returns></returns>
+        public override string GetELCode()
+        {
+            return FunctionLiteral + "()";
+        }
+        public override SENode Clone()
+        {
+            return new SEInStr(this);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Antlr;
+using BrideVo.Common;
+using XQScriptParser.ELTranslator;
+using XQScriptParser.Object;
+using XQScriptParser.Var;
+
+namespace XQScriptParser.Node
+{
+    internal class SESDT_Sort : SEShareDataTableSortBase
+    {
+        #region PUBLIC - [CONSTRUCTOR]
+        public SESDT_Sort(ELNodeInfo info, ELParserImp parser,
+            VarMap varMap, string functionName, SENodeList args, ShareDataTableScope scope) : base(info, parser, varMap, functionName, args, scope)
+        {
+
+        }
+        public SESDT_Sort(SESDT_Sort node) : base(node)
+        {
+
+        }
+        #endregion
+        /// <summary>
+        /// Uses the shared back-reference conversion.
+        /// </summary>
+        public override SENode NodeToBackRef(SENode nodeBB)
+        {
+            return NodeToBackRef_SetBackReference(nodeBB);
+        }
+    }
+}

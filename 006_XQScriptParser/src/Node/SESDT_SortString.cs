@@ -1,0 +1,30 @@
+using Antlr;
+using BrideVo.Common;
+using XQScriptParser.ELTranslator;
+using XQScriptParser.Object;
+using XQScriptParser.Var;
+
+namespace XQScriptParser.Node
+{
+    internal class SESDT_SortString : SEShareDataTableSortBase
+    {
+        #region PUBLIC - [CONSTRUCTOR]
+        public SESDT_SortString(ELNodeInfo info, ELParserImp parser,
+            VarMap varMap, string functionName, SENodeList args, ShareDataTableScope scope) : base(info, parser, varMap, functionName, args, scope)
+        {
+
+        }
+        public SESDT_SortString(SESDT_SortString node) : base(node)
+        {
+
+        }
+        #endregion
+        /// <summary>
+        /// Uses the shared back-reference conversion.
+        /// </summary>
+        public override SENode NodeToBackRef(SENode nodeBB)
+        {
+            return NodeToBackRef_SetBackReference(nodeBB);
+        }
+    }
+}

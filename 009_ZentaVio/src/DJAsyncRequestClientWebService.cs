@@ -1,0 +1,75 @@
+using System;
+using System.Text;
+
+namespace ZentaVio
+{
+    //webservice异步请求
+    public class DJAsyncRequestClientWebService : DJAsyncRequest
+    {
+        public ZentaVio.WebService.DJWebServiceClientConnectManager ConnectManager { get; set; }
+
+        public String Body = null;
+
+        /// <summary>
+        /// The message is the raw Body, which may be null.
+        /// </summary>
+        public override string CreateMessage()
+        {
+            string content = string.Empty;
+            content = Body;
+            return content;
+        }
+
+        public override Int32 SendAsync(StringBuilder sb, DJAsyncRequestPerfInfo perfInfo, DJAsyncRequestClient client)
+        {
+            Int32 ret = 0;
+            SendData = CreateMessage();
+            CreateSendLog("\r\n", sb, string.Empty);
+            string peerKey = ConnectManager.PeerKey;
+            byte[] buffer1 = DJConstant.ENCODING.GetBytes(Id);
+            byte[] buffer2 = DJConstant.ENCODING.GetBytes(SendData);
+            // The frame holds the request id and then the body, so the reply can be matched to
+            // this request by id.
+            byte[] obj = ZentaVio.WebService.DJWebServiceSocketListener.CreateMessageBuffer(buffer1, buffer2);
+            SendObj = obj;
+            DJEventContent content = new DJEventContent();
+            content.Obj = obj;
+            perfInfo.APIBegin1 = DateTime.Now.Ticks;
+            // Only the hand-off to the connection is timed; the reply is handled later in
+            // ParseResponse.
+            ConnectManager.ConnectServer.SendMessageByKey(peerKey, content);
+            perfInfo.APIEnd1 = DateTime.Now.Ticks;
+            ret = Const_one;
+            return ret;
+        }
+
+        public object ResponseTask = null;
+        public override void SetResponseTask(object obj)
+        {
+            ResponseTask = obj;
+        }
+
+        public override void ParseResponse()
+        {
+            // SetResponseTask must have been called before this, or this line throws.
+            string token = ResponseTask.ToString();
+            string code = string.Empty;
+            string mesg = string.Empty;
+            string id = Id;
+            byte[] obj = ReceiveObj as byte[];
+            if (obj == null)
+            {
+                code = DJConstant.ERROR_ASYNC_RECEIVE_DATA_NOTEXIST_CODE;
+                mesg = DJConstant.ERROR_ASYNC_RECEIVE_DATA_NOTEXIST_CODE;
+            }
+            else
+            {
+                ReceiveData = ConnectManager.Encode.GetString(obj);
+            }
+            // Codes already set on the request take precedence over the missing-data code set
+            // here.
+            Code = string.IsNullOrEmpty(Code) ? code : Code;
+            ErrMesg = string.IsNullOrEmpty(ErrMesg) ? mesg : ErrMesg;
+        }
+    }
+}

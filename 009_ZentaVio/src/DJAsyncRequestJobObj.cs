@@ -1,0 +1,7 @@
+namespace ZentaVio
+{
+    public class DJAsyncRequestJobObj
+    {
+        public DJAsyncRequestJobObjCallback CallBack { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace DJLitJson
+{
+    public delegate void ExporterFunc<T>(T obj, JsonWriter writer);
+}

@@ -1,0 +1,7 @@
+namespace DJLitJson
+{
+    /// <summary>
+    /// Creates an empty wrapper for the mapper to fill.
+    /// </summary>
+    public delegate IJsonWrapper WrapperFactory();
+}

@@ -1,0 +1,14 @@
+using ZentaVio;
+using ZentaVio.Event;
+using ZentaVio.IO;
+
+namespace ZentaVio.MessageBasic
+{
+	public class DJComplexMessageSupplier : DJComplexSupplier<DJMessageSupplierConnect, DJMessageSupplierPeer>
+	{		
+		public override int InitializeService()
+		{
+			return base.InitializeService();
+		}
+	}
+}

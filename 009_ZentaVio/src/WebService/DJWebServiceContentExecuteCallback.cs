@@ -1,0 +1,7 @@
+namespace ZentaVio.WebService
+{
+    /// <summary>
+    /// Runs the request carried by the context.
+    /// </summary>
+    public delegate void DJWebServiceContentExecuteCallback(DJWebServiceContext wsContext);
+}
