@@ -1,6 +1,5 @@
 using System;
 using XQSensorExecLog.Common.Interfaces;
-using XQSensorExecLog.Common.WCFDataContracts;
 
 
 namespace XQSensorExecLogMgr

@@ -1,0 +1,39 @@
+using System.IO;
+using System.Security.Cryptography;
+using CSharpRSA;
+using Xunit;
+
+namespace Program.Tests.CSharpRSA
+{
+    public class CSharpRSAUtilityTests
+    {
+        [Fact]
+        public void StringAndFileRoundTripWithGeneratedKeys()
+        {
+            var rsa = new CSharpRSAUtility();
+            var keys = rsa.CSharpRSA_GenerateRSAKeys();
+            Assert.DoesNotContain("<D>", keys.Item1);
+            Assert.Contains("<D>", keys.Item2);
+
+            string cipher = rsa.CSharpRSA_Encrypt(keys.Item1, "策略 strategy");
+            Assert.NotEqual("策略 strategy", cipher);
+            Assert.Equal("策略 strategy", rsa.CSharpRSA_Decrypt(keys.Item2, cipher));
+
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string raw = Path.Combine(dir, "raw.txt"), enc = Path.Combine(dir, "raw.enc"), dec = Path.Combine(dir, "raw.dec");
+                File.WriteAllText(raw, "account=12345");
+                rsa.CSharpRSA_EncryptFile(keys.Item1, raw, enc);
+                Assert.NotEqual(File.ReadAllBytes(raw), File.ReadAllBytes(enc));
+                rsa.CSharpRSA_DecryptFile(keys.Item2, enc, dec);
+                Assert.Equal("account=12345", File.ReadAllText(dec));
+
+                var other = rsa.CSharpRSA_GenerateRSAKeys();
+                Assert.ThrowsAny<CryptographicException>(() => rsa.CSharpRSA_Decrypt(other.Item2, cipher));
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+    }
+}
