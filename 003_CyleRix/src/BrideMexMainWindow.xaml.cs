@@ -36,7 +36,7 @@ using CyleRix.Singleton;
 using CyleRix.Utility;
 using CyleRix.ViewConfig;
 using JalriLia;
-using JalriLia.ClassifyTreeManager;
+using static JalriLia.ClassifyTreeManager;
 
 namespace CyleRix
 {

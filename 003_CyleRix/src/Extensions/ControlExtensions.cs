@@ -9,7 +9,6 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.StrategyTreeView;
 using CyleRix.Components.DragTabWindow;
 using CyleRix.Components.Interface;
-using CyleRix.Components.SplitContainer;
 using CyleRix.Modules;
 using CyleRix.Interface;
 using JalriLia;

@@ -16,14 +16,15 @@ using BrideMex.Interface.ClassifyTreeManager;
 using CyleRix.StrategyTreeView.Utility;
 using CyleRix.ViewConfig;
 using CyleRix.ViewModel;
+using CyleRix.StrategyTreeView.ViewModel;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CyleRix.Utility;
 using System.Windows.Threading;
 using CyleRix.StrategyTreeView.Components;
 using JalriLia;
-using JalriLia.ClassifyTreeManager;
-using CyleRix.Components.XSMessageBox;
+using static JalriLia.ClassifyTreeManager;
+using CyleRix.Components.MessageBox;
 
 namespace CyleRix.UserControls
 {

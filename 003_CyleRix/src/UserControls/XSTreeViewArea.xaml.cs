@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using CyleRix.StrategyTreeView;
 using CyleRix.StrategyTreeView.Utility;
 using CyleRix.StrategyTreeView.Interface;
-using JalriLia.ClassifyTreeManager;
+using static JalriLia.ClassifyTreeManager;
 
 namespace CyleRix.UserControls
 {

@@ -18,7 +18,6 @@ using JalriLia;
 
 using CyleRix.Components.MessageBox;
 using CyleRix.Components.XSWindow;
-using CyleRix.ExternalService;
 using CyleRix.StrategySettingWizard.Enums;
 using CyleRix.StrategySettingWizard.ExternalService;
 using CyleRix.StrategySettingWizard.Interface;

@@ -22,12 +22,10 @@ using BrideMex.Utilities.StrategyUtils;
 using CyleRix.Components.MessageBox;
 using CyleRix.Interface;
 using CyleRix.Properties;
-using CyleRix.Wrapper;
 using CyleRix.ViewConfig;
 
 using JalriLia;
-using JalriLia.ClassifyTreeManager;
-using CyleRix.Model;
+using static JalriLia.ClassifyTreeManager;
 
 namespace CyleRix.Utility
 {

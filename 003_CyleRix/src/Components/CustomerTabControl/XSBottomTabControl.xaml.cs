@@ -1,4 +1,3 @@
-using SharedMd.SharedMD;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -31,22 +30,14 @@ using CyleRix.Components.DragTabWindow;
 using CyleRix.Components.Interface;
 using CyleRix.Components.ScriptSetting;
 using CyleRix.Components.TabContent;
-using CyleRix.Components.TradePage;
-using CyleRix.Components.XSListView;
-using CyleRix.Components.Chart;
 using CyleRix.Extensions;
 using CyleRix.UserControls;
-using CyleRix.Utilities;
 using CyleRix.Utility;
 using CyleRix.ViewConfig;
 using JalriLia;
 using CyleRix.Interface;
-using SharedMD;
 using CyleRix.ExecutionRecord;
 using CyleRix.Components.XSWindow;
-using CyleRix.Components.CustomDataTemplate;
-using CyleRix.Messages;
-using CyleRix.ConvertUIValue;
 using BrideMex.Common.StrategyRegression;
 
 

@@ -20,7 +20,7 @@ using CyleRix.Interface;
 using CyleRix.Modules;
 using CyleRix.Properties;
 using JalriLia;
-using JalriLia.ClassifyTreeManager;
+using static JalriLia.ClassifyTreeManager;
 using ControlExtensions = CyleRix.Extensions.ControlExtensions;
 
 namespace CyleRix.Components.DragTabWindow

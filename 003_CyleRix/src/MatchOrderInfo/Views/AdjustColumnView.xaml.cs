@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CyleRix.MatchOrderInfo.ViewModels;
 
 namespace CyleRix.MatchOrderInfo.Views
 {

@@ -14,7 +14,6 @@ using CyleRix.MatchOrderInfo.Components;
 using CyleRix.MatchOrderInfo.Utility;
 using CyleRix.MatchOrderInfo.ViewModel;
 using CyleRix.Interface;
-using CyleRix.MatchOrderInfo.ViewModel.Utility;
 using System.Windows.Media;
 using CyleRix.ViewConfig;
 using CyleRix.Utility;

@@ -664,7 +664,7 @@ namespace CyleRix.StrategyOverview.Service
             row.IsTraded = isTrade;
         }
         private IPositionData CreatePosition(
-            StrategyProfit strategyProfit,
+            BrideMex.Common.XSTradeProfit.StrategyProfit strategyProfit,
             Func<SymbolProfitData, int> propertyGetter)
         {
             var symbolPosition_Filled = strategyProfit.SymbolProfitDetail

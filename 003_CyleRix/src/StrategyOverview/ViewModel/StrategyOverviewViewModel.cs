@@ -11,6 +11,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Data;
 using CyleRix.StrategyOverview.Common;
+using IColumnEditService = CyleRix.StrategyOverview.Common.IColumnEditService;
 using CyleRix.StrategyProfit.Interface;
 using CyleRix.StrategyProfit.ViewModel;
 using CyleRix.Utility.XamlExtension.DynamicColumn;

@@ -22,7 +22,6 @@ using CyleRix.StrategyProfit.Design;
 using CyleRix.StrategyProfit.Events;
 using CyleRix.StrategyProfit.Interface;
 using CyleRix.StrategyProfit.Utility;
-using CyleRix.StrategySetting.Interface;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.Utility;
 

@@ -28,7 +28,6 @@ using CyleRix.StrategySettingWizard.Enums;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.Interface.TradeScriptService;
 using CyleRix.StrategySettingWizard.Utility;
-using CyleRix.StrategySettingWizard.ViewModel.DateTimeDialog;
 using CyleRix.StrategySettingWizard.ViewModel.ScriptParameter;
 using CyleRix.Utility;
 using CyleRix.ViewConfig;

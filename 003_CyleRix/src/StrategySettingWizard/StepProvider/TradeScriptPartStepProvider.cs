@@ -4,6 +4,8 @@ using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.View.PartView;
 using CyleRix.StrategySettingWizard.ViewModel;
 
+using TradeScriptService = CyleRix.StrategySettingWizard.Interface.TradeScriptService;
+
 namespace CyleRix.StrategySettingWizard.StepProvider
 {
     /// <summary>

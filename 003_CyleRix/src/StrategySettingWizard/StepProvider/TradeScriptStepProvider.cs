@@ -6,7 +6,6 @@ using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.StepProvider;
 using BrideMex.Utilities.Performance;
 using BrideMex.Common.Enums;
-using CyleRix.StrategySettingWizard.View.MainView;
 using CyleRix.StrategySettingWizard.View.PartView;
 using CyleRix.StrategySettingWizard.Interface.TradeScriptService;
 using CyleRix.StrategySettingWizard.ViewModel;

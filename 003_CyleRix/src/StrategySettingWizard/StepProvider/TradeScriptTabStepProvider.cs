@@ -5,6 +5,8 @@ using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.View.TabView;
 using CyleRix.StrategySettingWizard.ViewModel;
 
+using TradeScriptService = CyleRix.StrategySettingWizard.Interface.TradeScriptService;
+
 namespace CyleRix.StrategySettingWizard.StepProvider
 {
     /// <summary>

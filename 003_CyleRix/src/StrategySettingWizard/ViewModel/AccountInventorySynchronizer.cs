@@ -4,6 +4,8 @@ using System.Reactive.Subjects;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.Enums;
 
+using IExecutingSymbolServiceTypes = CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
+
 namespace CyleRix.StrategySettingWizard.ViewModel
 {
     public class AccountInventorySynchronizer

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Subjects;
 using ViewEnum=CyleRix.StrategySettingWizard.Enums;
 using Assist=CyleRix.StrategySettingWizard.Utility;
-using IFServiceModel=CyleRix.StrategySettingWizard.Interface.ServiceModel;
 using GalaSoft.MvvmLight;
 
 namespace CyleRix.StrategySettingWizard.ViewModel

@@ -25,6 +25,8 @@ using Newtonsoft.Json.Linq;
 using Trade = BrideMex.Common.Trade;
 using System.Globalization;
 
+using IExecutingSymbolServiceTypes = CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
+
 namespace CyleRix.StrategySettingWizard.ViewModel
 {
 	/// <summary>

@@ -3,7 +3,6 @@ namespace CyleRix.StrategySettingWizard.ViewModel
     using System.Reactive.Subjects;
     using ViewEnum=Enums;
     using Assist=Utility;
-    using IFServiceModel=Interface.ServiceModel;
     using GalaSoft.MvvmLight;
 
     /// <summary>

@@ -23,10 +23,11 @@ using BrideMex.Utilities.Storage;
 using CyleRix.StrategySettingWizard.Enums;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.Interface.TradeScriptService;
-using CyleRix.StrategySettingWizard.Service;
 using CyleRix.StrategySettingWizard.Utility;
 using CyleRix.StrategySettingWizard.ViewModel.ScriptParameter;
 using CyleRix.ViewModel;
+
+using IExecutingSymbolServiceTypes = CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
 
 namespace CyleRix.StrategySettingWizard.ViewModel
 {

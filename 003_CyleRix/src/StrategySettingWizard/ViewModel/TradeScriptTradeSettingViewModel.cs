@@ -28,6 +28,8 @@ using JalriLia;
 using BrideMex.Utilities.Performance;
 using System.IO;
 
+using IExecutingSymbolServiceTypes = CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
+
 namespace CyleRix.StrategySettingWizard.ViewModel
 {
     /// <summary>

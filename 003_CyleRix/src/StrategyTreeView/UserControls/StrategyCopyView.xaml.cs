@@ -14,8 +14,7 @@ using CyleRix.ViewConfig;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Interface;
 using JalriLia;
-using JalriLia.ClassifyTreeManager;
-using CyleRix.ComponentStyler;
+using static JalriLia.ClassifyTreeManager;
 using CyleRix.Components.MessageBox;
 
 namespace CyleRix.StrategyTreeView.UserControls

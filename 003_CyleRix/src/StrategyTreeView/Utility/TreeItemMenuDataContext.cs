@@ -7,7 +7,6 @@ using BrideMex.Common.ErrorCode;
 using BrideMex.Common.StrategyTreeView;
 using CyleRix.StrategyTreeView.Components;
 using JalriLia;
-using JalriLia.StrategyItem;
 
 namespace CyleRix.StrategyTreeView.Utility
 {

@@ -28,7 +28,6 @@ using CyleRix.StrategyTreeView.UserControls;
 using CyleRix.UserControls;
 using CyleRix.Utility;
 using JalriLia;
-using JalriLia.Manager;
 
 namespace CyleRix.StrategyTreeView.Utility
 {
@@ -113,7 +112,7 @@ namespace CyleRix.StrategyTreeView.Utility
         /// If this tree is no longer hosted in a window, the handler detaches itself. This stops
         /// later clicks from reaching a view that is gone.
         /// </summary>
-        private void OnStrategyPositioningClicked(object sender, Interface.StrategyInfo e)
+        private void OnStrategyPositioningClicked(object sender, CyleRix.Interface.StrategyInfo e)
         {
             DragSupportTabControl tabControl = sender as DragSupportTabControl;
             var sourceWindow = Window.GetWindow(_strategyTreeView);

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using BrideMex.Common;
 
 namespace CyleRix.StrategyTreeView.ViewModel
 {
@@ -85,5 +86,17 @@ namespace CyleRix.StrategyTreeView.ViewModel
         public static readonly DependencyProperty FavoriteCommandProperty =
             DependencyProperty.Register("FavoriteCommand", typeof(ICommand), typeof(StrategyTreeViewModel), new PropertyMetadata(null));
 
+    
+        /// <summary>
+        /// Font of the tree; the tree view sets it when the font setting changes.
+        /// </summary>
+        public XSFontInfo FontInfo
+        {
+            get { return (XSFontInfo)GetValue(FontInfoProperty); }
+            set { SetValue(FontInfoProperty, value); }
+        }
+
+        public static readonly DependencyProperty FontInfoProperty =
+            DependencyProperty.Register(nameof(FontInfo), typeof(XSFontInfo), typeof(StrategyTreeViewModel));
     }
 }

@@ -5,10 +5,7 @@ using System.Windows.Controls;
 
 using BrideMex.Common.Entities;
 
-using CyleRix.CommonUIComponent;
-using CyleRix.Const;
 using CyleRix.StrategySettingWizard.Interface;
-using CyleRix.Util;
 
 namespace CyleRix.StrategySettingWizard.View.PartView
 {

@@ -9,6 +9,8 @@ using BrideMex.Utilities.MVVM;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.StrategySettingWizard.Utility;
 
+using IExecutingSymbolServiceTypes = CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
+
 namespace CyleRix.StrategySettingWizard.ViewModel.ScriptParameter
 {
     public class IntegerUpDownParameter : RangedParameterItem<int>
