@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 
 namespace CyleRix.Components
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using BrideMex.Common;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
-using BrideMex.Common.Global;
 using BrideMex.Common.StrategyEventArgs;
 using BrideMex.Common.StrategyTreeView;
 using BrideMex.Interface;

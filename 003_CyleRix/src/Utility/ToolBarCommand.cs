@@ -11,13 +11,9 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.StrategyEventArgs;
 using BrideMex.Common.StrategyTreeView;
-using BrideMex.Common.XQData;
 using BrideMex.Common.Trade;
-using BrideMex.Signal;
-using BrideMex.SSAlgorithmMiddle;
 using BrideMex.Strategy;
 using BrideMex.Utilities;
-using BrideMex.Utilities.StrategyUtils;
 
 using CyleRix.Components.MessageBox;
 using CyleRix.Interface;

@@ -16,15 +16,9 @@ using BrideMex;
 using BrideMex.Common;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
-using BrideMex.Common.MBT.Account;
-using BrideMex.Common.MBT.Syralor;
-using BrideMex.Common.MBT.UserSetting;
-using BrideMex.Common.MsgQueue;
 using BrideMex.Common.StrategyTreeView;
-using BrideMex.Common.StrategyTreeView.ItemParameter;
 using BrideMex.Common.Trade;
 using BrideMex.Utilities.Logger;
-using BrideMex.Utilities.Win32Helper;
 using CyleRix.Components.ComboBoxs;
 using CyleRix.Components.DragTabWindow;
 using CyleRix.Components.Interface;
@@ -38,7 +32,6 @@ using JalriLia;
 using CyleRix.Interface;
 using CyleRix.ExecutionRecord;
 using CyleRix.Components.XSWindow;
-using BrideMex.Common.StrategyRegression;
 
 
 namespace CyleRix.Components.CustomerTabControl

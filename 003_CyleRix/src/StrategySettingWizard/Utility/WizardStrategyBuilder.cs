@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrideMex.Common;
-using BrideMex.Common.DataModule;
-using BrideMex.Common.DataModule.Model;
 using BrideMex.Common.Enums;
-using BrideMex.Common.QuoteCore;
-using BrideMex.Common.Stock.Inventory;
-using BrideMex.Common.Stock.Portfolio;
-using BrideMex.Common.Stock.Symbol;
-using BrideMex.Common.Stock.Symbol.Filter;
-using BrideMex.Common.TimeModel;
 using BrideMex.Common.Trade;
 using CyleRix.StrategySettingWizard.Enums;
 using CyleRix.StrategySettingWizard.ViewModel;

@@ -11,12 +11,9 @@ namespace CyleRix.StrategySettingWizard.ViewModel
     using TSManager = Interface.TradeScriptService;
     using Interface = Interface;
     using System.Runtime.CompilerServices;
-    using BrideMex.Utilities.CompilerServices;
-    using BrideMex.Utilities.Linq;
     using Assist = Utility;
     using BrideMex.Utilities.MVVM;
     using BrideMex.Utilities.Performance;
-    using BrideMex.Utilities.Reactive;
 
     /// <summary>
     /// View model for choosing the live-trade account; it merges account-list refreshes, user picks

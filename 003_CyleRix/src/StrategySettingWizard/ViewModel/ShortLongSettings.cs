@@ -8,12 +8,8 @@ namespace CyleRix.StrategySettingWizard.ViewModel
     using Utility;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
-    using BrideMex.Utilities.BasicExtensions;
-    using BrideMex.Utilities.CompilerServices;
-    using BrideMex.Utilities.Linq;
     using System.Diagnostics.Contracts;
     using BrideMex.Utilities.Performance;
-    using BrideMex.Utilities.Reactive;
 
     /// <summary>
     /// Per-symbol and per-strategy position and trade limits, each held as an EnabledValue that

@@ -12,7 +12,6 @@ using CyleRix.StrategyTreeView.ViewModel;
 using static CyleRix.ViewConfig.ViewSettingManager;
 using CyleRix.ViewConfig;
 using BrideMex.Common.Enums;
-using BrideMex.Common.Interface;
 using JalriLia;
 using static JalriLia.ClassifyTreeManager;
 using CyleRix.Components.MessageBox;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
-using BrideMex.Common.ErrorCode;
 using BrideMex.Common.StrategyTreeView;
 using CyleRix.StrategyTreeView.Components;
 using JalriLia;

@@ -1,6 +1,4 @@
 using System;
-using BrideMex.Common.BaseService;
-using BrideMex.Common.Interface;
 using BrideMex.Common.Script;
 using CyleRix.StrategySettingWizard.ViewModel.ScriptParameter;
 using System.ComponentModel;

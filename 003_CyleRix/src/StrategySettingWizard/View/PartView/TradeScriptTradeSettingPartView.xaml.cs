@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-using BrideMex.Common.Entities;
 
 using CyleRix.StrategySettingWizard.Interface;
 
