@@ -11,7 +11,6 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Trade;
 using BrideMex.Common.StrategyTreeView;
 using BrideMex.Common.Events;
-using BrideMex.Common.XQ;
 using BrideMex.Utilities.Storage;
 using BrideMex.Utilities.Logger;
 

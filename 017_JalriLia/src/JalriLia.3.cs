@@ -18,18 +18,14 @@ using BrideMex.Common.ExecuteRecord;
 using BrideMex.Common.Script;
 using BrideMex.Common.StrategyTreeView;
 using BrideMex.Common.Trade;
-using BrideMex.Common.VirtualAccount;
 using BrideMex.Interface;
 using BrideMex.Interface.Manager;
-using BrideMex.Interface.Trade;
 using BrideMex.Interface.Util;
 using BrideMex.Utilities.Logger;
-using BrideMex.Utilities.OrderSerialMgr;
 using JalriLia.ExecutionRecord;
 using JalriLia.PushNotification;
 using JalriLia.Request;
 using JalriLia.XSATFrame.Client;
-using Executer = JalriLia.Script.Executer;
 
 namespace JalriLia
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using BrideMex.Common;
 using BrideMex.Common.Script;
 using BrideMex.Common.Enums;
-using BrideMex.Common.Message;
 using BrideMex.Utilities.Logger;
-using BrideMex.Utilities.Json;
 using System.Threading.Tasks;
 using BrideMex.Common.Trade;
 using System.Collections.Concurrent;
@@ -18,22 +16,14 @@ using BrideMex.Common.ExportImport;
 using BrideMex.Common.ExecuteRecord;
 using BrideMex.Interface.Manager;
 using BrideMex.Interface;
-using BrideMex.Interface.Dialog;
-using BrideMex.Interface.Messager;
 using BrideMex.Interface.Util;
-using BrideMex.Common.Event;
 using JalriLia.ExecutionRecord;
 using System.Text;
 using System.Net.NetworkInformation;
-using BrideMex.Common.Trade.Dialog;
 using BrideMex.Utilities.Storage;
 using JalriLia.PushNotification;
-using BrideMex.Interface.Manager.Script;
-using JalriLia.DTO.Trade.CEGroup;
 using System.Timers;
-using DeepCloner.Core;
 using Newtonsoft.Json;
-using JalriLia.CsvWriter;
 
 namespace JalriLia
 {

@@ -2,35 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using BrideMex.Utilities;
-using BrideMex.Utilities.Account;
-using BrideMex.Utilities.HistoryData;
-using BrideMex.Utilities.RegionManager;
 using BrideMex.Utilities.Storage;
-using BrideMex.Utilities.Trade;
 using BrideMex.Common;
 using BrideMex.Common.BianryDataFormat;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Utilities.Logger;
 using static BrideMex.Utilities.Logger.Logger;
-using BrideMex.Contract;
-using BrideMex.Contract.DataInfo;
-using BrideMex.Contract.Constant;
 using JalriLia.DataTransferObject;
-using BrideMex.Utilities.DataTransferObject;
-using BrideMex.Common.Top;
 using BrideMex.Common.Trade;
 using BrideMex.Common.StrategyTreeView;
-using BrideMex.Indicator.CachedDataIndicator;
-using BrideMex.Common.Chart;
 using BrideMex.Common.ExportImport;
 using BrideMex.Interface.Manager;
 using BrideMex.Interface.Util;
-using XSTradeSoundManager;
+using static JalriLia.XSTradeSoundManager;
 using Newtonsoft.Json;
 using JalriLia.ExecutionRecord;
-using BrideMex.Common.Trade.History;
-using BrideMex.Custom;
 
 namespace JalriLia
 {

@@ -9,28 +9,24 @@ using System.Linq;
 using System.Threading;
 using System.Timers;
 using System.Windows;
-using XSCloudManager;
+using static JalriLia.XSCloudManager;
 using BrideMex.Common;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.ExportImport;
 using BrideMex.Common.Trade;
 using BrideMex.Interface;
-using BrideMex.Interface.Datafeed;
 using BrideMex.Interface.Manager;
-using BrideMex.Interface.Strategy;
 using BrideMex.Interface.Util;
 using BrideMex.Utilities.Logger;
 using BrideMex.Utilities.Storage;
-using BrideMex.Utilities.String;
 using JalriLia.AutoTest;
-using JalriLia.AutoTest.AutoTestPrinter;
 using JalriLia.DataTransferObject;
 using JalriLia.ExecutionRecord;
 using JalriLia.PushNotification;
-using JalriLia.Strategies.Executer;
-using LogManager = BrideMex.Utilities.Logger.Logger.LogManager;
-using AutoTestManager = JalriLia.AutoTest.AutoTest.AutoTestManager;
+using static BrideMex.Utilities.Logger.Logger;
+using static JalriLia.AutoTest.AutoTestPrinter;
+using static JalriLia.AutoTest.AutoTest;
 
 namespace JalriLia
 {

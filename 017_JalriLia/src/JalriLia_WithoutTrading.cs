@@ -14,27 +14,14 @@ using JalriLia.PushNotification;
 using BrideMex.Common;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
-using BrideMex.Common.Exception;
 using BrideMex.Common.Script;
-using BrideMex.Common.Script.TradeScript;
-using BrideMex.Common.Script.XSScriptImp;
 using BrideMex.Common.Trade;
-using BrideMex.Interface.External.FEEE;
-using BrideMex.Interface.External.XQ;
 using BrideMex.Interface.Manager;
 using BrideMex.Utilities;
-using BrideMex.Utilities.ExtensionMethods;
-using BrideMex.Utilities.Json;
 using BrideMex.Utilities.Logger;
 using BrideMex.Utilities.Storage;
-using BrideMex.Utilities.Storage.JsonStorage;
-using BrideMex.Utilities.Storage.SqliteStorage;
 using JalriLia;
-using JalriLia.Extension.Monitor;
-using JalriLia.Helper;
 using JalriLia.Properties;
-using JalriLia.Trade;
-using static BrideMex.Interface.External.XQ.IXQTradeWrapper;
 using static BrideMex.Utilities.Logger.Logger;
 
 namespace JalriLia

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BrideMex.Interface.Manager;
-using LogManager = BrideMex.Utilities.Logger.Logger.LogManager;
+using static BrideMex.Utilities.Logger.Logger;
 
 namespace JalriLia
 {

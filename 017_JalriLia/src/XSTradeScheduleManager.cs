@@ -11,8 +11,7 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.Trade;
 using BrideMex.Interface.Manager;
-using BrideMex.Utilities.Helper;
-using LogManager = BrideMex.Utilities.Logger.Logger.LogManager;
+using static BrideMex.Utilities.Logger.Logger;
 using BrideMex.Utilities.Storage;
 
 namespace JalriLia

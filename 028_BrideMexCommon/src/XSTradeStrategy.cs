@@ -9,7 +9,6 @@ namespace BrideMex.Common
     using BrideMex.Common.Enums;
     using BrideMex.Common.Script;
     using BrideMex.Common.Trade;
-    using BrideMex.Common.ShareDataTableCSV;
     /// <summary>
     /// Persisted strategy definition; every new instance gets a fresh GUID ID, so a loaded copy
     /// must overwrite ID to keep identity.

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using BrideMex.Interface.Manager;
-using LogManager = BrideMex.Utilities.Logger.Logger.LogManager;
+using static BrideMex.Utilities.Logger.Logger;
 
 namespace BrideMex.Utilities.Storage
 {

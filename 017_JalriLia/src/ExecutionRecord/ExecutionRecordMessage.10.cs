@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using BrideMex.Common.Enums;
-using BrideMex.Common.EventArgument;
-using BrideMex.Core.Checker;
-using BrideMex.Core.Model;
 using JalriLia.Properties;
 using Force.DeepCloner;
-using BrideMex.Common.Extensions;
 
 
 namespace JalriLia.ExecutionRecord

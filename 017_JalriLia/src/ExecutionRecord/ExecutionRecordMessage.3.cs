@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using BrideMex.Common;
-using BrideMex.Common.Const;
 
 namespace JalriLia.ExecutionRecord
 {

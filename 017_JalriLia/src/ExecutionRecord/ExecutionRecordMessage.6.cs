@@ -3,7 +3,7 @@
 namespace JalriLia.ExecutionRecord
 {
     using BrideMex.Common;
-    using JalriLia.Properties;
+    using global::JalriLia.Properties;
 
     public static partial class ExecutionRecordMessage
     {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 
 using JalriLia.Properties;
-using BrideMex.StrategyInterface;
 
 
 namespace JalriLia.ExecutionRecord

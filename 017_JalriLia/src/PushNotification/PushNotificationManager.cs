@@ -15,8 +15,8 @@ using BrideMex.Common.XSTradeProfit;
 using BrideMex.Interface;
 using BrideMex.Interface.Manager;
 using BrideMex.Utilities.Logger;
-using BrideMex.Utilities.Logger.Logger;
 using JalriLia.ExecutionRecord;
+using static BrideMex.Utilities.Logger.Logger;
 
 namespace JalriLia.PushNotification
 {

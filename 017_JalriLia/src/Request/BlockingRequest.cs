@@ -4,8 +4,8 @@ using System.Threading;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Interface;
-using BrideMex.Utilities.Logger.Logger;
 using JalriLia.XSATFrame.Client;
+using static BrideMex.Utilities.Logger.Logger;
 
 namespace JalriLia.Request
 {

@@ -12,6 +12,9 @@ namespace BrideMex.Common.Enums
         NameCheck_IllegalChar,
         NameCheck_Empty,
         NameCheck_MaxLength,
-        NameCheck_Duplicate
+        NameCheck_Duplicate,
+        OK = NameCheck_OK,
+        NoName = NameCheck_Empty,
+        Duplicate = NameCheck_Duplicate
     }
 }

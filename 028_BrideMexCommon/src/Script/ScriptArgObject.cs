@@ -4,7 +4,6 @@ using System.Linq;
 using BrideMex.Common;
 using BrideMex.Common.Attributes;
 using BrideMex.Common.Enums;
-using BrideMex.Common.StrategyData;
 using System.Xml.Serialization;
 using Force.DeepCloner;
 using Newtonsoft.Json;

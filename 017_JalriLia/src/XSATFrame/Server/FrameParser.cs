@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using BrideMex.Common;
 using BrideMex.Common.ExecuteRecord;
 using BrideMex.Common.Trade;
-using LogManager = BrideMex.Utilities.Logger.Logger.LogManager;
+using static BrideMex.Utilities.Logger.Logger;
 using JalriLia.ExecutionRecord;
 
 namespace JalriLia.XSATFrame.Server

@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+
+namespace BrideMex.Common.BianryDataFormat
+{
+    /// <summary>
+    /// Binary record of the trading engine: fixed-size, sequential, 1-byte packed, ANSI text.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
+    public struct DealDetailData
+    {
+        public int Qty;
+        public double Price;
+        public int Sec;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string DealTime;
+    }
+}

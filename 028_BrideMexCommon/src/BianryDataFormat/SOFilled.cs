@@ -1,0 +1,22 @@
+using System.Runtime.InteropServices;
+
+namespace BrideMex.Common.BianryDataFormat
+{
+    /// <summary>
+    /// Binary record of the trading engine: fixed-size, sequential, 1-byte packed, ANSI text.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
+    public struct SOFilled
+    {
+        public int BS;
+        public int Line;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string Label;
+        public int Section;
+        public int IsInitPos;
+        public int Qty;
+        public double Price;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string DateTime;
+    }
+}

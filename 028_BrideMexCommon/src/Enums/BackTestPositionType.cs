@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum BackTestPositionType
+    {
+        FromCurrentPosition = 0,
+        FromFuturesValue = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum ClosingTimeType
+    {
+        ClosingTime = 0,
+        SettlementTime = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum SchedulePeriod
+    {
+        AfterClose = 0,
+        Day = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum StrategyListChangeEnum
+    {
+        Add = 0,
+        Remove = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace BrideMex.Common.Enums
+{
+    public enum TradeCondition
+    {
+        ROD = 0,
+        IOC = 1,
+        FOK = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum TradeCostValueType
+    {
+        Percentage = 0,
+        Value = 1
+    }
+}

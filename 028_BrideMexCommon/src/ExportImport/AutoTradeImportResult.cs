@@ -1,0 +1,14 @@
+namespace BrideMex.Common.ExportImport
+{
+    /// <summary>
+    /// One line of the import report: the item imported and what became of it.
+    /// </summary>
+    public class AutoTradeImportResult
+    {
+        public string ID { get; set; }
+
+        public string Name { get; set; }
+
+        public string Result { get; set; }
+    }
+}

@@ -1,0 +1,40 @@
+namespace BrideMex.Common.StrategyTreeView
+{
+    public enum TreeViewSystemType
+    {
+        System = 0,
+        Syetem = System,
+        Classification = 1,
+        Custom = 2,
+        ExecuteSystem = 3,
+        ExecutingOverview = 4,
+        Favorite = 5,
+        FavoriteSystem = 6,
+        FilterUI = 7,
+        Free = 8,
+        FututeAccount = 9,
+        MySetting = 10,
+        MyStrategy = 11,
+        OrderManagerUI = 12,
+        Push = 13,
+        PushPhone = 14,
+        PushPhoneReverseFile = 15,
+        PushSystem = 16,
+        Root = 17,
+        Running = 18,
+        Schedule = 19,
+        ScheduleSystem = 20,
+        SmartOrderUI = 21,
+        StockAccount = 22,
+        Strategy = 23,
+        SystemEnd = 24,
+        SystemInit = 25,
+        SystemManage = 26,
+        TCPAX_System = 27,
+        Tool = 28,
+        Unknown = 29,
+        User = 30,
+        UserManage = 31,
+        UserStrategy = 32
+    }
+}

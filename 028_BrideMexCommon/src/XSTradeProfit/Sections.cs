@@ -1,0 +1,9 @@
+namespace BrideMex.Common.XSTradeProfit
+{
+    public enum Sections
+    {
+        A = 0,
+        B = 1,
+        C = 2
+    }
+}
