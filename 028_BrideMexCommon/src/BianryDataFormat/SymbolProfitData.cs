@@ -17,6 +17,10 @@ namespace BrideMex.Common.BianryDataFormat
         public double InitPositionPrice;
         public double InitPositionFee;
         public decimal HistoryProfit;
+        public int Position;
+        public int RealtimeFilled;
+        public double TotalProfit;
+        public double SectionCProfit;
         public int DealCount;
     }
 }

@@ -8,6 +8,11 @@ namespace BrideMex.Common.BianryDataFormat
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
     public struct SymbolStatementData
     {
-
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        public string StrategyID;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+        public string SymbolID;
+        public int Position;
+        public double AveragePrice;
     }
 }

@@ -2,19 +2,19 @@ namespace BrideMex.Common.Enums
 {
     public enum XSATAction
     {
-        AddSymbol = 0,
-        AddSymbolWitPositon = 1,
-        Drop = 2,
-        ExecLogDb = 3,
-        InitPosition = 4,
-        Log = 5,
-        ModifyMarketPosition = 6,
-        Replace = 7,
-        Reset = 8,
-        ResetPosition = 9,
-        Stop = 10,
-        StopSymbol = 11,
-        UpdateMarketPosition = 12,
-        XsatBase = 13
+        AddSymbol = 100,
+        AddSymbolWitPositon = 101,
+        Drop = 102,
+        ExecLogDb = 103,
+        InitPosition = 104,
+        Log = 105,
+        ModifyMarketPosition = 106,
+        Replace = 107,
+        Reset = 108,
+        ResetPosition = 109,
+        Stop = 110,
+        StopSymbol = 111,
+        UpdateMarketPosition = 112,
+        XsatBase = 113
     }
 }

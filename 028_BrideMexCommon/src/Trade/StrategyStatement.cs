@@ -8,6 +8,14 @@ namespace BrideMex.Common.Trade
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
     public struct StrategyStatement
     {
-
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
+        public string StrategyID;
+        public double TotalProfit;
+        public double SectionCProfit;
+        public int PositionCount_Long;
+        public int PositionCount_Short;
+        public int QuantityBought;
+        public int QuantitySold;
+        public int SymbolProfitCount;
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using BrideMex.Common.Enums;
 
@@ -39,6 +40,14 @@ namespace BrideMex.Common.Trade
         public bool IsAutoSyncWhilePositionChange { get; set; }
 
         public bool AllowOrderPriceExceedLimits { get; set; }
+
+        /// <summary>
+        /// Time text of a position entry as the trading engine takes it, e.g. "2024/01/05 09:30:00.000".
+        /// </summary>
+        public static string TimeConvert(DateTime time)
+        {
+            return time.ToString("yyyy/MM/dd HH:mm:ss.fff");
+        }
 
         /// <summary>
         /// The settings the trading engine runs the strategy with, as sent in its JSON command.

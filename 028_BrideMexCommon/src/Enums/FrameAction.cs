@@ -1,0 +1,7 @@
+namespace BrideMex.Common.Enums
+{
+    public enum FrameAction
+    {
+        DeleteStrategyRecord = 200
+    }
+}

@@ -1,0 +1,13 @@
+namespace BrideMex.Common.Enums
+{
+    public enum MonitorCommands
+    {
+        ATOnError = 0,
+        Initialize = 1,
+        RecordHistory = 2,
+        TradeServerStateChange = 3,
+        UpdateAccountList = 4,
+        UpdateStrategyDetailRT = 5,
+        UpdateStrategyState = 6
+    }
+}

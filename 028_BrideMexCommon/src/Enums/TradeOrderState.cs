@@ -1,0 +1,42 @@
+namespace BrideMex.Common.Enums
+{
+    public enum TradeOrderState
+    {
+        ALLCHARGEBACK_EVT = 0,
+        ALLCHARGEBACK_EVT2 = 1,
+        ASSUMEDEAL = 2,
+        CANCELFAIL_ALREADYMATCH_EVT = 3,
+        CANCELFAIL_EVT = 4,
+        CANCEL_EVT = 5,
+        CancelPartMatched = 6,
+        CancelRejected = 7,
+        Canceled = 8,
+        MATCH_DONE = 9,
+        MATCH_PARTAIL_DONE = 10,
+        MODIFYPRICEFAIL_ALREADYMATCH_EVT = 11,
+        MODIFYPRICEFAIL_EVT = 12,
+        MODIFYPRICE_EVT = 13,
+        MODIFYVOLFAIL_EVT = 14,
+        MODIFYVOL_EVT = 15,
+        ManuallyCanceled = 16,
+        Matched = 17,
+        NOTALLOW_CANCELLED = 18,
+        New = 19,
+        NewRejected = 20,
+        ORDERFAILBYEXCH_EVT = 21,
+        ORDERFAIL_EVT = 22,
+        ORDER_EVT = 23,
+        PARTAILCHARGEBACK_EVT = 24,
+        PARTAILCHARGEBACK_EVT2 = 25,
+        PartMatched = 26,
+        REQCANCELLED = 27,
+        REQMATCHED = 28,
+        REQPARTMATCHED = 29,
+        ReplaceRejected = 30,
+        Replaced = 31,
+        SESSIONEND_CANCELLED = 32,
+        STOPSTRATEGY_CANCELLED = 33,
+        Trading = 34,
+        WaitingCancel = 35
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrideMex.Common.Enums
+{
+    public enum TradePriceType
+    {
+
+    }
+}

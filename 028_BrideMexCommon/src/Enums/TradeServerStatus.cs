@@ -1,0 +1,8 @@
+namespace BrideMex.Common.Enums
+{
+    public enum TradeServerStatus
+    {
+        ATDisconnect = 0,
+        ATReconnect = 1
+    }
+}
