@@ -17,6 +17,7 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.ExecuteRecord;
 using BrideMex.Utilities.DataVirtualization;
+using BrideMex.Utilities.MVVM;
 using BrideMex.Utilities.Logger;
 using CyleRix.Components.MessageBox;
 using CyleRix.Extensions;

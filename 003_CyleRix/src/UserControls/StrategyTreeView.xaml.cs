@@ -11,7 +11,6 @@ using BrideMex.Common.Events;
 using BrideMex.Common.StrategyEventArgs;
 using BrideMex.Common.StrategyTreeView;
 using BrideMex.Interface;
-using BrideMex.Interface.ClassifyTreeManager;
 using CyleRix.StrategyTreeView.Utility;
 using CyleRix.ViewConfig;
 using CyleRix.ViewModel;

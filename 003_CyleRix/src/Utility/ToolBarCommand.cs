@@ -12,7 +12,6 @@ using BrideMex.Common.Events;
 using BrideMex.Common.StrategyEventArgs;
 using BrideMex.Common.StrategyTreeView;
 using BrideMex.Common.Trade;
-using BrideMex.Strategy;
 using BrideMex.Utilities;
 
 using CyleRix.Components.MessageBox;

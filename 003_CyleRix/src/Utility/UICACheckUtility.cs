@@ -4,7 +4,6 @@ using System.Linq;
 using BrideMex.Common;
 using BrideMex.Common.Enums;
 using BrideMex.Common.Trade;
-using BrideMex.Strategy;
 
 using CyleRix.Components.MessageBox;
 using CyleRix.Properties;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using BrideMex.Common.Enums;
+using BrideMex.Common.StrategyTreeView;
 using CyleRix.Interface;
 using CyleRix.Modules;
 

@@ -1,5 +1,5 @@
 using System.Windows;
-using BrideMex.Common.Enums;
+using BrideMex.Common.StrategyTreeView;
 using CyleRix.Modules;
 
 namespace CyleRix.Components.DragTabWindow

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using CyleRix.MatchOrderInfo.Enums;
 using BrideMex.Common.Enums;
 
+using BrideMex.Utilities.MVVM;
+
 namespace CyleRix.MatchOrderInfo.ViewModel
 {
     public class MatchOrderViewModel : DependencyObject

@@ -12,6 +12,7 @@ using CyleRix.StrategyOverview.Common;
 using CyleRix.StrategyProfit.Interface;
 using JalriLia;
 using IPositionData = CyleRix.StrategyOverview.Common.IPositionData;
+using SymbolProfitData = BrideMex.Common.BianryDataFormat.SymbolProfitData;
 
 namespace CyleRix.StrategyOverview.Service
 {

@@ -5,6 +5,8 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.Script;
 using BrideMex.Common.Trade;
+using BrideMex.Interface.Manager;
+using BrideMex.Interface.Util;
 using CyleRix.StrategySettingWizard.Interface.IExecutingSymbolServiceTypes;
 using CyleRix.StrategySettingWizard.Interface.TradeScriptService;
 using CyleRix.StrategySettingWizard.ViewModel.ScriptParameter;

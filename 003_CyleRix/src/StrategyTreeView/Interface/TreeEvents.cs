@@ -1,13 +1,9 @@
 using System;
+using BrideMex.Common.Events;
 using BrideMex.Common.StrategyEventArgs;
 
 namespace CyleRix.StrategyTreeView.Interface
 {
-    public delegate void TreeItemClickEventHandler(object sender, TreeItemClickEventArgs e);
-    public delegate void TreeItemDoubleClickEventHandler(object sender, TreeItemDoubleClickEventArgs e);
-    public delegate void TreeItemAllSelectedEventHandler(object sender, TreeItemAllSelectedEventArgs e);
-    public delegate void ExecuteStrategiesEventHandler(object sender, ExecuteStrategiesEventArgs e);
-
     /// <summary>
     /// Raised by a popup's content when it is dragged down and the popup should close.
     /// </summary>
