@@ -149,7 +149,7 @@ namespace CyleRix
             // refusal returns false without saving anything.
             if (string.IsNullOrEmpty(currentConfirm) || currentConfirm != "1")
             {
-                if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, Properties.Resources.RiskSignTitle, Properties.Resources.RiskSignText, this, XSMessageBoxButtonType.AgreeDisAgree).ButtonState == XSMessageBoxButtonType.Agree)
+                if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, Properties.Resources.RiskSignTitle, Properties.Resources.RiskSignText, this, XSMessageBoxButtonType.AgreeDisAgree).ButtonState == XSMessageBoxButtonType.Confirm)
                 {
                     ViewSettingManager.ViewSetting.SetParameterValue(ConfigEnum.RiskConfirmation, "1");
                     ViewSettingManager.ViewSetting.Save();

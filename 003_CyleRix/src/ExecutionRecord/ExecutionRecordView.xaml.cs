@@ -468,12 +468,12 @@ namespace CyleRix.ExecutionRecord
             catch (IOException ioEx)
             {
                 Logger.LogManager.Error(ioEx);
-                XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Properties.Resources.ExportCSV, ioEx.Message);
+                XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Properties.Resources.ExportCSV, ioEx.Message, this);
             }
             catch (Exception ex)
             {
                 Logger.LogManager.Error(ex);
-                XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Properties.Resources.ExportCSV, Properties.Resources.ExportCSV_FailMessgae);
+                XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Properties.Resources.ExportCSV, Properties.Resources.ExportCSV_FailMessgae, this);
             }
         }
 

@@ -61,7 +61,7 @@ namespace CyleRix.UserControls
             ClearText();
             
             var msgContent = new JObject();
-            msgContent.Add("Action", (int)XSCenterCommand.StopStrategy);
+            msgContent.Add("Action", (int)ATMointorAction.Stop);
             msgContent.Add("DelOrder", 1);
 
             var str = JsonConvert.SerializeObject(msgContent);
@@ -80,7 +80,7 @@ namespace CyleRix.UserControls
             const string symbol = "1101.TW";
 
             var msgContent = new JObject();
-            msgContent.Add("Action", (int)XSCenterCommand.StopStrategySymbol);
+            msgContent.Add("Action", (int)ATMointorAction.StopSymbol);
             msgContent.Add("ID", ID);
             msgContent.Add("Symbol", symbol);
             msgContent.Add("DelOrder", 1);
@@ -96,7 +96,7 @@ namespace CyleRix.UserControls
             ClearText();
 
             var msgContent = new JObject();
-            msgContent.Add("Action", (int)XSCenterCommand.RTStrategyDetail);
+            msgContent.Add("Action", (int)ATMointorAction.StrategyDetail);
             msgContent.Add("ID", ID);
             // Timestamp is serialized with the local time at the moment of the click.
             msgContent.Add("Timestamp", DateTime.Now);
@@ -117,7 +117,7 @@ namespace CyleRix.UserControls
             ClearText();
             
             var msgContent = new JObject();
-            msgContent.Add("Action", (int)XSCenterCommand.RTRecordHistoryDetail);
+            msgContent.Add("Action", (int)ATMointorAction.HistoryRecord);
             msgContent.Add("ID", ID);
             msgContent.Add("Timestamp", DateTime.Now);
 

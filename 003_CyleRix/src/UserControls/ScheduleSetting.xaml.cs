@@ -253,7 +253,7 @@ namespace CyleRix.UserControls
             string message = "是否刪除" + uxStrategyNameTextBlock.Text + "的排程";
             var messageBoxResult = XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪除排程", message, this,
                 XSMessageBoxButtonType.ConfirmCancel);
-            if (messageBoxResult.ButtonState == XSMessageBoxResult.Confirm)
+            if (messageBoxResult.ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 JalriLia.XSTradeScheduleManager.ScheduleManager.DisableScheduleSetting(_strategyScheduleSetting);
                 Window.GetWindow(this).Close();

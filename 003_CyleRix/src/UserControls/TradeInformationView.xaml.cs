@@ -410,7 +410,7 @@ namespace CyleRix.UserControls
                         // is passed to Stop.
                         var confirmResult = XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Properties.Resources.Stop, Properties.Resources.ConfirmStop,
                             Properties.Resources.DeleteOrder, true, this, XSMessageBoxButtonType.ConfirmCancel, true);
-                        if (confirmResult.ButtonState == XSMessageBoxResultButton.Right)
+                        if (confirmResult.ButtonState == XSMessageBoxButtonType.Confirm)
                         {
                             JalriLia.JalriLia.Instance.Stop(_strategy.Guid, StopBy.ManualStop, confirmResult.IsChecked == true);
                         }
@@ -418,7 +418,7 @@ namespace CyleRix.UserControls
                     else
                     {
                         if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "停止", "確認停止策略", this, XSMessageBoxButtonType.ConfirmCancel).ButtonState
-                        == XSMessageBoxResultButton.Right)
+                        == XSMessageBoxButtonType.Confirm)
                         {
                             JalriLia.JalriLia.Instance.Stop(_strategy.Guid, StopBy.ManualStop, false);
                         }

@@ -29,5 +29,7 @@ namespace CyleRix.Components.MessageBox
       /// 提示編輯
       /// </summary>
       EditTip,
+
+      Question,
     }
 }

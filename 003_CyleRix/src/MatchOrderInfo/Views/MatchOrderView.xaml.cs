@@ -488,7 +488,7 @@ namespace CyleRix.MatchOrderInfo.Views
             string stockName = JalriLia.JalriLia.Instance.XQSymbolGroupUtil.FormatStockNameAT(record.Symbol);
             string msg = "確定刪除 " + stockName + BuySellTypeText(record.BuySell) + "委託";
 
-            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪單確認", msg, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonState.Confirm)
+            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪單確認", msg, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonType.Confirm)
                 JalriLia.JalriLia.Instance.CancelTradeOrder(_strategyInfo.Guid, new List<string>() { record.OrderNo });
         }
 
@@ -513,7 +513,7 @@ namespace CyleRix.MatchOrderInfo.Views
             else
                 return;
 
-            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪單確認", msg, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonState.Confirm)
+            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪單確認", msg, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 // All checked order numbers go in one cancel request only after the user confirms.
                 List<string> orderNos = records.Select(s => s.OrderNo).ToList();

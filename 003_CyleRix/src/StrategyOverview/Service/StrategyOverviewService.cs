@@ -126,7 +126,7 @@ namespace CyleRix.StrategyOverview.Service
                                   true);
             // Anything other than Confirm, including closing the dialog, cancels the whole stop
             // and reports false.
-            if (msgrst.ButtonState != XSMessageBoxButtonState.Confirm)
+            if (msgrst.ButtonState != XSMessageBoxButtonType.Confirm)
                 return false;
             // The dialog's checkbox decides whether open orders are cancelled on stop; an unset
             // box means they are not.

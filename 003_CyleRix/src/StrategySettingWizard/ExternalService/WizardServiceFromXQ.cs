@@ -1306,7 +1306,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
                 Resources.AutoTradeCenter,
                 Resources.ValidationErrorPrefix + ": " + message,
                 owner: _wizardWindow,
-                buttonType: XSMessageBoxButtonType.ConfirmCancel);
+                button: XSMessageBoxButtonType.ConfirmCancel);
         }
 
         void IMessageService.ShowMessage(string message, string title)
@@ -1314,11 +1314,11 @@ namespace CyleRix.StrategySettingWizard.ExternalService
             // An empty title uses the untitled dialog overload.
             if (string.IsNullOrEmpty(title))
             {
-                XSMessageBox.ShowDialog(message, owner: _wizardWindow, buttonType: XSMessageBoxButtonType.Confirm);
+                XSMessageBox.ShowDialog(message, owner: _wizardWindow, button: XSMessageBoxButtonType.Confirm);
             }
             else
             {
-                XSMessageBox.ShowDialog(title, message, owner: _wizardWindow, buttonType: XSMessageBoxButtonType.Confirm);
+                XSMessageBox.ShowDialog(title, message, owner: _wizardWindow, button: XSMessageBoxButtonType.Confirm);
             }
         }
 
@@ -1369,7 +1369,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
                       message,
                      Resources.Yes,
                      owner: _wizardWindow,
-                     buttonType: XSMessageBoxButtonType.ConfirmCancel);
+                     button: XSMessageBoxButtonType.ConfirmCancel);
 
             // Cancel maps to Cancel. Confirm gives Yes only when the checkbox is ticked, and
             // otherwise No.
@@ -1398,7 +1398,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
                  Resources.AutoTradeCenter,
                  message,
                  owner: _wizardWindow,
-                 buttonType: XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonType.Confirm;
+                 button: XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonType.Confirm;
         }
         #region IBuildStrategyService
 

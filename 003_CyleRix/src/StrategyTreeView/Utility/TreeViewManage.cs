@@ -1219,7 +1219,7 @@ namespace CyleRix.StrategyTreeView.Utility
                 return;
             }           
 
-            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪除自動交易", title, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonState.Left)
+            if (XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, "刪除自動交易", title, BrideMexMainWindow.Instance, XSMessageBoxButtonType.ConfirmCancel).ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 // The selection is copied first, because each delete raises removal events that
                 // can change Selections while the loop runs.
@@ -1547,7 +1547,7 @@ namespace CyleRix.StrategyTreeView.Utility
         {
             string[] itemIds = Selections.Select(i => i.OriginalSource.ItemId).ToArray();
             XSMessageBoxResult result = XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Resources.Stop, Resources.ConfirmStop, Resources.DeleteOrder, true, this, XSMessageBoxButtonType.ConfirmCancel);
-            if (result.ButtonState == XSMessageBoxButtonState.Left)
+            if (result.ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 foreach (var id in itemIds)
                 {
@@ -1609,7 +1609,7 @@ namespace CyleRix.StrategyTreeView.Utility
             TreeViewSystemType type = Selections.First().OriginalSource.SystemType;
 
             var result = XSMessageBox.ShowDialog(XSMessageBoxIconType.Alert, Resources.Stop, Resources.ConfirmStop, Resources.DeleteOrder, true , this, XSMessageBoxButtonType.ConfirmCancel);
-            if (result.ButtonState == XSMessageBoxButtonState.Left)
+            if (result.ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 List<string> items = null;
 
