@@ -604,7 +604,7 @@ namespace CyleRix.Utility
                     sb.AppendLine(errors.First());
                     sb.AppendLine(Properties.Resources.ContinueExecutingOrNot);
                     string fullMessage = sb.ToString();
-                    isNoError = serv.YesNo(fullMessage);
+                    isNoError = ((IMessageService)serv).YesNo(fullMessage);
                 }
                 if (isNoError)
                 {
@@ -619,7 +619,7 @@ namespace CyleRix.Utility
             window.Child = setting;
             setting.DataContext = vm;
 
-            var logoutDispos = serv.LogoutNotification.Subscribe((_) =>
+            var logoutDispos = ((ILogout)serv).LogoutNotification.Subscribe((_) =>
             {
                 window.Close();
             });
@@ -707,7 +707,7 @@ namespace CyleRix.Utility
                 if (r.Count == 0)
                 {
                     string errorMessage = Properties.Resources.ExecutingSymbolErrorPrefix + Properties.Resources.SymbolState_Symbol;
-                    serv.ShowErrorMessage(errorMessage);
+                    ((IMessageService)serv).ShowErrorMessage(errorMessage);
                     return;
                 }
                 else if (r.Any(row =>
@@ -716,7 +716,7 @@ namespace CyleRix.Utility
                 }))
                 {
                     string errorMessage = Properties.Resources.PositionZeroErrorMsg;
-                    serv.ShowErrorMessage(errorMessage);
+                    ((IMessageService)serv).ShowErrorMessage(errorMessage);
                     return;
                 }
                 else
@@ -733,7 +733,7 @@ namespace CyleRix.Utility
                         sb.AppendLine(errors.First());
                         sb.AppendLine(Properties.Resources.ContinueExecutingOrNot);
                         string fullMessage = sb.ToString();
-                        isNoError = serv.YesNo(fullMessage);
+                        isNoError = ((IMessageService)serv).YesNo(fullMessage);
                     }
                     if (isNoError)
                     {
@@ -749,7 +749,7 @@ namespace CyleRix.Utility
             window.Child = setting;
             setting.DataContext = viewModel;
 
-            var logoutDispos = serv.LogoutNotification.Subscribe((_) =>
+            var logoutDispos = ((ILogout)serv).LogoutNotification.Subscribe((_) =>
             {
                 // The flag is set before Close so the view model can tell a logout from a user
                 // close.

@@ -37,8 +37,11 @@ namespace CyleRix.StrategySettingWizard.Interface
     /// <summary>
     /// View model of one wizard step.
     /// </summary>
-    public interface ITradeScriptViewModel
+    public interface ITradeScriptViewModel : IValidator
     {
+        string StepTitle { get; }
+        void InitializeFromStrategy(bool isNew);
+        void ExportToStrategy();
     }
 
     /// <summary>
@@ -50,6 +53,9 @@ namespace CyleRix.StrategySettingWizard.Interface
         string Title { get; }
         IUpdatableStrategy Strategy { get; }
         StepInfo GetStep(int index);
+        ViewModel.TradeScriptViewModel ViewModel { get; }
+        bool BuildStrategy(out IUpdatableStrategy result);
+        void FocusOnFirstText();
     }
 
     /// <summary>
@@ -59,6 +65,7 @@ namespace CyleRix.StrategySettingWizard.Interface
     {
         string Title { get; }
         string Description { get; }
+        int StepCount { get; }
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace CyleRix.StrategySettingWizard.Interface
     /// <summary>
     /// Start, finish and cancel of one wizard run and the strategy it works on.
     /// </summary>
-    public interface IWizardLifecycle
+    public interface IWizardLifecycle : ILogout
     {
         bool IsSuccess { get; set; }
         XSTradeStrategy Strategy { get; set; }
@@ -83,7 +83,7 @@ namespace CyleRix.StrategySettingWizard.Interface
     /// </summary>
     public interface IUpdatableStrategy
     {
-        string ID { get; }
+        string ID { get; set; }
         XSTradeStrategy Strategy { get; set; }
         void Import();
         void Export();
@@ -138,7 +138,7 @@ namespace CyleRix.StrategySettingWizard.Interface
         IUpdatableStrategy Create(XSTradeStrategy strategy);
     }
 
-    public interface ICustomPositionService
+    public interface ICustomPositionService : ILogInfo, IMessageService
     {
         IObservable<CustomPositionResult> Refresh(string inputID, bool isSpot);
         IObservable<CustomPositionResult> GetInventoryData(string inputID, bool isSpot);
@@ -151,12 +151,16 @@ namespace CyleRix.StrategySettingWizard.Interface
     public interface IPreviewSettingPagesService
     {
         event StrategyProfitChangeEvent StrategyProfitChangeEvent;
+        event StrategyProfitClearEvent StrategyProfitClearEvent;
         bool Edit(IUpdatableStrategy strategy, int jumpIndex);
         void UpdateTradeMonitoring(string id, out decimal dayProfit, out decimal strategyProfit);
         PositionData UpdatePositionValue(string id);
     }
 
-    public interface ISettingPagesService
+    /// <summary>
+    /// The tab wizard's pages: the wizard services plus the preview of the running strategy.
+    /// </summary>
+    public interface ISettingPagesService : TradeScriptService.ITradeScriptService, IPreviewSettingPagesService
     {
     }
 }

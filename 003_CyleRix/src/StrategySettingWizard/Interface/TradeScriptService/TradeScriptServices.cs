@@ -22,7 +22,7 @@ namespace CyleRix.StrategySettingWizard.Interface.TradeScriptService
     /// <summary>
     /// The basic setting step: script, symbols, name, frequency and the account it trades on.
     /// </summary>
-    public interface IBasicSettingService
+    public interface IBasicSettingService : IExecutingSymbolService, ISymbolEvent, IAutoTradeAuthSequence, ISymbolNameGetter, ICustomPositionService
     {
         string GenGroupSymbolShowName(SymbolGroupType groupType, string id);
         int TradeReportWaitingTime { get; }
@@ -41,12 +41,13 @@ namespace CyleRix.StrategySettingWizard.Interface.TradeScriptService
         string GetStrategyName(string id);
         bool CheckIsNotCompiled(string groupID, string scriptId);
         IEnumerable<IParameterItem> GetParameterItems(TradeScript inputScript);
+        void RecoverScriptArgSymbolGroup(ScriptParameterViewModel parameterViewModel, XQScript newScript);
     }
 
     /// <summary>
     /// The trade setting step: accounts and their safety settings.
     /// </summary>
-    public interface ITradeSettingService
+    public interface ITradeSettingService : IOpenUrl, IMessageService
     {
         IObservable<IEnumerable<Account>> AccountListSequence { get; }
         void DoSafetySetting(Account account);
@@ -59,6 +60,8 @@ namespace CyleRix.StrategySettingWizard.Interface.TradeScriptService
     public interface ITradeSettingInfo
     {
         IObservable<bool> IsSpotSequence { get; }
+        IObservable<Account> AccountSequence { get; }
+        IObservable<bool> RealTradeEnabledSequence { get; }
         bool SymbolDataChangeQuery(IExecutingSymbolServiceTypes.ExecutingSymbolData data);
         void SetSymbolDataProperty(Func<IExecutingSymbolServiceTypes.ExecutingSymbolData> getter, Action<string> setter);
     }
