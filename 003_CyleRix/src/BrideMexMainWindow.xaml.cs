@@ -673,7 +673,7 @@ namespace CyleRix
                 }
                 dragControl.IsHeaderDoubleClick = true;
                 var position = this.PointToScreen(Mouse.GetPosition(selectedTabItem));
-                this.CreateTabWindow(this, position.X, position.Y, this.ActualWidth, this.ActualHeight, selectedTabItem, dragControl.TabIndex);
+                this.CreateTabWindow(position.X, position.Y, this.ActualWidth, this.ActualHeight, selectedTabItem, dragControl.TabIndex);
                 dragControl.RemoveTabItem(selectedTabItem);
                 dragControl.HiddenTabs();
             }

@@ -21,7 +21,7 @@ namespace CyleRix.Components
         public static void FixSymbolProfitVersion(VersionInfoReader versionStorage)
         {
             var version = string.Empty;
-            versionStorage.Get(VersionInfoKey.SymbolProfitVersion, ref version);
+            versionStorage.Get(VersionInfoKey.SymbolProfitVersion, out version);
             int currentVersion = -1;
             // On missing or non-numeric text, TryParse sets currentVersion to 0, so an unset
             // version counts as version 0 and the migration runs.
@@ -56,7 +56,7 @@ namespace CyleRix.Components
         public static void FixStrategyOverViewVersion(VersionInfoReader versionStorage)
         {
             var version = string.Empty;
-            versionStorage.Get(VersionInfoKey.SymbolProfitVersion, ref version);
+            versionStorage.Get(VersionInfoKey.SymbolProfitVersion, out version);
             int currentVersion = -1;
             int.TryParse(version, out currentVersion);
             if (currentVersion < _currentStrategyOverViewVersion && currentVersion >= 0)

@@ -143,7 +143,7 @@ namespace CyleRix.ExecutionRecord
             }
 
             var execTime = DateTime.Now;
-            await Task.Run(() => _recordReader.GetLastExecTime(ref execTime));
+            await Task.Run(() => _recordReader.GetLastExecTime(out execTime));
 
             // A LastInstanceID of -1 means there is no run to show, so the list is left as it is.
             if (JalriLia.JalriLia.Instance.GetClonedStrategy(_strategyInfo.Guid)?.LastInstanceID == -1)
@@ -758,7 +758,7 @@ namespace CyleRix.ExecutionRecord
                         var topItemData = _realtimeItems[0].Data;
 
                         var execTime = DateTime.Now;
-                        await Task.Run(() => _recordReader.GetLastExecTime(ref execTime));
+                        await Task.Run(() => _recordReader.GetLastExecTime(out execTime));
 
                         var triggerTime = topItemData.TriggerTime;
                         var eventSerialID = topItemData.EventSerialID;
@@ -790,7 +790,7 @@ namespace CyleRix.ExecutionRecord
                                 // Fewer than _FETCH_COUNT results means the oldest end was
                                 // reached, so the view stops paging; a full page keeps the offset
                                 // fixed on the next size change.
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdateAtEnd;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdate;
                             }));
                         });
                     }
@@ -803,7 +803,7 @@ namespace CyleRix.ExecutionRecord
                         var topItemData = _realtimeItems[_realtimeItems.Count - 1].Data;
 
                         var execTime = DateTime.Now;
-                        await Task.Run(() => _recordReader.GetLastExecTime(ref execTime));
+                        await Task.Run(() => _recordReader.GetLastExecTime(out execTime));
 
                         var triggerTime = topItemData.TriggerTime;
                         var eventSerialID = topItemData.EventSerialID;
@@ -827,7 +827,7 @@ namespace CyleRix.ExecutionRecord
                                 _preFetchCount = resultCount;
                                 // A short page means the newest record was reached, so live
                                 // updates start again.
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdateAtEnd;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdate;
                             }));
                         });
                     }
@@ -847,7 +847,7 @@ namespace CyleRix.ExecutionRecord
                         var topItemData = _realtimeItems[0].Data;
 
                         var execTime = DateTime.Now;
-                        await Task.Run(() => _recordReader.GetLastExecTime(ref execTime));
+                        await Task.Run(() => _recordReader.GetLastExecTime(out execTime));
 
                         var triggerTime = topItemData.TriggerTime;
                         var eventSerialID = topItemData.EventSerialID;
@@ -869,7 +869,7 @@ namespace CyleRix.ExecutionRecord
                             {
                                 AppendRecords(list, AppendRemoveDirection.Top);
                                 _preFetchCount = resultCount;
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdateAtEnd;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdate;
                             }));
                         });
                     }
@@ -880,7 +880,7 @@ namespace CyleRix.ExecutionRecord
                         var topItemData = _realtimeItems[_realtimeItems.Count - 1].Data;
 
                         var execTime = DateTime.Now;
-                        await Task.Run(() => _recordReader.GetLastExecTime(ref execTime));
+                        await Task.Run(() => _recordReader.GetLastExecTime(out execTime));
 
                         var triggerTime = topItemData.TriggerTime;
                         var eventSerialID = topItemData.EventSerialID;
@@ -908,7 +908,7 @@ namespace CyleRix.ExecutionRecord
                             {
                                 AppendRecords(list, AppendRemoveDirection.Bot);
                                 _preFetchCount = resultCount;
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdateAtEnd;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdate;
                             }));
                         });
                     }
@@ -934,7 +934,7 @@ namespace CyleRix.ExecutionRecord
                         _scrollViewer.ScrollToTop();
                     }
                 }
-                else if (_scrollAction == ScrollAction.KeepUpdateAtEnd)
+                else if (_scrollAction == ScrollAction.KeepUpdate)
                 {
                     if (isAtTop)
                     {

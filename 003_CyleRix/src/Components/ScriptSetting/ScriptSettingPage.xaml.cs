@@ -17,6 +17,7 @@ using BrideMex.Common.Enums;
 using BrideMex.Common.Script;
 using BrideMex.Common.Trade;
 using BrideMex.Utilities;
+using Logger = BrideMex.Utilities.Logger;
 using BrideMex.Utilities.Storage;
 
 using CyleRix.Components.DragTabWindow;
@@ -1102,7 +1103,7 @@ namespace CyleRix.Components.ScriptSetting
             _messageBox.Topmost = true;
             _messageBox.Owner = BrideMexMainWindow.Instance;
             dragTab?.HiddenTabs();
-            BrideMexMainWindow.Instance.ShowTabMask();
+            BrideMexMainWindow.Instance.ShowTabMask(null);
             _messageBox.Show();
             IsFirstTimeShowToolTip = false;
         }

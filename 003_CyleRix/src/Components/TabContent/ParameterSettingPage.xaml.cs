@@ -173,7 +173,7 @@ namespace CyleRix.Components.TabContent
             var basicTab = allXSTabItems.FirstOrDefault(r => r.Header.ToString().Equals("腳本設定"));
             var tradeTab = allXSTabItems.FirstOrDefault(r => r.Header.ToString().Equals("安控設定"));
 
-            if (basicTab != null && focusedPage == TradeSettingPage.Basic)
+            if (basicTab != null && focusedPage == TradeSettingPage.Script)
             {
                 _tabControl.SelectedItem = basicTab;
             }

@@ -205,7 +205,7 @@ namespace CyleRix.MatchOrderInfo.Utility
         {
             // Enum.Parse throws on text that does not name a StateFilterEnum member.
             StateFilterEnum type = EnumConvert<StateFilterEnum>(val);
-            if (type == StateFilterEnum.All)
+            if (type == StateFilterEnum.None)
             {
                 return true;
             }

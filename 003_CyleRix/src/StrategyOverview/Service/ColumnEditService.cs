@@ -10,6 +10,8 @@ using CyleRix.Components.DragReorderListView.Views;
 using CyleRix.Components.XSWindow;
 using CyleRix.StrategyOverview.Common;
 using static BrideMex.Utilities.MVVM.RxUtilityExtensions;
+using BrideMex.Utilities.MVVM;
+using CyleRix.StrategyOverview.Utility;
 using DragReorderViewModel = CyleRix.Components.DragReorderListView.ViewModels.DragReorderViewModel;
 
 namespace CyleRix.StrategyOverview.Service
@@ -23,7 +25,7 @@ namespace CyleRix.StrategyOverview.Service
             // Descriptions are the dictionary keys and must match those in GetDefault and in saved
             // settings, or the column is dropped when mapped to a type. Duplicate descriptions
             // would throw here.
-            Foreach(new[]
+            RxUtilityExtensions.Foreach(new[]
             {
                 (columnType: typeof(ISelectColumn), Description: ""), 
                 (columnType: typeof(IActionColumn), Description: "動作"), 
@@ -83,7 +85,7 @@ namespace CyleRix.StrategyOverview.Service
                 Background = Brushes.White,
                 Title = "欄位設定",
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
-            }.Tee(i => i.Child = dragWindow);
+            }.Through(i => i.Child = dragWindow);
             // Any close, including after Finished, runs CancelCommand so the shared view model
             // leaves its pending edit state.
             win.Closed += delegate
@@ -158,7 +160,7 @@ namespace CyleRix.StrategyOverview.Service
         }
 
         private DragReorderViewModel ToViewModel(IList<DragReorderListItemViewModel> rows)
-            => new DragReorderViewModel(new DragReorderListViewModel().Tee(i => i.InitItems(rows)));
+            => new DragReorderViewModel(new DragReorderListViewModel().Through(i => i.InitItems(rows)));
 
         /// <summary>
         /// Rows follow OrderIndex, not storage order.

@@ -5,6 +5,7 @@ using GalaSoft.MvvmLight;
 using System.Reactive.Subjects;
 using CyleRix.StrategyOverview.Common;
 using static BrideMex.Utilities.MVVM.RxUtilityExtensions;
+using BrideMex.Utilities.MVVM;
 using CyleRix.StrategyOverview.Utility;
 
 namespace CyleRix.StrategyOverview.ViewModel
@@ -97,30 +98,30 @@ namespace CyleRix.StrategyOverview.ViewModel
                 // predicate sees current settings. Lazy wraps each row test so only enabled
                 // toggles evaluate it.
                 var result = LazyExtension.AnyAndValue(
-                    Filter(
+                    RxUtilityExtensions.Filter(
                         new AnyValueArgs<bool>[]
                         {
-                            LazyExtension.AnyAndLazyValue(Filter(new[]
+                            LazyExtension.AnyAndLazyValue(RxUtilityExtensions.Filter(new[]
                             {
                                 (IsTraded, Lazy.Create(() => IsTradedOperator(r))),
                                 (IsScheduled, Lazy.Create(() => IsScheduledOperator(r))),
                             }), condList => condList.Any(cond => cond)),
 
 
-                            LazyExtension.AnyAndLazyValue(Filter(new[]
+                            LazyExtension.AnyAndLazyValue(RxUtilityExtensions.Filter(new[]
                             {
                                 (IsLoss, Lazy.Create(() => IsLossOperator(r))),
                                 (IsProfit, Lazy.Create(() => IsProfitOperator(r))),
                             }), condList => condList.Any(cond => cond)),
 
-                            LazyExtension.AnyAndLazyValue(Filter(new[]
+                            LazyExtension.AnyAndLazyValue(RxUtilityExtensions.Filter(new[]
                             {
                                 (IsLong, Lazy.Create(() => IsLongOperator(r))),
                                 (IsShort, Lazy.Create(() => IsShortOperator(r))),
                             }), condList => condList.Any(cond => cond)),
 
 
-                            LazyExtension.AnyAndLazyValue(Filter(new[]
+                            LazyExtension.AnyAndLazyValue(RxUtilityExtensions.Filter(new[]
                             {
                                 (searchStringInput : !string.IsNullOrWhiteSpace(SearchText), isMatchedIn : Lazy.Create(() => IsSearchMatched(r, this))),
                             }), condList => condList.Any(cond => cond)),

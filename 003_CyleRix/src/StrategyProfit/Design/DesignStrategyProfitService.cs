@@ -138,7 +138,7 @@ namespace CyleRix.StrategyProfit.Design
                 ValidEntructedBid = GenerateData(),
                 Status = count < 30 ? ProfitExecuteState.Preparing :
                 count < 60 ? ProfitExecuteState.Executing :
-                    count < 90 ? ProfitExecuteState.Unknown : ProfitExecuteState.Stopped,
+                    count < 90 ? ProfitExecuteState.Error : ProfitExecuteState.Stop,
             };
         }
 

@@ -12,6 +12,7 @@ using BrideMex.Common.Events;
 using BrideMex.Common.XSTradeProfit;
 using BrideMex.Interface.Util;
 using BrideMex.Utilities;
+using Logger = BrideMex.Utilities.Logger;
 using CyleRix.Components.MessageBox;
 using CyleRix.StrategyProfit.Interface;
 using CyleRix.StrategySettingWizard.Interface;

@@ -357,7 +357,7 @@ namespace CyleRix.StrategyProfit.ViewModel
                 .Select
                 (
                     symbolState =>
-                        symbolState == ProfitExecuteState.NotExecute
+                        symbolState == ProfitExecuteState.Executing
                         || symbolState == ProfitExecuteState.Preparing
                 );
 

@@ -695,7 +695,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
 				case SymbolGroupType.IndustryCategory:
 				case SymbolGroupType.SmartSelection:
 				case SymbolGroupType.SymbolDisposition:
-					manager.XQSymbolGroupUtil.GetSymbolIDsByGroupID(_strategy.SymbolGroupID, ref symbolIDs, groupType);
+					manager.XQSymbolGroupUtil.GetSymbolIDsByGroupID(_strategy.SymbolGroupID, out symbolIDs, groupType);
 					break;
 				case SymbolGroupType.FilterStock:
 					{

@@ -390,7 +390,7 @@ namespace CyleRix.StrategyTreeView.UserControls
                 // the await.
                 await System.Threading.Tasks.Task.Run(() =>
                 {
-                    success = JalriLia.JalriLia.Instance.Export(items, export_obj, hWnd.Handle, ref msg);
+                    success = JalriLia.JalriLia.Instance.Export(items, export_obj, hWnd.Handle, out msg);
                 });
 
                 uxProgress.Visibility = Visibility.Hidden;

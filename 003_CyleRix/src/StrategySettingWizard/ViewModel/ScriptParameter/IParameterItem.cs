@@ -1,11 +1,12 @@
 using System;
+using System.ComponentModel;
 
 namespace CyleRix.StrategySettingWizard.ViewModel.ScriptParameter
 {
     /// <summary>
     /// One script parameter as the wizard shows it; ExportAction writes its value to the strategy.
     /// </summary>
-    public interface IParameterItem
+    public interface IParameterItem : INotifyPropertyChanged
     {
         string ParameterName { get; set; }
         Action ExportAction { get; set; }
