@@ -312,7 +312,7 @@ namespace CyleRix.UserControls
             if (item == null)
                 return;
 
-            if (!item.IsEdit)
+            if (item.IsEdit != Visibility.Visible)
                 return;
 
             // Clicking the single selected entry again reopens it for automated trading. The
@@ -489,7 +489,7 @@ namespace CyleRix.UserControls
             {
                 return;
             }
-            if (!item.IsEdit)
+            if (item.IsEdit != Visibility.Visible)
                 return;            
             // Only non-root strategy entries can be dragged.
             if (item.OriginalSource.SystemType != TreeViewSystemType.Strategy)
