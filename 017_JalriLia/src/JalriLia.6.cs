@@ -453,23 +453,21 @@ namespace JalriLia
             string temp_strategyID = strategyID;
             bool waitResult = false;
             var waiter = new AutoResetEvent(false);
-            Events.AccountLoginEvent accountLoginEvenHandler = (TradeAccountLoginStatus status, string modifiedAccount, string modifiedUid, string modifiedTsId) =>
+            AccountLoginEvent accountLoginEvenHandler = (TradeAccountInfo accInfo, bool login) =>
             {
-                if (temp_accountSetting.AccountID == modifiedAccount &&
-                   temp_accountSetting.TSID == modifiedTsId &&
-                   temp_accountSetting.UID == modifiedUid &&
-                   (status == TradeAccountLoginStatus.ON_PROCC_LOGIN ||
-                    status == TradeAccountLoginStatus.ON_OPEN_NODE ||
-                    status == TradeAccountLoginStatus.ON_LOGIN))
+                if (temp_accountSetting.AccountID == accInfo?.AccountID &&
+                   temp_accountSetting.TSID == accInfo.TSID &&
+                   temp_accountSetting.UID == accInfo.UID &&
+                   login)
                 {
                     waitResult = true;
                     waiter.Set();
                 }
             };
 
-            Events.StrategyStateChangeEvent stateChangeEventHandler = (strategy, oldState, newState) =>
+            BrideMex.Common.Events.StrategyStateChangeEvent stateChangeEventHandler = (id, newState) =>
             {
-                if (temp_strategyID == strategy.ID && newState == StrategyState.STOPPED)
+                if (temp_strategyID == id && newState == StrategyState.STOPPED)
                 {
                     waitResult = false;
                     waiter.Set();

@@ -89,7 +89,7 @@ namespace JalriLia
 
             VersionInfoReader reader = new VersionInfoReader(dbPath);
             string modifyTimeVal = "";
-            reader.Get(VersionInfoKey.ModifyTime, ref modifyTimeVal);
+            reader.Get(VersionInfoKey.ModifyTime, out modifyTimeVal);
 
             // A missing local modify time always lets the cloud copy overwrite the local data.
             if (string.IsNullOrEmpty(modifyTimeVal))
@@ -124,7 +124,7 @@ namespace JalriLia
             VersionInfoReader reader = new VersionInfoReader(dbPath);
             string modifyTimeVal = "";
 
-            reader.Get(VersionInfoKey.ModifyTime, ref modifyTimeVal);
+            reader.Get(VersionInfoKey.ModifyTime, out modifyTimeVal);
 
             if (string.IsNullOrEmpty(modifyTimeVal))
             {//如果並未有修改過時間

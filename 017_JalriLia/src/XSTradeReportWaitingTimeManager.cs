@@ -55,7 +55,7 @@ namespace JalriLia
             string dbVerStr = "";
             // The stored version string is the serialized time of the last successful local save,
             // and an empty value means nothing was ever saved locally.
-            versionReader.Get(VersionInfoKey.ATTradeReportWaitingTimeVer, ref dbVerStr);
+            versionReader.Get(VersionInfoKey.ATTradeReportWaitingTimeVer, out dbVerStr);
             if (cloudSyncAutoTrade)
             {
                 CloudDetail<TradeReportWaitingTimeSetting> coludInfo;

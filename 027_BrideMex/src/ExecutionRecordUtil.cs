@@ -23,7 +23,7 @@ namespace BrideMex
             BlockingRequest request = new BlockingRequest(
                 JalriLia.JalriLia.Instance.XSTradeProxyClient);
             JToken token;
-            if (request.Request(f) == RequestStatus.Success && request.ResponseData.TryGetValue("Size", out token))
+            if (request.Request(f) == RequestStatus.OK && request.ResponseData.TryGetValue("Size", out token))
             {
                 // Bytes to megabytes, rounded to nearest: 1572864 bytes (1.5 MiB) becomes 2, and
                 // anything under 524288 bytes reports 0.

@@ -49,6 +49,14 @@ namespace BrideMex.Common
         /// </summary>
         public XSTradeSetting TradeParameter { get; set; } = new XSTradeSetting();
         /// <summary>
+        /// The stock screen the symbols come from, when the symbol group is a screen.
+        /// </summary>
+        [JsonIgnore]
+        public FilterStockSetting FilterStockSetting => new FilterStockSetting
+        {
+            Source = SymbolGroupType == SymbolGroupType.Filter ? SymbolGroupID : string.Empty
+        };
+        /// <summary>
         /// 策略中更新的選股結果表讀取配置
         /// </summary>
         public SDTSetting SDTSetting { get; set; } = new SDTSetting();

@@ -9,6 +9,7 @@ using BrideMex.Common.ExecuteRecord;
 using BrideMex.Common.XSTradeProfit;
 
 using BrideMex.Interface.Manager;
+using static JalriLia.AutoTest.AutoTest;
 
 namespace JalriLia.AutoTest
 {

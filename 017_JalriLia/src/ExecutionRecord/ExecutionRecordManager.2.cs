@@ -4,6 +4,9 @@ namespace JalriLia.ExecutionRecord
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Threading;
+    using System.Linq;
+    using BrideMex.Common.BianryDataFormat;
+    using BrideMex.Common.Enums;
     using BrideMex.Common.Events;
     using BrideMex.Common.ExecuteRecord;
 
@@ -53,6 +56,44 @@ namespace JalriLia.ExecutionRecord
             _batchRecordThread = new Thread(ProcessBatchQueue) { IsBackground = true };
             _batchRecordThread.Start();
         }
+
+        /// <summary>
+        /// A record the trading engine sent as binary data: it becomes a row and joins the batch
+        /// queue, which hands it on with the other rows of its strategy.
+        /// </summary>
+        public void AddXSServerExecutionRecordData(ATResultData info, object data, TriggerInfo? triggerInfo)
+        {
+            ExecutionRecordItem record;
+            if (ExecutionRecordConverter.ToExecutionRecordData(info, data, triggerInfo, out record))
+            {
+                LogRecordItem(record);
+                _batchedRecordQueue.Enqueue((info.StrategyID, record));
+            }
+        }
+
+        /// <summary>
+        /// The error rows of the strategy's last execution, for the auto-test report. Null when the
+        /// records cannot be read.
+        /// </summary>
+        public List<ExecutionRecordItem> GetErrorRecordForATTest(string strategyID)
+        {
+            using (var reader = new ExecutionRecordReader())
+            {
+                reader.OpenRead(strategyID);
+                if (!reader.GetLastExecTime(out DateTime execTime))
+                {
+                    return null;
+                }
+                return reader.FetchRangeByTriggerTime(execTime, DateTime.Now, int.MaxValue, ExecutionRecordOrdering.TriggerTimeAsc, new SearchCondition(), out _)
+                    ?.Where(r => _errorTypes.Contains(r.Type)).ToList();
+            }
+        }
+
+        private static readonly HashSet<ActionType> _errorTypes = new HashSet<ActionType>
+        {
+            ActionType.ATError, ActionType.UserError, ActionType.TaskError, ActionType.RuntimeError,
+            ActionType.ReadyError, ActionType.PushError, ActionType.ServerNotify_Error
+        };
 
         private void ProcessBatchQueue()
         {

@@ -76,7 +76,7 @@ namespace JalriLia.ExecutionRecord
             if (!_execTimeInitialized)
             {
                 var request = new BlockingRequest(JalriLia.Instance.XSTradeProxyClient);
-                if (request.Request(FrameBuilder.Create(_strategyID).StrategyExecTime()) != BlockingRequest.RequestResult.Success)
+                if (request.Request(FrameBuilder.Create(_strategyID).StrategyExecTime()) != RequestStatus.OK)
                 {
                     BrideMex.Utilities.Logger.Logger.LogManager.Error("InitExecutionDateTime", "request StrategyExecTime failed");
                     //取回資料失敗

@@ -10,6 +10,6 @@ namespace BrideMex.Common.Events
 
         public List<XQFilterStockImportResult> FilterStockList { get; set; } = new List<XQFilterStockImportResult>();
 
-        public List<string> ImportScripts { get; set; } = new List<string>();
+        public string ImportScripts { get; set; } = string.Empty;
     }
 }

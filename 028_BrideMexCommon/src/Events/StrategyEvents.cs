@@ -30,5 +30,10 @@ namespace BrideMex.Common.Events
 
     public delegate void ScheduleExecuteEvent(List<string> idList);
 
+    /// <summary>
+    /// Called back by the host when its UI thread is idle.
+    /// </summary>
+    public delegate void XQMessageNotifyEvent(int id);
+
     public delegate void ExcuteTimeoutEventHandler(object sender, StrategyExcuteEventArgs args);
 }

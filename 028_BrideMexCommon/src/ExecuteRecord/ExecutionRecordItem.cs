@@ -18,6 +18,8 @@ namespace BrideMex.Common.ExecuteRecord
 
         public int EventSerialID { get; set; }
 
+        public int Index { get; set; }
+
         public string TypeString { get; set; }
 
         public ExecutionRecordActionTypeColor TypeBrush { get; set; }

@@ -39,7 +39,7 @@ namespace BrideMex.Common.ExecuteRecord
 
         public string AlertName { get; set; }
 
-        public string BuySell { get; set; }
+        public long BuySell { get; set; }
 
         public int BSType { get; set; }
 

@@ -51,7 +51,7 @@ namespace BrideMex.Interface
 
         List<MatchOrderRecord> GetOrderRecords(string accountID, string strategyID, string instanceID, bool all);
 
-        bool CancelOrder(string accountID, string orderNo, string instanceID);
+        bool CancelOrder(string accountID, List<string> orderNos, string instanceID);
 
         void CancelOrderBySymbol(string accountID, string strategyID, string symbol, string instanceID);
 

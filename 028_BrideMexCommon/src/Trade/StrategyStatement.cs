@@ -12,8 +12,8 @@ namespace BrideMex.Common.Trade
         public string StrategyID;
         public double TotalProfit;
         public double SectionCProfit;
-        public int PositionCount_Long;
-        public int PositionCount_Short;
+        public long PositionCount_Long;
+        public long PositionCount_Short;
         public int QuantityBought;
         public int QuantitySold;
         public int SymbolProfitCount;

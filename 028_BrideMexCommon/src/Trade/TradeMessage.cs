@@ -10,6 +10,8 @@ namespace BrideMex.Common.Trade
     {
         public string TSID { get; set; }
 
+        public string TSName { get; set; }
+
         public string AccountID { get; set; }
 
         public int Status { get; set; }

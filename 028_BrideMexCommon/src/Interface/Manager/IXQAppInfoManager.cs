@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrideMex.Common.Enums;
+using BrideMex.Common.Events;
 using BrideMex.Common.ExecuteRecord;
 
 namespace BrideMex.Interface.Manager
@@ -48,6 +49,8 @@ namespace BrideMex.Interface.Manager
         int XSUIRuleCheckCondition(string condition);
 
         int XSUIRuleGetXSSymbolGroupLimit();
+
+        bool RefUIIdleCallback(int id, XQMessageNotifyEvent callback);
 
         void UnRefUIIdleCallback(int id);
 

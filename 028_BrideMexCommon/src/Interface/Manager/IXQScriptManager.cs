@@ -27,13 +27,13 @@ namespace BrideMex.Interface.Manager
 
         void OpenScript(string groupID, string scriptID, ScriptType type);
 
-        int SyncScriptArgList(string groupID, string scriptID, ScriptType type, ref XQScriptArgList argList);
+        bool SyncScriptArgList(string groupID, string scriptID, ScriptType type, ref XQScriptArgList argList);
 
         int CheckAndPrepareScriptRunning(string scriptID, ScriptType type, out string reason);
 
-        bool AddScriptInstance(ScriptType type, string groupID, string scriptID, string name, string param, int freq, out string instanceID, string strategyName);
+        bool AddScriptInstance(ScriptType type, string groupID, string scriptID, string name, string param, int freq, out int instanceID, string strategyName);
 
-        void RemoveScriptInstance(string instanceID);
+        void RemoveScriptInstance(int instanceID);
 
         List<ScriptSearchData> SearchScripts(string text, ScriptType type, int max);
 
@@ -47,9 +47,9 @@ namespace BrideMex.Interface.Manager
 
         int ImportCheck(string xsbPath, XQScriptEncryptSetting encryptSetting, ref string scripts);
 
-        int ImportScript(string xsbPath, XQScriptEncryptSetting encryptSetting, List<string> scripts);
+        int ImportScript(string xsbPath, XQScriptEncryptSetting encryptSetting, string scripts);
 
-        byte[] ExportScriptBytes(List<string> scripts, XQScriptEncryptSetting encryptSetting);
+        byte[] ExportScriptBytes(List<Tuple<ScriptType, string>> scripts, bool refDependencyFunction, string exportKey, bool canViewCode);
 
         int ExportItems(bool refDependencyFunction, string scripts, string exportKey, string filePath, bool cannotViewCode, IntPtr parent, bool oldStylePath);
     }

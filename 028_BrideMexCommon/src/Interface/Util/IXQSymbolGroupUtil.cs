@@ -44,11 +44,11 @@ namespace BrideMex.Interface.Util
 
         void AddSymbolList(string groupID, string name, string symbols);
 
-        string ExportSymbolList(string filePath, List<string> symbolListIDs);
+        bool ExportSymbolList(string filePath, List<string> symbolListIDs);
 
         void ExportStrategyWithScript(List<string> filterStockIDs, XSTradeStrategyExportSetting setting);
 
-        void ImportStrategyWithScript(string dstxPath, ref List<XQFilterStockImportResult> result, ref List<string> scripts);
+        void ImportStrategyWithScript(string dstxPath, ref List<XQFilterStockImportResult> result, ref string scripts);
 
         bool DoInvokeSelectStrategyDlg(IntPtr hwnd, string initial, out string selected);
 

@@ -1,9 +1,0 @@
-using System;
-using System.Collections.Generic;
-
-namespace BrideMex.Common.ExecuteRecord
-{
-    public class ExecutionRecordEventArgs
-    {
-    }
-}
