@@ -145,7 +145,7 @@ namespace BrideMexHelper
             }
 
             Logger.LogManager.Info("BrideMex not login yet");
-            XSMessageBox.ShowDialog(XSMessageBoxIconType.Exclamation, "", "自動交易中心尚未完成登入, 請稍後再試", null, XSMessageBoxButtonType.OK);
+            XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, "", "自動交易中心尚未完成登入, 請稍後再試", null, XSMessageBoxButtonType.Confirm);
             return false;
         }
 
@@ -254,11 +254,11 @@ namespace BrideMexHelper
             // The dialog is created without being shown (last argument false) so its owner can be
             // set to the native parent window before it is shown modally. The checkbox starts
             // ticked, so related orders are deleted unless the user clears it.
-            XSMessageBoxResult n = XSMessageBox.ShowDialog(XSMessageBoxIconType.Exclamation, "停止", "尚有執行中的自動交易, 是否立即停止?(XQ關閉後會自動停止)", "刪除相關委託", isChecked, null, XSMessageBoxButtonType.OKCancel, false);
+            XSMessageBoxResult n = XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, "停止", "尚有執行中的自動交易, 是否立即停止?(XQ關閉後會自動停止)", "刪除相關委託", isChecked, null, XSMessageBoxButtonType.ConfirmCancel, false);
             WindowInteropHelper helper = new WindowInteropHelper((Window)n.MessageBox);
             helper.Owner = parent;
             ((Window)n.MessageBox).ShowDialog();
-            if (n.MessageBox.ButtonState == XSMessageBoxButtonType.OK)
+            if (n.MessageBox.ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 bool deleteOrders;
                 bool? checkedState = n.MessageBox.IsChecked;
