@@ -232,7 +232,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
 
                     // The strategy is persisted with history before the caller receives cloned
                     // rows, so later edits to Rows do not affect what was passed back.
-                    JalriLia.JalriLia.Instance.ModifyStrategy(strategy, logHistory: true);
+                    JalriLia.JalriLia.Instance.ModifyStrategy(strategy, isSave: true);
                     this._onExit(this.Rows.Select((i) => i.Clone()).ToArray());
                 }, () => _onExit != null, false));
             }

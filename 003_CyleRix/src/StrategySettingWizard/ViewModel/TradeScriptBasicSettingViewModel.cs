@@ -1338,7 +1338,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                     case ScriptChangeCode.MODIFY:
                         if (orgValue != repairDone && repairDone == false)
                         {
-                            XQScript newScript = BrideMexMgr.Instance.XQScriptMgr.GetXQScript(script.GroupID, script.ScriptID);
+                            XQScript newScript = BrideMexMgr.Instance.XQScriptMgr.GetXQScript(script.GroupID, script.ScriptID, ScriptType.AutoTrade);
                             _basicSettingService.RecoverScriptArgSymbolGroup(this.ParameterViewModel, newScript);
                             TradeScript = _basicSettingService.ScriptConvert(newScript);
                         }
