@@ -2,7 +2,7 @@ using System;
 using BrideVo.Common;
 using BrideVo.Script;
 using BrideVo.Script.Property.Plot;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using XQScriptParser.Object;
 
 namespace XQScriptParser.Node

@@ -3,7 +3,7 @@ using XQScriptParser.Var;
 using BrideVo.Common;
 using XQScriptParser.Object;
 using BrideVo.Script;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using BrideVo.Script.Property.Arg;
 
 namespace XQScriptParser.Node

@@ -1,7 +1,5 @@
 using System;
 using System.Data.Common;
-using DJLibrary.Compression;
-using BrideVo.BaseParameter;
 using BrideVo.Data;
 
 

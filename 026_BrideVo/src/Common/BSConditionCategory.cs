@@ -1,5 +1,4 @@
 using System;
-using BrideVo.BaseParameter;
 using BrideVo.Data;
 
 

@@ -374,6 +374,13 @@ namespace BrideVo.Common
         Numeric = 1,
         TrueFalse = 2,
         String = 3,
+        eInvalid = None,
+        eDouble = Numeric,
+        eBool = TrueFalse,
+        eString = String,
+        number_ = Numeric,
+        bool_ = TrueFalse,
+        string_ = String,
         /// <summary>
         /// File is 25, not 4; keep the gap so the value matches whatever reads it.
         /// </summary>

@@ -6,7 +6,7 @@ using BrideVo.Common.HttpHelper;
 using BrideVo.Common.Log;
 using BrideVo.Common.User;
 using BrideVo.Script;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -116,7 +116,7 @@ namespace BrideVo.Common
         public static string defaultLoggerDirectory { get; set; } = "Log\\";
 
         [Configurable]
-        public static string defaultLoggerName { get; set; } = Process.GetCurrentProcess().ProcessName;
+        public static string defaultLoggerName { get; set; } = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
         [Configurable]
         public static string BinDir { get; } = @"Bin\";
@@ -340,7 +340,7 @@ namespace BrideVo.Common
         /// </summary>
         private static Configuration FindConfiguration()
         {
-            string module = Process.GetCurrentProcess().MainModule.ModuleName;
+            string module = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
             string configFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             string configFileName = Path.GetFileName(configFile);
             string conifgPath
@@ -525,7 +525,7 @@ namespace BrideVo.Common
         #region Work
         private Queue<WorkItem> m_workitems = new Queue<WorkItem>();
 
-        protected List<CompileStatus> CompileStatus { get; set; } = new List<CompileStatus>();
+        protected List<User.CompileStatus> CompileStatus { get; set; } = new List<User.CompileStatus>();
 
         /// <summary>
         /// The level follows the ids: both set means User, only the user means Preset, and
@@ -815,7 +815,7 @@ namespace BrideVo.Common
                     }
                     else
                     {
-                        var status = new CompileStatus() { Script = script, Tcs = new TaskCompletionSource<object>() };
+                        var status = new User.CompileStatus() { Script = script, Tcs = new TaskCompletionSource<object>() };
                         script.CompileStatusSource = status;
                         this.CompileStatus.Add(status);
                         Logger.LogInfo($"{script} 建立編譯工作 {status.Tcs.Task.Id}，目前 {this.CompileStatus.Count()} 個編譯工作。");
@@ -884,7 +884,8 @@ namespace BrideVo.Common
         {
             TW = 0,
             EN,
-            CN
+            CN,
+            CH = TW
         }
     }
 }

@@ -1,7 +1,6 @@
-using Prometheus.Client;
+using Prometheus;
 using System;
 using System.Diagnostics;
-using static DJLibrary.Log4NetHelper.LogManager;
 using BrideVo.Script;
 
 namespace BrideVo.Common
@@ -12,7 +11,7 @@ namespace BrideVo.Common
     /// </summary>
     public class MetricCollector
     {
-        private XS.Libprometheus.Exposer _exposer = new XS.Libprometheus.Exposer("XSMetricCollector");
+        private MetricServer _exposer = new MetricServer("127.0.0.1", 9464); // prometheus-net exposes the metrics ("XSMetricCollector")
 
 
         /// <summary>
@@ -33,17 +32,17 @@ namespace BrideVo.Common
         /// <summary>
         /// Bucket bounds are 100, 1000, 10000 and 20000, in whatever unit the caller passes.
         /// </summary>
-        private Histogram Histogram_get_Config = Metrics.CreateHistogram("GetConfig", "GetConfig", new double[] { 100, 1000, 10000, 20000 }, "module");
+        private Histogram Histogram_get_Config = Metrics.CreateHistogram("GetConfig", "GetConfig", new[] { "module" }, new HistogramConfiguration { Buckets = new double[] { 100, 1000, 10000, 20000 } });
 
-        private Histogram  Histogram_db_handle = Metrics.CreateHistogram("db_handle", "db_handle", new double[] { 100, 1000, 10000, 20000 }, "module");
-        private Histogram  Histogram_peltaren_handle = Metrics.CreateHistogram("peltaren_handle", "peltaren_handle", new double[] { 100, 1000, 10000, 20000 }, "module", "action");
+        private Histogram  Histogram_db_handle = Metrics.CreateHistogram("db_handle", "db_handle", new[] { "module" }, new HistogramConfiguration { Buckets = new double[] { 100, 1000, 10000, 20000 } });
+        private Histogram  Histogram_peltaren_handle = Metrics.CreateHistogram("peltaren_handle", "peltaren_handle", new[] { "module", "action" }, new HistogramConfiguration { Buckets = new double[] { 100, 1000, 10000, 20000 } });
 
         private Counter Counter_peltaren_error = Metrics.CreateCounter("peltaren_error", "peltaren_error", "module");
         private Counter Counter_peltaren_elapsed_time = Metrics.CreateCounter("peltaren_elapsed_time", "peltaren_elapsed_time", "module", "action");
         private Counter Counter_db_elapsed_time = Metrics.CreateCounter("db_elapsed_time", "db_elapsed_time", "module");
         private Counter Counter_compile_error = Metrics.CreateCounter("compile_error", "compile_error", "module", "result");
 
-        String processName = Process.GetCurrentProcess().ProcessName;
+        String processName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
         public MetricCollector()
         {

@@ -3,7 +3,6 @@ using BrideVo.Common.Data;
 using BrideVo.Common.Event;
 using BrideVo.Script;
 using System;
-using static DJLibrary.Log4NetHelper.LogManager;
 
 namespace BrideVo.Compile
 {

@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 
-using static DJLibrary.Log4NetHelper.LogManager;
 using System.IO;
 
 namespace BrideVo.Data

@@ -1,6 +1,6 @@
 using System;
-using System.Xml;
 using DJLibrary.Utility;
+using System.Xml;
 
 namespace BrideVo.Log
 {

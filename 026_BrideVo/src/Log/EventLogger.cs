@@ -33,7 +33,7 @@ namespace BrideVo.Log
 			string strMessage = Format(entry);
 			EventLogEntryType logType;
 			// Only error level and above is written as Error. Everything else is Information.
-			if (entry.Level >= LogEntry.LEVEL.LOG_LV_ERROR)
+			if (entry.Level >= LogEntry.LEVEL_ERROR)
 				logType = EventLogEntryType.Error;
 			else
 				logType = EventLogEntryType.Information;
@@ -78,7 +78,7 @@ namespace BrideVo.Log
 			{
 				// By default only entries at error level or above are reported. All failures are
 				// swallowed, so logging never throws to the caller.
-				if (m_fErrorOnly && entry.Level < LogEntry.LEVEL.LOG_LV_ERROR)
+				if (m_fErrorOnly && entry.Level < LogEntry.LEVEL_ERROR)
 					return;
 
 				Report(entry, m_strAppName , m_nEventID);

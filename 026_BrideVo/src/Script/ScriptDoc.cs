@@ -135,6 +135,10 @@ namespace BrideVo.Script
         ValueFunction = 6,
         AutoTrade   = 7,
         LocalRank   = 8,
+        ScriptFormula = Indicator,
+        Raster = Indicator,
+        Trade = AutoTrade,
+        BackTestStrategy = AutoTrade,
     }
 
     #region Document

@@ -1,5 +1,5 @@
 using BrideVo.Common;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ using BrideVo.Script.Property.Extra;
 using BrideVo.Script.Property.Plot;
 using System.Threading.Tasks;
 using System.Diagnostics;
-using BrideVo.Data.DbHelper;
+using static BrideVo.Data.DbHelper;
 
 using XQScriptParser;
 

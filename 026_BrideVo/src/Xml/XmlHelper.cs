@@ -1,6 +1,7 @@
 using BrideVo.Attributes;
 using BrideVo.Common;
-using BrideVo.Data.DbHelper;
+using BrideVo.Data;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
 using BrideVo.Util;
 using System;
@@ -1277,7 +1278,7 @@ namespace BrideVo.Xml
                 return false;
             }
 
-            [XmlIgnore]
+            [System.Xml.Serialization.XmlIgnore]
             protected virtual XmlSerializable this[Type node_type]
             {
                 get
@@ -1307,7 +1308,7 @@ namespace BrideVo.Xml
                 }
             }
 
-            [XmlIgnore]
+            [System.Xml.Serialization.XmlIgnore]
             public override XmlSerializable this[XmlSerializable obj]
             {
                 get

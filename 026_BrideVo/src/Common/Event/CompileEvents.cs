@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using BrideVo.Common.Script;
 using BrideVo.Compile;
 using BrideVo.Script;
-using BrideVo.Util.Trace;
 
 namespace BrideVo.Common.Event
 {

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Xml;
 using BrideVo.Script;
 using System.Linq;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 
 namespace BrideVo.Common.Event
 {

@@ -1,4 +1,5 @@
 using BrideVo.Common.Log;
+using BrideVo.Common.Script;
 using BrideVo.Resources;
 using BrideVo.Script;
 using BrideVo.Util;

@@ -1,7 +1,7 @@
 using System;
 
 using BrideVo.Attributes;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 
 #pragma warning disable CS1591
 

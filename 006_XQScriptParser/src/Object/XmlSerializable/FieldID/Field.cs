@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 
 using BrideVo.Attributes;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using BrideVo.Common;
 using BrideVo.Script;
 using XQScriptParser.Object.XmlSerializable.FieldID;

@@ -1,4 +1,4 @@
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using System.Xml.Serialization;
 
 namespace BrideVo.Script.Property.Arg

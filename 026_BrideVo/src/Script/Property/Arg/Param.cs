@@ -1,6 +1,6 @@
 using BrideVo.Attributes;
 using BrideVo.Common;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using System.Xml.Serialization;
 
 namespace BrideVo.Script.Property.Arg
@@ -160,7 +160,7 @@ namespace BrideVo.Script.Property.Arg
         /// <summary>
         /// This value is computed, not stored, so it is kept out of the XML.
         /// </summary>
-        [XmlIgnore]         // 不序列
+        [System.Xml.Serialization.XmlIgnore]         // 不序列
         public int ParamType
         {
             get

@@ -1,5 +1,5 @@
 using System;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using BrideVo.Common;
 using BrideVo.Attributes;
 

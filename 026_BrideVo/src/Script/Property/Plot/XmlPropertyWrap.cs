@@ -1,4 +1,4 @@
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
