@@ -76,20 +76,21 @@ emptyStatement : Semi ;
 // Child 0 is the element; the semicolon follows it.
 elementStatement : elementWithoutIfElseElement Semi ;
 
+// Loops, once and switch end with their body (or their own semicolon), so no semicolon follows them.
 element
     : emptyStatement
     | elementStatement
     | ifElseElement
-    ;
-
-elementWithoutIfElseElement
-    : assignment
-    | functionCall
     | onceElement
     | switchElement
     | whileElement
     | repeatElement
     | forElement
+    ;
+
+elementWithoutIfElseElement
+    : assignment
+    | functionCall
     | breakElement
     | returnElement
     | blockElement
@@ -97,7 +98,7 @@ elementWithoutIfElseElement
 
 onceElement : Once (LParen expression RParen)? element ;
 
-switchElement : Switch expression Begin caseStatements End ;
+switchElement : Switch expression Begin caseStatements End Semi? ;
 
 caseStatements
     : caseStatements caseStatement
@@ -111,7 +112,7 @@ caseStatement
 
 whileElement : While expression element ;
 
-repeatElement : Repeat elementStatement Until expression ;
+repeatElement : Repeat elementStatement Until expression Semi ;
 
 forElement : For Identifier Eq toDownToExpression element ;
 

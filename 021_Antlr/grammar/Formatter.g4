@@ -42,7 +42,8 @@ controlFlowElement
     | wHILE | wHILE_BLOCK
     | rEPEAT | rEPEAT_BLOCK
     | fOR | fOR_BLOCK
-    | iF | iF_BLOCK | iF_ELSE | iF_ELSEIF | iF_ELSE_BLOCK | iF_BLOCK_ELSE | iF_BLOCK_ELSEIF | iF_BLOCK_ELSE_BLOCK
+    // an else followed by an if is an else-if, so those forms come first
+    | iF_ELSEIF | iF_BLOCK_ELSEIF | iF | iF_BLOCK | iF_ELSE | iF_ELSE_BLOCK | iF_BLOCK_ELSE | iF_BLOCK_ELSE_BLOCK
     ;
 
 oNCE : Once (LParen expression RParen)? elementWithoutBlockStatement ;

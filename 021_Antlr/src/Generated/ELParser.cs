@@ -1821,6 +1821,21 @@ public partial class ELParser : Parser {
 		[System.Diagnostics.DebuggerNonUserCode] public IfElseElementContext ifElseElement() {
 			return GetRuleContext<IfElseElementContext>(0);
 		}
+		[System.Diagnostics.DebuggerNonUserCode] public OnceElementContext onceElement() {
+			return GetRuleContext<OnceElementContext>(0);
+		}
+		[System.Diagnostics.DebuggerNonUserCode] public SwitchElementContext switchElement() {
+			return GetRuleContext<SwitchElementContext>(0);
+		}
+		[System.Diagnostics.DebuggerNonUserCode] public WhileElementContext whileElement() {
+			return GetRuleContext<WhileElementContext>(0);
+		}
+		[System.Diagnostics.DebuggerNonUserCode] public RepeatElementContext repeatElement() {
+			return GetRuleContext<RepeatElementContext>(0);
+		}
+		[System.Diagnostics.DebuggerNonUserCode] public ForElementContext forElement() {
+			return GetRuleContext<ForElementContext>(0);
+		}
 		public ElementContext(ParserRuleContext parent, int invokingState)
 			: base(parent, invokingState)
 		{
@@ -1849,7 +1864,7 @@ public partial class ELParser : Parser {
 		ElementContext _localctx = new ElementContext(Context, State);
 		EnterRule(_localctx, 42, RULE_element);
 		try {
-			State = 293;
+			State = 298;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case Semi:
@@ -1859,11 +1874,6 @@ public partial class ELParser : Parser {
 				emptyStatement();
 				}
 				break;
-			case Once:
-			case Switch:
-			case While:
-			case Repeat:
-			case For:
 			case Break:
 			case Return:
 			case Begin:
@@ -1879,6 +1889,41 @@ public partial class ELParser : Parser {
 				{
 				State = 292;
 				ifElseElement();
+				}
+				break;
+			case Once:
+				EnterOuterAlt(_localctx, 4);
+				{
+				State = 293;
+				onceElement();
+				}
+				break;
+			case Switch:
+				EnterOuterAlt(_localctx, 5);
+				{
+				State = 294;
+				switchElement();
+				}
+				break;
+			case While:
+				EnterOuterAlt(_localctx, 6);
+				{
+				State = 295;
+				whileElement();
+				}
+				break;
+			case Repeat:
+				EnterOuterAlt(_localctx, 7);
+				{
+				State = 296;
+				repeatElement();
+				}
+				break;
+			case For:
+				EnterOuterAlt(_localctx, 8);
+				{
+				State = 297;
+				forElement();
 				}
 				break;
 			default:
@@ -1902,21 +1947,6 @@ public partial class ELParser : Parser {
 		}
 		[System.Diagnostics.DebuggerNonUserCode] public FunctionCallContext functionCall() {
 			return GetRuleContext<FunctionCallContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public OnceElementContext onceElement() {
-			return GetRuleContext<OnceElementContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public SwitchElementContext switchElement() {
-			return GetRuleContext<SwitchElementContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public WhileElementContext whileElement() {
-			return GetRuleContext<WhileElementContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public RepeatElementContext repeatElement() {
-			return GetRuleContext<RepeatElementContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public ForElementContext forElement() {
-			return GetRuleContext<ForElementContext>(0);
 		}
 		[System.Diagnostics.DebuggerNonUserCode] public BreakElementContext breakElement() {
 			return GetRuleContext<BreakElementContext>(0);
@@ -1961,68 +1991,33 @@ public partial class ELParser : Parser {
 			case 1:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 295;
+				State = 300;
 				assignment();
 				}
 				break;
 			case 2:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 296;
+				State = 301;
 				functionCall();
 				}
 				break;
 			case 3:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 297;
-				onceElement();
+				State = 302;
+				breakElement();
 				}
 				break;
 			case 4:
 				EnterOuterAlt(_localctx, 4);
 				{
-				State = 298;
-				switchElement();
-				}
-				break;
-			case 5:
-				EnterOuterAlt(_localctx, 5);
-				{
-				State = 299;
-				whileElement();
-				}
-				break;
-			case 6:
-				EnterOuterAlt(_localctx, 6);
-				{
-				State = 300;
-				repeatElement();
-				}
-				break;
-			case 7:
-				EnterOuterAlt(_localctx, 7);
-				{
-				State = 301;
-				forElement();
-				}
-				break;
-			case 8:
-				EnterOuterAlt(_localctx, 8);
-				{
-				State = 302;
-				breakElement();
-				}
-				break;
-			case 9:
-				EnterOuterAlt(_localctx, 9);
-				{
 				State = 303;
 				returnElement();
 				}
 				break;
-			case 10:
-				EnterOuterAlt(_localctx, 10);
+			case 5:
+				EnterOuterAlt(_localctx, 5);
 				{
 				State = 304;
 				blockElement();
@@ -2123,6 +2118,7 @@ public partial class ELParser : Parser {
 			return GetRuleContext<CaseStatementsContext>(0);
 		}
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode End() { return GetToken(ELParser.End, 0); }
+		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode Semi() { return GetToken(ELParser.Semi, 0); }
 		public SwitchElementContext(ParserRuleContext parent, int invokingState)
 			: base(parent, invokingState)
 		{
@@ -2163,6 +2159,16 @@ public partial class ELParser : Parser {
 			caseStatements(0);
 			State = 320;
 			Match(End);
+			State = 322;
+			ErrorHandler.Sync(this);
+			switch ( Interpreter.AdaptivePredict(TokenStream,24,Context) ) {
+			case 1:
+				{
+				State = 321;
+				Match(Semi);
+				}
+				break;
+			}
 			}
 		}
 		catch (RecognitionException re) {
@@ -2223,13 +2229,13 @@ public partial class ELParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			{
-			State = 323;
+			State = 325;
 			caseStatement();
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 329;
+			State = 331;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,24,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,25,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -2239,16 +2245,16 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new CaseStatementsContext(_parentctx, _parentState);
 					PushNewRecursionContext(_localctx, _startState, RULE_caseStatements);
-					State = 325;
+					State = 327;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 326;
+					State = 328;
 					caseStatement();
 					}
 					} 
 				}
-				State = 331;
+				State = 333;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,24,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,25,Context);
 			}
 			}
 		}
@@ -2339,34 +2345,34 @@ public partial class ELParser : Parser {
 		EnterRule(_localctx, 52, RULE_caseStatement);
 		try {
 			int _alt;
-			State = 349;
+			State = 351;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case Case:
 				_localctx = new CASESTATEMENT_CASE_COLONContext(_localctx);
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 332;
-				Match(Case);
-				State = 333;
-				caseArguments(0);
 				State = 334;
+				Match(Case);
+				State = 335;
+				caseArguments(0);
+				State = 336;
 				Match(Colon);
-				State = 338;
+				State = 340;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,25,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,26,Context);
 				while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 					if ( _alt==1 ) {
 						{
 						{
-						State = 335;
+						State = 337;
 						statement();
 						}
 						} 
 					}
-					State = 340;
+					State = 342;
 					ErrorHandler.Sync(this);
-					_alt = Interpreter.AdaptivePredict(TokenStream,25,Context);
+					_alt = Interpreter.AdaptivePredict(TokenStream,26,Context);
 				}
 				}
 				break;
@@ -2374,25 +2380,25 @@ public partial class ELParser : Parser {
 				_localctx = new CASESTATEMENT_DEFAULT_COLONContext(_localctx);
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 341;
+				State = 343;
 				Match(Default);
-				State = 342;
+				State = 344;
 				Match(Colon);
-				State = 346;
+				State = 348;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,26,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,27,Context);
 				while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 					if ( _alt==1 ) {
 						{
 						{
-						State = 343;
+						State = 345;
 						statement();
 						}
 						} 
 					}
-					State = 348;
+					State = 350;
 					ErrorHandler.Sync(this);
-					_alt = Interpreter.AdaptivePredict(TokenStream,26,Context);
+					_alt = Interpreter.AdaptivePredict(TokenStream,27,Context);
 				}
 				}
 				break;
@@ -2449,11 +2455,11 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 351;
-			Match(While);
-			State = 352;
-			expression(0);
 			State = 353;
+			Match(While);
+			State = 354;
+			expression(0);
+			State = 355;
 			element();
 			}
 		}
@@ -2477,6 +2483,7 @@ public partial class ELParser : Parser {
 		[System.Diagnostics.DebuggerNonUserCode] public ExpressionContext expression() {
 			return GetRuleContext<ExpressionContext>(0);
 		}
+		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode Semi() { return GetToken(ELParser.Semi, 0); }
 		public RepeatElementContext(ParserRuleContext parent, int invokingState)
 			: base(parent, invokingState)
 		{
@@ -2507,14 +2514,16 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 355;
-			Match(Repeat);
-			State = 356;
-			elementStatement();
 			State = 357;
-			Match(Until);
+			Match(Repeat);
 			State = 358;
+			elementStatement();
+			State = 359;
+			Match(Until);
+			State = 360;
 			expression(0);
+			State = 361;
+			Match(Semi);
 			}
 		}
 		catch (RecognitionException re) {
@@ -2568,15 +2577,15 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 360;
-			Match(For);
-			State = 361;
-			Match(Identifier);
-			State = 362;
-			Match(Eq);
 			State = 363;
-			toDownToExpression();
+			Match(For);
 			State = 364;
+			Match(Identifier);
+			State = 365;
+			Match(Eq);
+			State = 366;
+			toDownToExpression();
+			State = 367;
 			element();
 			}
 		}
@@ -2623,7 +2632,7 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 366;
+			State = 369;
 			Match(Break);
 			}
 		}
@@ -2670,7 +2679,7 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 368;
+			State = 371;
 			Match(Return);
 			}
 		}
@@ -2725,23 +2734,23 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 370;
+			State = 373;
 			Match(Begin);
-			State = 374;
+			State = 377;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (((((_la - 1)) & ~0x3f) == 0 && ((1L << (_la - 1)) & -9187280128512622561L) != 0)) {
 				{
 				{
-				State = 371;
+				State = 374;
 				statement();
 				}
 				}
-				State = 376;
+				State = 379;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
-			State = 377;
+			State = 380;
 			Match(End);
 			}
 		}
@@ -2838,16 +2847,16 @@ public partial class ELParser : Parser {
 		EnterRule(_localctx, 66, RULE_assignment);
 		int _la;
 		try {
-			State = 389;
+			State = 392;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,29,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,30,Context) ) {
 			case 1:
 				_localctx = new ASSIGNMENT_IDENTIFIERContext(_localctx);
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 379;
+				State = 382;
 				Match(Identifier);
-				State = 380;
+				State = 383;
 				((ASSIGNMENT_IDENTIFIERContext)_localctx).op = TokenStream.LT(1);
 				_la = TokenStream.LA(1);
 				if ( !(((((_la - 65)) & ~0x3f) == 0 && ((1L << (_la - 65)) & 143L) != 0)) ) {
@@ -2857,7 +2866,7 @@ public partial class ELParser : Parser {
 					ErrorHandler.ReportMatch(this);
 				    Consume();
 				}
-				State = 381;
+				State = 384;
 				expression(0);
 				}
 				break;
@@ -2865,15 +2874,15 @@ public partial class ELParser : Parser {
 				_localctx = new ASSIGNMENT_IDENTIFIER_LBRACKET_RBRACKETContext(_localctx);
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 382;
-				Match(Identifier);
-				State = 383;
-				Match(LBracket);
-				State = 384;
-				arguments(0);
 				State = 385;
-				Match(RBracket);
+				Match(Identifier);
 				State = 386;
+				Match(LBracket);
+				State = 387;
+				arguments(0);
+				State = 388;
+				Match(RBracket);
+				State = 389;
 				((ASSIGNMENT_IDENTIFIER_LBRACKET_RBRACKETContext)_localctx).op = TokenStream.LT(1);
 				_la = TokenStream.LA(1);
 				if ( !(((((_la - 65)) & ~0x3f) == 0 && ((1L << (_la - 65)) & 143L) != 0)) ) {
@@ -2883,7 +2892,7 @@ public partial class ELParser : Parser {
 					ErrorHandler.ReportMatch(this);
 				    Consume();
 				}
-				State = 387;
+				State = 390;
 				expression(0);
 				}
 				break;
@@ -3021,14 +3030,14 @@ public partial class ELParser : Parser {
 		EnterRule(_localctx, 68, RULE_functionCall);
 		int _la;
 		try {
-			State = 413;
+			State = 416;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,32,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,33,Context) ) {
 			case 1:
 				_localctx = new FUNCTION_IDENTIFIERContext(_localctx);
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 391;
+				State = 394;
 				Match(Identifier);
 				}
 				break;
@@ -3036,21 +3045,21 @@ public partial class ELParser : Parser {
 				_localctx = new FUNCTION_IDENTIFIER_LPAREN_RPARENContext(_localctx);
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 392;
-				Match(Identifier);
-				State = 393;
-				Match(LParen);
 				State = 395;
+				Match(Identifier);
+				State = 396;
+				Match(LParen);
+				State = 398;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 				if ((((_la) & ~0x3f) == 0 && ((1L << _la) & 5780370261316456448L) != 0) || ((((_la - 64)) & ~0x3f) == 0 && ((1L << (_la - 64)) & 235521L) != 0)) {
 					{
-					State = 394;
+					State = 397;
 					arguments(0);
 					}
 				}
 
-				State = 397;
+				State = 400;
 				Match(RParen);
 				}
 				break;
@@ -3058,13 +3067,13 @@ public partial class ELParser : Parser {
 				_localctx = new FUNCTION_IDENTIFIER_LBRACKET_RBRACKETContext(_localctx);
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 398;
-				Match(Identifier);
-				State = 399;
-				Match(LBracket);
-				State = 400;
-				arguments(0);
 				State = 401;
+				Match(Identifier);
+				State = 402;
+				Match(LBracket);
+				State = 403;
+				arguments(0);
+				State = 404;
 				Match(RBracket);
 				}
 				break;
@@ -3072,27 +3081,27 @@ public partial class ELParser : Parser {
 				_localctx = new FUNCTION_IDENTIFIER_LPAREN_RPAREN_LBRACKET_RBRACKETContext(_localctx);
 				EnterOuterAlt(_localctx, 4);
 				{
-				State = 403;
-				Match(Identifier);
-				State = 404;
-				Match(LParen);
 				State = 406;
+				Match(Identifier);
+				State = 407;
+				Match(LParen);
+				State = 409;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 				if ((((_la) & ~0x3f) == 0 && ((1L << _la) & 5780370261316456448L) != 0) || ((((_la - 64)) & ~0x3f) == 0 && ((1L << (_la - 64)) & 235521L) != 0)) {
 					{
-					State = 405;
+					State = 408;
 					((FUNCTION_IDENTIFIER_LPAREN_RPAREN_LBRACKET_RBRACKETContext)_localctx).args = arguments(0);
 					}
 				}
 
-				State = 408;
-				Match(RParen);
-				State = 409;
-				Match(LBracket);
-				State = 410;
-				((FUNCTION_IDENTIFIER_LPAREN_RPAREN_LBRACKET_RBRACKETContext)_localctx).bb = arguments(0);
 				State = 411;
+				Match(RParen);
+				State = 412;
+				Match(LBracket);
+				State = 413;
+				((FUNCTION_IDENTIFIER_LPAREN_RPAREN_LBRACKET_RBRACKETContext)_localctx).bb = arguments(0);
+				State = 414;
 				Match(RBracket);
 				}
 				break;
@@ -3152,25 +3161,25 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 415;
+			State = 418;
 			Match(If);
-			State = 416;
+			State = 419;
 			expression(0);
-			State = 417;
+			State = 420;
 			Match(Then);
-			State = 421;
+			State = 424;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,33,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,34,Context) ) {
 			case 1:
 				{
-				State = 418;
+				State = 421;
 				thenElement();
-				State = 419;
+				State = 422;
 				Match(Else);
 				}
 				break;
 			}
-			State = 423;
+			State = 426;
 			element();
 			}
 		}
@@ -3220,28 +3229,23 @@ public partial class ELParser : Parser {
 		ThenElementContext _localctx = new ThenElementContext(Context, State);
 		EnterRule(_localctx, 72, RULE_thenElement);
 		try {
-			State = 427;
+			State = 430;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case Once:
-			case Switch:
-			case While:
-			case Repeat:
-			case For:
 			case Break:
 			case Return:
 			case Begin:
 			case Identifier:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 425;
+				State = 428;
 				elementWithoutIfElseElement();
 				}
 				break;
 			case If:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 426;
+				State = 429;
 				ifElseThenElement();
 				}
 				break;
@@ -3305,17 +3309,17 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 429;
-			Match(If);
-			State = 430;
-			expression(0);
-			State = 431;
-			Match(Then);
 			State = 432;
-			_localctx.ifElement = thenElement();
+			Match(If);
 			State = 433;
-			Match(Else);
+			expression(0);
 			State = 434;
+			Match(Then);
+			State = 435;
+			_localctx.ifElement = thenElement();
+			State = 436;
+			Match(Else);
+			State = 437;
 			_localctx.elseElement = thenElement();
 			}
 		}
@@ -3412,13 +3416,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 437;
+			State = 440;
 			xorExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 444;
+			State = 447;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,35,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,36,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -3428,18 +3432,18 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new EXP_ORContext(new ExpressionContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_expression);
-					State = 439;
+					State = 442;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 440;
+					State = 443;
 					Match(Or);
-					State = 441;
+					State = 444;
 					xorExp(0);
 					}
 					} 
 				}
-				State = 446;
+				State = 449;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,35,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,36,Context);
 			}
 			}
 		}
@@ -3536,13 +3540,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 448;
+			State = 451;
 			andExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 455;
+			State = 458;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,36,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,37,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -3552,18 +3556,18 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new XOREXP_XORContext(new XorExpContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_xorExp);
-					State = 450;
+					State = 453;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 451;
+					State = 454;
 					Match(Xor);
-					State = 452;
+					State = 455;
 					andExp(0);
 					}
 					} 
 				}
-				State = 457;
+				State = 460;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,36,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,37,Context);
 			}
 			}
 		}
@@ -3660,13 +3664,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 459;
+			State = 462;
 			equalityExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 466;
+			State = 469;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,37,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,38,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -3676,18 +3680,18 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new ANDEXP_ANDContext(new AndExpContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_andExp);
-					State = 461;
+					State = 464;
 					if (!(Precpred(Context, 1))) throw new FailedPredicateException(this, "Precpred(Context, 1)");
-					State = 462;
+					State = 465;
 					Match(And);
-					State = 463;
+					State = 466;
 					equalityExp(0);
 					}
 					} 
 				}
-				State = 468;
+				State = 471;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,37,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,38,Context);
 			}
 			}
 		}
@@ -3787,13 +3791,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 470;
+			State = 473;
 			compareExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 477;
+			State = 480;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,38,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,39,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -3803,9 +3807,9 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new EQUALITYEXP_EQUALITYContext(new EqualityExpContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_equalityExp);
-					State = 472;
+					State = 475;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 473;
+					State = 476;
 					((EQUALITYEXP_EQUALITYContext)_localctx).op = TokenStream.LT(1);
 					_la = TokenStream.LA(1);
 					if ( !(_la==NotEq || _la==Eq) ) {
@@ -3815,14 +3819,14 @@ public partial class ELParser : Parser {
 						ErrorHandler.ReportMatch(this);
 					    Consume();
 					}
-					State = 474;
+					State = 477;
 					compareExp(0);
 					}
 					} 
 				}
-				State = 479;
+				State = 482;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,38,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,39,Context);
 			}
 			}
 		}
@@ -3976,31 +3980,31 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 481;
+			State = 484;
 			addExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 494;
+			State = 497;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,40,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,41,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
 						TriggerExitRuleEvent();
 					_prevctx = _localctx;
 					{
-					State = 492;
+					State = 495;
 					ErrorHandler.Sync(this);
-					switch ( Interpreter.AdaptivePredict(TokenStream,39,Context) ) {
+					switch ( Interpreter.AdaptivePredict(TokenStream,40,Context) ) {
 					case 1:
 						{
 						_localctx = new COMPAREEXP_CROSSESABOVEContext(new CompareExpContext(_parentctx, _parentState));
 						PushNewRecursionContext(_localctx, _startState, RULE_compareExp);
-						State = 483;
+						State = 486;
 						if (!(Precpred(Context, 4))) throw new FailedPredicateException(this, "Precpred(Context, 4)");
-						State = 484;
+						State = 487;
 						Match(CrossesAbove);
-						State = 485;
+						State = 488;
 						addExp(0);
 						}
 						break;
@@ -4008,9 +4012,9 @@ public partial class ELParser : Parser {
 						{
 						_localctx = new COMPAREEXP_COMPAREContext(new CompareExpContext(_parentctx, _parentState));
 						PushNewRecursionContext(_localctx, _startState, RULE_compareExp);
-						State = 486;
+						State = 489;
 						if (!(Precpred(Context, 3))) throw new FailedPredicateException(this, "Precpred(Context, 3)");
-						State = 487;
+						State = 490;
 						((COMPAREEXP_COMPAREContext)_localctx).op = TokenStream.LT(1);
 						_la = TokenStream.LA(1);
 						if ( !(((((_la - 70)) & ~0x3f) == 0 && ((1L << (_la - 70)) & 27L) != 0)) ) {
@@ -4020,7 +4024,7 @@ public partial class ELParser : Parser {
 							ErrorHandler.ReportMatch(this);
 						    Consume();
 						}
-						State = 488;
+						State = 491;
 						addExp(0);
 						}
 						break;
@@ -4028,20 +4032,20 @@ public partial class ELParser : Parser {
 						{
 						_localctx = new COMPAREEXP_CROSSESBELOWContext(new CompareExpContext(_parentctx, _parentState));
 						PushNewRecursionContext(_localctx, _startState, RULE_compareExp);
-						State = 489;
+						State = 492;
 						if (!(Precpred(Context, 1))) throw new FailedPredicateException(this, "Precpred(Context, 1)");
-						State = 490;
+						State = 493;
 						Match(CrossesBelow);
-						State = 491;
+						State = 494;
 						addExp(0);
 						}
 						break;
 					}
 					} 
 				}
-				State = 496;
+				State = 499;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,40,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,41,Context);
 			}
 			}
 		}
@@ -4141,13 +4145,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 498;
+			State = 501;
 			multiExp(0);
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 505;
+			State = 508;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,41,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,42,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -4157,9 +4161,9 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new ADDEXP_ADDContext(new AddExpContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_addExp);
-					State = 500;
+					State = 503;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 501;
+					State = 504;
 					((ADDEXP_ADDContext)_localctx).op = TokenStream.LT(1);
 					_la = TokenStream.LA(1);
 					if ( !(_la==Plus || _la==Minus) ) {
@@ -4169,14 +4173,14 @@ public partial class ELParser : Parser {
 						ErrorHandler.ReportMatch(this);
 					    Consume();
 					}
-					State = 502;
+					State = 505;
 					multiExp(0);
 					}
 					} 
 				}
-				State = 507;
+				State = 510;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,41,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,42,Context);
 			}
 			}
 		}
@@ -4276,13 +4280,13 @@ public partial class ELParser : Parser {
 			Context = _localctx;
 			_prevctx = _localctx;
 
-			State = 509;
+			State = 512;
 			unaryExp();
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 516;
+			State = 519;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,42,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,43,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -4292,9 +4296,9 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new MULTIEXP_MULTIContext(new MultiExpContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_multiExp);
-					State = 511;
+					State = 514;
 					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 512;
+					State = 515;
 					((MULTIEXP_MULTIContext)_localctx).op = TokenStream.LT(1);
 					_la = TokenStream.LA(1);
 					if ( !(_la==Times || _la==Div) ) {
@@ -4304,14 +4308,14 @@ public partial class ELParser : Parser {
 						ErrorHandler.ReportMatch(this);
 					    Consume();
 					}
-					State = 513;
+					State = 516;
 					unaryExp();
 					}
 					} 
 				}
-				State = 518;
+				State = 521;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,42,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,43,Context);
 			}
 			}
 		}
@@ -4393,7 +4397,7 @@ public partial class ELParser : Parser {
 		EnterRule(_localctx, 90, RULE_unaryExp);
 		int _la;
 		try {
-			State = 522;
+			State = 525;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case Not:
@@ -4402,7 +4406,7 @@ public partial class ELParser : Parser {
 				_localctx = new UNARYEXP_UNARYContext(_localctx);
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 519;
+				State = 522;
 				((UNARYEXP_UNARYContext)_localctx).op = TokenStream.LT(1);
 				_la = TokenStream.LA(1);
 				if ( !(((((_la - 51)) & ~0x3f) == 0 && ((1L << (_la - 51)) & 50331649L) != 0)) ) {
@@ -4412,7 +4416,7 @@ public partial class ELParser : Parser {
 					ErrorHandler.ReportMatch(this);
 				    Consume();
 				}
-				State = 520;
+				State = 523;
 				value(0);
 				}
 				break;
@@ -4428,7 +4432,7 @@ public partial class ELParser : Parser {
 				_localctx = new UNARYEXPContext(_localctx);
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 521;
+				State = 524;
 				value(0);
 				}
 				break;
@@ -4635,20 +4639,20 @@ public partial class ELParser : Parser {
 			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 537;
+			State = 540;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,44,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,45,Context) ) {
 			case 1:
 				{
 				_localctx = new VALUE_LBRACKET_RBRACKETContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
 
-				State = 525;
+				State = 528;
 				Match(LBracket);
-				State = 526;
+				State = 529;
 				arguments(0);
-				State = 527;
+				State = 530;
 				Match(RBracket);
 				}
 				break;
@@ -4657,7 +4661,7 @@ public partial class ELParser : Parser {
 				_localctx = new VALUE_DEFAULTContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 529;
+				State = 532;
 				Match(Default);
 				}
 				break;
@@ -4666,7 +4670,7 @@ public partial class ELParser : Parser {
 				_localctx = new VALUE_FUNCTIONEXPContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 530;
+				State = 533;
 				functionExp();
 				}
 				break;
@@ -4675,7 +4679,7 @@ public partial class ELParser : Parser {
 				_localctx = new VALUE_IDENTIFIERContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 531;
+				State = 534;
 				Match(Identifier);
 				}
 				break;
@@ -4684,7 +4688,7 @@ public partial class ELParser : Parser {
 				_localctx = new VALUE_LITERALContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 532;
+				State = 535;
 				literal();
 				}
 				break;
@@ -4693,19 +4697,19 @@ public partial class ELParser : Parser {
 				_localctx = new VALUE_LPAREN_RPARENContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 533;
+				State = 536;
 				Match(LParen);
-				State = 534;
+				State = 537;
 				expression(0);
-				State = 535;
+				State = 538;
 				Match(RParen);
 				}
 				break;
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 546;
+			State = 549;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,45,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,46,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -4715,20 +4719,20 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new VALUE_VALUE_LBRACKET_RBRACKETContext(new ValueContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_value);
-					State = 539;
-					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
-					State = 540;
-					Match(LBracket);
-					State = 541;
-					arguments(0);
 					State = 542;
+					if (!(Precpred(Context, 2))) throw new FailedPredicateException(this, "Precpred(Context, 2)");
+					State = 543;
+					Match(LBracket);
+					State = 544;
+					arguments(0);
+					State = 545;
 					Match(RBracket);
 					}
 					} 
 				}
-				State = 548;
+				State = 551;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,45,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,46,Context);
 			}
 			}
 		}
@@ -4781,21 +4785,21 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 549;
-			Match(Identifier);
-			State = 550;
-			Match(LParen);
 			State = 552;
+			Match(Identifier);
+			State = 553;
+			Match(LParen);
+			State = 555;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			if ((((_la) & ~0x3f) == 0 && ((1L << _la) & 5780370261316456448L) != 0) || ((((_la - 64)) & ~0x3f) == 0 && ((1L << (_la - 64)) & 235521L) != 0)) {
 				{
-				State = 551;
+				State = 554;
 				arguments(0);
 				}
 			}
 
-			State = 554;
+			State = 557;
 			Match(RParen);
 			}
 		}
@@ -4891,7 +4895,7 @@ public partial class ELParser : Parser {
 		EnterRule(_localctx, 96, RULE_literal);
 		int _la;
 		try {
-			State = 559;
+			State = 562;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case True:
@@ -4899,7 +4903,7 @@ public partial class ELParser : Parser {
 				_localctx = new LITERAL_BOOLContext(_localctx);
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 556;
+				State = 559;
 				_la = TokenStream.LA(1);
 				if ( !(_la==True || _la==False) ) {
 				ErrorHandler.RecoverInline(this);
@@ -4915,7 +4919,7 @@ public partial class ELParser : Parser {
 				_localctx = new LITERAL_NUMContext(_localctx);
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 557;
+				State = 560;
 				_la = TokenStream.LA(1);
 				if ( !(_la==RealLiteral || _la==DecLiteral) ) {
 				ErrorHandler.RecoverInline(this);
@@ -4930,7 +4934,7 @@ public partial class ELParser : Parser {
 				_localctx = new LITERAL_STRINGLITERALContext(_localctx);
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 558;
+				State = 561;
 				Match(StringLiteral);
 				}
 				break;
@@ -4991,7 +4995,7 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 561;
+			State = 564;
 			_localctx.op = TokenStream.LT(1);
 			_la = TokenStream.LA(1);
 			if ( !(((((_la - 69)) & ~0x3f) == 0 && ((1L << (_la - 69)) & 63L) != 0)) ) {
@@ -5001,7 +5005,7 @@ public partial class ELParser : Parser {
 				ErrorHandler.ReportMatch(this);
 			    Consume();
 			}
-			State = 562;
+			State = 565;
 			value(0);
 			}
 		}
@@ -5059,9 +5063,9 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 564;
+			State = 567;
 			_localctx.left = expression(0);
-			State = 565;
+			State = 568;
 			_localctx.op = TokenStream.LT(1);
 			_la = TokenStream.LA(1);
 			if ( !(_la==To || _la==DownTo) ) {
@@ -5071,7 +5075,7 @@ public partial class ELParser : Parser {
 				ErrorHandler.ReportMatch(this);
 			    Consume();
 			}
-			State = 566;
+			State = 569;
 			_localctx.right = expression(0);
 			}
 		}
@@ -5169,16 +5173,16 @@ public partial class ELParser : Parser {
 			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 572;
+			State = 575;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,48,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,49,Context) ) {
 			case 1:
 				{
 				_localctx = new ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
 
-				State = 569;
+				State = 572;
 				namedParameter();
 				}
 				break;
@@ -5187,7 +5191,7 @@ public partial class ELParser : Parser {
 				_localctx = new ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 570;
+				State = 573;
 				initType();
 				}
 				break;
@@ -5196,15 +5200,15 @@ public partial class ELParser : Parser {
 				_localctx = new ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 571;
+				State = 574;
 				expression(0);
 				}
 				break;
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 579;
+			State = 582;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,49,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,50,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -5214,18 +5218,18 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new ARGUMENTS_COMMAContext(new ArgumentsContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_arguments);
-					State = 574;
+					State = 577;
 					if (!(Precpred(Context, 4))) throw new FailedPredicateException(this, "Precpred(Context, 4)");
-					State = 575;
+					State = 578;
 					Match(Comma);
-					State = 576;
+					State = 579;
 					arguments(5);
 					}
 					} 
 				}
-				State = 581;
+				State = 584;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,49,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,50,Context);
 			}
 			}
 		}
@@ -5277,11 +5281,11 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 582;
+			State = 585;
 			_localctx.name = Match(Identifier);
-			State = 583;
+			State = 586;
 			Match(ColonEq);
-			State = 584;
+			State = 587;
 			expression(0);
 			}
 		}
@@ -5346,7 +5350,7 @@ public partial class ELParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 586;
+			State = 589;
 			_la = TokenStream.LA(1);
 			if ( !((((_la) & ~0x3f) == 0 && ((1L << _la) & 2147471360L) != 0)) ) {
 			ErrorHandler.RecoverInline(this);
@@ -5451,16 +5455,16 @@ public partial class ELParser : Parser {
 			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 592;
+			State = 595;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,50,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,51,Context) ) {
 			case 1:
 				{
 				_localctx = new CASE_ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
 
-				State = 589;
+				State = 592;
 				toDownToExpression();
 				}
 				break;
@@ -5469,7 +5473,7 @@ public partial class ELParser : Parser {
 				_localctx = new CASE_ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 590;
+				State = 593;
 				unaryExpCase();
 				}
 				break;
@@ -5478,15 +5482,15 @@ public partial class ELParser : Parser {
 				_localctx = new CASE_ARGUMENTSContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 591;
+				State = 594;
 				expression(0);
 				}
 				break;
 			}
 			Context.Stop = TokenStream.LT(-1);
-			State = 599;
+			State = 602;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,51,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,52,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					if ( ParseListeners!=null )
@@ -5496,18 +5500,18 @@ public partial class ELParser : Parser {
 					{
 					_localctx = new CASE_ARGUMENTS_COMMAContext(new CaseArgumentsContext(_parentctx, _parentState));
 					PushNewRecursionContext(_localctx, _startState, RULE_caseArguments);
-					State = 594;
+					State = 597;
 					if (!(Precpred(Context, 4))) throw new FailedPredicateException(this, "Precpred(Context, 4)");
-					State = 595;
+					State = 598;
 					Match(Comma);
-					State = 596;
+					State = 599;
 					caseArguments(5);
 					}
 					} 
 				}
-				State = 601;
+				State = 604;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,51,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,52,Context);
 			}
 			}
 		}
@@ -5650,7 +5654,7 @@ public partial class ELParser : Parser {
 	}
 
 	private static int[] _serializedATN = {
-		4,1,84,603,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,7,
+		4,1,84,606,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,7,
 		7,7,2,8,7,8,2,9,7,9,2,10,7,10,2,11,7,11,2,12,7,12,2,13,7,13,2,14,7,14,
 		2,15,7,15,2,16,7,16,2,17,7,17,2,18,7,18,2,19,7,19,2,20,7,20,2,21,7,21,
 		2,22,7,22,2,23,7,23,2,24,7,24,2,25,7,25,2,26,7,26,2,27,7,27,2,28,7,28,
@@ -5671,184 +5675,185 @@ public partial class ELParser : Parser {
 		15,255,9,15,1,16,3,16,258,8,16,1,16,3,16,261,8,16,1,16,1,16,1,16,3,16,
 		266,8,16,1,16,1,16,1,16,1,16,1,16,1,17,1,17,1,17,1,17,1,17,1,17,5,17,279,
 		8,17,10,17,12,17,282,9,17,1,18,1,18,1,19,1,19,1,20,1,20,1,20,1,21,1,21,
-		1,21,3,21,294,8,21,1,22,1,22,1,22,1,22,1,22,1,22,1,22,1,22,1,22,1,22,3,
+		1,21,1,21,1,21,1,21,1,21,1,21,3,21,299,8,21,1,22,1,22,1,22,1,22,1,22,3,
 		22,306,8,22,1,23,1,23,1,23,1,23,1,23,3,23,313,8,23,1,23,1,23,1,24,1,24,
-		1,24,1,24,1,24,1,24,1,25,1,25,1,25,1,25,1,25,5,25,328,8,25,10,25,12,25,
-		331,9,25,1,26,1,26,1,26,1,26,5,26,337,8,26,10,26,12,26,340,9,26,1,26,1,
-		26,1,26,5,26,345,8,26,10,26,12,26,348,9,26,3,26,350,8,26,1,27,1,27,1,27,
-		1,27,1,28,1,28,1,28,1,28,1,28,1,29,1,29,1,29,1,29,1,29,1,29,1,30,1,30,
-		1,31,1,31,1,32,1,32,5,32,373,8,32,10,32,12,32,376,9,32,1,32,1,32,1,33,
-		1,33,1,33,1,33,1,33,1,33,1,33,1,33,1,33,1,33,3,33,390,8,33,1,34,1,34,1,
-		34,1,34,3,34,396,8,34,1,34,1,34,1,34,1,34,1,34,1,34,1,34,1,34,1,34,3,34,
-		407,8,34,1,34,1,34,1,34,1,34,1,34,3,34,414,8,34,1,35,1,35,1,35,1,35,1,
-		35,1,35,3,35,422,8,35,1,35,1,35,1,36,1,36,3,36,428,8,36,1,37,1,37,1,37,
-		1,37,1,37,1,37,1,37,1,38,1,38,1,38,1,38,1,38,1,38,5,38,443,8,38,10,38,
-		12,38,446,9,38,1,39,1,39,1,39,1,39,1,39,1,39,5,39,454,8,39,10,39,12,39,
-		457,9,39,1,40,1,40,1,40,1,40,1,40,1,40,5,40,465,8,40,10,40,12,40,468,9,
-		40,1,41,1,41,1,41,1,41,1,41,1,41,5,41,476,8,41,10,41,12,41,479,9,41,1,
-		42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,5,42,493,8,42,
-		10,42,12,42,496,9,42,1,43,1,43,1,43,1,43,1,43,1,43,5,43,504,8,43,10,43,
-		12,43,507,9,43,1,44,1,44,1,44,1,44,1,44,1,44,5,44,515,8,44,10,44,12,44,
-		518,9,44,1,45,1,45,1,45,3,45,523,8,45,1,46,1,46,1,46,1,46,1,46,1,46,1,
-		46,1,46,1,46,1,46,1,46,1,46,1,46,3,46,538,8,46,1,46,1,46,1,46,1,46,1,46,
-		5,46,545,8,46,10,46,12,46,548,9,46,1,47,1,47,1,47,3,47,553,8,47,1,47,1,
-		47,1,48,1,48,1,48,3,48,560,8,48,1,49,1,49,1,49,1,50,1,50,1,50,1,50,1,51,
-		1,51,1,51,1,51,3,51,573,8,51,1,51,1,51,1,51,5,51,578,8,51,10,51,12,51,
-		581,9,51,1,52,1,52,1,52,1,52,1,53,1,53,1,54,1,54,1,54,1,54,3,54,593,8,
-		54,1,54,1,54,1,54,5,54,598,8,54,10,54,12,54,601,9,54,1,54,0,17,8,12,16,
-		22,30,34,50,76,78,80,82,84,86,88,92,102,108,55,0,2,4,6,8,10,12,14,16,18,
-		20,22,24,26,28,30,32,34,36,38,40,42,44,46,48,50,52,54,56,58,60,62,64,66,
-		68,70,72,74,76,78,80,82,84,86,88,90,92,94,96,98,100,102,104,106,108,0,
-		13,1,0,6,7,1,0,9,13,2,0,65,68,72,72,2,0,69,69,72,72,2,0,70,71,73,74,1,
-		0,75,76,1,0,77,78,2,0,51,51,75,76,1,0,52,53,1,0,79,80,1,0,69,74,1,0,42,
-		43,2,0,12,12,14,30,622,0,110,1,0,0,0,2,116,1,0,0,0,4,125,1,0,0,0,6,127,
-		1,0,0,0,8,132,1,0,0,0,10,168,1,0,0,0,12,170,1,0,0,0,14,181,1,0,0,0,16,
-		186,1,0,0,0,18,198,1,0,0,0,20,208,1,0,0,0,22,213,1,0,0,0,24,224,1,0,0,
-		0,26,229,1,0,0,0,28,240,1,0,0,0,30,245,1,0,0,0,32,257,1,0,0,0,34,272,1,
-		0,0,0,36,283,1,0,0,0,38,285,1,0,0,0,40,287,1,0,0,0,42,293,1,0,0,0,44,305,
-		1,0,0,0,46,307,1,0,0,0,48,316,1,0,0,0,50,322,1,0,0,0,52,349,1,0,0,0,54,
-		351,1,0,0,0,56,355,1,0,0,0,58,360,1,0,0,0,60,366,1,0,0,0,62,368,1,0,0,
-		0,64,370,1,0,0,0,66,389,1,0,0,0,68,413,1,0,0,0,70,415,1,0,0,0,72,427,1,
-		0,0,0,74,429,1,0,0,0,76,436,1,0,0,0,78,447,1,0,0,0,80,458,1,0,0,0,82,469,
-		1,0,0,0,84,480,1,0,0,0,86,497,1,0,0,0,88,508,1,0,0,0,90,522,1,0,0,0,92,
-		537,1,0,0,0,94,549,1,0,0,0,96,559,1,0,0,0,98,561,1,0,0,0,100,564,1,0,0,
-		0,102,572,1,0,0,0,104,582,1,0,0,0,106,586,1,0,0,0,108,592,1,0,0,0,110,
-		111,3,2,1,0,111,112,5,0,0,1,112,1,1,0,0,0,113,115,3,4,2,0,114,113,1,0,
-		0,0,115,118,1,0,0,0,116,114,1,0,0,0,116,117,1,0,0,0,117,3,1,0,0,0,118,
-		116,1,0,0,0,119,126,3,6,3,0,120,126,3,14,7,0,121,126,3,28,14,0,122,126,
-		3,20,10,0,123,126,3,26,13,0,124,126,3,42,21,0,125,119,1,0,0,0,125,120,
-		1,0,0,0,125,121,1,0,0,0,125,122,1,0,0,0,125,123,1,0,0,0,125,124,1,0,0,
-		0,126,5,1,0,0,0,127,128,5,1,0,0,128,129,5,58,0,0,129,130,3,8,4,0,130,131,
-		5,56,0,0,131,7,1,0,0,0,132,133,6,4,-1,0,133,134,3,10,5,0,134,140,1,0,0,
-		0,135,136,10,2,0,0,136,137,5,59,0,0,137,139,3,10,5,0,138,135,1,0,0,0,139,
-		142,1,0,0,0,140,138,1,0,0,0,140,141,1,0,0,0,141,9,1,0,0,0,142,140,1,0,
-		0,0,143,145,3,36,18,0,144,143,1,0,0,0,144,145,1,0,0,0,145,146,1,0,0,0,
-		146,147,5,64,0,0,147,148,5,60,0,0,148,151,5,4,0,0,149,150,5,59,0,0,150,
-		152,5,81,0,0,151,149,1,0,0,0,151,152,1,0,0,0,152,153,1,0,0,0,153,169,5,
-		61,0,0,154,156,3,36,18,0,155,154,1,0,0,0,155,156,1,0,0,0,156,157,1,0,0,
-		0,157,162,5,64,0,0,158,159,5,62,0,0,159,160,3,12,6,0,160,161,5,63,0,0,
-		161,163,1,0,0,0,162,158,1,0,0,0,162,163,1,0,0,0,163,164,1,0,0,0,164,165,
-		5,60,0,0,165,166,3,102,51,0,166,167,5,61,0,0,167,169,1,0,0,0,168,144,1,
-		0,0,0,168,155,1,0,0,0,169,11,1,0,0,0,170,171,6,6,-1,0,171,172,5,64,0,0,
-		172,178,1,0,0,0,173,174,10,2,0,0,174,175,5,59,0,0,175,177,5,64,0,0,176,
-		173,1,0,0,0,177,180,1,0,0,0,178,176,1,0,0,0,178,179,1,0,0,0,179,13,1,0,
-		0,0,180,178,1,0,0,0,181,182,5,2,0,0,182,183,5,58,0,0,183,184,3,16,8,0,
-		184,185,5,56,0,0,185,15,1,0,0,0,186,187,6,8,-1,0,187,188,3,18,9,0,188,
-		194,1,0,0,0,189,190,10,2,0,0,190,191,5,59,0,0,191,193,3,18,9,0,192,189,
-		1,0,0,0,193,196,1,0,0,0,194,192,1,0,0,0,194,195,1,0,0,0,195,17,1,0,0,0,
-		196,194,1,0,0,0,197,199,5,8,0,0,198,197,1,0,0,0,198,199,1,0,0,0,199,201,
-		1,0,0,0,200,202,3,36,18,0,201,200,1,0,0,0,201,202,1,0,0,0,202,203,1,0,
-		0,0,203,204,5,64,0,0,204,205,5,60,0,0,205,206,3,76,38,0,206,207,5,61,0,
-		0,207,19,1,0,0,0,208,209,5,4,0,0,209,210,5,58,0,0,210,211,3,22,11,0,211,
-		212,5,56,0,0,212,21,1,0,0,0,213,214,6,11,-1,0,214,215,3,24,12,0,215,221,
-		1,0,0,0,216,217,10,2,0,0,217,218,5,59,0,0,218,220,3,24,12,0,219,216,1,
-		0,0,0,220,223,1,0,0,0,221,219,1,0,0,0,221,222,1,0,0,0,222,23,1,0,0,0,223,
-		221,1,0,0,0,224,227,5,64,0,0,225,226,5,60,0,0,226,228,5,61,0,0,227,225,
-		1,0,0,0,227,228,1,0,0,0,228,25,1,0,0,0,229,230,5,5,0,0,230,232,5,64,0,
-		0,231,233,7,0,0,0,232,231,1,0,0,0,232,233,1,0,0,0,233,234,1,0,0,0,234,
-		235,5,46,0,0,235,236,3,2,1,0,236,238,5,47,0,0,237,239,5,56,0,0,238,237,
-		1,0,0,0,238,239,1,0,0,0,239,27,1,0,0,0,240,241,5,3,0,0,241,242,5,58,0,
-		0,242,243,3,30,15,0,243,244,5,56,0,0,244,29,1,0,0,0,245,246,6,15,-1,0,
-		246,247,3,32,16,0,247,253,1,0,0,0,248,249,10,2,0,0,249,250,5,59,0,0,250,
-		252,3,32,16,0,251,248,1,0,0,0,252,255,1,0,0,0,253,251,1,0,0,0,253,254,
-		1,0,0,0,254,31,1,0,0,0,255,253,1,0,0,0,256,258,5,8,0,0,257,256,1,0,0,0,
-		257,258,1,0,0,0,258,260,1,0,0,0,259,261,3,36,18,0,260,259,1,0,0,0,260,
-		261,1,0,0,0,261,262,1,0,0,0,262,263,5,64,0,0,263,265,5,62,0,0,264,266,
-		3,34,17,0,265,264,1,0,0,0,265,266,1,0,0,0,266,267,1,0,0,0,267,268,5,63,
-		0,0,268,269,5,60,0,0,269,270,3,76,38,0,270,271,5,61,0,0,271,33,1,0,0,0,
-		272,273,6,17,-1,0,273,274,5,80,0,0,274,280,1,0,0,0,275,276,10,2,0,0,276,
-		277,5,59,0,0,277,279,5,80,0,0,278,275,1,0,0,0,279,282,1,0,0,0,280,278,
-		1,0,0,0,280,281,1,0,0,0,281,35,1,0,0,0,282,280,1,0,0,0,283,284,7,1,0,0,
-		284,37,1,0,0,0,285,286,5,56,0,0,286,39,1,0,0,0,287,288,3,44,22,0,288,289,
-		5,56,0,0,289,41,1,0,0,0,290,294,3,38,19,0,291,294,3,40,20,0,292,294,3,
-		70,35,0,293,290,1,0,0,0,293,291,1,0,0,0,293,292,1,0,0,0,294,43,1,0,0,0,
-		295,306,3,66,33,0,296,306,3,68,34,0,297,306,3,46,23,0,298,306,3,48,24,
-		0,299,306,3,54,27,0,300,306,3,56,28,0,301,306,3,58,29,0,302,306,3,60,30,
-		0,303,306,3,62,31,0,304,306,3,64,32,0,305,295,1,0,0,0,305,296,1,0,0,0,
-		305,297,1,0,0,0,305,298,1,0,0,0,305,299,1,0,0,0,305,300,1,0,0,0,305,301,
-		1,0,0,0,305,302,1,0,0,0,305,303,1,0,0,0,305,304,1,0,0,0,306,45,1,0,0,0,
-		307,312,5,34,0,0,308,309,5,60,0,0,309,310,3,76,38,0,310,311,5,61,0,0,311,
-		313,1,0,0,0,312,308,1,0,0,0,312,313,1,0,0,0,313,314,1,0,0,0,314,315,3,
-		42,21,0,315,47,1,0,0,0,316,317,5,35,0,0,317,318,3,76,38,0,318,319,5,46,
-		0,0,319,320,3,50,25,0,320,321,5,47,0,0,321,49,1,0,0,0,322,323,6,25,-1,
-		0,323,324,3,52,26,0,324,329,1,0,0,0,325,326,10,2,0,0,326,328,3,52,26,0,
-		327,325,1,0,0,0,328,331,1,0,0,0,329,327,1,0,0,0,329,330,1,0,0,0,330,51,
-		1,0,0,0,331,329,1,0,0,0,332,333,5,36,0,0,333,334,3,108,54,0,334,338,5,
-		58,0,0,335,337,3,4,2,0,336,335,1,0,0,0,337,340,1,0,0,0,338,336,1,0,0,0,
-		338,339,1,0,0,0,339,350,1,0,0,0,340,338,1,0,0,0,341,342,5,37,0,0,342,346,
-		5,58,0,0,343,345,3,4,2,0,344,343,1,0,0,0,345,348,1,0,0,0,346,344,1,0,0,
-		0,346,347,1,0,0,0,347,350,1,0,0,0,348,346,1,0,0,0,349,332,1,0,0,0,349,
-		341,1,0,0,0,350,53,1,0,0,0,351,352,5,38,0,0,352,353,3,76,38,0,353,354,
-		3,42,21,0,354,55,1,0,0,0,355,356,5,39,0,0,356,357,3,40,20,0,357,358,5,
-		40,0,0,358,359,3,76,38,0,359,57,1,0,0,0,360,361,5,41,0,0,361,362,5,64,
-		0,0,362,363,5,72,0,0,363,364,3,100,50,0,364,365,3,42,21,0,365,59,1,0,0,
-		0,366,367,5,44,0,0,367,61,1,0,0,0,368,369,5,45,0,0,369,63,1,0,0,0,370,
-		374,5,46,0,0,371,373,3,4,2,0,372,371,1,0,0,0,373,376,1,0,0,0,374,372,1,
-		0,0,0,374,375,1,0,0,0,375,377,1,0,0,0,376,374,1,0,0,0,377,378,5,47,0,0,
-		378,65,1,0,0,0,379,380,5,64,0,0,380,381,7,2,0,0,381,390,3,76,38,0,382,
-		383,5,64,0,0,383,384,5,62,0,0,384,385,3,102,51,0,385,386,5,63,0,0,386,
-		387,7,2,0,0,387,388,3,76,38,0,388,390,1,0,0,0,389,379,1,0,0,0,389,382,
-		1,0,0,0,390,67,1,0,0,0,391,414,5,64,0,0,392,393,5,64,0,0,393,395,5,60,
-		0,0,394,396,3,102,51,0,395,394,1,0,0,0,395,396,1,0,0,0,396,397,1,0,0,0,
-		397,414,5,61,0,0,398,399,5,64,0,0,399,400,5,62,0,0,400,401,3,102,51,0,
-		401,402,5,63,0,0,402,414,1,0,0,0,403,404,5,64,0,0,404,406,5,60,0,0,405,
-		407,3,102,51,0,406,405,1,0,0,0,406,407,1,0,0,0,407,408,1,0,0,0,408,409,
-		5,61,0,0,409,410,5,62,0,0,410,411,3,102,51,0,411,412,5,63,0,0,412,414,
-		1,0,0,0,413,391,1,0,0,0,413,392,1,0,0,0,413,398,1,0,0,0,413,403,1,0,0,
-		0,414,69,1,0,0,0,415,416,5,31,0,0,416,417,3,76,38,0,417,421,5,32,0,0,418,
-		419,3,72,36,0,419,420,5,33,0,0,420,422,1,0,0,0,421,418,1,0,0,0,421,422,
-		1,0,0,0,422,423,1,0,0,0,423,424,3,42,21,0,424,71,1,0,0,0,425,428,3,44,
-		22,0,426,428,3,74,37,0,427,425,1,0,0,0,427,426,1,0,0,0,428,73,1,0,0,0,
-		429,430,5,31,0,0,430,431,3,76,38,0,431,432,5,32,0,0,432,433,3,72,36,0,
-		433,434,5,33,0,0,434,435,3,72,36,0,435,75,1,0,0,0,436,437,6,38,-1,0,437,
-		438,3,78,39,0,438,444,1,0,0,0,439,440,10,2,0,0,440,441,5,49,0,0,441,443,
-		3,78,39,0,442,439,1,0,0,0,443,446,1,0,0,0,444,442,1,0,0,0,444,445,1,0,
-		0,0,445,77,1,0,0,0,446,444,1,0,0,0,447,448,6,39,-1,0,448,449,3,80,40,0,
-		449,455,1,0,0,0,450,451,10,2,0,0,451,452,5,50,0,0,452,454,3,80,40,0,453,
-		450,1,0,0,0,454,457,1,0,0,0,455,453,1,0,0,0,455,456,1,0,0,0,456,79,1,0,
-		0,0,457,455,1,0,0,0,458,459,6,40,-1,0,459,460,3,82,41,0,460,466,1,0,0,
-		0,461,462,10,1,0,0,462,463,5,48,0,0,463,465,3,82,41,0,464,461,1,0,0,0,
-		465,468,1,0,0,0,466,464,1,0,0,0,466,467,1,0,0,0,467,81,1,0,0,0,468,466,
-		1,0,0,0,469,470,6,41,-1,0,470,471,3,84,42,0,471,477,1,0,0,0,472,473,10,
-		2,0,0,473,474,7,3,0,0,474,476,3,84,42,0,475,472,1,0,0,0,476,479,1,0,0,
-		0,477,475,1,0,0,0,477,478,1,0,0,0,478,83,1,0,0,0,479,477,1,0,0,0,480,481,
-		6,42,-1,0,481,482,3,86,43,0,482,494,1,0,0,0,483,484,10,4,0,0,484,485,5,
-		54,0,0,485,493,3,86,43,0,486,487,10,3,0,0,487,488,7,4,0,0,488,493,3,86,
-		43,0,489,490,10,1,0,0,490,491,5,55,0,0,491,493,3,86,43,0,492,483,1,0,0,
-		0,492,486,1,0,0,0,492,489,1,0,0,0,493,496,1,0,0,0,494,492,1,0,0,0,494,
-		495,1,0,0,0,495,85,1,0,0,0,496,494,1,0,0,0,497,498,6,43,-1,0,498,499,3,
-		88,44,0,499,505,1,0,0,0,500,501,10,2,0,0,501,502,7,5,0,0,502,504,3,88,
-		44,0,503,500,1,0,0,0,504,507,1,0,0,0,505,503,1,0,0,0,505,506,1,0,0,0,506,
-		87,1,0,0,0,507,505,1,0,0,0,508,509,6,44,-1,0,509,510,3,90,45,0,510,516,
-		1,0,0,0,511,512,10,2,0,0,512,513,7,6,0,0,513,515,3,90,45,0,514,511,1,0,
-		0,0,515,518,1,0,0,0,516,514,1,0,0,0,516,517,1,0,0,0,517,89,1,0,0,0,518,
-		516,1,0,0,0,519,520,7,7,0,0,520,523,3,92,46,0,521,523,3,92,46,0,522,519,
-		1,0,0,0,522,521,1,0,0,0,523,91,1,0,0,0,524,525,6,46,-1,0,525,526,5,62,
-		0,0,526,527,3,102,51,0,527,528,5,63,0,0,528,538,1,0,0,0,529,538,5,37,0,
-		0,530,538,3,94,47,0,531,538,5,64,0,0,532,538,3,96,48,0,533,534,5,60,0,
-		0,534,535,3,76,38,0,535,536,5,61,0,0,536,538,1,0,0,0,537,524,1,0,0,0,537,
-		529,1,0,0,0,537,530,1,0,0,0,537,531,1,0,0,0,537,532,1,0,0,0,537,533,1,
-		0,0,0,538,546,1,0,0,0,539,540,10,2,0,0,540,541,5,62,0,0,541,542,3,102,
-		51,0,542,543,5,63,0,0,543,545,1,0,0,0,544,539,1,0,0,0,545,548,1,0,0,0,
-		546,544,1,0,0,0,546,547,1,0,0,0,547,93,1,0,0,0,548,546,1,0,0,0,549,550,
-		5,64,0,0,550,552,5,60,0,0,551,553,3,102,51,0,552,551,1,0,0,0,552,553,1,
-		0,0,0,553,554,1,0,0,0,554,555,5,61,0,0,555,95,1,0,0,0,556,560,7,8,0,0,
-		557,560,7,9,0,0,558,560,5,81,0,0,559,556,1,0,0,0,559,557,1,0,0,0,559,558,
-		1,0,0,0,560,97,1,0,0,0,561,562,7,10,0,0,562,563,3,92,46,0,563,99,1,0,0,
-		0,564,565,3,76,38,0,565,566,7,11,0,0,566,567,3,76,38,0,567,101,1,0,0,0,
-		568,569,6,51,-1,0,569,573,3,104,52,0,570,573,3,106,53,0,571,573,3,76,38,
-		0,572,568,1,0,0,0,572,570,1,0,0,0,572,571,1,0,0,0,573,579,1,0,0,0,574,
-		575,10,4,0,0,575,576,5,59,0,0,576,578,3,102,51,5,577,574,1,0,0,0,578,581,
-		1,0,0,0,579,577,1,0,0,0,579,580,1,0,0,0,580,103,1,0,0,0,581,579,1,0,0,
-		0,582,583,5,64,0,0,583,584,5,57,0,0,584,585,3,76,38,0,585,105,1,0,0,0,
-		586,587,7,12,0,0,587,107,1,0,0,0,588,589,6,54,-1,0,589,593,3,100,50,0,
-		590,593,3,98,49,0,591,593,3,76,38,0,592,588,1,0,0,0,592,590,1,0,0,0,592,
-		591,1,0,0,0,593,599,1,0,0,0,594,595,10,4,0,0,595,596,5,59,0,0,596,598,
-		3,108,54,5,597,594,1,0,0,0,598,601,1,0,0,0,599,597,1,0,0,0,599,600,1,0,
-		0,0,600,109,1,0,0,0,601,599,1,0,0,0,52,116,125,140,144,151,155,162,168,
-		178,194,198,201,221,227,232,238,253,257,260,265,280,293,305,312,329,338,
-		346,349,374,389,395,406,413,421,427,444,455,466,477,492,494,505,516,522,
-		537,546,552,559,572,579,592,599
+		1,24,1,24,1,24,1,24,3,24,323,8,24,1,25,1,25,1,25,1,25,1,25,5,25,330,8,
+		25,10,25,12,25,333,9,25,1,26,1,26,1,26,1,26,5,26,339,8,26,10,26,12,26,
+		342,9,26,1,26,1,26,1,26,5,26,347,8,26,10,26,12,26,350,9,26,3,26,352,8,
+		26,1,27,1,27,1,27,1,27,1,28,1,28,1,28,1,28,1,28,1,28,1,29,1,29,1,29,1,
+		29,1,29,1,29,1,30,1,30,1,31,1,31,1,32,1,32,5,32,376,8,32,10,32,12,32,379,
+		9,32,1,32,1,32,1,33,1,33,1,33,1,33,1,33,1,33,1,33,1,33,1,33,1,33,3,33,
+		393,8,33,1,34,1,34,1,34,1,34,3,34,399,8,34,1,34,1,34,1,34,1,34,1,34,1,
+		34,1,34,1,34,1,34,3,34,410,8,34,1,34,1,34,1,34,1,34,1,34,3,34,417,8,34,
+		1,35,1,35,1,35,1,35,1,35,1,35,3,35,425,8,35,1,35,1,35,1,36,1,36,3,36,431,
+		8,36,1,37,1,37,1,37,1,37,1,37,1,37,1,37,1,38,1,38,1,38,1,38,1,38,1,38,
+		5,38,446,8,38,10,38,12,38,449,9,38,1,39,1,39,1,39,1,39,1,39,1,39,5,39,
+		457,8,39,10,39,12,39,460,9,39,1,40,1,40,1,40,1,40,1,40,1,40,5,40,468,8,
+		40,10,40,12,40,471,9,40,1,41,1,41,1,41,1,41,1,41,1,41,5,41,479,8,41,10,
+		41,12,41,482,9,41,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,42,1,
+		42,1,42,5,42,496,8,42,10,42,12,42,499,9,42,1,43,1,43,1,43,1,43,1,43,1,
+		43,5,43,507,8,43,10,43,12,43,510,9,43,1,44,1,44,1,44,1,44,1,44,1,44,5,
+		44,518,8,44,10,44,12,44,521,9,44,1,45,1,45,1,45,3,45,526,8,45,1,46,1,46,
+		1,46,1,46,1,46,1,46,1,46,1,46,1,46,1,46,1,46,1,46,1,46,3,46,541,8,46,1,
+		46,1,46,1,46,1,46,1,46,5,46,548,8,46,10,46,12,46,551,9,46,1,47,1,47,1,
+		47,3,47,556,8,47,1,47,1,47,1,48,1,48,1,48,3,48,563,8,48,1,49,1,49,1,49,
+		1,50,1,50,1,50,1,50,1,51,1,51,1,51,1,51,3,51,576,8,51,1,51,1,51,1,51,5,
+		51,581,8,51,10,51,12,51,584,9,51,1,52,1,52,1,52,1,52,1,53,1,53,1,54,1,
+		54,1,54,1,54,3,54,596,8,54,1,54,1,54,1,54,5,54,601,8,54,10,54,12,54,604,
+		9,54,1,54,0,17,8,12,16,22,30,34,50,76,78,80,82,84,86,88,92,102,108,55,
+		0,2,4,6,8,10,12,14,16,18,20,22,24,26,28,30,32,34,36,38,40,42,44,46,48,
+		50,52,54,56,58,60,62,64,66,68,70,72,74,76,78,80,82,84,86,88,90,92,94,96,
+		98,100,102,104,106,108,0,13,1,0,6,7,1,0,9,13,2,0,65,68,72,72,2,0,69,69,
+		72,72,2,0,70,71,73,74,1,0,75,76,1,0,77,78,2,0,51,51,75,76,1,0,52,53,1,
+		0,79,80,1,0,69,74,1,0,42,43,2,0,12,12,14,30,626,0,110,1,0,0,0,2,116,1,
+		0,0,0,4,125,1,0,0,0,6,127,1,0,0,0,8,132,1,0,0,0,10,168,1,0,0,0,12,170,
+		1,0,0,0,14,181,1,0,0,0,16,186,1,0,0,0,18,198,1,0,0,0,20,208,1,0,0,0,22,
+		213,1,0,0,0,24,224,1,0,0,0,26,229,1,0,0,0,28,240,1,0,0,0,30,245,1,0,0,
+		0,32,257,1,0,0,0,34,272,1,0,0,0,36,283,1,0,0,0,38,285,1,0,0,0,40,287,1,
+		0,0,0,42,298,1,0,0,0,44,305,1,0,0,0,46,307,1,0,0,0,48,316,1,0,0,0,50,324,
+		1,0,0,0,52,351,1,0,0,0,54,353,1,0,0,0,56,357,1,0,0,0,58,363,1,0,0,0,60,
+		369,1,0,0,0,62,371,1,0,0,0,64,373,1,0,0,0,66,392,1,0,0,0,68,416,1,0,0,
+		0,70,418,1,0,0,0,72,430,1,0,0,0,74,432,1,0,0,0,76,439,1,0,0,0,78,450,1,
+		0,0,0,80,461,1,0,0,0,82,472,1,0,0,0,84,483,1,0,0,0,86,500,1,0,0,0,88,511,
+		1,0,0,0,90,525,1,0,0,0,92,540,1,0,0,0,94,552,1,0,0,0,96,562,1,0,0,0,98,
+		564,1,0,0,0,100,567,1,0,0,0,102,575,1,0,0,0,104,585,1,0,0,0,106,589,1,
+		0,0,0,108,595,1,0,0,0,110,111,3,2,1,0,111,112,5,0,0,1,112,1,1,0,0,0,113,
+		115,3,4,2,0,114,113,1,0,0,0,115,118,1,0,0,0,116,114,1,0,0,0,116,117,1,
+		0,0,0,117,3,1,0,0,0,118,116,1,0,0,0,119,126,3,6,3,0,120,126,3,14,7,0,121,
+		126,3,28,14,0,122,126,3,20,10,0,123,126,3,26,13,0,124,126,3,42,21,0,125,
+		119,1,0,0,0,125,120,1,0,0,0,125,121,1,0,0,0,125,122,1,0,0,0,125,123,1,
+		0,0,0,125,124,1,0,0,0,126,5,1,0,0,0,127,128,5,1,0,0,128,129,5,58,0,0,129,
+		130,3,8,4,0,130,131,5,56,0,0,131,7,1,0,0,0,132,133,6,4,-1,0,133,134,3,
+		10,5,0,134,140,1,0,0,0,135,136,10,2,0,0,136,137,5,59,0,0,137,139,3,10,
+		5,0,138,135,1,0,0,0,139,142,1,0,0,0,140,138,1,0,0,0,140,141,1,0,0,0,141,
+		9,1,0,0,0,142,140,1,0,0,0,143,145,3,36,18,0,144,143,1,0,0,0,144,145,1,
+		0,0,0,145,146,1,0,0,0,146,147,5,64,0,0,147,148,5,60,0,0,148,151,5,4,0,
+		0,149,150,5,59,0,0,150,152,5,81,0,0,151,149,1,0,0,0,151,152,1,0,0,0,152,
+		153,1,0,0,0,153,169,5,61,0,0,154,156,3,36,18,0,155,154,1,0,0,0,155,156,
+		1,0,0,0,156,157,1,0,0,0,157,162,5,64,0,0,158,159,5,62,0,0,159,160,3,12,
+		6,0,160,161,5,63,0,0,161,163,1,0,0,0,162,158,1,0,0,0,162,163,1,0,0,0,163,
+		164,1,0,0,0,164,165,5,60,0,0,165,166,3,102,51,0,166,167,5,61,0,0,167,169,
+		1,0,0,0,168,144,1,0,0,0,168,155,1,0,0,0,169,11,1,0,0,0,170,171,6,6,-1,
+		0,171,172,5,64,0,0,172,178,1,0,0,0,173,174,10,2,0,0,174,175,5,59,0,0,175,
+		177,5,64,0,0,176,173,1,0,0,0,177,180,1,0,0,0,178,176,1,0,0,0,178,179,1,
+		0,0,0,179,13,1,0,0,0,180,178,1,0,0,0,181,182,5,2,0,0,182,183,5,58,0,0,
+		183,184,3,16,8,0,184,185,5,56,0,0,185,15,1,0,0,0,186,187,6,8,-1,0,187,
+		188,3,18,9,0,188,194,1,0,0,0,189,190,10,2,0,0,190,191,5,59,0,0,191,193,
+		3,18,9,0,192,189,1,0,0,0,193,196,1,0,0,0,194,192,1,0,0,0,194,195,1,0,0,
+		0,195,17,1,0,0,0,196,194,1,0,0,0,197,199,5,8,0,0,198,197,1,0,0,0,198,199,
+		1,0,0,0,199,201,1,0,0,0,200,202,3,36,18,0,201,200,1,0,0,0,201,202,1,0,
+		0,0,202,203,1,0,0,0,203,204,5,64,0,0,204,205,5,60,0,0,205,206,3,76,38,
+		0,206,207,5,61,0,0,207,19,1,0,0,0,208,209,5,4,0,0,209,210,5,58,0,0,210,
+		211,3,22,11,0,211,212,5,56,0,0,212,21,1,0,0,0,213,214,6,11,-1,0,214,215,
+		3,24,12,0,215,221,1,0,0,0,216,217,10,2,0,0,217,218,5,59,0,0,218,220,3,
+		24,12,0,219,216,1,0,0,0,220,223,1,0,0,0,221,219,1,0,0,0,221,222,1,0,0,
+		0,222,23,1,0,0,0,223,221,1,0,0,0,224,227,5,64,0,0,225,226,5,60,0,0,226,
+		228,5,61,0,0,227,225,1,0,0,0,227,228,1,0,0,0,228,25,1,0,0,0,229,230,5,
+		5,0,0,230,232,5,64,0,0,231,233,7,0,0,0,232,231,1,0,0,0,232,233,1,0,0,0,
+		233,234,1,0,0,0,234,235,5,46,0,0,235,236,3,2,1,0,236,238,5,47,0,0,237,
+		239,5,56,0,0,238,237,1,0,0,0,238,239,1,0,0,0,239,27,1,0,0,0,240,241,5,
+		3,0,0,241,242,5,58,0,0,242,243,3,30,15,0,243,244,5,56,0,0,244,29,1,0,0,
+		0,245,246,6,15,-1,0,246,247,3,32,16,0,247,253,1,0,0,0,248,249,10,2,0,0,
+		249,250,5,59,0,0,250,252,3,32,16,0,251,248,1,0,0,0,252,255,1,0,0,0,253,
+		251,1,0,0,0,253,254,1,0,0,0,254,31,1,0,0,0,255,253,1,0,0,0,256,258,5,8,
+		0,0,257,256,1,0,0,0,257,258,1,0,0,0,258,260,1,0,0,0,259,261,3,36,18,0,
+		260,259,1,0,0,0,260,261,1,0,0,0,261,262,1,0,0,0,262,263,5,64,0,0,263,265,
+		5,62,0,0,264,266,3,34,17,0,265,264,1,0,0,0,265,266,1,0,0,0,266,267,1,0,
+		0,0,267,268,5,63,0,0,268,269,5,60,0,0,269,270,3,76,38,0,270,271,5,61,0,
+		0,271,33,1,0,0,0,272,273,6,17,-1,0,273,274,5,80,0,0,274,280,1,0,0,0,275,
+		276,10,2,0,0,276,277,5,59,0,0,277,279,5,80,0,0,278,275,1,0,0,0,279,282,
+		1,0,0,0,280,278,1,0,0,0,280,281,1,0,0,0,281,35,1,0,0,0,282,280,1,0,0,0,
+		283,284,7,1,0,0,284,37,1,0,0,0,285,286,5,56,0,0,286,39,1,0,0,0,287,288,
+		3,44,22,0,288,289,5,56,0,0,289,41,1,0,0,0,290,299,3,38,19,0,291,299,3,
+		40,20,0,292,299,3,70,35,0,293,299,3,46,23,0,294,299,3,48,24,0,295,299,
+		3,54,27,0,296,299,3,56,28,0,297,299,3,58,29,0,298,290,1,0,0,0,298,291,
+		1,0,0,0,298,292,1,0,0,0,298,293,1,0,0,0,298,294,1,0,0,0,298,295,1,0,0,
+		0,298,296,1,0,0,0,298,297,1,0,0,0,299,43,1,0,0,0,300,306,3,66,33,0,301,
+		306,3,68,34,0,302,306,3,60,30,0,303,306,3,62,31,0,304,306,3,64,32,0,305,
+		300,1,0,0,0,305,301,1,0,0,0,305,302,1,0,0,0,305,303,1,0,0,0,305,304,1,
+		0,0,0,306,45,1,0,0,0,307,312,5,34,0,0,308,309,5,60,0,0,309,310,3,76,38,
+		0,310,311,5,61,0,0,311,313,1,0,0,0,312,308,1,0,0,0,312,313,1,0,0,0,313,
+		314,1,0,0,0,314,315,3,42,21,0,315,47,1,0,0,0,316,317,5,35,0,0,317,318,
+		3,76,38,0,318,319,5,46,0,0,319,320,3,50,25,0,320,322,5,47,0,0,321,323,
+		5,56,0,0,322,321,1,0,0,0,322,323,1,0,0,0,323,49,1,0,0,0,324,325,6,25,-1,
+		0,325,326,3,52,26,0,326,331,1,0,0,0,327,328,10,2,0,0,328,330,3,52,26,0,
+		329,327,1,0,0,0,330,333,1,0,0,0,331,329,1,0,0,0,331,332,1,0,0,0,332,51,
+		1,0,0,0,333,331,1,0,0,0,334,335,5,36,0,0,335,336,3,108,54,0,336,340,5,
+		58,0,0,337,339,3,4,2,0,338,337,1,0,0,0,339,342,1,0,0,0,340,338,1,0,0,0,
+		340,341,1,0,0,0,341,352,1,0,0,0,342,340,1,0,0,0,343,344,5,37,0,0,344,348,
+		5,58,0,0,345,347,3,4,2,0,346,345,1,0,0,0,347,350,1,0,0,0,348,346,1,0,0,
+		0,348,349,1,0,0,0,349,352,1,0,0,0,350,348,1,0,0,0,351,334,1,0,0,0,351,
+		343,1,0,0,0,352,53,1,0,0,0,353,354,5,38,0,0,354,355,3,76,38,0,355,356,
+		3,42,21,0,356,55,1,0,0,0,357,358,5,39,0,0,358,359,3,40,20,0,359,360,5,
+		40,0,0,360,361,3,76,38,0,361,362,5,56,0,0,362,57,1,0,0,0,363,364,5,41,
+		0,0,364,365,5,64,0,0,365,366,5,72,0,0,366,367,3,100,50,0,367,368,3,42,
+		21,0,368,59,1,0,0,0,369,370,5,44,0,0,370,61,1,0,0,0,371,372,5,45,0,0,372,
+		63,1,0,0,0,373,377,5,46,0,0,374,376,3,4,2,0,375,374,1,0,0,0,376,379,1,
+		0,0,0,377,375,1,0,0,0,377,378,1,0,0,0,378,380,1,0,0,0,379,377,1,0,0,0,
+		380,381,5,47,0,0,381,65,1,0,0,0,382,383,5,64,0,0,383,384,7,2,0,0,384,393,
+		3,76,38,0,385,386,5,64,0,0,386,387,5,62,0,0,387,388,3,102,51,0,388,389,
+		5,63,0,0,389,390,7,2,0,0,390,391,3,76,38,0,391,393,1,0,0,0,392,382,1,0,
+		0,0,392,385,1,0,0,0,393,67,1,0,0,0,394,417,5,64,0,0,395,396,5,64,0,0,396,
+		398,5,60,0,0,397,399,3,102,51,0,398,397,1,0,0,0,398,399,1,0,0,0,399,400,
+		1,0,0,0,400,417,5,61,0,0,401,402,5,64,0,0,402,403,5,62,0,0,403,404,3,102,
+		51,0,404,405,5,63,0,0,405,417,1,0,0,0,406,407,5,64,0,0,407,409,5,60,0,
+		0,408,410,3,102,51,0,409,408,1,0,0,0,409,410,1,0,0,0,410,411,1,0,0,0,411,
+		412,5,61,0,0,412,413,5,62,0,0,413,414,3,102,51,0,414,415,5,63,0,0,415,
+		417,1,0,0,0,416,394,1,0,0,0,416,395,1,0,0,0,416,401,1,0,0,0,416,406,1,
+		0,0,0,417,69,1,0,0,0,418,419,5,31,0,0,419,420,3,76,38,0,420,424,5,32,0,
+		0,421,422,3,72,36,0,422,423,5,33,0,0,423,425,1,0,0,0,424,421,1,0,0,0,424,
+		425,1,0,0,0,425,426,1,0,0,0,426,427,3,42,21,0,427,71,1,0,0,0,428,431,3,
+		44,22,0,429,431,3,74,37,0,430,428,1,0,0,0,430,429,1,0,0,0,431,73,1,0,0,
+		0,432,433,5,31,0,0,433,434,3,76,38,0,434,435,5,32,0,0,435,436,3,72,36,
+		0,436,437,5,33,0,0,437,438,3,72,36,0,438,75,1,0,0,0,439,440,6,38,-1,0,
+		440,441,3,78,39,0,441,447,1,0,0,0,442,443,10,2,0,0,443,444,5,49,0,0,444,
+		446,3,78,39,0,445,442,1,0,0,0,446,449,1,0,0,0,447,445,1,0,0,0,447,448,
+		1,0,0,0,448,77,1,0,0,0,449,447,1,0,0,0,450,451,6,39,-1,0,451,452,3,80,
+		40,0,452,458,1,0,0,0,453,454,10,2,0,0,454,455,5,50,0,0,455,457,3,80,40,
+		0,456,453,1,0,0,0,457,460,1,0,0,0,458,456,1,0,0,0,458,459,1,0,0,0,459,
+		79,1,0,0,0,460,458,1,0,0,0,461,462,6,40,-1,0,462,463,3,82,41,0,463,469,
+		1,0,0,0,464,465,10,1,0,0,465,466,5,48,0,0,466,468,3,82,41,0,467,464,1,
+		0,0,0,468,471,1,0,0,0,469,467,1,0,0,0,469,470,1,0,0,0,470,81,1,0,0,0,471,
+		469,1,0,0,0,472,473,6,41,-1,0,473,474,3,84,42,0,474,480,1,0,0,0,475,476,
+		10,2,0,0,476,477,7,3,0,0,477,479,3,84,42,0,478,475,1,0,0,0,479,482,1,0,
+		0,0,480,478,1,0,0,0,480,481,1,0,0,0,481,83,1,0,0,0,482,480,1,0,0,0,483,
+		484,6,42,-1,0,484,485,3,86,43,0,485,497,1,0,0,0,486,487,10,4,0,0,487,488,
+		5,54,0,0,488,496,3,86,43,0,489,490,10,3,0,0,490,491,7,4,0,0,491,496,3,
+		86,43,0,492,493,10,1,0,0,493,494,5,55,0,0,494,496,3,86,43,0,495,486,1,
+		0,0,0,495,489,1,0,0,0,495,492,1,0,0,0,496,499,1,0,0,0,497,495,1,0,0,0,
+		497,498,1,0,0,0,498,85,1,0,0,0,499,497,1,0,0,0,500,501,6,43,-1,0,501,502,
+		3,88,44,0,502,508,1,0,0,0,503,504,10,2,0,0,504,505,7,5,0,0,505,507,3,88,
+		44,0,506,503,1,0,0,0,507,510,1,0,0,0,508,506,1,0,0,0,508,509,1,0,0,0,509,
+		87,1,0,0,0,510,508,1,0,0,0,511,512,6,44,-1,0,512,513,3,90,45,0,513,519,
+		1,0,0,0,514,515,10,2,0,0,515,516,7,6,0,0,516,518,3,90,45,0,517,514,1,0,
+		0,0,518,521,1,0,0,0,519,517,1,0,0,0,519,520,1,0,0,0,520,89,1,0,0,0,521,
+		519,1,0,0,0,522,523,7,7,0,0,523,526,3,92,46,0,524,526,3,92,46,0,525,522,
+		1,0,0,0,525,524,1,0,0,0,526,91,1,0,0,0,527,528,6,46,-1,0,528,529,5,62,
+		0,0,529,530,3,102,51,0,530,531,5,63,0,0,531,541,1,0,0,0,532,541,5,37,0,
+		0,533,541,3,94,47,0,534,541,5,64,0,0,535,541,3,96,48,0,536,537,5,60,0,
+		0,537,538,3,76,38,0,538,539,5,61,0,0,539,541,1,0,0,0,540,527,1,0,0,0,540,
+		532,1,0,0,0,540,533,1,0,0,0,540,534,1,0,0,0,540,535,1,0,0,0,540,536,1,
+		0,0,0,541,549,1,0,0,0,542,543,10,2,0,0,543,544,5,62,0,0,544,545,3,102,
+		51,0,545,546,5,63,0,0,546,548,1,0,0,0,547,542,1,0,0,0,548,551,1,0,0,0,
+		549,547,1,0,0,0,549,550,1,0,0,0,550,93,1,0,0,0,551,549,1,0,0,0,552,553,
+		5,64,0,0,553,555,5,60,0,0,554,556,3,102,51,0,555,554,1,0,0,0,555,556,1,
+		0,0,0,556,557,1,0,0,0,557,558,5,61,0,0,558,95,1,0,0,0,559,563,7,8,0,0,
+		560,563,7,9,0,0,561,563,5,81,0,0,562,559,1,0,0,0,562,560,1,0,0,0,562,561,
+		1,0,0,0,563,97,1,0,0,0,564,565,7,10,0,0,565,566,3,92,46,0,566,99,1,0,0,
+		0,567,568,3,76,38,0,568,569,7,11,0,0,569,570,3,76,38,0,570,101,1,0,0,0,
+		571,572,6,51,-1,0,572,576,3,104,52,0,573,576,3,106,53,0,574,576,3,76,38,
+		0,575,571,1,0,0,0,575,573,1,0,0,0,575,574,1,0,0,0,576,582,1,0,0,0,577,
+		578,10,4,0,0,578,579,5,59,0,0,579,581,3,102,51,5,580,577,1,0,0,0,581,584,
+		1,0,0,0,582,580,1,0,0,0,582,583,1,0,0,0,583,103,1,0,0,0,584,582,1,0,0,
+		0,585,586,5,64,0,0,586,587,5,57,0,0,587,588,3,76,38,0,588,105,1,0,0,0,
+		589,590,7,12,0,0,590,107,1,0,0,0,591,592,6,54,-1,0,592,596,3,100,50,0,
+		593,596,3,98,49,0,594,596,3,76,38,0,595,591,1,0,0,0,595,593,1,0,0,0,595,
+		594,1,0,0,0,596,602,1,0,0,0,597,598,10,4,0,0,598,599,5,59,0,0,599,601,
+		3,108,54,5,600,597,1,0,0,0,601,604,1,0,0,0,602,600,1,0,0,0,602,603,1,0,
+		0,0,603,109,1,0,0,0,604,602,1,0,0,0,53,116,125,140,144,151,155,162,168,
+		178,194,198,201,221,227,232,238,253,257,260,265,280,298,305,312,322,331,
+		340,348,351,377,392,398,409,416,424,430,447,458,469,480,495,497,508,519,
+		525,540,549,555,562,575,582,595,602
 	};
 
 	public static readonly ATN _ATN =

@@ -754,6 +754,12 @@ public partial class FormatterParser : Parser {
 		[System.Diagnostics.DebuggerNonUserCode] public FOR_BLOCKContext fOR_BLOCK() {
 			return GetRuleContext<FOR_BLOCKContext>(0);
 		}
+		[System.Diagnostics.DebuggerNonUserCode] public IF_ELSEIFContext iF_ELSEIF() {
+			return GetRuleContext<IF_ELSEIFContext>(0);
+		}
+		[System.Diagnostics.DebuggerNonUserCode] public IF_BLOCK_ELSEIFContext iF_BLOCK_ELSEIF() {
+			return GetRuleContext<IF_BLOCK_ELSEIFContext>(0);
+		}
 		[System.Diagnostics.DebuggerNonUserCode] public IFContext iF() {
 			return GetRuleContext<IFContext>(0);
 		}
@@ -763,17 +769,11 @@ public partial class FormatterParser : Parser {
 		[System.Diagnostics.DebuggerNonUserCode] public IF_ELSEContext iF_ELSE() {
 			return GetRuleContext<IF_ELSEContext>(0);
 		}
-		[System.Diagnostics.DebuggerNonUserCode] public IF_ELSEIFContext iF_ELSEIF() {
-			return GetRuleContext<IF_ELSEIFContext>(0);
-		}
 		[System.Diagnostics.DebuggerNonUserCode] public IF_ELSE_BLOCKContext iF_ELSE_BLOCK() {
 			return GetRuleContext<IF_ELSE_BLOCKContext>(0);
 		}
 		[System.Diagnostics.DebuggerNonUserCode] public IF_BLOCK_ELSEContext iF_BLOCK_ELSE() {
 			return GetRuleContext<IF_BLOCK_ELSEContext>(0);
-		}
-		[System.Diagnostics.DebuggerNonUserCode] public IF_BLOCK_ELSEIFContext iF_BLOCK_ELSEIF() {
-			return GetRuleContext<IF_BLOCK_ELSEIFContext>(0);
 		}
 		[System.Diagnostics.DebuggerNonUserCode] public IF_BLOCK_ELSE_BLOCKContext iF_BLOCK_ELSE_BLOCK() {
 			return GetRuleContext<IF_BLOCK_ELSE_BLOCKContext>(0);
@@ -883,49 +883,49 @@ public partial class FormatterParser : Parser {
 				EnterOuterAlt(_localctx, 11);
 				{
 				State = 151;
-				iF();
+				iF_ELSEIF();
 				}
 				break;
 			case 12:
 				EnterOuterAlt(_localctx, 12);
 				{
 				State = 152;
-				iF_BLOCK();
+				iF_BLOCK_ELSEIF();
 				}
 				break;
 			case 13:
 				EnterOuterAlt(_localctx, 13);
 				{
 				State = 153;
-				iF_ELSE();
+				iF();
 				}
 				break;
 			case 14:
 				EnterOuterAlt(_localctx, 14);
 				{
 				State = 154;
-				iF_ELSEIF();
+				iF_BLOCK();
 				}
 				break;
 			case 15:
 				EnterOuterAlt(_localctx, 15);
 				{
 				State = 155;
-				iF_ELSE_BLOCK();
+				iF_ELSE();
 				}
 				break;
 			case 16:
 				EnterOuterAlt(_localctx, 16);
 				{
 				State = 156;
-				iF_BLOCK_ELSE();
+				iF_ELSE_BLOCK();
 				}
 				break;
 			case 17:
 				EnterOuterAlt(_localctx, 17);
 				{
 				State = 157;
-				iF_BLOCK_ELSEIF();
+				iF_BLOCK_ELSE();
 				}
 				break;
 			case 18:
@@ -4637,9 +4637,9 @@ public partial class FormatterParser : Parser {
 		0,136,13,1,0,0,0,137,138,3,94,47,0,138,15,1,0,0,0,139,140,3,14,7,0,140,
 		17,1,0,0,0,141,160,3,20,10,0,142,160,3,22,11,0,143,160,3,24,12,0,144,160,
 		3,26,13,0,145,160,3,32,16,0,146,160,3,34,17,0,147,160,3,36,18,0,148,160,
-		3,38,19,0,149,160,3,40,20,0,150,160,3,44,22,0,151,160,3,46,23,0,152,160,
-		3,48,24,0,153,160,3,50,25,0,154,160,3,52,26,0,155,160,3,54,27,0,156,160,
-		3,56,28,0,157,160,3,58,29,0,158,160,3,60,30,0,159,141,1,0,0,0,159,142,
+		3,38,19,0,149,160,3,40,20,0,150,160,3,44,22,0,151,160,3,52,26,0,152,160,
+		3,58,29,0,153,160,3,46,23,0,154,160,3,48,24,0,155,160,3,50,25,0,156,160,
+		3,54,27,0,157,160,3,56,28,0,158,160,3,60,30,0,159,141,1,0,0,0,159,142,
 		1,0,0,0,159,143,1,0,0,0,159,144,1,0,0,0,159,145,1,0,0,0,159,146,1,0,0,
 		0,159,147,1,0,0,0,159,148,1,0,0,0,159,149,1,0,0,0,159,150,1,0,0,0,159,
 		151,1,0,0,0,159,152,1,0,0,0,159,153,1,0,0,0,159,154,1,0,0,0,159,155,1,
