@@ -212,6 +212,13 @@ namespace XQScriptParser
             NodeInfo = info;
         }
         /// <summary>
+        /// Create Exception by Error code at a line and 0-based column (callers that keep the
+        /// position as two numbers).
+        /// </summary>
+        public ELException(string strErrCode, int nLine, int nPos, params object[] strArgs) : this(strErrCode, new ELNodeInfo(nLine, nPos), strArgs)
+        {
+        }
+        /// <summary>
         /// This overload takes a ready-made message and leaves ErrorCode null, so code that
         /// switches on ErrorCode must handle null.
         /// </summary>
