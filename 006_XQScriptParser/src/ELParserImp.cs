@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using GoldParser;
 using Newtonsoft.Json;
 using BrideVo;
 using BrideVo.Common;

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using GoldParser;
 using BrideVo.Common;
 
 namespace XQScriptParser

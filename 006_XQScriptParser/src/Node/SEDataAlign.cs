@@ -1,4 +1,3 @@
-using XQScriptParser.Common;
 using XQScriptParser.Object;
 using System;
 using BrideVo.Script;

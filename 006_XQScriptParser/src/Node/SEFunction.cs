@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.Function;
 using BrideVo.Script;
 using BrideVo.Common;
 

@@ -1,6 +1,5 @@
 using System;
 using XQScriptParser.Object;
-using XQScriptParser.Script;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node

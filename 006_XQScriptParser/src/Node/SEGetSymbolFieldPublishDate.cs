@@ -1,15 +1,10 @@
 using System;
 using Antlr;
 using BrideVo.Script;
-using DJLibrary.Finance;
-using DJLibrary.Data;
-using ExpertOP;
-using DJLibrary.Analysis.Price;
 using XQScriptParser.Var;
 using XQScriptParser.Object;
 using System.Runtime.CompilerServices;
 
-using BIF= BrideVo.Common.BIF;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using XQScriptParser.Object;
-using XQScriptParser.Script;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node

@@ -1,8 +1,5 @@
-using XQScriptParser.Common;
 using XQScriptParser.Var;
 using XQScriptParser.Object;
-using XQScriptParser.Object.SecurityElements;
-using XQScriptParser.Script;
 using System;
 using BrideVo.Script;
 using BrideVo.Common;

@@ -1,7 +1,6 @@
 using Antlr;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.ELTranslator;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node

@@ -2,12 +2,9 @@ using System;
 using Antlr;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.ELTranslator;
 using BrideVo.Common;
 using BrideVo.Script;
-using XQScriptParser.Exception;
 using BrideVo.Util;
-using XQScriptParser.Special;
 
 namespace XQScriptParser.Node
 {

@@ -2,6 +2,7 @@ using System;
 using XQScriptParser.Var;
 using System.Xml;
 using BrideVo.Common;
+using Antlr;
 
 
 namespace XQScriptParser.Node
@@ -40,25 +41,50 @@ namespace XQScriptParser.Node
         /// reduction has no tokens.
         /// </summary>
         public SENode(ELParserImp Parser)
+            : this(Parser.CurrentNodeInfo)
         {
-            Rule = Parser.m_parser.ReductionRule.Index;
+            // The ANTLR parser hands in the position of the rule being built (CurrentNodeInfo).
             SeqNo = Parser.GetNextSeqNo();
+            CreatedBy = Parser;
+        }
 
-            if (Parser.m_parser.ReductionCount > 0)
+        /// <summary>
+        /// Position and text of the parse rule the node is built from.
+        /// </summary>
+        public SENode(ELNodeInfo info)
+        {
+            NodeInfo = info;
+            if (info != null)
             {
-                
-                TokenText = Parser.GetTokenText(0) == null ? string.Empty : Parser.GetTokenText(0);
-
-                LineNumber = Parser.GetTokenLineNumber(0);
-                LinePosition = Parser.GetTokenLinePosition(0);
+                TokenText = info.TokenText ?? string.Empty;
+                LineNumber = info.LineNumber;
+                LinePosition = info.LinePosition;
             }
         }
+
+        public ELNodeInfo NodeInfo { get; private set; }
+
+        /// <summary>
+        /// The parser a node of the older constructor form was built by; its back-reference
+        /// handling creates further nodes through it.
+        /// </summary>
+        internal ELParserImp CreatedBy { get; private set; }
+
+        /// <summary>
+        /// Offset of the bars-back reference ([n]) applied to this node, or null.
+        /// </summary>
+        public SENode BackReference { get; protected set; }
+
+        private bool m_inBackRef;
 
         /// <summary>
         /// Copy constructor used by Clone; subclasses copy their own fields on top of this.
         /// </summary>
         public SENode(SENode aNode)
         {
+            NodeInfo = aNode.NodeInfo;
+            CreatedBy = aNode.CreatedBy;
+            BackReference = aNode.BackReference;
             Rule = aNode.Rule;
             TokenText = aNode.TokenText;
             LineNumber = aNode.LineNumber;
@@ -118,7 +144,41 @@ namespace XQScriptParser.Node
         /// </summary>
         public virtual SENode NodeToBackRef(ELParserImp Parser, SENode nodeBB)
         {
-            return null;
+            // Nodes written for the one-argument form take the call there; with neither form
+            // overridden the result stays null.
+            if (m_inBackRef)
+                return null;
+            m_inBackRef = true;
+            try { return NodeToBackRef(nodeBB); }
+            finally { m_inBackRef = false; }
+        }
+
+        /// <summary>
+        /// Applies a bars-back reference (node[nodeBB]); nodes of the older form answer through
+        /// NodeToBackRef(ELParserImp, SENode).
+        /// </summary>
+        public virtual SENode NodeToBackRef(SENode nodeBB)
+        {
+            if (m_inBackRef)
+                return null;
+            m_inBackRef = true;
+            try { return NodeToBackRef(CreatedBy, nodeBB); }
+            finally { m_inBackRef = false; }
+        }
+
+        /// <summary>
+        /// Records the offset on this node: a second numeric offset adds up (x[1][2] is x[3]),
+        /// any other second offset is added as an expression.
+        /// </summary>
+        protected SENode NodeToBackRef_SetBackReference(SENode nodeBB)
+        {
+            if (BackReference == null)
+                BackReference = nodeBB;
+            else if (BackReference is SENumber && nodeBB is SENumber)
+                BackReference = new SENumber(NodeInfo, ((BackReference as SENumber).Value + (nodeBB as SENumber).Value).ToString());
+            else
+                BackReference = new SEBinaryExpression(NodeInfo, BackReference, "+", nodeBB);
+            return this;
         }
 
         public virtual string GetELCode()

@@ -1,6 +1,5 @@
 using System;
 using XQScriptParser.Var;
-using XQScriptParser.Function;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node

@@ -7,7 +7,6 @@ using BrideVo.Script;
 using BrideVo.Script.Property.Plot;
 using System;
 using System.Linq;
-using BrideVo.Script.Property.Formation;
 
 
 namespace XQScriptParser.Node

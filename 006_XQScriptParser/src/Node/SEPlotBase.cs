@@ -3,7 +3,6 @@ using System.Linq;
 using BrideVo.Common;
 using BrideVo.Script;
 using BrideVo.Script.Property.Plot;
-using BrideVo.Xml.XmlHelper.Helper;
 using XQScriptParser.Object;
 
 namespace XQScriptParser.Node

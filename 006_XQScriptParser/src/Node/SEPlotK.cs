@@ -1,8 +1,6 @@
 using BrideVo.Common;
-using BrideVo.Xml.XmlHelper.Helper;
 using BrideVo.Script;
 using XQScriptParser.Object;
-using XQScriptParser.Parser;
 
 namespace XQScriptParser.Node
 {

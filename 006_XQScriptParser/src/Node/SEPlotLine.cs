@@ -1,5 +1,4 @@
 using BrideVo.Common;
-using BrideVo.Xml.XmlHelper.Helper;
 using BrideVo.Script;
 using XQScriptParser.Object;
 

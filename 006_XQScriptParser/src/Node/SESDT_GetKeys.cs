@@ -4,7 +4,6 @@ using BrideVo.Script;
 using System.Runtime.CompilerServices;
 using BrideVo.Common;
 
-using BIF = BrideVo.Common.BIF;
 using XQScriptParser.Var;
 using XQScriptParser.Object;
 

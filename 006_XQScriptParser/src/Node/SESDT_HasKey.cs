@@ -3,7 +3,6 @@ using BrideVo.Script;
 using XQScriptParser.Var;
 using System.Runtime.CompilerServices;
 
-using BIF = BrideVo.Common.BIF;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node

@@ -3,7 +3,6 @@ using Antlr;
 using BrideVo.Script;
 using System.Runtime.CompilerServices;
 
-using BIF = BrideVo.Common.BIF;
 using BrideVo.Common;
 using XQScriptParser.Var;
 

@@ -1,6 +1,5 @@
 using Antlr;
 using BrideVo.Common;
-using XQScriptParser.ELTranslator;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
 

@@ -1,6 +1,4 @@
-using XQScriptParser.Common;
 using XQScriptParser.Object;
-using XQScriptParser.Object.SecurityElements;
 using System;
 using BrideVo.Script;
 using BrideVo.Common;

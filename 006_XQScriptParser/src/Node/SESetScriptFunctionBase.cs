@@ -1,8 +1,4 @@
-using XQScriptParser.Common;
 using XQScriptParser.Object;
-using XQScriptParser.Object.ScriptStructure;
-using XQScriptParser.Object.SecurityElements;
-using XQScriptParser.Script;
 using BrideVo.Script;
 using BrideVo.Common;
 using Antlr;

@@ -1,5 +1,4 @@
 using XQScriptParser.Object;
-using XQScriptParser.Script;
 using BrideVo.Common;
 using BrideVo.Script.Property.Extra;
 

@@ -1,7 +1,6 @@
 using Antlr;
 using BrideVo.Common;
 using System;
-using XQScriptParser.ELTranslator;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
 

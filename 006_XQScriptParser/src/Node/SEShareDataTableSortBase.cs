@@ -2,7 +2,6 @@ using Antlr;
 using BrideVo.Common;
 using System;
 using System.Linq;
-using XQScriptParser.ELTranslator;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
 

@@ -1,6 +1,5 @@
 using System;
 using Antlr;
-using XQScriptObj;
 using BrideVo.Common;
 using BrideVo.Script;
 

@@ -6,7 +6,6 @@ using BrideVo.Script;
 
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.Exception;
 
 namespace XQScriptParser.Node
 {

@@ -5,8 +5,6 @@ using BrideVo.Script;
 
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.Exception;
-using XQScriptParser.Code;
 
 namespace XQScriptParser.Node
 {

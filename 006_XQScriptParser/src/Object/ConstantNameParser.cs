@@ -3,7 +3,6 @@ using BrideVo.Common;
 using System.Xml;
 using System.Reflection;
 using XQScriptParser.Node;
-using XSLynxCommonObj;
 
 namespace XQScriptParser.Object
 {

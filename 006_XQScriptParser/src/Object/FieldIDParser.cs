@@ -35,7 +35,7 @@ namespace XQScriptParser.Object
             var scripttype_cache = new Dictionary<ScriptType, FieldSec>();
             // ScriptType.All gets no entry in any index, and FieldType.KData is skipped at every
             // level. Fields of the KData type therefore appear only in m_Fields.
-            var cached = (from st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>()
+            var cached = (from st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Distinct()
                              where (!st.Is(ScriptType.All))
                              select st).Aggregate(new Dictionary<ScriptType, Dictionary<FieldType, FieldSec>>(), (Dictionary<ScriptType, Dictionary<FieldType, FieldSec>> L1, ScriptType stype) =>
                              {
@@ -252,7 +252,7 @@ namespace XQScriptParser.Object
                 // Abbrs.Contains. It does not apply the quote trimming and lowercasing that
                 // QueryByAbbr uses.
                 CDataName o_abbr = new CDataName(abbr);
-                foreach (ScriptType st in (from _st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>()
+                foreach (ScriptType st in (from _st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Distinct()
                                            where (!_st.Is(ScriptType.All))
                                            select _st))
                 {

@@ -10,7 +10,6 @@ using BrideVo.Script;
 using BrideVo.Xml;
 
 using XQScriptParser.Node;
-using XSLynxCommonObj;
 
 namespace XQScriptParser.Object
 {

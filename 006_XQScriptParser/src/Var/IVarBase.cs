@@ -26,5 +26,11 @@ namespace XQScriptParser.Var
         int ArrayDim { get; }
 
         bool IsIntrabarpersist { get; }
+
+        /// <summary>A group input (all inputs of the group share its type).</summary>
+        bool IsGroup { get; }
+
+        /// <summary>Fixed before the script runs (an input of a script that is not a function).</summary>
+        bool IsPreExecConst { get; }
     }
 }

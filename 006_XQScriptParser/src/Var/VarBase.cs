@@ -30,6 +30,17 @@ namespace XQScriptParser.Var
             m_bIsIntrabarpersist = bIsIntrabarpersisit;
         }
 
+        public VarBase(string strName, ELType type, bool bIsSerial, bool IsArray, bool IsRef, bool IsInput, int nArrayDim, bool bIsIntrabarpersisit, bool bIsGroup, bool bIsPreExecConst)
+            : this(strName, type, bIsSerial, IsArray, IsRef, IsInput, nArrayDim, bIsIntrabarpersisit)
+        {
+            IsGroup = bIsGroup;
+            IsPreExecConst = bIsPreExecConst;
+        }
+
+        public bool IsGroup { get; }
+
+        public bool IsPreExecConst { get; }
+
         /// <summary>
         /// 變數名稱
         /// </summary>

@@ -10,7 +10,7 @@ namespace XQScriptParser.Var
     /// <summary>
     /// 變數表(ScopeSystem)
     /// </summary>
-    public class VarMap : Dictionary<string, IVarBase>
+    public partial class VarMap : Dictionary<string, IVarBase>
     {
         /// <summary>
         /// 建構變數表

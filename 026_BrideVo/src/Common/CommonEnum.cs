@@ -98,7 +98,12 @@ namespace BrideVo.Common
         /// <summary>
         /// 科学计算字段
         /// </summary>
-        SIF              =  6
+        SIF              =  6,
+
+        // Spellings used by the parser's nodes.
+        QUOTE = Quote, FIELD = Hist, DEFINE = TA, BRICK = BS, SymbolInfo = SIF, Symbol = SIF,
+        /// <summary>K-bar data: no member above.</summary>
+        KData = 7
     };
 
     /// <summary>
@@ -142,6 +147,7 @@ namespace BrideVo.Common
         Future = 3,
         ConvertBond = 4,
         Option = 5,
+        CB = ConvertBond,
     };
 
     /// <summary>
@@ -151,6 +157,8 @@ namespace BrideVo.Common
     {
         desc  = 0,
         asc   = 1,
+        OrderByDesc = desc,
+        OrderByAsc = asc,
     };
 
     /// <summary>
@@ -298,6 +306,12 @@ namespace BrideVo.Common
 
         Freq_Adj_20Min          = (32),
 
+        // Spellings used by the parser's nodes.
+        OneMinute = Freq_1Min, Min3 = Freq_3Min, Daily = Freq_Day, _1Day = Freq_Day, Weekly = Freq_Week,
+        Monthly = Freq_Month, OneMonth = Freq_Month, ThreeMonth = Freq_Quarter,
+        /// <summary>Frequencies with no member above.</summary>
+        TenSec = 33, Aggregate3Day = 34, Once = 35, ExposeWeekly = 36, ExposeMonthly = 37, Custom = 38, O = 39, order_qty_order_price = 40,
+
         Freq_Adj_30Min          = (33),
 
         Freq_Adj_45Min          = (34),
@@ -340,6 +354,8 @@ namespace BrideVo.Common
         Symbol = 1,
         Strategy = 2,
         Global = 3,
+        SCRIPT = Strategy,
+        GlobalTable = Global,
     }
 
     public enum ELExecType
@@ -348,6 +364,10 @@ namespace BrideVo.Common
         Auto = 1,
         Simple = 2,
         Series = 3,
+        /// <summary>Spellings used by the parser's nodes; they have no member above.</summary>
+        Tick = 4,
+        Time = 5,
+        IndexFunc = 6,
     }
 
     public enum AlignMode
@@ -355,6 +375,8 @@ namespace BrideVo.Common
         All = 0,
         BS = 1,
         RevenueFinancial = 2,
+        Chip = BS,
+        Fundamental = RevenueFinancial,
     }
 
     public enum ELInputkindType
@@ -366,6 +388,8 @@ namespace BrideVo.Common
         DateRange = 4,
         ExchangeRange = 5,
         SymbolGroup = 6,
+        QUESTION = None,
+        SYMBOL = SymbolPrice,
     }
 
     public enum ELType
@@ -381,6 +405,17 @@ namespace BrideVo.Common
         number_ = Numeric,
         bool_ = TrueFalse,
         string_ = String,
+        NONE = None, Unknown = None, eUnknow = None,
+        NUMERIC = Numeric, Number = Numeric, NUMBER = Numeric, Num = Numeric, NumberType = Numeric, ELNumeric = Numeric,
+        Double = Numeric, EL_DOUBLE = Numeric, ELDouble = Numeric, DBL = Numeric, Integer = Numeric, INT = Numeric,
+        Float = Numeric, ELT_FLOAT = Numeric, ELDate = Numeric,
+        BOOL = TrueFalse, Bool = TrueFalse, BOOLEAN = TrueFalse, Boolean = TrueFalse, ELBoolean = TrueFalse, TF = TrueFalse, BooleanType = TrueFalse,
+        STRING = String, ELString = String, ELT_STRING = String, EL_STRING = String, Str = String, STR = String, StringType = String, ELT_Literal = String,
+        OFile = File,
+        /// <summary>Types with no spelling among the above: the return type of a function, of a local rank script, a string array.</summary>
+        Function = 26,
+        LocalTmpRank = 27,
+        String_Array = 28,
         /// <summary>
         /// File is 25, not 4; keep the gap so the value matches whatever reads it.
         /// </summary>

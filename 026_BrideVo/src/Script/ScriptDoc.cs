@@ -29,6 +29,11 @@ namespace BrideVo.Script
         /// 填滿
         /// </summary>
         plotFill
+        ,
+        Line = plotLine,
+        K = plotK,
+        Fill = plotFill,
+        polyline = plotLine
     };
     /// <summary>
     /// Values are unique only within a base type: STRINGTYPE_SUBTYPE_SymbolGroup and
@@ -43,6 +48,8 @@ namespace BrideVo.Script
         NUMERICTYPE_SUBTYPE_Date            = 3,
         NUMERICTYPE_SUBTYPE_NoneToField     = 4,
         STRINGTYPE_SUBTYPE_SymbolGroup      = 1,
+        Subsitute = NUMERICTYPE_SUBTYPE_Field,
+        Expression = NUMERICTYPE_SUBTYPE_Expression,
     };
 
 
@@ -78,6 +85,7 @@ namespace BrideVo.Script
         none        = 0,
         auto        = 1,
         full        = 2,
+        vfNumeric   = auto,
         percent     = 3, //%
         wy          = 4,  //万亿
         wz          = 5,  //万
@@ -90,7 +98,8 @@ namespace BrideVo.Script
         dash        = 1,
         dot         = 2,
         dashdot     = 3,
-        dashdotdot  = 4
+        dashdotdot  = 4,
+        lsSolid     = solid
     };
 
 
@@ -104,6 +113,8 @@ namespace BrideVo.Script
         zero        = 2, //下到0
         preclose
             = 3  //下到昨收
+        ,
+        bsDefault = solid
     };
 
 	/// <summary>
@@ -115,7 +126,8 @@ namespace BrideVo.Script
 		line		= 1,
 		bar			= 2,
 		point		= 3,
-		segment		= 4
+		segment		= 4,
+		dsLine		= line
 	};
 
     /// <summary>
@@ -139,6 +151,16 @@ namespace BrideVo.Script
         Raster = Indicator,
         Trade = AutoTrade,
         BackTestStrategy = AutoTrade,
+        All = -1,
+        // Spellings used by the parser's nodes.
+        INDICATOR = Indicator, Indication = Indicator, TA = Indicator,
+        UDFunc = Function, UserFunction = Function, SCRIPT_SUBFUNC = Function,
+        Condition = Filter, SCREEN = Filter,
+        Scanner = Sensor,
+        Strategy = AutoTrade, TradingSystem = AutoTrade, XQ2_ENTRY = AutoTrade,
+        TablePlugin = Rank,
+        /// <summary>Script kinds with no member above.</summary>
+        BackData = 9, Publish = 10, SymbolVar = 11, SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
     }
 
     #region Document
