@@ -51,6 +51,17 @@ namespace XQScriptParser
             return m_varMapCurrent;
         }
 
+        /// <summary>
+        /// Group inputs by name, with the name they take in the translated code ("_" and the
+        /// input's index).
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, string> SymbolGroups { get; } = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+
+        internal void AddSymbolGroup(string strName, string strRealName)
+        {
+            SymbolGroups[strName] = strRealName;
+        }
+
         internal VarMap m_varMapCurrent = null;
         internal SEStatement m_rootStmt = null;
     }

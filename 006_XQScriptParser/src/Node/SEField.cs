@@ -1,3 +1,5 @@
+using XQScriptParser.Var;
+using Antlr;
 using System;
 using XQScriptParser.Object;
 using BrideVo.Common;
@@ -36,6 +38,10 @@ namespace XQScriptParser.Node
                     break;
 
             }
+        }
+
+        public SEField(ELNodeInfo info, ELParserImp parser, VarMap varMap, string abbr, ScriptType stype) : this((ELParserImp)info, abbr, stype)
+        {
         }
 
         public SEField(SEField node)

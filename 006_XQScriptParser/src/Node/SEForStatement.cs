@@ -21,6 +21,12 @@ namespace XQScriptParser.Node
 
         #region
 
+        /// <summary>isEqTo follows the operator of the range ("to" or "downto").</summary>
+        public SEForStatement(ELParserImp Parser, IVarBase varIndex, SEBinaryExpression_Case_For nodeExpr, SEStatement stmtBlock)
+            : this(Parser, varIndex, nodeExpr, stmtBlock, nodeExpr?.Operator == "TO")
+        {
+        }
+
         public SEForStatement(ELParserImp Parser, IVarBase varIndex, SENode nodeExpr, SEStatement stmtBlock, bool isEqTo)
             : base(Parser)
         {

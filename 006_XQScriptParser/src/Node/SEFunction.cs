@@ -23,6 +23,11 @@ namespace XQScriptParser.Node
         public SENode BackReference { get; protected set; }
 
         #region constructor
+        /// <summary>A built-in function of the script being parsed.</summary>
+        public SEFunction(ELParserImp Parser, string strFuncName, SENodeList args, ScriptType scType) : this(Parser, strFuncName, args, scType, Parser.CurrentScript)
+        {
+        }
+
         public SEFunction(ELParserImp Parser, string strFuncName, SENodeList args, ScriptType scType, ScriptDoc scriptDoc) : base(Parser)
         {
             // The name is normalised through the built-in function table before any lookup.

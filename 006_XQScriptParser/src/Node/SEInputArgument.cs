@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using BrideVo.Common;
 using System;
 using XQScriptParser.Object;
@@ -25,6 +26,12 @@ namespace XQScriptParser.Node
             Type = var.BaseType;
 
             IsInput = true;
+        }
+
+        /// <summary>The input's index is its place among the inputs of the variable table.</summary>
+        public SEInputArgument(ELParserImp Parser, ScriptType scriptType, IVarBase var, SENode initValue, VarMap varMap)
+            : this(Parser, var, initValue, varMap.GetInputIndex(var.Name))
+        {
         }
 
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)

@@ -19,6 +19,12 @@ namespace XQScriptParser.Node
             m_nodeIndex = null;
             m_nPlotNumber = nPlotNumber;
         }
+
+        /// <summary>A reference to PlotN by name ("plot" alone is Plot1).</summary>
+        public SEPlotReference(ELParserImp Parser, ScriptType scriptType, string strPlotName)
+            : this(Parser, strPlotName.Length > 4 ? int.Parse(strPlotName.Substring(4)) : 1)
+        {
+        }
         public SEPlotReference(SEPlotReference node)
             : base(node)
         {

@@ -29,6 +29,9 @@ namespace XQScriptParser.Node
             ValueNode = val;
                       
         }
+        public SERetMsg(ELParserImp Parser, SENode val, ScriptType scriptType) : this(Parser, val, Parser.CurrentScript)
+        {
+        }
         public SERetMsg(SERetMsg node) : base(node)
         {}
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)

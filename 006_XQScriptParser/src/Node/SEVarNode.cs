@@ -33,6 +33,11 @@ namespace XQScriptParser.Node
             ValueNode = valueNode;
         }
 
+        /// <summary>A declared variable without a value (a group).</summary>
+        public SEVarNode(ELParserImp Parser, IVarBase var) : this(Parser, var, null)
+        {
+        }
+
         public SEVarNode(ELParserImp Parser, IVarBase var, SENode valueNode, SENodeList listIndice):base(Parser)
         {
             m_var = var;

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using XQScriptParser.Var;
 
@@ -36,6 +37,15 @@ namespace XQScriptParser.Node
         public SEVarRefNode(ELParserImp Parser, IVarBase var) : base(Parser)
         {
             m_var = var;
+        }
+
+        /// <summary>A reference to a declared variable in a script of the given type.</summary>
+        public SEVarRefNode(ELParserImp Parser, IVarBase var, ScriptType scriptType) : this(Parser, var, (SENodeList)null)
+        {
+        }
+
+        public SEVarRefNode(ELParserImp Parser, IVarBase var, ScriptType scriptType, SENodeList listIndice) : this(Parser, var, listIndice)
+        {
         }
 
         public SEVarRefNode(ELParserImp Parser, IVarBase var, SENodeList listIndice):base(Parser)

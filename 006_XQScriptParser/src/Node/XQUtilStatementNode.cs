@@ -1,3 +1,4 @@
+using Antlr;
 using System;
 
 using BrideVo.Common;
@@ -75,6 +76,27 @@ namespace XQScriptParser.Node
 		#endregion
 
 		#region Constructor
+
+		/// <summary>
+		/// var op expr; for an array element, arguments holds the indices. The value must have
+		/// the variable's type (E1016), and an input that is not passed by reference takes no
+		/// assignment (E1094).
+		/// </summary>
+		public SEAssignmentStatement(ELParserImp Parser, IVarBase var, SENode assignMethod, SENode expr, SENodeList arguments, ScriptType scriptType, ELTreeImp tree)
+			: base(Parser)
+		{
+			if (arguments != null)
+				Add(arguments);
+			if (var.IsInput && !var.IsRef)
+				throw new ELException("E1094", NodeInfo, var.Name);
+			if (expr == null || var.BaseType != expr.Type)
+				throw new ELException("E1016", NodeInfo, var.Name, var.BaseType, expr?.Type);
+
+			m_var = var;
+			m_nodeAssign = assignMethod as SEAssignMethod;
+			m_nodeExpr = expr;
+			Type = var.BaseType;
+		}
 
 		/// <summary>
 		/// Copy Constructor

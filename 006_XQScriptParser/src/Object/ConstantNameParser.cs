@@ -73,6 +73,17 @@ namespace XQScriptParser.Object
                 return (T)Activator.CreateInstance(ttype);
         }
 
+        /// <summary>
+        /// Value of a constant of enum T (as Constant.xml names its type), or -1 when the token is
+        /// no constant of T.
+        /// </summary>
+        public static int ParseToIntOfExactEnum<T>(string strToken) where T : struct
+        {
+            if (!IsDefined(strToken) || ConstantNameParser.Global[strToken].type != typeof(T).FullName)
+                return -1;
+            return Convert.ToInt32(ParseToObject<T>(strToken));
+        }
+
         public static bool IsDefined(string strFuncName)
         {
             return ConstantNameParser.Global.ContainsKey(strFuncName);

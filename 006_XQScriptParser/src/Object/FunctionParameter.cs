@@ -35,6 +35,15 @@ namespace XQScriptParser.Object
             get { return (m_var.IsArray); }
         }
 
+        /// <summary>The parameter declared at info (its position is the node's).</summary>
+        public FunctionParameter(Antlr.ELNodeInfo info, IVarBase var) : this(var)
+        {
+        }
+
+        public FunctionParameter(Antlr.ELNodeInfo info, IVarBase var, XQScriptParser.Node.SENodeList listIndice) : this(var, listIndice)
+        {
+        }
+
         public FunctionParameter(IVarBase var)
         {
             m_var = var; 

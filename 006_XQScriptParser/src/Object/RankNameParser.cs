@@ -152,6 +152,11 @@ namespace XQScriptParser.Object
         /// The namespace form is tried before the function form, so an E1030 from the namespace
         /// check stops matching before any function is tried.
         /// </summary>
+        public bool Match(string strExpression, ScriptType CurType, Antlr.ELNodeInfo info)
+        {
+            return Match(strExpression, CurType, info?.LineNumber ?? 0, (info?.LinePosition ?? 1) - 1);
+        }
+
         public bool Match(string strExpression, ScriptType CurType, int nLine, int nPos)
         {
             if (MatchByNamespace(strExpression, CurType, nLine, nPos))

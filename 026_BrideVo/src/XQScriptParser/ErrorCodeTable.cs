@@ -215,6 +215,12 @@ namespace XQScriptParser
         /// Create Exception by Error code at a line and 0-based column (callers that keep the
         /// position as two numbers).
         /// </summary>
+        /// <summary>
+        /// Create Exception by Error code, with no position (the caller's node gives none).
+        /// </summary>
+        public ELException(string strErrCode) : this(strErrCode, (ELNodeInfo)null)
+        {
+        }
         public ELException(string strErrCode, int nLine, int nPos, params object[] strArgs) : this(strErrCode, new ELNodeInfo(nLine, nPos), strArgs)
         {
         }
