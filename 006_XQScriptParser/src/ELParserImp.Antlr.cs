@@ -117,8 +117,8 @@ namespace XQScriptParser
         public bool SetExecType { get; set; } = false;
         public uint SetTimerModeTimes { get; set; } = 0;
 
-        /// <summary>Set once a SetRemoveOutlier call is met; a second one is refused.</summary>
-        public bool HaveSetRemoveOutlier { get; set; }
+        /// <summary>Outlier methods set at script level so far; each may be set once.</summary>
+        public HashSet<string> HaveSetRemoveOutlier { get; set; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public void SetAnalysisMode(bool mode)
         {
@@ -144,7 +144,7 @@ namespace XQScriptParser
                 FieldUsedFreqs = new List<XSFreq>();
                 PreferFreqs = Enumerable.Empty<XSFreq>();
                 UsedAlignMode = new Dictionary<AlignMode, string>();
-                HaveSetRemoveOutlier = false;
+                HaveSetRemoveOutlier = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
                 ELTreeImp tree = new ELTreeImp((ScriptType)script.Scripttype);
                 m_varmap = tree.GetCurrentVarMap();

@@ -101,7 +101,7 @@ namespace XQScriptParser
         {
             // The name is used for both the first and second Param arguments. The sub type is
             // always 0 and the string argument is empty.
-            return new Param(var.Name, var.Name, var.BaseType, (ArgSubType)0, "", var.IsSerial, var.IsArray, var.IsRef);
+            return new Param(var.Name, var.Name, var.BaseType, (ArgSubType)0, "", var.IsSerial, var.IsArray, var.IsRef, var.IsPreExecConst);
         }
 
         public void SetAnalysisMode(bool mode)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace BrideVo
 {
@@ -14,6 +15,20 @@ namespace BrideVo
         {
             // T must be an enum; any other struct throws here.
             return Convert.ChangeType(v, v.GetType().GetEnumUnderlyingType());
+        }
+
+        /// <summary>True for a date written yyyyMMdd (as scripts write date literals, e.g. 20240131).</summary>
+        public static bool IsDate(this string text)
+        {
+            DateTime dt;
+            return text != null && DateTime.TryParseExact(text.Trim(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
+        }
+
+        /// <summary>True for a time of day written HHmmss (e.g. 093000).</summary>
+        public static bool IsTime(this string text)
+        {
+            DateTime dt;
+            return text != null && DateTime.TryParseExact(text.Trim(), "HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
         }
     }
 }

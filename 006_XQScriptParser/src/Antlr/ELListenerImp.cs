@@ -1,3 +1,4 @@
+using BrideVo;
 using Antlr4.Runtime.Misc;
 using BrideVo.Common;
 using BrideVo.Script;

@@ -344,7 +344,7 @@ namespace XQScriptParser.Node
 
             // The post-increment passes the current tab depth. The increment only affects the
             // local copy afterwards.
-            translator.SetOutputName(nSetOutputNameNum, nodeName.NodeTranslate(translator, bBreak, nTab++), LineNumber, LinePosition, comment, tab);
+            translator.SetOutputName(nSetOutputNameNum, nodeName.NodeTranslate(translator, bBreak, nTab++), NodeInfo, comment, tab);
             translator.AddCPPEvalBarStatement(comment);
             return null;
         }

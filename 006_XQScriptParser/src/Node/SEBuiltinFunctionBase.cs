@@ -343,6 +343,21 @@ namespace XQScriptParser.Node
       Parser = parser;
     }
 
+    /// <summary>Name of the runtime class the built-in functions are emitted on.</summary>
+    protected const string STRING_BUILTIN_FUNC_NAME = "BIF";
+
+    /// <summary>A built-in function named sFunction at the rule info stands for.</summary>
+    protected SEBuiltinFunctionBase( Antlr.ELNodeInfo info, string sFunction, SENodeList args ) : this( (ELParserImp)info, args )
+    {
+      FunctionLiteral = sFunction;
+    }
+
+    /// <summary>Checks the arguments against the function table for the running script.</summary>
+    public void InitFunction( ScriptType scType )
+    {
+      InitFunction( FunctionLiteral, scType, Arguments, Parser.CurrentScript );
+    }
+
     protected SEBuiltinFunctionBase( SEBuiltinFunctionBase node ) : base( node )
     {
       Arguments       = node.Arguments;

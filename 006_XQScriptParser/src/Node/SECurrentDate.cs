@@ -13,7 +13,7 @@ namespace XQScriptParser.Node
         public SECurrentDate(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            this.InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            this.InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
         }
 
         public SECurrentDate(SECurrentDate node)

@@ -12,7 +12,7 @@ namespace XQScriptParser.Node
         public SECurrentTime(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            this.InitFunction(strFuncName,Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            this.InitFunction(strFuncName,(ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
         }
 
         public SECurrentTime(SECurrentTime node)

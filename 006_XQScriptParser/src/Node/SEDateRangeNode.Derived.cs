@@ -1,3 +1,4 @@
+using BrideVo;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using BrideVo.Common;

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using XQScriptParser.Object;
 using BrideVo.Common;
@@ -11,7 +12,7 @@ namespace XQScriptParser.Node
 	{
 		public SEEncodeTime(ELParserImp parser, string strFuncName, SENodeList args) : base(parser)
 		{
-			InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+			InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 		}
 
 		public SEEncodeTime(SEEncodeTime node) : base(node)

@@ -18,7 +18,7 @@ namespace XQScriptParser.Node
             // InitFunction rejects the call.
             script.ParseWarnings.Add(new ELWarning(
                 "W0003", NodeInfo, FunctionLiteral));
-            InitFunction(script.Scripttype);
+            InitFunction((ScriptType)script.Scripttype);
         }
 
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)

@@ -1,3 +1,4 @@
+using BrideVo;
 using BrideVo.Common;
 using XQScriptParser.Object;
 using Newtonsoft.Json;

@@ -38,7 +38,7 @@ namespace XQScriptParser.Node
                 }
                 // FieldID, FreqIdx and ParamIdx are set by the base class. Every check below reads
                 // them, so InitField must run first.
-                InitField(Arguments[FieldIdx].TokenText, Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
+                InitField(Arguments[FieldIdx].TokenText, (ScriptType)Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
             }
             else
             {

@@ -39,7 +39,7 @@ namespace XQScriptParser.Node
                 }
                 // This resolves FieldID, FreqIdx and ParamIdx. CheckFreq and the parameter checks
                 // below depend on them.
-                InitField(Arguments[FieldIdx].TokenText,  Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
+                InitField(Arguments[FieldIdx].TokenText,  (ScriptType)Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
             }
             else
             {

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using System.Linq;
 using XQScriptParser.Object;
@@ -25,7 +26,7 @@ namespace XQScriptParser.Node
 					throw new ELException("E1037", Arguments[FieldIdx].LineNumber, Arguments[FieldIdx].LinePosition, NodeName, FieldIdx + 1, ELType.ELT_STRING);
 				}
 
-				InitField(Arguments[FieldIdx].TokenText, Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
+				InitField(Arguments[FieldIdx].TokenText, (ScriptType)Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
 			}
 			else
 			{
@@ -47,7 +48,7 @@ namespace XQScriptParser.Node
 
 			// When the field lists 999, the frequency becomes "O", replacing any user-given
 			// frequency.
-			if (FieldID.Freqs?.Contains(999) ?? false)
+			if (FieldID.Freqs?.Contains((XSFreq)999) ?? false)
 			{
 				sFreq = ConstantNameParser.ParseToValue("\"O\"");
 				nFreq = 999;

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using XQScriptParser.Object;
 using BrideVo.Common;
@@ -16,7 +17,7 @@ namespace XQScriptParser.Node
 
 		public SEGetInfo(ELParserImp Parser, string strFuncName, SENodeList args) : base(Parser)
 		{
-			InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+			InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
 			// Exactly one argument is accepted; the argument-count error reports 1 as the expected
 			// count.

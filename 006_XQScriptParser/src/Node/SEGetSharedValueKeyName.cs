@@ -18,7 +18,7 @@ namespace XQScriptParser.Node
             this.IsSeries = IsSeries;
             this.IsGlobal = IsGlobal;
 
-            InitFunction(FuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(FuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
 
             if (IsGlobal)

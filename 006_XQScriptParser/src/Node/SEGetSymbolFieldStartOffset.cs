@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using System.Linq;
 using BrideVo.Common;
@@ -26,7 +27,7 @@ namespace XQScriptParser.Node
                         NodeName, FieldIdx + 1, ELType.String);
                 }
 
-                InitField(Arguments[FieldIdx].TokenText, Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
+                InitField(Arguments[FieldIdx].TokenText, (ScriptType)Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
             }
             else
             {

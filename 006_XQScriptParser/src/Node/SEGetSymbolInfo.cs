@@ -43,7 +43,7 @@ namespace XQScriptParser.Node
         /// </summary>
         protected void InitField()
         {
-            FieldID = XSFieldManager.QueryExact(FieldLiteral, Parser.CurrentScript.Scripttype, FieldType.Symbol);
+            FieldID = XSFieldManager.QueryExact(FieldLiteral, (ScriptType)Parser.CurrentScript.Scripttype, new[] { FieldType.Symbol });
 
             // FieldLiteral로 XSField 찾음
             if (FieldID == null)
@@ -64,7 +64,7 @@ namespace XQScriptParser.Node
                 // never carry one.
                 Param = null;
 
-                InitField(FieldLiteral, Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
+                InitField(FieldLiteral, (ScriptType)Parser.CurrentScript.Scripttype, FreqIdx, Parser.FieldPriority);
 
                 if (FieldID.Freqs?.Contains(XSFreq.O) == true)
                 {

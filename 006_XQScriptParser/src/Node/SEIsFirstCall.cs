@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using BrideVo.Common;
 using System;
 using XQScriptParser.Object;
@@ -14,7 +15,7 @@ namespace XQScriptParser.Node
         public SEIsFirstCall(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
             // An undefined constant name is reported as E0003 with its surrounding quotes
             // stripped.

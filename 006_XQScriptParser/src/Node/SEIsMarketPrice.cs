@@ -23,7 +23,7 @@ namespace XQScriptParser.Node
         public SEIsMarketPrice(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
             if (args.Count > 2)
             {

@@ -15,7 +15,7 @@ namespace XQScriptParser.Node
         public SEMarket(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
         }
 
         /// <summary>

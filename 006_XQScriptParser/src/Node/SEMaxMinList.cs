@@ -10,7 +10,7 @@ namespace XQScriptParser.Node
         public SEMaxMinList(ELParserImp parser, string name, SENodeList args)
             : base(parser, null)
         {
-            InitFunction(name, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(name, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
         }
 
         public SEMaxMinList(SEMaxMinList node)

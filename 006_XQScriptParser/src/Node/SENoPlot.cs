@@ -69,7 +69,7 @@ namespace XQScriptParser.Node
             nDotLineColor = PlotColorParser.Global.GetColor(m_strFuncName);
             sOption = "-1,-1"; // Option
 
-            m_plot = new Plot(m_strFuncName, nPlotNumber, nLineColor, nDotLineColor, (PlotType)0, (PlotStyle)0, (PlotStyle)0, (PlotWidth)0, (PlotOption)0, (PlotAlignment)0, (Format)0, -1, sOption, false, sClipping);
+            m_plot = new Plot(m_strFuncName, nPlotNumber, nLineColor, nDotLineColor, (PlotType)0, 0, 0, 0, 0, 0, 0, -1, sOption, false, sClipping);
             script.PlotList.Set(m_plot);
         }
 

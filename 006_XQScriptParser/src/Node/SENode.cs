@@ -41,10 +41,10 @@ namespace XQScriptParser.Node
         /// reduction has no tokens.
         /// </summary>
         public SENode(ELParserImp Parser)
-            : this(Parser.CurrentNodeInfo)
+            : this(Parser?.CurrentNodeInfo)
         {
             // The ANTLR parser hands in the position of the rule being built (CurrentNodeInfo).
-            SeqNo = Parser.GetNextSeqNo();
+            SeqNo = Parser?.GetNextSeqNo() ?? 0;
             CreatedBy = Parser;
         }
 
@@ -138,6 +138,12 @@ namespace XQScriptParser.Node
             return null;
         }
 
+        /// <summary>Translation at top level: no break, no indent.</summary>
+        public string NodeTranslate(IELTranslator translator, bool bBreak = false)
+        {
+            return NodeTranslate(translator, bBreak, 0);
+        }
+
         /// <summary>
         /// Default returns null, so callers must only apply a back-reference to node kinds that
         /// override this.
@@ -184,6 +190,30 @@ namespace XQScriptParser.Node
         public virtual string GetELCode()
         {
             return null;
+        }
+
+        /// <summary>
+        /// Index of the first named parameter in args, or -1. Positional arguments come before
+        /// the named ones (E1061), and at most maxNonNamedParamCount of them are taken (E1035).
+        /// </summary>
+        protected int GetNamedParamStartIndex(SENodeList args, string strFuncName, int maxNonNamedParamCount)
+        {
+            int ret = -1;
+            if (args == null)
+                return ret;
+            for (int i = 0; i < args.Count; i++)
+            {
+                if (args[i] is SENamedParam)
+                {
+                    if (ret < 0)
+                        ret = i;
+                }
+                else if (ret >= 0)
+                    throw new ELException("E1061", args[i].NodeInfo);
+            }
+            if ((ret < 0 ? args.Count : ret) > maxNonNamedParamCount)
+                throw new ELException("E1035", NodeInfo, strFuncName, maxNonNamedParamCount);
+            return ret;
         }
 
         public override string ToString()

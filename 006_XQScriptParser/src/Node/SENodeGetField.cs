@@ -51,6 +51,12 @@ namespace XQScriptParser.Node
         public int MaxNonNamedParamCount { get { return 2; } }
         public int MaxNonNamedParamCountStartWithSymbol { get { return 3; } }
 
+        /// <summary>Field types given one by one, in priority order.</summary>
+        protected void InitField(string fname, ScriptType stype, int nFreqIdx, params FieldType[] ftype)
+        {
+            InitField(fname, stype, nFreqIdx, (IEnumerable<FieldType>)ftype);
+        }
+
         protected virtual void InitField(string fname, ScriptType stype, int nFreqIdx, IEnumerable<FieldType> ftype = null)
         {
             // There are two lookups. The first only proves the name exists, which gives the
@@ -217,16 +223,10 @@ namespace XQScriptParser.Node
                         translator.AddSubcribeQuoteSymbol(fid.XQTAId);
                         break;
                     default:
-                        if (param_ == null)
-                            translator.AddTAField(fid.XQTAId, freq, symbol_id);
-                        else
-                            translator.AddTAField(fid.XQTAId, param_, freq, symbol_id);
+                        translator.AddTAField(symbol_id, fid.XQTAId, freq, param_);
                         break;
                     case FieldType.Filter:
-                        if (param_ == null)
-                            translator.AddFilterField(fid.XQTAId, freq, symbol_id);
-                        else
-                            translator.AddFilterField(fid.XQTAId, freq, param_, symbol_id);
+                        translator.AddFilterField(symbol_id, fid.XQTAId, freq, param_);
                         break;
                 };
 
@@ -767,7 +767,7 @@ namespace XQScriptParser.Node
                     bIsOutputFieldPrecisionOK ? nOutputFieldPrecision : -1,
                     bIsOutputFieldNameOK ? nodeName.NodeTranslate(translator, bBreak, nTab) : string.Empty,
                     bIsOutputFieldOrderOK ? nodeOrder.NodeTranslate(translator, bBreak, nTab) : string.Empty,
-                    fieldName, sTab, nodeValue.LineNumber, nodeValue.LinePosition);
+                    fieldName, sTab, nodeValue.NodeInfo);
             translator.AddCPPEvalBarStatement(fieldName);
             return null;
         }

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using BrideVo.Common;
 using System;
 using XQScriptParser.Object;
@@ -11,7 +12,7 @@ namespace XQScriptParser.Node
     {
         public SEPlaySound(ELParserImp Parser, string strFuncName, SENodeList args) : base((ELParserImp)Parser, args)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
         }
 
         // NODE-TRANSLATING METHOD

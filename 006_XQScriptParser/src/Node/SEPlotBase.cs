@@ -53,7 +53,7 @@ namespace XQScriptParser.Node
         // 생성자에 옵션들까지 만들어서 입력되므로 번역은 GeneratPlot와 유사해진다.
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
         {
-            translator.SetNewPlot(true);
+            translator.SetPlotV2(true);
 
             // The lookup of the plot service is emitted only once per script. Every later plot
             // reuses the extSvcPlot local, which is null-checked in the C++ code.
@@ -104,7 +104,7 @@ namespace XQScriptParser.Node
             // finished.
             translator.AddCPPEvalInitStatement(string.Format("{0}->SetPlotType({1});", strPlotNumberString,(int)MyPlot.plotType));
 
-            translator.AddPlotLineNumber(PlotNumber);
+            translator.AddPlotNumber(PlotNumber);
             if (MyArgIndex.Title == -1)
             {
                 translator.AddCPPEvalInitStatement(string.Format("{0}->SetName(\"plot{1}\");", strPlotNumberString, PlotNumber));

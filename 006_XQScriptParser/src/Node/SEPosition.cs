@@ -13,7 +13,7 @@ namespace XQScriptParser.Node
         public SEPosition(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
             // Position takes no arguments; the bar offset comes only from a back reference.
             if (Arguments.Count != 0)

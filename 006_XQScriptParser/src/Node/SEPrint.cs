@@ -10,7 +10,7 @@ namespace XQScriptParser.Node
         public SEPrint(ELParserImp Parser, string strFuncName, SENodeList args)
             : base(Parser, null)
         {
-            InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+            InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
             // A bare array with no index is rejected, and the error reports the argument's 1-based
             // position.

@@ -1,3 +1,4 @@
+using BrideVo.Common;
 using System;
 using Antlr;
 using BrideVo.Script;

@@ -1,3 +1,4 @@
+using BrideVo.Common;
 using System;
 using System.Linq;
 using Antlr;
@@ -30,7 +31,7 @@ namespace XQScriptParser.Node
             {
                 throw new ELException("E1096", this.NodeInfo, this.FunctionLiteral, "control flow");
             }
-            this.InitFunction(parser.CurrentScript.Scripttype);
+            this.InitFunction((ScriptType)parser.CurrentScript.Scripttype);
 
 
             // More than two arguments is rejected before the named parameters are scanned.

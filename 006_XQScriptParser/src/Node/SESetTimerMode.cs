@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using XQScriptParser.Object;
 using BrideVo.Common;
 using BrideVo.Script.Property.Extra;
@@ -21,7 +22,7 @@ namespace XQScriptParser.Node
 				throw new ELException("E1087", LineNumber, LinePosition, FunctionLiteral, 1);
 			}
 
-			InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+			InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
 			if (Arguments[0] is SENumber)
 			{

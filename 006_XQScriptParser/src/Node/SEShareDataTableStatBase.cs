@@ -177,7 +177,7 @@ namespace XQScriptParser.Node
             // name; any other expression is dropped from the call.
             if(HasOutputKey && Arguments[OutputKeyIdx] is SEVarRefNode)
             {
-                outputKeyV = ", " + (Arguments[OutputKeyIdx] as SEVarRefNode).GetVar.cppName();
+                outputKeyV = ", " + UtilityTranslate.cppName((Arguments[OutputKeyIdx] as SEVarRefNode).GetVar);
             }
 
             return Scope == ShareDataTableScope.SCRIPT ? string.Format("BIF::{0}(this, {1}, {2}, {3}{4})",

@@ -12,6 +12,9 @@ namespace XQScriptParser.Node
 
 		public SEStatement(ELParserImp Parser) : base(Parser) { }
 
+		/// <summary>A statement list with no parser position (built after parsing).</summary>
+		public SEStatement() : base((ELParserImp)null) { }
+
 		public SEStatement(SEStatement node) : base(node) { }
 
 		public override void Add(SENode node)

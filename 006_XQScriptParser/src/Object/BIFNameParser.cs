@@ -341,6 +341,13 @@ namespace XQScriptParser.Object
 		/// An index beyond the declared arguments returns false rather than throwing; args must
 		/// hold at least nIndex + 1 nodes.
 		/// </summary>
+		/// <summary>The argument counts as an array when it names an array variable without indices.</summary>
+		public bool IsArgTypeCorrect(string strFuncName, int nIndex, Node.SENodeList args)
+		{
+			var varRef = nIndex < args.Count ? args[nIndex] as Node.SEVarRefNode : null;
+			return IsArgTypeCorrect(strFuncName, nIndex, args, varRef != null && varRef.GetVar != null && varRef.GetVar.IsArray && varRef.GetListIndices == null);
+		}
+
 		public bool IsArgTypeCorrect(string strFuncName,int nIndex,Node.SENodeList args,bool IsArray)
 		{
 			FuncPrototype fp;

@@ -114,7 +114,7 @@ namespace XQScriptParser.Object
             foreach (XmlElement field_elem in doc.SelectNodes("/FieldSec/Field"))
             {
                 Field field_obj = new Field();
-                field_elem.MappingAttributesToFields(field_obj, BindingFlags.Instance | BindingFlags.Public);
+                BrideVo.Xml.XmlHelper.MappingAttributesToFields(field_elem, field_obj, BindingFlags.Instance | BindingFlags.Public);
                 foreach (XmlElement names_elem in field_elem.SelectNodes("Names"))
                 {
                     // The codepage attribute is required. A missing or non-numeric value makes
@@ -143,7 +143,7 @@ namespace XQScriptParser.Object
                 {
                     if (param_elem.NodeType == XmlNodeType.Element)
                     {
-                        (param_elem as XmlElement).MappingAttributesToFields(param_obj, BindingFlags.Instance | BindingFlags.Public);
+                        BrideVo.Xml.XmlHelper.MappingAttributesToFields(param_elem as XmlElement, param_obj, BindingFlags.Instance | BindingFlags.Public);
                     }
                 }
 

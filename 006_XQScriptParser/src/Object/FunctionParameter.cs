@@ -13,7 +13,7 @@ namespace XQScriptParser.Object
     /// </summary>
     internal class FunctionParameter
     {
-        private ELType m_baseType = null;
+        private ELType m_baseType = ELType.None;
         private IVarBase m_var = null;
         private SENodeList m_listIndices = null;
 

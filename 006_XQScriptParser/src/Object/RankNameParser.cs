@@ -205,6 +205,30 @@ namespace XQScriptParser.Object
             return default(ELType);
         }
 
+        /// <summary>
+        /// A local rank is read as "RankName.Method" with the methods of the Rank namespace;
+        /// anything else has no operator.
+        /// </summary>
+        public string GetLocalRankOperatorString(string strExpression)
+        {
+            string[] split = strExpression.Split('.');
+            if (split.Length == 2 && m_Rank.Methods[split[1]] != null)
+                return m_Rank.Methods[split[1]].Name;
+            return string.Empty;
+        }
+
+        public ELType GetLocalRankReturnELType(string strExpression)
+        {
+            string op = GetLocalRankOperatorString(strExpression);
+            return op == string.Empty ? ELType.None : m_Rank.Methods[op].CommonType;
+        }
+
+        /// <summary>ID of a method of the Rank namespace.</summary>
+        public string GetID(string strOperator)
+        {
+            return m_Rank.Methods[strOperator]?.ID;
+        }
+
         public string TranslateToCpp(string strExpression, string sSymbolID, string sFieldID, string sBackRef, string sFreq)
         {
 

@@ -256,7 +256,7 @@ namespace XQScriptParser.Object
         /// </summary>
         public static int ExprDefine(IELTranslator translator, SENode expr)
         {
-            var idx = translator.GetCurrentExpressionIndex();
+            var idx = translator.GetCurrentExpressionIndex(true);
             var strDefine = $@"{ELTypeToCSType(expr.Type)} {translator.ClassName}::expr_{idx}(int {SEBBOffset.GetBB})";
             var strContent = $"\treturn {expr.NodeTranslate(translator, false)};";
 

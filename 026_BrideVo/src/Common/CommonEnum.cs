@@ -148,6 +148,10 @@ namespace BrideVo.Common
         ConvertBond = 4,
         Option = 5,
         CB = ConvertBond,
+        COMPONENT = Component,
+        WARRANT = Warrant,
+        FUTURE = Future,
+        OPTION = Option,
     };
 
     /// <summary>

@@ -152,6 +152,12 @@ namespace BrideVo.Common
 
         void SetTryBreak(int line, int position);
 
+        /// <summary>Whether the rank service members are already emitted for this script.</summary>
+        bool IsGetExtSvcRank { get; set; }
+
+        /// <summary>Index of the next text stream member (Text and Alert calls), advanced when asked.</summary>
+        int GetCurrentTextIndex(bool bIncrement);
+
         void SetFunctionInputMaxCount(int maxCount);
 
         void AddLocalRankHeader(string strFunctionHeader);

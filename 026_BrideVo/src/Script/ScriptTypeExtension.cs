@@ -42,6 +42,12 @@ namespace BrideVo.Script
             }
         }
 
+        /// <summary>True when the type is one of the given types.</summary>
+        public static bool Is(this ScriptType type, params ScriptType[] types)
+        {
+            return types != null && System.Array.IndexOf(types, type) >= 0;
+        }
+
         /// <summary>True when the int type (as ScriptDoc keeps it) is one of the given types.</summary>
         public static bool Is(this int type, params ScriptType[] types)
         {
@@ -55,6 +61,18 @@ namespace BrideVo.Script
         public static string GetUsedFunctionsWithoutPreset(this ScriptDoc script)
         {
             return string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(script.UsedFunctions, f => !string.IsNullOrEmpty(f.AppID)), f => f.Name));
+        }
+
+        /// <summary>A ranking script (rank, table plugin or local rank).</summary>
+        public static bool IsRank(this int type)
+        {
+            return type.Is(ScriptType.Rank, ScriptType.LocalRank);
+        }
+
+        /// <summary>A function script (function or value function).</summary>
+        public static bool IsFunctions(this int type)
+        {
+            return type.Is(ScriptType.Function, ScriptType.ValueFunction);
         }
 
         /// <summary>ScriptDoc keeps its type as an int.</summary>
