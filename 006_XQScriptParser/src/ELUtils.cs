@@ -242,9 +242,17 @@ namespace XQScriptParser
             throw new ELException("E1013", info, strIdentifier);
         }
 
-        /// <summary>A function called with brackets, f(args); resolved like a reference.</summary>
+        /// <summary>
+        /// A function called with brackets, f(args): PlotN builds its plot node; any other name
+        /// resolves like a reference. (OutputField and SetOutputName have no node constructor in
+        /// the project, so they resolve like any other name.)
+        /// </summary>
         public static Task<SENode> HandleFuncParenSemiAsync(string strIdentifier, ELParserImp parser, SENodeList args, VarMap varMap, ELNodeInfo info)
         {
+            ELParserImp p = info;
+            SENodeList arguments = args ?? new SENodeList(p);
+            if (UtilityTranslate.isPlot(strIdentifier))
+                return Task.FromResult<SENode>(new SEPlot(p, strIdentifier, arguments, null));
             return HandleFuncReferenceAsync(strIdentifier, parser, args, varMap, info);
         }
 

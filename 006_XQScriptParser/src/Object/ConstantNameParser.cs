@@ -64,9 +64,10 @@ namespace XQScriptParser.Object
             {
                 // Enum members are matched by exact, case-sensitive name. If no member matches,
                 // default(T) is returned.
-                foreach (object item in Enum.GetValues(ttype))
-                    if (item.ToString().Equals(ConstantNameParser.Global[strToken].enum_value))
-                        return (T)item;
+                // By member name: the enums carry aliases, and an alias value prints under one
+                // of its names only.
+                if (Enum.IsDefined(ttype, ConstantNameParser.Global[strToken].enum_value))
+                    return (T)Enum.Parse(ttype, ConstantNameParser.Global[strToken].enum_value);
                 return default(T);
             }
             else

@@ -159,8 +159,10 @@ namespace BrideVo.Script
         Scanner = Sensor,
         Strategy = AutoTrade, TradingSystem = AutoTrade, XQ2_ENTRY = AutoTrade,
         TablePlugin = Rank,
+        // The field lookup's script kinds: a function may read every kind of field.
+        SymbolVar = Function, BackData = Rank, Publish = ValueFunction,
         /// <summary>Script kinds with no member above.</summary>
-        BackData = 9, Publish = 10, SymbolVar = 11, SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
+        SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
         // The field lookup's names (SEField): which field kinds a script type reads.
         indicator = Indicator, trigger = Sensor, service_read = Filter, quote_trigger = AutoTrade,
         brick_read = Rank, brick_static = LocalRank, brick_backtest = 16,
