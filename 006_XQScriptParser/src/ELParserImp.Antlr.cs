@@ -149,9 +149,12 @@ namespace XQScriptParser
                 ELTreeImp tree = new ELTreeImp((ScriptType)script.Scripttype);
                 m_varmap = tree.GetCurrentVarMap();
 
-                // A function returns through RetVal, which takes the script's return type.
+                // A function returns through RetVal, which takes the script's return type; an
+                // auto-trade script has a numeric RetVal.
                 if (script.Scripttype == (int)ScriptType.Function)
                     m_varmap.CreateVar(0, "RetVal", script.RetType, true, false, true, false, 0);
+                else if (script.Scripttype == (int)ScriptType.AutoTrade)
+                    m_varmap.CreateVar(0, "RetVal", ELType.Numeric, false, false, true, false, 0);
 
                 string strEL = script.XS ?? string.Empty;
                 // The source text is passed through this transform before the grammar sees it, so

@@ -1,20 +1,21 @@
+using System.Linq;
 using BrideVo.Script;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests.XQScriptParser
 {
+    /// <summary>
+    /// Scripts parsed through ParseHelper (as the compiler calls it) and checked through
+    /// SyntaxParser; each runs in the parser's own domain.
+    /// </summary>
     public class ParseScriptTests : System.IDisposable
     {
         private readonly ParserDomain m_domain = new ParserDomain();
-        private readonly ITestOutputHelper m_out;
-
-        public ParseScriptTests(ITestOutputHelper output) { m_out = output; }
 
         public void Dispose() => m_domain.Dispose();
 
         [Fact]
-        public void Indicator_ParsesAndFillsInputsAndPlots()
+        public void Indicator_ParsesAndFillsInputsPlotsAndFrequencies()
         {
             var r = m_domain.Runner.Parse(ScriptType.Indicator, "MyIndicator",
                 "input: Length(10, \"Period\"), Ratio(0.5);\n" +
@@ -28,8 +29,72 @@ namespace Program.Tests.XQScriptParser
                 "else\n" +
                 "    Plot1(Close * Ratio);\n" +
                 "Plot2(Average(Close, Length));\n");
-            m_out.WriteLine($"{r.ErrorCode} {r.Error} {r.Line}:{r.Position} tree={r.Tree} inputs={string.Join(",", r.Inputs)} plots={string.Join(",", r.Plots)} extra={r.Extra}");
+
             Assert.Null(r.Error);
+            Assert.Equal("SEStatement", r.Tree);
+            Assert.Equal(new[] { "Period=10", "Ratio=0.5" }, r.Inputs.Select(i => i.Substring(0, i.IndexOf(':'))));
+            Assert.Equal(new[] { 1, 2 }, r.Plots);
+            // The fields' frequencies (day, week, month) with the quarter that follows the month.
+            Assert.Contains("support=\"8;9;10;14\"", r.Extra);
+        }
+
+        [Fact]
+        public void SensorCondition_AndFunctionWithReturnValue_Parse()
+        {
+            var sensor = m_domain.Runner.Parse(ScriptType.Sensor, "Breakout",
+                "input: Days(20);\n" +
+                "condition1 = Close crosses above Highest(High[1], Days);\n" +
+                "if condition1 and Volume > Average(Volume, Days) * 2 then condition2 = true;\n");
+            Assert.Null(sensor.Error);
+
+            var function = m_domain.Runner.Parse(ScriptType.Function, "Spread",
+                "input: Series(numericseries), Len(numericsimple);\n" +
+                "variable: k(0);\n" +
+                "k = 0;\n" +
+                "while k < Len k = k + 1;\n" +
+                "Spread = Series - Series[Len] + Doubled(k);\n");
+            Assert.Null(function.Error);
+            Assert.Equal(new[] { "Series", "Len" }, function.Inputs.Select(i => i.Substring(0, i.IndexOf('='))));
+        }
+
+        [Theory]
+        [InlineData("value1 = Close + ;\n", 1, 18)]
+        [InlineData("value1 = 1;\nif Close > Open then\n", 3, 1)]
+        [InlineData("value1 = 1\nvalue2 = 2;\n", 2, 1)]
+        public void SyntaxError_IsRaisedWithItsLineAndPosition(string script, int line, int position)
+        {
+            var check = m_domain.Runner.SyntaxCheck(script);
+            Assert.NotNull(check.Error);
+            Assert.Equal((line, position), (check.Line, check.Position));
+
+            var parse = m_domain.Runner.Parse(ScriptType.Indicator, "Bad", script);
+            Assert.NotNull(parse.Error);
+            Assert.Equal((line, position), (parse.Line, parse.Position));
+        }
+
+        [Fact]
+        public void UndefinedNames_AreReportedWithTheirCode()
+        {
+            var variable = m_domain.Runner.Parse(ScriptType.Indicator, "Undef", "value1 = Close + missing;\n");
+            Assert.Equal(("E1013", 1, 18), (variable.ErrorCode, variable.Line, variable.Position));
+            Assert.Contains("missing", variable.Error);
+
+            var function = m_domain.Runner.Parse(ScriptType.Indicator, "Undef", "value1 = NoSuchFunction(Close, 3);\n");
+            Assert.Equal(("E1013", 1, 10), (function.ErrorCode, function.Line, function.Position));
+
+            var assigned = m_domain.Runner.Parse(ScriptType.Indicator, "Undef", "total = 1;\n");
+            Assert.Equal("E1008", assigned.ErrorCode);
+        }
+
+        [Fact]
+        public void DeclarationErrors_AreReported()
+        {
+            // A name used twice in one scope, and a keyword as a name.
+            Assert.Equal("E1006", m_domain.Runner.Parse(ScriptType.Indicator, "Dup", "variable: a(0), a(1);\n").ErrorCode);
+            Assert.Equal("E1005", m_domain.Runner.Parse(ScriptType.Indicator, "Kw", "variable: Average(0);\n").ErrorCode);
+            // Types: a string value to a numeric variable; a typed input outside a function.
+            Assert.Equal("E1016", m_domain.Runner.Parse(ScriptType.Indicator, "Type", "variable: a(0);\na = \"x\";\n").ErrorCode);
+            Assert.Equal("E1022", m_domain.Runner.Parse(ScriptType.Indicator, "Typed", "input: Len(numericsimple);\n").ErrorCode);
         }
     }
 }
