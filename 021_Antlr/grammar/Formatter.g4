@@ -1,9 +1,9 @@
 // Grammar the script beautifier (030 CompileExtension.Beautify / FormatterListenerImp) parses with.
 // It only needs the shape of the control flow; simple statements are runs of expressions.
 // Fixed numbers the listener uses: token types RParen 1, LParen 9, Colon 10, LBracket 11,
-// RBracket 12, Comma 13, ColonEq 14, Semi 15, Newline 46, WS 47, LineComment 48 (the lexer rule
-// order gives them); channel 1 holds newlines and line comments, channel 2 block comments;
-// rule index 21 is expression.
+// RBracket 12, Comma 13, ColonEq 14, Semi 15, Newline 46, BlockComment 47, LineComment 48 (the
+// lexer rule order gives them); channel 1 holds newlines, channel 2 comments; rule index 21 is
+// expression.
 grammar Formatter;
 
 options { caseInsensitive = true; }
@@ -56,6 +56,7 @@ switchElement : Switch expression Begin caseStatements End Semi? ;
 
 caseStatements : caseStatement+ ;
 
+// "default" only opens the last case (as a value it would read as a statement of the case before).
 caseStatement : (Case operator? expSequence | Default) Colon statement* ;
 
 wHILE : While expression elementWithoutBlockStatement ;
@@ -129,7 +130,6 @@ nonBracketingValue
     : Identifier (LParen arguments? RParen)? (LBracket arguments RBracket)*
     | LBracket arguments RBracket
     | literal
-    | Default
     ;
 
 literal : DecLiteral | RealLiteral | StringLiteral | True | False ;
@@ -204,11 +204,12 @@ Plus         : '+' ;
 Minus        : '-' ;
 Times        : '*' ;
 Newline      : '\r'? '\n' -> channel(1) ;
-WS           : [ \t\u3000]+ -> channel(3) ;
-LineComment  : '//' ~[\r\n]* -> channel(1) ;
-Div          : '/' ;
 BlockComment : '{' .*? '}' -> channel(2) ;
+LineComment  : '//' ~[\r\n]* -> channel(2) ;
+Div          : '/' ;
 RealLiteral  : ([0-9]+ '.' [0-9]* | '.' [0-9]+) ('e' [+-]? [0-9]+)? ;
 DecLiteral   : [0-9]+ ;
 StringLiteral: '"' (~["\r\n] | '""')* '"' ;
 Identifier   : [a-z_\u0080-\uFFFF] [a-z0-9_.\u0080-\uFFFF]* ;
+// Spacing is the beautifier's: blanks between tokens are dropped and written anew.
+WS           : [ \t\u3000]+ -> skip ;

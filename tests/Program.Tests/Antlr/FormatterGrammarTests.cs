@@ -51,13 +51,13 @@ namespace Program.Tests.Antlr
             Assert.Equal("i=1toLength", forLoop.expression().GetText());
             Assert.Equal("currentbar=1", walker.Rules.OfType<FormatterParser.ONCEContext>().Single().expression().GetText());
 
-            // FormatterListenerImp's tables: newlines and line comments on channel 1, block
-            // comments on channel 2, and the fixed token numbers.
+            // FormatterListenerImp's tables: newlines on channel 1, comments on channel 2, and
+            // the fixed token numbers.
             tokens.Fill();
             var all = tokens.GetTokens();
             Assert.All(all.Where(t => t.Text == "\n"), t => Assert.Equal((46, 1), (t.Type, t.Channel)));
-            Assert.Equal(1, all.Single(t => t.Text == "// up").Channel);
-            Assert.Equal(2, all.Single(t => t.Text.StartsWith("{")).Channel);
+            Assert.Equal((48, 2), (all.Single(t => t.Text == "// up").Type, all.Single(t => t.Text == "// up").Channel));
+            Assert.Equal((47, 2), (all.Single(t => t.Text.StartsWith("{")).Type, all.Single(t => t.Text.StartsWith("{")).Channel));
             Assert.Equal(new[] { 9, 1, 11, 12, 13, 15, 10 },
                 new[] { "(", ")", "[", "]", ",", ";", ":" }.Select(s => all.First(t => t.Text == s).Type));
             Assert.Equal(21, forLoop.expression().RuleIndex);
