@@ -89,7 +89,7 @@ namespace BrideVo.Util
             return aes;
         }
 
-        public static string Encrypt(string text)
+        public static string Encrypt(this string text)
         {
             if (text == null) return null;
             using (var aes = CreateCipher())
@@ -100,7 +100,7 @@ namespace BrideVo.Util
             }
         }
 
-        public static string Decrypt(string cypher)
+        public static string Decrypt(this string cypher)
         {
             if (cypher == null) return null;
             using (var aes = CreateCipher())
