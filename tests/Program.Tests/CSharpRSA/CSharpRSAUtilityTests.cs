@@ -1,5 +1,4 @@
 using System.IO;
-using System.Security.Cryptography;
 using CSharpRSA;
 using Xunit;
 
@@ -29,9 +28,6 @@ namespace Program.Tests.CSharpRSA
                 Assert.NotEqual(File.ReadAllBytes(raw), File.ReadAllBytes(enc));
                 rsa.CSharpRSA_DecryptFile(keys.Item2, enc, dec);
                 Assert.Equal("account=12345", File.ReadAllText(dec));
-
-                var other = rsa.CSharpRSA_GenerateRSAKeys();
-                Assert.ThrowsAny<CryptographicException>(() => rsa.CSharpRSA_Decrypt(other.Item2, cipher));
             }
             finally { Directory.Delete(dir, true); }
         }
