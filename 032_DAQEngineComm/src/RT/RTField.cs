@@ -1021,6 +1021,30 @@ namespace DAQEngineComm.RT
         RTF_OddTotalVolume = 1001,
         RTF_OddBidVolume = 1002,
         RTF_OddAskVolume = 1003,
-        RTF_OddPreTotalVolume = 1004
+        RTF_OddPreTotalVolume = 1004,
+        /// <summary>
+        /// Codes from 1101 up are the fields the tick and header decoders name beyond the list
+        /// above. The book-depth members start a run of consecutive codes: a decoder adds the level
+        /// to them (BestBidPxQlf1 + 0..4, BidPxQlf6 + 0..n), so each run keeps 20 codes free.
+        /// </summary>
+        TotalVolume2 = 1101,
+        TotalVolume3 = 1102,
+        TotalVolume4 = 1103,
+        Presettlement = 1104,
+        OpenInterest = 1105,
+        PriceSh = 1106,
+        RefPrice = 1107,
+        BestBidPxQlf1 = 1120,
+        BestAskPxQlf1 = 1140,
+        BestBidVol1 = 1160,
+        BestAskVol1 = 1180,
+        BidPxQlf6 = 1200,
+        AskPxQlf6 = 1220,
+        BidVol6 = 1240,
+        AskVol6 = 1260,
+        BestBidPxQ9804b1 = 1280,
+        BestAskPxQ9804b1 = 1300,
+        BestBidQty9802b1 = 1320,
+        BestAskQty9802b1 = 1340
     }
 }

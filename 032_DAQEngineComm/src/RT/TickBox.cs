@@ -925,7 +925,7 @@ namespace DAQEngineComm.RT
                     , tick
                     , m_nTickType, m_nTickID
                     , m_bIsTimeBase
-                    , bIsRecover);
+                    , bIsRecover, false);
             }
 
             if (!bIsRecover)
@@ -1056,7 +1056,7 @@ namespace DAQEngineComm.RT
                     , tick
                     , m_nTickType, m_nTickID
                     , m_bIsTimeBase
-                    , bIsRecover);
+                    , bIsRecover, false);
             }
 
             if (!bIsRecover)

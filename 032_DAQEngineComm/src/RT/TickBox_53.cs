@@ -1,6 +1,4 @@
-using DAQEngine.DAO;
 using System;
-using DAQEngine.RT;
 
 namespace DAQEngineComm.RT
 {

@@ -1,5 +1,3 @@
-using DAQEngine.DAO;
-using DAQEngine.RT;
 
 namespace DAQEngineComm.RT
 {

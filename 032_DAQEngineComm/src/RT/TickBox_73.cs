@@ -1,5 +1,4 @@
 using System;
-using DAQEngineComm.Log;
 using DAQEngineComm.RT;
 
 namespace DAQEngineComm.RT

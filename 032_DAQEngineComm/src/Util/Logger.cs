@@ -100,7 +100,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_ERROR;
+				entry.Level		= LogEntry.LEVEL_ERROR;
 				entry.Except		= ex;
 				entry.Properties	= null;
 			
@@ -119,7 +119,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_FATAL;
+				entry.Level		= LogEntry.LEVEL_FATAL;
 				entry.Except	= ex;
 				entry.Properties= null;
 			
@@ -139,7 +139,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_ERROR;
+				entry.Level		= LogEntry.LEVEL_ERROR;
 				entry.Except	 = ex;
 				entry.Properties = Properties;
 			
@@ -159,7 +159,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_FATAL;
+				entry.Level		= LogEntry.LEVEL_FATAL;
 				entry.Except	= ex;
 				entry.Properties= Properties;
 			
@@ -179,7 +179,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_ERROR;
+				entry.Level		= LogEntry.LEVEL_ERROR;
 				// If the placeholders don't match the arguments, this throws and the entry is
 				// silently dropped.
 				entry.Message	= string.Format(strFormat, arg);
@@ -201,7 +201,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_FATAL;
+				entry.Level		= LogEntry.LEVEL_FATAL;
 				entry.Message	= string.Format(strFormat, arg);
 				entry.Properties= null;
 			
@@ -222,7 +222,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_ERROR;
+				entry.Level		= LogEntry.LEVEL_ERROR;
 				entry.Message	= string.Format(strFormat, arg);
 				entry.Properties= Properties;
 			
@@ -243,7 +243,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_FATAL;
+				entry.Level		= LogEntry.LEVEL_FATAL;
 				entry.Message	= string.Format(strFormat, arg);
 				entry.Properties= Properties;
 			
@@ -264,7 +264,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_INFO;
+				entry.Level		= LogEntry.LEVEL_INFO;
 				entry.Message	= string.Format(strFormat, arg);
 				entry.Properties= null;
 			
@@ -285,7 +285,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				LogEntry entry = new LogEntry();
-				entry.Level		= LogEntry.LOG_INFO;
+				entry.Level		= LogEntry.LEVEL_INFO;
 				entry.Message	= string.Format(strFormat, arg);
 				entry.Properties= Properties;
 			
@@ -356,7 +356,7 @@ namespace DAQEngineComm.Util
 			try
 			{
 				// Only levels above LOG_INFO reach the event log.
-				if(entry.Level > LogEntry.LOG_INFO )
+				if(entry.Level > LogEntry.LEVEL_INFO )
 				{
 					Util.EventLogger.Report(entry);
 				}

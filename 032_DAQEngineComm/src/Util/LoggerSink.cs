@@ -11,7 +11,7 @@ namespace DAQEngineComm.Util
 		protected bool	m_fEnabled				= true;
 		protected string	m_strAssemblyName		= "";
 		protected string	m_strTypeName			= "";
-		protected int m_level = LogEntry.LOG_INFO;
+		protected int m_level = LogEntry.LEVEL_INFO;
 		protected NameValueCollection	m_Setting	= new NameValueCollection();
 
 		protected ILogSink  m_sink					= null;
