@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using DAQEngineComm;
+using DAQEngineComm.Data;
+using DAQEngineComm.RT;
+using Xunit;
+
+namespace Program.Tests.DAQEngineComm
+{
+    [Collection("DAQEngine")]
+    public class DAQEngineCommMgrTests
+    {
+        private static DAQEngineCommMgr Mgr { get { return DAQEngineCommMgr.instance; } }
+
+        [Fact]
+        public void SymbolCacheFillsFromEngine()
+        {
+            EngineHost.Connect();
+
+            Assert.Equal(new[] { "TW", "US" }, Mgr.GetAllExchangeInfo().Select(e => e.sCode).ToArray());
+            Assert.Equal("1,2", Mgr.GetAllExchangeIDs());
+            Assert.Equal(new[] { "0101", "0124" }, Mgr.GetMainGroup(1).Select(g => g.sGroupID).ToArray());
+            Assert.Equal(new[] { "012401", "012402" }, Mgr.QueryListSubGroupID(1, "0124").Select(g => g.sGroupID).ToArray());
+            Assert.Equal("2330.TW,2303.TW,2454.TW", Mgr.QueryGroupSymbolIDs(1, "0124"));
+            Assert.Equal("2330,1", Mgr.Trans_DBID2RTID("2330.TW"));
+            Assert.Equal("2330.TW", Mgr.Trans_RTID2DBID("2330,1"));
+        }
+
+        [Fact]
+        public void SearchFindsSymbolAndExactSearchResolvesOne()
+        {
+            EngineHost.Connect();
+
+            SearchInfo[] found = Mgr.QuerySearchSymbol("台積");
+            Assert.Single(found);
+            Assert.Equal("2330.TW", found[0].SymInfo.sID);
+            Assert.Equal("台積電", found[0].SymInfo.sName);
+
+            Assert.Equal("2330.TW", Mgr.QueryExactSearchSymbol("2330"));
+            // A keyword no single symbol answers gives no exact match.
+            Assert.Null(Mgr.QueryExactSearchSymbol("23"));
+
+            SymbolInfo_QuoteFields[] info = Mgr.QuerySymbolIDs("2330.TW,9999.TW");
+            Assert.Single(info);
+            Assert.Equal(2, info[0].nDP);
+        }
+
+        [Fact]
+        public void HistoryReturnsBarsInRange()
+        {
+            EngineHost.Connect();
+
+            string sResult = Mgr.QueryHist_SD("2330.TW", 1000, 20240102, 20240104);
+
+            Assert.StartsWith("ID=2330.TW Freq=1000 DP=2 Count=3;", sResult);
+            Assert.Contains("Date=20240102 O=59300", sResult);
+            Assert.EndsWith("Date=20240104 O=57800 H=58400 L=57800 C=58000 V=20452;", sResult);
+        }
+
+        class QuoteCallback : IRTDataCallback
+        {
+            public readonly List<Dictionary<RTField, object>> Quotes = new List<Dictionary<RTField, object>>();
+            public int DP = -1;
+            public void OnRTSymbolSunrise(string sFullID, Dictionary<RTField, object> mapHeader) { }
+            public void OnRTQuoteUpdate(string sFullID, int nDP, Dictionary<RTField, object> mapHeader)
+            {
+                lock (Quotes) { Quotes.Add(new Dictionary<RTField, object>(mapHeader)); DP = nDP; }
+            }
+            public void OnRTTickUpdate(string sFullID, int nDP, IRTTick tick, int nTickID, bool bIsRecover) { }
+            public void OnRTTickListUpdate(string sFullID, int nDP, List<IRTTick> tickList, int nTickID, bool bIsRecover) { }
+            public int GetUIThreadID() { return 0; }
+        }
+
+        [Fact]
+        public void RealTimeQuoteReachesCallback()
+        {
+            EngineHost.Connect();
+            QuoteCallback cb = new QuoteCallback();
+
+            Assert.True(Mgr.GetCallbackMgr().RefQuote("2330,1", cb));
+            try
+            {
+                Assert.True(EngineHost.WaitUntil(() => { lock (cb.Quotes) return cb.Quotes.Count >= 2; }, 10000));
+                Dictionary<RTField, object> first;
+                lock (cb.Quotes) first = cb.Quotes[0];
+                Assert.Equal("台積電", first[RTField.Name]);
+                Assert.Equal(58100, first[RTField.Price]);
+                Assert.Equal(2, cb.DP);
+                Assert.Equal(58100 / 100.0, DAQEngineCommMgr.GetRealPrice((int)first[RTField.Price], cb.DP));
+            }
+            finally
+            {
+                Mgr.GetCallbackMgr().UnRefQuote("2330,1", cb);
+            }
+        }
+
+        [Fact]
+        public void InitReportsEngineNotRunning()
+        {
+            EngineHost.Stop();
+
+            Assert.False(Mgr.Init(true));
+        }
+    }
+}
