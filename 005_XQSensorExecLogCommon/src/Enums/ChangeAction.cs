@@ -20,6 +20,8 @@ namespace XQSensorExecLog.Common.Enums
 		Action_PushStateChange,
 		Action_IDEChange_Delete,
 		Action_IDEChange_ScriptDirty,
-		Action_HoldStateChange
+		Action_HoldStateChange,
+		Add = Action_New,
+		Delete = Action_Delete
 	}
 }

@@ -34,6 +34,7 @@ namespace XQSensorExecLog.Common.Enums
 		NotifyType_QuoteFielsRotate = 23,
 		NotifyType_QuoteResetSort = 24,
 		NotifyType_QuoteInitSort = 25,
-		NotifyType_XQSensorExecLogUI = 26
+		NotifyType_XQSensorExecLogUI = 26,
+		DiagAddMsg = NotifyType_XQSensorExecLogUI
 	}
 }

@@ -16,6 +16,26 @@ namespace XQSensorExecLog.Common.Enums
 		RemoveEnd,
 		ForceGoTop,
 		ResetGoTop,
-		ResetGoEnd
+		ResetGoEnd,
+		None,
+		NeedsToRect,
+		ScrollToHome,
+		ScrollToEnd,
+		ScrolledToEnd,
+		Stop,
+		Update,
+		ReachTop,
+		ReachEnd,
+		NearEnd,
+		ScrollDown,
+		NoScroll,
+		GoTop,
+		GoEnd_MAX,
+		Fetch_MAX,
+		End_MAX,
+		AtTop_MAX,
+		Top_MAX,
+		DoNotThing,
+		ResetScrollBar_End
 	}
 }

@@ -7,5 +7,6 @@ namespace XQSensorExecLog.Common.Enums
 	{
 		XQSensorType_User = 0,
 		XQSensorType_System = 1,
+		SYSTEM = XQSensorType_System,
 	}
 }

@@ -21,5 +21,6 @@ namespace XQSensorExecLog.Common.RowData
         public string PriceChange { get; set; }
         public string PriceChangeRatio { get; set; }
         public string Message { get; set; }
+        public string Time_ms { get; set; }
     }
 }

@@ -501,7 +501,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         int.MaxValue,
                                                                                                                         CommonParameter.FetchCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
 
                 foreach (var row in newRows)
                 {
@@ -571,7 +571,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         long.Parse(seqnum),
                                                                                                                         exportCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
 
                 // A batch smaller than exportCount means the range is exhausted; a full batch
                 // triggers another query continuing from the last row's SeqNum.
@@ -821,7 +821,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         int.MinValue,
                                                                                                                         CommonParameter.FetchCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
                 DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
                 {
                     _scrollViewer.Tag = ScrollAction.GoTop;
@@ -871,7 +871,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         int.MaxValue,
                                                                                                                         CommonParameter.FetchCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
 
                 DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
                 {
@@ -931,7 +931,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         long.Parse(seqnum),
                                                                                                                         CommonParameter.FetchCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
 
                 DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
                 {
@@ -1002,7 +1002,7 @@ namespace XQSensorExecLogUI.ViewModel
                                                                                                                         long.Parse(seqNum),
                                                                                                                         CommonParameter.FetchCount,
                                                                                                                         getAllDay,
-                                                                                                                        ref newRows);
+                                                                                                                        out newRows);
                 DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
                 {
                     // AtTop_MAX means a full page of older rows came back and more may exist;
