@@ -83,6 +83,9 @@ namespace JDEncryptUtilWrap
             int passwordlength,
             ref IntPtr result,
             ref int plaintextlength);
+
+        [DllImport(AssemblyName, EntryPoint = "JDEncryptUtil_InitLog", CallingConvention = CallingConvention.Cdecl)]
+        public static extern bool JDEncryptUtil_InitLog();
     }
 
     /// <summary>
@@ -254,6 +257,11 @@ namespace JDEncryptUtilWrap
         {
             return JDEncryptUtilWrapper.JDEncryptUtil_AES_DecryptWithUTF8(
                 ciphertext, ciphertextlength, password, passwordlength, ref result, ref plaintextlength);
+        }
+
+        public static bool InitLog()
+        {
+            return JDEncryptUtilWrapper.JDEncryptUtil_InitLog();
         }
 
         /// <summary>
