@@ -102,7 +102,7 @@ namespace CalteTor
         /// maps to WorkingDirectory + DataDir + "A\U\A_U_script.sqlite". Any other set of keys
         /// throws.
         /// </summary>
-        private SQLiteConnectionStringBuilder CreateBuilder(dynamic q)
+        protected virtual SQLiteConnectionStringBuilder CreateBuilder(dynamic q)
         {
             var args = (q as IDictionary<string, object>);
             if (args.ContainsKey("Preset"))
@@ -211,7 +211,7 @@ namespace CalteTor
         /// for app "A" and user "U". Requests that share a key therefore share one connection and
         /// one transaction.
         /// </summary>
-        private string QueryGroupKeySelector(dynamic s)
+        protected virtual string QueryGroupKeySelector(dynamic s)
         {
             if ((s as IDictionary<string, object>).ContainsKey("Preset"))
                 return string.Format("{0}", s.Preset);

@@ -71,7 +71,7 @@ namespace XQScriptStore
 		/// <param name="sTable">table名稱</param>
 		/// <param name="queries">參考 Find 函數</param>
 		/// <returns>沒查到就傳 null</returns>
-		public static T FindOne<T>(SQLiteConnection db, string sTable, params object[] queries) where T : new()
+		public static T FindOne<T>(this SQLiteConnection db, string sTable, params object[] queries) where T : new()
 		{
 			// 必須為一般類型或實值類型或列舉型別，因為要 new 因此不允許使用介面形態
 			return find<T>(true, db, sTable, queries).FirstOrDefault();
@@ -158,7 +158,7 @@ namespace XQScriptStore
 		/// <param name="db">SQLiteConnection</param>
 		/// <param name="sTable">Table名稱</param>
 		/// <returns>回傳執行後影響row數</returns>
-		public static int Insert<T>(SQLiteConnection db, string sTable, T script) where T : class
+		public static int Insert<T>(this SQLiteConnection db, string sTable, T script) where T : class
 		{
 			if(null == script)
 				return 0;
@@ -257,7 +257,7 @@ namespace XQScriptStore
 		/// </summary>
 		/// <param name="db">SQLiteConnection</param>
 		/// <param name="sTable">要清空的 Table 名稱</param>
-		public static void Truncate(SQLiteConnection db, string sTable)
+		public static void Truncate(this SQLiteConnection db, string sTable)
 		{
 			if(null == db || string.Empty == sTable)
 				return;

@@ -28,7 +28,8 @@ namespace CalteTor.Schema
             new SchemaVersion4(),
             new SchemaVersion5(),
             new SchemaVersion6(),
-            new SchemaVersion6Point1()
+            new SchemaVersion6Point1(),
+            new SchemaLog()
         };
 
         #endregion Properties
@@ -40,7 +41,7 @@ namespace CalteTor.Schema
         /// </summary>
         /// <param name="name">名稱</param>
         /// <returns>結構</returns>
-        public static ISchema SelectSchema(String name)
+        public static ISchema SelectSchema(this String name)
         {
             if (name == null)
             {
