@@ -2,6 +2,8 @@ using System.Runtime.InteropServices;
 using CAssoc = rw.CAssoc;
 using CPair = rw.CPair;
 
+namespace MFCMIFC80;
+
 internal partial class Module1
 {
     /// <summary>

@@ -1,3 +1,5 @@
+namespace MFCMIFC80;
+
 internal partial class Module1 {
     /// <summary>
     /// Control containment and COM are set up before eho runs. The method always returns 1.
