@@ -46,7 +46,7 @@ internal partial class Module1
 
     internal unsafe static void eja(boost.detail.apd* self)
     {
-        delete(*(int*)((nint)self + 12), 1u);
+        delete((void*)*(int*)((nint)self + 12), 1u);
     }
 
     internal unsafe static void ejc(std.aob* self)

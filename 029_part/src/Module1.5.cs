@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using BrideMex.Common.Data;
 
 internal partial class Module1
 {
@@ -38,7 +37,7 @@ internal partial class Module1
     }
     internal static unsafe std.aub* eth(std.aub* a, ImportResult* A_0, std._Container_base0* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     internal static unsafe std.aub* eti(std.aua* a, std.aub* b)
@@ -63,7 +62,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe std.dg* etl(std.ado* a, uint _Pos)
     {
-        return (int)(_Pos * 24u) + *(int*)a;
+        return (std.dg*)((int)(_Pos * 24u) + *(int*)a);
     }
     internal static unsafe uint etm(std.ado* a)
     {
@@ -114,14 +113,14 @@ internal partial class Module1
     }
     internal static unsafe ATL.dd* etr(std.auc* a)
     {
-        return *(int*)a;
+        return (ATL.dd*)(*(int*)a);
     }
     /// <summary>
     /// The element address is begin + _Pos*4, with no bounds check.
     /// </summary>
     internal static unsafe ATL.dd* ets(std.adp* a, uint _Pos)
     {
-        return (int)(_Pos * 4u) + *(int*)a;
+        return (ATL.dd*)((int)(_Pos * 4u) + *(int*)a);
     }
     internal static unsafe uint ett(std.adp* a)
     {
@@ -134,7 +133,7 @@ internal partial class Module1
     }
     internal static unsafe std.aud* etv(std.aud* a, ATL.dd* A_0, std._Container_base0* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     internal static unsafe std.aud* etw(std.adp* a, std.aud* b)
@@ -163,22 +162,22 @@ internal partial class Module1
     }
     internal static unsafe std.aru* ety(std.aru* a, std.aue* A_0, std.auf* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     internal static unsafe std.atw* etz(std.atw* a, std.aug* A_0, std.auh* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     internal static unsafe std.ars* eua(std.ars* a, std.aue* A_0, std.auf* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     internal static unsafe std.atu* eub(std.atu* a, std.aug* A_0, std.auh* A_1)
     {
-        *(int*)a = A_0;
+        *(int*)a = (int)A_0;
         return a;
     }
     /// <summary>
@@ -195,7 +194,7 @@ internal partial class Module1
             exm((std.dg*)(*(int*)ptr2), b);
             int result = *(int*)ptr2;
             *(int*)ptr2 = *(int*)ptr2 + 24;
-            return result;
+            return (std.dg*)result;
         }
         else
         {
@@ -255,8 +254,8 @@ internal partial class Module1
         uint num3 = (uint)(num - num2 >> 2);
         if (_Newsize < num3)
         {
-            ATL.dd* num4 = (int)(_Newsize * 4u) + num2;
-            ATL.dd* num5 = num;
+            ATL.dd* num4 = (ATL.dd*)((int)(_Newsize * 4u) + num2);
+            ATL.dd* num5 = (ATL.dd*)num;
             ATL.dd* num6 = num4;
             if ((nint)num4 != (nint)num5)
             {
@@ -267,7 +266,7 @@ internal partial class Module1
                 }
                 while ((nint)num6 != (nint)num5);
             }
-            *(int*)((nint)a + 4) = num4;
+            *(int*)((nint)a + 4) = (int)num4;
         }
         else if (_Newsize > num3)
         {
@@ -277,7 +276,7 @@ internal partial class Module1
                 ewb(a, _Newsize, _Val);
                 return;
             }
-            ATL.dd* num7 = num;
+            ATL.dd* num7 = (ATL.dd*)num;
             *(int*)((nint)a + 4) = ewc(num7, _Newsize - num3, (std.adq*)a);
         }
     }
@@ -300,12 +299,12 @@ internal partial class Module1
     }
     internal static unsafe std.arr* euw(std.arr* a, ImportResult* _Parg, std._Container_base0* _Pvector)
     {
-        *(int*)a = _Parg;
+        *(int*)a = (int)_Parg;
         return a;
     }
     internal static unsafe std.auq* eux(std.auq* a, std.aue* _Pnode, std.auf* _Plist)
     {
-        *(int*)a = _Pnode;
+        *(int*)a = (int)_Pnode;
         return a;
     }
     internal static unsafe std.auf* euy(std.art* a)
@@ -331,12 +330,12 @@ internal partial class Module1
     }
     internal static unsafe std.arv* evc(std.arv* a, CXQStrategyResultSymbol* _Parg, std._Container_base0* _Pvector)
     {
-        *(int*)a = _Parg;
+        *(int*)a = (int)_Parg;
         return a;
     }
     internal static unsafe std.aus* eve(std.aus* a, std.aug* _Pnode, std.auh* _Plist)
     {
-        *(int*)a = _Pnode;
+        *(int*)a = (int)_Pnode;
         return a;
     }
     internal static unsafe std.auh* evf(std.atv* a)
@@ -360,10 +359,10 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void evi(std.atx* a)
     {
-        std.aty* ptr = *(int*)a;
+        std.aty* ptr = (std.aty*)(*(int*)a);
         if (ptr != null)
         {
-            std.aty* ptr2 = *(int*)((nint)a + 4);
+            std.aty* ptr2 = (std.aty*)(*(int*)((nint)a + 4));
             std.aty* ptr3 = ptr;
             if (ptr3 != ptr2)
             {
@@ -388,10 +387,10 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void evj(std.aua* a)
     {
-        ImportResult* ptr = *(int*)a;
+        ImportResult* ptr = (ImportResult*)(*(int*)a);
         if (ptr != null)
         {
-            ImportResult* ptr2 = *(int*)((nint)a + 4);
+            ImportResult* ptr2 = (ImportResult*)(*(int*)((nint)a + 4));
             ImportResult* ptr3 = ptr;
             if (ptr3 != ptr2)
             {
@@ -415,7 +414,7 @@ internal partial class Module1
     }
     internal static unsafe std.auc* evl(std.auc* a, ATL.dd* _Parg, std._Container_base0* _Pvector)
     {
-        *(int*)a = _Parg;
+        *(int*)a = (int)_Parg;
         return a;
     }
     internal static unsafe std.adq* evm(std.adq* a, std.adq* _Al)
@@ -430,7 +429,7 @@ internal partial class Module1
         exm((std.dg*)(*(int*)((nint)a + 4)), b);
         int result = *(int*)((nint)a + 4);
         *(int*)((nint)a + 4) = *(int*)((nint)a + 4) + 24;
-        return result;
+        return (std.dg*)result;
     }
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool evq(std.art* a, std.aue* _Bound, std.dg* _Keyval)
@@ -455,7 +454,7 @@ internal partial class Module1
                 std.aue* ptr = _Rootnode;
                 // The next node must be read before exs frees the current one, because after csx
                 // its memory can no longer be read.
-                _Rootnode = *(int*)_Rootnode;
+                _Rootnode = (std.aue*)(*(int*)_Rootnode);
                 exs(_Al, ptr);
             }
             while (*(sbyte*)((nint)_Rootnode + 13) == 0);
@@ -489,7 +488,7 @@ internal partial class Module1
             {
                 evw(a, _Al, (std.aug*)(*(int*)((nint)_Rootnode + 8)));
                 std.aug* ptr = _Rootnode;
-                _Rootnode = *(int*)_Rootnode;
+                _Rootnode = (std.aug*)(*(int*)_Rootnode);
                 eya(_Al, ptr);
             }
             while (*(sbyte*)((nint)_Rootnode + 13) == 0);
@@ -513,11 +512,11 @@ internal partial class Module1
     }
     internal static unsafe ATL.dd* ewg(ATL.dd** _It)
     {
-        return *(int*)_It;
+        return (ATL.dd*)(*(int*)_It);
     }
     internal static unsafe ATL.dd* ewh(ATL.dd** _Se)
     {
-        return *(int*)_Se;
+        return (ATL.dd*)(*(int*)_Se);
     }
     internal static unsafe std.auf* ewi(std.auf* _Val)
     {
@@ -571,7 +570,7 @@ internal partial class Module1
     {
         int result = *(int*)((nint)a + 4);
         *(int*)((nint)a + 4) = 0;
-        return result;
+        return (std.aue*)result;
     }
     internal static unsafe std.auo* ewr(std.auo* a)
     {
@@ -679,7 +678,7 @@ internal partial class Module1
     }
     internal static unsafe std.dg* exp(std.dg** _It)
     {
-        return *(int*)_It;
+        return (std.dg*)(*(int*)_It);
     }
     internal static unsafe std.dg* exq(std.avg* _Val)
     {
@@ -692,7 +691,7 @@ internal partial class Module1
     {
         int result = *(int*)_Val;
         *(int*)_Val = *(int*)_New_val;
-        return result;
+        return (std.aue*)result;
     }
     /// <summary>
     /// Destroys the node value at offset 16 first and then frees the 48-byte node. evs, by
@@ -730,7 +729,7 @@ internal partial class Module1
     {
         int result = *(int*)_Val;
         *(int*)_Val = *(int*)_New_val;
-        return result;
+        return (std.aug*)result;
     }
     internal static unsafe void eya(std.aum* _Al, std.aug* _Ptr)
     {
@@ -783,7 +782,7 @@ internal partial class Module1
     {
         int result = *(int*)_Val;
         *(int*)_Val = *(int*)_New_val;
-        return result;
+        return (std.aue*)result;
     }
     internal static unsafe void eym(std.auj* __unnamed000, std.avg* _Ptr)
     {
@@ -867,8 +866,8 @@ internal partial class Module1
     {
         if (*(int*)((nint)a + 4) != default)
         {
-            ATL.dd* num = *(int*)((nint)a + 16);
-            ATL.dd* num2 = *(int*)((nint)a + 12);
+            ATL.dd* num = (ATL.dd*)(*(int*)((nint)a + 16));
+            ATL.dd* num2 = (ATL.dd*)(*(int*)((nint)a + 12));
             if (num2 != num)
             {
                 do
@@ -891,8 +890,8 @@ internal partial class Module1
         int num = *(int*)a;
         if (num != default)
         {
-            ATL.dd* num2 = *(int*)((nint)a + 4);
-            ATL.dd* num3 = num;
+            ATL.dd* num2 = (ATL.dd*)(*(int*)((nint)a + 4));
+            ATL.dd* num3 = (ATL.dd*)num;
             if (num3 != num2)
             {
                 do
@@ -905,7 +904,7 @@ internal partial class Module1
             uint num4 = (uint)(*(int*)a);
             csx(num4, (uint)((int)((uint)(*(int*)((nint)a + 8)) - num4) >> 2 << 2));
         }
-        *(int*)a = _Newvec;
+        *(int*)a = (int)_Newvec;
         *(int*)((nint)a + 4) = (int)((int)_Newsize * 4 + (nint)_Newvec);
         *(int*)((nint)a + 8) = (int)((int)_Newcapacity * 4 + (nint)_Newvec);
     }
@@ -1014,7 +1013,7 @@ internal partial class Module1
     }
     internal static unsafe std.auz* fac(std.auz* a, std.auj* _Al_)
     {
-        *(int*)a = _Al_;
+        *(int*)a = (int)_Al_;
         *(int*)((nint)a + 4) = 0;
         return a;
     }

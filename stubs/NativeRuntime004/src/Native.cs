@@ -238,7 +238,7 @@ public struct tagRECT { }
 public struct tagSCROLLINFO { }
 public struct tagVARIANT { }
 
-public static unsafe partial class MfcNative
+public static unsafe partial class NativeRuntime
 {
     public static extern void AfxEnableControlContainer(void* p0);
     public static extern void* AfxFindResourceHandle(ushort p0, int p1);
