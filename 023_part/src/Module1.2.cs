@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
-using af;
 using ATL;
-using Interop.TinyXmlLib;
 using ZentaVio;
 
 

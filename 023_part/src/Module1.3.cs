@@ -275,10 +275,6 @@ internal partial class Module1 {
         return 0;
     }
 
-    internal static unsafe void* Allocate(uint sz) {
-        return @new(sz);
-    }
-
     internal static unsafe char** GetWString(_bstr_t.Data_t* self) {
         return (char**)self;
     }
