@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.Text;
+using static ZentaVio.DJDefine;
 
 namespace ZentaVio
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections;
+using static ZentaVio.DJDefine;
 
 namespace ZentaVio
 {

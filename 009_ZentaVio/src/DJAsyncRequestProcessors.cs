@@ -78,7 +78,7 @@ namespace ZentaVio
             for (int ip = 0; ip < count; ip++)
             {
                 DJAsyncRequestProcessor processor = new DJAsyncRequestProcessor();
-                DJConfig config = processor.Config;
+                DJXmlConfig config = processor.Config;
                 config.SetConfig(node);
                 processor.Processors = this;
                 processor.Index = ip;

@@ -13,7 +13,6 @@ using System.Xml;
 using System.Runtime;
 using ZentaVio;
 using ZentaVio.IO;
-using ZentaVio.Common;
 using ZentaVio.Business;
 using ZentaVio.WebService;
 // 基本http服务

@@ -5,7 +5,7 @@ using System.Text;
 namespace ZentaVio
 {
     //系统常量
-    public class DJConstant
+    public partial class DJConstant
     {
         //数据类型>>
         public const int NONE = 0;           //数据类型

@@ -29,7 +29,7 @@ namespace ZentaVio
             DateTime date = DateTime.MaxValue;
             return date.Subtract(BASEDATETIME).Days;
         }
-        public static string GetDateTimeInfo(DateTime dateTime, int dateType, int timType)
+        public static string GetDateTimeInfo(DateTime dateTime, int dateType = 0, int timType = 0)
         {
             return DJDateInfo.GetDateInfo(dateTime, dateType) + " " + DJDateInfo.GetTimeInfo(dateTime, timType);
         }
@@ -47,7 +47,7 @@ namespace ZentaVio
             return GetDateInfo(time , type);
         }
 
-        public static string GetDateInfoExt(string date, int type)
+        public static string GetDateInfoExt(string date, int type = 0)
         {
             string rt = string.Empty;
             DateTime time = DateTime.Now;
@@ -128,7 +128,7 @@ namespace ZentaVio
             return sb.ToString();
         }
 
-        public static string GetTimeInfoExt(string date, int type)
+        public static string GetTimeInfoExt(string date, int type = 0)
         {
             string rt = string.Empty;
             DateTime time = DateTime.Now;

@@ -28,7 +28,15 @@ namespace ZentaVio
         public static readonly int WRITEFILE = (int)Math.Pow(2, 10);
         public static readonly int NOANY = (int)Math.Pow(2, 11);
 
+        public const int YES = 1;
+        public const int NO = 0;
+
         public delegate void LogHandler(DJLogInfo logInfo);
+
+        public static DJLogService Instance()
+        {
+            return DJSingleton<DJLogService>.Instance();
+        }
 
         #endregion
 

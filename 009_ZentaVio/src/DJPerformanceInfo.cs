@@ -48,7 +48,7 @@ namespace ZentaVio
  
 
 
-        public int Start(int idx)
+        public int Start(int idx = 0)
         {
             return Start(idx, DateTime.Now.Ticks);
         }
@@ -72,7 +72,7 @@ namespace ZentaVio
             return 1;
         }
 
-        public int Stop(int idx)
+        public int Stop(int idx = 0)
         {
             return Stop(idx, DateTime.Now.Ticks);
         }

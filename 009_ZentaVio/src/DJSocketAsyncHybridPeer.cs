@@ -300,11 +300,11 @@ namespace ZentaVio
                         byte[] buffer=null;
                         if(Kind==WEBSOCKET)
                         {
-                            ret=m_webSocket.SendMessage(head,itemMap,out buffer);
+                            ret=m_webSocket.SendMessage(head,itemMap,ref buffer);
                         }
                         else if(Kind==HTTPPOLL)
                         {
-                            ret=m_httpPoll.SendMessage(head,itemMap,out buffer);
+                            ret=m_httpPoll.SendMessage(head,itemMap,ref buffer);
                         }
                         else
                         {

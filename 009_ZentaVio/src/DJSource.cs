@@ -107,7 +107,7 @@ namespace ZentaVio
         /// <summary>
         /// m_content
         /// </summary>
-        protected DJEventContent m_content = null;
+        protected DJEventContent m_content = new DJEventContent();
 
         /// <summary>
         /// m_str StringBuilder
@@ -548,9 +548,9 @@ namespace ZentaVio
     }
 
     /// <summary>
-    /// class DJEventTaskBase
+    /// class DJEventBasicTask
     /// </summary>
-    public abstract class DJEventTaskBase : DJTask<DJEventContent>, IDJEventBasicTask
+    public abstract partial class DJEventBasicTask : DJTask<DJEventContent>, IDJEventBasicTask
     {
         /// <summary>
         /// SendMessage

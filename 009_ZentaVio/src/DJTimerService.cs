@@ -13,6 +13,11 @@ namespace ZentaVio
     /// </summary>
     public class DJTimerService : DJService
     {
+        public static DJTimerService Instance()
+        {
+            return DJSingleton<DJTimerService>.Instance();
+        }
+
         /// <summary>
         /// Keyed by listener id and walked under a lock on the dictionary itself; every add, remove
         /// and rebuild takes the same lock.

@@ -50,7 +50,7 @@ namespace ZentaVio
         /// <param name="fileName"></param>
         /// <param name="tagName"> 用那个XML节点作根节点, 如果未Null , 那么直接取XML的Root节点</param>
         /// <returns></returns>
-        public int SetConfigFile(string fileName, string tagName)
+        public int SetConfigFile(string fileName, string tagName = null)
         {
             XmlNode confNode = null;            
             try
@@ -136,7 +136,7 @@ namespace ZentaVio
         /// <param name="sb"></param>
         /// <param name="tagName"></param>
         /// <returns></returns>
-        public int SetConfigStr(StringBuilder sb, string tagName)
+        public int SetConfigStr(StringBuilder sb, string tagName = null)
         {
             return SetConfigStr(sb.ToString(), tagName);
         }
@@ -146,7 +146,7 @@ namespace ZentaVio
         /// <param name="str"></param>
         /// <param name="tagName"></param>
         /// <returns></returns>
-        public int SetConfigStr(string str, string tagName)
+        public int SetConfigStr(string str, string tagName = null)
         {
             XmlNode confNode = null;
             

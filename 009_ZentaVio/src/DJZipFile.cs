@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Ionic.Utils;
+using Ionic.Zip;
 
 namespace ZentaVio
 {
@@ -20,7 +20,7 @@ namespace ZentaVio
             {
                 //创建临时文件名 
                 string tmp_bootBakFileName = Path.GetTempFileName() + ".zip";                
-                Ionic.Utils.Zip.ZipFile zip = new Ionic.Utils.Zip.ZipFile(tmp_bootBakFileName);
+                Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(tmp_bootBakFileName);
                 TextWriter tmpLogWriter = new StringWriter();
                 zip.AddItem(fileName);
                 zip.Save();
@@ -44,8 +44,8 @@ namespace ZentaVio
         /// <param name="targetPath"></param>
         public void ExtractAllForce(string zipFileName, string targetPath)
         {
-            Ionic.Utils.Zip.ZipFile zipFile = new Ionic.Utils.Zip.ZipFile(zipFileName);
-            foreach (Ionic.Utils.Zip.ZipEntry entry in zipFile)
+            Ionic.Zip.ZipFile zipFile = new Ionic.Zip.ZipFile(zipFileName);
+            foreach (Ionic.Zip.ZipEntry entry in zipFile)
             {
                 // Entries whose resolved path falls outside the target folder are skipped.
                 if (!IsInsideFolder(targetPath, entry.FileName))

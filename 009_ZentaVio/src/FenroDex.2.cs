@@ -53,7 +53,7 @@ namespace ZentaVio
             Trace(sb.ToString(), fileName);
         }
 
-        public static void Log(string str, int level, string service)
+        public static void Log(string str, int level = DJLogLevel.PRIORITY_LEVEL10, string service = null)
         {
             DJLogService log = DJSingleton<DJLogService>.Instance();
             string cate = (!string.IsNullOrEmpty(service)) ? "service" : log.AllCate;
@@ -62,7 +62,7 @@ namespace ZentaVio
             Log(str, level, cate, service, 1);
         }
 
-        public static void Log(StringBuilder sb, int level, string service)
+        public static void Log(StringBuilder sb, int level = DJLogLevel.PRIORITY_LEVEL10, string service = null)
         {
             Log(sb.ToString(), level, service);
         }
@@ -128,7 +128,7 @@ namespace ZentaVio
             }
         }
 
-        public static void LogException(string str, Exception exception, int level, string service)
+        public static void LogException(string str, Exception exception, int level = DJLogLevel.PRIORITY_LEVEL10, string service = null)
         {
             DJLogService log = DJSingleton<DJLogService>.Instance();
             string cate = (!string.IsNullOrEmpty(service)) ? "service" : log.AllCate;
@@ -137,7 +137,7 @@ namespace ZentaVio
             LogException(str, exception, level, cate, service);
         }
 
-        public static void LogException(StringBuilder sb, Exception exception, int level, string service)
+        public static void LogException(StringBuilder sb, Exception exception, int level = DJLogLevel.PRIORITY_LEVEL10, string service = null)
         {
             LogException(sb.ToString(), exception, level, service);
         }
@@ -219,7 +219,7 @@ namespace ZentaVio
             }
         }
 
-        public static void LogToFile(string str, string cate, string log, int type)
+        public static void LogToFile(string str, string cate, string log, int type = 0)
         {
             FenroDex.LogToFile(str, cate, log, type, DJLogLevel.PRIORITY_LEVEL10);
         }
@@ -229,7 +229,7 @@ namespace ZentaVio
             FenroDex.LogToFile(sb.ToString(), cate, log, type, level);
         }
 
-        public static void LogToFile(StringBuilder sb, string cate, string log, int type)
+        public static void LogToFile(StringBuilder sb, string cate, string log, int type = 0)
         {
             FenroDex.LogToFile(sb.ToString(), cate, log, type, DJLogLevel.PRIORITY_LEVEL10);
         }
@@ -557,7 +557,7 @@ namespace ZentaVio
             return item;
         }
 
-        public static string[] GetStringSplitArray(string value, char splitChar)
+        public static string[] GetStringSplitArray(string value, char splitChar = ',')
         {
             string[] array = new string[0];
 
@@ -600,7 +600,7 @@ namespace ZentaVio
         /// <summary>
         /// 取得現在日期時間
         /// </summary>
-        public static string GetCurrentDate(int type)
+        public static string GetCurrentDate(int type = 0)
         {
             string str = string.Empty;
 
@@ -613,7 +613,7 @@ namespace ZentaVio
         /// <summary>
         /// 取得現在時間
         /// </summary>
-        public static string GetCurrentTime(int type)
+        public static string GetCurrentTime(int type = 0)
         {
             string str = string.Empty;
             DateTime now = FenroDex.GetNow();
@@ -641,7 +641,7 @@ namespace ZentaVio
         /// Integer arithmetic here wraps instead of throwing, so a sum smaller than the start means
         /// the counter overflowed, and it restarts at 0. Example: long.MaxValue + 1 becomes 0.
         /// </summary>
-        public static void IncrementLong(ref long data, long size)
+        public static void IncrementLong(ref long data, long size = 1)
         {
             if (data + size < data)
             {
@@ -787,7 +787,7 @@ namespace ZentaVio
             return obj;
         }
 
-        public static void CreateType(XmlNode node, out Object obj, Object assObj)
+        public static void CreateType(XmlNode node, out Object obj, Object assObj = null)
         {
             obj = null;
             XmlAttribute attribute;
@@ -1275,7 +1275,7 @@ namespace ZentaVio
             return data;
         }
 
-        public static int GetDataValueInt(XmlNode node, string name, string defValue)
+        public static int GetDataValueInt(XmlNode node, string name, string defValue = "0")
         {
             int value = Convert.ToInt32(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERINT));
             return value;
@@ -1293,7 +1293,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static int GetDataValueInt(string value, string defValue)
+        public static int GetDataValueInt(string value, string defValue = "0")
         {
             int data = Convert.ToInt32(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERINT));
             return data;
@@ -1317,7 +1317,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static float GetDataValueSingle(string value, string defValue)
+        public static float GetDataValueSingle(string value, string defValue = "0")
         {
             float data = Convert.ToSingle(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERSINGLE));
             return data;
@@ -1389,7 +1389,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static long GetDataValueLong(string value, string defValue)
+        public static long GetDataValueLong(string value, string defValue = "0")
         {
             long data = Convert.ToInt64(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERLONG));
             return data;
@@ -1414,7 +1414,7 @@ namespace ZentaVio
         /// An empty attribute counts as missing and gives defValue. The same rule applies to every
         /// GetDataValue overload, so callers cannot tell a blank value from an absent one.
         /// </summary>
-        public static string GetDataValue(XmlNode node, string name, string defValue, int type)
+        public static string GetDataValue(XmlNode node, string name, string defValue = "", int type = DJConstant.VALUEDEFAULT)
         {
             string value = defValue;
             XmlAttribute attribute;
@@ -1433,7 +1433,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static string GetDataValue(Hashtable itemMap, string name, string defValue, int type)
+        public static string GetDataValue(Hashtable itemMap, string name, string defValue = "", int type = DJConstant.VALUEDEFAULT)
         {
             string value = defValue;
 
@@ -1458,7 +1458,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static string GetDataValue(Dictionary<string, string> itemDic, string name, string defValue, int type)
+        public static string GetDataValue(Dictionary<string, string> itemDic, string name, string defValue = "", int type = DJConstant.VALUEDEFAULT)
         {
             string value = defValue;
 
@@ -1478,7 +1478,7 @@ namespace ZentaVio
         /// <summary>
         /// Treats null and empty alike: both become defValue before the type check.
         /// </summary>
-        public static string GetDataValue(string value, string defValue, int type)
+        public static string GetDataValue(string value, string defValue = "", int type = DJConstant.VALUEDEFAULT)
         {
             string data = (!string.IsNullOrEmpty(value)) ? value : defValue;
 
@@ -1872,7 +1872,7 @@ namespace ZentaVio
         /// The counter increments atomically; the token is the current ticks, then '_', then the
         /// counter modulo max.
         /// </summary>
-        public static string GetToken(ref int token, int max)
+        public static string GetToken(ref int token, int max = (int)DJConstant.DJ_SEQU_NUM)
         {
             string seq = string.Empty;
 
@@ -2783,7 +2783,7 @@ namespace ZentaVio
         /// kind -1 means any family, 1 means IPv4 only and 2 means IPv6 only; any other value gives
         /// null. type -1 picks the last address and anything else picks the first.
         /// </summary>
-        public static IPAddress GetIpAddress(int type, int kind)
+        public static IPAddress GetIpAddress(int type = 0, int kind = 0)
         {
             IPAddress ipAddr = null;
             IPHostEntry iPHostEntry = Dns.GetHostEntry(Environment.MachineName);
@@ -3602,7 +3602,7 @@ namespace ZentaVio
             }
         }
 
-        public static XmlNode GetHttpResponseNode(string url, string method, int timeout, CookieContainer cookieContainer, string contentType)
+        public static XmlNode GetHttpResponseNode(string url, string method, int timeout, CookieContainer cookieContainer = null, string contentType = null)
         {
             XmlNode node = null;
             node = FenroDex.GetHttpResponseNode(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
@@ -4598,9 +4598,9 @@ namespace ZentaVio
         /// Every JSON getter logs conversion errors and returns its default, which is null, empty,
         /// 0 or false, instead of throwing.
         /// </summary>
-        public static DJLitJson.JsonData GetJsonData(DJLitJson.JsonData jsonData, string name)
+        public static LitJson.JsonData GetJsonData(LitJson.JsonData jsonData, string name)
         {
-            DJLitJson.JsonData val = null;
+            LitJson.JsonData val = null;
             try
             {
                 if (jsonData != null && jsonData.Inst_Object != null &&
@@ -4618,7 +4618,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static string GetJsonDataString(DJLitJson.JsonData jsonData, string name)
+        public static string GetJsonDataString(LitJson.JsonData jsonData, string name)
         {
             string val = string.Empty;
             try
@@ -4638,7 +4638,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static int GetJsonDataInt(DJLitJson.JsonData jsonData, string name)
+        public static int GetJsonDataInt(LitJson.JsonData jsonData, string name)
         {
             int val = 0;
             try
@@ -4659,7 +4659,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static double GetJsonDataDouble(DJLitJson.JsonData jsonData, string name)
+        public static double GetJsonDataDouble(LitJson.JsonData jsonData, string name)
         {
             double val = 0;
             try
@@ -4680,7 +4680,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static long GetJsonDataLong(DJLitJson.JsonData jsonData, string name)
+        public static long GetJsonDataLong(LitJson.JsonData jsonData, string name)
         {
             long val = 0;
             try
@@ -4701,7 +4701,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static bool GetJsonDataBool(DJLitJson.JsonData jsonData, string name)
+        public static bool GetJsonDataBool(LitJson.JsonData jsonData, string name)
         {
             bool val = false;
             try
@@ -4724,7 +4724,7 @@ namespace ZentaVio
             return val;
         }
 
-        public static decimal GetJsonDataDecimal(DJLitJson.JsonData jsonData, string name)
+        public static decimal GetJsonDataDecimal(LitJson.JsonData jsonData, string name)
         {
             decimal val = 0;
             try

@@ -11,7 +11,6 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using DJ;
 using System.Security.Cryptography.Xml;
 
 namespace ZentaVio
@@ -103,33 +102,6 @@ namespace ZentaVio
 		void Start();
 
 		void Reset();
-	}
-
-	//reuse object
-	public interface IDJBufferPool
-	{
-		bool AutoAllocate { get; set; }
-
-		int Count { get; set; }
-		int Size { get; set; }
-
-		string Name { get; set; }
-
-		/// <summary>
-		/// autoAllocate is stored in AutoAllocate along with the starting count and size.
-		/// </summary>
-		void Init(int count, int size, bool autoAllocate);
-
-		/// <summary>
-		/// Buffers are reused: each one taken by CheckOut is handed back through CheckIn.
-		/// </summary>
-		DJBuffer CheckOutBuffer();
-		DJBuffer[] CheckOutBuffers(int count);
-
-		void CheckInBuffer(DJBuffer buffer);
-		void CheckInBuffers(DJBuffer[] buffers);
-
-		void CleanBuffer(DJBuffer buffer);
 	}
 
 	public interface IDJEventBasicTask : IBaskTask
@@ -356,6 +328,7 @@ namespace ZentaVio
 		public DJEventHead Head;
 		public string Body;
 		public object Obj; //to store anytype Object 
+		public Hashtable ItemMap;
 	}
 
 	/// <summary>

@@ -3,6 +3,7 @@ using System.Text;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
+using static ZentaVio.DJDefine;
 namespace ZentaVio.Business
 {
     /// <summary>

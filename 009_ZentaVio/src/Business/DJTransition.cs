@@ -9,8 +9,6 @@ using Microsoft.Win32;
 using System.ServiceProcess;
 using System.Messaging;
 using System.Security.Cryptography;
-using DJDll;
-using ZentaVio.Entity;
 using ZentaVio.Business;
 
 namespace ZentaVio.Business

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Globalization;
-using ZentaVio.Messages;
 using ZentaVio.Business;
 using System.Collections;
 

@@ -39,6 +39,14 @@ namespace ZentaVio.DB
         public void Close()
         {
             m_storage.Dispose();
+        }
+
+        /// <summary>
+        /// Opens the store from Config; this base has nothing to open.
+        /// </summary>
+        public virtual int Init()
+        {
+            return 1;
         }       
 
         /// <summary>

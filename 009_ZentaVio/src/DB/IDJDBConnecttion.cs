@@ -1,7 +1,6 @@
 namespace ZentaVio.DB
 {
     using ZentaVio;
-    using ZentaVio.Net;
     using DJEncryption;
     using System;
     using System.Data.Common;

@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace DJLitJson
 {
     using System.Runtime.CompilerServices;

@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace DJLitJson
 {
     public delegate void ExporterFunc<T>(T obj, JsonWriter writer);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 
 
+using LitJson;
+
 namespace DJLitJson
 {
     /// <summary>

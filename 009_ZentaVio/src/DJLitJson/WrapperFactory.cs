@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace DJLitJson
 {
     /// <summary>

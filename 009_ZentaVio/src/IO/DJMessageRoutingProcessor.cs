@@ -86,7 +86,7 @@ namespace ZentaVio.IO
             DJRoutingObjectRouting routing = new DJRoutingObjectRouting();
             routing.Cmd = FenroDex.GetDataValue(cmd, string.Empty, 0);
             // A null parameter object gives an empty Param instead of the JSON text "null".
-            routing.Param = (parameterObj != null) ? DJLitJson.JsonMapper.ToJson(parameterObj) : string.Empty;
+            routing.Param = (parameterObj != null) ? LitJson.JsonMapper.ToJson(parameterObj) : string.Empty;
             routing.Data = data;
             routing.Mesg = mesg;
             routing.LogId = logId;

@@ -396,7 +396,7 @@ namespace ZentaVio.IO
             return ret;
         }
 
-        public override Int32 Send(Byte[] buffer, Int32 offset, Int32 count, Int32 timeout)
+        public override Int32 Send(Byte[] buffer, Int32 offset, Int32 count, Int32 timeout = 0)
         {
             return Send(buffer, offset, count, timeout, null);
         }

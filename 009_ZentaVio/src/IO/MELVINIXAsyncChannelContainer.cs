@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Xml;
-using ZentaVio.Services;
 using ZentaVio.IO;
 using System.Text;
 using System.Collections;

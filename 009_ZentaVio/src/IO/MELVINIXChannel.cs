@@ -1,7 +1,3 @@
-using ZentaVio.DJComm;
-using ZentaVio.DJEvent;
-using ZentaVio.DJLog;
-using ZentaVio.DJSystem;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
@@ -280,7 +276,7 @@ namespace ZentaVio.IO
         }
 
         // Send
-        public virtual int Send(byte[] buffer, int offset, int count, int timeout)
+        public virtual int Send(byte[] buffer, int offset, int count, int timeout = 0)
         {
             // Returns the sent size only when the whole count went out; a partial send still adds
             // to the byte total but returns 0. An exception is logged and also returns 0.

@@ -1,4 +1,3 @@
-using ZentaVio.DJSystem;
 
 namespace ZentaVio.IO
 {

@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 
-using ZentaVio.DJEvent;
-using ZentaVio.DJLog;
-using ZentaVio.DJSystem;
-using ZentaVio.DJTask;
 
 using ZentaVio.IO;
 

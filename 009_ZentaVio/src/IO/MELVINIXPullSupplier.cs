@@ -1,9 +1,5 @@
 using System.Text;
 
-using ZentaVio.DJEvent;
-using ZentaVio.DJLog;
-using ZentaVio.DJSystem;
-using ZentaVio.DJEncryption;
 
 namespace ZentaVio.IO
 {

@@ -1,9 +1,6 @@
 using System.Text;
 using System.Xml;
 
-using ZentaVio.DJSystem;
-using ZentaVio.DJLog;
-using ZentaVio.DJEvent;
 
 
 namespace ZentaVio.IO

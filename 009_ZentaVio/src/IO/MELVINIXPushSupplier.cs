@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 
-using ZentaVio.DJEvent;
-using ZentaVio.DJLog;
-using ZentaVio.DJSystem;
 
 namespace ZentaVio.IO
 {

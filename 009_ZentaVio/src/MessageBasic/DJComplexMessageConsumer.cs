@@ -1,7 +1,6 @@
 using System.Xml;
 
 using ZentaVio;
-using ZentaVio.Event;
 using ZentaVio.IO;
 
 namespace ZentaVio.MessageBasic

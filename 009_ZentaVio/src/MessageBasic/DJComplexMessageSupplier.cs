@@ -1,5 +1,4 @@
 using ZentaVio;
-using ZentaVio.Event;
 using ZentaVio.IO;
 
 namespace ZentaVio.MessageBasic

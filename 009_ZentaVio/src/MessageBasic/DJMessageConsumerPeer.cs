@@ -6,9 +6,7 @@ using System.Text;
 using System.Xml;
 
 using ZentaVio;
-using ZentaVio.Event;
 using ZentaVio.IO;
-using DJSecurity;
 namespace ZentaVio.MessageBasic
 {
     public class DJMessageConsumerPeer : DJSocketAsyncPeer

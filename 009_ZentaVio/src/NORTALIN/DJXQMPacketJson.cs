@@ -112,7 +112,7 @@ namespace ZentaVio.NORTALIN
             // Decodes the whole slice as text and parses it as one JSON object with keys p_ver, p
             // and p_no; a missing key makes the indexer fail.
             string packetText = djBuffer.GetString(DJXQMPacketBinary.ENCODING);
-            DJLitJson.JsonData packetObj = DJLitJson.JsonMapper.ToObject(packetText);
+            LitJson.JsonData packetObj = LitJson.JsonMapper.ToObject(packetText);
             // Length records how many bytes this packet took in the buffer.
             msg.Length = djBuffer.Current;
             msg.No = FenroDex.GetDataValueInt(packetObj["p_no"].ToString(), "0");
@@ -129,19 +129,19 @@ namespace ZentaVio.NORTALIN
             // An empty slice yields null rather than a parse error.
             if (!string.IsNullOrEmpty(packetText))
             {
-                DJLitJson.JsonData packetObj = DJLitJson.JsonMapper.ToObject(packetText);
+                LitJson.JsonData packetObj = LitJson.JsonMapper.ToObject(packetText);
                 packetValue = GetPacketObj(packetObj);
             }
             return packetValue;
         }
         //获取数据包内容
-        public static DJXQMPacketValue GetPacketObj(DJLitJson.JsonData jsonDatas)
+        public static DJXQMPacketValue GetPacketObj(LitJson.JsonData jsonDatas)
         {
             DJXQMPacketValue packetValue = null;
             int counts = 0;
             Dictionary<string, DJXQMPacketValue> packetObj = new Dictionary<string, DJXQMPacketValue>();
             // Top-level members become a KEY_VALUE map; a repeated key keeps the last value read.
-            foreach (KeyValuePair<string, DJLitJson.JsonData> pair in jsonDatas)
+            foreach (KeyValuePair<string, LitJson.JsonData> pair in jsonDatas)
             {
                 // One counter is shared by the whole tree, so it limits the total number of values
                 // read, not only the nesting depth.
@@ -153,7 +153,7 @@ namespace ZentaVio.NORTALIN
             return packetValue;
         }
         //获取数据包值
-        public static DJXQMPacketValue ReadValue(DJLitJson.JsonData jsonData, ref int counts)
+        public static DJXQMPacketValue ReadValue(LitJson.JsonData jsonData, ref int counts)
         {       
             DJXQMPacketValue packetValue = null;
             // Throws once more values have been read than DJConstant.RECURSION allows, which caps
@@ -190,7 +190,7 @@ namespace ZentaVio.NORTALIN
             return packetValue;
         }
         //获取数据包值-数字
-        public static DJXQMPacketValue ReadValueNumber(DJLitJson.JsonData jsonData)
+        public static DJXQMPacketValue ReadValueNumber(LitJson.JsonData jsonData)
         {
             DJXQMPacketValue packetValue = new DJXQMPacketValue();
             packetValue.Type = DJXQMPacketValue.PacketValueType.NUMBER;
@@ -203,7 +203,7 @@ namespace ZentaVio.NORTALIN
             return packetValue;
         }
         //获取数据包值-字符串
-        public static DJXQMPacketValue ReadValueString(DJLitJson.JsonData jsonData)
+        public static DJXQMPacketValue ReadValueString(LitJson.JsonData jsonData)
         {
             DJXQMPacketValue packetValue = new DJXQMPacketValue();
             packetValue.Type = DJXQMPacketValue.PacketValueType.STRING;
@@ -235,14 +235,14 @@ namespace ZentaVio.NORTALIN
             return packetValue;
         }
         //获取数据包值-数组
-        public static DJXQMPacketValue ReadValueArray(DJLitJson.JsonData jsonData, ref int counts)
+        public static DJXQMPacketValue ReadValueArray(LitJson.JsonData jsonData, ref int counts)
         {
             DJXQMPacketValue packetValue = new DJXQMPacketValue();
             packetValue.Type = DJXQMPacketValue.PacketValueType.VALUES;
             if (jsonData != null)
             {
                 List<DJXQMPacketValue> packetObj = new List<DJXQMPacketValue>();
-                foreach (DJLitJson.JsonData data in jsonData)
+                foreach (LitJson.JsonData data in jsonData)
                 {
                     packetObj.Add(ReadValue(data, ref counts));
                 }
@@ -251,14 +251,14 @@ namespace ZentaVio.NORTALIN
             return packetValue;
         }
         //获取数据包值-键值对
-        public static DJXQMPacketValue ReadValueObject(DJLitJson.JsonData jsonData, ref int counts)
+        public static DJXQMPacketValue ReadValueObject(LitJson.JsonData jsonData, ref int counts)
         {
             DJXQMPacketValue packetValue = new DJXQMPacketValue();
             packetValue.Type = DJXQMPacketValue.PacketValueType.KEY_VALUE;
             if (jsonData != null)
             {
                 Dictionary<string, DJXQMPacketValue> packetObj = new Dictionary<string, DJXQMPacketValue>();
-                foreach (KeyValuePair<string, DJLitJson.JsonData> pair in jsonData)
+                foreach (KeyValuePair<string, LitJson.JsonData> pair in jsonData)
                 {
                     packetObj[pair.Key] = ReadValue(pair.Value, ref counts);
                 }

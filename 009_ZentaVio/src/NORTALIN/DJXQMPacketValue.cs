@@ -21,6 +21,18 @@ namespace ZentaVio.NORTALIN
         public const int OBJECT = 6;
         public const int BYTE = 7;
 
+        /// <summary>
+        /// Type values under the names the JSON reader uses.
+        /// </summary>
+        public static class PacketValueType
+        {
+            public const int NUMBER = DJXQMPacketValue.NUMBER;
+            public const int STRING = DJXQMPacketValue.STRING;
+            public const int VALUES = DJXQMPacketValue.ARRAY;
+            public const int KEY_VALUE = DJXQMPacketValue.OBJECT;
+            public const int BYTE = DJXQMPacketValue.BYTE;
+        }
+
         public int Type;
         public int Kind;
         public int Compress;
@@ -107,7 +119,7 @@ namespace ZentaVio.NORTALIN
             r.Value = value;
             return r;
         }
-        public static DJXQMPacketValue CreatePacketValueString(string value, int kind, int compress)
+        public static DJXQMPacketValue CreatePacketValueString(string value, int kind = 0, int compress = 0)
         {
             DJXQMPacketValue r = new DJXQMPacketValue();
             r.Type = DJXQMPacketValue.STRING;
@@ -125,7 +137,7 @@ namespace ZentaVio.NORTALIN
             r.Value = value;
             return r;
         }
-        public static DJXQMPacketValue CreatePacketValueObject(Dictionary<string, DJXQMPacketValue> value, int kind, int compress)
+        public static DJXQMPacketValue CreatePacketValueObject(Dictionary<string, DJXQMPacketValue> value, int kind = 0, int compress = 0)
         {
             DJXQMPacketValue r = new DJXQMPacketValue();
             r.Type = DJXQMPacketValue.OBJECT;
@@ -134,7 +146,7 @@ namespace ZentaVio.NORTALIN
             r.Value = value;
             return r;
         }
-        public static DJXQMPacketValue CreatePacketValueByte(byte[] value, int kind, int compress)
+        public static DJXQMPacketValue CreatePacketValueByte(byte[] value, int kind = 0, int compress = 0)
         {
             DJXQMPacketValue r = new DJXQMPacketValue();
             r.Type = DJXQMPacketValue.BYTE;

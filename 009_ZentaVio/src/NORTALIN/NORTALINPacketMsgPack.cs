@@ -4,8 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using ZentaVio;
-using ZentaVio.Data;
-using DJLitJson;
+using LitJson;
 
 namespace ZentaVio.NORTALIN
 {

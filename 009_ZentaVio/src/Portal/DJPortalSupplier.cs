@@ -4,13 +4,8 @@ using System.Text;
 using System.Xml;
 using System.Threading;
 using System.ServiceModel;
-using DJMessage;
 using ZentaVio;
-using ZentaVio.Chanel;
 using ZentaVio.IO;
-using ZentaVio.Event;
-using ZentaVio.Portal.Proxy;
-using ZentaVio.Portal.Security;
 
 namespace ZentaVio.Portal
 {
@@ -22,7 +17,7 @@ namespace ZentaVio.Portal
 		private MELVINIXAsyncConnectServer<DJSocketAsyncResourceManager, DJPortalConnect> m_supplier;
         private int m_seq;
 
-        private ZentaVio.Utility.DJFutureManager<PortalInfo> m_futures = new ZentaVio.Utility.DJFutureManager<PortalInfo>();
+        private DJFutureManager<PortalInfo> m_futures = new DJFutureManager<PortalInfo>();
 
 		#region Properties
 		public DJPortalSupplierProcessor Processor

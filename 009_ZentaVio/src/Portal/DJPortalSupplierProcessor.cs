@@ -4,9 +4,7 @@ using System.Text;
 using System.Xml;
 
 using ZentaVio;
-using ZentaVio.Event;
 using ZentaVio.IO;
-using ZentaVio.Portal.Security;
 
 namespace ZentaVio.Portal
 {

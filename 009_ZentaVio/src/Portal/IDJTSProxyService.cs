@@ -1,7 +1,6 @@
 namespace ZentaVio.Portal
 {
     using ZentaVio;
-    using ZentaVio.Net;
     using DJEncryption;
     using System;
 

@@ -979,7 +979,7 @@ namespace ZentaVio.WebService
             wsContext.ExtraMessage = FenroDex.GetDataValue(extraMessage, GetErrorExtraMessage(wsContext.ErrorCode));
         }
 
-        public virtual void PrepareExceptionContent(DJWebServiceContext wsContext, Exception ex, string extraMessage)
+        public virtual void PrepareExceptionContent(DJWebServiceContext wsContext, Exception ex, string extraMessage = null)
         {
             wsContext.ResponseCDATA = FenroDex.FormatException(ex);
         }
@@ -1056,7 +1056,7 @@ namespace ZentaVio.WebService
         }
 
         //should extends
-        public virtual void LogExceptionMessage(string mesg, Exception exception, string fileName, int type, string cate)
+        public virtual void LogExceptionMessage(string mesg, Exception exception, string fileName = null, int type = DJLogLevel.PRIORITY_LEVEL10, string cate = null)
         {
             fileName = string.IsNullOrEmpty(fileName) ? (m_logService.AllLog) : (fileName);
             cate = string.IsNullOrEmpty(cate) ? (m_logService.AllCate) : (cate);
@@ -1066,7 +1066,7 @@ namespace ZentaVio.WebService
         }
 
         //should extends
-        public virtual void LogInfoMessage(string mesg, string fileName, int type, string cate)
+        public virtual void LogInfoMessage(string mesg, string fileName = null, int type = DJLogLevel.PRIORITY_LEVEL10, string cate = null)
         {
             fileName = string.IsNullOrEmpty(fileName) ? (m_logService.AllLog) : (fileName);
             cate = string.IsNullOrEmpty(cate) ? (m_logService.AllCate) : (cate);
