@@ -7,7 +7,6 @@ using System.Xml;
 
 using ZentaVio;
 using ZentaVio.IO;
-using ZentaVio.SYS;
 using DJLitJson;
 
 namespace CyreLia
