@@ -805,7 +805,7 @@ namespace DallaRa
 		private Int64 GetTimeTick(String date, String time)
 		{
 			DateTime d = new DateTime();
-			DJDateInfo.ConvertDate(date, ref d);
+			DJDateInfo.ConvertDate(date, out d);
 			time = time.PadLeft(9, '0');
 			int h = Convert.ToInt32(time.Substring(0, 2));
 			int m = Convert.ToInt32(time.Substring(2, 2));

@@ -714,7 +714,7 @@ namespace DallaRa
         private long GetTimeTick(string date, string time)
         {
             DateTime dt = new DateTime();
-            DJDateInfo.ConvertDate(date, ref dt);
+            DJDateInfo.ConvertDate(date, out dt);
 
             // 注意，交易时间的格式为HHMMSSQQQ，这里需要做处理
             time = time.PadLeft(9, '0');

@@ -9,9 +9,6 @@ using ZentaVio;
 
 namespace JalsaZo
 {
-    public delegate string ALNOLIXClientAgentErrorCallback(string agentName, int code, string name, string extra);
-    public delegate string ALNOLIXClientAgentOKCallback(string agentName);
-    public delegate string ALNOLIXClientAgentQueryCallback(string agentName, string action, string arguments);
 
     /// <summary>
     /// Hosts one stock processor, one futures processor and one time processor. It forwards work to

@@ -705,7 +705,7 @@ namespace JalsaZo
         {
             long tick = 0;
             DateTime day = new DateTime();
-            DJDateInfo.ConvertDate(date, ref day);
+            DJDateInfo.ConvertDate(date, out day);
             // The padding covers hours before 10 that come without a leading zero. A value longer
             // than 9 characters, or one that is not numeric, breaks the parsing.
             time = time.PadLeft(9, '0');

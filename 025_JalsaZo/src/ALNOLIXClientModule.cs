@@ -1,7 +1,5 @@
 using ZentaVio;
-using ZentaVio.Log;
 using ZentaVio.WebService;
-using ZentaVio.Description;
 
 namespace JalsaZo
 {

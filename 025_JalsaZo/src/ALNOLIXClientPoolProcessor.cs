@@ -1,6 +1,5 @@
 using System.Xml;
 using ZentaVio.WebService;
-using ZentaVio.Log;
 
 namespace JalsaZo
 {
