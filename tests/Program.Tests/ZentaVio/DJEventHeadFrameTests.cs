@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using System.IO;
+using ZentaVio;
+using Xunit;
+
+namespace Program.Tests.ZentaVio
+{
+    public class DJEventHeadFrameTests
+    {
+        private static DJEventHead NewHead(byte filter)
+        {
+            DJEventHead head = FenroDex.CreateEventHead(DJConstant.EVENT_HEAD_ID_STOCKORDER, filter);
+            head.Kind = 7;
+            head.Mode = 1;
+            head.Type = -3;
+            head.Cookie = 9;
+            head.Token1 = 1;
+            head.Token2 = 2;
+            head.Token3 = 3;
+            head.Urgent = 4;
+            head.Key = "2330";
+            head.Value = "B1,A9,,,,,";
+            head.Mesg = "<Order id='1' price='600.5' />";
+            return head;
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(5)]   // compress + gzip
+        [InlineData(12)]  // gzip + base64
+        public void SocketEventFrameRoundTrip(byte filter)
+        {
+            DJEventHead head = NewHead(filter);
+            byte[] buffer;
+            int size = FenroDex.ProcessorSocketEventSend(head, new Hashtable(), 0, out buffer);
+            Assert.Equal(buffer.Length, size);
+            Assert.Equal(size, FenroDex.GetHostInt32FromNetWorkByte(buffer, 0, 4));
+
+            DJEventContent content = FenroDex.ProcessorSocketEventReceive(buffer, 0, size, 0);
+            DJEventHead got = content.Head;
+            Assert.Equal(head.Kind, got.Kind);
+            Assert.Equal(head.Mode, got.Mode);
+            Assert.Equal(head.Type, got.Type);
+            Assert.Equal(head.ID, got.ID);
+            Assert.Equal(head.Cookie, got.Cookie);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, new[] { got.Token1, got.Token2, got.Token3, got.Urgent });
+            Assert.Equal(DJConstant.EVENT_TYPE_TTL, got.TTL);
+            Assert.Equal(filter, got.Filter);
+            Assert.Equal(head.Key, got.Key);
+            Assert.Equal(head.Value, got.Value);
+            Assert.Equal(head.Mesg, got.Mesg);
+            Assert.Equal("STOCKORDER", got.EventName);
+        }
+
+        [Fact]
+        public void SplitReceiveKeepsPartialFrameForLater()
+        {
+            byte[] a, b;
+            FenroDex.ProcessorSocketEventSend(NewHead(0), new Hashtable(), 0, out a);
+            FenroDex.ProcessorSocketEventSend(NewHead(4), new Hashtable(), 0, out b);
+            byte[] stream = new byte[a.Length + b.Length - 3];
+            Array.Copy(a, stream, a.Length);
+            Array.Copy(b, 0, stream, a.Length, b.Length - 3);
+
+            var frames = FenroDex.SocketEventSplitReceiveMessage(stream, 0, stream.Length);
+            Assert.Single(frames);
+            Assert.Equal(a.Length, frames[0].Current);
+        }
+
+        [Fact]
+        public void CorruptKeyLengthIsRejected()
+        {
+            byte[] buffer;
+            FenroDex.ProcessorSocketEventSend(NewHead(0), new Hashtable(), 0, out buffer);
+            // key length field follows total, kind, mode, type (4 bytes each) and 8 single bytes
+            byte[] huge = FenroDex.GetNetWorkByteFromHostInt32(int.MaxValue);
+            Array.Copy(huge, 0, buffer, 24, 4);
+            Assert.Throws<InvalidDataException>(() => FenroDex.ProcessorSocketEventReceive(buffer, 0, buffer.Length, 0));
+        }
+    }
+}

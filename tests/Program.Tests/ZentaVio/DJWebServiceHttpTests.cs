@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using ZentaVio;
+using ZentaVio.WebService;
+using Xunit;
+
+namespace Program.Tests.ZentaVio
+{
+    /// <summary>
+    /// The host's web service (as 001 and 025 plug it in): replies are built by DJWebServiceTemplate.
+    /// </summary>
+    public class TemplateWebService : DJWebService
+    {
+        public override void PrepareResponseContent(DJWebServiceContext wsContext)
+        {
+            DJWebServiceTemplate.PrepareResponseContent(this, wsContext);
+        }
+
+        public override void PrepareExceptionContent(DJWebServiceContext wsContext, Exception ex, string extraMessage)
+        {
+            DJWebServiceTemplate.PrepareExceptionContent(this, wsContext, ex, extraMessage);
+        }
+    }
+
+    public class DJWebServiceHttpTests
+    {
+        internal static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static string Config(int port)
+        {
+            return "<Config><WebService encoding='utf-8'>" +
+                   "<Processors task='1' taskMax='2' waitTimeout='5000'>" +
+                   "<Processor id='1'><Modules>" +
+                   "<Module id='status' assembly='ZentaVio' type='ZentaVio.WebService.DJWebServiceModuleBase' />" +
+                   "</Modules></Processor></Processors>" +
+                   "<HttpListener receiveTask='1' sendTask='1'><Prefixes>" +
+                   "<Prefixe value='http://127.0.0.1:" + port + "/ws/' />" +
+                   "</Prefixes></HttpListener>" +
+                   "</WebService></Config>";
+        }
+
+        private static string Get(string url)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.Timeout = 10000;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void HttpListenerWebServiceAnswersStatusRequest()
+        {
+            int port = FreePort();
+            DJWCFService server = new DJWCFService();
+            server.Config.SetConfigStr(Config(port));
+            server.InitializeService();
+
+            DJWebService webService = new TemplateWebService();
+            webService.Server = server;
+            webService.Config.SetConfigStr(Config(port));
+            Assert.Equal(1, webService.InitializeService());
+            webService.StartService();
+            try
+            {
+                string body = Get("http://127.0.0.1:" + port + "/ws/getMessage?_module=status&_command=800");
+                Assert.Contains("<DJService clientIP='127.0.0.1:", body);
+
+                // a module nothing serves is answered with the processor-none error
+                string unknown = Get("http://127.0.0.1:" + port + "/ws/getMessage?_module=nothing");
+                Assert.Contains("<Error", unknown);
+                Assert.Contains(DJWebService.ERROR_PROCESSOR_NONE, unknown);
+            }
+            finally
+            {
+                webService.FinishService();
+            }
+        }
+    }
+}
