@@ -8,7 +8,7 @@ using System.Text;
 using System.Xml;
 using ZentaVio;
 using ZentaVio.WebService;
-using DJLitJson;
+using LitJson;
 using System.Threading;
 
 

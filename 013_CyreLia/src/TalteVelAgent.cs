@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 using ZentaVio;
 using TalteVelUI;
-using DJLitJson;
+using LitJson;
 
 namespace CyreLia
 {

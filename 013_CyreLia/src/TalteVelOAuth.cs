@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using ZentaVio;
-using DJLitJson;
+using LitJson;
 
 namespace CyreLia
 {

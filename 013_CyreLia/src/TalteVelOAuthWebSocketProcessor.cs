@@ -7,7 +7,7 @@ using System.Xml;
 
 using ZentaVio;
 using ZentaVio.IO;
-using DJLitJson;
+using LitJson;
 
 namespace CyreLia
 {
@@ -18,9 +18,9 @@ namespace CyreLia
     /// </summary>
     public class TalteVelOAuthWebSocketProcessor : DJEventProcessor, IDJObserver
     {
-        int m_supportWS = DJConstant.INT_TRUE;
+        int m_supportWS = DJConstant.TRUE;
         private string m_peerKey = "1000";
-        private int m_sessionOK = DJConstant.INT_FALSE;
+        private int m_sessionOK = DJConstant.FALSE;
         private int m_maxConnection = 100000;
         private string m_time = string.Empty;
         private string m_time_id = string.Empty;
@@ -144,7 +144,7 @@ namespace CyreLia
                     string[] swArray = webRequest.Headers.GetValues("Sec-WebSocket-Version");
                     if (swArray == null || swArray.Length == 0)
                     {
-                        m_supportWS = DJConstant.INT_FALSE;
+                        m_supportWS = DJConstant.FALSE;
                     }
 
                     StringBuilder webHeaderS = new StringBuilder();
@@ -156,7 +156,7 @@ namespace CyreLia
                         webHeaderS.AppendFormat("({0}:{1})\r\n", headerKey, headerValue);
                     }
 
-                    string message = (m_supportWS == DJConstant.INT_FALSE) ? "Error" : "OK";
+                    string message = (m_supportWS == DJConstant.FALSE) ? "Error" : "OK";
                     StringBuilder messageS = new StringBuilder();
                     messageS.AppendFormat("TalteVelOAuthWebSocketProcessor::InitializeTask {0} (supportWS:{1})({2})",
                         message, m_supportWS, webHeaderS);
@@ -251,7 +251,7 @@ namespace CyreLia
             m_connectServer.GetMonitorInfo(mesg, type);
             mesg.AppendFormat("</TalteVelOAuthWebSocketProcessor>");
 
-            return DJConstant.INT_TRUE;
+            return DJConstant.TRUE;
         }
 
         /// <summary>
@@ -287,12 +287,12 @@ namespace CyreLia
         #region virtual
         public override int ProcessEventBefore()
         {
-            return DJConstant.INT_TRUE;
+            return DJConstant.TRUE;
         }
 
         public override int ProcessEventAfter()
         {
-            return DJConstant.INT_TRUE;
+            return DJConstant.TRUE;
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace CyreLia
                     // The topic is always recorded, but it is sent only while the session is
                     // authenticated. Otherwise SendSubscriptAll sends it after the next successful
                     // authentication.
-                    if (m_sessionOK == DJConstant.INT_TRUE)
+                    if (m_sessionOK == DJConstant.TRUE)
                     {
                         // Subscribe frames are the topic text with an "s" in front, so "abc" is
                         // sent as "sabc". From here on markList holds the prefixed text, and the
@@ -477,7 +477,7 @@ namespace CyreLia
                 {
                     topicMarkDatas.Remove(markList);
 
-                    if (m_sessionOK == DJConstant.INT_TRUE)
+                    if (m_sessionOK == DJConstant.TRUE)
                     {
                         // Unsubscribe frames use a "u" prefix, so "abc" is sent as "uabc".
                         markList = string.Format("u{0}", markList);
@@ -572,8 +572,8 @@ namespace CyreLia
 
                             // Once authenticated, every stored topic is subscribed again. This is
                             // how topics added while the session was down reach the server.
-                            m_sessionOK = authenticated ? DJConstant.INT_TRUE : DJConstant.INT_FALSE;
-                            if (m_sessionOK == DJConstant.INT_TRUE)
+                            m_sessionOK = authenticated ? DJConstant.TRUE : DJConstant.FALSE;
+                            if (m_sessionOK == DJConstant.TRUE)
                             {
                                 this.SendSubscriptAll();
                             }
@@ -626,7 +626,7 @@ namespace CyreLia
             string old_session_token = m_session_token;
 
             // Change
-            m_sessionOK = DJConstant.INT_FALSE;
+            m_sessionOK = DJConstant.FALSE;
 
             // Reconnects only when the close event carries the same access token as the stored one
             // and a session token is still stored. ProcessCLEAN empties the tokens before closing,
@@ -664,7 +664,7 @@ namespace CyreLia
         /// </summary>
         private void ProcessSETTOKEN(DJEventHead head, Hashtable itemMap)
         {
-            if(m_supportWS == DJConstant.INT_FALSE)
+            if(m_supportWS == DJConstant.FALSE)
             {
                 StringBuilder mesg = new StringBuilder();
                 mesg.AppendFormat("TalteVelOAuthWebSocketProcessor::ProcessSETTOKEN OK (Not Support WebSocket)");

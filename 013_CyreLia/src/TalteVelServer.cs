@@ -7,7 +7,7 @@ using System.Threading;
 using System.Xml;
 using ZentaVio;
 using ZentaVio.WebService;
-using DJLitJson;
+using LitJson;
 
 namespace CyreLia
 {

@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using ZentaVio;
 using ZentaVio.IO;
-using DJLitJson;
+using LitJson;
 
 using TalteVelUI;
 

@@ -1,6 +1,6 @@
 using ZentaVio;
 using ZentaVio.WebService;
-using DJLitJson;
+using LitJson;
 using System;
 using System.IO;
 using System.Net;
