@@ -1119,7 +1119,7 @@ namespace DallaRa
                 if ((string.IsNullOrEmpty(aid) || aid.Contains(tableNo.ToUpper())) && (string.IsNullOrEmpty(symbol) || symbol.Contains(tradeId.ToUpper())) && (string.IsNullOrEmpty(aids) || !aids.Contains(tableNo.ToUpper())))
                 {
                     ALNOLIXObjectFuturePosition position = new ALNOLIXObjectFuturePosition();
-                    position.TDate = FenroDex.GetDataValueInt(DJDateInfo.GetDateInfo(DateTime.Now.AddDays(-1)));
+                    position.TDate = FenroDex.GetDataValueInt(DJDateInfo.GetDateInfo(DateTime.Now.AddDays(-1), 10));
                     position.TT = FenroDex.GetDataValueInt(items[3]);
                     // A TT whose value modulo 10000 is 3 gives product type "0", and every other
                     // value gives "1". The same rule is used for matches.
@@ -1209,7 +1209,7 @@ namespace DallaRa
                 if ((string.IsNullOrEmpty(aid) || aid.Contains(tableNo.ToUpper())) && (string.IsNullOrEmpty(symbol) || symbol.Contains(tradeId.ToUpper())))
                 {
                     ALNOLIXObjectFuturePosition position = new ALNOLIXObjectFuturePosition();
-                    position.TDate = FenroDex.GetDataValueInt(DJDateInfo.GetDateInfo(DateTime.Now.AddDays(-1)));
+                    position.TDate = FenroDex.GetDataValueInt(DJDateInfo.GetDateInfo(DateTime.Now.AddDays(-1), 10));
                     position.TT = FenroDex.GetDataValueInt(items[3]);
                     position.ProductType = position.TT % 10000 == 3 ? "0" : "1";
                     position.Bid = items[1];

@@ -427,7 +427,7 @@ namespace DallaRa
             if (this.m_portfolios.ContainsKey(account))
             {
                 var portfolio = this.m_portfolios[account];
-                ALNOLIXObjectStockStatement[] statements = portfolio.GetStatements(tradeId);
+                List<ALNOLIXObjectStockStatement> statements = portfolio.GetStatements(tradeId);
                 foreach (var statement in statements)
                 {
                     StringBuilder sbStatement = new StringBuilder();

@@ -1341,7 +1341,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static double GetDataValueDouble(string value, string defValue)
+        public static double GetDataValueDouble(string value, string defValue = "0")
         {
             double data = Convert.ToDouble(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDOUBLE));
             return data;
@@ -1365,7 +1365,7 @@ namespace ZentaVio
             return value;
         }
 
-        public static decimal GetDataValueDecimal(string value, string defValue)
+        public static decimal GetDataValueDecimal(string value, string defValue = "0")
         {
             decimal data = Convert.ToDecimal(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDECIMAL));
             return data;

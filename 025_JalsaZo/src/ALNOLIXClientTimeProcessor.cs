@@ -45,8 +45,8 @@ namespace JalsaZo
 		//================================================================
 		public override System.Int32 InitializeTask()
 		{
-			System.Int32 z = (int)DJErrorCode.UNKNOWN_ERROR;
-			System.Int32 status = (int)DJErrorCode.OK;
+			System.Int32 z = (int)DJErrorCode.Failed;
+			System.Int32 status = (int)DJErrorCode.Success;
 			System.Xml.XmlNode node = null;
 			System.Xml.XmlNode config = Config.ConfNode;
 			System.Xml.XmlNodeList nodes = config.SelectNodes("Times/Time");
@@ -66,7 +66,7 @@ namespace JalsaZo
 
 			// status is never changed above, so base.InitializeTask always runs and its result is
 			// what this method returns.
-			if (status == (int)DJErrorCode.OK)
+			if (status == (int)DJErrorCode.Success)
 			{
 				z = base.InitializeTask();
 			}
@@ -85,12 +85,12 @@ namespace JalsaZo
 		public override System.Int32 ProcessEventBefore()
 		{
 			Measure.Start((int)DJMeasureCode.TASK_PROCESS);
-			return (int)DJErrorCode.OK;
+			return (int)DJErrorCode.Success;
 		}
 		public override System.Int32 ProcessEventAfter()
 		{
 			Measure.Stop((int)DJMeasureCode.TASK_PROCESS);
-			return (int)DJErrorCode.OK;
+			return (int)DJErrorCode.Success;
 		}
 
 		public override System.Int32 GetMonitorInfo(System.Text.StringBuilder mesg, System.Int32 type)
@@ -106,7 +106,7 @@ namespace JalsaZo
 			mesg.AppendFormat(" >");
 
 			mesg.AppendFormat("</ALNOLIXClientTimeProcessor>");
-			return (int)DJErrorCode.OK;
+			return (int)DJErrorCode.Success;
 		}
 		public virtual void GetOtherMonitorInfo(System.Text.StringBuilder mesg, System.Int32 type)
 		{

@@ -1972,7 +1972,7 @@ namespace JalsaZo
             }
 
             // positionNow
-            Dictionary<string, List<ALNOLIXObjectStockPosition>> position = new Dictionary<string, List<ALNOLIXObjectStockPosition>>();
+            Dictionary<string, List<ALNOLIXObjectStockPosition>> positions2 = new Dictionary<string, List<ALNOLIXObjectStockPosition>>();
             lines = System.IO.File.ReadAllLines(file_positionToday);
             foreach (string line in lines)
             {
@@ -2000,11 +2000,11 @@ namespace JalsaZo
                         OrderType = orderType == 16 ? 0 : orderType
                     };
 
-                    if (!position.ContainsKey(op.Aid))
+                    if (!positions2.ContainsKey(op.Aid))
                     {
-                        position[op.Aid] = new List<ALNOLIXObjectStockPosition>();
+                        positions2[op.Aid] = new List<ALNOLIXObjectStockPosition>();
                     }
-                    position[op.Aid].Add(op);
+                    positions2[op.Aid].Add(op);
                 }
                 else
                 {
@@ -2043,9 +2043,9 @@ namespace JalsaZo
 
                 aidCount++;
 
-                if (position.ContainsKey(key))
+                if (positions2.ContainsKey(key))
                 {
-                    List<ALNOLIXObjectStockPosition> positionTodays = position[key];
+                    List<ALNOLIXObjectStockPosition> positionTodays = positions2[key];
                     foreach (ALNOLIXObjectStockPosition positionToday in positionTodays)
                     {
                         string posKey = string.Format("{0}_{1}_{2}", positionToday.TradeId, positionToday.OrderType, positionToday.BS);
@@ -2115,9 +2115,9 @@ namespace JalsaZo
 
                 aidCount++;
 
-                if (position.ContainsKey(key))
+                if (positions2.ContainsKey(key))
                 {
-                    List<ALNOLIXObjectStockPosition> positionTodays = position[key];
+                    List<ALNOLIXObjectStockPosition> positionTodays = positions2[key];
                     foreach (ALNOLIXObjectStockPosition positionToday in positionTodays)
                     {
                         string posKey = string.Format("{0}_{1}_{2}", positionToday.TradeId, positionToday.OrderType, positionToday.BS);
