@@ -1,8 +1,9 @@
+using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using CyreLia;
-using TalteVelUI;
 using Xunit;
 
 namespace Program.Tests.CyreLia
@@ -17,22 +18,40 @@ namespace Program.Tests.CyreLia
             m_fixture = fixture;
         }
 
+        // The test project has no compile-time reference to System.Windows.Forms: the open form is
+        // reached through reflection.
+        private static object OpenForm(string typeName)
+        {
+            Type application = Type.GetType("System.Windows.Forms.Application, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+            IEnumerable forms = (IEnumerable)application.GetProperty("OpenForms").GetValue(null, null);
+            return forms.Cast<object>().FirstOrDefault(f => f.GetType().Name == typeName && (bool)f.GetType().GetProperty("IsHandleCreated").GetValue(f, null));
+        }
+
+        private static object Control(object form, string name)
+        {
+            object controls = form.GetType().GetProperty("Controls").GetValue(form, null);
+            return controls.GetType().GetProperty("Item", new[] { typeof(string) }).GetValue(controls, new object[] { name });
+        }
+
         [Fact]
         public void AccountFormLoginGivesTheTypedAccount()
         {
             TalteVelAgent agent = m_fixture.Server.CreateAgent();
 
             Task<string> login = Task.Run(() => agent.LaunchLogin2(20000, 1));
-            TalteVelAccountForm form = null;
-            Assert.True(TalteVelFixture.WaitFor(() => (form = Application.OpenForms.OfType<TalteVelAccountForm>().FirstOrDefault()) != null && form.IsHandleCreated));
-            form.Invoke((MethodInvoker)(() =>
+            object form = null;
+            Assert.True(TalteVelFixture.WaitFor(() => (form = OpenForm("TalteVelAccountForm")) != null));
+            Action click = () =>
             {
-                form.Controls["uidTxt"].Text = "DU100002";
-                ((Button)form.Controls["button1"]).PerformClick();
-            }));
+                object uid = Control(form, "uidTxt");
+                uid.GetType().GetProperty("Text").SetValue(uid, "DU100002", null);
+                object button = Control(form, "button1");
+                button.GetType().GetMethod("PerformClick").Invoke(button, null);
+            };
+            form.GetType().GetMethod("Invoke", new[] { typeof(Delegate) }).Invoke(form, new object[] { click });
 
             Assert.Contains("id='DU100002'", login.Result);
-            Assert.True(TalteVelFixture.WaitFor(() => form.IsClose == 1));
+            Assert.True(TalteVelFixture.WaitFor(() => (int)form.GetType().GetProperty("IsClose").GetValue(form, null) == 1));
         }
     }
 }
