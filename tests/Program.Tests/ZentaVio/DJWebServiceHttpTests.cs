@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using ZentaVio;
 using ZentaVio.WebService;
 using Xunit;
@@ -48,6 +49,31 @@ namespace Program.Tests.ZentaVio
                    "</WebService></Config>";
         }
 
+        private static string SocketConfig(int port)
+        {
+            return "<Config><WebService encoding='utf-8'>" +
+                   "<Processors task='1' taskMax='2' waitTimeout='5000'>" +
+                   "<Processor id='1'><Modules>" +
+                   "<Module id='status' assembly='ZentaVio' type='ZentaVio.WebService.DJWebServiceModuleBase' />" +
+                   "</Modules></Processor></Processors>" +
+                   "<SocketListener task='1' localIP='127.0.0.1' localPort='" + port + "' />" +
+                   "</WebService></Config>";
+        }
+
+        private static DJWebService StartWebService(string config)
+        {
+            DJWCFService server = new DJWCFService();
+            server.Config.SetConfigStr(config);
+            server.InitializeService();
+
+            DJWebService webService = new TemplateWebService();
+            webService.Server = server;
+            webService.Config.SetConfigStr(config);
+            Assert.Equal(1, webService.InitializeService());
+            webService.StartService();
+            return webService;
+        }
+
         private static string Get(string url)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -63,15 +89,7 @@ namespace Program.Tests.ZentaVio
         public void HttpListenerWebServiceAnswersStatusRequest()
         {
             int port = FreePort();
-            DJWCFService server = new DJWCFService();
-            server.Config.SetConfigStr(Config(port));
-            server.InitializeService();
-
-            DJWebService webService = new TemplateWebService();
-            webService.Server = server;
-            webService.Config.SetConfigStr(Config(port));
-            Assert.Equal(1, webService.InitializeService());
-            webService.StartService();
+            DJWebService webService = StartWebService(Config(port));
             try
             {
                 string body = Get("http://127.0.0.1:" + port + "/ws/getMessage?_module=status&_command=800");
@@ -85,6 +103,47 @@ namespace Program.Tests.ZentaVio
             finally
             {
                 webService.FinishService();
+            }
+        }
+    
+        [Fact]
+        public void SocketListenerAnswersWebServiceClient()
+        {
+            int port = FreePort();
+            DJWebService webService = StartWebService(SocketConfig(port));
+            try
+            {
+                DJWebServiceClient client = new DJWebServiceClient();
+                Assert.Equal(1, client.Initialize("127.0.0.1," + port));
+                StringBuilder response = new StringBuilder();
+                Assert.Equal(1, client.GetResponseSync("/ws/getMessage?_module=status&_command=800", response));
+                Assert.Contains("<DJService clientIP='127.0.0.1:", response.ToString());
+                client.FinishService();
+            }
+            finally
+            {
+                webService.FinishService();
+            }
+        }
+
+        [Fact]
+        public void SocketRequestToClosedPortReportsNoResponse()
+        {
+            int port = FreePort();
+            DJWebServiceClientServer client = new DJWebServiceClientServer();
+            client.Config.SetConfigStr("<Config><LogService/><ConnnectManager remoteIP='127.0.0.1' remotePort='" + port + "' queryTimeout='1000' /></Config>");
+            client.InitializeService();
+            client.StartService();
+            try
+            {
+                StringBuilder response = new StringBuilder();
+                Assert.Equal(-3, client.GetResponseSync("/ws/getMessage?_module=status", response));
+                Assert.Equal(0, response.Length);
+                Assert.NotEqual(1, client.GetConnectStatus());
+            }
+            finally
+            {
+                client.FinishService();
             }
         }
     }
