@@ -146,5 +146,28 @@ namespace Program.Tests.ZentaVio
                 client.FinishService();
             }
         }
+    
+        [Fact]
+        public void BaseServerAnswersGetMessage()
+        {
+            int port = FreePort();
+            string url = "http://127.0.0.1:" + port + "/svc/";
+            DJBaseServer server = new DJBaseServer();
+            server.Config.SetConfigStr("<Config><Server url='" + url + "' /></Config>");
+            Assert.Equal(1, server.InitializeService());
+            server.StartService();
+            try
+            {
+                string body = Get(url + "getMessage?_command=100");
+                Assert.Contains("<DJBaseServer><Urls><Url url='" + url + "'/></Urls></DJBaseServer>", body);
+
+                // a path the server does not serve is closed with an empty reply
+                Assert.Equal(string.Empty, Get(url + "other?_command=100"));
+            }
+            finally
+            {
+                server.FinishService();
+            }
+        }
     }
 }
