@@ -135,12 +135,13 @@ namespace ZentaVio
     }
 
     /// <summary>
-    /// DJSymbolSource.DataKind: 1 text, 2 xml.
+    /// DJSymbolSource.DataKind as DJSymbolToolService.CreateSourceData reads it: 1 an XML document
+    /// (GetSourceDataNode), 2 a text file of lines (GetSourceDataString) such as a daily CSV.
     /// </summary>
     public static class DJDataKind
     {
-        public const int DAILY = 1;
-        public const int XML = 2;
+        public const int XML = 1;
+        public const int DAILY = 2;
     }
 
     public static class DJEventType
