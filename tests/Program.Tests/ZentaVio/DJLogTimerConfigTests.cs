@@ -140,5 +140,35 @@ namespace Program.Tests.ZentaVio
                 }
             }
         }
+    
+        [Fact]
+        public void SchedulerRunsCommandAtItsTimeAndJournalsTheResult()
+        {
+            string dir = NewTempDir();
+            DJTimerService.Instance().InitializeService();
+            DJTimerService.Instance().StartService();
+
+            string at = DateTime.Now.AddSeconds(2).ToString("HH:mm:ss");
+            DJSchedulerService scheduler = new DJSchedulerService();
+            scheduler.Config.SetConfigStr(
+                "<Scheduler>" +
+                "<Processor dataSource='" + Path.Combine(dir, "journal.db") + "' dirtyCount='0' />" +
+                "<Schedulers><Scheduler timer_id='zvjob1' timer_time='" + at + "' command='/bin/echo scheduled-run' /></Schedulers>" +
+                "</Scheduler>");
+            Assert.True(scheduler.InitializeService() > 0);
+            scheduler.StartService();
+            try
+            {
+                string today = DateTime.Now.ToString("yyyyMMdd");
+                Assert.True(WaitFor(() => scheduler.GetLog(today, "zvjob1", null).Contains("scheduled-run"), 8000));
+                string log = scheduler.GetLog(today, "zvjob1", null);
+                Assert.Contains("<Log count='1' >", log);
+                Assert.Contains("/bin/echo scheduled-run", log);
+            }
+            finally
+            {
+                scheduler.FinishService();
+            }
+        }
     }
 }
