@@ -155,7 +155,7 @@ namespace CalteTor
     #endregion
 
     #region Normalize(this object) - ext
-    public static IEnumerable<object> Normalize(Object o)
+    public static IEnumerable<dynamic> Normalize(Object o)
     {
       // Only sequences of reference-type elements match IEnumerable<object>. A string or a single
       // object is wrapped as one item. The projection is lazy and runs again on every enumeration.

@@ -57,7 +57,7 @@ namespace XQScriptStore
                     // The script body is fetched separately from the "system" script store by the
                     // condition's ID. When no row is found, null is returned and no script lookup
                     // is made.
-                    fc.SetScript(m_ScriptDocHelper.FindScriptDocByGUID("", "", "system", fc.ID, BrideVo.Script.ScriptType.Filter));
+                    fc.SetScript(m_ScriptDocHelper.FindScriptDocByGUID("", "", "system", fc.ID, (int)BrideVo.Script.ScriptType.Filter));
                 }
 
                 return fc;

@@ -1,20 +1,12 @@
-using CommonJDLib;
-using DJELInterface;
 using BrideVo;
 using BrideVo.Common;
 using BrideVo.Common.Script;
-using BrideVo.Data.DbHelper;
-using BrideVo.Data.Helper;
-using BrideVo.Encode.SKP;
-using BrideVo.FileCache;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
 using BrideVo.Script.Property;
-using BrideVo.Script.Property.AI;
 using BrideVo.Script.Property.Arg;
 using BrideVo.Script.Property.Extra;
-using BrideVo.Script.Property.Indicator;
 using BrideVo.Script.Property.Plot;
-using BrideVo.Store;
 using BrideVo.Util;
 using BrideVo.Xml;
 using System;
@@ -23,7 +15,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using static BrideVo.EL2CCom;
 
 /// <summary>
 /// Store Sqlite
@@ -715,6 +706,22 @@ namespace XQScriptStore
          // Identify is set after the initializer. A null stored value stays null.
          doc.Identify = row.Identify?.Decrypt();
          return doc;
+      }
+
+      /// <summary>
+      /// A stored column's text in the Utils.Encrypt form.
+      /// </summary>
+      public static string Encrypt(this string text)
+      {
+         return Utils.Encrypt(text);
+      }
+
+      /// <summary>
+      /// The text of a column stored in the Utils.Encrypt form.
+      /// </summary>
+      public static string Decrypt(this string cypher)
+      {
+         return Utils.Decrypt(cypher);
       }
 
       /// <summary>
