@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Xunit.Sdk;
+
+namespace Program.Tests.XQScriptStore
+{
+    /// <summary>
+    /// The store reads its settings through GlobalConfig from the program's config file (schema
+    /// version, log folder, a &lt;Logger&gt; section). The test host's config has none of them, so
+    /// the store tests run in an application domain of their own whose config file has them, the
+    /// test host's binding redirects kept.
+    /// </summary>
+    internal static class StoreConfig
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "xsstore_" + Process.GetCurrentProcess().Id) + "/";
+        private static readonly Lazy<Runner> s_runner = new Lazy<Runner>(CreateRunner);
+
+        /// <summary>Runs a static test body in the store's domain; a failure there fails the test.</summary>
+        public static void Run(Action test)
+        {
+            string failure = s_runner.Value.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
+            if (failure != null)
+                throw new XunitException(failure);
+        }
+
+        private class Runner : MarshalByRefObject
+        {
+            public string Run(string type, string method)
+            {
+                try
+                {
+                    Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+                    return null;
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return ex.InnerException.ToString();
+                }
+            }
+        }
+
+        /// <summary>A working folder of its own for one test.</summary>
+        public static string NewWorkingDirectory()
+        {
+            string dir = Root + Guid.NewGuid().ToString("N") + "/";
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static Runner CreateRunner()
+        {
+            Directory.CreateDirectory(Root);
+            string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            XDocument config = File.Exists(hostConfig) ? XDocument.Load(hostConfig) : new XDocument(new XElement("configuration"));
+            config.Root.AddFirst(new XElement("configSections",
+                new XElement("section", new XAttribute("name", "Logger"), new XAttribute("type", "System.Configuration.IgnoreSectionHandler"))));
+            config.Root.Add(new XElement("appSettings",
+                    new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
+                    new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Root + "log/"))),
+                new XElement("Logger"));
+            string file = Root + "store.config";
+            config.Save(file);
+
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = file };
+            AppDomain domain = AppDomain.CreateDomain("XQScriptStore tests", null, setup);
+            return (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+        }
+    }
+}
