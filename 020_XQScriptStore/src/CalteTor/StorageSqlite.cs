@@ -387,7 +387,7 @@ namespace CalteTor
                                         foreach (var o in cols.Where(o => !o.Encrypted))
                                             if (dict.ContainsKey(o.Name))
                                                 cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}", o.Name, a.Item3), dict[o.Name]);
-                                            else if (o.Alias.All(i => !dict.ContainsKey(i)))
+                                            else if (o.Alias == null || o.Alias.All(i => !dict.ContainsKey(i)))
                                                 cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}", o.Name, a.Item3), null);
                                             else foreach (var i in o.Alias)
                                                     if (dict.ContainsKey(i))

@@ -74,7 +74,7 @@ namespace Program.Tests.XQScriptStore
         {
             var storage = new StorageSqlite { WorkingDirectory = StoreConfig.NewWorkingDirectory() };
             int type = (int)ScriptType.Indicator;
-            await storage.InsertScriptFoldersAsync(new { AppId = "A", UserId = "U", Folder = "trend", Type = type, ParentPath = "/" });
+            await storage.InsertScriptFoldersAsync(new { AppId = "A", UserId = "U", Folder = "trend", Type = type });
             Assert.Equal(new[] { "trend" }, (await storage.QueryScriptFoldersAsync(new { AppId = "A", UserId = "U", Type = type })).Select(f => f.Name));
 
             await storage.UpdateScriptFoldersAsync(new { AppId = "A", UserId = "U", Folder = "trend", NewFolder = "momentum", Type = type });
