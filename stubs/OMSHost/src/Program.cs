@@ -38,7 +38,7 @@ namespace OMSHost
                 Drive(agent, input);
             }
 
-            Console.WriteLine("status: http://127.0.0.1:{0}/oms/?query_action=status.getMessage&command=1000", port);
+            Console.WriteLine("status: http://127.0.0.1:{0}/oms/status.getMessage?command=1000", port);
             if (!once)
             {
                 Thread.Sleep(Timeout.Infinite);
