@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Program.Tests.CyreLia
 {
-    [Collection("TalteVel")]
+    [Collection("ZentaVioServices")]
     public class TalteVelAgentErrorTests
     {
         private readonly TalteVelFixture m_fixture;

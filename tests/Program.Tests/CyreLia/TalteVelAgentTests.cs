@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests.CyreLia
 {
-    [Collection("TalteVel")]
+    [Collection("ZentaVioServices")]
     public class TalteVelAgentTests
     {
         private readonly TalteVelFixture m_fixture;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests.CyreLia
 {
-    [CollectionDefinition("TalteVel")]
+    [CollectionDefinition("ZentaVioServices")]
     public class TalteVelCollection : ICollectionFixture<TalteVelFixture> { }
 
     /// <summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Program.Tests.CyreLia
 {
-    [Collection("TalteVel")]
+    [Collection("ZentaVioServices")]
     public class TalteVelFormTests
     {
         private readonly TalteVelFixture m_fixture;

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using DallaRa;
+using Xunit;
+
+namespace Program.Tests.DallaRa
+{
+    public class ALNOLIXServerFixture
+    {
+        public int Port { get; private set; }
+        public string Config { get; private set; }
+
+        public ALNOLIXServerFixture()
+        {
+            Port = OmsData.FreePort();
+            Config = OmsData.Config(Port, "001");
+        }
+    }
+
+    [Collection("ZentaVioServices")]
+    public class ALNOLIXAgentTests : IClassFixture<ALNOLIXServerFixture>
+    {
+        private readonly ALNOLIXServerFixture m_fixture;
+
+        public ALNOLIXAgentTests(ALNOLIXServerFixture fixture)
+        {
+            m_fixture = fixture;
+        }
+
+        private ALNOLIXAgent CreateAgent()
+        {
+            ALNOLIXAgent agent = ALNOLIXServer.CreateOMSAgent(m_fixture.Config);
+            Assert.NotNull(agent);
+            return agent;
+        }
+
+        [Fact]
+        public void StockPositionsAndStatementsFollowOrdersAndMatches()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+
+            agent.SetStockExpenseArgs(OmsData.StockExpenseArgs);
+            agent.SetStockPositions(OmsData.StockPositions, OmsData.StockAid, string.Empty);
+            agent.SetStockOrders(OmsData.StockOrders, OmsData.StockAid);
+            agent.SetStockMatchs(OmsData.StockMatchs, OmsData.StockAid);
+
+            string positions = OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => OmsData.Rows(p).Count == 2);
+            Dictionary<string, string> qty = OmsData.Rows(positions).Cast<XmlElement>().ToDictionary(r => r.GetAttribute("OrderNo"), r => r.GetAttribute("Qty"));
+            Assert.Equal("1500", qty["Y0001"]);
+            Assert.Equal("1000", qty["A0001"]);
+
+            XmlElement offset = (XmlElement)OmsData.Rows(agent.GetStockStatements(string.Empty, OmsData.StockAid, string.Empty))
+                .Cast<XmlElement>().Single(r => r.GetAttribute("OrderNo") == "A0002").SelectSingleNode("Sub/Row");
+            Assert.Equal("Y0001", offset.GetAttribute("OrderNo"));
+            Assert.Equal("290413", offset.GetAttribute("Cost"));
+            Assert.Equal("8259", offset.GetAttribute("Profit"));
+        }
+
+        [Fact]
+        public void FuturesCloseOffsetsYesterdaysPosition()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+
+            agent.SetFutureExpenseArgs(OmsData.FutureExpenseArgs);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            agent.SetFutureMatchs(OmsData.FutureMatchs, OmsData.FutureAid);
+
+            string statements = OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => OmsData.Rows(s).Count == 1);
+            XmlElement offset = (XmlElement)OmsData.Rows(statements)[0].SelectSingleNode("Sub/Row");
+            Assert.Equal("F0001", offset.GetAttribute("OrderNo"));
+            Assert.Equal("4600000", offset.GetAttribute("Cost"));
+            Assert.Equal("20000", offset.GetAttribute("Profit"));
+            XmlElement position = (XmlElement)OmsData.Rows(agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty))[0];
+            Assert.Equal("1", position.GetAttribute("Qty"));
+        }
+
+        [Fact]
+        public void MatchQueryIsAnsweredThroughQueryCallback()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+            List<string> asked = new List<string>();
+            agent.QueryCallback = (name, action, arguments) =>
+            {
+                asked.Add(action + "?" + arguments);
+                return action == "eMatch" ? OmsData.QueriedMatchs : string.Empty;
+            };
+
+            agent.QueryStockMatchs(OmsData.StockAid);
+
+            string matchs = OmsData.WaitFor(() => agent.GetStockMatchs(string.Empty, OmsData.StockAid, string.Empty), m => m.Contains("RowKey='M3'"));
+            Assert.Equal(new[] { "eMatch?aid=" + OmsData.StockAid }, asked);
+            Assert.Equal("3000", ((XmlElement)OmsData.Rows(matchs)[0]).GetAttribute("Qty"));
+        }
+
+        [Fact]
+        public void StatusRequestIsAnsweredOverHttp()
+        {
+            CreateAgent();
+
+            string body = OmsData.Get("http://127.0.0.1:" + m_fixture.Port + "/oms/status.getMessage?command=1000");
+
+            Assert.Contains("<Result state='1'/>", body);
+        }
+
+        [Fact]
+        public void UnknownAccountsAndMalformedRecordsLeaveNoData()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+            agent.SetStockPositions(OmsData.StockPositions, OmsData.StockAid, string.Empty);
+            OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => p.Length > 0);
+
+            agent.SetStockMatchs("<Data><Row RowKey='M9' Qty='5'", OmsData.StockAid);
+            agent.QueryCallback = (name, action, arguments) => string.Empty;
+            agent.QueryStockMatchs("0000000");
+
+            Assert.Equal(string.Empty, agent.GetStockPositions(0, string.Empty, "0000000", string.Empty));
+            Assert.Equal(string.Empty, agent.GetStockMatchs(string.Empty, "0000000", string.Empty));
+            Assert.Equal("2000", ((XmlElement)OmsData.Rows(agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty))[0]).GetAttribute("Qty"));
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using JalsaZo;
+using Program.Tests.DallaRa;
+using Xunit;
+
+namespace Program.Tests.JalsaZo
+{
+    public class ALNOLIXClientServerFixture
+    {
+        public int Port { get; private set; }
+        public string Config { get; private set; }
+
+        public ALNOLIXClientServerFixture()
+        {
+            Port = OmsData.FreePort();
+            Config = OmsData.Config(Port, "025");
+        }
+    }
+
+    [Collection("ZentaVioServices")]
+    public class ALNOLIXClientAgentTests : IClassFixture<ALNOLIXClientServerFixture>
+    {
+        private readonly ALNOLIXClientServerFixture m_fixture;
+
+        public ALNOLIXClientAgentTests(ALNOLIXClientServerFixture fixture)
+        {
+            m_fixture = fixture;
+        }
+
+        private ALNOLIXClientAgent CreateAgent()
+        {
+            ALNOLIXClientAgent agent = ALNOLIXClientServer.CreateOMSClientAgent(m_fixture.Config);
+            Assert.NotNull(agent);
+            return agent;
+        }
+
+        [Fact]
+        public void StockPositionsAndStatementsFollowOrdersAndMatches()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+
+            agent.SetStockExpenseArgs(OmsData.StockExpenseArgs);
+            agent.SetStockPositions(OmsData.StockPositions, OmsData.StockAid, string.Empty);
+            agent.SetStockOrders(OmsData.StockOrders, OmsData.StockAid);
+            agent.SetStockMatchs(OmsData.StockMatchs, OmsData.StockAid);
+
+            string positions = OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => OmsData.Rows(p).Count == 2);
+            Dictionary<string, string> qty = OmsData.Rows(positions).Cast<XmlElement>().ToDictionary(r => r.GetAttribute("OrderNo"), r => r.GetAttribute("Qty"));
+            Assert.Equal("1500", qty["Y0001"]);
+            Assert.Equal("1000", qty["A0001"]);
+            XmlElement offset = (XmlElement)OmsData.Rows(agent.GetStockStatements(string.Empty, OmsData.StockAid, string.Empty))
+                .Cast<XmlElement>().Single(r => r.GetAttribute("OrderNo") == "A0002").SelectSingleNode("Sub/Row");
+            Assert.Equal("8259", offset.GetAttribute("Profit"));
+        }
+
+        [Fact]
+        public void FuturesCloseOffsetsYesterdaysPosition()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+
+            agent.SetFutureExpenseArgs(OmsData.FutureExpenseArgs);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            agent.SetFutureMatchs(OmsData.FutureMatchs, OmsData.FutureAid);
+
+            string statements = OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => OmsData.Rows(s).Count == 1);
+            Assert.Equal("20000", ((XmlElement)OmsData.Rows(statements)[0].SelectSingleNode("Sub/Row")).GetAttribute("Profit"));
+            Assert.Equal("1", ((XmlElement)OmsData.Rows(agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty))[0]).GetAttribute("Qty"));
+        }
+
+        [Fact]
+        public void MatchQueryIsAnsweredThroughQueryCallback()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+            List<string> asked = new List<string>();
+            agent.QueryCallback = (name, action, arguments) =>
+            {
+                asked.Add(action + "?" + arguments);
+                return action == "eMatch" ? OmsData.QueriedMatchs : string.Empty;
+            };
+
+            agent.QueryStockMatchs(OmsData.StockAid);
+
+            string matchs = OmsData.WaitFor(() => agent.GetStockMatchs(string.Empty, OmsData.StockAid, string.Empty), m => m.Contains("RowKey='M3'"));
+            Assert.Equal(new[] { "eMatch?aid=" + OmsData.StockAid }, asked);
+            Assert.Equal("3000", ((XmlElement)OmsData.Rows(matchs)[0]).GetAttribute("Qty"));
+        }
+
+        [Fact]
+        public void StatusRequestIsAnsweredOverHttp()
+        {
+            CreateAgent();
+
+            Assert.Contains("<Result state='1'/>", OmsData.Get("http://127.0.0.1:" + m_fixture.Port + "/oms/status.getMessage?command=1000"));
+        }
+    }
+}
