@@ -161,7 +161,7 @@ namespace CyreLia
 
             if (!string.IsNullOrEmpty(m_oAuthStateFilename))
             {
-                m_oAuthState = TalteVelOAuthState.Load(m_oAuthStateFilename);
+                m_oAuthState = TalteVelOAuthState.Load(m_oAuthStateFilename) ?? new TalteVelOAuthState();
             } else
             {
                 m_oAuthState = new TalteVelOAuthState();
