@@ -52,6 +52,28 @@ namespace Program.Tests.CyreLia
 
             Assert.Contains("id='DU100002'", login.Result);
             Assert.True(TalteVelFixture.WaitFor(() => (int)form.GetType().GetProperty("IsClose").GetValue(form, null) == 1));
+            // the form's message pump ends with Application.Exit, which closes every open form:
+            // let it run before another test opens one
+            System.Threading.Thread.Sleep(1000);
+        }
+    
+        [Fact]
+        public void TopMostMessageBoxShowsTheAlertTextAndReturnsTheButtonPressed()
+        {
+            Task<object> shown = Task.Run(() => typeof(TalteVelUI.TalteVelTopMostMessageBox).GetMethod("Show", new[] { typeof(string), typeof(string) })
+                .Invoke(null, new object[] { "No market data subscription", "Subscription" }));
+            object box = null;
+            Assert.True(TalteVelFixture.WaitFor(() => (box = OpenForm("MessageBoxForm")) != null));
+            Assert.Equal("Subscription", box.GetType().GetProperty("Text").GetValue(box, null));
+            Action ok = () =>
+            {
+                IEnumerable controls = (IEnumerable)box.GetType().GetProperty("Controls").GetValue(box, null);
+                object button = controls.Cast<object>().First(c => c.GetType().Name == "Button");
+                button.GetType().GetMethod("PerformClick").Invoke(button, null);
+            };
+            box.GetType().GetMethod("Invoke", new[] { typeof(Delegate) }).Invoke(box, new object[] { ok });
+
+            Assert.Equal("OK", shown.Result.ToString());
         }
     }
 }
