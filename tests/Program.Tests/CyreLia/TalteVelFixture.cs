@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests.CyreLia
 {
-    [CollectionDefinition("ZentaVioServices")]
+    [CollectionDefinition("ZentaVioServices", DisableParallelization = true)]
     public class TalteVelCollection : ICollectionFixture<TalteVelFixture> { }
 
     /// <summary>

@@ -33,11 +33,26 @@ namespace Program.Tests.CyreLia
             return controls.GetType().GetProperty("Item", new[] { typeof(string) }).GetValue(controls, new object[] { name });
         }
 
+        // One test: a form pump ending with Application.Exit makes later message loops of the
+        // process (Mono) quit at once, so the message box is shown before the account form.
         [Fact]
-        public void AccountFormLoginGivesTheTypedAccount()
+        public void MessageBoxAndAccountFormOpenAndAnswerWithoutBrowser()
         {
-            TalteVelAgent agent = m_fixture.Server.CreateAgent();
+            Task<object> shown = Task.Run(() => typeof(TalteVelUI.TalteVelTopMostMessageBox).GetMethod("Show", new[] { typeof(string), typeof(string) })
+                .Invoke(null, new object[] { "No market data subscription", "Subscription" }));
+            object box = null;
+            Assert.True(TalteVelFixture.WaitFor(() => (box = OpenForm("MessageBoxForm")) != null));
+            Assert.Equal("Subscription", box.GetType().GetProperty("Text").GetValue(box, null));
+            Action ok = () =>
+            {
+                IEnumerable controls = (IEnumerable)box.GetType().GetProperty("Controls").GetValue(box, null);
+                object okButton = controls.Cast<object>().First(c => c.GetType().Name == "Button");
+                okButton.GetType().GetMethod("PerformClick").Invoke(okButton, null);
+            };
+            box.GetType().GetMethod("Invoke", new[] { typeof(Delegate) }).Invoke(box, new object[] { ok });
+            Assert.Equal("OK", shown.Result.ToString());
 
+            TalteVelAgent agent = m_fixture.Server.CreateAgent();
             Task<string> login = Task.Run(() => agent.LaunchLogin2(20000, 1));
             object form = null;
             Assert.True(TalteVelFixture.WaitFor(() => (form = OpenForm("TalteVelAccountForm")) != null));
@@ -52,28 +67,6 @@ namespace Program.Tests.CyreLia
 
             Assert.Contains("id='DU100002'", login.Result);
             Assert.True(TalteVelFixture.WaitFor(() => (int)form.GetType().GetProperty("IsClose").GetValue(form, null) == 1));
-            // the form's message pump ends with Application.Exit, which closes every open form:
-            // let it run before another test opens one
-            System.Threading.Thread.Sleep(1000);
-        }
-    
-        [Fact]
-        public void TopMostMessageBoxShowsTheAlertTextAndReturnsTheButtonPressed()
-        {
-            Task<object> shown = Task.Run(() => typeof(TalteVelUI.TalteVelTopMostMessageBox).GetMethod("Show", new[] { typeof(string), typeof(string) })
-                .Invoke(null, new object[] { "No market data subscription", "Subscription" }));
-            object box = null;
-            Assert.True(TalteVelFixture.WaitFor(() => (box = OpenForm("MessageBoxForm")) != null));
-            Assert.Equal("Subscription", box.GetType().GetProperty("Text").GetValue(box, null));
-            Action ok = () =>
-            {
-                IEnumerable controls = (IEnumerable)box.GetType().GetProperty("Controls").GetValue(box, null);
-                object button = controls.Cast<object>().First(c => c.GetType().Name == "Button");
-                button.GetType().GetMethod("PerformClick").Invoke(button, null);
-            };
-            box.GetType().GetMethod("Invoke", new[] { typeof(Delegate) }).Invoke(box, new object[] { ok });
-
-            Assert.Equal("OK", shown.Result.ToString());
         }
     }
 }
