@@ -875,7 +875,7 @@ namespace XQScriptParser
                         }
                         // An indicator may not assign to its own name unless a variable with that
                         // name was declared in the current map.
-                        if (var.Name == script.Name && script.Scripttype == ScriptType.INDICATOR && curVarMap.GetVar(var.Name) == null)
+                        if (var.Name == script.Name && script.Scripttype == ScriptType.Indicator && curVarMap.GetVar(var.Name) == null)
                         {
                             throw new ELException("E1030", m_parser.LineNumber, m_parser.LinePosition,
                                 new object[] { script.Name, script.Scripttype.ToCultureName() });
@@ -2250,7 +2250,7 @@ namespace XQScriptParser
             // number leaves the id at 0.
             if (strText.IndexOf("plot", System.StringComparison.OrdinalIgnoreCase) != -1)
             {
-                if (stype != ScriptType.INDICATOR)
+                if (stype != ScriptType.Indicator)
                 {
                     throw new ELException("E1030", nLine, nPos, new object[] { strText, stype.ToCultureName() });
                 }

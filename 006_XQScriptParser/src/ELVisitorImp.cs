@@ -105,7 +105,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             {
                 // Rank blocks are accepted only in table plugin scripts; any other script type
                 // reports E1030 with the script type's display name.
-                if (m_parser.CurrentScript.Scripttype != (int)ScriptType.TablePlugin)
+                if (m_parser.CurrentScript.Scripttype != (int)ScriptType.Rank)
                     throw new ELException("E1030", node, "Rank", ((ScriptType)(m_parser.CurrentScript.Scripttype)).ToCultureName());
 
                 var localRank = GetInitedLocalRankScript();
@@ -251,7 +251,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             // falls through to ordinary variable or return-value resolution.
             if (identifier.ToLower() == "retmsg")
             {
-                if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.UDFunc && m_parser.CurrentScript.Name.ToLower() == "retmsg"))
+                if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.Function && m_parser.CurrentScript.Name.ToLower() == "retmsg"))
                 {
                     var retmsg = (SENode)new SERetMsg(node, Visit(context.expression()), (ScriptType)m_parser.CurrentScript.Scripttype);
                     return new SEFuncExpStatement(node, retmsg);
@@ -259,7 +259,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             }
             if (identifier.ToLower() == "retsound")
             {
-                if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.UDFunc && m_parser.CurrentScript.Name.ToLower() == "retsound"))
+                if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.Function && m_parser.CurrentScript.Name.ToLower() == "retsound"))
                 {
                     var retsound = (SENode)new SERetSound(node, Visit(context.expression()), m_parser.CurrentScript);
                     return new SEFuncExpStatement(node, retsound);

@@ -1586,7 +1586,7 @@ namespace Antlr
                 else if (strFuncName.ToUpper() == "SYMBOLGROUP")
                 {
                     // SymbolGroup is only allowed in Condition scripts.
-                    if (m_scriptTree.ScriptType != ScriptType.Condition)
+                    if (m_scriptTree.ScriptType != ScriptType.Filter)
                         throw new ELException("E1030", info, strFuncName, m_scriptTree.ScriptType.ToCultureName());
 
                     m_parser.NodeMap.Put(context, new SESymbolGroupNode(info, argumnetNodeList));

@@ -18,22 +18,21 @@ namespace XQScriptParser.Node
 
             switch (stype)
             {
-                case ScriptType.indicator:
+                case ScriptType.Indicator:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE, FieldType.QUOTE, FieldType.BRICK);
                     break;
 
-                case ScriptType.service_read:
+                case ScriptType.Filter:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE);
                     break;
 
-                case ScriptType.trigger:
-                case ScriptType.quote_trigger:
+                case ScriptType.Sensor:
+                case ScriptType.AutoTrade:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE, FieldType.QUOTE);
                     break;
 
-                case ScriptType.brick_read:
-                case ScriptType.brick_static:
-                case ScriptType.brick_backtest:
+                case ScriptType.Rank:
+                case ScriptType.LocalRank:
                     InitField(abbr, stype, -1, FieldType.BRICK, FieldType.DEFINE);
                     break;
 

@@ -31,7 +31,7 @@ namespace XQScriptParser.Node
         {
 
             // Plot statements are only allowed in indicator scripts.
-            if ((ScriptType)Parser.CurrentScript.Scripttype != ScriptType.INDICATOR)
+            if ((ScriptType)Parser.CurrentScript.Scripttype != ScriptType.Indicator)
                 throw new ELException("E1030", LineNumber, LinePosition, "plot", ((ScriptType)Parser.CurrentScript.Scripttype).ToCultureName());
 
             if (args.Count < 1)

@@ -152,7 +152,7 @@ namespace XQScriptParser.Node
         {
             // Plot calls are accepted only in scripts of type H. Every other script type is
             // rejected here, before the arguments are checked.
-            if (Parser.CurrentScript.Scripttype != (int)BrideVo.Script.ScriptType.H)
+            if (Parser.CurrentScript.Scripttype != (int)BrideVo.Script.ScriptType.Indicator)
                 //History 가 아니면 사용할 수 없음
                 throw new ELException("E1030", LineNumber, LinePosition, FuncName, ((BrideVo.Script.ScriptType)Parser.CurrentScript.Scripttype).ToCultureName());
             

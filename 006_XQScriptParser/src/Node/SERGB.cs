@@ -43,7 +43,7 @@ namespace XQScriptParser.Node
         public SERGB(ELParserImp Parser, string strFuncName, SENodeList args) 
         : base(Parser, args)
         {
-            InitFunction(strFuncName, ScriptType.SCRIPT_SUBFUNC, args, Parser.CurrentScript);
+            InitFunction(strFuncName, ScriptType.Function, args, Parser.CurrentScript);
             // Each argument's EL code must parse as an integer. A non-literal argument makes
             // int.Parse throw a FormatException instead of a script error.
             m_rgb = new RGB(int.Parse(Arguments[0].GetELCode()), int.Parse(Arguments[1].GetELCode()), int.Parse(Arguments[2].GetELCode()));

@@ -13,7 +13,7 @@ namespace XQScriptParser.Node
         private SENode ValueNode;
         public SERetSound(ELParserImp Parser, SENode val, ScriptDoc script) : base(Parser)
         {
-            if((ScriptType)script.Scripttype != ScriptType.Strategy)
+            if((ScriptType)script.Scripttype != ScriptType.AutoTrade)
             {
                 throw new ELException("E1030", LineNumber, LinePosition, new object[] {
                 NodeName,

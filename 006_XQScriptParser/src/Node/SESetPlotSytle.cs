@@ -27,7 +27,7 @@ namespace XQScriptParser.Node
             m_strFuncName = strFuncName.Trim();
 
             // This is only allowed in SCRIPT_SUBFUNC scripts; any other script type reports E1030.
-            if ((ScriptType)Parser.CurrentScript.Scripttype != ScriptType.SCRIPT_SUBFUNC)
+            if ((ScriptType)Parser.CurrentScript.Scripttype != ScriptType.Function)
             {
                 throw new ELException("E1030", LineNumber, LinePosition,
                     new object[] { m_strFuncName, Parser.CurrentScript.Scripttype.ToCultureName() });

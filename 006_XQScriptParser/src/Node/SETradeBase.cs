@@ -222,7 +222,7 @@ namespace XQScriptParser.Node
             }
         }
 
-        public ScriptType scripttype = ScriptType.XQ2_ENTRY; // defatult value
+        public ScriptType scripttype = ScriptType.AutoTrade; // defatult value
 
         protected SETradeBase(SETradeBase node)
             : base(node)

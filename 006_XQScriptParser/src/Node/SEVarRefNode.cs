@@ -193,11 +193,11 @@ namespace XQScriptParser.Node
             {
                 // A plain input is read through a pointer in TEST scripts, is refused in SCREEN
                 // scripts, and is read as a value otherwise.
-                if (translator.Type == BrideVo.Script.ScriptType.TEST)
+                if (translator.Type == BrideVo.Script.ScriptType.Function)
                 {
                     strTranslate = XQScriptParser.Object.UtilityTranslate.cppName(m_var) + "->Get(" + strBB + ")";
                 }
-                else if (translator.Type == BrideVo.Script.ScriptType.SCREEN)
+                else if (translator.Type == BrideVo.Script.ScriptType.Filter)
                 {
                     throw new ELException("E1001");
                 }

@@ -554,9 +554,7 @@ namespace XQScriptParser.Node
 			// translation.
 			if (m_isInput && m_bParaRef)
 			{
-				if (translator.Type == ScriptType.Global ||
-					translator.Type == ScriptType.SymbolSnap ||
-					translator.Type == ScriptType.UserFunction)
+				if (translator.Type == ScriptType.Function)
 					throw new ELException("E1004", nLine, nPos, m_fncName, m_arg.TokenText);
 			}
 

@@ -247,7 +247,7 @@ namespace XQScriptParser.Node
 					// In indicator and TA scripts, assigning RetVal also marks that the bar
 					// returned a value. strSet is null here, so += just yields the text.
 					if ((translator.Type == ScriptType.Indicator ||
-						translator.Type == ScriptType.TA) &&
+						translator.Type == ScriptType.Indicator) &&
 						m_var.Name.CompareTo("RetVal") == 0)
 					{
 						strSet += UtilityTranslate.cppName(m_var) + ".Set(0, " + strExpr +

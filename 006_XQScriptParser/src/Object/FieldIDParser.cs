@@ -33,17 +33,17 @@ namespace XQScriptParser.Object
             fids.AddRange(ReadFieldFromXmlFile(GlobalConfig.SystemDir + $"Config\\XSFilterField.xml"));
             fids.AddRange(ReadFieldFromXmlFile(GlobalConfig.SystemDir + $"Config\\XSSymbolInfoField.xml"));
             var scripttype_cache = new Dictionary<ScriptType, FieldSec>();
-            // ScriptType.All gets no entry in any index, and FieldType.KData is skipped at every
+            // ScriptType.None gets no entry in any index, and FieldType.KData is skipped at every
             // level. Fields of the KData type therefore appear only in m_Fields.
             var cached = (from st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Distinct()
-                             where (!st.Is(ScriptType.All))
+                             where (!st.Is(ScriptType.None))
                              select st).Aggregate(new Dictionary<ScriptType, Dictionary<FieldType, FieldSec>>(), (Dictionary<ScriptType, Dictionary<FieldType, FieldSec>> L1, ScriptType stype) =>
                              {
                                  // This holds the union of all per-field-type sections for one
                                  // script type. A field listed under several script types is added
                                  // to each of their sections.
                                  var stype_cache = new FieldSec();
-                                 L1.Add(stype, (from ft in Enum.GetValues(typeof(FieldType)).Cast<FieldType>()
+                                 L1.Add(stype, (from ft in Enum.GetValues(typeof(FieldType)).Cast<FieldType>().Distinct()
                                                    where (!ft.Is(FieldType.KData))
                                                    select ft).Aggregate(new Dictionary<FieldType, FieldSec>(), (Dictionary<FieldType, FieldSec> L2, FieldType ftype) =>
                                                    {
@@ -67,7 +67,7 @@ namespace XQScriptParser.Object
                              });
             // This index ignores script types, so a field appears here even when its ScriptTypes
             // is empty.
-            var _f = (from ft in Enum.GetValues(typeof(FieldType)).Cast<FieldType>()
+            var _f = (from ft in Enum.GetValues(typeof(FieldType)).Cast<FieldType>().Distinct()
                          where (!ft.Is(FieldType.KData))
                          select ft).Aggregate(new Dictionary<FieldType, FieldSec>(), (Dictionary<FieldType, FieldSec> L1, FieldType ftype) =>
                          {
@@ -197,7 +197,7 @@ namespace XQScriptParser.Object
             {
                 s_lock.AcquireReaderLock(s_lock_timeout);
                 FieldSec fsec = null;
-                if ((!(script_type.Is(ScriptType.All))) && ftype.Any())
+                if ((!(script_type.Is(ScriptType.None))) && ftype.Any())
                 {
                     fsec = new FieldSec();
                     foreach (FieldType _ftype in ftype)
@@ -253,7 +253,7 @@ namespace XQScriptParser.Object
                 // QueryByAbbr uses.
                 CDataName o_abbr = new CDataName(abbr);
                 foreach (ScriptType st in (from _st in Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Distinct()
-                                           where (!_st.Is(ScriptType.All))
+                                           where (!_st.Is(ScriptType.None))
                                            select _st))
                 {
                     if (st != scrript_type)
@@ -329,14 +329,14 @@ namespace XQScriptParser.Object
         /// or empty fname can therefore match an unrelated field, and the first one in section
         /// order is returned.
         /// </summary>
-        public static Field QueryByName(string fname, ScriptType stype = ScriptType.All, params FieldType[] ftype)
+        public static Field QueryByName(string fname, ScriptType stype = ScriptType.None, params FieldType[] ftype)
         {
             try
             {
                 s_lock.AcquireReaderLock(s_lock_timeout);
                 fname = fname.Trim('\"');
                 FieldSec fsec = null;
-                if ((!(stype.Is(ScriptType.All))) && ftype.Any())
+                if ((!(stype.Is(ScriptType.None))) && ftype.Any())
                 {
                     fsec = new FieldSec();
                     foreach (FieldType _ftype in ftype)

@@ -111,17 +111,17 @@ namespace XQScriptParser.Object
         {
             switch (stype)
             {
-                case ScriptType.Indication:
-                case ScriptType.TradingSystem:
-                case ScriptType.Scanner:
+                case ScriptType.Indicator:
+                case ScriptType.AutoTrade:
+                case ScriptType.Sensor:
                     return new List<FieldType>() { FieldType.TA, FieldType.Quote };
 
                 case ScriptType.Filter:
-                case ScriptType.BackData:
-                case ScriptType.Publish:
+                case ScriptType.Rank:
+                case ScriptType.ValueFunction:
                     return new List<FieldType> { FieldType.Filter, FieldType.Quote };
 
-                case ScriptType.SymbolVar:
+                case ScriptType.Function:
                     return new List<FieldType>() { FieldType.TA, FieldType.Quote, FieldType.SymbolInfo, FieldType.Filter };
 
                 default:

@@ -147,25 +147,6 @@ namespace BrideVo.Script
         ValueFunction = 6,
         AutoTrade   = 7,
         LocalRank   = 8,
-        ScriptFormula = Indicator,
-        Raster = Indicator,
-        Trade = AutoTrade,
-        BackTestStrategy = AutoTrade,
-        All = -1,
-        // Spellings used by the parser's nodes.
-        INDICATOR = Indicator, Indication = Indicator, TA = Indicator,
-        UDFunc = Function, UserFunction = Function, SCRIPT_SUBFUNC = Function,
-        Condition = Filter, SCREEN = Filter,
-        Scanner = Sensor,
-        Strategy = AutoTrade, TradingSystem = AutoTrade, XQ2_ENTRY = AutoTrade,
-        TablePlugin = Rank,
-        // The field lookup's script kinds: a function may read every kind of field.
-        SymbolVar = Function, BackData = Rank, Publish = ValueFunction,
-        /// <summary>Script kinds with no member above.</summary>
-        SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
-        // The field lookup's names (SEField): which field kinds a script type reads.
-        indicator = Indicator, trigger = Sensor, service_read = Filter, quote_trigger = AutoTrade,
-        brick_read = Rank, brick_static = LocalRank, brick_backtest = 16,
     }
 
     #region Document

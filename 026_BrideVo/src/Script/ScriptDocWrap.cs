@@ -244,7 +244,7 @@ namespace BrideVo.Script
 				case "indicator": return (int)ScriptType.Indicator;
 				case "sensor": return (int)ScriptType.Sensor;
 				case "filter": return (int)ScriptType.Filter;
-				case "autotrade": return (int)ScriptType.Trade;
+				case "autotrade": return (int)ScriptType.AutoTrade;
 			}
 			// Only the lowercase names above are accepted; matching is case-sensitive.
 			throw new Exception("ScriptType not found");

@@ -612,7 +612,7 @@ namespace BrideVo.Xml
             }
 
             if ((nodes & XmlHelper.ScriptNodes.Plots) != XmlHelper.ScriptNodes.None
-                || Convert.ToInt16(scriptnode.GetAttribute(@"Type")) == (int)ScriptType.Raster)
+                || Convert.ToInt16(scriptnode.GetAttribute(@"Type")) == (int)ScriptType.Indicator)
             {
                 if ((format & XmlHelper.ScriptFormat.XSB) != XmlHelper.ScriptFormat.None)
                 {

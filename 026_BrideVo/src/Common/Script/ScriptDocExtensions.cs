@@ -311,7 +311,7 @@ namespace BrideVo.Common.Script
 
             // Only ScriptFormula entries are copied, matched to originals by ID; unmatched ones
             // keep their current plot list.
-            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.ScriptFormula))
+            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.Indicator))
             {
                 var ori = ori_scripts.FirstOrDefault(i => script.ID.Equals(i.ID));
                 if (ori != null)
@@ -327,7 +327,7 @@ namespace BrideVo.Common.Script
 
             // Same matching rule as CopyPlotList; the Extra object is shared with the original,
             // not copied.
-            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.ScriptFormula))
+            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.Indicator))
             {
                 var ori = ori_scripts.FirstOrDefault(i => script.ID.Equals(i.ID));
                 if (ori != null)
@@ -350,7 +350,7 @@ namespace BrideVo.Common.Script
                         // In backtest mode, backtest strategies are compiled under a "BT_"
                         // prefixed library name.
                         var r = await GlobalConfig.peltaRenHttpClient.QueryFinfo(script.AppID, script.UserID
-                            , (ScriptType)script.Scripttype == ScriptType.BackTestStrategy
+                            , (ScriptType)script.Scripttype == ScriptType.AutoTrade
                                 && mode == EngineMode.BackTest
                                     ? "BT_" + script.DLLName
                                     : script.DLLName)
@@ -390,7 +390,7 @@ namespace BrideVo.Common.Script
                         var sw = new Stopwatch();
                         sw.Start();
                         int status = await GlobalConfig.peltaRenHttpClient.DeleteDLLAsync(script.AppID, script.UserID
-                            , (ScriptType)script.Scripttype == ScriptType.BackTestStrategy
+                            , (ScriptType)script.Scripttype == ScriptType.AutoTrade
                                     && mode == EngineMode.BackTest
                                         ? "BT_" + script.DLLName
                                         : script.DLLName);
