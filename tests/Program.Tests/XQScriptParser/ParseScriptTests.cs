@@ -28,7 +28,14 @@ namespace Program.Tests.XQScriptParser
                 "    Plot1(total / Length)\n" +
                 "else\n" +
                 "    Plot1(Close * Ratio);\n" +
-                "Plot2(Average(Close, Length));\n");
+                "Plot2(Average(Close, Length));\n" +
+                "array: last[3](0);\n" +
+                "once (CurrentBar = 1) last[1] = Close;\n" +
+                "switch (i) begin\n" +
+                "    case 1, 2: last[2] = High;\n" +
+                "    default: last[3] = Low;\n" +
+                "end;\n" +
+                "repeat i = i - 1; until i <= 0;\n");
 
             Assert.Null(r.Error);
             Assert.Equal("SEStatement", r.Tree);
