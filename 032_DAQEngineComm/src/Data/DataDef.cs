@@ -58,12 +58,15 @@ namespace DAQEngineComm.Data
     }
 
     /// <summary>
-    /// Symbol_SearchSymbols_SearchInfo record: one symbol the keyword matched.
+    /// Symbol_SearchSymbols_SearchInfo record: one symbol the keyword matched and its trade code
+    /// (the ID without the exchange, "2330").
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
     public struct SearchInfo
     {
         public SymbolInfo SymInfo;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = JDDef.SymbolIDLength)]
+        public string sTradeID;
     }
 
     /// <summary>

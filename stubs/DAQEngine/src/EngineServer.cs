@@ -213,7 +213,7 @@ namespace DAQEngineStub
                             var exch = sKey.Substring(0, nSep).Split(',').Where(s => s.Length > 0).Select(int.Parse);
                             List<SymbolRec> found = data.Search(exch, sKey.Substring(nSep + 1), nMax);
                             if (eReq == ReqType.Symbol_SearchSymbols_SearchInfo)
-                                SendSymbolData(nReq, Records(found.Select(s => new SearchInfo { SymInfo = ToInfo(s) })));
+                                SendSymbolData(nReq, Records(found.Select(s => new SearchInfo { SymInfo = ToInfo(s), sTradeID = s.Code })));
                             else
                                 SendSymbolGroups(nReq, found);
                         }
