@@ -21,6 +21,9 @@ namespace DAQEngineStub
             // runtime copy that bears this program's name, so the client finds it by name.
             if (File.Exists(NamedRuntime(sDir, sName)) && Environment.GetEnvironmentVariable(NamedVar) != sName)
             {
+                // The process that started daq.exe owns the stand-ins: they end with it.
+                if (Environment.GetEnvironmentVariable(OwnerVar) == null)
+                    Environment.SetEnvironmentVariable(OwnerVar, ParentPid().ToString());
                 Launch(sDir, sName, string.Join(" ", args));
                 return 0;
             }
@@ -60,8 +63,34 @@ namespace DAQEngineStub
         static int RunHost(string sDir)
         {
             Process engine = Launch(sDir, "DAQEngine", "DAQ 0 0 10 CommPipeName " + Process.GetCurrentProcess().Id);
-            engine.WaitForExit();
+            int nOwner;
+            int.TryParse(Environment.GetEnvironmentVariable(OwnerVar), out nOwner);
+            while (!engine.WaitForExit(500))
+            {
+                if (nOwner > 0 && !IsAlive(nOwner))
+                {
+                    engine.Kill();
+                    break;
+                }
+            }
             return 0;
+        }
+
+        const string OwnerVar = "DAQSTUB_OWNER";
+
+        /// <summary>Parent process ID (Linux /proc), or -1 elsewhere.</summary>
+        static int ParentPid()
+        {
+            try
+            {
+                string sStat = File.ReadAllText("/proc/self/stat");
+                string[] fields = sStat.Substring(sStat.LastIndexOf(')') + 2).Split(' ');
+                return int.Parse(fields[1]);
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
         }
 
         static string NamedRuntime(string sDir, string sName)
