@@ -13,7 +13,8 @@ namespace DAQEngineStub
     {
         static int Main(string[] args)
         {
-            string sExe = Assembly.GetEntryAssembly().Location;
+            // Started as the client starts it ("<folder>\\daq.exe") the path may hold a backslash.
+            string sExe = Assembly.GetEntryAssembly().Location.Replace('\\', Path.DirectorySeparatorChar);
             string sDir = Path.GetDirectoryName(sExe);
             string sName = Path.GetFileNameWithoutExtension(sExe);
 
