@@ -55,6 +55,8 @@ namespace Program.Tests.XQEngineExcelAddIn
                 timer.Interval = 100;
                 EventHandler tick = (s, e) =>
                 {
+                    if (error != null)
+                        return;
                     try
                     {
                         while (nDone < steps.Length && steps[nDone]())
@@ -63,7 +65,6 @@ namespace Program.Tests.XQEngineExcelAddIn
                     catch (Exception ex)
                     {
                         error = ex;
-                        nDone = steps.Length;
                         foreach (dynamic f in OpenForms())
                             f.Close();
                     }
@@ -75,14 +76,15 @@ namespace Program.Tests.XQEngineExcelAddIn
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            if (!ui.Join(60000))
+            bool bEnded = ui.Join(60000);
+            if (error != null)
+                throw new Exception("dialog step " + nDone + " failed", error);
+            if (!bEnded)
             {
                 foreach (dynamic f in OpenForms())
                     f.BeginInvoke((Action)(() => f.Close()));
-                Assert.True(false, "dialog still open at step " + nDone);
+                Assert.Fail("dialog still open at step " + nDone);
             }
-            if (error != null)
-                throw new Exception("dialog step failed", error);
             Assert.Equal(steps.Length, nDone);
         }
 
@@ -120,6 +122,11 @@ namespace Program.Tests.XQEngineExcelAddIn
                     item.Selected = true;
         }
 
+        public static string[] ItemTexts(object form, string sListView)
+        {
+            return ((object[])Items(form, sListView)).Select(i => (string)((dynamic)i).Text).ToArray();
+        }
+
         public static string[] Texts(System.Collections.IEnumerable items)
         {
             return items.Cast<object>().Select(o => o.ToString()).ToArray();
@@ -131,6 +138,16 @@ namespace Program.Tests.XQEngineExcelAddIn
             object button = Ctl(form, sButton);
             MethodInfo onClick = Swf.GetType("System.Windows.Forms.Control").GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
             onClick.Invoke(button, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>A left click on the list item with the given text, as the mouse gives it.</summary>
+        public static void ClickItem(object form, string sListView, string sText)
+        {
+            object view = Ctl(form, sListView);
+            dynamic item = ((object[])Items(form, sListView)).First(i => ((dynamic)i).Text == sText);
+            object args = Activator.CreateInstance(Swf.GetType("System.Windows.Forms.MouseEventArgs"),
+                Enum.Parse(Swf.GetType("System.Windows.Forms.MouseButtons"), "Left"), 1, item.Bounds.X + 5, item.Bounds.Y + item.Bounds.Height / 2, 0);
+            Swf.GetType("System.Windows.Forms.Control").GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new[] { args });
         }
 
         static object MessageBoxForm()

@@ -98,6 +98,29 @@ namespace Program.Tests.XQEngineExcelAddIn
         }
 
         [Fact]
+        public void KBarSearchDialogPicksSymbolFoundByName()
+        {
+            AddInHost host = new AddInHost();
+            dynamic f = null, search = null;
+
+            host.Click("KBarDataBtn",
+                () => (f = Form("KBarDataForm")) != null,
+                () => { Ctl(f, "QueryStockNOTextBox").Text = "台"; Press(f, "SearchBtn"); return true; },
+                () => (search = Form("StockSearchForm")) != null,
+                () => Items(search, "QueryStockListView").Length == 2,
+                () =>
+                {
+                    Assert.Equal(new[] { "1101.TW", "2330.TW" }, ItemTexts(search, "QueryStockListView"));
+                    ClickItem(search, "QueryStockListView", "2330.TW");
+                    return true;
+                },
+                () => Ctl(f, "QueryStockNOTextBox").Text == "2330.TW 台積電",
+                () => { Ctl(f, "DataCountSpin").Value = 2m; Ctl(f, "FinishBtn").PerformClick(); return true; });
+
+            Assert.Equal("=ALDEDOR|Kline!'2330.TW-Day-2'", host.Cell(1, 2, 1));
+        }
+
+        [Fact]
         public void IndustryWalksAreaCountryGroupSubGroup()
         {
             AddInHost host = new AddInHost();
