@@ -47,9 +47,21 @@ namespace Program.Tests.DAQEngineComm
                 return;
             // daq.exe starts again under its own name and starts the engine.
             Process.Start(new ProcessStartInfo(FindDaqExe()) { UseShellExecute = false }).WaitForExit();
-            WaitUntil(() => Process.GetProcessesByName("daq").Length > 0 && Process.GetProcessesByName("DAQEngine").Length > 0, 10000);
-            s_Daq = Process.GetProcessesByName("daq").First();
-            Thread.Sleep(1000);
+            WaitUntil(() => Ours("daq").Length > 0 && Ours("DAQEngine").Length > 0, 10000);
+            s_Daq = Ours("daq").First();
+            // Ready once the engine hands out its port.
+            WaitUntil(() => DAQEngineCommMgr.instance.QueryServerPortFromXQ() > 0, 10000);
+        }
+
+        /// <summary>Processes of that name run from this checkout's stand-in (not another copy's).</summary>
+        static Process[] Ours(string sName)
+        {
+            string sDir = Path.GetDirectoryName(FindDaqExe());
+            return Process.GetProcessesByName(sName).Where(p =>
+            {
+                try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains(sDir); }
+                catch (Exception) { return false; }
+            }).ToArray();
         }
 
         public static void Stop()
@@ -62,7 +74,7 @@ namespace Program.Tests.DAQEngineComm
             s_Daq = null;
             s_bConnected = false;
             // The engine ends itself once its host is gone.
-            WaitUntil(() => Process.GetProcessesByName("DAQEngine").Length == 0, 10000);
+            WaitUntil(() => Ours("DAQEngine").Length == 0, 10000);
         }
 
         /// <summary>Starts the engine and brings up the client as the add-in does, once.</summary>
