@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 using ZentaVio;
 using TalteVelUI;
-using DJLitJson;
+using LitJson;
 
 namespace CyreLia
 {
@@ -161,7 +161,7 @@ namespace CyreLia
 
             if (!string.IsNullOrEmpty(m_oAuthStateFilename))
             {
-                m_oAuthState = TalteVelOAuthState.Load(m_oAuthStateFilename);
+                m_oAuthState = TalteVelOAuthState.Load(m_oAuthStateFilename) ?? new TalteVelOAuthState();
             } else
             {
                 m_oAuthState = new TalteVelOAuthState();

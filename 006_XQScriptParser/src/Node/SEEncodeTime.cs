@@ -1,6 +1,6 @@
+using BrideVo.Script;
 using System;
 using XQScriptParser.Object;
-using XQScriptParser.Script;
 using BrideVo.Common;
 
 namespace XQScriptParser.Node
@@ -12,7 +12,7 @@ namespace XQScriptParser.Node
 	{
 		public SEEncodeTime(ELParserImp parser, string strFuncName, SENodeList args) : base(parser)
 		{
-			InitFunction(strFuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+			InitFunction(strFuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 		}
 
 		public SEEncodeTime(SEEncodeTime node) : base(node)

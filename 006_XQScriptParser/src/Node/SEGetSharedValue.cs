@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using XQScriptParser.Object;
-using XQScriptParser.Script;
 using BrideVo.Common;
 using BrideVo.Script;
 
@@ -17,7 +16,7 @@ namespace XQScriptParser.Node
 		{
 			this.IsSeries = IsSeries;
 			this.IsGlobal = IsGlobal;
-			InitFunction(FuncName, Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
+			InitFunction(FuncName, (ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
 
 			if (IsGlobal)
 			{

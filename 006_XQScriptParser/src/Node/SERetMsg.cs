@@ -12,7 +12,7 @@ namespace XQScriptParser.Node
         private SENode ValueNode;
         public SERetMsg(ELParserImp Parser, SENode val, ScriptDoc script) : base(Parser)
         {
-            if (script.Scripttype != ScriptType.Strategy)
+            if ((ScriptType)script.Scripttype != ScriptType.AutoTrade)
             {
                 throw new ELException("E1030", LineNumber, LinePosition, new object[] {
                 NodeName,
@@ -28,6 +28,9 @@ namespace XQScriptParser.Node
             }
             ValueNode = val;
                       
+        }
+        public SERetMsg(ELParserImp Parser, SENode val, ScriptType scriptType) : this(Parser, val, Parser.CurrentScript)
+        {
         }
         public SERetMsg(SERetMsg node) : base(node)
         {}

@@ -1,3 +1,4 @@
+using BrideVo.Script;
 using System;
 using XQScriptParser.Var;
 
@@ -36,6 +37,15 @@ namespace XQScriptParser.Node
         public SEVarRefNode(ELParserImp Parser, IVarBase var) : base(Parser)
         {
             m_var = var;
+        }
+
+        /// <summary>A reference to a declared variable in a script of the given type.</summary>
+        public SEVarRefNode(ELParserImp Parser, IVarBase var, ScriptType scriptType) : this(Parser, var, (SENodeList)null)
+        {
+        }
+
+        public SEVarRefNode(ELParserImp Parser, IVarBase var, ScriptType scriptType, SENodeList listIndice) : this(Parser, var, listIndice)
+        {
         }
 
         public SEVarRefNode(ELParserImp Parser, IVarBase var, SENodeList listIndice):base(Parser)
@@ -183,11 +193,11 @@ namespace XQScriptParser.Node
             {
                 // A plain input is read through a pointer in TEST scripts, is refused in SCREEN
                 // scripts, and is read as a value otherwise.
-                if (translator.Type == BrideVo.Script.ScriptType.TEST)
+                if (translator.Type == BrideVo.Script.ScriptType.Function)
                 {
                     strTranslate = XQScriptParser.Object.UtilityTranslate.cppName(m_var) + "->Get(" + strBB + ")";
                 }
-                else if (translator.Type == BrideVo.Script.ScriptType.SCREEN)
+                else if (translator.Type == BrideVo.Script.ScriptType.Filter)
                 {
                     throw new ELException("E1001");
                 }

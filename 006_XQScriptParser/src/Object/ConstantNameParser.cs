@@ -3,7 +3,6 @@ using BrideVo.Common;
 using System.Xml;
 using System.Reflection;
 using XQScriptParser.Node;
-using XSLynxCommonObj;
 
 namespace XQScriptParser.Object
 {
@@ -65,13 +64,25 @@ namespace XQScriptParser.Object
             {
                 // Enum members are matched by exact, case-sensitive name. If no member matches,
                 // default(T) is returned.
-                foreach (object item in Enum.GetValues(ttype))
-                    if (item.ToString().Equals(ConstantNameParser.Global[strToken].enum_value))
-                        return (T)item;
+                // By member name: the enums carry aliases, and an alias value prints under one
+                // of its names only.
+                if (Enum.IsDefined(ttype, ConstantNameParser.Global[strToken].enum_value))
+                    return (T)Enum.Parse(ttype, ConstantNameParser.Global[strToken].enum_value);
                 return default(T);
             }
             else
                 return (T)Activator.CreateInstance(ttype);
+        }
+
+        /// <summary>
+        /// Value of a constant of enum T (as Constant.xml names its type), or -1 when the token is
+        /// no constant of T.
+        /// </summary>
+        public static int ParseToIntOfExactEnum<T>(string strToken) where T : struct
+        {
+            if (!IsDefined(strToken) || ConstantNameParser.Global[strToken].type != typeof(T).FullName)
+                return -1;
+            return Convert.ToInt32(ParseToObject<T>(strToken));
         }
 
         public static bool IsDefined(string strFuncName)

@@ -13,7 +13,7 @@ namespace XQScriptParser.Object
     /// </summary>
     internal class FunctionParameter
     {
-        private ELType m_baseType = null;
+        private ELType m_baseType = ELType.None;
         private IVarBase m_var = null;
         private SENodeList m_listIndices = null;
 
@@ -33,6 +33,15 @@ namespace XQScriptParser.Object
         public bool IsArray
         {
             get { return (m_var.IsArray); }
+        }
+
+        /// <summary>The parameter declared at info (its position is the node's).</summary>
+        public FunctionParameter(Antlr.ELNodeInfo info, IVarBase var) : this(var)
+        {
+        }
+
+        public FunctionParameter(Antlr.ELNodeInfo info, IVarBase var, XQScriptParser.Node.SENodeList listIndice) : this(var, listIndice)
+        {
         }
 
         public FunctionParameter(IVarBase var)

@@ -50,7 +50,7 @@ namespace XQAppWrapper
     /// <summary>
     /// Symbol groups and screens; the host's change notices are passed on as the service's events.
     /// </summary>
-    public class XQSymbolUtilWrapper : XQHost.XQSymbolGroupUtil
+    public partial class XQSymbolUtilWrapper : XQHost.XQSymbolGroupUtil
     {
         public List<Tuple<string, int, string>> Notices { get; } = new List<Tuple<string, int, string>>();
 
@@ -78,7 +78,7 @@ namespace XQAppWrapper
     /// <summary>
     /// The trade helper (accounts, holdings) with the session.
     /// </summary>
-    public class XQTradeHelperWrapper : XQHost.XQTradeHelperWrapper
+    public partial class XQTradeHelperWrapper : XQHost.XQTradeHelperWrapper
     {
         public bool IsLogin { get; private set; }
 
@@ -87,7 +87,7 @@ namespace XQAppWrapper
         public void Logout() => IsLogin = false;
     }
 
-    public class XQStockkeyWrapper : XQHost.XQStockkeyWrapper
+    public partial class XQStockkeyWrapper : XQHost.XQStockkeyWrapper
     {
     }
 
@@ -95,7 +95,7 @@ namespace XQAppWrapper
     /// The link to the trading engine process. No engine runs here: it reports the engine
     /// disconnected and takes no data.
     /// </summary>
-    public class XSTradeProxyClientWrapper : IXSTradeDAQEngineProxyClient
+    public partial class XSTradeProxyClientWrapper : IXSTradeDAQEngineProxyClient
     {
         public event DataEvent DataNotify;
         public event StatusEvent StatusNotify;
