@@ -20,6 +20,7 @@ namespace CyleRix.Components.DragTabWindow
 
         public DragSupportTabControl(bool isMainWindow)
         {
+            DefaultStyleKey = typeof(DragSupportTabControl);
             IsMainWindow = isMainWindow;
             HiddenListBox = new ListBox { DisplayMemberPath = nameof(StrategyInfo.Name) };
             HiddenListBox.MouseDoubleClick += HiddenListBox_MouseDoubleClick;
