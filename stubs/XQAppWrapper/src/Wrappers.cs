@@ -92,17 +92,9 @@ namespace XQAppWrapper
     }
 
     /// <summary>
-    /// The link to the trading engine process. No engine runs here: it reports the engine
-    /// disconnected and takes no data.
+    /// The link to the trading engine process: the engine stand-in of stubs/XSTradeEngine.
     /// </summary>
-    public partial class XSTradeProxyClientWrapper : IXSTradeDAQEngineProxyClient
+    public partial class XSTradeProxyClientWrapper : XSTradeEngine.XSTradeDAQEngineProxyClient
     {
-        public event DataEvent DataNotify;
-        public event StatusEvent StatusNotify;
-        public event BinaryDataEvent BinaryDataNotify;
-
-        public DAQEngineStatus GetDAQEngineStatus() => DAQEngineStatus.ConnectFail;
-
-        public bool SendData(string data) => false;
     }
 }
