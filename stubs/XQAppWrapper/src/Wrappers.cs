@@ -2,9 +2,7 @@
 // stubs/XQHost with the session (login/logout) and the notifications the host forwards.
 using System;
 using System.Collections.Generic;
-using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
-using BrideMex.Interface;
 using BrideMex.Interface.Manager;
 
 namespace XQAppWrapper
