@@ -56,7 +56,14 @@ namespace Program.Tests.JalriLia
         /// </summary>
         public static void Host(Action call)
         {
-            System.Threading.Tasks.Task.Run(call).Wait();
+            try
+            {
+                System.Threading.Tasks.Task.Run(call).Wait();
+            }
+            catch (AggregateException e) when (e.InnerExceptions.Count == 1)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
 
         public static T Host<T>(Func<T> call)

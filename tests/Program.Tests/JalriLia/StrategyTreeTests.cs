@@ -33,7 +33,7 @@ namespace Program.Tests.JalriLia
         }
 
         [Fact]
-        public void AddRenameModifyMoveAndDeleteAStrategyInTheTree()
+        public void AddRenameModifyMoveAndDeleteAStrategyInTheTree() => EngineFixture.Host(() =>
         {
             var tree = Tree.TreeViewManager;
             var root = tree.GetRootItemBySystemType(TreeViewSystemType.User);
@@ -58,11 +58,8 @@ namespace Program.Tests.JalriLia
             Assert.False(tree.MoveTreeItem(strategy.ID, new[] { folder.ItemId }));
 
             // Everything above is in the user's database: a new login reads it back.
-            EngineFixture.Host(() =>
-            {
-                BrideMexMgr.Instance.LogOut();
-                BrideMexMgr.Instance.Login();
-            });
+            BrideMexMgr.Instance.LogOut();
+            BrideMexMgr.Instance.Login();
             Assert.Equal("盤中", Engine.Instance.GetClonedStrategy(strategy.ID).Notes);
             Assert.Equal(folder.ItemId, Tree.TreeViewManager.GetTreeItemSourceById(strategy.ID).ParentItemId);
 
@@ -70,10 +67,10 @@ namespace Program.Tests.JalriLia
             Assert.DoesNotContain(strategy.ID, Engine.Instance.GetStrategyIDList());
             Assert.Null(Tree.TreeViewManager.GetTreeItemSourceById(strategy.ID));
             Assert.Null(Tree.TreeViewManager.GetTreeItemSourceById(folder.ItemId));
-        }
+        });
 
         [Fact]
-        public void EmptyAndTakenNamesAreRefused()
+        public void EmptyAndTakenNamesAreRefused() => EngineFixture.Host(() =>
         {
             var tree = Tree.TreeViewManager;
             var root = tree.GetRootItemBySystemType(TreeViewSystemType.User);
@@ -93,6 +90,6 @@ namespace Program.Tests.JalriLia
             {
                 tree.RemoveItem(new List<string> { strategy.ID });
             }
-        }
+        });
     }
 }
