@@ -24,7 +24,10 @@ namespace Program.Tests.BrideMexUtilities
                         _folder = Path.Combine(Path.GetTempPath(), "bridemex-log-" + Guid.NewGuid().ToString("N"));
                         Directory.CreateDirectory(_folder);
                         Logger.Initialize(new LoggerConfiguration { FileRootPath = _folder, Encrypted = false, MinimumLevel = LoggerConfiguration.LogLvl.Debug });
-                        Logger.ReLoadConfig();
+                        // Each logger rebuilds the configuration when first made: both are made
+                        // here, so the configuration is not rebuilt while others are logging.
+                        _ = Logger.LogUI;
+                        _ = Logger.LogManager;
                     }
                     return _folder;
                 }

@@ -50,15 +50,19 @@ namespace Program.Tests.JalriLia
         }
 
         /// <summary>
-        /// Runs a call the way the host makes it, on a thread of its own: the engine starts
-        /// long-running async work (sound player, record notifier, run time limit) that must not
-        /// be tied to the test's synchronisation context.
+        /// Runs a call the way the host makes it, on a thread of its own with no synchronisation
+        /// context: the engine starts long-running async work (sound player, record notifier,
+        /// run time limit) that must not be tied to the test's context, which waits for it.
         /// </summary>
         public static void Host(Action call)
         {
             try
             {
-                System.Threading.Tasks.Task.Run(call).Wait();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    call();
+                }).Wait();
             }
             catch (AggregateException e) when (e.InnerExceptions.Count == 1)
             {
@@ -68,7 +72,11 @@ namespace Program.Tests.JalriLia
 
         public static T Host<T>(Func<T> call)
         {
-            return System.Threading.Tasks.Task.Run(call).Result;
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+                return call();
+            }).Result;
         }
 
         /// <summary>Waits up to five seconds for a condition the engine's answers bring about.</summary>
