@@ -675,7 +675,7 @@ namespace JalriLia
             var xqStatus = XQAppWrapper.GetXQSystemStatus();
             Logger.LogManager.Info("XQSystemStatus", xqStatus.ToString());
 
-            return !(xqStatus == XQSystemStatus.SERVER_CONNECTED ||
+            return (xqStatus == XQSystemStatus.SERVER_CONNECTED ||
                      xqStatus == XQSystemStatus.EDU_SERVER_CONNECTED ||
                      xqStatus == XQSystemStatus.DDE_CONNECTED ||
                      xqStatus == XQSystemStatus.ANALYZING);
