@@ -2,20 +2,20 @@ namespace BrideMex.Common
 {
     public enum SymbolExecStateEnum
     {
-        NotStart = 0,
+        Stop = 0,
+        Stoped = Stop,
+        SymbolExecState_Stopped = Stop,
+        NotStart = Stop,
         Preparing = 1,
         Prepare = Preparing,
         Executing = 2,
         Running = Executing,
-        Stop = 3,
-        Stoped = Stop,
-        SymbolExecState_Stopped = Stop,
-        Waiting = 4,
+        Waiting = 3,
         Waitting = Waiting,
-        Error = 5,
-        DaqTimeOut = 6,
-        Finished = 7,
-        ReserveStoped = 8,
-        WaitStop = 9
+        Error = 4,
+        DaqTimeOut = 5,
+        Finished = 6,
+        ReserveStoped = 7,
+        WaitStop = 8
     }
 }

@@ -44,7 +44,8 @@ namespace XSTradeEngine
         private readonly Dictionary<string, Run> _runs = new Dictionary<string, Run>();
         private readonly List<Record> _records = new List<Record>();
         private readonly Dictionary<string, List<DateTime>> _execTimes = new Dictionary<string, List<DateTime>>();
-        private int _serial;
+        private readonly object _deliverLock = new object();
+        private int _serial = -1;
         private DAQEngineStatus _status = DAQEngineStatus.Connected;
 
         public event DataEvent DataNotify;
@@ -235,6 +236,9 @@ namespace XSTradeEngine
         {
             byte[] payload = record == null ? new byte[0] : Bytes(record);
             Record rec;
+            // Records go out one at a time, numbered in the order they are sent.
+            lock (_deliverLock)
+            {
             lock (_lock)
             {
                 _runs.TryGetValue(strategyID, out var run);
@@ -261,6 +265,7 @@ namespace XSTradeEngine
                 HasStrategyStatement = hasStrategyStatement
             };
             BinaryDataNotify?.Invoke(Bytes(header).Concat(payload).Concat(tail ?? new byte[0]).ToArray());
+            }
         }
 
         private readonly Dictionary<Record, string> _strategyOf = new Dictionary<Record, string>();

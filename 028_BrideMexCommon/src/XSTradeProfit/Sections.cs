@@ -2,8 +2,8 @@ namespace BrideMex.Common.XSTradeProfit
 {
     public enum Sections
     {
-        A = 0,
-        B = 1,
-        C = 2
+        A = 1,
+        B = 2,
+        C = 3
     }
 }

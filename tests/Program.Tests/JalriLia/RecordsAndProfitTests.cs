@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BrideMex.Common.BianryDataFormat;
+using BrideMex.Common.Enums;
+using BrideMex.Common.ExecuteRecord;
+using BrideMex.Common.StrategyTreeView;
+using global::JalriLia.ExecutionRecord;
+using Xunit;
+using Engine = JalriLia.JalriLia;
+using Tree = JalriLia.ClassifyTreeManager;
+
+namespace Program.Tests.JalriLia
+{
+    [Collection("Engine")]
+    public class RecordsAndProfitTests
+    {
+        private readonly EngineFixture _f;
+
+        public RecordsAndProfitTests(EngineFixture f)
+        {
+            _f = f;
+        }
+
+        /// <summary>Runs a new strategy on the symbol, has the engine report the fills, and stops it.</summary>
+        private string RunWithFills(string name, string symbol, params Tuple<int, double>[] fills)
+        {
+            var s = StrategyTreeTests.NewStrategy(name, symbol);
+            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
+            Assert.True(Engine.Instance.Execute(s.ID, ExecuteBy.Manual));
+            Assert.True(EngineFixture.Eventually(() => _f.Engine.IsRunning(s.ID)));
+            foreach (var fill in fills)
+            {
+                _f.Engine.ReportFill(s.ID, symbol, fill.Item1, fill.Item2);
+            }
+            Engine.Instance.Stop(s.ID, StopBy.Manual, false);
+            Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(s.ID)));
+            return s.ID;
+        }
+
+        [Fact]
+        public void RecordsOfARunAreReadPagedFilteredAndExportedToCsv() => EngineFixture.Host(() =>
+        {
+            string id = RunWithFills("紀錄測試", "2330.TW", Tuple.Create(2, 100.0), Tuple.Create(-1, 105.0));
+            string csv = Path.Combine(_f.Root, "records.csv");
+            try
+            {
+                var history = new ExecutionRecordReader().GetExecutionHistory(id).Result;
+                Assert.True(history.OK);
+                DateTime run = history.ExecutionHistory.Single();
+
+                // The run's records include the engine's start and stop records; the fills are two.
+                Assert.Equal(7, new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, null).FetchCount());
+                var pages = new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, new SearchCondition { Actions = { ActionType.SOFilled } });
+                Assert.Equal(2, pages.FetchCount());
+                var first = pages.FetchRange(0, 1).Single();
+                var second = pages.FetchRange(1, 1).Single();
+                Assert.Equal(ActionType.SOFilled, first.Type);
+                Assert.Equal(2, ((SOFilled)first.RecordData).Qty);
+                Assert.Equal(-1, ((SOFilled)second.RecordData).Qty);
+                Assert.Equal("台積電", first.StockName);
+                Assert.Equal(ExecutionRecordActionTypeColor.Sell, second.TypeBrush);
+
+                var onlyOrders = new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, new SearchCondition { Actions = { ActionType.SOOrder } });
+                Assert.Equal(0, onlyOrders.FetchCount());
+
+                using (var fs = new FileStream(csv, FileMode.Create))
+                {
+                    new RecordExportHelper(id).ExportAsync(fs).Wait();
+                }
+                var lines = File.ReadAllLines(csv, Encoding.Default);
+                Assert.Equal(3, lines.Length);
+                Assert.Contains("台積電", lines[1]);
+                Assert.StartsWith("\"" + first.TriggerTime.ToString("yyyyMMdd"), lines[1]);
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+
+        [Fact]
+        public void FillsGiveTheStrategysPositionAndAQuotedProfitEntry() => EngineFixture.Host(() =>
+        {
+            _f.Quotes.SetQuote("2454.TW", 1000, 990);
+            string id = RunWithFills("損益測試", "2454.TW", Tuple.Create(2, 1000.0));
+            try
+            {
+                var profits = Engine.Instance.ProfitManager;
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(id, "2454.TW")?.Position == 2));
+                Assert.Equal(1000m, profits.GetStrategySymbolPosition(id, "2454.TW").Price);
+
+                // The symbol's profit entry follows the quote service.
+                Assert.Single(profits.GetCopiedSymbolProfits(id), p => p.ProfitData.SymbolID == "2454.TW");
+                Assert.True(_f.Quotes.IsSubscribed("2454.TW"));
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+    }
+}
