@@ -167,12 +167,24 @@ namespace XSTradeEngine
                 times.Add(run.ExecTime);
             }
             var logs = cmd.SelectToken("Extra.Logs") as JArray;
+            bool failed = false;
             if (logs != null)
             {
                 foreach (JObject log in logs)
                 {
-                    Send(run.StrategyID, (ActionType)log.Value<int>("ActionType"), log.Value<string>("SymbolID"), null);
+                    var action = (ActionType)log.Value<int>("ActionType");
+                    failed |= action == ActionType.Failed;
+                    Send(run.StrategyID, action, log.Value<string>("SymbolID"), null);
                 }
+            }
+            // A start that carries the program's start-failure record is only logged.
+            if (failed)
+            {
+                lock (_lock)
+                {
+                    run.Running = false;
+                }
+                return;
             }
             Send(run.StrategyID, ActionType.ATStartUI, string.Empty, new ATStartUI());
             foreach (var symbol in run.Symbols)

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrideMex;
+using BrideMex.Common.Enums;
+using BrideMex.Common.StrategyTreeView;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Engine = JalriLia.JalriLia;
+using Tree = JalriLia.ClassifyTreeManager;
+
+namespace Program.Tests.JalriLia
+{
+    [Collection("Engine")]
+    public class MonitorTrialAndPushTests
+    {
+        private readonly EngineFixture _f;
+
+        public MonitorTrialAndPushTests(EngineFixture f)
+        {
+            _f = f;
+        }
+
+        private static string Add(string name, string symbols, int freq = 8)
+        {
+            var s = StrategyTreeTests.NewStrategy(name, symbols);
+            s.ScriptSetting.Freq = freq;
+            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
+            return s.ID;
+        }
+
+        [Fact]
+        public void PhoneMonitorStopCommandStopsTheStrategyAndShutdownTellsThePhone() => EngineFixture.Host(() =>
+        {
+            string id = Add("手機停止", "2330.TW");
+            try
+            {
+                Assert.True(Engine.Instance.Execute(id, ExecuteBy.Manual));
+                Assert.True(EngineFixture.Eventually(() => _f.Engine.IsRunning(id)));
+
+                BrideMexMgr.Instance.ProcessATMonitorCmd(new JObject { ["Action"] = (int)ATMointorAction.Stop, ["ID"] = id, ["DelOrder"] = 0 }.ToString());
+                Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(id)));
+                Assert.DoesNotContain(id, BrideMexMgr.Instance.GetExecutingList());
+
+                // Not JSON, or no action: nothing happens.
+                BrideMexMgr.Instance.ProcessATMonitorCmd("stop all");
+                BrideMexMgr.Instance.ProcessATMonitorCmd("{\"ID\":\"" + id + "\"}");
+
+                BrideMexMgr.Instance.ShutdownATMonitor();
+                Assert.Contains(_f.App.SentMessages, m => m.Item1 == "Monitor7");
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+
+        [Fact]
+        public void LicenceLimitsRefuseRunsBeyondTheLevel() => EngineFixture.Host(() =>
+        {
+            string minute5 = Add("五分鐘", "2330.TW", freq: 9);
+            string six = Add("六檔", "2330.TW,2317.TW,2454.TW,1101.TW,1102.TW,1216.TW");
+            var popups = new List<string>();
+            global::BrideMex.Common.Events.TrialPopupEvent onPopup = (sid, msg, module) => popups.Add(sid);
+            Engine.Instance.TrialPopup += onPopup;
+            try
+            {
+                // The stand-in host answers the most restricted level: only one-minute runs.
+                Assert.False(Engine.Instance.Execute(minute5, ExecuteBy.Manual));
+                Assert.False(_f.Engine.IsRunning(minute5));
+                Assert.Contains(minute5, popups);
+
+                // A trial may run at most five symbols.
+                _f.App.SetAutoTradeAuth(AutoTradeAuth.PROBATION);
+                Assert.False(Engine.Instance.Execute(six, ExecuteBy.Manual));
+                Assert.Contains(six, popups);
+                Assert.Empty(BrideMexMgr.Instance.GetExecutingList());
+            }
+            finally
+            {
+                _f.App.SetAutoTradeAuth(AutoTradeAuth.Disabled);
+                Engine.Instance.TrialPopup -= onPopup;
+                Tree.TreeViewManager.RemoveItem(new List<string> { minute5, six });
+            }
+        });
+
+        [Fact]
+        public void PushSettingsAreKeptInTheUsersDatabase() => EngineFixture.Host(() =>
+        {
+            var mobile = new List<bool>();
+            global::BrideMex.Common.Events.UpdatePushToMobileEvent onMobile = on => mobile.Add(on);
+            Engine.Instance.UpdatePushToMobile += onMobile;
+            try
+            {
+                BrideMexMgr.Instance.UserConfig.EnableMobilePush = true;
+                BrideMexMgr.Instance.LogOut();
+                BrideMexMgr.Instance.Login();
+                Assert.True(BrideMexMgr.Instance.UserConfig.EnableMobilePush);
+                Assert.False(BrideMexMgr.Instance.UserConfig.EnableMSNPush);
+                Assert.Equal(new List<bool> { true }, mobile);
+            }
+            finally
+            {
+                Engine.Instance.UpdatePushToMobile -= onMobile;
+                BrideMexMgr.Instance.UserConfig.EnableMobilePush = false;
+                BrideMexMgr.Instance.SaveUserConfig();
+            }
+        });
+    }
+}
