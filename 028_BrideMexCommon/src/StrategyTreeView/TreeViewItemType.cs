@@ -2,22 +2,22 @@ namespace BrideMex.Common.StrategyTreeView
 {
     public enum TreeViewItemType
     {
-        AccountChild = 0,
-        Button = 1,
-        Category = 2,
-        ChildPage = 3,
-        Classify = 4,
-        File = 5,
-        Folder = 6,
-        FolderItem = 7,
-        Item = 8,
-        LeafItem = 9,
-        None = 10,
+        None = 0,
+        Item = 1,
+        Strategy = Item,
+        AccountChild = 2,
+        Button = 3,
+        Category = 4,
+        ChildPage = 5,
+        Classify = 6,
+        File = 7,
+        Folder = 8,
+        FolderItem = 9,
+        LeafItem = 10,
         ParentItem = 11,
         Root = 12,
         RootItem = 13,
-        Strategy = 14,
-        StrategyEndNode = 15,
-        Title = 16
+        StrategyEndNode = 14,
+        Title = 15
     }
 }
