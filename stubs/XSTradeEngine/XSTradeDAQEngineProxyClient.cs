@@ -149,9 +149,12 @@ namespace XSTradeEngine
             {
                 StrategyID = data.Value<string>("ID"),
                 InstanceID = cmd.Value<long>("InstanceID"),
-                ExecTime = DateTime.Parse(cmd.Value<string>("StartTime"), null, System.Globalization.DateTimeStyles.RoundtripKind),
-                Running = true
+                ExecTime = DateTime.Parse(cmd.Value<string>("StartTime"), null, System.Globalization.DateTimeStyles.RoundtripKind)
             };
+            var logs = cmd.SelectToken("Extra.Logs") as JArray;
+            // A start that carries the program's start-failure record is only logged.
+            bool failed = logs != null && logs.Any(l => l.Value<int>("ActionType") == (int)ActionType.Failed);
+            run.Running = !failed;
             var symbols = data.SelectToken("TradeSetting.SymbolSetting");
             if (symbols != null)
             {
@@ -166,24 +169,15 @@ namespace XSTradeEngine
                 }
                 times.Add(run.ExecTime);
             }
-            var logs = cmd.SelectToken("Extra.Logs") as JArray;
-            bool failed = false;
             if (logs != null)
             {
                 foreach (JObject log in logs)
                 {
-                    var action = (ActionType)log.Value<int>("ActionType");
-                    failed |= action == ActionType.Failed;
-                    Send(run.StrategyID, action, log.Value<string>("SymbolID"), null);
+                    Send(run.StrategyID, (ActionType)log.Value<int>("ActionType"), log.Value<string>("SymbolID"), null);
                 }
             }
-            // A start that carries the program's start-failure record is only logged.
             if (failed)
             {
-                lock (_lock)
-                {
-                    run.Running = false;
-                }
                 return;
             }
             Send(run.StrategyID, ActionType.ATStartUI, string.Empty, new ATStartUI());
@@ -251,32 +245,32 @@ namespace XSTradeEngine
             // Records go out one at a time, numbered in the order they are sent.
             lock (_deliverLock)
             {
-            lock (_lock)
-            {
-                _runs.TryGetValue(strategyID, out var run);
-                rec = new Record
+                lock (_lock)
                 {
-                    ExecTime = run?.ExecTime ?? DateTime.Now,
-                    Action = action,
-                    TriggerTime = DateTime.Now,
-                    SymbolID = symbol ?? string.Empty,
-                    EventSerialID = ++_serial,
-                    Data = payload
+                    _runs.TryGetValue(strategyID, out var run);
+                    rec = new Record
+                    {
+                        ExecTime = run?.ExecTime ?? DateTime.Now,
+                        Action = action,
+                        TriggerTime = DateTime.Now,
+                        SymbolID = symbol ?? string.Empty,
+                        EventSerialID = ++_serial,
+                        Data = payload
+                    };
+                    _records.Add(rec);
+                    _strategyOf[rec] = strategyID;
+                }
+                var header = new ATResultData
+                {
+                    ActionType = (int)action,
+                    StrategyID = strategyID,
+                    SymbolID = rec.SymbolID,
+                    TriggerTime = rec.TriggerTime.ToString("yyyy/MM/dd HH:mm:ss.fff"),
+                    EventSerialID = rec.EventSerialID,
+                    HasSymbolStatementData = hasSymbolStatement,
+                    HasStrategyStatement = hasStrategyStatement
                 };
-                _records.Add(rec);
-                _strategyOf[rec] = strategyID;
-            }
-            var header = new ATResultData
-            {
-                ActionType = (int)action,
-                StrategyID = strategyID,
-                SymbolID = rec.SymbolID,
-                TriggerTime = rec.TriggerTime.ToString("yyyy/MM/dd HH:mm:ss.fff"),
-                EventSerialID = rec.EventSerialID,
-                HasSymbolStatementData = hasSymbolStatement,
-                HasStrategyStatement = hasStrategyStatement
-            };
-            BinaryDataNotify?.Invoke(Bytes(header).Concat(payload).Concat(tail ?? new byte[0]).ToArray());
+                BinaryDataNotify?.Invoke(Bytes(header).Concat(payload).Concat(tail ?? new byte[0]).ToArray());
             }
         }
 
