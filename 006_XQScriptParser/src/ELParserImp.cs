@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using GoldParser;
 using Newtonsoft.Json;
 using BrideVo;
 using BrideVo.Common;
 using BrideVo.Script;
 using BrideVo.Script.Property.Arg;
 using BrideVo.Script.Property.Extra;
-using BrideVo.Xml.XmlHelper;
-using BrideVo.Util.Utils;
+using static BrideVo.Xml.XmlHelper;
+using static BrideVo.Util.Utils;
 using XQScriptParser.Node;
 using XQScriptParser.Object;
 using XQScriptParser.Var;
