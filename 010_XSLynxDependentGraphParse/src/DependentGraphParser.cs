@@ -2,7 +2,7 @@ using Antlr;
 using BrideVo.Common;
 using BrideVo.Common.Script;
 using BrideVo.Script;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,9 @@
 using BrideVo.Common;
 using BrideVo.Common.Script;
 using BrideVo.Compile;
-using BrideVo.Globalization;
-using BrideVo.Runtimes;
 using BrideVo.Script;
 using BrideVo.Script.Property;
 using BrideVo.Script.Property.Extra;
-using BrideVo.Service;
-using BrideVo.Void;
 using BrideVo.Xml;
 using CalteTor;
 using System;
@@ -81,7 +77,7 @@ namespace XSLynxDependentGraphParse
                                     Interlocked.Increment(ref s_flying);
 
                                     ScriptCompiler compiler = new ScriptCompiler(stage);
-                                    var r = await ((System.Threading.Tasks.Task<object>) compiler.CompileUserScriptAsync(new CompileRequest()
+                                    var r = await ((System.Threading.Tasks.Task<object>) compiler.CompileScriptAsync(new CompileRequest()
                                     {
                                         DryRun = dry_run,
                                         Lang = "TW",
@@ -107,7 +103,7 @@ namespace XSLynxDependentGraphParse
                                                 // VFID below links the prototype forward, then the
                                                 // updated prototype is saved.
                                                 vfunc.Extra.Set(new PrototypeID() { val = s.ID });
-                                                await ((System.Threading.Tasks.Task<object>)compiler.CompileUserScriptAsync(new CompileRequest()
+                                                await ((System.Threading.Tasks.Task<object>)compiler.CompileScriptAsync(new CompileRequest()
                                                 {
                                                     DryRun = dry_run,
                                                     Lang = "TW",

@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 
 using BrideVo.Common;
-using BrideVo.Business;
 using BrideVo.Script;
 
 
@@ -64,6 +63,14 @@ namespace XQScriptTranslator
         /// </summary>
         protected int m_BreakPointLine;
 
+        protected StringBuilder m_builderCPPSymbolGroupField;   // Symbol group field .cpp code
+        protected Dictionary<string, List<string>> m_mapVarGroupField;  // symbol group variable -> its fields
+        protected Dictionary<string, List<string>> m_mapVarGroupSymbolGroup; // symbol group variable -> its symbol groups
+        protected StringBuilder m_builderLocalRankHeader;       // local rank .h code
+        protected StringBuilder m_builderLocalRankCPP;          // local rank .cpp code
+        protected int m_nLocalRankCount;                        // number of local ranks
+        protected int m_MaxFunctionInputCount;                  // most inputs a function takes
+
         protected BaseTranslator(GlobalConfig config)
         {
             m_config = config;
@@ -92,6 +99,10 @@ namespace XQScriptTranslator
         }
 
         public virtual string UniformResourceIdentifier { get; protected set; }
+
+        public Dictionary<string, Tuple<string, bool>> VarMap { get; set; }
+
+        public Dictionary<string, VarInfo> ExternalInputMap { get; set; }
 
         //////////////////////////////////////////////////////////////////////////
         // Initialize
@@ -201,6 +212,15 @@ namespace XQScriptTranslator
         public void AddCPPArgInitStatement(string sStatement)
         {
             m_builderCPPArgInit.Append('\t').Append(sStatement).Append("\r\n");
+        }
+
+        /// <summary>
+        /// Add statement supporting initializing param define, ahead of those already added.
+        /// </summary>
+        /// <param name="sStatement"></param>
+        public void AddCPPArgInitStatementAtBeginning(string sStatement)
+        {
+            m_builderCPPArgInit.Insert(0, "\t" + sStatement + "\r\n");
         }
 
         /// <summary>
@@ -345,6 +365,69 @@ namespace XQScriptTranslator
                 m_listFilterField.Add(sField);
                 m_builderCPPFilterField.Append(sField);
             }
+        }
+
+        public void AddTAField(string strSymbolID, int nXQField, int nFreq, string sParam)
+        {
+            if (string.IsNullOrEmpty(sParam))
+                AddTAField(nXQField, nFreq, strSymbolID);
+            else
+                AddTAField(nXQField, sParam, nFreq, strSymbolID);
+        }
+
+        public void AddFilterField(string strSymbolID, int nXQField, int nFreq, string sParam)
+        {
+            if (string.IsNullOrEmpty(sParam))
+                AddFilterField(nXQField, nFreq, strSymbolID);
+            else
+                AddFilterField(nXQField, nFreq, sParam, strSymbolID);
+        }
+
+        //////////////////////////////////////////////////////////////////////////
+        // Symbol Group
+        //////////////////////////////////////////////////////////////////////////
+        /// <summary>
+        /// Keeps the symbol groups each symbol group variable stands for.
+        /// </summary>
+        public void AddAllSymbolGroup(Dictionary<string, List<string>> mapVarGroupSymbolGroup)
+        {
+            m_mapVarGroupSymbolGroup = mapVarGroupSymbolGroup;
+        }
+
+        /// <summary>
+        /// Add a field read for every symbol of a symbol group variable, in the TA form "field,freq"
+        /// or "field^param,freq"; a repeated field is skipped.
+        /// </summary>
+        public void AddSymbolGroupField(string varname, int nXQField, int nFreq, string sParam = "")
+        {
+            if (m_mapVarGroupField == null)
+                m_mapVarGroupField = new Dictionary<string, List<string>>();
+            string sField = string.IsNullOrEmpty(sParam) ? string.Format("{0},{1}", nXQField, nFreq) : string.Format("{0}^{1},{2}", nXQField, sParam, nFreq);
+            if (!m_mapVarGroupField.TryGetValue(varname, out var fields))
+                m_mapVarGroupField[varname] = fields = new List<string>();
+            if (!fields.Contains(sField))
+                fields.Add(sField);
+        }
+
+        /// <summary>
+        /// Joins the symbol group fields as "group,field,freq;..." for each symbol group of each
+        /// variable (the variable's own name where no symbol group was given for it).
+        /// </summary>
+        public string CombineSymbolGroupField()
+        {
+            m_builderCPPSymbolGroupField = new StringBuilder();
+            if (m_mapVarGroupField == null)
+                return string.Empty;
+            foreach (var pair in m_mapVarGroupField)
+            {
+                List<string> groups = null;
+                if (m_mapVarGroupSymbolGroup == null || !m_mapVarGroupSymbolGroup.TryGetValue(pair.Key, out groups))
+                    groups = new List<string> { pair.Key };
+                foreach (string group in groups)
+                    foreach (string field in pair.Value)
+                        m_builderCPPSymbolGroupField.Append(group).Append(',').Append(field).Append(';');
+            }
+            return m_builderCPPSymbolGroupField.ToString().TrimEnd(';');
         }
 
         /// <summary>
@@ -516,6 +599,16 @@ namespace XQScriptTranslator
             throw new Exception("Derived class should implement.");
         }
 
+        public void SetOutputName(int nNum, string strName, Antlr.ELNodeInfo info, string strReplace, string strTab)
+        {
+            SetOutputName(nNum, strName, info.LineNumber, info.LinePosition, strReplace, strTab);
+        }
+
+        public void SetOutputField(int nNum, string strValue, int nPrecision, string strName, string nOrder, string strReplace, string strTab, Antlr.ELNodeInfo info)
+        {
+            SetOutputField(nNum, strValue, nPrecision, strName, nOrder, strReplace, strTab, info.LineNumber, info.LinePosition);
+        }
+
         /// <summary>
         /// OutputField
         /// </summary>
@@ -622,6 +715,8 @@ namespace XQScriptTranslator
             }
         }
 
+        public virtual bool IsUsedGetSymbolInfo { get; set; }
+
         public bool IsDebugMode
         {
             get { return m_IsDebugMode; }
@@ -671,6 +766,41 @@ namespace XQScriptTranslator
         public virtual void AddPlotLineNumber(int num)
         {
             throw new Exception("Derived class should implement.");
+        }
+
+        public void SetPlotV2(bool isNewPlot)
+        {
+            SetNewPlot(isNewPlot);
+        }
+
+        public void AddPlotNumber(int num)
+        {
+            AddPlotLineNumber(num);
+        }
+
+        public void AddPlotV2Number(int num)
+        {
+            AddPlotLineNumber(num);
+        }
+
+        public void SetFunctionInputMaxCount(int maxCount)
+        {
+            m_MaxFunctionInputCount = maxCount;
+        }
+
+        public void AddLocalRankHeader(string strFunctionHeader)
+        {
+            m_builderLocalRankHeader.Append(strFunctionHeader).Append("\r\n");
+        }
+
+        public void AddLocalRankCPP(string strFunctionCPP)
+        {
+            m_builderLocalRankCPP.Append(strFunctionCPP).Append("\r\n");
+        }
+
+        public void AddLocalRankCount(int nCount)
+        {
+            m_nLocalRankCount += nCount;
         }
 
         /// <summary>

@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BrideVo.ExprTree;
-using BrideVo.Server;
 using BrideVo.Util;
-using BrideVo.Ast;
-using XSLynx.Script;
-using XSLynx;
-using XSLynx.Scr;
 using BrideVo.Script;
 using BrideVo.Common;
 using BrideVo;
-using BrideVo.CSharp;
 using BrideVo.Common.Script;
 
 namespace XQScriptTranslator

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using CalteTor;
 using BrideVo.Common;
 using BrideVo.Common.Data;
-using BrideVo.Common.Preset;
+using static BrideVo.Common.Preset;
 using BrideVo.Common.Script;
 using BrideVo.Script;
 

@@ -13,7 +13,7 @@ using BrideVo.Compile;
 using BrideVo.Script;
 using BrideVo.Script.Property.Arg;
 using BrideVo.Script.Property.Extra;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 using BrideVo.Xml;
 using XQScriptParser;
 using CalteTor;

@@ -9,13 +9,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using BrideVo.Common.IO;
 using BrideVo.Script;
 using BrideVo.Compile;
 using BrideVo.Common;
 using BrideVo.Common.Script;
 using BrideVo.Common.Process;
-using BrideVo.Common.PLCopen;
 
 using BrideVo.Data;
 using BrideVo.Util;
@@ -28,7 +26,6 @@ using BrideVo.Xml;
 /// </summary>
 namespace XSLynxCompile
 {
-    using XQScriptCommon;
     using XQScriptStore;
     using CalteTor;
     using XQScriptTranslator;

@@ -14,10 +14,11 @@ using BrideVo.Common.Data;
 using BrideVo.Common.Log;
 using BrideVo.Common.Process;
 using BrideVo.Common.Script;
-using BrideVo.Data.DbHelper;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
+using BrideVo.Compile;
 using BrideVo.Util;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using BrideVo.Script.Property.Plot;
 using BrideVo.Script.Property.Arg;
 using CalteTor;
@@ -32,7 +33,7 @@ namespace XSLynxCompile
         /// </summary>
         /// <param name="request">腳本編譯請求。</param>
         /// <returns>腳本編譯結果。</returns>
-        public async Task<dynamic> CompileScriptAsync(ScriptCompileRequest request)
+        public async Task<dynamic> CompileScriptAsync(CompileRequest request)
         {
             ELException.SetThreadCulture(request.Lang);
             // The timeout token is passed only to the local file delete, the build process and

@@ -8,16 +8,13 @@ using BrideVo.Common.Data;
 using BrideVo.Common.Process;
 using BrideVo.Common.Script;
 using BrideVo.Compile;
-using BrideVo.Data.DbHelper;
-using BrideVo.Extension;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
-using BrideVo.Script.Function;
 using BrideVo.Util;
 using BrideVo.Xml;
 using XQScriptTranslator;
 using XQScriptParser;
 using System.Security.Cryptography;
-using XQScriptParser.Check;
 
 namespace XSLynxCompile {
     /// <summary>
