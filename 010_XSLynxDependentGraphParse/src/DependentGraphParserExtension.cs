@@ -95,7 +95,7 @@ namespace XSLynxDependentGraphParse
                                     // compile result has no "Failed" key.
                                     if (!(r as IDictionary<string, object>).ContainsKey("Failed"))
                                     {
-                                        if (s.Scripttype == JS.Function)
+                                        if (s.Scripttype == (int)ScriptType.Function)
                                         {
                                             if (s.ToValueFunction() is ScriptDoc vfunc)
                                             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrideVo.Common;
+using BrideVo.Script;
 
 namespace XQScriptTranslator
 {

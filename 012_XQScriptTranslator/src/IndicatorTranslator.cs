@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using BrideVo.Common;
+using BrideVo.Script;
 
 namespace XQScriptTranslator
 {

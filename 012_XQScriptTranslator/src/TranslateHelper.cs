@@ -2,6 +2,7 @@ using System;
 
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 
 using BrideVo.Common;
 using BrideVo.Script;
@@ -43,7 +44,7 @@ namespace XQScriptTranslator
                 case (int)ScriptType.Function:
                 {
                     result = new FunctionTranslator(config);
-                    result.SetIsBackRefRetVal(script.IsBackRefRetVal);
+                    ((BaseTranslator)result).SetIsBackRefRetVal(script.IsBackRefRetVal);
                     break;
                 }
                 case (int)ScriptType.Indicator:
@@ -224,7 +225,7 @@ namespace XQScriptTranslator
         /// <param name="elTree"></param>
         /// <param name="Lang"></param>
         /// <param name="IsDebug"></param>
-        public void TranslateScript(ScriptDoc script, IELTree elTree,string Lang, bool IsDebug)
+        public Task TranslateScript(ScriptDoc script, IELTree elTree,string Lang, bool IsDebug)
         {
             // Single-script path: each call starts a new API composer and writes its own _Api.cpp.
             m_api_composer = new ComposeValsaTroAPI((BrideVo.Script.ScriptType)script.Scripttype, WorkItem);
@@ -249,6 +250,17 @@ namespace XQScriptTranslator
             }
 
             WorkItem.ReferenceFiles.Add(sFN);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Translate a local rank script a script uses into the work item's files, beside the
+        /// script's own.
+        /// </summary>
+        public Task TranslateLocalRank(ScriptDoc script, IELTree elTree, string Lang, bool IsDebug)
+        {
+            Translate(script, elTree, Lang, IsDebug);
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -267,19 +279,20 @@ namespace XQScriptTranslator
         /// Needs BeginTranslateScripts first; otherwise m_api_composer may be null. Debug mode is
         /// always off in a batch.
         /// </summary>
-        public void TranslateScripts(ScriptDoc script, IELTree elTree, string Lang)
+        public Task TranslateScripts(ScriptDoc script, IELTree elTree, string Lang)
         {
             // Translate the script with common translator.
             Translate(script, elTree, Lang, false);
 
             m_api_composer.AppendAPI(script);
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Writes one API file for the whole batch and then drops the composer, so a further
         /// TranslateScripts call needs a new Begin.
         /// </summary>
-        public void EndTranslateScripts()
+        public Task EndTranslateScripts()
         {
             // Write the .api with .cpp to the specified directory.
             string sFN = WorkItem.TempDirectory + WorkItem.UniformResourceIdentifier + "_Api.cpp";
@@ -297,6 +310,7 @@ namespace XQScriptTranslator
             WorkItem.ReferenceFiles.Add(sFN);
 
             m_api_composer = null;
+            return Task.CompletedTask;
         }
 
         public void Reset()

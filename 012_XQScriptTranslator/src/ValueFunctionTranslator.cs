@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using XQScriptParser;
 using BrideVo.Common;
+using BrideVo.Script;
 
 namespace XQScriptTranslator
 {

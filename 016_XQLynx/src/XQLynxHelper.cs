@@ -231,7 +231,7 @@ namespace XQLynx
 			param = param.ToParam(strArgs);
 			IEnumerable<BrideVo.Script.CompileException> parseEx = null;
 			// The config is disposed when the call returns, after Parse has finished with it.
-			using(var config = BrideVo.Common.GlobalConfig.GetConfig(param.AppID, param.UId))
+			using(var config = BrideVo.Common.GlobalConfig.GetConfigAsync(param.AppID, param.UId).Result)
 			{
 				return Parse(param, config, out parseEx);
 			}
@@ -242,7 +242,7 @@ namespace XQLynx
 			XQLynxParam param = new XQLynxParam();
 			param = param.ToParam(strArgs);
 			IEnumerable<BrideVo.Script.CompileException> parseEx = null;
-			using(var config = BrideVo.Common.GlobalConfig.GetConfig(param.AppID, param.UId))
+			using(var config = BrideVo.Common.GlobalConfig.GetConfigAsync(param.AppID, param.UId).Result)
 			{
 				return Compile(param, config, out parseEx);
 			}

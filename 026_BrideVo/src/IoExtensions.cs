@@ -15,7 +15,7 @@ namespace BrideVo
         /// The default is 81920 bytes.
         /// </summary>
         public static int BufferSize { get; set; } = 80 * 1024;
-        public static async Task CreateDirectoryAsync(this string path, CancellationToken token)
+        public static async Task CreateDirectoryAsync(this string path, CancellationToken token = default)
         {
             // Only the parent folder of the path is created, not the path itself.
             var dir = Path.GetDirectoryName(path);

@@ -169,6 +169,7 @@ namespace BrideVo.Common
         None                    = 0,
         BackTest                = 1,
         Filter                  = 2,
+        Backtest                = BackTest,
     };
 
     public enum XSGroup
@@ -416,6 +417,8 @@ namespace BrideVo.Common
         Function = 26,
         LocalTmpRank = 27,
         String_Array = 28,
+        /// <summary>Spellings of the compiler's wrapper writer: an undefined type, a container (array) argument.</summary>
+        UNDEFINED = None, CONTAINER = String_Array,
         /// <summary>
         /// File is 25, not 4; keep the gap so the value matches whatever reads it.
         /// </summary>

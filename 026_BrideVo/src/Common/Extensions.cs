@@ -15,6 +15,26 @@ namespace BrideVo.Common
         }
 
         /// <summary>
+        /// The exception an AggregateException wraps when it wraps just one (nested ones
+        /// flattened); any other exception as it is.
+        /// </summary>
+        public static Exception Normalize(this Exception ex)
+        {
+            if (ex is AggregateException ae)
+            {
+                ae = ae.Flatten();
+                return ae.InnerExceptions.Count == 1 ? ae.InnerException : ae;
+            }
+            return ex;
+        }
+
+        /// <summary>string.Format with this string as the format.</summary>
+        public static string FormatTo(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Flattens nested AggregateExceptions depth first, so only non-aggregate exceptions come
         /// out.
         /// </summary>

@@ -866,7 +866,9 @@ namespace BrideVo.Common
         {
             None = 0,
             Preset = 1,
-            User = 2
+            User = 2,
+            USER = Preset,
+            Professional = User
         }
 
         public enum WORKMODE : ushort

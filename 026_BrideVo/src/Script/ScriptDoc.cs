@@ -73,6 +73,14 @@ namespace BrideVo.Script
         CopyError,
         HttpError,
         CyclicReferenceError,
+        // Spellings used by the compiler, its entry points and the compile form.
+        Success = OK, ST_SUCCESS = OK, COMPILED_NEEDTOCOMPILE = OK, ST_NOSCRIPT = ScriptNotExist,
+        Fail = Error, Failed = Error, UnknownError = Error, EXEC_ERR = Error, ExceptionController = Error,
+        SRC_ERR = ParseError, ExceptionParse = ParseError,
+        Translate_Fail = TranslateError, TRANSL_ERR = TranslateError, ExceptionTranslate = TranslateError,
+        Compile_Fail = CompileError, CMPL_ERR = CompileError, BUILD_ERR = DependencyError,
+        SQLT_ERR = DBError, ExceptionUpload = DBError, AuthError = DBError,
+        UserStop = DLLError, ExceptionDelete = DLLError, ExceptionLoad = DLLError,
     }
 
     /// <summary>
@@ -161,6 +169,11 @@ namespace BrideVo.Script
         TablePlugin = Rank,
         /// <summary>Script kinds with no member above.</summary>
         BackData = 9, Publish = 10, SymbolVar = 11, SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
+        // Spellings used by the compiler, the dependency graph and the entry points.
+        FUNCTION = Function, VALUEFUNCTION = ValueFunction, Formula = Function, Message = ValueFunction, ND = ValueFunction,
+        AutoTradeSignal = AutoTrade, JExcelRank = LocalRank, ST_UNKNOWN = None, VALUE_FUNCTION_SCRIPT = ValueFunction,
+        /// <summary>Scripts a function build turns into value functions.</summary>
+        CONFIGURATION = 16,
     }
 
     #region Document

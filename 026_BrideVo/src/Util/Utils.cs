@@ -24,6 +24,21 @@ namespace BrideVo.Util
         {
             private readonly Stopwatch m_watch = Stopwatch.StartNew();
             private object[] m_args;
+            private Status m_status = Status.None;
+
+            /// <summary>How the line written at the end is logged.</summary>
+            public enum Status { None, Error }
+
+            /// <summary>
+            /// Sets how the line written at the end is logged and adds the arguments to it.
+            /// </summary>
+            public void SetLogger(Status status, bool reset, params object[] args)
+            {
+                m_status = status;
+                if (reset)
+                    m_watch.Restart();
+                m_args = m_args.Concat(args).ToArray();
+            }
 
             public TimeMeasureLogger(params object[] args)
             {
@@ -39,7 +54,11 @@ namespace BrideVo.Util
             public void Dispose()
             {
                 m_watch.Stop();
-                GlobalConfig.Logger?.LogInfo($"{m_watch.Elapsed.TotalMilliseconds,10}ms {string.Join(" ", m_args.Select(a => a is object[] inner ? string.Join(" ", inner) : a?.ToString()))}");
+                string line = $"{m_watch.Elapsed.TotalMilliseconds,10}ms {string.Join(" ", m_args.Select(a => a is object[] inner ? string.Join(" ", inner) : a?.ToString()))}";
+                if (m_status == Status.Error)
+                    GlobalConfig.Logger?.LogError(line.Replace("{", "{{").Replace("}", "}}"));
+                else
+                    GlobalConfig.Logger?.LogInfo(line);
             }
         }
 

@@ -65,7 +65,7 @@ namespace XSLynxCompile
                     {
                         Preset = preset_item.Id,
                         Name = name,
-                        Type = (int)WorkItem.BFunction
+                        Type = (int)ScriptType.Function
                     }).ConfigureAwait(false)).FirstOrDefault();
                     if (scriptdoc is not null)
                     {
@@ -86,7 +86,7 @@ namespace XSLynxCompile
                             AppId = this.AppId,
                             UserID = this.UserId,
                             Name = name,
-                            Type = (int)WorkItem.BFunction
+                            Type = (int)ScriptType.Function
                         }).ConfigureAwait(false)).FirstOrDefault();
                     if (scriptdoc is not null)
                     {

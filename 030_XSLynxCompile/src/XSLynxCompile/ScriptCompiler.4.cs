@@ -327,7 +327,7 @@ namespace XSLynxCompile
                         // visits dependencies first. A failure sets BUILD_ERR and skips
                         // translation and compilation.
                         targets = await Config.DependentGraphHelper
-                            .GetBuildOrderAsync(targets, tracker, cts.Token);
+                            .GetBuildOrderAsync(targets, tracker, cts.Token, false, true);
 
                         GlobalConfig.Logger.Information(string.Format("{0} 分析 {1} 個 {2} 腳本相依性。", sw.Elapsed, targets.Count(), request.Type));
 

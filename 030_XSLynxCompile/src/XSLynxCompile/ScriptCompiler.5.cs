@@ -411,7 +411,7 @@ namespace XSLynxCompile
                             // its own line. The exception is the one captured by the catch that
                             // swallows stage failures, so the caller gets a result instead of a
                             // throw.
-                            foreach (var inner in Extensions.UnwrapAggregateException(result.Exception as Exception))
+                            foreach (var inner in BrideVo.Common.Extensions.UnwrapAggregateException(result.Exception as Exception))
                             {
                                 script.CompileMsg = script.CompileMsg + "\r\n" + inner.Message;
                             }

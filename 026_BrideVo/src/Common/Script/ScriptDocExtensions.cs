@@ -304,7 +304,7 @@ namespace BrideVo.Common.Script
             return false;
         }
 
-        public static void CopyPlotList(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyPlotList(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
@@ -320,7 +320,7 @@ namespace BrideVo.Common.Script
         }
 
 
-        public static void CopyExtra(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyExtra(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
