@@ -169,11 +169,14 @@ namespace BrideVo.Script
         TablePlugin = Rank,
         /// <summary>Script kinds with no member above.</summary>
         BackData = 9, Publish = 10, SymbolVar = 11, SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
+        // The field lookup's names (SEField): which field kinds a script type reads.
+        indicator = Indicator, trigger = Sensor, service_read = Filter, quote_trigger = AutoTrade,
+        brick_read = Rank, brick_static = LocalRank, brick_backtest = 16,
         // Spellings used by the compiler, the dependency graph and the entry points.
         FUNCTION = Function, VALUEFUNCTION = ValueFunction, Formula = Function, Message = ValueFunction, ND = ValueFunction,
         AutoTradeSignal = AutoTrade, JExcelRank = LocalRank, ST_UNKNOWN = None, VALUE_FUNCTION_SCRIPT = ValueFunction,
         /// <summary>Scripts a function build turns into value functions.</summary>
-        CONFIGURATION = 16,
+        CONFIGURATION = 17,
     }
 
     #region Document
