@@ -49,11 +49,6 @@ namespace BrideVo.Script
         }
 
         /// <summary>True when the int type (as ScriptDoc keeps it) is one of the given types.</summary>
-        public static bool Is(this ScriptType type, params ScriptType[] types)
-        {
-            return ((int)type).Is(types);
-        }
-
         public static bool Is(this int type, params ScriptType[] types)
         {
             return types != null && System.Array.IndexOf(types, (ScriptType)type) >= 0;
