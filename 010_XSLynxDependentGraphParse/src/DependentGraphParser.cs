@@ -150,7 +150,7 @@ namespace XSLynxDependentGraphParse
                         var parser = new ELParserImp(tracker, Config)
                         {
                             SolveDependency = true,
-                            FieldPriority = FieldPriority
+                            FieldPriority = FieldPriority?.ToList()
                         };
                         parser.SetAnalysisMode(AnalysisMode);
 
@@ -382,7 +382,7 @@ namespace XSLynxDependentGraphParse
                         ELParserImp parser = new(tracker, Config)
                         {
                             SolveDependency = true,
-                            FieldPriority = FieldPriority
+                            FieldPriority = FieldPriority?.ToList()
                         };
                         parser.SetAnalysisMode(AnalysisMode);
                         var r = parser.Parse(caller);
