@@ -14,6 +14,16 @@ namespace CalteTor
 {
   internal static class StorageSqliteExtension
   {
+    /// <summary>
+    /// The table of a script type: the first name the enum declares for it (the type has other
+    /// spellings of equal value, and ToString may give any of them).
+    /// </summary>
+    public static string TableName(this ScriptType type)
+    {
+      return typeof(ScriptType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+        .First(f => (ScriptType)f.GetValue(null) == type).Name;
+    }
+
     #region class SqliteDataConverter
     public class SqliteDataConverter
     {

@@ -197,7 +197,7 @@ namespace BrideVo.Common
 
         [Configurable]
         public static string DllFileVersion { get; protected set; }
-        public static string StartingDirectory { get; } = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+        public static string StartingDirectory { get; } = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
         [Configurable]
         public static bool AbsolutePathMode { get; set; } = false;
         #region environment static 
@@ -373,11 +373,11 @@ namespace BrideVo.Common
                 #region 轉換路徑
                 if(AbsolutePathMode)
                 {
-                    return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\";
+                    return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
                 }
                 else
                 {
-                    return Environment.CurrentDirectory + @"\";
+                    return Environment.CurrentDirectory + Path.DirectorySeparatorChar;
                 }
                 #endregion
             }

@@ -176,7 +176,7 @@ namespace XSLynxCompile
                         // Creates each non-root folder once per name and type before the scripts
                         // that reference it are inserted.
                         foreach (ScriptDoc doc in predoc.Where(s => !s.Folder.IsRoot())) {
-                            var qryPara = new { Preset = Config.UserID, Name = doc.Folder.Name, Type = doc.Scripttype };
+                            var qryPara = new { Preset = Config.UserID, Folder = doc.Folder.Name, Type = doc.Scripttype };
                             if (storage.QueryScriptFoldersAsync(qryPara).Result.FirstOrDefault() == null) {
                                 storage.InsertScriptFoldersAsync(qryPara).Wait();
                             }

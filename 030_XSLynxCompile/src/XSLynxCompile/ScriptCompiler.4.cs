@@ -277,7 +277,7 @@ namespace XSLynxCompile
                                 var folderQuery = new
                                 {
                                     Preset = Config.UserID,
-                                    Name = Folders[i],
+                                    Folder = Folders[i],
                                     Type = script.Scripttype,
                                     ParentPath = sParentPath
                                 };

@@ -161,7 +161,7 @@ public class TinyWindowViewModel : ViewModelBase {
             var stage = await this.Config.CreateWorkStageAsync();
             try {
                 var storage = new StorageSqlite();
-                var scripts = await storage.QueryScriptsAsync(TargetScriptTypes.Select(i => new { AppId, UserId, i }));
+                var scripts = await storage.QueryScriptsAsync(TargetScriptTypes.Select(i => new { AppId, UserId, Type = i }));
 
                 // Wraps a bare settotalbar(...); call in view scripts in braces. The outer braces
                 // are optional in the pattern, so a call that is already wrapped matches too and

@@ -1,5 +1,5 @@
 using BrideVo.Common;
-using DJLibrary.Log;
+using BrideVo.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

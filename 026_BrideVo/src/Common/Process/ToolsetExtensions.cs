@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.IO;
 
 namespace BrideVo.Common.Process
 {
@@ -51,6 +52,11 @@ namespace BrideVo.Common.Process
             }
 
             proc.StartInfo.Arguments = BuildArguments(toolset,in_files,output_file);
+            // Mono splits Arguments as a shell does, a backslash escaping the next character: on
+            // Unix the backslashes of the program's paths are doubled so the compiler gets the
+            // same names the program wrote.
+            if (Path.DirectorySeparatorChar == '/')
+                proc.StartInfo.Arguments = proc.StartInfo.Arguments.Replace("\\", "\\\\");
         }
 
         /// <summary>

@@ -6,9 +6,10 @@ namespace BrideVo.Common.Process
     class ToolsetGcc : Toolset
     {
         /// <summary>
-        /// The path is resolved once per instance from GlobalConfig at construction.
+        /// The path is resolved once per instance from GlobalConfig at construction; the setting
+        /// GccPath names another compiler (where the shipped toolchain is not installed).
         /// </summary>
-        public override string ExecutablePath { get; } = (GlobalConfig.workingDirectory) + GlobalConfig.SystemDir + "Build\\MinGW\\bin\\g++.exe";
+        public override string ExecutablePath { get; } = GlobalConfig.Configuration.AppSettings("GccPath") ?? (GlobalConfig.workingDirectory) + GlobalConfig.SystemDir + "Build\\MinGW\\bin\\g++.exe";
 
         /// <summary>
         /// The MinGW bin directory is prepended to PATH so that g++ can find its helper programs

@@ -1,0 +1,99 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Xml.Linq;
+using Xunit.Sdk;
+
+namespace Program.Tests.XSLynxCompile
+{
+    /// <summary>
+    /// The compiler reads its settings through GlobalConfig from the program's config file, so the
+    /// compile tests run in an application domain of their own whose config file has them: the
+    /// store's schema version, a log folder, x64 output and GccPath at the stand-in of the shipped
+    /// MinGW toolchain (stubs/MinGW). The program's XS folder is laid out beside the assemblies, as
+    /// an install has it: XS\Inc holds the script header, XS\Lib the script library built from the
+    /// sources 030 ships.
+    /// </summary>
+    internal static class CompileDomain
+    {
+        private static readonly Lazy<Runner> s_runner = new Lazy<Runner>(CreateRunner);
+
+        public static readonly string Base = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+
+        /// <summary>Runs a static test body in the compiler's domain; a failure there fails the test.</summary>
+        public static void Run(Action test)
+        {
+            string failure = s_runner.Value.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
+            if (failure != null)
+                throw new XunitException(failure);
+        }
+
+        private class Runner : MarshalByRefObject
+        {
+            public string Run(string type, string method)
+            {
+                try
+                {
+                    // Relative paths of the program (XS\Tmp\ ...) are written here and read by
+                    // g++, which runs in the assemblies' folder.
+                    Environment.CurrentDirectory = Base;
+                    Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+                    return null;
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return ex.InnerException.ToString();
+                }
+            }
+        }
+
+        private static string RepoFile(string relative)
+        {
+            for (var dir = new DirectoryInfo(Base); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, relative)))
+                    return Path.Combine(dir.FullName, relative);
+            throw new FileNotFoundException(relative);
+        }
+
+        private static void Install()
+        {
+            string inc = Base + "XS\\Inc\\";
+            string lib = Base + "XS\\Lib\\";
+            Directory.CreateDirectory(inc);
+            Directory.CreateDirectory(lib);
+            File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "/ScriptXS", true);
+            string src = RepoFile("030_XSLynxCompile/XS/Lib/XSScriptLib.cpp");
+            var gcc = Process.Start(new ProcessStartInfo("g++", $"-shared -fPIC -O2 -I{inc} -include ScriptXS -o {lib}/libXSScriptLib.so {src}".Replace("\\", "\\\\"))
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            });
+            string err = gcc.StandardError.ReadToEnd();
+            gcc.WaitForExit();
+            if (gcc.ExitCode != 0)
+                throw new InvalidOperationException(err);
+        }
+
+        private static Runner CreateRunner()
+        {
+            Install();
+            string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            XDocument config = File.Exists(hostConfig) ? XDocument.Load(hostConfig) : new XDocument(new XElement("configuration"));
+            config.Root.AddFirst(new XElement("configSections",
+                new XElement("section", new XAttribute("name", "Logger"), new XAttribute("type", "System.Configuration.IgnoreSectionHandler"))));
+            config.Root.Add(new XElement("appSettings",
+                    new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
+                    new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Base + "log/")),
+                    new XElement("add", new XAttribute("key", "TargetPlatform"), new XAttribute("value", "x64")),
+                    new XElement("add", new XAttribute("key", "GccPath"), new XAttribute("value", RepoFile("stubs/MinGW/g++")))),
+                new XElement("Logger"));
+            string file = Base + "compile.config";
+            config.Save(file);
+
+            var setup = new AppDomainSetup { ApplicationBase = Base, ConfigurationFile = file };
+            AppDomain domain = AppDomain.CreateDomain("XSLynxCompile tests", null, setup);
+            return (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+        }
+    }
+}
