@@ -40,10 +40,10 @@ namespace XQLynx
 					var ws = config.CreateWorkStage(null);
 					var script = sqlite.QueryScriptsAsync(new
 					{
-						param.AppID,
-						param.UId,
-						param.InputScriptID,
-						param.Scripttype
+						AppId = param.AppID,
+						UserId = param.UId,
+						Id = param.InputScriptID,
+						Type = param.Scripttype
 					}).Result.FirstOrDefault();
 					if(script == null)
 					{
@@ -125,10 +125,10 @@ namespace XQLynx
 				{
 					var script = sqlite.QueryScriptsAsync(new
 					{
-						param.AppID,
-						param.UId,
-						param.InputScriptID,
-						param.Scripttype
+						AppId = param.AppID,
+						UserId = param.UId,
+						Id = param.InputScriptID,
+						Type = param.Scripttype
 					}).Result.FirstOrDefault();
 					if(script == null)
 					{

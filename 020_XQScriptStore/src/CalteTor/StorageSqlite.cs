@@ -80,9 +80,9 @@ namespace CalteTor
                     FormatDatabase(conn_mem);
                     // The data folder may not exist yet on first use, so it is created before
                     // SQLite opens the file.
-                    if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(builder.DataSource)))
+                    if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(builder.DataSource))))
                     {
-                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(builder.DataSource));
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(builder.DataSource)));
                     }
                     using (var conn = new SQLiteConnection(builder.ConnectionString, true))
                     {
@@ -146,7 +146,7 @@ namespace CalteTor
                     // Except compares names with case, while the Schema lookup below ignores case.
                     // A table whose stored name differs only in case is treated as missing here,
                     // but it can still match its schema entry below.
-                    nonexisted = Enum.GetNames(typeof(BrideVo.Script.ScriptType)).Skip(1).Distinct(StringComparer.OrdinalIgnoreCase).Except(existed);
+                    nonexisted = StorageSqliteExtension.TableNames().Except(existed);
                 }
                 if (nonexisted.Any())
                 {

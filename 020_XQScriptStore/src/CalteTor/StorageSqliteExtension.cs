@@ -24,6 +24,12 @@ namespace CalteTor
         .First(f => (ScriptType)f.GetValue(null) == type).Name;
     }
 
+    /// <summary>The script tables: one for each script type but None.</summary>
+    public static IEnumerable<string> TableNames()
+    {
+      return Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Where(t => t != ScriptType.None).Distinct().Select(t => t.TableName());
+    }
+
     #region class SqliteDataConverter
     public class SqliteDataConverter
     {

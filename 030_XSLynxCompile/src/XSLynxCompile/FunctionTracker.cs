@@ -84,7 +84,7 @@ namespace XSLynxCompile
                         scriptdoc = (await storage.QueryScriptsAsync(new
                         {
                             AppId = this.AppId,
-                            UserID = this.UserId,
+                            UserId = this.UserId,
                             Name = name,
                             Type = (int)ScriptType.Function
                         }).ConfigureAwait(false)).FirstOrDefault();

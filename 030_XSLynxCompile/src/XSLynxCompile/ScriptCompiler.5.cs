@@ -57,7 +57,7 @@ namespace XSLynxCompile
                 {
                     // The lookup filters by ID, script type, app and user. A null result means the
                     // script is new and must be inserted first.
-                    tmp = (await storage.QueryScriptsAsync(new { ID = script.ID, Scripttype = script.Scripttype, AppID = script.AppID, UserID = script.UserID }).ConfigureAwait(false)).FirstOrDefault();
+                    tmp = (await storage.QueryScriptsAsync(new { Id = script.ID, Type = script.Scripttype, AppId = script.AppID, UserId = script.UserID }).ConfigureAwait(false)).FirstOrDefault();
                     GlobalConfig.Logger.Information(string.Format("{0,10}ms {1} 查詢腳本。", swInner.Elapsed.TotalMilliseconds, script));
                 }
                 catch (Exception e)

@@ -196,10 +196,10 @@ namespace XSLynxCompile {
                     // and for carrying over seeds and plot styles.
                     var existingDoc = storage.QueryScriptsAsync(new
                     {
-                        ID = script.ID,
-                        Scripttype = script.Scripttype,
-                        AppID = Config.AppID,
-                        UserID = Config.UserID
+                        Id = script.ID,
+                        Type = script.Scripttype,
+                        AppId = Config.AppID,
+                        UserId = Config.UserID
                     }).Result.FirstOrDefault();
                     bool istracked = (existingDoc != null);
                     if (existingDoc == null)

@@ -17,7 +17,7 @@ namespace Program.Tests.XSLynxCompile
         {
             var config = GlobalConfig.GetConfigAsync("APPX", "USERX").Result;
             var stage = config.CreateWorkStage();
-            var script = new ScriptDoc { ID = "F" + Guid.NewGuid().ToString("N"), Name = "Spread", AppID = "APPX", UserID = "USERX", Scripttype = (int)ScriptType.Function, RetType = ELType.Numeric,
+            var script = new ScriptDoc { ID = "F" + Guid.NewGuid().ToString("N"), Name = "Spread", AppID = "APPX", UserID = "USERX", Scripttype = (int)ScriptType.Indicator, RetType = ELType.Numeric,
                 XS = File.ReadAllText("/tmp/explore.xs") };
             var storage = new CalteTor.StorageSqlite();
             var tracker = new FunctionTracker(config) { Storage = storage };
