@@ -1,8 +1,8 @@
 namespace BrideVo.Script
 {
     /// <summary>
-    /// Bits of ScriptDoc.StatusMask (kept as a decimal string): a new script is stored Consistent
-    /// ("2"); a successful build clears the three markers.
+    /// Flags of ScriptDoc.StatusMask (kept as a decimal string): a new script is Consistent ("2");
+    /// a successful build clears the three detection marks.
     /// </summary>
     [System.Flags]
     public enum StatusMask
