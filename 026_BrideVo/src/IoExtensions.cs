@@ -18,7 +18,7 @@ namespace BrideVo
         public static async Task CreateDirectoryAsync(this string path, CancellationToken token = default)
         {
             // Only the parent folder of the path is created, not the path itself.
-            var dir = Path.GetDirectoryName(path);
+            var dir = Path.GetDirectoryName(Path.GetFullPath(path));
             await Task.Run(() => {
                 token.ThrowIfCancellationRequested();
                 Directory.CreateDirectory(dir);

@@ -119,22 +119,22 @@ namespace BrideVo.Common
         public static string defaultLoggerName { get; set; } = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
         [Configurable]
-        public static string BinDir { get; } = @"Bin\";
+        public static string BinDir { get; protected set; } = @"Bin\";
 
         [Configurable]
-        public static string DataDir { get; } = @"Data\";
+        public static string DataDir { get; protected set; } = @"Data\";
 
         [Configurable]
         public static string LogDir { get; set; } = null;
 
         [Configurable]
-        public static string TempDir { get; } = @"Tmp\";
+        public static string TempDir { get; protected set; } = @"Tmp\";
 
         [Configurable]
-        public static string IncDir { get; } = @"Inc\";
+        public static string IncDir { get; protected set; } = @"Inc\";
 
         [Configurable]
-        public static string LibDir { get; } = @"Lib\";
+        public static string LibDir { get; protected set; } = @"Lib\";
 
         [Configurable]
         public static string SystemDir { get; set; } = @"XS\";

@@ -10,10 +10,10 @@ namespace Program.Tests.XSLynxCompile
     /// <summary>
     /// The compiler reads its settings through GlobalConfig from the program's config file, so the
     /// compile tests run in an application domain of their own whose config file has them: the
-    /// store's schema version, a log folder, x64 output and GccPath at the stand-in of the shipped
-    /// MinGW toolchain (stubs/MinGW). The program's XS folder is laid out beside the assemblies, as
-    /// an install has it: XS\Inc holds the script header, XS\Lib the script library built from the
-    /// sources 030 ships.
+    /// store's schema version, a log folder, x64 output, GccPath at the stand-in of the shipped
+    /// MinGW toolchain (stubs/MinGW) and the XS folders with this system's separator. The XS folder
+    /// is laid out beside the assemblies, as an install has it: XS/Inc holds the script header,
+    /// XS/Lib the script library built from the sources 030 ships, XS/Config the field lists.
     /// </summary>
     internal static class CompileDomain
     {
@@ -56,15 +56,27 @@ namespace Program.Tests.XSLynxCompile
             throw new FileNotFoundException(relative);
         }
 
+        private static string Field(string name, string abbr, int id)
+        {
+            return $"<Field ELId=\"{id}\" XQField=\"{name}\" XQTAId=\"{id}\" Type=\"1\" ScriptType=\"1;2;3;4;5;6;7\" FieldType=\"3\" " +
+                   $"Category=\"0\" Freq=\"8;9;10\" Unit=\"\" Group=\"0\" Realtime=\"1\" IsSupportTA=\"true\">" +
+                   $"<Names codepage=\"1252\"><![CDATA[{name}]]></Names><Abbrs><![CDATA[{name}]]><![CDATA[{abbr}]]></Abbrs></Field>";
+        }
+
         private static void Install()
         {
-            string inc = Base + "XS\\Inc\\";
-            string lib = Base + "XS\\Lib\\";
+            string inc = Base + "XS/Inc/";
+            string lib = Base + "XS/Lib/";
             Directory.CreateDirectory(inc);
             Directory.CreateDirectory(lib);
-            File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "/ScriptXS", true);
+            // The field lists the parser reads from XS\Config.
+            string taFields = "<FieldSec>" + Field("Close", "C", 1) + Field("Open", "O", 2) + Field("High", "H", 3) + Field("Low", "L", 4) + "</FieldSec>";
+            foreach (var file in new[] { "XSTAField.xml", "XSQuoteField.xml", "XSFilterField.xml", "XSSymbolInfoField.xml" })
+                File.WriteAllText(Base + "XS/Config\\" + file, file == "XSTAField.xml" ? taFields : "<FieldSec />");
+
+            File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "ScriptXS", true);
             string src = RepoFile("030_XSLynxCompile/XS/Lib/XSScriptLib.cpp");
-            var gcc = Process.Start(new ProcessStartInfo("g++", $"-shared -fPIC -O2 -I{inc} -include ScriptXS -o {lib}/libXSScriptLib.so {src}".Replace("\\", "\\\\"))
+            var gcc = Process.Start(new ProcessStartInfo("g++", $"-shared -fPIC -O2 -I{inc} -include ScriptXS -o {lib}libXSScriptLib.so {src}")
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,
@@ -86,6 +98,11 @@ namespace Program.Tests.XSLynxCompile
                     new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
                     new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Base + "log/")),
                     new XElement("add", new XAttribute("key", "TargetPlatform"), new XAttribute("value", "x64")),
+                    new XElement("add", new XAttribute("key", "XSFolder"), new XAttribute("value", "XS/")),
+                    new XElement("add", new XAttribute("key", "SystemDir"), new XAttribute("value", "XS/")),
+                    new XElement("add", new XAttribute("key", "TempDir"), new XAttribute("value", "Tmp/")),
+                    new XElement("add", new XAttribute("key", "IncDir"), new XAttribute("value", "Inc/")),
+                    new XElement("add", new XAttribute("key", "LibDir"), new XAttribute("value", "Lib/")),
                     new XElement("add", new XAttribute("key", "GccPath"), new XAttribute("value", RepoFile("stubs/MinGW/g++")))),
                 new XElement("Logger"));
             string file = Base + "compile.config";
