@@ -1,1 +1,104 @@
-int xs_dummy;
+// XSScriptLib: definitions of the script runtime declared in ScriptXS (the script library every
+// translated script links with, -lXSScriptLib).
+
+NumericSeriesVar::NumericSeriesVar() : m_pScript(NULL), m_dInit(0) {}
+
+void NumericSeriesVar::SetScriptBase(ScriptBase* pScript) { m_pScript = pScript; }
+
+void NumericSeriesVar::Reset() { m_values.clear(); }
+
+void NumericSeriesVar::Init(double dValue) { m_dInit = dValue; }
+
+// Carries the value of the bar before into the bar being evaluated (its initial value on the first).
+void NumericSeriesVar::Restore()
+{
+	int bar = m_pScript ? m_pScript->CurrentBar() : 0;
+	if ((int)m_values.size() <= bar)
+		m_values.resize(bar + 1, m_values.empty() ? m_dInit : m_values.back());
+}
+
+double NumericSeriesVar::Get(int nBarsAgo)
+{
+	int bar = (m_pScript ? m_pScript->CurrentBar() : 0) - nBarsAgo;
+	if (bar < 0 || bar >= (int)m_values.size())
+		return m_dInit;
+	return m_values[bar];
+}
+
+void NumericSeriesVar::Set(int nBarsAgo, double dValue)
+{
+	int bar = (m_pScript ? m_pScript->CurrentBar() : 0) - nBarsAgo;
+	if (bar < 0)
+		return;
+	if ((int)m_values.size() <= bar)
+		m_values.resize(bar + 1, m_dInit);
+	m_values[bar] = dValue;
+}
+
+double NumericSeriesVar::operator[](int nBar) const
+{
+	return (nBar >= 0 && nBar < (int)m_values.size()) ? m_values[nBar] : m_dInit;
+}
+
+PlotLine::PlotLine(ScriptBase* pScript) : m_pScript(pScript), m_nNumber(0), m_nType(0) {}
+
+void PlotLine::Release() { delete this; }
+
+void PlotLine::SetNumber(int nNumber) { m_nNumber = nNumber; }
+
+void PlotLine::SetPlotType(int nType) { m_nType = nType; }
+
+void PlotLine::SetName(const char* szName) { m_strName = szName ? szName : ""; }
+
+void PlotLine::SetPoint(int nBar, int nDate, int nTime, double dValue) { m_points[nBar] = dValue; }
+
+void PlotLine::SetColor(int nBar, int nColor) { m_colors[nBar] = nColor; }
+
+void PlotLine::ErasePoint(int nBar) { m_points.erase(nBar); }
+
+double PlotLine::GetPoint(int nBar) const
+{
+	std::map<int, double>::const_iterator it = m_points.find(nBar);
+	return it == m_points.end() ? 0 : it->second;
+}
+
+ScriptBase::ScriptBase(IScriptContext* ctx) : m_ctx(ctx), m_nCurrentBar(0)
+{
+	_RetVal.SetScriptBase(this);
+}
+
+ScriptBase::~ScriptBase() {}
+
+bool ScriptBase::Run()
+{
+	ArgInit();
+	EvalInit();
+	int count = m_ctx ? m_ctx->GetBarCount() : 0;
+	for (m_nCurrentBar = 0; m_nCurrentBar < count; ++m_nCurrentBar)
+	{
+		PreEvalBar(m_nCurrentBar);
+		if (!EvalBar(m_nCurrentBar))
+			return false;
+	}
+	return true;
+}
+
+double ScriptBase::GetField(const char* szField, int nBarsAgo)
+{
+	return m_ctx ? m_ctx->GetField(szField, m_nCurrentBar - nBarsAgo) : 0;
+}
+
+int ScriptBase::SeqDate(int nBarsAgo)
+{
+	return m_ctx ? m_ctx->GetDate(m_nCurrentBar - nBarsAgo) : 0;
+}
+
+int ScriptBase::Time(int nBarsAgo)
+{
+	return m_ctx ? m_ctx->GetTime(m_nCurrentBar - nBarsAgo) : 0;
+}
+
+namespace BIF
+{
+	int CurrentBar(ScriptBase* pScript) { return pScript->CurrentBar() + 1; }
+}
