@@ -35,9 +35,21 @@ void NumericSeriesVar::Set(int nBarsAgo, double dValue)
 	m_values[bar] = dValue;
 }
 
-double NumericSeriesVar::operator[](int nBar) const
+double& NumericSeriesVar::operator[](int nBarsAgo)
 {
-	return (nBar >= 0 && nBar < (int)m_values.size()) ? m_values[nBar] : m_dInit;
+	int bar = (m_pScript ? m_pScript->CurrentBar() : 0) - nBarsAgo;
+	if (bar < 0)
+		bar = 0;
+	if ((int)m_values.size() <= bar)
+		m_values.resize(bar + 1, m_dInit);
+	return m_values[bar];
+}
+
+void ScriptArg_DBL::Init_Literal(ScriptBase* pScript, const char* szName, double dValue)
+{
+	m_pScript = pScript;
+	m_strName = szName ? szName : "";
+	m_dValue = dValue;
 }
 
 PlotLine::PlotLine(ScriptBase* pScript) : m_pScript(pScript), m_nNumber(0), m_nType(0) {}
