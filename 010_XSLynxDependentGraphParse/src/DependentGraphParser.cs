@@ -23,7 +23,7 @@ namespace XSLynxDependentGraphParse
             Config = config;
         }
 
-        public IList<ScriptDoc> GetBuildOrder(IEnumerable<ScriptDoc> source, IFunctionTracker tracker, CancellationToken ctoken, bool include_all_users, bool include_all_function)
+        public IList<ScriptDoc> GetBuildOrder(IEnumerable<ScriptDoc> source, IFunctionTracker tracker, CancellationToken ctoken, bool include_all_users = false, bool include_all_function = true)
         {
             List<ScriptDoc> parsed = new();
             using (new TimeMeasureLogger(source.FirstOrDefault(), "GetBuildOrder"))

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using BrideVo.Common;
+using BrideVo.Common.Script;
+using BrideVo.Compile;
+using BrideVo.Script;
+using CalteTor;
+using XSLynxCompile;
+using Xunit;
+
+namespace Program.Tests.XSLynxCompile
+{
+    // A user's script compiled as 016 and 033 have it compiled: ScriptCompiler.CompileUserScript
+    // parses it, translates it to C++, runs g++ through CompileProcess/ToolsetGcc and stores the
+    // outcome in the user's store.
+    public class ScriptCompilerTests
+    {
+        internal static ScriptDoc NewScript(string app, string user, ScriptType type, string name, string xs)
+        {
+            return new ScriptDoc
+            {
+                ID = Guid.NewGuid().ToString("N"),
+                Name = name,
+                AppID = app,
+                UserID = user,
+                Scripttype = (int)type,
+                RetType = ELType.Numeric,
+                XS = xs,
+                Folder = new FolderDoc { Name = "tests", ScriptType = type },
+            };
+        }
+
+        private static CompileResponse Compile(GlobalConfig config, ScriptDoc script, StorageSqlite storage)
+        {
+            var stage = config.CreateWorkStage();
+            return new ScriptCompiler(stage).CompileUserScript(new CompileRequest
+            {
+                WorkStage = stage,
+                Lang = "TW",
+                Script = script,
+                Storage = storage,
+                Tracker = new FunctionTracker(config) { Storage = storage },
+            });
+        }
+
+        private static ScriptDoc Stored(StorageSqlite storage, ScriptDoc script)
+        {
+            return storage.QueryScriptsAsync(new { AppId = script.AppID, UserId = script.UserID, Type = script.Scripttype, Id = script.ID }).Result.Single();
+        }
+
+        [Fact]
+        public void UserScriptBecomesALibraryAndItsStatusAndHashAreStored() => CompileDomain.Run(UserScriptBecomesALibraryIn);
+
+        private static void UserScriptBecomesALibraryIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc script = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "Body",
+                "input: Length(10);\nvariable: x(0);\nx = (Close - Open) / Length;\nif x > 0 then plot1(x, \"up\") else plot2(x, \"down\");\n");
+
+            CompileResponse rsp = Compile(config, script, storage);
+
+            Assert.True(rsp.Status == CompileStatus.OK, rsp.Message);
+            string library = script.EvalOutputPath(config.CreateWorkStage());
+            Assert.True(File.Exists(library));
+            string md5 = string.Concat(MD5.Create().ComputeHash(File.ReadAllBytes(library)).Select(b => b.ToString("x2")));
+            ScriptDoc stored = Stored(storage, script);
+            Assert.Equal(CompileStatus.OK, stored.CompileStatus);
+            Assert.Equal(md5, stored.Identify);
+            Assert.Equal(new Uri(Path.GetFullPath(library)), rsp.resources.Single());
+        }
+
+        [Fact]
+        public void SyntaxErrorIsStoredAsParseErrorAndNoLibraryIsLeft() => CompileDomain.Run(SyntaxErrorIsStoredIn);
+
+        private static void SyntaxErrorIsStoredIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc script = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "Broken", "variable: x(0);\nx = Close - ;\nplot1(x);\n");
+
+            CompileResponse rsp = Compile(config, script, storage);
+
+            Assert.Equal(CompileStatus.ParseError, rsp.Status);
+            Assert.Contains("Line:[2]", rsp.Message);
+            ScriptDoc stored = Stored(storage, script);
+            Assert.Equal(CompileStatus.ParseError, stored.CompileStatus);
+            Assert.Equal(rsp.Message, stored.CompileMsg);
+            Assert.False(File.Exists(script.EvalOutputPath(config.CreateWorkStage())));
+        }
+
+        [Fact]
+        public void UnchangedCompiledScriptNeedsNoCompileAndAChangedOneDoes() => CompileDomain.Run(UnchangedScriptIn);
+
+        private static void UnchangedScriptIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc script = NewScript(config.AppID, config.UserID, ScriptType.AutoTrade, "Entry", "if Close > Open and Close > High[1] then RetVal = 1;\n");
+            Assert.Equal(CompileStatus.OK, Compile(config, script, storage).Status);
+            ScriptDoc stored = Stored(storage, script);
+
+            Assert.False(stored.IsNeedCompile(script, config, EngineMode.None, GlobalConfig.XSFolder).Result);
+            ScriptDoc changed = NewScript(config.AppID, config.UserID, ScriptType.AutoTrade, "Entry", "if Close < Open then RetVal = 1;\n");
+            Assert.True(stored.IsNeedCompile(changed, config, EngineMode.None, GlobalConfig.XSFolder).Result);
+            // A stored compile error is rebuilt even when the text is the same.
+            stored.CompileStatus = CompileStatus.CompileError;
+            Assert.True(stored.IsNeedCompile(script, config, EngineMode.None, GlobalConfig.XSFolder).Result);
+        }
+
+        [Fact]
+        public void InitPreparsesTheFunctionLibrary() => CompileDomain.Run(InitIn);
+
+        private static void InitIn()
+        {
+            Assert.True(ScriptCompiler.Init());
+        }
+    }
+}
