@@ -182,7 +182,8 @@ namespace XQScriptParser
         {
             if (parser.functionTracker == null)
                 return null;
-            string ns = string.Empty;
+            // A plain name is a function of the script's own user (the tracker keys user functions by user id).
+            string ns = parser.CurrentScript?.UserID ?? string.Empty;
             string name = strText;
             int dot = strText.LastIndexOf('.');
             if (dot > 0)
@@ -193,6 +194,8 @@ namespace XQScriptParser
             ScriptDoc fnc = await parser.functionTracker.GetFuncAsync(ns, name);
             if (fnc == null)
                 return null;
+            // The dependency graph (010) orders scripts by the functions their parse found.
+            parser.CurrentScript?.UsedFunctions.Add(fnc);
             ELParserImp p = info;
             return new SEUserFuncCall(p, fnc, args ?? new SENodeList(p), p.CurrentScript);
         }

@@ -418,6 +418,12 @@ namespace XSLynxDependentGraphParse
                 foreach (ScriptDoc f in caller.UsedFunctions
                     .Where(f => !parsed.Contains(f) && (include_all_users || f.IsBelongTo(Config))))
                 {
+                    // As on the async path: a callee that leads back here is a cycle (walking it
+                    // would not end).
+                    if (caller.IsCyclicReferenced(f))
+                    {
+                        throw new CyclicException(f.Name, caller.Name);
+                    }
                     if (include_all_function)
                     {
                         ParseUsedFunctions(tracker, f, parsed, ctoken, include_all_users, true);
