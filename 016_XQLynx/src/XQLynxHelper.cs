@@ -57,6 +57,7 @@ namespace XQLynx
 						GrammarUsage = param.IsUseShareGrammar,
 						Lang = param.Lang,
 						Script = script,
+						Tracker = new XSLynxCompile.FunctionTracker(config) { Storage = sqlite },
 					});
 					var strScriptName = script.Name;
 					var strCPP = script.CPPCode;
@@ -189,7 +190,7 @@ namespace XQLynx
 					calc.Scripttype = param.Scripttype;
 					calc.UserID = param.UId;
 					calc.AppID = param.AppID;
-					rsp = scompiler.CompileUserScript(new BrideVo.Compile.CompileRequest { GrammarUsage = param.IsUseShareGrammar, Lang = param.Lang, Script = calc, Storage = tracker.Storage, Tracker = tracker });
+					rsp = scompiler.CompileUserScript(new BrideVo.Compile.CompileRequest { WorkStage = ws, GrammarUsage = param.IsUseShareGrammar, Lang = param.Lang, Script = calc, Storage = tracker.Storage, Tracker = tracker });
 					var strScriptName = calc.Name;
 					var strCPP = calc.CPPCode;
 					var strH = calc.HCode;

@@ -65,7 +65,7 @@ namespace XQScriptStore
 			else // 檔案不存在 → 檢查資料庫所在目錄是否存在
 			{
 				// 假設是第一次使用則 Data 目錄並沒有被建立
-				string dir = Path.GetDirectoryName(path);
+				string dir = Path.GetDirectoryName(Path.GetFullPath(path));
 				if(false == Directory.Exists(dir))
 					Directory.CreateDirectory(dir);
 			}
