@@ -73,14 +73,6 @@ namespace BrideVo.Script
         CopyError,
         HttpError,
         CyclicReferenceError,
-        // Spellings used by the compiler, its entry points and the compile form.
-        Success = OK, ST_SUCCESS = OK, COMPILED_NEEDTOCOMPILE = OK, ST_NOSCRIPT = ScriptNotExist,
-        Fail = Error, Failed = Error, UnknownError = Error, EXEC_ERR = Error, ExceptionController = Error,
-        SRC_ERR = ParseError, ExceptionParse = ParseError,
-        Translate_Fail = TranslateError, TRANSL_ERR = TranslateError, ExceptionTranslate = TranslateError,
-        Compile_Fail = CompileError, CMPL_ERR = CompileError, BUILD_ERR = DependencyError,
-        SQLT_ERR = DBError, ExceptionUpload = DBError, AuthError = DBError,
-        UserStop = DLLError, ExceptionDelete = DLLError, ExceptionLoad = DLLError,
     }
 
     /// <summary>
@@ -155,30 +147,6 @@ namespace BrideVo.Script
         ValueFunction = 6,
         AutoTrade   = 7,
         LocalRank   = 8,
-        ScriptFormula = Indicator,
-        Raster = Indicator,
-        Trade = AutoTrade,
-        BackTestStrategy = AutoTrade,
-        All = -1,
-        // Spellings used by the parser's nodes.
-        INDICATOR = Indicator, Indication = Indicator, TA = Indicator,
-        UDFunc = Function, UserFunction = Function, SCRIPT_SUBFUNC = Function,
-        Condition = Filter, SCREEN = Filter,
-        Scanner = Sensor,
-        Strategy = AutoTrade, TradingSystem = AutoTrade, XQ2_ENTRY = AutoTrade,
-        TablePlugin = Rank,
-        // The field lookup's script kinds: a function may read every kind of field.
-        SymbolVar = Function, BackData = Rank, Publish = ValueFunction,
-        /// <summary>Script kinds with no member above.</summary>
-        SymbolSnap = 12, Global = 13, H = 14, TEST = 15,
-        // The field lookup's names (SEField): which field kinds a script type reads.
-        indicator = Indicator, trigger = Sensor, service_read = Filter, quote_trigger = AutoTrade,
-        brick_read = Rank, brick_static = LocalRank, brick_backtest = 16,
-        // Spellings used by the compiler, the dependency graph and the entry points.
-        FUNCTION = Function, VALUEFUNCTION = ValueFunction, Formula = Function, Message = ValueFunction, ND = ValueFunction,
-        AutoTradeSignal = AutoTrade, JExcelRank = LocalRank, ST_UNKNOWN = None, VALUE_FUNCTION_SCRIPT = ValueFunction,
-        /// <summary>Scripts a function build turns into value functions.</summary>
-        CONFIGURATION = 17,
     }
 
     #region Document
