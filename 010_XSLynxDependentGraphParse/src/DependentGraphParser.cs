@@ -29,9 +29,9 @@ namespace XSLynxDependentGraphParse
             using (new TimeMeasureLogger(source.FirstOrDefault(), "GetBuildOrder"))
             {
                 var scripts = source;
-                // Only Formula and Message scripts are registered with the tracker before parsing,
+                // Only function and value function scripts are registered with the tracker before parsing,
                 // so lookups made while resolving callees can find them.
-                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Formula, ScriptType.Message)));
+                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Function, ScriptType.ValueFunction)));
                 ctoken.ThrowIfCancellationRequested();
                 // parsed grows inside the loop, and Where is evaluated lazily per item, so scripts
                 // already added as callees of earlier scripts are skipped.
@@ -50,7 +50,7 @@ namespace XSLynxDependentGraphParse
             using (new TimeMeasureLogger(source.FirstOrDefault(), "GetBuildOrderAsync"))
             {
                 var scripts = source;
-                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Formula, ScriptType.Message)));
+                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Function, ScriptType.ValueFunction)));
                 ctoken.ThrowIfCancellationRequested();
                 try
                 {

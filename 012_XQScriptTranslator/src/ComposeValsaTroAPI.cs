@@ -67,7 +67,7 @@ namespace XQScriptTranslator
 
 				// ND scripts also answer to "C" plus the script name. If a PrototypeID is present,
 				// they also answer to "C" plus its first value.
-				if((int)ScriptType.ND == script.Scripttype)
+				if((int)ScriptType.ValueFunction == script.Scripttype)
 				{
 					var pid = ((XmlHelper.XmlSerializable)script.Extra).GetChilds<PrototypeID>();
 

@@ -72,7 +72,7 @@ namespace XQScriptTranslator
                     result = new ValueFunctionTranslator(config);
                     break;
                 }
-                case (int)ScriptType.AutoTradeSignal:
+                case (int)ScriptType.AutoTrade:
                 {
                     result = new AutoTradeTranslator(config);
                     break;

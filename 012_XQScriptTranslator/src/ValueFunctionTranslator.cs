@@ -24,7 +24,7 @@ namespace XQScriptTranslator
 
         #region "重写基类函数"
 
-        public override BrideVo.Script.ScriptType Type => BrideVo.Script.ScriptType.VALUE_FUNCTION_SCRIPT;
+        public override BrideVo.Script.ScriptType Type => BrideVo.Script.ScriptType.ValueFunction;
 
         public override String ClassName => "C" + m_sScriptGuid;
 

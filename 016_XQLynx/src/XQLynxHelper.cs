@@ -690,12 +690,12 @@ namespace XQLynx
 				throw new Exception("Wrong input setting.");
 			}
 
-			// The type must equal a defined ScriptType other than ST_UNKNOWN; with no -type flag
+			// The type must equal a defined ScriptType other than None; with no -type flag
 			// the default 0 passes only if 0 is such a member.
 			bool bExistScriptType = false;
 			foreach(BrideVo.Script.ScriptType t in Enum.GetValues(typeof(BrideVo.Script.ScriptType)))
 			{
-				if(t == BrideVo.Script.ScriptType.ST_UNKNOWN)
+				if(t == BrideVo.Script.ScriptType.None)
 				{
 					continue;
 				}

@@ -73,6 +73,14 @@ namespace BrideVo.Script
         CopyError,
         HttpError,
         CyclicReferenceError,
+        // Spellings used by the compiler, its entry points and the compile form.
+        Success = OK, ST_SUCCESS = OK, COMPILED_NEEDTOCOMPILE = OK, ST_NOSCRIPT = ScriptNotExist,
+        Fail = Error, Failed = Error, UnknownError = Error, EXEC_ERR = Error, ExceptionController = Error,
+        SRC_ERR = ParseError, ExceptionParse = ParseError,
+        Translate_Fail = TranslateError, TRANSL_ERR = TranslateError, ExceptionTranslate = TranslateError,
+        Compile_Fail = CompileError, CMPL_ERR = CompileError, BUILD_ERR = DependencyError,
+        SQLT_ERR = DBError, ExceptionUpload = DBError, AuthError = DBError,
+        UserStop = DLLError, ExceptionDelete = DLLError, ExceptionLoad = DLLError,
     }
 
     /// <summary>

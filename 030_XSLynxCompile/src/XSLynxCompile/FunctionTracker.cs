@@ -104,7 +104,7 @@ namespace XSLynxCompile
         /// </summary>
         public IEnumerable<ScriptDoc> GetLocalRankList()
             => this.Functions
-                .Where(s => s.Value.FirstOrDefault().Scripttype == (int)ScriptType.JExcelRank)
+                .Where(s => s.Value.FirstOrDefault().Scripttype == (int)ScriptType.LocalRank)
                 .SelectMany(s => s.Value)
                 .ToList();
 

@@ -63,7 +63,7 @@ namespace XSLynxCompile
                         // the table is rebuilt, so a regenerated wrapper such as "VFAbc" keeps its
                         // old ID instead of getting a new one. A repeated name in storage makes
                         // Add throw.
-                        if (request.Type == BrideVo.Script.ScriptType.VALUEFUNCTION) {
+                        if (request.Type == BrideVo.Script.ScriptType.ValueFunction) {
                             sQueryPara.Type = (int)request.Type;
                             foreach (ScriptDoc doc in storage.QueryScriptsAsync((object)sQueryPara).Result) {
                                 dicNametoID.Add(doc.Name, doc.ID);
@@ -83,7 +83,7 @@ namespace XSLynxCompile
                              select XmlHelper.CreateScriptDocs(File.ReadAllText(file, GetEncoding(950)))).
                             SelectMany(s => s);
                         predoc = predoc.Where(
-                            s => (s.Scripttype == (int)(request.Type)) || (((request.Type).Is(BrideVo.Script.ScriptType.VALUEFUNCTION)) && (s.Scripttype == (int)BrideVo.Script.ScriptType.FUNCTION)));
+                            s => (s.Scripttype == (int)(request.Type)) || (((request.Type).Is(BrideVo.Script.ScriptType.ValueFunction)) && (s.Scripttype == (int)BrideVo.Script.ScriptType.Function)));
                         // Duplicate check across every file read: if any ID appears more than
                         // once, all offending groups are listed in one message and the whole
                         // preset build is aborted before anything is inserted. With no duplicates
@@ -121,12 +121,12 @@ namespace XSLynxCompile
                              }
                             );
 
-                        if (request.Type == BrideVo.Script.ScriptType.VALUEFUNCTION) {
+                        if (request.Type == BrideVo.Script.ScriptType.ValueFunction) {
                             // Value function scripts from the folder are kept as they are; only
                             // FUNCTION scripts are turned into wrappers. The ToList forces the
                             // query now, before predoc is reassigned.
-                            var preset_depends = predoc.Where(s => s.Scripttype == (int)BrideVo.Script.ScriptType.VALUEFUNCTION).ToList();
-                            var depend_predoc = predoc.Where(s => s.Scripttype == (int)BrideVo.Script.ScriptType.FUNCTION).
+                            var preset_depends = predoc.Where(s => s.Scripttype == (int)BrideVo.Script.ScriptType.ValueFunction).ToList();
+                            var depend_predoc = predoc.Where(s => s.Scripttype == (int)BrideVo.Script.ScriptType.Function).
                                 Select(s => {
                                     ScriptDoc tScriptDoc;
 
@@ -238,7 +238,7 @@ namespace XSLynxCompile
                             doc.CompileMsg = string.Empty;
                             // Only successfully translated functions are registered, so later
                             // scripts can resolve calls to them.
-                            if (doc.Scripttype == (int)BrideVo.Script.ScriptType.FUNCTION) {
+                            if (doc.Scripttype == (int)BrideVo.Script.ScriptType.Function) {
                                 tracker.Add(doc);
                             }
                         }

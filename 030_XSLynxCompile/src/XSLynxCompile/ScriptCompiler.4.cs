@@ -36,6 +36,12 @@ namespace XSLynxCompile
     public partial class ScriptCompiler
     {
         /// <summary>
+        /// Kind of the preset folder's configuration scripts: read from the folder's files (never
+        /// stored), a function build turns them into value functions.
+        /// </summary>
+        private const ScriptType CONFIGURATION = (ScriptType)9;
+
+        /// <summary>
         /// 初始化。
         /// </summary>
         #region Initial
@@ -111,7 +117,7 @@ namespace XSLynxCompile
                         // The name→ID map must be read before the table is rebuilt, because the
                         // rebuild drops the stored rows. Dictionary.Add throws if two stored
                         // functions share a name.
-                        if (request.Type == ScriptType.FUNCTION)
+                        if (request.Type == ScriptType.Function)
                         {
                             query.Type = (int)request.Type;
                             foreach (var nameID in await storage.QueryScriptsAsync((object)query))
@@ -153,7 +159,7 @@ namespace XSLynxCompile
                         // A FUNCTION build also takes CONFIGURATION scripts, which are converted
                         // into functions further down.
                         targets = targets.Where(s => s.Scripttype == (int)request.Type ||
-                            (request.Type.Is(ScriptType.FUNCTION) && s.Scripttype == (int)ScriptType.CONFIGURATION));
+                            (request.Type.Is(ScriptType.Function) && s.Scripttype == (int)CONFIGURATION));
 
                         // The result selector runs only after every duplicate group has been
                         // appended. It throws if any ID occurs more than once, and the message
@@ -192,13 +198,13 @@ namespace XSLynxCompile
                         /// 2.2 分離非歸組器、處於Pseudo狀態的功能
                         /// </summary>
                         #region Separation of non rearrangement, pseudo state functions
-                        if (request.Type == ScriptType.FUNCTION)
+                        if (request.Type == ScriptType.Function)
                         {
                             // The plain functions are materialized here so the concatenation below
                             // does not re-run the filter over the deferred source.
-                            var poolpf = targets.Where(s => s.Scripttype == (int)ScriptType.FUNCTION).ToList();
+                            var poolpf = targets.Where(s => s.Scripttype == (int)ScriptType.Function).ToList();
 
-                            targets = targets.Where(s => s.Scripttype == (int)ScriptType.CONFIGURATION)
+                            targets = targets.Where(s => s.Scripttype == (int)CONFIGURATION)
                                 .Select(async s =>
                                 {
                                     // The first (and only) one.

@@ -107,6 +107,15 @@ public class TinyWindowViewModel : ViewModelBase {
 
     public GlobalConfig Config { get; protected set; }
 
+    /// <summary>
+    /// Compiles the scripts of every kind the user's store keeps (-appid X -userid Y).
+    /// </summary>
+    public TinyWindowViewModel(string appid, string userid) {
+        this.Config = GlobalConfig.GetConfigAsync(appid, userid).Result;
+        this.History = new ObservableCollection<object>();
+        this.TargetScriptTypes = Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Where(t => t != ScriptType.None).ToList();
+    }
+
     ~TinyWindowViewModel() {
         this.Config.Dispose();
     }
@@ -170,7 +179,7 @@ public class TinyWindowViewModel : ViewModelBase {
                 // The projection is lazy, so the regex runs again each time scripts is enumerated,
                 // both here in GetBuildOrder and in Count below.
                 scripts = scripts.Select(i => {
-                    if (i.Scripttype != (int)ScriptType.view) {
+                    if (i.Scripttype != (int)ScriptType.Indicator) {
                         return i;
                     }
                     var s = rgx.Replace(i.XS, "{$1}");

@@ -142,13 +142,13 @@ namespace XSLynxCompileForm.Models
             try
             {
                 cancel_token.ThrowIfCancellationRequested();
-                // Groups names case-insensitively, then by type; only Entry groups are cut to
+                // Groups names case-insensitively, then by type; only auto-trade (entry) groups are cut to
                 // their newest entry by UpdateTime, other types keep all rows.
                 mm = mm.GroupBy(s => s.Name, StringComparer.OrdinalIgnoreCase)
                     .SelectMany(g => g.GroupBy(s => s.Scripttype).SelectMany(gg =>
                     {
                         //依類型處理, 進入點只處理最新一筆.
-                        if (gg.Key == (int)BrideVo.Script.ScriptType.Entry)
+                        if (gg.Key == (int)BrideVo.Script.ScriptType.AutoTrade)
                         {
                             return gg.OrderBy(s => s.UpdateTime).Reverse().Take(1);
                         }
@@ -156,11 +156,11 @@ namespace XSLynxCompileForm.Models
                     }));
 
                 var allowScriptTypes = new HashSet<BrideVo.Script.ScriptType>() {
-                    BrideVo.Script.ScriptType.Xscript,
-                    BrideVo.Script.ScriptType.Entry,
+                    BrideVo.Script.ScriptType.Function,
+                    BrideVo.Script.ScriptType.AutoTrade,
                 };
 
-                // Only Xscript and Entry scripts are compiled; other types are dropped after the
+                // Only function and auto-trade (entry) scripts are compiled; other types are dropped after the
                 // Entry reduction.
                 mm = mm.Where(s => allowScriptTypes.Contains((BrideVo.Script.ScriptType)s.Scripttype));
 

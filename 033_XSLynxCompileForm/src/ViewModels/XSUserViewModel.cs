@@ -236,7 +236,7 @@ namespace XSLynxCompileForm.ViewModels
                                 Users.Add(user);
                             }));
 
-                            GlobalConfig config = GlobalConfig.GetConfig(user.AppId, user.UserId);
+                            GlobalConfig config = GlobalConfig.GetConfigAsync(user.AppId, user.UserId).Result;
                             try
                             {
                                 // The continuation swallows cancellation and logs faults, so
