@@ -168,7 +168,7 @@ namespace XSLynxCompileForm.Models
                 // uncompiled scripts or succeeded ones whose target file is out of date.
                 if (!bool.TryParse(BrideVo.Common.GlobalConfig.Configuration.AppSettings("ForceCompile"), out var forceCompile) || !forceCompile)
                 {
-                    mm = mm.Where(s => s.Compiled == false || (s.Succeeded && !s.isTargetFileUpToDate(config, null)));
+                    mm = mm.Where(s => s.Compiled == false || (s.Succeeded && !BrideVo.Common.Script.ScriptDocExtensions.IsTargetFileUpToDate(s, config, BrideVo.Common.EngineMode.None, null).Result));
                 }
 
                 // With nothing left to compile the method returns before building a parser or
