@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BrideVo.Common;
+using BrideVo.Common.Script;
 using BrideVo.Script;
 using CalteTor;
 using Program.Tests.XSLynxCompile;
@@ -48,6 +51,41 @@ namespace Program.Tests.XSLynxDependentGraphParse
 
             Assert.NotNull(ex);
             Assert.Equal("CyclicException", ex.GetType().Name);
+        }
+    
+        // What 033's compile window does for -appid X -userid Y (TinyWindowViewModel.CompileAllAsync
+        // without the window): the user's stored scripts in build order, compiled in parallel.
+        [Fact]
+        public void UsersScriptsAreCompiledInParallelInBuildOrder() => CompileDomain.Run(ParallelCompileIn);
+
+        private static void ParallelCompileIn()
+        {
+            string app = "G" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            storage.InsertScriptsAsync(new[]
+            {
+                ScriptCompilerTests.NewScript(app, "U1", ScriptType.Indicator, "Range", "plot1(High - Low, \"range\");\n"),
+                ScriptCompilerTests.NewScript(app, "U1", ScriptType.AutoTrade, "Breakout", "if Close > High[1] then RetVal = 1;\n"),
+            }).Wait();
+            var scripts = storage.QueryScriptsAsync(new[] { ScriptType.Indicator, ScriptType.AutoTrade }.Select(t => new { AppId = app, UserId = "U1", Type = t })).Result;
+            var tracker = new FunctionTracker(config) { Storage = storage };
+            var parser = new DependentGraphParser(config);
+            WorkItem stage = config.CreateWorkStageAsync().Result;
+
+            var ordered = parser.GetBuildOrder(scripts, tracker, CancellationToken.None).ToList();
+            IDictionary<ScriptDoc, System.Threading.Tasks.Task<object>> tasks = parser.ParallelCompileAsync(config, ordered, storage, tracker, stage.WorkingDirectory, CancellationToken.None);
+            System.Threading.Tasks.Task.WaitAll(tasks.Values.ToArray());
+
+            Assert.Equal(2, tasks.Count);
+            foreach (var task in tasks)
+            {
+                var result = (IDictionary<string, object>)task.Value.Result;
+                Assert.False(result.ContainsKey("Failed"), string.Join(", ", result));
+                Assert.True(File.Exists(task.Key.EvalOutputPath(stage)));
+            }
+            Assert.All(storage.QueryScriptsAsync(new[] { ScriptType.Indicator, ScriptType.AutoTrade }.Select(t => new { AppId = app, UserId = "U1", Type = t })).Result,
+                s => Assert.Equal(CompileStatus.OK, s.CompileStatus));
         }
     }
 }
