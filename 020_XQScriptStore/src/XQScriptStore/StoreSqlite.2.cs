@@ -42,14 +42,14 @@ namespace XQScriptStore
 					throw new ArgumentNullException("userid");
 
 				// App : 運作目錄\Data\ {appid} \{userid}\{appid}_{userid}_script.sqlite
-				path = working_directory + @"Data\" + appid + @"\" + userid + @"\" + appid + "_" + userid + "_script.sqlite";
+				path = working_directory + "Data" + Path.DirectorySeparatorChar + appid + Path.DirectorySeparatorChar + userid + Path.DirectorySeparatorChar + appid + "_" + userid + "_script.sqlite";
 			}
 			else
 			{
 				// Group : 運作目錄\Bin\{userid}\{groupname}_script.sqlite
 				appid = string.Empty;
 				userid = group_name;
-				path = working_directory + @"Bin\" + userid + @"\" + userid + "_script.sqlite";
+				path = working_directory + "Bin" + Path.DirectorySeparatorChar + userid + Path.DirectorySeparatorChar + userid + "_script.sqlite";
 			}
 
 			bool bCreate = true;

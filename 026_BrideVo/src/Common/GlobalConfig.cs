@@ -655,7 +655,8 @@ namespace BrideVo.Common
         }
 
         /// <summary>
-        /// For example, user A/B gives "Bin\User\A\B\" and preset P gives "Bin\P\". Level None
+        /// For example, user A/B gives "Bin\User\A\B\" and preset P gives "Bin\P\" (this system's
+        /// separator after the folder names). Level None
         /// throws.
         /// </summary>
         public string UserBinDir
@@ -663,9 +664,9 @@ namespace BrideVo.Common
             get
             {
                 if(UserLevel == USERLEVEL.Preset)
-                    return BinDir + UserID + @"\";
+                    return BinDir + UserID + Path.DirectorySeparatorChar;
                 else if(UserLevel == USERLEVEL.User)
-                    return BinDir + @"User\" + AppID + @"\" + UserID + @"\";
+                    return BinDir + "User" + Path.DirectorySeparatorChar + AppID + Path.DirectorySeparatorChar + UserID + Path.DirectorySeparatorChar;
                 throw new ArgumentException($"不支援的使用者等級 '{UserLevel}'。", "UserLevel");
             }
         }
@@ -678,7 +679,7 @@ namespace BrideVo.Common
                 if(UserLevel == USERLEVEL.Preset)
                     return UserBinDir;
                 else if(UserLevel == USERLEVEL.User)
-                    return DataDir + AppID + @"\" + UserID + @"\";
+                    return DataDir + AppID + Path.DirectorySeparatorChar + UserID + Path.DirectorySeparatorChar;
                 throw new ArgumentException($"不支援的使用者等級 '{UserLevel}'。");
             }
         }

@@ -31,7 +31,7 @@ namespace BrideVo.Common
         {
             // BinDirectory is joined by plain concatenation, so it must end with a backslash;
             // "C:\\bin\\" gives "C:\\bin\\DLL\\".
-            get { return BinDirectory + "DLL\\"; }
+            get { return BinDirectory + "DLL" + System.IO.Path.DirectorySeparatorChar; }
         }
 
         public string DataDirectory { get; set; }

@@ -87,7 +87,7 @@ namespace Program.Tests.XQScriptStore
 
             // Turn the file into a version 3 one: every encrypted column in the old encoding.
             string[] columns = { "StatusMask", "XS", "ParamList", "PlotList", "Extra", "Identify" };
-            using (var conn = new SQLiteConnection("DATA SOURCE=" + dir + "Data\\A\\U\\A_U_script.sqlite"))
+            using (var conn = new SQLiteConnection("DATA SOURCE=" + dir + System.IO.Path.Combine("Data", "A", "U", "A_U_script.sqlite")))
             {
                 conn.Open();
                 var values = new Dictionary<string, string>();

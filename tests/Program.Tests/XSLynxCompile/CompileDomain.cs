@@ -71,8 +71,12 @@ namespace Program.Tests.XSLynxCompile
             Directory.CreateDirectory(lib);
             // The field lists the parser reads from XS\Config.
             string taFields = "<FieldSec>" + Field("Close", "C", 1) + Field("Open", "O", 2) + Field("High", "H", 3) + Field("Low", "L", 4) + "</FieldSec>";
+            // (The parser names them XS/Config\<file>: Mono finds that as a name in XS/ or, with
+            // MONO_IOMAP, in XS/Config.)
+            Directory.CreateDirectory(Base + "XS/Config");
             foreach (var file in new[] { "XSTAField.xml", "XSQuoteField.xml", "XSFilterField.xml", "XSSymbolInfoField.xml" })
-                File.WriteAllText(Base + "XS/Config\\" + file, file == "XSTAField.xml" ? taFields : "<FieldSec />");
+                foreach (var path in new[] { "XS/Config\\", "XS/Config/" })
+                    File.WriteAllText(Base + path + file, file == "XSTAField.xml" ? taFields : "<FieldSec />");
 
             File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "ScriptXS", true);
             string src = RepoFile("030_XSLynxCompile/XS/Lib/XSScriptLib.cpp");
@@ -103,6 +107,8 @@ namespace Program.Tests.XSLynxCompile
                     new XElement("add", new XAttribute("key", "TempDir"), new XAttribute("value", "Tmp/")),
                     new XElement("add", new XAttribute("key", "IncDir"), new XAttribute("value", "Inc/")),
                     new XElement("add", new XAttribute("key", "LibDir"), new XAttribute("value", "Lib/")),
+                    new XElement("add", new XAttribute("key", "BinDir"), new XAttribute("value", "Bin/")),
+                    new XElement("add", new XAttribute("key", "DataDir"), new XAttribute("value", "Data/")),
                     new XElement("add", new XAttribute("key", "GccPath"), new XAttribute("value", RepoFile("stubs/MinGW/g++")))),
                 new XElement("Logger"));
             string file = Base + "compile.config";

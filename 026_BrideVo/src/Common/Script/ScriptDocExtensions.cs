@@ -410,7 +410,7 @@ namespace BrideVo.Common.Script
                 {
                     // Local mode checks the library on disk, using its write time and file
                     // version.
-                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + @"DLL\" + script.DLLName;
+                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + "DLL" + Path.DirectorySeparatorChar + script.DLLName;
 
                     if (!Directory.Exists(Path.GetDirectoryName(dll_path)))
                         return false;
