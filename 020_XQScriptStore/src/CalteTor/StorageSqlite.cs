@@ -146,7 +146,7 @@ namespace CalteTor
                     // Except compares names with case, while the Schema lookup below ignores case.
                     // A table whose stored name differs only in case is treated as missing here,
                     // but it can still match its schema entry below.
-                    nonexisted = StorageSqliteExtension.TableNames().Except(existed);
+                    nonexisted = Enum.GetNames(typeof(BrideVo.Script.ScriptType)).Skip(1).Except(existed);
                 }
                 if (nonexisted.Any())
                 {
@@ -602,7 +602,7 @@ namespace CalteTor
                                 using (var cmd_ins = g_.Aggregate(Tuple.Create(new StringBuilder(), new List<Action<SQLiteCommand>>(), 0),
                                     (a, c) =>
                                     {
-                                        var schema_name = ((ScriptType)c.Type).TableName();
+                                        var schema_name = ((ScriptType)c.Type).ToString();
                                         var cols = Schema[schema_name];
                                         var dict = c as IDictionary<string, object>;
                                         a.Item1.AppendLine("insert into " + schema_name + " values(" + string.Join(",",
@@ -661,7 +661,7 @@ namespace CalteTor
                             using (var cmd_del = g.Aggregate(Tuple.Create(new StringBuilder(), new List<Action<SQLiteCommand>>(), 0),
                                 (a, c) =>
                                 {
-                                    var table_name = ((ScriptType)c.Type).TableName();
+                                    var table_name = ((ScriptType)c.Type).ToString();
                                     var dict = c as IDictionary<string, object>;
 
                                     if (dict.ContainsKey("Id"))
@@ -740,7 +740,7 @@ namespace CalteTor
                         conn.Open();
                         foreach (var t in g.GroupBy(s => (ScriptType)s.Type))
                         {
-                            var table_name = t.Key.TableName();
+                            var table_name = t.Key.ToString();
                             var ids = t.Select(s => string.Format("{0}", (object)s.Id)).ToList();
                             // For three ids this builds "where id=@Id_0 or id=@Id_1 or id=@Id_2";
                             // the bindings below use the same positions.
@@ -804,7 +804,7 @@ namespace CalteTor
                         conn.Open();
                         foreach (var t in g.GroupBy(s => (ScriptType)s.Type))
                         {
-                            var table_name = t.Key.TableName();
+                            var table_name = t.Key.ToString();
                             using (var cmd_query = t.Aggregate(Tuple.Create(new StringBuilder(), new List<Action<SQLiteCommand>>(), 0),
                                 (a, c) =>
                                 {
@@ -990,7 +990,7 @@ namespace CalteTor
                                 using (var cmd_ins = g_.Aggregate(Tuple.Create(new StringBuilder(), new List<Action<SQLiteCommand>>(), 0),
                                  (a, c) =>
                                  {
-                                     var table_name = ((ScriptType)c.Type).TableName();
+                                     var table_name = ((ScriptType)c.Type).ToString();
                                      var cols = Schema[table_name];
                                      // Id is kept out of the SET list but still gets a parameter
                                      // below, because it is one of the request's keys. That

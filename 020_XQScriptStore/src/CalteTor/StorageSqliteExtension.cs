@@ -14,22 +14,6 @@ namespace CalteTor
 {
   internal static class StorageSqliteExtension
   {
-    /// <summary>
-    /// The table of a script type: the first name the enum declares for it (the type has other
-    /// spellings of equal value, and ToString may give any of them).
-    /// </summary>
-    public static string TableName(this ScriptType type)
-    {
-      return typeof(ScriptType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
-        .First(f => (ScriptType)f.GetValue(null) == type).Name;
-    }
-
-    /// <summary>The script tables: one for each script type but None.</summary>
-    public static IEnumerable<string> TableNames()
-    {
-      return Enum.GetValues(typeof(ScriptType)).Cast<ScriptType>().Where(t => t != ScriptType.None).Distinct().Select(t => t.TableName());
-    }
-
     #region class SqliteDataConverter
     public class SqliteDataConverter
     {

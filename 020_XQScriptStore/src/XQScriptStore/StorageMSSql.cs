@@ -55,7 +55,7 @@ namespace XQScriptStore
                 await conn.OpenAsync();
                 foreach (IDictionary<string, object> q in Normalize(_q))
                     foreach (ScriptType type in Types(q))
-                        using (var cmd = new SqlCommand($"select * from [{type.TableName()}] where AppId=@AppId and UserId=@UserId", conn))
+                        using (var cmd = new SqlCommand($"select * from [{type}] where AppId=@AppId and UserId=@UserId", conn))
                         {
                             cmd.Parameters.AddWithValue("@AppId", q["AppId"]);
                             cmd.Parameters.AddWithValue("@UserId", q["UserId"]);
@@ -126,7 +126,7 @@ namespace XQScriptStore
             }
         }
 
-        private static string Table(IDictionary<string, object> q) => ((ScriptType)Convert.ToInt32(q["Type"])).TableName();
+        private static string Table(IDictionary<string, object> q) => ((ScriptType)Convert.ToInt32(q["Type"])).ToString();
 
         public Task InsertScriptsAsync(object q)
         {

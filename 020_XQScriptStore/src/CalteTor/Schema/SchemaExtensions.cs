@@ -351,7 +351,7 @@ namespace CalteTor.Schema
         {
             // Creates one script table for each ScriptType name except the first enum member, so
             // adding enum members adds tables to this schema.
-            List<SchemaTable> tables = StorageSqliteExtension.TableNames().Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new List<Column>
@@ -479,7 +479,7 @@ namespace CalteTor.Schema
         {
             // Compared with version 4, this layout drops the CppCode and HCode columns, so
             // migrating from 4 loses their data.
-            List<SchemaTable> tables = StorageSqliteExtension.TableNames().Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new Column[]
@@ -599,7 +599,7 @@ namespace CalteTor.Schema
         {
             // Brings back CPPCode and HCode as encrypted columns and adds DueDate; CPPCode still
             // equals the version 4 CppCode by case-insensitive name.
-            List<SchemaTable> tables = StorageSqliteExtension.TableNames().Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new Column[]
@@ -725,7 +725,7 @@ namespace CalteTor.Schema
         {
             // Holds the same tables and columns as version 6; migrating from 6 rebuilds each table
             // and copies every column, changing only the stored version name.
-            List<SchemaTable> tables = StorageSqliteExtension.TableNames().Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new Column[]

@@ -42,7 +42,7 @@ namespace CalteTor.Schema
         /// </summary>
         private static List<SchemaTable> BuildTables()
         {
-            List<SchemaTable> tables = StorageSqliteExtension.TableNames().Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new Column[]
