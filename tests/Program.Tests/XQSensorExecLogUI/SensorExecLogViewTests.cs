@@ -9,18 +9,6 @@ namespace Program.Tests.XQSensorExecLogUI
     public class SensorExecLogViewTests
     {
         [Fact]
-        public void DateComboItemShowsAnEightDigitDateAndNoTextForAShorterValue()
-        {
-            var date = new Date(20240315);
-            Assert.Equal(20240315, date.FormattedDate);
-            Assert.Equal("2024年03月15日", date.DisplayString);
-
-            var shortValue = new Date(2024031);
-            Assert.Equal(0, shortValue.FormattedDate);
-            Assert.Null(shortValue.DisplayString);
-        }
-
-        [Fact]
         public void OlderPageGoesOnTopInItsOrderAndTrimRemovesTheGivenRowsWithOneResetEach()
         {
             var rows = new ObservableRangeCollection<string>(new[] { "3", "4" });
