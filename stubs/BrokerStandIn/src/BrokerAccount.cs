@@ -59,7 +59,7 @@ namespace BrokerStandIn
         public bool IsPaper = true;
         public TimeSpan LiveSessionLifetime = TimeSpan.FromHours(24);
         public List<string> Accounts = new List<string> { "DU100001", "DU100002" };
-        public List<string> Subscriptions = new List<string> { "US-STOCK", "US-BOND" };
+        public List<string> Subscriptions = new List<string>();
         public Dictionary<long, Contract> Contracts = new Dictionary<long, Contract>();
         public List<Trade> Trades = new List<Trade>();
         public List<Position> Positions = new List<Position>();
