@@ -36,6 +36,11 @@ namespace XQScriptParser.Node
                     InitField(abbr, stype, -1, FieldType.BRICK, FieldType.DEFINE);
                     break;
 
+                // Functions read fields in their script type's own priority.
+                case ScriptType.Function:
+                case ScriptType.ValueFunction:
+                    InitField(abbr, stype, -1);
+                    break;
             }
         }
 
