@@ -149,11 +149,13 @@ namespace XQScriptParser
                 ELTreeImp tree = new ELTreeImp((ScriptType)script.Scripttype);
                 m_varmap = tree.GetCurrentVarMap();
 
-                // A function returns through RetVal, which takes the script's return type; an
-                // auto-trade script has a numeric RetVal.
-                if (script.Scripttype == (int)ScriptType.Function)
+                // A function (and a value function) returns through RetVal, which takes the
+                // script's return type; sensor, filter, rank and auto-trade scripts have a numeric
+                // RetVal (their translators declare _RetVal).
+                if (script.Scripttype == (int)ScriptType.Function || script.Scripttype == (int)ScriptType.ValueFunction)
                     m_varmap.CreateVar(0, "RetVal", script.RetType, true, false, true, false, 0);
-                else if (script.Scripttype == (int)ScriptType.AutoTrade)
+                else if (script.Scripttype == (int)ScriptType.Sensor || script.Scripttype == (int)ScriptType.Filter
+                    || script.Scripttype == (int)ScriptType.Rank || script.Scripttype == (int)ScriptType.AutoTrade)
                     m_varmap.CreateVar(0, "RetVal", ELType.Numeric, false, false, true, false, 0);
 
                 string strEL = script.XS ?? string.Empty;

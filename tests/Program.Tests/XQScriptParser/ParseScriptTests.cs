@@ -46,20 +46,28 @@ namespace Program.Tests.XQScriptParser
         }
 
         [Fact]
-        public void SensorCondition_AndFunctionWithReturnValue_Parse()
+        public void SensorCondition_AndScriptsWithReturnValue_Parse()
         {
             var sensor = m_domain.Runner.Parse(ScriptType.Sensor, "Breakout",
                 "input: Days(20);\n" +
                 "condition1 = Close crosses above Highest(High[1], Days);\n" +
-                "if condition1 and Volume > Average(Volume, Days) * 2 then condition2 = true;\n");
+                "if condition1 and Volume > Average(Volume, Days) * 2 then condition2 = true;\n" +
+                "if condition2 then RetVal = 1;\n");
             Assert.Null(sensor.Error);
+            // Filter, rank and value function scripts return through RetVal too.
+            foreach (var type in new[] { ScriptType.Filter, ScriptType.Rank, ScriptType.ValueFunction })
+                Assert.Null(m_domain.Runner.Parse(type, "Ret", "RetVal = 1;\n").Error);
 
+            // A function reads fields, in a loop too, and returns by assigning its own name.
             var function = m_domain.Runner.Parse(ScriptType.Function, "Spread",
                 "input: Series(numericseries), Len(numericsimple);\n" +
-                "variable: k(0);\n" +
+                "variable: k(0), total(0);\n" +
                 "k = 0;\n" +
                 "while k < Len k = k + 1;\n" +
-                "Spread = Series - Series[Len] + Doubled(k);\n");
+                "for k = 1 to Len begin\n" +
+                "    total += Close[k - 1] - Open[k - 1];\n" +
+                "end;\n" +
+                "Spread = Series - Series[Len] + Doubled(k) + total / Len;\n");
             Assert.Null(function.Error);
             Assert.Equal(new[] { "Series", "Len" }, function.Inputs.Select(i => i.Substring(0, i.IndexOf('='))));
         }

@@ -114,6 +114,30 @@ namespace Program.Tests.XSLynxCompile
         }
 
         [Fact]
+        public void ScriptsReturningAValueCompile() => CompileDomain.Run(ReturningScriptsIn);
+
+        private static void ReturningScriptsIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            // A function returns by its own name; sensor, filter, rank and value function scripts through RetVal.
+            var scripts = new[]
+            {
+                NewScript(config.AppID, config.UserID, ScriptType.Function, "Diff", "Diff = Close - Open;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.Sensor, "Up", "if Close > Open then RetVal = 1;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.Filter, "Pick", "RetVal = 1;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.Rank, "Order", "RetVal = Close - Open;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.ValueFunction, "Value", "RetVal = 2;\n"),
+            };
+            foreach (ScriptDoc script in scripts)
+            {
+                CompileResponse rsp = Compile(config, script, storage);
+                Assert.True(rsp.Status == CompileStatus.OK, script.Name + ": " + rsp.Message);
+            }
+        }
+
+        [Fact]
         public void InitPreparsesTheFunctionLibrary() => CompileDomain.Run(InitIn);
 
         private static void InitIn()
