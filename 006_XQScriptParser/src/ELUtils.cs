@@ -246,9 +246,8 @@ namespace XQScriptParser
         }
 
         /// <summary>
-        /// A function called with brackets, f(args): PlotN builds its plot node; any other name
-        /// resolves like a reference. (OutputField and SetOutputName have no node constructor in
-        /// the project, so they resolve like any other name.)
+        /// A function called with brackets, f(args): PlotN, OutputFieldN and SetOutputNameN build
+        /// their own nodes; any other name resolves like a reference.
         /// </summary>
         public static Task<SENode> HandleFuncParenSemiAsync(string strIdentifier, ELParserImp parser, SENodeList args, VarMap varMap, ELNodeInfo info)
         {
@@ -256,6 +255,10 @@ namespace XQScriptParser
             SENodeList arguments = args ?? new SENodeList(p);
             if (UtilityTranslate.isPlot(strIdentifier))
                 return Task.FromResult<SENode>(new SEPlot(p, strIdentifier, arguments, null));
+            if (UtilityTranslate.isOutputField(strIdentifier))
+                return Task.FromResult<SENode>(new SEOutputField(p, strIdentifier, arguments));
+            if (UtilityTranslate.isSetOutputName(strIdentifier))
+                return Task.FromResult<SENode>(new SESetOutputName(p, strIdentifier, arguments));
             return HandleFuncReferenceAsync(strIdentifier, parser, args, varMap, info);
         }
 

@@ -326,6 +326,19 @@ namespace XQScriptParser.Node
 
         private SENode nodeName = null;
 
+        /// <summary>
+        /// SetOutputName(n, "name") or SetOutputNameN("name"): names output field n.
+        /// </summary>
+        public SESetOutputName(ELParserImp Parser, string strFuncName, SENodeList args) : base(Parser, args)
+        {
+            strFuncName = strFuncName.Trim();
+            int nNameIdx = strFuncName.Equals("SetOutputName", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+            if (args.Count != nNameIdx + 1 || args[nNameIdx].Type != BrideVo.Common.ELType.String
+                || !int.TryParse(nNameIdx == 1 ? args[0].GetELCode() : strFuncName.Substring("SetOutputName".Length), out nSetOutputNameNum))
+                throw new ELException("E1004", LineNumber, LinePosition, strFuncName, string.Join(", ", args.Select(a => a.GetELCode())));
+            nodeName = args[nNameIdx];
+        }
+
         public override SENode NodeToBackRef(ELParserImp Parser, SENode nodeBB)
         {
             return this;

@@ -733,6 +733,48 @@ namespace XQScriptParser.Node
         private int nOutputFieldPrecision = -1;
 
         /// <summary>
+        /// OutputField(n, value [, precision] [, "name"] [, order:=...]) or OutputFieldN(value, ...):
+        /// the field's number is the first argument or follows the name, as for plot. After the
+        /// value, a number literal is the precision and a string the field's name.
+        /// </summary>
+        public SEOutputField(ELParserImp Parser, string strFuncName, SENodeList args) : base(Parser, args)
+        {
+            strFuncName = strFuncName.Trim();
+            int nValueIdx = strFuncName.Equals("OutputField", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+            int nNamedParamStart = GetNamedParamStartIndex(args);
+            int nPositionArgCount = nNamedParamStart != -1 ? nNamedParamStart : args.Count;
+            if (nPositionArgCount <= nValueIdx
+                || !int.TryParse(nValueIdx == 1 ? args[0].GetELCode() : strFuncName.Substring("OutputField".Length), out nOutputFieldNum))
+                throw new ELException("E1004", LineNumber, LinePosition, strFuncName, string.Join(", ", args.Select(a => a.GetELCode())));
+            nodeValue = args[nValueIdx];
+
+            for (int i = nValueIdx + 1; i < nPositionArgCount; i++)
+            {
+                if (args[i] is SENumber && !bIsOutputFieldPrecisionOK && !bIsOutputFieldNameOK)
+                {
+                    nOutputFieldPrecision = (args[i] as SENumber).GetValRoundOff;
+                    bIsOutputFieldPrecisionOK = true;
+                }
+                else if (args[i].Type == ELType.String && !bIsOutputFieldNameOK)
+                {
+                    nodeName = args[i];
+                    bIsOutputFieldNameOK = true;
+                }
+                else
+                    throw new ELException("E1004", args[i].LineNumber, args[i].LinePosition, strFuncName, args[i].GetELCode());
+            }
+
+            for (int i = nNamedParamStart; nNamedParamStart != -1 && i < args.Count; i++)
+            {
+                SENamedParam p = args[i] as SENamedParam;
+                if (!p.Name.Equals("order", StringComparison.OrdinalIgnoreCase))
+                    throw new ELException("E1059", LineNumber, LinePosition, p.Name);
+                nodeOrder = p.Value;
+                bIsOutputFieldOrderOK = true;
+            }
+        }
+
+        /// <summary>
         /// Only the field number and the value node are copied. The precision, name and order
         /// settings fall back to their defaults.
         /// </summary>

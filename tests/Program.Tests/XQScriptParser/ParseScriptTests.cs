@@ -54,9 +54,12 @@ namespace Program.Tests.XQScriptParser
                 "if condition1 and Volume > Average(Volume, Days) * 2 then condition2 = true;\n" +
                 "if condition2 then RetVal = 1;\n");
             Assert.Null(sensor.Error);
-            // Filter, rank and value function scripts return through RetVal too.
-            foreach (var type in new[] { ScriptType.Filter, ScriptType.Rank, ScriptType.ValueFunction })
+            // Filter, rank and value function scripts return through RetVal too; a filter names
+            // and fills its output fields.
+            foreach (var type in new[] { ScriptType.Rank, ScriptType.ValueFunction })
                 Assert.Null(m_domain.Runner.Parse(type, "Ret", "RetVal = 1;\n").Error);
+            Assert.Null(m_domain.Runner.Parse(ScriptType.Filter, "Pick",
+                "SetOutputName1(\"range\");\nOutputField1(High - Low, 2);\nOutputField(2, Close, \"close\", order := 1);\nRetVal = 1;\n").Error);
 
             // A function reads fields, in a loop too, and returns by assigning its own name.
             var function = m_domain.Runner.Parse(ScriptType.Function, "Spread",

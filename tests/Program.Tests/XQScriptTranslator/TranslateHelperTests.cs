@@ -28,6 +28,8 @@ namespace Program.Tests.XQScriptTranslator
             {
                 ScriptCompilerTests.NewScript(config.AppID, config.UserID, ScriptType.Indicator, "Gap", "variable: g(0);\ng = Open - Close[1];\nplot1(g, \"gap\");\n"),
                 ScriptCompilerTests.NewScript(config.AppID, config.UserID, ScriptType.AutoTrade, "Breakout", "if Close > High[1] then RetVal = 1;\n"),
+                ScriptCompilerTests.NewScript(config.AppID, config.UserID, ScriptType.Filter, "Pick",
+                    "SetOutputName1(\"range\");\nOutputField1(High - Low, 2);\nif Close > Open then RetVal = 1;\n"),
             };
             foreach (ScriptDoc script in scripts)
             {
@@ -44,6 +46,11 @@ namespace Program.Tests.XQScriptTranslator
             }
             Assert.Contains("_g.Set(0, (F_DBL(Open, 0)-F_DBL(Close, 1)));", scripts[0].CPPCode);
             Assert.Contains("if (Greater(F_DBL(Close, 0), F_DBL(High, 1)))", scripts[1].CPPCode);
+            // The filter's output field: its value, precision and name, set on each bar.
+            Assert.Contains("BIF::OnOutputFieldTotalCount(this, 1);", scripts[2].CPPCode);
+            Assert.Contains("BIF::OnOutputField(this, 1, (F_DBL(High, 0)-F_DBL(Low, 0)));", scripts[2].CPPCode);
+            Assert.Contains("BIF::OnOutputFieldPrecise(this, 1, 2);", scripts[2].CPPCode);
+            Assert.Contains("BIF::OnOutputFieldName(this, 1, std::string(\"range\").c_str());", scripts[2].CPPCode);
         }
 
         [Fact]
