@@ -40,10 +40,10 @@ namespace XQLynx
 					var ws = config.CreateWorkStage(null);
 					var script = sqlite.QueryScriptsAsync(new
 					{
-						param.AppID,
-						param.UId,
-						param.InputScriptID,
-						param.Scripttype
+						AppId = param.AppID,
+						UserId = param.UId,
+						Id = param.InputScriptID,
+						Type = param.Scripttype
 					}).Result.FirstOrDefault();
 					if(script == null)
 					{
@@ -57,6 +57,7 @@ namespace XQLynx
 						GrammarUsage = param.IsUseShareGrammar,
 						Lang = param.Lang,
 						Script = script,
+						Tracker = new XSLynxCompile.FunctionTracker(config) { Storage = sqlite },
 					});
 					var strScriptName = script.Name;
 					var strCPP = script.CPPCode;
@@ -125,10 +126,10 @@ namespace XQLynx
 				{
 					var script = sqlite.QueryScriptsAsync(new
 					{
-						param.AppID,
-						param.UId,
-						param.InputScriptID,
-						param.Scripttype
+						AppId = param.AppID,
+						UserId = param.UId,
+						Id = param.InputScriptID,
+						Type = param.Scripttype
 					}).Result.FirstOrDefault();
 					if(script == null)
 					{
@@ -189,7 +190,7 @@ namespace XQLynx
 					calc.Scripttype = param.Scripttype;
 					calc.UserID = param.UId;
 					calc.AppID = param.AppID;
-					rsp = scompiler.CompileUserScript(new BrideVo.Compile.CompileRequest { GrammarUsage = param.IsUseShareGrammar, Lang = param.Lang, Script = calc, Storage = tracker.Storage, Tracker = tracker });
+					rsp = scompiler.CompileUserScript(new BrideVo.Compile.CompileRequest { WorkStage = ws, GrammarUsage = param.IsUseShareGrammar, Lang = param.Lang, Script = calc, Storage = tracker.Storage, Tracker = tracker });
 					var strScriptName = calc.Name;
 					var strCPP = calc.CPPCode;
 					var strH = calc.HCode;
@@ -231,7 +232,7 @@ namespace XQLynx
 			param = param.ToParam(strArgs);
 			IEnumerable<BrideVo.Script.CompileException> parseEx = null;
 			// The config is disposed when the call returns, after Parse has finished with it.
-			using(var config = BrideVo.Common.GlobalConfig.GetConfig(param.AppID, param.UId))
+			using(var config = BrideVo.Common.GlobalConfig.GetConfigAsync(param.AppID, param.UId).Result)
 			{
 				return Parse(param, config, out parseEx);
 			}
@@ -242,7 +243,7 @@ namespace XQLynx
 			XQLynxParam param = new XQLynxParam();
 			param = param.ToParam(strArgs);
 			IEnumerable<BrideVo.Script.CompileException> parseEx = null;
-			using(var config = BrideVo.Common.GlobalConfig.GetConfig(param.AppID, param.UId))
+			using(var config = BrideVo.Common.GlobalConfig.GetConfigAsync(param.AppID, param.UId).Result)
 			{
 				return Compile(param, config, out parseEx);
 			}
@@ -689,12 +690,12 @@ namespace XQLynx
 				throw new Exception("Wrong input setting.");
 			}
 
-			// The type must equal a defined ScriptType other than ST_UNKNOWN; with no -type flag
+			// The type must equal a defined ScriptType other than None; with no -type flag
 			// the default 0 passes only if 0 is such a member.
 			bool bExistScriptType = false;
 			foreach(BrideVo.Script.ScriptType t in Enum.GetValues(typeof(BrideVo.Script.ScriptType)))
 			{
-				if(t == BrideVo.Script.ScriptType.ST_UNKNOWN)
+				if(t == BrideVo.Script.ScriptType.None)
 				{
 					continue;
 				}

@@ -15,10 +15,10 @@ namespace BrideVo
         /// The default is 81920 bytes.
         /// </summary>
         public static int BufferSize { get; set; } = 80 * 1024;
-        public static async Task CreateDirectoryAsync(this string path, CancellationToken token)
+        public static async Task CreateDirectoryAsync(this string path, CancellationToken token = default)
         {
             // Only the parent folder of the path is created, not the path itself.
-            var dir = Path.GetDirectoryName(path);
+            var dir = Path.GetDirectoryName(Path.GetFullPath(path));
             await Task.Run(() => {
                 token.ThrowIfCancellationRequested();
                 Directory.CreateDirectory(dir);

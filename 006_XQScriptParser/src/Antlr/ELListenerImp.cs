@@ -1,3 +1,4 @@
+using BrideVo;
 using Antlr4.Runtime.Misc;
 using BrideVo.Common;
 using BrideVo.Script;
@@ -1585,7 +1586,7 @@ namespace Antlr
                 else if (strFuncName.ToUpper() == "SYMBOLGROUP")
                 {
                     // SymbolGroup is only allowed in Condition scripts.
-                    if (m_scriptTree.ScriptType != ScriptType.Condition)
+                    if (m_scriptTree.ScriptType != ScriptType.Filter)
                         throw new ELException("E1030", info, strFuncName, m_scriptTree.ScriptType.ToCultureName());
 
                     m_parser.NodeMap.Put(context, new SESymbolGroupNode(info, argumnetNodeList));

@@ -1,3 +1,5 @@
+using XQScriptParser.Var;
+using Antlr;
 using System;
 using XQScriptParser.Object;
 using BrideVo.Common;
@@ -16,26 +18,34 @@ namespace XQScriptParser.Node
 
             switch (stype)
             {
-                case ScriptType.indicator:
+                case ScriptType.Indicator:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE, FieldType.QUOTE, FieldType.BRICK);
                     break;
 
-                case ScriptType.service_read:
+                case ScriptType.Filter:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE);
                     break;
 
-                case ScriptType.trigger:
-                case ScriptType.quote_trigger:
+                case ScriptType.Sensor:
+                case ScriptType.AutoTrade:
                     InitField(abbr, stype, -1, FieldType.FIELD, FieldType.DEFINE, FieldType.QUOTE);
                     break;
 
-                case ScriptType.brick_read:
-                case ScriptType.brick_static:
-                case ScriptType.brick_backtest:
+                case ScriptType.Rank:
+                case ScriptType.LocalRank:
                     InitField(abbr, stype, -1, FieldType.BRICK, FieldType.DEFINE);
                     break;
 
+                // Functions read fields in their script type's own priority.
+                case ScriptType.Function:
+                case ScriptType.ValueFunction:
+                    InitField(abbr, stype, -1);
+                    break;
             }
+        }
+
+        public SEField(ELNodeInfo info, ELParserImp parser, VarMap varMap, string abbr, ScriptType stype) : this((ELParserImp)info, abbr, stype)
+        {
         }
 
         public SEField(SEField node)

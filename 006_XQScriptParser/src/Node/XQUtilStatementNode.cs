@@ -1,3 +1,4 @@
+using Antlr;
 using System;
 
 using BrideVo.Common;
@@ -5,8 +6,6 @@ using BrideVo.Script;
 
 using XQScriptParser.Object;
 using XQScriptParser.Var;
-using XQScriptParser.Exception;
-using XQScriptParser.Code;
 
 namespace XQScriptParser.Node
 {
@@ -77,6 +76,27 @@ namespace XQScriptParser.Node
 		#endregion
 
 		#region Constructor
+
+		/// <summary>
+		/// var op expr; for an array element, arguments holds the indices. The value must have
+		/// the variable's type (E1016), and an input that is not passed by reference takes no
+		/// assignment (E1094).
+		/// </summary>
+		public SEAssignmentStatement(ELParserImp Parser, IVarBase var, SENode assignMethod, SENode expr, SENodeList arguments, ScriptType scriptType, ELTreeImp tree)
+			: base(Parser)
+		{
+			if (arguments != null)
+				Add(arguments);
+			if (var.IsInput && !var.IsRef)
+				throw new ELException("E1094", NodeInfo, var.Name);
+			if (expr == null || var.BaseType != expr.Type)
+				throw new ELException("E1016", NodeInfo, var.Name, var.BaseType, expr?.Type);
+
+			m_var = var;
+			m_nodeAssign = assignMethod as SEAssignMethod;
+			m_nodeExpr = expr;
+			Type = var.BaseType;
+		}
 
 		/// <summary>
 		/// Copy Constructor
@@ -227,7 +247,7 @@ namespace XQScriptParser.Node
 					// In indicator and TA scripts, assigning RetVal also marks that the bar
 					// returned a value. strSet is null here, so += just yields the text.
 					if ((translator.Type == ScriptType.Indicator ||
-						translator.Type == ScriptType.TA) &&
+						translator.Type == ScriptType.Indicator) &&
 						m_var.Name.CompareTo("RetVal") == 0)
 					{
 						strSet += UtilityTranslate.cppName(m_var) + ".Set(0, " + strExpr +

@@ -10,7 +10,6 @@ using BrideVo.Script;
 using BrideVo.Xml;
 
 using XQScriptParser.Node;
-using XSLynxCommonObj;
 
 namespace XQScriptParser.Object
 {
@@ -153,6 +152,11 @@ namespace XQScriptParser.Object
         /// The namespace form is tried before the function form, so an E1030 from the namespace
         /// check stops matching before any function is tried.
         /// </summary>
+        public bool Match(string strExpression, ScriptType CurType, Antlr.ELNodeInfo info)
+        {
+            return Match(strExpression, CurType, info?.LineNumber ?? 0, (info?.LinePosition ?? 1) - 1);
+        }
+
         public bool Match(string strExpression, ScriptType CurType, int nLine, int nPos)
         {
             if (MatchByNamespace(strExpression, CurType, nLine, nPos))
@@ -199,6 +203,30 @@ namespace XQScriptParser.Object
                 return this[splitByNamespace[0]].Methods[splitByNamespace[1]].CommonType;
             }
             return default(ELType);
+        }
+
+        /// <summary>
+        /// A local rank is read as "RankName.Method" with the methods of the Rank namespace;
+        /// anything else has no operator.
+        /// </summary>
+        public string GetLocalRankOperatorString(string strExpression)
+        {
+            string[] split = strExpression.Split('.');
+            if (split.Length == 2 && m_Rank.Methods[split[1]] != null)
+                return m_Rank.Methods[split[1]].Name;
+            return string.Empty;
+        }
+
+        public ELType GetLocalRankReturnELType(string strExpression)
+        {
+            string op = GetLocalRankOperatorString(strExpression);
+            return op == string.Empty ? ELType.None : m_Rank.Methods[op].CommonType;
+        }
+
+        /// <summary>ID of a method of the Rank namespace.</summary>
+        public string GetID(string strOperator)
+        {
+            return m_Rank.Methods[strOperator]?.ID;
         }
 
         public string TranslateToCpp(string strExpression, string sSymbolID, string sFieldID, string sBackRef, string sFreq)

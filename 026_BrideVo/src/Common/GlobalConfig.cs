@@ -6,7 +6,7 @@ using BrideVo.Common.HttpHelper;
 using BrideVo.Common.Log;
 using BrideVo.Common.User;
 using BrideVo.Script;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -116,25 +116,25 @@ namespace BrideVo.Common
         public static string defaultLoggerDirectory { get; set; } = "Log\\";
 
         [Configurable]
-        public static string defaultLoggerName { get; set; } = Process.GetCurrentProcess().ProcessName;
+        public static string defaultLoggerName { get; set; } = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
         [Configurable]
-        public static string BinDir { get; } = @"Bin\";
+        public static string BinDir { get; protected set; } = @"Bin\";
 
         [Configurable]
-        public static string DataDir { get; } = @"Data\";
+        public static string DataDir { get; protected set; } = @"Data\";
 
         [Configurable]
         public static string LogDir { get; set; } = null;
 
         [Configurable]
-        public static string TempDir { get; } = @"Tmp\";
+        public static string TempDir { get; protected set; } = @"Tmp\";
 
         [Configurable]
-        public static string IncDir { get; } = @"Inc\";
+        public static string IncDir { get; protected set; } = @"Inc\";
 
         [Configurable]
-        public static string LibDir { get; } = @"Lib\";
+        public static string LibDir { get; protected set; } = @"Lib\";
 
         [Configurable]
         public static string SystemDir { get; set; } = @"XS\";
@@ -197,7 +197,7 @@ namespace BrideVo.Common
 
         [Configurable]
         public static string DllFileVersion { get; protected set; }
-        public static string StartingDirectory { get; } = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+        public static string StartingDirectory { get; } = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
         [Configurable]
         public static bool AbsolutePathMode { get; set; } = false;
         #region environment static 
@@ -340,7 +340,7 @@ namespace BrideVo.Common
         /// </summary>
         private static Configuration FindConfiguration()
         {
-            string module = Process.GetCurrentProcess().MainModule.ModuleName;
+            string module = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
             string configFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             string configFileName = Path.GetFileName(configFile);
             string conifgPath
@@ -373,11 +373,11 @@ namespace BrideVo.Common
                 #region 轉換路徑
                 if(AbsolutePathMode)
                 {
-                    return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\";
+                    return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
                 }
                 else
                 {
-                    return Environment.CurrentDirectory + @"\";
+                    return Environment.CurrentDirectory + Path.DirectorySeparatorChar;
                 }
                 #endregion
             }
@@ -525,7 +525,7 @@ namespace BrideVo.Common
         #region Work
         private Queue<WorkItem> m_workitems = new Queue<WorkItem>();
 
-        protected List<CompileStatus> CompileStatus { get; set; } = new List<CompileStatus>();
+        protected List<User.CompileStatus> CompileStatus { get; set; } = new List<User.CompileStatus>();
 
         /// <summary>
         /// The level follows the ids: both set means User, only the user means Preset, and
@@ -655,7 +655,8 @@ namespace BrideVo.Common
         }
 
         /// <summary>
-        /// For example, user A/B gives "Bin\User\A\B\" and preset P gives "Bin\P\". Level None
+        /// For example, user A/B gives "Bin\User\A\B\" and preset P gives "Bin\P\" (this system's
+        /// separator after the folder names). Level None
         /// throws.
         /// </summary>
         public string UserBinDir
@@ -663,9 +664,9 @@ namespace BrideVo.Common
             get
             {
                 if(UserLevel == USERLEVEL.Preset)
-                    return BinDir + UserID + @"\";
+                    return BinDir + UserID + Path.DirectorySeparatorChar;
                 else if(UserLevel == USERLEVEL.User)
-                    return BinDir + @"User\" + AppID + @"\" + UserID + @"\";
+                    return BinDir + "User" + Path.DirectorySeparatorChar + AppID + Path.DirectorySeparatorChar + UserID + Path.DirectorySeparatorChar;
                 throw new ArgumentException($"不支援的使用者等級 '{UserLevel}'。", "UserLevel");
             }
         }
@@ -678,7 +679,7 @@ namespace BrideVo.Common
                 if(UserLevel == USERLEVEL.Preset)
                     return UserBinDir;
                 else if(UserLevel == USERLEVEL.User)
-                    return DataDir + AppID + @"\" + UserID + @"\";
+                    return DataDir + AppID + Path.DirectorySeparatorChar + UserID + Path.DirectorySeparatorChar;
                 throw new ArgumentException($"不支援的使用者等級 '{UserLevel}'。");
             }
         }
@@ -815,7 +816,7 @@ namespace BrideVo.Common
                     }
                     else
                     {
-                        var status = new CompileStatus() { Script = script, Tcs = new TaskCompletionSource<object>() };
+                        var status = new User.CompileStatus() { Script = script, Tcs = new TaskCompletionSource<object>() };
                         script.CompileStatusSource = status;
                         this.CompileStatus.Add(status);
                         Logger.LogInfo($"{script} 建立編譯工作 {status.Tcs.Task.Id}，目前 {this.CompileStatus.Count()} 個編譯工作。");
@@ -866,7 +867,9 @@ namespace BrideVo.Common
         {
             None = 0,
             Preset = 1,
-            User = 2
+            User = 2,
+            USER = Preset,
+            Professional = User
         }
 
         public enum WORKMODE : ushort
@@ -884,7 +887,8 @@ namespace BrideVo.Common
         {
             TW = 0,
             EN,
-            CN
+            CN,
+            CH = TW
         }
     }
 }

@@ -29,6 +29,11 @@ namespace BrideVo.Script
         /// 填滿
         /// </summary>
         plotFill
+        ,
+        Line = plotLine,
+        K = plotK,
+        Fill = plotFill,
+        polyline = plotLine
     };
     /// <summary>
     /// Values are unique only within a base type: STRINGTYPE_SUBTYPE_SymbolGroup and
@@ -43,6 +48,8 @@ namespace BrideVo.Script
         NUMERICTYPE_SUBTYPE_Date            = 3,
         NUMERICTYPE_SUBTYPE_NoneToField     = 4,
         STRINGTYPE_SUBTYPE_SymbolGroup      = 1,
+        Subsitute = NUMERICTYPE_SUBTYPE_Field,
+        Expression = NUMERICTYPE_SUBTYPE_Expression,
     };
 
 
@@ -66,6 +73,14 @@ namespace BrideVo.Script
         CopyError,
         HttpError,
         CyclicReferenceError,
+        // Spellings used by the compiler, its entry points and the compile form.
+        Success = OK, ST_SUCCESS = OK, COMPILED_NEEDTOCOMPILE = OK, ST_NOSCRIPT = ScriptNotExist,
+        Fail = Error, Failed = Error, UnknownError = Error, EXEC_ERR = Error, ExceptionController = Error,
+        SRC_ERR = ParseError, ExceptionParse = ParseError,
+        Translate_Fail = TranslateError, TRANSL_ERR = TranslateError, ExceptionTranslate = TranslateError,
+        Compile_Fail = CompileError, CMPL_ERR = CompileError, BUILD_ERR = DependencyError,
+        SQLT_ERR = DBError, ExceptionUpload = DBError, AuthError = DBError,
+        UserStop = DLLError, ExceptionDelete = DLLError, ExceptionLoad = DLLError,
     }
 
     /// <summary>
@@ -78,6 +93,7 @@ namespace BrideVo.Script
         none        = 0,
         auto        = 1,
         full        = 2,
+        vfNumeric   = auto,
         percent     = 3, //%
         wy          = 4,  //万亿
         wz          = 5,  //万
@@ -90,7 +106,8 @@ namespace BrideVo.Script
         dash        = 1,
         dot         = 2,
         dashdot     = 3,
-        dashdotdot  = 4
+        dashdotdot  = 4,
+        lsSolid     = solid
     };
 
 
@@ -104,6 +121,8 @@ namespace BrideVo.Script
         zero        = 2, //下到0
         preclose
             = 3  //下到昨收
+        ,
+        bsDefault = solid
     };
 
 	/// <summary>
@@ -115,7 +134,8 @@ namespace BrideVo.Script
 		line		= 1,
 		bar			= 2,
 		point		= 3,
-		segment		= 4
+		segment		= 4,
+		dsLine		= line
 	};
 
     /// <summary>

@@ -188,7 +188,7 @@ namespace BrideVo.Common.Script
 
             ScriptDoc v = new ScriptDoc(src)
             {
-                Scripttype = ScriptType.ValueFunction,
+                Scripttype = (int)ScriptType.ValueFunction,
                 Name = "VF" + src.Name,
                 RetType = ELType.Numeric,
                 XS = OrganizeValueFunctionXS(src)
@@ -304,14 +304,14 @@ namespace BrideVo.Common.Script
             return false;
         }
 
-        public static void CopyPlotList(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyPlotList(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
 
             // Only ScriptFormula entries are copied, matched to originals by ID; unmatched ones
             // keep their current plot list.
-            foreach (var script in scripts.Where(i => i.Scripttype == ScriptType.ScriptFormula))
+            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.Indicator))
             {
                 var ori = ori_scripts.FirstOrDefault(i => script.ID.Equals(i.ID));
                 if (ori != null)
@@ -320,14 +320,14 @@ namespace BrideVo.Common.Script
         }
 
 
-        public static void CopyExtra(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyExtra(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
 
             // Same matching rule as CopyPlotList; the Extra object is shared with the original,
             // not copied.
-            foreach (var script in scripts.Where(i => i.Scripttype == ScriptType.ScriptFormula))
+            foreach (var script in scripts.Where(i => (ScriptType)i.Scripttype == ScriptType.Indicator))
             {
                 var ori = ori_scripts.FirstOrDefault(i => script.ID.Equals(i.ID));
                 if (ori != null)
@@ -350,7 +350,7 @@ namespace BrideVo.Common.Script
                         // In backtest mode, backtest strategies are compiled under a "BT_"
                         // prefixed library name.
                         var r = await GlobalConfig.peltaRenHttpClient.QueryFinfo(script.AppID, script.UserID
-                            , script.Scripttype == ScriptType.BackTestStrategy
+                            , (ScriptType)script.Scripttype == ScriptType.AutoTrade
                                 && mode == EngineMode.BackTest
                                     ? "BT_" + script.DLLName
                                     : script.DLLName)
@@ -390,7 +390,7 @@ namespace BrideVo.Common.Script
                         var sw = new Stopwatch();
                         sw.Start();
                         int status = await GlobalConfig.peltaRenHttpClient.DeleteDLLAsync(script.AppID, script.UserID
-                            , script.Scripttype == ScriptType.BackTestStrategy
+                            , (ScriptType)script.Scripttype == ScriptType.AutoTrade
                                     && mode == EngineMode.BackTest
                                         ? "BT_" + script.DLLName
                                         : script.DLLName);
@@ -410,7 +410,7 @@ namespace BrideVo.Common.Script
                 {
                     // Local mode checks the library on disk, using its write time and file
                     // version.
-                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + @"DLL\" + script.DLLName;
+                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + "DLL" + Path.DirectorySeparatorChar + script.DLLName;
 
                     if (!Directory.Exists(Path.GetDirectoryName(dll_path)))
                         return false;

@@ -1,0 +1,122 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Xml.Linq;
+using Xunit.Sdk;
+
+namespace Program.Tests.XSLynxCompile
+{
+    /// <summary>
+    /// The compiler reads its settings through GlobalConfig from the program's config file, so the
+    /// compile tests run in an application domain of their own whose config file has them: the
+    /// store's schema version, a log folder, x64 output, GccPath at the stand-in of the shipped
+    /// MinGW toolchain (stubs/MinGW) and the XS folders with this system's separator. The XS folder
+    /// is laid out beside the assemblies, as an install has it: XS/Inc holds the script header,
+    /// XS/Lib the script library built from the sources 030 ships, XS/Config the field lists.
+    /// </summary>
+    internal static class CompileDomain
+    {
+        private static readonly Lazy<Runner> s_runner = new Lazy<Runner>(CreateRunner);
+
+        public static readonly string Base = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+
+        /// <summary>Runs a static test body in the compiler's domain; a failure there fails the test.</summary>
+        public static void Run(Action test)
+        {
+            string failure = s_runner.Value.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
+            if (failure != null)
+                throw new XunitException(failure);
+        }
+
+        private class Runner : MarshalByRefObject
+        {
+            public string Run(string type, string method)
+            {
+                try
+                {
+                    // Relative paths of the program (XS\Tmp\ ...) are written here and read by
+                    // g++, which runs in the assemblies' folder.
+                    Environment.CurrentDirectory = Base;
+                    Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+                    return null;
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return ex.InnerException.ToString();
+                }
+            }
+        }
+
+        private static string RepoFile(string relative)
+        {
+            for (var dir = new DirectoryInfo(Base); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, relative)))
+                    return Path.Combine(dir.FullName, relative);
+            throw new FileNotFoundException(relative);
+        }
+
+        private static string Field(string name, string abbr, int id)
+        {
+            return $"<Field ELId=\"{id}\" XQField=\"{name}\" XQTAId=\"{id}\" Type=\"1\" ScriptType=\"1;2;3;4;5;6;7\" FieldType=\"3\" " +
+                   $"Category=\"0\" Freq=\"8;9;10\" Unit=\"\" Group=\"0\" Realtime=\"1\" IsSupportTA=\"true\">" +
+                   $"<Names codepage=\"1252\"><![CDATA[{name}]]></Names><Abbrs><![CDATA[{name}]]><![CDATA[{abbr}]]></Abbrs></Field>";
+        }
+
+        private static void Install()
+        {
+            string inc = Base + "XS/Inc/";
+            string lib = Base + "XS/Lib/";
+            Directory.CreateDirectory(inc);
+            Directory.CreateDirectory(lib);
+            // The field lists the parser reads from XS\Config.
+            string taFields = "<FieldSec>" + Field("Close", "C", 1) + Field("Open", "O", 2) + Field("High", "H", 3) + Field("Low", "L", 4) + "</FieldSec>";
+            // (The parser names them XS/Config\<file>: Mono finds that as a name in XS/ or, with
+            // MONO_IOMAP, in XS/Config.)
+            Directory.CreateDirectory(Base + "XS/Config");
+            foreach (var file in new[] { "XSTAField.xml", "XSQuoteField.xml", "XSFilterField.xml", "XSSymbolInfoField.xml" })
+                foreach (var path in new[] { "XS/Config\\", "XS/Config/" })
+                    File.WriteAllText(Base + path + file, file == "XSTAField.xml" ? taFields : "<FieldSec />");
+
+            File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "ScriptXS", true);
+            string src = RepoFile("030_XSLynxCompile/XS/Lib/XSScriptLib.cpp");
+            var gcc = Process.Start(new ProcessStartInfo("g++", $"-shared -fPIC -O2 -I{inc} -include ScriptXS -o {lib}libXSScriptLib.so {src}")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            });
+            string err = gcc.StandardError.ReadToEnd();
+            gcc.WaitForExit();
+            if (gcc.ExitCode != 0)
+                throw new InvalidOperationException(err);
+        }
+
+        private static Runner CreateRunner()
+        {
+            Install();
+            string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            XDocument config = File.Exists(hostConfig) ? XDocument.Load(hostConfig) : new XDocument(new XElement("configuration"));
+            config.Root.AddFirst(new XElement("configSections",
+                new XElement("section", new XAttribute("name", "Logger"), new XAttribute("type", "System.Configuration.IgnoreSectionHandler"))));
+            config.Root.Add(new XElement("appSettings",
+                    new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
+                    new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Base + "log/")),
+                    new XElement("add", new XAttribute("key", "TargetPlatform"), new XAttribute("value", "x64")),
+                    new XElement("add", new XAttribute("key", "XSFolder"), new XAttribute("value", "XS/")),
+                    new XElement("add", new XAttribute("key", "SystemDir"), new XAttribute("value", "XS/")),
+                    new XElement("add", new XAttribute("key", "TempDir"), new XAttribute("value", "Tmp/")),
+                    new XElement("add", new XAttribute("key", "IncDir"), new XAttribute("value", "Inc/")),
+                    new XElement("add", new XAttribute("key", "LibDir"), new XAttribute("value", "Lib/")),
+                    new XElement("add", new XAttribute("key", "BinDir"), new XAttribute("value", "Bin/")),
+                    new XElement("add", new XAttribute("key", "DataDir"), new XAttribute("value", "Data/")),
+                    new XElement("add", new XAttribute("key", "GccPath"), new XAttribute("value", RepoFile("stubs/MinGW/g++")))),
+                new XElement("Logger"));
+            string file = Base + "compile.config";
+            config.Save(file);
+
+            var setup = new AppDomainSetup { ApplicationBase = Base, ConfigurationFile = file };
+            AppDomain domain = AppDomain.CreateDomain("XSLynxCompile tests", null, setup);
+            return (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+        }
+    }
+}
