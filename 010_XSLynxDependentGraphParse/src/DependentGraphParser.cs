@@ -2,7 +2,7 @@ using Antlr;
 using BrideVo.Common;
 using BrideVo.Common.Script;
 using BrideVo.Script;
-using BrideVo.Util.Utils;
+using static BrideVo.Util.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,15 +23,15 @@ namespace XSLynxDependentGraphParse
             Config = config;
         }
 
-        public IList<ScriptDoc> GetBuildOrder(IEnumerable<ScriptDoc> source, IFunctionTracker tracker, CancellationToken ctoken, bool include_all_users, bool include_all_function)
+        public IList<ScriptDoc> GetBuildOrder(IEnumerable<ScriptDoc> source, IFunctionTracker tracker, CancellationToken ctoken, bool include_all_users = false, bool include_all_function = true)
         {
             List<ScriptDoc> parsed = new();
             using (new TimeMeasureLogger(source.FirstOrDefault(), "GetBuildOrder"))
             {
                 var scripts = source;
-                // Only Formula and Message scripts are registered with the tracker before parsing,
+                // Only function and value function scripts are registered with the tracker before parsing,
                 // so lookups made while resolving callees can find them.
-                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Formula, ScriptType.Message)));
+                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Function, ScriptType.ValueFunction)));
                 ctoken.ThrowIfCancellationRequested();
                 // parsed grows inside the loop, and Where is evaluated lazily per item, so scripts
                 // already added as callees of earlier scripts are skipped.
@@ -50,7 +50,7 @@ namespace XSLynxDependentGraphParse
             using (new TimeMeasureLogger(source.FirstOrDefault(), "GetBuildOrderAsync"))
             {
                 var scripts = source;
-                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Formula, ScriptType.Message)));
+                tracker.Add(scripts.Where(x => x.Scripttype.Is(ScriptType.Function, ScriptType.ValueFunction)));
                 ctoken.ThrowIfCancellationRequested();
                 try
                 {
@@ -150,7 +150,7 @@ namespace XSLynxDependentGraphParse
                         var parser = new ELParserImp(tracker, Config)
                         {
                             SolveDependency = true,
-                            FieldPriority = FieldPriority
+                            FieldPriority = FieldPriority?.ToList()
                         };
                         parser.SetAnalysisMode(AnalysisMode);
 
@@ -382,7 +382,7 @@ namespace XSLynxDependentGraphParse
                         ELParserImp parser = new(tracker, Config)
                         {
                             SolveDependency = true,
-                            FieldPriority = FieldPriority
+                            FieldPriority = FieldPriority?.ToList()
                         };
                         parser.SetAnalysisMode(AnalysisMode);
                         var r = parser.Parse(caller);
@@ -418,6 +418,12 @@ namespace XSLynxDependentGraphParse
                 foreach (ScriptDoc f in caller.UsedFunctions
                     .Where(f => !parsed.Contains(f) && (include_all_users || f.IsBelongTo(Config))))
                 {
+                    // As on the async path: a callee that leads back here is a cycle (walking it
+                    // would not end).
+                    if (caller.IsCyclicReferenced(f))
+                    {
+                        throw new CyclicException(f.Name, caller.Name);
+                    }
                     if (include_all_function)
                     {
                         ParseUsedFunctions(tracker, f, parsed, ctoken, include_all_users, true);

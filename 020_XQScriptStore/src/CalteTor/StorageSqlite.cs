@@ -80,9 +80,9 @@ namespace CalteTor
                     FormatDatabase(conn_mem);
                     // The data folder may not exist yet on first use, so it is created before
                     // SQLite opens the file.
-                    if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(builder.DataSource)))
+                    if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(builder.DataSource))))
                     {
-                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(builder.DataSource));
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(builder.DataSource)));
                     }
                     using (var conn = new SQLiteConnection(builder.ConnectionString, true))
                     {

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using CalteTor;
 using BrideVo.Common;
 using BrideVo.Common.Data;
-using BrideVo.Common.Preset;
+using static BrideVo.Common.Preset;
 using BrideVo.Common.Script;
 using BrideVo.Script;
 
@@ -65,7 +65,7 @@ namespace XSLynxCompile
                     {
                         Preset = preset_item.Id,
                         Name = name,
-                        Type = (int)WorkItem.BFunction
+                        Type = (int)ScriptType.Function
                     }).ConfigureAwait(false)).FirstOrDefault();
                     if (scriptdoc is not null)
                     {
@@ -84,9 +84,9 @@ namespace XSLynxCompile
                         scriptdoc = (await storage.QueryScriptsAsync(new
                         {
                             AppId = this.AppId,
-                            UserID = this.UserId,
+                            UserId = this.UserId,
                             Name = name,
-                            Type = (int)WorkItem.BFunction
+                            Type = (int)ScriptType.Function
                         }).ConfigureAwait(false)).FirstOrDefault();
                     if (scriptdoc is not null)
                     {
@@ -104,7 +104,7 @@ namespace XSLynxCompile
         /// </summary>
         public IEnumerable<ScriptDoc> GetLocalRankList()
             => this.Functions
-                .Where(s => s.Value.FirstOrDefault().Scripttype == (int)ScriptType.JExcelRank)
+                .Where(s => s.Value.FirstOrDefault().Scripttype == (int)ScriptType.LocalRank)
                 .SelectMany(s => s.Value)
                 .ToList();
 

@@ -14,10 +14,11 @@ using BrideVo.Common.Data;
 using BrideVo.Common.Log;
 using BrideVo.Common.Process;
 using BrideVo.Common.Script;
-using BrideVo.Data.DbHelper;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
+using BrideVo.Compile;
 using BrideVo.Util;
-using BrideVo.Xml.XmlHelper;
+using static BrideVo.Xml.XmlHelper;
 using BrideVo.Script.Property.Plot;
 using BrideVo.Script.Property.Arg;
 using CalteTor;
@@ -32,7 +33,7 @@ namespace XSLynxCompile
         /// </summary>
         /// <param name="request">腳本編譯請求。</param>
         /// <returns>腳本編譯結果。</returns>
-        public async Task<dynamic> CompileScriptAsync(ScriptCompileRequest request)
+        public async Task<dynamic> CompileScriptAsync(CompileRequest request)
         {
             ELException.SetThreadCulture(request.Lang);
             // The timeout token is passed only to the local file delete, the build process and
@@ -56,7 +57,7 @@ namespace XSLynxCompile
                 {
                     // The lookup filters by ID, script type, app and user. A null result means the
                     // script is new and must be inserted first.
-                    tmp = (await storage.QueryScriptsAsync(new { ID = script.ID, Scripttype = script.Scripttype, AppID = script.AppID, UserID = script.UserID }).ConfigureAwait(false)).FirstOrDefault();
+                    tmp = (await storage.QueryScriptsAsync(new { Id = script.ID, Type = script.Scripttype, AppId = script.AppID, UserId = script.UserID }).ConfigureAwait(false)).FirstOrDefault();
                     GlobalConfig.Logger.Information(string.Format("{0,10}ms {1} 查詢腳本。", swInner.Elapsed.TotalMilliseconds, script));
                 }
                 catch (Exception e)
@@ -410,7 +411,7 @@ namespace XSLynxCompile
                             // its own line. The exception is the one captured by the catch that
                             // swallows stage failures, so the caller gets a result instead of a
                             // throw.
-                            foreach (var inner in Extensions.UnwrapAggregateException(result.Exception as Exception))
+                            foreach (var inner in BrideVo.Common.Extensions.UnwrapAggregateException(result.Exception as Exception))
                             {
                                 script.CompileMsg = script.CompileMsg + "\r\n" + inner.Message;
                             }

@@ -8,16 +8,13 @@ using BrideVo.Common.Data;
 using BrideVo.Common.Process;
 using BrideVo.Common.Script;
 using BrideVo.Compile;
-using BrideVo.Data.DbHelper;
-using BrideVo.Extension;
+using static BrideVo.Data.DbHelper;
 using BrideVo.Script;
-using BrideVo.Script.Function;
 using BrideVo.Util;
 using BrideVo.Xml;
 using XQScriptTranslator;
 using XQScriptParser;
 using System.Security.Cryptography;
-using XQScriptParser.Check;
 
 namespace XSLynxCompile {
     /// <summary>
@@ -199,10 +196,10 @@ namespace XSLynxCompile {
                     // and for carrying over seeds and plot styles.
                     var existingDoc = storage.QueryScriptsAsync(new
                     {
-                        ID = script.ID,
-                        Scripttype = script.Scripttype,
-                        AppID = Config.AppID,
-                        UserID = Config.UserID
+                        Id = script.ID,
+                        Type = script.Scripttype,
+                        AppId = Config.AppID,
+                        UserId = Config.UserID
                     }).Result.FirstOrDefault();
                     bool istracked = (existingDoc != null);
                     if (existingDoc == null)

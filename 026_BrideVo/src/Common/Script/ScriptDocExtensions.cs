@@ -304,7 +304,7 @@ namespace BrideVo.Common.Script
             return false;
         }
 
-        public static void CopyPlotList(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyPlotList(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
@@ -320,7 +320,7 @@ namespace BrideVo.Common.Script
         }
 
 
-        public static void CopyExtra(IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
+        public static void CopyExtra(this IEnumerable<ScriptDoc> scripts, IEnumerable<ScriptDoc> ori_scripts)
         {
             if (scripts == null)
                 return;
@@ -410,7 +410,7 @@ namespace BrideVo.Common.Script
                 {
                     // Local mode checks the library on disk, using its write time and file
                     // version.
-                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + @"DLL\" + script.DLLName;
+                    string dll_path = (workingDirectory ?? GlobalConfig.XSFolder) + config.UserBinDir + "DLL" + Path.DirectorySeparatorChar + script.DLLName;
 
                     if (!Directory.Exists(Path.GetDirectoryName(dll_path)))
                         return false;
