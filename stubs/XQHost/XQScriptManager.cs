@@ -88,7 +88,7 @@ namespace XQHost
 
         public List<ScriptSearchData> SearchScripts(string text, ScriptType type, int max) => new List<ScriptSearchData>();
 
-        public string GetArgListShowString(XQScript script) => string.Join(",", script.ScriptArgList.ArgList.Select(a => a.Name + "=" + a.Value));
+        public List<string> GetArgListShowString(XQScript script) => script.ScriptArgList.ArgList.Select(a => a.Name + "=" + a.Value).ToList();
 
         public List<Tuple<string, string, string>> GetArgListShowStringTuple(XQScript script) =>
             script.ScriptArgList.ArgList.Select(a => Tuple.Create(a.Name, a.Value, a.Type.ToString())).ToList();

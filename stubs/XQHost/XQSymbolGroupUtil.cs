@@ -108,9 +108,9 @@ namespace XQHost
 
         public void UnRefFilterStockResult(string strategyID, string groupID) => _refScreens.Remove(strategyID + "/" + groupID);
 
-        public bool GetFilterStockLastResult(string groupID, out string symbols, out DateTime updateTime)
+        public bool GetFilterStockLastResult(string groupID, out string symbols, out string updateTime)
         {
-            updateTime = DateTime.Now;
+            updateTime = DateTime.Now.ToString("yyyyMMdd-HHmmss");
             return _screenResults.TryGetValue(groupID ?? string.Empty, out symbols);
         }
 
@@ -151,7 +151,7 @@ namespace XQHost
             return false;
         }
 
-        public bool DoInvokeSymbolSetMultiSelectDlg(IntPtr hwnd, ref string selectedGroup) => false;
+        public bool DoInvokeSymbolSetMultiSelectDlg(IntPtr hwnd, ref List<Tuple<SymbolGroupType, string>> selectedGroup) => false;
 
         private static IEnumerable<string> Split(string symbols) =>
             (symbols ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim());

@@ -13,6 +13,10 @@ namespace BrideMex.Common.BianryDataFormat
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
         public string SymbolID;
         public int LotMultiplier;
+        public int QuantityBought;
+        public int QuantitySold;
+        public int QuantityBuying;
+        public int QuantitySelling;
         public int InitPosition;
         public double InitPositionPrice;
         public double InitPositionFee;

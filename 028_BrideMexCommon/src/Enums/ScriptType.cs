@@ -9,6 +9,7 @@ namespace BrideMex.Common.Enums
         STRATEGY_SCRIPT = AutoTrade,
         Type_TradeScript = AutoTrade,
         Favorites = 2,
-        PY_STRATEGY = 3
+        PY_STRATEGY = 3,
+        骨感螞蟻K線 = AutoTrade
     }
 }

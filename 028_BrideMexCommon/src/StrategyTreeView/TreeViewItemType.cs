@@ -18,6 +18,10 @@ namespace BrideMex.Common.StrategyTreeView
         Root = 12,
         RootItem = 13,
         StrategyEndNode = 14,
-        Title = 15
+        Title = 15,
+        目录 = Folder,
+        策略包 = Classify,
+        策略体 = StrategyEndNode,
+        策略 = Strategy
     }
 }

@@ -35,6 +35,8 @@ namespace BrideMex.Common.StrategyTreeView
         TCPAX_System = 26,
         Tool = 27,
         Unknown = 28,
-        UserManage = 29
+        UserManage = 29,
+        我的 = User,
+        策略库 = System
     }
 }

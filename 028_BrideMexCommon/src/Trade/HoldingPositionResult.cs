@@ -14,5 +14,7 @@ namespace BrideMex.Common.Trade
         public string UID { get; set; }
 
         public List<TradePosition> Positions { get; set; } = new List<TradePosition>();
+
+        public System.DateTime UpdateTime { get; set; }
     }
 }

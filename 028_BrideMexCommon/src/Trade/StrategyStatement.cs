@@ -13,6 +13,8 @@ namespace BrideMex.Common.Trade
         public double TotalProfit;
         public double SectionCProfit;
         public long PositionCount_Long;
+        public long PositionAmount_Long;
+        public long PositionAmount_Short;
         public long PositionCount_Short;
         public int QuantityBought;
         public int QuantitySold;

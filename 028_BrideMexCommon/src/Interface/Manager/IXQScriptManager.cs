@@ -37,7 +37,7 @@ namespace BrideMex.Interface.Manager
 
         List<ScriptSearchData> SearchScripts(string text, ScriptType type, int max);
 
-        string GetArgListShowString(XQScript script);
+        List<string> GetArgListShowString(XQScript script);
 
         List<Tuple<string, string, string>> GetArgListShowStringTuple(XQScript script);
 

@@ -40,7 +40,7 @@ namespace BrideMex.Interface.Util
 
         void UnRefFilterStockResult(string strategyID, string groupID);
 
-        bool GetFilterStockLastResult(string groupID, out string symbols, out DateTime updateTime);
+        bool GetFilterStockLastResult(string groupID, out string symbols, out string updateTime);
 
         void AddSymbolList(string groupID, string name, string symbols);
 
@@ -54,6 +54,6 @@ namespace BrideMex.Interface.Util
 
         bool DoInvokeSymbolListDlg(IntPtr hwnd, string title, string initial, out string selected);
 
-        bool DoInvokeSymbolSetMultiSelectDlg(IntPtr hwnd, ref string selectedGroup);
+        bool DoInvokeSymbolSetMultiSelectDlg(IntPtr hwnd, ref List<Tuple<SymbolGroupType, string>> selectedGroup);
     }
 }
