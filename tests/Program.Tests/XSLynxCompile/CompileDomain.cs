@@ -12,8 +12,9 @@ namespace Program.Tests.XSLynxCompile
     /// compile tests run in an application domain of their own whose config file has them: the
     /// store's schema version, a log folder, x64 output, GccPath at the stand-in of the shipped
     /// MinGW toolchain (stubs/MinGW) and the XS folders with this system's separator. The XS folder
-    /// is laid out beside the assemblies, as an install has it: XS/Inc holds the script header,
-    /// XS/Lib the script library built from the sources 030 ships, XS/Config the field lists.
+    /// is laid out beside the assemblies, as an install has it: XS/Inc holds the script header and
+    /// XS/Lib the script library built from its sources (both from stubs/ScriptRuntime, the stand-in
+    /// for the engine's script runtime), XS/Config the field lists.
     /// </summary>
     internal static class CompileDomain
     {
@@ -78,8 +79,8 @@ namespace Program.Tests.XSLynxCompile
                 foreach (var path in new[] { "XS/Config\\", "XS/Config/" })
                     File.WriteAllText(Base + path + file, file == "XSTAField.xml" ? taFields : "<FieldSec />");
 
-            File.Copy(RepoFile("030_XSLynxCompile/XS/Inc/ScriptXS"), inc + "ScriptXS", true);
-            string src = RepoFile("030_XSLynxCompile/XS/Lib/XSScriptLib.cpp");
+            File.Copy(RepoFile("stubs/ScriptRuntime/Inc/ScriptXS"), inc + "ScriptXS", true);
+            string src = RepoFile("stubs/ScriptRuntime/Lib/XSScriptLib.cpp");
             var gcc = Process.Start(new ProcessStartInfo("g++", $"-shared -fPIC -O2 -I{inc} -include ScriptXS -o {lib}libXSScriptLib.so {src}")
             {
                 UseShellExecute = false,

@@ -121,12 +121,16 @@ namespace Program.Tests.XSLynxCompile
             string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
             var storage = new StorageSqlite();
-            // A function returns by its own name; sensor, filter, rank and value function scripts through RetVal.
+            // A function returns by its own name; sensor, filter, rank and value function scripts through
+            // RetVal. A loop steps through the runtime's loop service; a filter's output field goes to its result.
             var scripts = new[]
             {
                 NewScript(config.AppID, config.UserID, ScriptType.Function, "Diff", "Diff = Close - Open;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.Function, "Sum3",
+                    "variable: i(0), s(0);\ns = 0;\nfor i = 0 to 2 begin\n  s = s + Close[i];\nend;\nSum3 = s;\n"),
                 NewScript(config.AppID, config.UserID, ScriptType.Sensor, "Up", "if Close > Open then RetVal = 1;\n"),
                 NewScript(config.AppID, config.UserID, ScriptType.Filter, "Pick", "RetVal = 1;\n"),
+                NewScript(config.AppID, config.UserID, ScriptType.Filter, "Range", "OutputField1(High - Low, 2, \"range\", order:=1);\nRetVal = 1;\n"),
                 NewScript(config.AppID, config.UserID, ScriptType.Rank, "Order", "RetVal = Close - Open;\n"),
                 NewScript(config.AppID, config.UserID, ScriptType.ValueFunction, "Value", "RetVal = 2;\n"),
             };

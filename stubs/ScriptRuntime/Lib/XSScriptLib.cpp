@@ -1,5 +1,6 @@
-// XSScriptLib: definitions of the script runtime declared in ScriptXS (the script library every
-// translated script links with, -lXSScriptLib).
+// Stand-in for the engine's script library XSScriptLib (the native engine is not to be had here):
+// definitions of the script runtime declared in ScriptXS, which every translated script links
+// with (-lXSScriptLib).
 
 NumericSeriesVar::NumericSeriesVar() : m_pScript(NULL), m_dInit(0) {}
 
@@ -74,6 +75,18 @@ double PlotLine::GetPoint(int nBar) const
 	return it == m_points.end() ? 0 : it->second;
 }
 
+ForStepInc::ForStepInc(NumericSeriesVar& var, double dFrom, double dTo) : m_var(var), m_dTo(dTo) { m_var.Set(0, dFrom); }
+
+bool ForStepInc::IsValid() { return LessEq(m_var.Get(0), m_dTo); }
+
+void ForStepInc::Step() { m_var.Set(0, m_var.Get(0) + 1); }
+
+ForStepDec::ForStepDec(NumericSeriesVar& var, double dFrom, double dTo) : m_var(var), m_dTo(dTo) { m_var.Set(0, dFrom); }
+
+bool ForStepDec::IsValid() { return GreaterEq(m_var.Get(0), m_dTo); }
+
+void ForStepDec::Step() { m_var.Set(0, m_var.Get(0) - 1); }
+
 ScriptBase::ScriptBase(IScriptContext* ctx) : m_ctx(ctx), m_nCurrentBar(0)
 {
 	_RetVal.SetScriptBase(this);
@@ -113,4 +126,20 @@ int ScriptBase::Time(int nBarsAgo)
 namespace BIF
 {
 	int CurrentBar(ScriptBase* pScript) { return pScript->CurrentBar() + 1; }
+
+	void OnOutputFieldTotalCount(ScriptBase* pScript, int nCount) { pScript->_OutputFields.resize(nCount); }
+
+	void OnOutputField(ScriptBase* pScript, int nNum, double dValue)
+	{
+		pScript->_OutputFields.at(nNum - 1).m_values[pScript->CurrentBar()] = dValue;
+	}
+
+	void OnOutputFieldPrecise(ScriptBase* pScript, int nNum, int nPrecise) { pScript->_OutputFields.at(nNum - 1).m_nPrecise = nPrecise; }
+
+	void OnOutputFieldName(ScriptBase* pScript, int nNum, const char* szName)
+	{
+		pScript->_OutputFields.at(nNum - 1).m_strName = szName ? szName : "";
+	}
+
+	void OnOutputFieldOrder(ScriptBase* pScript, int nNum, int nOrder) { pScript->_OutputFields.at(nNum - 1).m_nOrder = nOrder; }
 }
