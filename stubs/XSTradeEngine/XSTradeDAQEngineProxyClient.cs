@@ -139,6 +139,10 @@ namespace XSTradeEngine
                 {
                     StartRun(cmd);
                 }
+                else if (action == (int)XSATAction.Reset)
+                {
+                    ResetPositions(cmd);
+                }
             }
         }
 
@@ -185,6 +189,41 @@ namespace XSTradeEngine
             {
                 Send(run.StrategyID, ActionType.SymbolInit, symbol, new SymbolInit());
             }
+        }
+
+        /// <summary>
+        /// A running strategy's positions on the listed symbols become the given ones: the engine
+        /// answers with the strategy's reset statement, each symbol starting from its new position.
+        /// </summary>
+        private void ResetPositions(JObject cmd)
+        {
+            string id = cmd.Value<string>("StrategyID");
+            var symbols = cmd["Syms"].Values<string>().ToList();
+            var positions = cmd["InitPositions"].Children<JObject>().ToList();
+            var tail = new List<byte>();
+            lock (_lock)
+            {
+                if (!_runs.TryGetValue(id, out var run) || !run.Running)
+                {
+                    return;
+                }
+                for (int i = 0; i < symbols.Count; i++)
+                {
+                    int qty = positions[i].Value<int>("Position");
+                    double price = positions[i].Value<double>("Price");
+                    run.Positions[symbols[i]] = Tuple.Create(qty, price);
+                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = id, SymbolID = symbols[i], LotMultiplier = 1, InitPosition = qty, InitPositionPrice = price, Position = qty }));
+                }
+                var statement = new StrategyStatement
+                {
+                    StrategyID = id,
+                    SymbolProfitCount = symbols.Count,
+                    PositionCount_Long = run.Positions.Values.Count(p => p.Item1 > 0),
+                    PositionCount_Short = run.Positions.Values.Count(p => p.Item1 < 0)
+                };
+                tail.InsertRange(0, Bytes(statement));
+            }
+            Send(id, ActionType.StrategyReset, string.Empty, null, tail.ToArray(), hasStrategyStatement: true);
         }
 
         private void StopRun(string strategyID, string reason)

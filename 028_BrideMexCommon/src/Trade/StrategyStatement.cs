@@ -10,8 +10,8 @@ namespace BrideMex.Common.Trade
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string StrategyID;
-        public double TotalProfit;
-        public double SectionCProfit;
+        public decimal TotalProfit;
+        public decimal SectionCProfit;
         public long PositionCount_Long;
         public long PositionCount_Short;
         public int QuantityBought;

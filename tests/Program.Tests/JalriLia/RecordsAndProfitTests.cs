@@ -82,23 +82,35 @@ namespace Program.Tests.JalriLia
         });
 
         [Fact]
-        public void FillsGiveTheStrategysPositionAndAQuotedProfitEntry() => EngineFixture.Host(() =>
+        public void FillsAndTheQuoteGiveTheStrategysHoldingAndProfit() => EngineFixture.Host(() =>
         {
-            _f.Quotes.SetQuote("2454.TW", 1000, 990);
-            string id = RunWithFills("損益測試", "2454.TW", Tuple.Create(2, 1000.0));
+            _f.Quotes.SetQuote("2454.TW", 1010, 990);
+            var s = StrategyTreeTests.NewStrategy("損益測試", "2454.TW");
+            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
             try
             {
+                Assert.True(Engine.Instance.Execute(s.ID, ExecuteBy.Manual));
+                Assert.True(EngineFixture.Eventually(() => _f.Engine.IsRunning(s.ID)));
                 var profits = Engine.Instance.ProfitManager;
-                Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(id, "2454.TW")?.Position == 2));
-                Assert.Equal(1000m, profits.GetStrategySymbolPosition(id, "2454.TW").Price);
+                _f.Engine.ReportFill(s.ID, "2454.TW", 2, 1000.0);
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(s.ID, "2454.TW").Position == 2));
+                Assert.Equal(1000m, profits.GetStrategySymbolPosition(s.ID, "2454.TW").Price);
 
-                // The symbol's profit entry follows the quote service.
-                Assert.Single(profits.GetCopiedSymbolProfits(id), p => p.ProfitData.SymbolID == "2454.TW");
+                // The held position is reset while executing: the symbol's profit starts over from
+                // the engine's reset statement, valued at the quote's last price: 2 * (1010 - 1000).
+                var held = profits.GetStrategySymbolPosition(s.ID, "2454.TW");
+                Assert.True(Engine.Instance.ModifyPositionWhileExecuting(XSATAction.Reset, s.ID,
+                    new List<Tuple<string, int, double, bool, string>> { Tuple.Create("2454.TW", held.Position, (double)held.Price, false, string.Empty) }));
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 20m));
+                Assert.Equal(20m, profits.GetStrategySymbolDayProfit(s.ID, "2454.TW"));
+                Assert.Equal(2, profits.GetStrategySymbolPosition(s.ID, "2454.TW").Position);
                 Assert.True(_f.Quotes.IsSubscribed("2454.TW"));
+                Engine.Instance.Stop(s.ID, StopBy.Manual, false);
+                Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(s.ID)));
             }
             finally
             {
-                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+                Tree.TreeViewManager.RemoveItem(new List<string> { s.ID });
             }
         });
     }
