@@ -671,6 +671,10 @@ namespace JalriLia
                     }
 
                     break;
+                case ActionType.Start:
+                case ActionType.StrategyStart:
+                    SetStrategyState(strategyID, StrategyState.StrategyState_Executing);
+                    break;
                 case ActionType.StrategyWarning:
                 case ActionType.StrategyWarning2:
                     {

@@ -38,6 +38,7 @@ namespace XSTradeEngine
             public List<string> Symbols = new List<string>();
             public bool Running;
             public Dictionary<string, Tuple<int, double>> Positions = new Dictionary<string, Tuple<int, double>>();
+            public Dictionary<string, List<DealDetailData>> Deals = new Dictionary<string, List<DealDetailData>>();
         }
 
         private readonly object _lock = new object();
@@ -228,6 +229,7 @@ namespace XSTradeEngine
 
         private void StopRun(string strategyID, string reason)
         {
+            var tail = new List<byte>();
             lock (_lock)
             {
                 if (!_runs.TryGetValue(strategyID, out var run) || !run.Running)
@@ -235,8 +237,17 @@ namespace XSTradeEngine
                     return;
                 }
                 run.Running = false;
+                // The stop record carries the run's closing statement: each traded symbol with its deals.
+                var statement = new StrategyStatement { StrategyID = strategyID, SymbolProfitCount = run.Deals.Count };
+                tail.AddRange(Bytes(statement));
+                foreach (var deals in run.Deals)
+                {
+                    int qty = run.Positions.TryGetValue(deals.Key, out var pos) ? pos.Item1 : 0;
+                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = strategyID, SymbolID = deals.Key, LotMultiplier = 1, Position = qty, DealCount = deals.Value.Count }));
+                    tail.AddRange(deals.Value.SelectMany(d => Bytes(d)));
+                }
             }
-            Send(strategyID, ActionType.ATStop, string.Empty, new ATStop { Cause = reason ?? string.Empty });
+            Send(strategyID, ActionType.ATStop, string.Empty, new ATStop { Cause = reason ?? string.Empty }, tail.ToArray(), hasStrategyStatement: true);
             Send(strategyID, ActionType.StrategyStop, string.Empty, null);
         }
 
@@ -262,6 +273,14 @@ namespace XSTradeEngine
             string time = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             var filled = new SOFilled { BS = qty > 0 ? 0 : 1, Section = 3, IsInitPos = 0, Qty = qty, Price = price, DateTime = time, Label = string.Empty };
             var deal = new DealDetailData { Qty = qty, Price = price, Sec = 3, DealTime = time };
+            lock (_lock)
+            {
+                if (!run.Deals.TryGetValue(symbol, out var deals))
+                {
+                    run.Deals[symbol] = deals = new List<DealDetailData>();
+                }
+                deals.Add(deal);
+            }
             var symbolStatement = new SymbolStatementData { StrategyID = strategyID, SymbolID = symbol, Position = pos.Item1, AveragePrice = pos.Item2 };
             var profit = new SymbolProfitData { StrategyID = strategyID, SymbolID = symbol, LotMultiplier = 1, Position = pos.Item1, DealCount = 1 };
             var statement = new StrategyStatement

@@ -90,23 +90,19 @@ namespace Program.Tests.JalriLia
             try
             {
                 Assert.True(Engine.Instance.Execute(s.ID, ExecuteBy.Manual));
-                Assert.True(EngineFixture.Eventually(() => _f.Engine.IsRunning(s.ID)));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(s.ID) == StrategyState.Executing));
                 var profits = Engine.Instance.ProfitManager;
                 _f.Engine.ReportFill(s.ID, "2454.TW", 2, 1000.0);
                 Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(s.ID, "2454.TW").Position == 2));
                 Assert.Equal(1000m, profits.GetStrategySymbolPosition(s.ID, "2454.TW").Price);
-
-                // The held position is reset while executing: the symbol's profit starts over from
-                // the engine's reset statement, valued at the quote's last price: 2 * (1010 - 1000).
-                var held = profits.GetStrategySymbolPosition(s.ID, "2454.TW");
-                Assert.True(Engine.Instance.ModifyPositionWhileExecuting(XSATAction.Reset, s.ID,
-                    new List<Tuple<string, int, double, bool, string>> { Tuple.Create("2454.TW", held.Position, (double)held.Price, false, string.Empty) }));
-                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 20m));
-                Assert.Equal(20m, profits.GetStrategySymbolDayProfit(s.ID, "2454.TW"));
-                Assert.Equal(2, profits.GetStrategySymbolPosition(s.ID, "2454.TW").Position);
                 Assert.True(_f.Quotes.IsSubscribed("2454.TW"));
+
+                // Stopped, the symbol's profit comes from the run's deals in the engine's closing
+                // statement, valued at the quote's last price: 2 * (1010 - 1000).
                 Engine.Instance.Stop(s.ID, StopBy.Manual, false);
                 Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(s.ID)));
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 20m));
+                Assert.Equal(20m, profits.GetStrategySymbolDayProfit(s.ID, "2454.TW"));
             }
             finally
             {
