@@ -30,7 +30,7 @@ namespace Program.Tests.JalriLia
             var s = StrategyTreeTests.NewStrategy(name, symbol);
             Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
             Assert.True(Engine.Instance.Execute(s.ID, ExecuteBy.Manual));
-            Assert.True(EngineFixture.Eventually(() => _f.Engine.IsRunning(s.ID)));
+            Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(s.ID) == StrategyState.Executing));
             foreach (var fill in fills)
             {
                 _f.Engine.ReportFill(s.ID, symbol, fill.Item1, fill.Item2);
