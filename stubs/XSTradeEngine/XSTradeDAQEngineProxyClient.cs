@@ -38,6 +38,7 @@ namespace XSTradeEngine
             public List<string> Symbols = new List<string>();
             public bool Running;
             public Dictionary<string, Tuple<int, double>> Positions = new Dictionary<string, Tuple<int, double>>();
+            public Dictionary<string, List<DealDetailData>> Deals = new Dictionary<string, List<DealDetailData>>();
         }
 
         private readonly object _lock = new object();
@@ -139,6 +140,10 @@ namespace XSTradeEngine
                 {
                     StartRun(cmd);
                 }
+                else if (action == (int)XSATAction.Reset)
+                {
+                    ResetPositions(cmd);
+                }
             }
         }
 
@@ -187,8 +192,44 @@ namespace XSTradeEngine
             }
         }
 
+        /// <summary>
+        /// A running strategy's positions on the listed symbols become the given ones: the engine
+        /// answers with the strategy's reset statement, each symbol starting from its new position.
+        /// </summary>
+        private void ResetPositions(JObject cmd)
+        {
+            string id = cmd.Value<string>("StrategyID");
+            var symbols = cmd["Syms"].Values<string>().ToList();
+            var positions = cmd["InitPositions"].Children<JObject>().ToList();
+            var tail = new List<byte>();
+            lock (_lock)
+            {
+                if (!_runs.TryGetValue(id, out var run) || !run.Running)
+                {
+                    return;
+                }
+                for (int i = 0; i < symbols.Count; i++)
+                {
+                    int qty = positions[i].Value<int>("Position");
+                    double price = positions[i].Value<double>("Price");
+                    run.Positions[symbols[i]] = Tuple.Create(qty, price);
+                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = id, SymbolID = symbols[i], LotMultiplier = 1, InitPosition = qty, InitPositionPrice = price, Position = qty }));
+                }
+                var statement = new StrategyStatement
+                {
+                    StrategyID = id,
+                    SymbolProfitCount = symbols.Count,
+                    PositionCount_Long = run.Positions.Values.Count(p => p.Item1 > 0),
+                    PositionCount_Short = run.Positions.Values.Count(p => p.Item1 < 0)
+                };
+                tail.InsertRange(0, Bytes(statement));
+            }
+            Send(id, ActionType.StrategyReset, string.Empty, null, tail.ToArray(), hasStrategyStatement: true);
+        }
+
         private void StopRun(string strategyID, string reason)
         {
+            var tail = new List<byte>();
             lock (_lock)
             {
                 if (!_runs.TryGetValue(strategyID, out var run) || !run.Running)
@@ -196,8 +237,17 @@ namespace XSTradeEngine
                     return;
                 }
                 run.Running = false;
+                // The stop record carries the run's closing statement: each traded symbol with its deals.
+                var statement = new StrategyStatement { StrategyID = strategyID, SymbolProfitCount = run.Deals.Count };
+                tail.AddRange(Bytes(statement));
+                foreach (var deals in run.Deals)
+                {
+                    int qty = run.Positions.TryGetValue(deals.Key, out var pos) ? pos.Item1 : 0;
+                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = strategyID, SymbolID = deals.Key, LotMultiplier = 1, Position = qty, DealCount = deals.Value.Count }));
+                    tail.AddRange(deals.Value.SelectMany(d => Bytes(d)));
+                }
             }
-            Send(strategyID, ActionType.ATStop, string.Empty, new ATStop { Cause = reason ?? string.Empty });
+            Send(strategyID, ActionType.ATStop, string.Empty, new ATStop { Cause = reason ?? string.Empty }, tail.ToArray(), hasStrategyStatement: true);
             Send(strategyID, ActionType.StrategyStop, string.Empty, null);
         }
 
@@ -223,6 +273,14 @@ namespace XSTradeEngine
             string time = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             var filled = new SOFilled { BS = qty > 0 ? 0 : 1, Section = 3, IsInitPos = 0, Qty = qty, Price = price, DateTime = time, Label = string.Empty };
             var deal = new DealDetailData { Qty = qty, Price = price, Sec = 3, DealTime = time };
+            lock (_lock)
+            {
+                if (!run.Deals.TryGetValue(symbol, out var deals))
+                {
+                    run.Deals[symbol] = deals = new List<DealDetailData>();
+                }
+                deals.Add(deal);
+            }
             var symbolStatement = new SymbolStatementData { StrategyID = strategyID, SymbolID = symbol, Position = pos.Item1, AveragePrice = pos.Item2 };
             var profit = new SymbolProfitData { StrategyID = strategyID, SymbolID = symbol, LotMultiplier = 1, Position = pos.Item1, DealCount = 1 };
             var statement = new StrategyStatement
