@@ -95,7 +95,8 @@ namespace XQHost
 
         public void WriteATUserActionLog(string actType, List<Tuple<string, string>> attributes) => UserActionLog.Add(Tuple.Create(actType, attributes));
 
-        public int XSUIRuleCheckCondition(string condition) => 0;
+        /// <summary>The host's UI rule check: 2 (over the limit) under any level but Authorized.</summary>
+        public int XSUIRuleCheckCondition(string condition) => _auth == AutoTradeAuth.Authorized ? 0 : 2;
 
         /// <summary>How many symbols a strategy's group may hold under the current licence level.</summary>
         public int XSUIRuleGetXSSymbolGroupLimit() => _auth == AutoTradeAuth.Authorized ? 1000 : 5;

@@ -86,7 +86,10 @@ namespace XQHost
 
         public void RemoveScriptInstance(int instanceID) => _instances.Remove(instanceID);
 
-        public List<ScriptSearchData> SearchScripts(string text, ScriptType type, int max) => new List<ScriptSearchData>();
+        /// <summary>Scripts whose name holds the text (those with a group only, as XQScript says), at most max.</summary>
+        public List<ScriptSearchData> SearchScripts(string text, ScriptType type, int max) =>
+            _scripts.Values.Where(s => s.GroupID != string.Empty && s.Name.IndexOf(text ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Take(max).Select(s => new ScriptSearchData { Name = s.Name, ScriptID = s.ScriptID, GroupID = s.GroupID }).ToList();
 
         public List<string> GetArgListShowString(XQScript script) => script.ScriptArgList.ArgList.Select(a => a.Name + "=" + a.Value).ToList();
 

@@ -19,17 +19,10 @@ namespace Program.Tests.JalriLia
             _f = f;
         }
 
-        private static string Add(string name, string symbols)
-        {
-            var s = StrategyTreeTests.NewStrategy(name, symbols);
-            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
-            return s.ID;
-        }
-
         [Fact]
         public void ExecuteRunsTheStrategyInTheEngineAndStopEndsIt() => EngineFixture.Host(() =>
         {
-            string id = Add("執行測試", "2330.TW,2317.TW");
+            string id = StrategyTreeTests.AddStrategy("執行測試", "2330.TW,2317.TW");
             try
             {
                 Assert.True(Engine.Instance.Execute(id, ExecuteBy.Manual));
@@ -50,8 +43,8 @@ namespace Program.Tests.JalriLia
         [Fact]
         public void StopAllStopsEveryRunningStrategy() => EngineFixture.Host(() =>
         {
-            string a = Add("全部停止A", "2330.TW");
-            string b = Add("全部停止B", "2454.TW");
+            string a = StrategyTreeTests.AddStrategy("全部停止A", "2330.TW");
+            string b = StrategyTreeTests.AddStrategy("全部停止B", "2454.TW");
             try
             {
                 Assert.True(Engine.Instance.Execute(a, ExecuteBy.Manual));

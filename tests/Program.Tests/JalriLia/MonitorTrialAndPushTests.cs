@@ -20,18 +20,10 @@ namespace Program.Tests.JalriLia
             _f = f;
         }
 
-        private static string Add(string name, string symbols, int freq = 8)
-        {
-            var s = StrategyTreeTests.NewStrategy(name, symbols);
-            s.ScriptSetting.Freq = freq;
-            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
-            return s.ID;
-        }
-
         [Fact]
         public void PhoneMonitorStopCommandStopsTheStrategyAndShutdownTellsThePhone() => EngineFixture.Host(() =>
         {
-            string id = Add("手機停止", "2330.TW");
+            string id = StrategyTreeTests.AddStrategy("手機停止", "2330.TW");
             try
             {
                 Assert.True(Engine.Instance.Execute(id, ExecuteBy.Manual));
@@ -57,8 +49,8 @@ namespace Program.Tests.JalriLia
         [Fact]
         public void LicenceLimitsRefuseRunsBeyondTheLevel() => EngineFixture.Host(() =>
         {
-            string minute5 = Add("五分鐘", "2330.TW", freq: 9);
-            string six = Add("六檔", "2330.TW,2317.TW,2454.TW,1101.TW,1102.TW,1216.TW");
+            string minute5 = StrategyTreeTests.AddStrategy("五分鐘", "2330.TW", freq: 9);
+            string six = StrategyTreeTests.AddStrategy("六檔", "2330.TW,2317.TW,2454.TW,1101.TW,1102.TW,1216.TW");
             var popups = new List<string>();
             global::BrideMex.Common.Events.TrialPopupEvent onPopup = (sid, msg, module) => popups.Add(sid);
             Engine.Instance.TrialPopup += onPopup;

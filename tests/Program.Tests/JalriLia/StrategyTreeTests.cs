@@ -32,6 +32,15 @@ namespace Program.Tests.JalriLia
             return s;
         }
 
+        /// <summary>A new strategy added under the user's root; its id.</summary>
+        internal static string AddStrategy(string name, string symbols, int freq = 8)
+        {
+            var s = NewStrategy(name, symbols);
+            s.ScriptSetting.Freq = freq;
+            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
+            return s.ID;
+        }
+
         [Fact]
         public void AddRenameModifyMoveAndDeleteAStrategyInTheTree() => EngineFixture.Host(() =>
         {
