@@ -20,19 +20,27 @@ namespace Program.Tests.XQScriptStore
         private static readonly Lazy<Runner> s_runner = new Lazy<Runner>(CreateRunner);
 
         /// <summary>Runs a static test body in the store's domain; a failure there fails the test.</summary>
-        public static void Run(Action test)
+        public static void Run(Action test) => Run(s_runner.Value, test);
+
+        /// <summary>Runs a static test body in the runner's domain; a failure there fails the test.</summary>
+        internal static void Run(Runner runner, Action test)
         {
-            string failure = s_runner.Value.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
+            string failure = runner.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
             if (failure != null)
                 throw new XunitException(failure);
         }
 
-        private class Runner : MarshalByRefObject
+        /// <summary>Made in a domain of its own; runs test bodies there (in WorkingDirectory, when set).</summary>
+        internal class Runner : MarshalByRefObject
         {
+            public string WorkingDirectory { get; set; }
+
             public string Run(string type, string method)
             {
                 try
                 {
+                    if (WorkingDirectory != null)
+                        Environment.CurrentDirectory = WorkingDirectory;
                     Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
                     return null;
                 }

@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Xml.Linq;
-using Xunit.Sdk;
 
 namespace Program.Tests.XSLynxCompile
 {
@@ -18,36 +16,12 @@ namespace Program.Tests.XSLynxCompile
     /// </summary>
     internal static class CompileDomain
     {
-        private static readonly Lazy<Runner> s_runner = new Lazy<Runner>(CreateRunner);
+        private static readonly Lazy<XQScriptStore.StoreConfig.Runner> s_runner = new Lazy<XQScriptStore.StoreConfig.Runner>(CreateRunner);
 
         public static readonly string Base = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
 
         /// <summary>Runs a static test body in the compiler's domain; a failure there fails the test.</summary>
-        public static void Run(Action test)
-        {
-            string failure = s_runner.Value.Run(test.Method.DeclaringType.AssemblyQualifiedName, test.Method.Name);
-            if (failure != null)
-                throw new XunitException(failure);
-        }
-
-        private class Runner : MarshalByRefObject
-        {
-            public string Run(string type, string method)
-            {
-                try
-                {
-                    // Relative paths of the program (XS\Tmp\ ...) are written here and read by
-                    // g++, which runs in the assemblies' folder.
-                    Environment.CurrentDirectory = Base;
-                    Type.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
-                    return null;
-                }
-                catch (TargetInvocationException ex)
-                {
-                    return ex.InnerException.ToString();
-                }
-            }
-        }
+        public static void Run(Action test) => XQScriptStore.StoreConfig.Run(s_runner.Value, test);
 
         private static string RepoFile(string relative)
         {
@@ -92,7 +66,7 @@ namespace Program.Tests.XSLynxCompile
                 throw new InvalidOperationException(err);
         }
 
-        private static Runner CreateRunner()
+        private static XQScriptStore.StoreConfig.Runner CreateRunner()
         {
             Install();
             string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
@@ -117,7 +91,11 @@ namespace Program.Tests.XSLynxCompile
 
             var setup = new AppDomainSetup { ApplicationBase = Base, ConfigurationFile = file };
             AppDomain domain = AppDomain.CreateDomain("XSLynxCompile tests", null, setup);
-            return (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+            var runner = (XQScriptStore.StoreConfig.Runner)domain.CreateInstanceAndUnwrap(typeof(XQScriptStore.StoreConfig.Runner).Assembly.FullName, typeof(XQScriptStore.StoreConfig.Runner).FullName);
+            // Relative paths of the program (XS\Tmp\ ...) are written here and read by g++, which
+            // runs in the assemblies' folder.
+            runner.WorkingDirectory = Base;
+            return runner;
         }
     }
 }
