@@ -790,7 +790,7 @@ namespace CyleRix.ExecutionRecord
                                 // Fewer than _FETCH_COUNT results means the oldest end was
                                 // reached, so the view stops paging; a full page keeps the offset
                                 // fixed on the next size change.
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdate;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdateAtEnd;
                             }));
                         });
                     }
@@ -827,7 +827,7 @@ namespace CyleRix.ExecutionRecord
                                 _preFetchCount = resultCount;
                                 // A short page means the newest record was reached, so live
                                 // updates start again.
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdate;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdateAtEnd;
                             }));
                         });
                     }
@@ -869,7 +869,7 @@ namespace CyleRix.ExecutionRecord
                             {
                                 AppendRecords(list, AppendRemoveDirection.Top);
                                 _preFetchCount = resultCount;
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdate;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.KeepUpdate : ScrollAction.KeepUpdateAtEnd;
                             }));
                         });
                     }
@@ -908,7 +908,7 @@ namespace CyleRix.ExecutionRecord
                             {
                                 AppendRecords(list, AppendRemoveDirection.Bot);
                                 _preFetchCount = resultCount;
-                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdate;
+                                _scrollAction = _preFetchCount < _FETCH_COUNT ? ScrollAction.LeaveEnd : ScrollAction.KeepUpdateAtEnd;
                             }));
                         });
                     }
@@ -934,7 +934,7 @@ namespace CyleRix.ExecutionRecord
                         _scrollViewer.ScrollToTop();
                     }
                 }
-                else if (_scrollAction == ScrollAction.KeepUpdate)
+                else if (_scrollAction == ScrollAction.KeepUpdateAtEnd)
                 {
                     if (isAtTop)
                     {

@@ -8,6 +8,7 @@ namespace CyleRix.ExecutionRecord.Enums
     {
         LeaveEnd,
         UserScrollToEnd,
-        KeepUpdate
+        KeepUpdate,
+        KeepUpdateAtEnd
     }
 }
