@@ -190,128 +190,32 @@ namespace CyreLia
         /// </summary>
         public string GetJsonDataString(JsonData jsonData, string name)
         {
-            string value = string.Empty;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name) && jsonData[name] != null)
-                {
-                    value = jsonData[name].ToString();
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataString Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonDataString(jsonData, name);
         }
 
         public int GetJsonDataInt(JsonData jsonData, string name)
         {
-            int value = 0;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name) && jsonData[name] != null)
-                {
-                    value = FenroDex.GetDataValueInt(jsonData[name].ToString(), "0");
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataInt Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonDataInt(jsonData, name);
         }
 
         public double GetJsonDataDouble(JsonData jsonData, string name)
         {
-            double value = 0;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name) && jsonData[name] != null)
-                {
-                    value = FenroDex.GetDataValueDouble(jsonData[name].ToString(), "0");
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataDouble Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonDataDouble(jsonData, name);
         }
 
         public long GetJsonDataLong(JsonData jsonData, string name)
         {
-            long value = 0;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name) && jsonData[name] != null)
-                {
-                    value = FenroDex.GetDataValueLong(jsonData[name].ToString(), "0");
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataLong Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonDataLong(jsonData, name);
         }
 
         public bool GetJsonDataBool(JsonData jsonData, string name)
         {
-            bool value = false;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name) && jsonData[name] != null)
-                {
-                    value = (bool)jsonData[name];
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataBool Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonDataBool(jsonData, name);
         }
 
         public JsonData GetJsonDataJData(JsonData jsonData, string name)
         {
-            JsonData value = null;
-
-            try
-            {
-                if (jsonData != null && jsonData.Inst_Object != null && jsonData.Inst_Object.ContainsKey(name))
-                {
-                    value = jsonData[name];
-                }
-            }
-            catch (Exception exception)
-            {
-                StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("TalteVelServer::GetJsonDataJData Error ({0})", name);
-                FenroDex.LogException(mesg, exception, 10, null);
-            }
-
-            return value;
+            return FenroDex.GetJsonData(jsonData, name);
         }
 
         #endregion
