@@ -46,11 +46,14 @@ namespace Program.Tests.JalsaZo
             agent.SetStockOrders(OmsData.StockOrders, OmsData.StockAid);
             agent.SetStockMatchs(OmsData.StockMatchs, OmsData.StockAid);
 
-            string positions = OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => OmsData.Rows(p).Count == 2);
+            // The agent answers reads while its processors are still applying the fills, so each
+            // read waits for the fills' end state.
+            string statements = OmsData.WaitFor(() => agent.GetStockStatements(string.Empty, OmsData.StockAid, string.Empty), s => s.Contains("A0002") && s.Contains("Sub"));
+            string positions = OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => OmsData.Rows(p).Count == 2 && p.Contains("1500"));
             Dictionary<string, string> qty = OmsData.Rows(positions).Cast<XmlElement>().ToDictionary(r => r.GetAttribute("OrderNo"), r => r.GetAttribute("Qty"));
             Assert.Equal("1500", qty["Y0001"]);
             Assert.Equal("1000", qty["A0001"]);
-            XmlElement offset = (XmlElement)OmsData.Rows(agent.GetStockStatements(string.Empty, OmsData.StockAid, string.Empty))
+            XmlElement offset = (XmlElement)OmsData.Rows(statements)
                 .Cast<XmlElement>().Single(r => r.GetAttribute("OrderNo") == "A0002").SelectSingleNode("Sub/Row");
             Assert.Equal("8259", offset.GetAttribute("Profit"));
         }
@@ -66,7 +69,7 @@ namespace Program.Tests.JalsaZo
 
             string statements = OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => OmsData.Rows(s).Count == 1);
             Assert.Equal("20000", ((XmlElement)OmsData.Rows(statements)[0].SelectSingleNode("Sub/Row")).GetAttribute("Profit"));
-            Assert.Equal("1", ((XmlElement)OmsData.Rows(agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty))[0]).GetAttribute("Qty"));
+            Assert.Equal("1", ((XmlElement)OmsData.Rows(OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => OmsData.Rows(p).Count == 1 && ((XmlElement)OmsData.Rows(p)[0]).GetAttribute("Qty") == "1"))[0]).GetAttribute("Qty"));
         }
 
         [Fact]
