@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using ZentaVio;
 using ZentaVio.IO;
@@ -46,7 +47,14 @@ namespace Program.Tests.ZentaVio
             try
             {
                 // wait until the supplier's peer has the consumer's subscription
-                Thread.Sleep(1000);
+                DateTime subscribed = DateTime.Now.AddSeconds(10);
+                StringBuilder info = new StringBuilder();
+                while (!info.ToString().Contains("subscribeMessage='STOCKORDER,STOCKMATCH'") && DateTime.Now < subscribed)
+                {
+                    Thread.Sleep(50);
+                    info.Clear();
+                    supplier.GetCommInfo(info, 0);
+                }
 
                 Hashtable order = new Hashtable();
                 order["symbol"] = "2330";
