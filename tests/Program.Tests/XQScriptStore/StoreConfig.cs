@@ -62,20 +62,33 @@ namespace Program.Tests.XQScriptStore
         private static Runner CreateRunner()
         {
             Directory.CreateDirectory(Root);
+            return CreateRunner("XQScriptStore tests", AppDomain.CurrentDomain.BaseDirectory, Root + "store.config", Root + "log/");
+        }
+
+        /// <summary>
+        /// A runner in a domain of its own whose config file (written to <paramref name="file"/>) is
+        /// the test host's with the store's settings (schema version, log folder, a Logger section)
+        /// and the <paramref name="settings"/> given.
+        /// </summary>
+        internal static Runner CreateRunner(string name, string applicationBase, string file, string logDir, params XElement[] settings)
+        {
             string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             XDocument config = File.Exists(hostConfig) ? XDocument.Load(hostConfig) : new XDocument(new XElement("configuration"));
             config.Root.AddFirst(new XElement("configSections",
                 new XElement("section", new XAttribute("name", "Logger"), new XAttribute("type", "System.Configuration.IgnoreSectionHandler"))));
-            config.Root.Add(new XElement("appSettings",
-                    new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
-                    new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Root + "log/"))),
+            config.Root.Add(new XElement("appSettings", Setting("SqliteVersion", "6.1"), Setting("LogDir", logDir), settings),
                 new XElement("Logger"));
-            string file = Root + "store.config";
             config.Save(file);
 
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = file };
-            AppDomain domain = AppDomain.CreateDomain("XQScriptStore tests", null, setup);
+            var setup = new AppDomainSetup { ApplicationBase = applicationBase, ConfigurationFile = file };
+            AppDomain domain = AppDomain.CreateDomain(name, null, setup);
             return (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+        }
+
+        /// <summary>One appSettings entry.</summary>
+        internal static XElement Setting(string key, string value)
+        {
+            return new XElement("add", new XAttribute("key", key), new XAttribute("value", value));
         }
     }
 }

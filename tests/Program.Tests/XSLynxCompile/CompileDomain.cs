@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Xml.Linq;
+using static Program.Tests.XQScriptStore.StoreConfig;
 
 namespace Program.Tests.XSLynxCompile
 {
@@ -69,29 +69,16 @@ namespace Program.Tests.XSLynxCompile
         private static XQScriptStore.StoreConfig.Runner CreateRunner()
         {
             Install();
-            string hostConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            XDocument config = File.Exists(hostConfig) ? XDocument.Load(hostConfig) : new XDocument(new XElement("configuration"));
-            config.Root.AddFirst(new XElement("configSections",
-                new XElement("section", new XAttribute("name", "Logger"), new XAttribute("type", "System.Configuration.IgnoreSectionHandler"))));
-            config.Root.Add(new XElement("appSettings",
-                    new XElement("add", new XAttribute("key", "SqliteVersion"), new XAttribute("value", "6.1")),
-                    new XElement("add", new XAttribute("key", "LogDir"), new XAttribute("value", Base + "log/")),
-                    new XElement("add", new XAttribute("key", "TargetPlatform"), new XAttribute("value", "x64")),
-                    new XElement("add", new XAttribute("key", "XSFolder"), new XAttribute("value", "XS/")),
-                    new XElement("add", new XAttribute("key", "SystemDir"), new XAttribute("value", "XS/")),
-                    new XElement("add", new XAttribute("key", "TempDir"), new XAttribute("value", "Tmp/")),
-                    new XElement("add", new XAttribute("key", "IncDir"), new XAttribute("value", "Inc/")),
-                    new XElement("add", new XAttribute("key", "LibDir"), new XAttribute("value", "Lib/")),
-                    new XElement("add", new XAttribute("key", "BinDir"), new XAttribute("value", "Bin/")),
-                    new XElement("add", new XAttribute("key", "DataDir"), new XAttribute("value", "Data/")),
-                    new XElement("add", new XAttribute("key", "GccPath"), new XAttribute("value", RepoFile("stubs/MinGW/g++")))),
-                new XElement("Logger"));
-            string file = Base + "compile.config";
-            config.Save(file);
-
-            var setup = new AppDomainSetup { ApplicationBase = Base, ConfigurationFile = file };
-            AppDomain domain = AppDomain.CreateDomain("XSLynxCompile tests", null, setup);
-            var runner = (XQScriptStore.StoreConfig.Runner)domain.CreateInstanceAndUnwrap(typeof(XQScriptStore.StoreConfig.Runner).Assembly.FullName, typeof(XQScriptStore.StoreConfig.Runner).FullName);
+            var runner = XQScriptStore.StoreConfig.CreateRunner("XSLynxCompile tests", Base, Base + "compile.config", Base + "log/",
+                Setting("TargetPlatform", "x64"),
+                Setting("XSFolder", "XS/"),
+                Setting("SystemDir", "XS/"),
+                Setting("TempDir", "Tmp/"),
+                Setting("IncDir", "Inc/"),
+                Setting("LibDir", "Lib/"),
+                Setting("BinDir", "Bin/"),
+                Setting("DataDir", "Data/"),
+                Setting("GccPath", RepoFile("stubs/MinGW/g++")));
             // Relative paths of the program (XS\Tmp\ ...) are written here and read by g++, which
             // runs in the assemblies' folder.
             runner.WorkingDirectory = Base;
