@@ -17,7 +17,6 @@ namespace XQSensorExecLog.Common.Enums
 		ForceGoTop,
 		ResetGoTop,
 		ResetGoEnd,
-		None,
 		NeedsToRect,
 		ScrollToHome,
 		ScrollToEnd,
@@ -29,13 +28,15 @@ namespace XQSensorExecLog.Common.Enums
 		NearEnd,
 		ScrollDown,
 		NoScroll,
-		GoTop,
-		GoEnd_MAX,
 		Fetch_MAX,
-		End_MAX,
-		AtTop_MAX,
-		Top_MAX,
-		DoNotThing,
-		ResetScrollBar_End
+		// The view model's names for the states the behavior (XQMessageBehavior) acts on or sets.
+		None = NeedsToRect,
+		GoTop = ScrollToHome,
+		GoEnd_MAX = ScrollToEnd,
+		End_MAX = ScrolledToEnd,
+		AtTop_MAX = ScrollDown,
+		Top_MAX = ReachTop,
+		DoNotThing = NoScroll,
+		ResetScrollBar_End = NearEnd
 	}
 }
