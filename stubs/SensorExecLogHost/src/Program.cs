@@ -1,6 +1,6 @@
 // Stands in for the native host that opens the sensor execution log viewer: it hands the viewer
-// its services (the in-memory stand-ins here) through XQSensorExecLogMgr.Instance.Init, then shows
-// the view with its view model.
+// its services (the in-memory stand-ins here, filled from SensorExecLogInput.xml beside it) through
+// XQSensorExecLogMgr.Instance.Init, then shows the view with its view model.
 using System;
 using System.Windows;
 using XQSensorExecLogUI.View;
@@ -14,7 +14,10 @@ namespace SensorExecLogHost
         public static void Main(string[] args)
         {
             var app = new Application();
-            XQSensorExecLogMgr.XQSensorExecLogMgr.Instance.Init(new SensorSvc(), new SensorLogSvc(), new JDMsgNotify(), 1);
+            var sensorSvc = new SensorSvc();
+            var logSvc = new SensorLogSvc();
+            InputFile.Load(InputFile.DefaultPath, sensorSvc, logSvc);
+            XQSensorExecLogMgr.XQSensorExecLogMgr.Instance.Init(sensorSvc, logSvc, new JDMsgNotify(), 1);
 
             var viewModel = new XQSensorExecLogViewModel();
             var window = new Window { Title = "Sensor execution log", Width = 1000, Height = 600 };

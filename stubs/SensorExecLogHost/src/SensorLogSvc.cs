@@ -48,7 +48,7 @@ namespace SensorExecLogHost
             }
             if (!_eventsOn) return;
             if (newDay) AddLogEvent?.Invoke();
-            LogArrivalEvent?.Invoke(row, state, statusCode, date);
+            LogArrivalEvent?.Invoke(Copy(row), state, statusCode, date);
         }
 
         /// <summary>Drops one day's log.</summary>
@@ -81,7 +81,7 @@ namespace SensorExecLogHost
             lock (_cancelled) _cancelled.Remove(nClientID);
             Task.Run(() =>
             {
-                List<SensorLogRowData> rows = Select(sensorIDs, symbolIDs, nFilter, e => e.Date == lDate).Select(e => e.Row).ToList();
+                List<SensorLogRowData> rows = Select(sensorIDs, symbolIDs, nFilter, e => e.Date == lDate).Select(e => Copy(e.Row)).ToList();
                 lock (_cancelled) if (_cancelled.Remove(nClientID)) return;
                 GetSensorLogEvent?.Invoke(rows);
             });
@@ -92,7 +92,7 @@ namespace SensorExecLogHost
             int count, out List<SensorLogRowData> rows)
         {
             rows = Select(sensorIDs, symbolIDs, nFilter, e => e.Date == lDate && e.Time_ms >= lTime_ms)
-                .Take(count).Select(e => e.Row).ToList();
+                .Take(count).Select(e => Copy(e.Row)).ToList();
             return ResultCode.SUCCESS;
         }
 
@@ -101,7 +101,7 @@ namespace SensorExecLogHost
             Int64 lDate, Int64 lSeqNum, int count, bool getAllDay, out List<SensorLogRowData> rows)
         {
             rows = Select(sensorIDs, symbolIDs, nFilter, e => e.SeqNum > lSeqNum && (getAllDay ? e.Date >= lDate : e.Date == lDate))
-                .Take(count).Select(e => e.Row).ToList();
+                .Take(count).Select(e => Copy(e.Row)).ToList();
             return ResultCode.SUCCESS;
         }
 
@@ -110,7 +110,7 @@ namespace SensorExecLogHost
             Int64 lDate, Int64 lSeqNum, int count, bool getAllDay, out List<SensorLogRowData> rows)
         {
             List<LogEntry> found = Select(sensorIDs, symbolIDs, nFilter, e => e.SeqNum < lSeqNum && (getAllDay ? e.Date <= lDate : e.Date == lDate));
-            rows = found.Skip(Math.Max(0, found.Count - count)).Select(e => e.Row).ToList();
+            rows = found.Skip(Math.Max(0, found.Count - count)).Select(e => Copy(e.Row)).ToList();
             return ResultCode.SUCCESS;
         }
 
@@ -130,6 +130,17 @@ namespace SensorExecLogHost
                         && (symbols.Length == 0 || symbols.Contains(e.Row.Product))
                         && IsOfType((XQSENSORLOGSVC_FILTER)nFilter, e.State))
                     .OrderBy(e => e.SeqNum).ToList();
+        }
+
+        /// <summary>The host's service answers with its own row objects, not the stored ones.</summary>
+        private static SensorLogRowData Copy(SensorLogRowData row)
+        {
+            SensorLogRowData copy = new SensorLogRowData();
+            foreach (var property in typeof(SensorLogRowData).GetProperties())
+            {
+                property.SetValue(copy, property.GetValue(row));
+            }
+            return copy;
         }
 
         private static bool IsOfType(XQSENSORLOGSVC_FILTER filter, SENSOREXEC_STATE state)
