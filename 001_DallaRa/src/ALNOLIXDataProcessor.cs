@@ -183,7 +183,7 @@ namespace DallaRa
         {
             try
             {
-                var root = Path.GetFullPath(this.m_dataPath).TrimEnd('\\', '/') + "\\";
+                var root = Path.GetFullPath(this.m_dataPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 var full = Path.GetFullPath(path);
                 return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }

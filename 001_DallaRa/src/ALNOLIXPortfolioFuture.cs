@@ -543,7 +543,7 @@ namespace DallaRa
                                     // Kind 0 keys each position by its own key. Kind 1 merges all
                                     // positions for the same trade id and side under "tradeId_BS".
                                     // Any other kind puts everything under the empty key.
-                                    strKey = key;
+                                    strKey = string.Format("{0}_{1}_{2}", tmpTradeId, infoPosition.BS, key);
                                 }
                                 else if (kind == 1)
                                 {

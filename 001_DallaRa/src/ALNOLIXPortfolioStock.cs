@@ -917,7 +917,7 @@ namespace DallaRa
                         // "TradeId_OrderType_BS" that the self-checks compare against.
                         if (kind == 0)
                         {
-                            key = info_key;
+                            key = string.Format("{0}_{1}_{2}_{3}", tradeIdKey, info.OrderType, info.BS, info_key);
                         }
                         else if (kind == 1)
                         {

@@ -600,7 +600,7 @@ namespace JalsaZo
                             {
                                 if (kind == 0)
                                 {
-                                    posKey = key;
+                                    posKey = string.Format("{0}_{1}_{2}", k, position.BS, key);
                                 }
                                 else if (kind == 1)
                                 {

@@ -903,7 +903,7 @@ namespace JalsaZo
                             {
                                 if (kind == 0)
                                 {
-                                    newKey = positionKey;
+                                    newKey = string.Format("{0}_{1}_{2}_{3}", key, position.OrderType, position.BS, positionKey);
                                 }
                                 else if (kind == 1)
                                 {

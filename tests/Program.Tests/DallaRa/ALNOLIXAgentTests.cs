@@ -74,8 +74,37 @@ namespace Program.Tests.DallaRa
             Assert.Equal("F0001", offset.GetAttribute("OrderNo"));
             Assert.Equal("4600000", offset.GetAttribute("Cost"));
             Assert.Equal("20000", offset.GetAttribute("Profit"));
+            Assert.Equal("60", ((XmlElement)OmsData.Rows(statements)[0]).GetAttribute("E50011"));
             XmlElement position = (XmlElement)OmsData.Rows(OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => OmsData.Rows(p).Count == 1 && ((XmlElement)OmsData.Rows(p)[0]).GetAttribute("Qty") == "1"))[0];
             Assert.Equal("1", position.GetAttribute("Qty"));
+        }
+
+        [Fact]
+        public void PositionListingKeepsEachSymbolsLotsApart()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+            agent.SetStockPositions(OmsData.StockPositions, OmsData.StockAid, string.Empty);
+            agent.SetStockMatchs(OmsData.QueriedMatchs, OmsData.StockAid);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            agent.SetFutureMatchs(OmsData.OtherFutureMatchs, OmsData.FutureAid);
+
+            // The first lots of 2330 and 2317 (TXF and MXF) each keep their own row.
+            Dictionary<string, string> stock = OmsData.QtyByOrder(OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => p.Contains("A0003") && p.Contains("Y0001")));
+            Dictionary<string, string> future = OmsData.QtyByOrder(OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => p.Contains("F0003") && p.Contains("F0001")));
+            Assert.Equal(new[] { "2000", "3000" }, new[] { stock["Y0001"], stock["A0003"] });
+            Assert.Equal(new[] { "2", "1" }, new[] { future["F0001"], future["F0003"] });
+        }
+
+        [Fact]
+        public void AgentSavesItsBooksWhereItReadsThemBack()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+            ALNOLIXData data = new ALNOLIXData { AgentName = agent.AgentName, Type = "S", Account = "DATA" };
+
+            // The agent saves its books as it starts; its processors read them back through the same data processor.
+            OmsData.WaitFor(() => { agent.Server.DataProcessor.GetDataFromFile(data); return data.Data; }, d => d.Length > 0);
+
+            Assert.StartsWith("<Configs>", data.Data);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -25,9 +27,10 @@ namespace Program.Tests.DallaRa
             "<Row RowKey='M2' SortKey='2' TSE='1' TDate='20261211' Aid='9801234' OrderNo='A0002' MatchNo='2' TradeId='2330' BS='S' Qty='500' Price='600' OrderType='0' MatchDate='20261211' MatchTime='103005000' /></Data>";
         public const string QueriedMatchs = "<Data><Row RowKey='M3' SortKey='3' TSE='1' TDate='20261211' Aid='9801234' OrderNo='A0003' MatchNo='3' TradeId='2317' BS='B' Qty='3000' Price='105' OrderType='0' MatchDate='20261211' MatchTime='110000000' /></Data>";
 
-        public const string FutureExpenseArgs = "<Data><Row id='FEE' key='TXF' value='60' /><Row id='TAX' key='TXF' value='0.00002' /></Data>";
+        public const string FutureExpenseArgs = "<Data><Row id='FEE' key='F_TXF' value='60' /><Row id='TAX' key='F_TXF' value='0.00002' /></Data>";
         public const string FuturePositions = "<Data><Row RowKey='FP1' TDate='20261210' Aid='7701234' OrderNo='F0001' MatchNo='1' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='B' Qty='2' Price='23000' OrderType='0' E50001='9200000' E50056='100' E50081='9200100' E50083='9200000' /></Data>";
         public const string FutureMatchs = "<Data><Row RowKey='FM1' SortKey='1' ContractValue='200' TDate='20261211' Aid='7701234' OrderNo='F0002' MatchNo='1' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='S' Qty='1' Price='23100' OrderType='1' MatchDate='20261211' MatchTime='091500000' /></Data>";
+        public const string OtherFutureMatchs = "<Data><Row RowKey='FM2' SortKey='1' ContractValue='50' TDate='20261211' Aid='7701234' OrderNo='F0003' MatchNo='1' ProductType='F' Symbol='MXF' TradeId='MXF202612' BS='B' Qty='1' Price='23100' OrderType='0' MatchDate='20261211' MatchTime='091500000' /></Data>";
 
         public static int FreePort()
         {
@@ -54,6 +57,11 @@ namespace Program.Tests.DallaRa
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<Rows>" + rows + "</Rows>");
             return doc.SelectNodes("/Rows/Row");
+        }
+
+        public static Dictionary<string, string> QtyByOrder(string rows)
+        {
+            return Rows(rows).Cast<XmlElement>().ToDictionary(r => r.GetAttribute("OrderNo"), r => r.GetAttribute("Qty"));
         }
 
         public static string WaitFor(Func<string> read, Func<string, bool> done)

@@ -73,6 +73,22 @@ namespace Program.Tests.JalsaZo
         }
 
         [Fact]
+        public void PositionListingKeepsEachSymbolsLotsApart()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+            agent.SetStockPositions(OmsData.StockPositions, OmsData.StockAid, string.Empty);
+            agent.SetStockMatchs(OmsData.QueriedMatchs, OmsData.StockAid);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            agent.SetFutureMatchs(OmsData.OtherFutureMatchs, OmsData.FutureAid);
+
+            // The first lots of 2330 and 2317 (TXF and MXF) each keep their own row.
+            Dictionary<string, string> stock = OmsData.QtyByOrder(OmsData.WaitFor(() => agent.GetStockPositions(0, string.Empty, OmsData.StockAid, string.Empty), p => p.Contains("A0003") && p.Contains("Y0001")));
+            Dictionary<string, string> future = OmsData.QtyByOrder(OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => p.Contains("F0003") && p.Contains("F0001")));
+            Assert.Equal(new[] { "2000", "3000" }, new[] { stock["Y0001"], stock["A0003"] });
+            Assert.Equal(new[] { "2", "1" }, new[] { future["F0001"], future["F0003"] });
+        }
+
+        [Fact]
         public void MatchQueryIsAnsweredThroughQueryCallback()
         {
             ALNOLIXClientAgent agent = CreateAgent();
