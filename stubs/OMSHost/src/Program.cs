@@ -2,8 +2,9 @@
 // listener on 127.0.0.1 and the given port), creates the agent (001 CreateOMSAgent or 025
 // CreateOMSClientAgent), feeds it the orders, positions and matches of the input file, answers its
 // queries from the file, prints positions, statements and matches, then serves the status request
-// until stopped. OMSHost.exe [001|025] [port] [input.xml] [--once]
+// until stopped (with --once it closes the agents and ends). OMSHost.exe [001|025] [port] [input.xml] [--once]
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -43,6 +44,14 @@ namespace OMSHost
             {
                 Thread.Sleep(Timeout.Infinite);
             }
+            if (part == "025")
+            {
+                JalsaZo.ALNOLIXClientServer.CloseOMSClientAllAgent();
+            }
+            else
+            {
+                DallaRa.ALNOLIXServer.CloseOMSAllAgent();
+            }
             return 0;
         }
 
@@ -59,12 +68,50 @@ namespace OMSHost
                 "</Config>";
         }
 
-        /// <summary>The host's answer to an agent query: the file's Query rows for that action and account.</summary>
+        /// <summary>
+        /// The host's answer to an agent query: the file's Query rows for that action and account
+        /// (GetTime, which sends no account, from the top level); a history query gets the rows
+        /// matched from startDate to endDate.
+        /// </summary>
         public static string Answer(XmlDocument input, string action, string arguments)
         {
-            string aid = System.Web.HttpUtility.ParseQueryString(arguments)["aid"];
-            XmlNode data = input.SelectSingleNode(string.Format("/OMSInput/*[@aid='{0}']/Query[@action='{1}']/Data", aid, action));
-            return data != null ? data.OuterXml : string.Empty;
+            NameValueCollection args = System.Web.HttpUtility.ParseQueryString(arguments);
+            string account = string.IsNullOrEmpty(args["aid"]) ? string.Empty : string.Format("/*[@aid='{0}']", args["aid"]);
+            XmlNode data = input.SelectSingleNode(string.Format("/OMSInput{0}/Query[@action='{1}']/Data", account, action));
+            if (data == null)
+            {
+                return string.Empty;
+            }
+            data = data.CloneNode(true);
+            foreach (XmlElement row in data.SelectNodes("Row").Cast<XmlElement>().ToList())
+            {
+                string date = row.GetAttribute("MatchDate");
+                if (args["startDate"] != null && (string.CompareOrdinal(date, args["startDate"]) < 0 || string.CompareOrdinal(date, args["endDate"]) > 0))
+                {
+                    data.RemoveChild(row);
+                }
+            }
+            return data.OuterXml;
+        }
+
+        /// <summary>The host's queries: one call per Query element of the account (or of the file, for GetTime).</summary>
+        private static void Query(dynamic agent, XmlElement account)
+        {
+            string aid = account.GetAttribute("aid");
+            foreach (XmlElement query in account.SelectNodes("Query"))
+            {
+                string startDate = query.GetAttribute("startDate"), endDate = query.GetAttribute("endDate");
+                switch (query.GetAttribute("action"))
+                {
+                    case "GetTime": agent.QueryNow(); break;
+                    case "eQueryAll": agent.QueryStockOrders(aid); break;
+                    case "eMatch": agent.QueryStockMatchs(aid); break;
+                    case "eMatchHist": agent.QueryStockMatchHists(aid, startDate, endDate); break;
+                    case "efQueryAll": agent.QueryFutureOrders(aid); break;
+                    case "efMatch": agent.QueryFutureMatchs(aid); break;
+                    case "efMatchHist": agent.QueryFutureMatchHists(aid, startDate, endDate); break;
+                }
+            }
         }
 
         private static string Data(XmlDocument input, string kind, string section)
@@ -75,6 +122,7 @@ namespace OMSHost
 
         private static void Drive(dynamic agent, XmlDocument input)
         {
+            Query(agent, input.DocumentElement);
             XmlElement stock = (XmlElement)input.SelectSingleNode("/OMSInput/Stock");
             if (stock != null)
             {
@@ -83,11 +131,10 @@ namespace OMSHost
                 agent.SetStockPositions(Data(input, "Stock", "Positions"), aid, string.Empty);
                 agent.SetStockOrders(Data(input, "Stock", "Orders"), aid);
                 agent.SetStockMatchs(Data(input, "Stock", "Matchs"), aid);
+                Query(agent, stock);
                 Thread.Sleep(1000);
                 Console.WriteLine("stock positions: {0}", agent.GetStockPositions(0, string.Empty, aid, string.Empty));
                 Console.WriteLine("stock statements: {0}", agent.GetStockStatements(string.Empty, aid, string.Empty));
-                agent.QueryStockMatchs(aid);
-                Thread.Sleep(1000);
                 Console.WriteLine("stock matches: {0}", agent.GetStockMatchs(string.Empty, aid, string.Empty));
             }
 
@@ -99,6 +146,7 @@ namespace OMSHost
                 agent.SetFuturePositions(Data(input, "Future", "Positions"), aid, string.Empty);
                 agent.SetFutureOrders(Data(input, "Future", "Orders"), aid);
                 agent.SetFutureMatchs(Data(input, "Future", "Matchs"), aid);
+                Query(agent, future);
                 Thread.Sleep(1000);
                 Console.WriteLine("future positions: {0}", agent.GetFuturePositions(0, string.Empty, aid, string.Empty));
                 Console.WriteLine("future statements: {0}", agent.GetFutureStatements(string.Empty, aid, string.Empty));
