@@ -2,6 +2,9 @@
 // definitions of the script runtime declared in ScriptXS, which every translated script links
 // with (-lXSScriptLib).
 
+#include <algorithm>
+#include <numeric>
+
 NumericSeriesVar::NumericSeriesVar() : m_pScript(NULL), m_dInit(0) {}
 
 void NumericSeriesVar::SetScriptBase(ScriptBase* pScript) { m_pScript = pScript; }
@@ -99,13 +102,17 @@ bool ScriptBase::Run()
 	ArgInit();
 	EvalInit();
 	int count = m_ctx ? m_ctx->GetBarCount() : 0;
-	for (m_nCurrentBar = 0; m_nCurrentBar < count; ++m_nCurrentBar)
-	{
-		PreEvalBar(m_nCurrentBar);
-		if (!EvalBar(m_nCurrentBar))
+	for (int bar = 0; bar < count; ++bar)
+		if (!RunBar(bar))
 			return false;
-	}
 	return true;
+}
+
+bool ScriptBase::RunBar(int nBar)
+{
+	m_nCurrentBar = nBar;
+	PreEvalBar(nBar);
+	return EvalBar(nBar);
 }
 
 double ScriptBase::GetField(const char* szField, int nBarsAgo)
@@ -142,4 +149,66 @@ namespace BIF
 	}
 
 	void OnOutputFieldOrder(ScriptBase* pScript, int nNum, int nOrder) { pScript->_OutputFields.at(nNum - 1).m_nOrder = nOrder; }
+
+	// Keeps a call site's value of the bar being evaluated and answers the site's values so far.
+	static std::vector<double>& Series(ScriptBase* pScript, int nSite, double dValue)
+	{
+		std::vector<double>& values = pScript->_BIFSeries[nSite];
+		values.resize(pScript->CurrentBar() + 1, dValue);
+		values[pScript->CurrentBar()] = dValue;
+		return values;
+	}
+
+	// The last dLength values of a call site (fewer on the first bars).
+	static std::vector<double> Last(ScriptBase* pScript, int nSite, double dValue, double dLength)
+	{
+		std::vector<double>& values = Series(pScript, nSite, dValue);
+		size_t n = std::min(values.size(), (size_t)std::max(1, INT(dLength)));
+		return std::vector<double>(values.end() - n, values.end());
+	}
+
+	// (The names are in parentheses: ScriptXS makes them macros that add the script and site.)
+	double (Average)(ScriptBase* pScript, int nSite, double dPrice, double dLength)
+	{
+		std::vector<double> values = Last(pScript, nSite, dPrice, dLength);
+		return std::accumulate(values.begin(), values.end(), 0.0) / values.size();
+	}
+
+	double (Summation)(ScriptBase* pScript, int nSite, double dPrice, double dLength)
+	{
+		std::vector<double> values = Last(pScript, nSite, dPrice, dLength);
+		return std::accumulate(values.begin(), values.end(), 0.0);
+	}
+
+	double (Highest)(ScriptBase* pScript, int nSite, double dPrice, double dLength)
+	{
+		std::vector<double> values = Last(pScript, nSite, dPrice, dLength);
+		return *std::max_element(values.begin(), values.end());
+	}
+
+	double (Lowest)(ScriptBase* pScript, int nSite, double dPrice, double dLength)
+	{
+		std::vector<double> values = Last(pScript, nSite, dPrice, dLength);
+		return *std::min_element(values.begin(), values.end());
+	}
+
+	// The left value is above the right one now and was not on the bar before (the right one
+	// keeps its series under the site's negative number).
+	bool (CrossOver)(ScriptBase* pScript, int nSite, double dLeft, double dRight)
+	{
+		std::vector<double>& left = Series(pScript, nSite, dLeft);
+		std::vector<double>& right = Series(pScript, -1 - nSite, dRight);
+		size_t n = left.size();
+		return n > 1 && Greater(dLeft, dRight) && LessEq(left[n - 2], right[n - 2]);
+	}
+
+	bool (CrossUnder)(ScriptBase* pScript, int nSite, double dLeft, double dRight)
+	{
+		std::vector<double>& left = Series(pScript, nSite, dLeft);
+		std::vector<double>& right = Series(pScript, -1 - nSite, dRight);
+		size_t n = left.size();
+		return n > 1 && Less(dLeft, dRight) && GreaterEq(left[n - 2], right[n - 2]);
+	}
+
+	double AbsValue(double dValue) { return dValue < 0 ? -dValue : dValue; }
 }

@@ -142,6 +142,50 @@ namespace Program.Tests.XSLynxCompile
         }
 
         [Fact]
+        public void IndicatorCallingAFunctionWithInputsRunsWithItsValues() => CompileDomain.Run(FunctionCallRunsIn);
+
+        private static void FunctionCallRunsIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            // The indicator passes a field and its input to the function; it also keeps a value
+            // once, picks one by switch and averages through a built-in.
+            ScriptDoc function = NewScript(config.AppID, config.UserID, ScriptType.Function, "Mom",
+                "input: Price(numericseries), Len(numericsimple);\nMom = Price - Price[Len];\n");
+            ScriptDoc indicator = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "UseMom",
+                "input: N(2);\nvariable: first(0), s(0);\nonce first = Close;\nswitch (CurrentBar) begin\n  case 1, 2: s = High;\n  default: s = Low;\nend;\n" +
+                "plot1(Mom(Close, N));\nplot2(first + s);\nplot3(Average(Close, 2));\n");
+            foreach (ScriptDoc script in new[] { function, indicator })
+            {
+                CompileResponse rsp = Compile(config, script, storage);
+                Assert.True(rsp.Status == CompileStatus.OK, script.Name + ": " + rsp.Message);
+            }
+
+            // The engine's stand-in runs the indicator over four bars and prints each bar's date and plots.
+            File.WriteAllText("XS/Tmp/bars.txt", "Date Time Open High Low Close\n1 0 10 12 9 11\n2 0 11 14 10 13\n3 0 13 15 12 12\n4 0 12 16 11 16\n");
+            Run("g++", $"-IXS/Inc -include ScriptXS -o XS/Tmp/ScriptHost {CompileDomain.Base}../../../../stubs/ScriptRuntime/Host/ScriptHost.cpp " +
+                $"-LXS/Lib -lXSScriptLib -ldl -Wl,-rpath,{CompileDomain.Base}XS/Lib");
+            string plots = Run("XS/Tmp/ScriptHost", $"{Path.GetFullPath(indicator.EvalOutputPath(config.CreateWorkStage()))} {indicator.ClassName} XS/Tmp/bars.txt");
+            Assert.Equal("1 11 23 11\n2 13 25 12\n3 1 23 12.5\n4 3 22 14\n", plots);
+        }
+
+        private static string Run(string file, string args)
+        {
+            var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file, args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            string output = process.StandardOutput.ReadToEnd();
+            string error = process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, file + ": " + error);
+            return output;
+        }
+
+        [Fact]
         public void InitPreparsesTheFunctionLibrary() => CompileDomain.Run(InitIn);
 
         private static void InitIn()
