@@ -1,11 +1,12 @@
 // Stand-in for the native broker adaptor (023_part) that hosts 013_CyreLia: creates the
-// TalteVelServer from the config file, signs in (the browser step done by BrokerStandIn.Browser),
-// runs the queries, opens the stream, logs out and prints what comes back.
+// TalteVelServer from the config file, signs in through the agent's login form (the browser step
+// done by BrokerStandIn.Browser), runs the queries, opens the stream, logs out and prints what comes back.
 // TalteVelHost.exe [config.xml] [user] [password]
 using System;
-using System.Collections.Specialized;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Xml;
 using CyreLia;
 
 namespace TalteVelHost
@@ -28,31 +29,20 @@ namespace TalteVelHost
             agent.ErrorCallback = (name, objName, code, data) => Console.WriteLine("error {0} {1} {2}", objName, code, data);
             agent.WebSocketCallback = (name, message) => Console.WriteLine("stream {0}", message);
 
-            string requestToken = string.Empty;
-            string authUrl = agent.GetAuthUrl(ref requestToken);
-            Console.WriteLine("sign-in page: {0}", authUrl);
-            if (string.IsNullOrEmpty(authUrl))
-            {
-                server.FinishService();
-                return 1;
-            }
-
-            NameValueCollection redirect = BrokerStandIn.Browser.SignIn(authUrl, user, password);
-            if (redirect == null)
+            // The agent's login step: its login form (WebView2) opens the broker's page; the stand-in
+            // browser signs in there and hands the redirect to the form's callback.
+            Task<string> login = Task.Run(() => agent.LaunchLogin(60000));
+            if (BrokerStandIn.Browser.SignInOnLoginForm(user, password, 20000) == null)
             {
                 Console.WriteLine("sign-in refused");
+            }
+            XmlDocument state = new XmlDocument();
+            state.LoadXml(login.Result);
+            Console.WriteLine("login: {0}", login.Result);
+            if (state.DocumentElement.GetAttribute("state") != "0")
+            {
                 server.FinishService();
                 return 1;
-            }
-
-            string accessToken = string.Empty, liveSessionToken = string.Empty;
-            long expireTick = 0;
-            string code = agent.CreateBrokerSession(redirect["oauth_token"], redirect["oauth_verifier"], 20000, 16 + 4 + 2 + 1, ref accessToken, ref liveSessionToken, ref expireTick);
-            Console.WriteLine("session: code '{0}' access token {1} live session token expires {2}", code, accessToken, new DateTime(expireTick));
-
-            for (int i = 0; i < 100 && (agent.OAuthState.Authenticated == 0 || string.IsNullOrEmpty(agent.OAuthState.Session)); i++)
-            {
-                Thread.Sleep(100);
             }
             Console.WriteLine("brokerage session: {0} authenticated {1}", agent.OAuthState.Session, agent.OAuthState.Authenticated);
 

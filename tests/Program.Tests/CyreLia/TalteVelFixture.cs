@@ -35,7 +35,7 @@ namespace Program.Tests.CyreLia
                 "<OAuth url='http://" + broker + "/v1/api' authorizeUrl='http://" + broker + "/authorize' wsUrl='ws://" + broker + "/v1/api/ws' " +
                 "consumerKey='STANDINKEY' consumerSecret='standin-consumer-secret' realm='limited_poa' userAgent='TalteVelTests' timeout='5000' />" +
                 "<Snapshot must='31' />" +
-                "<UI><APIRetry count='2' sleep='100' /><PortfolioAccounts paperType='' finType='' /><AccountForm width='400' height='150' text='Account' /></UI>" +
+                "<UI><APIRetry count='2' sleep='100' /><PortfolioAccounts paperType='' finType='' /><Subscription id2='US-EQUITY-RT' mode='1' add='0' /><AccountForm width='400' height='150' text='Account' /></UI>" +
                 "<Session timer_id='session' /><WebSocket timer_id='websocket' />" +
                 "</Agent></Config>";
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using BrokerStandIn;
 using CyreLia;
 using Xunit;
 
@@ -67,6 +68,34 @@ namespace Program.Tests.CyreLia
 
             Assert.Contains("id='DU100002'", login.Result);
             Assert.True(TalteVelFixture.WaitFor(() => (int)form.GetType().GetProperty("IsClose").GetValue(form, null) == 1));
+        }
+
+        private string LoginThroughForm(TalteVelAgent agent)
+        {
+            Task<string> login = Task.Run(() => agent.LaunchLogin2(20000, 3));
+            Assert.NotNull(Browser.SignInOnLoginForm(m_fixture.Broker.Account.UserName, m_fixture.Broker.Account.Password, 20000));
+            return login.Result;
+        }
+
+        // The login form's step checks the configured market-data subscription: the stand-in's account
+        // holds none and is refused; once the test gives it one, sign-in gets through to the queries.
+        [Fact]
+        public void LoginFormRefusesAnAccountWithoutTheMarketDataSubscription()
+        {
+            Assert.Contains("subcript_error='1'", LoginThroughForm(m_fixture.Server.CreateAgent()));
+
+            m_fixture.Broker.Account.Subscriptions.Add("US-EQUITY-RT");
+            try
+            {
+                TalteVelAgent agent = m_fixture.Server.CreateAgent();
+                Assert.Contains("state='0'", LoginThroughForm(agent));
+                Assert.Equal("DU100001", agent.OAuthState.Account);
+                Assert.Contains("\"31\": \"190.25\"", agent.MarkDataSnapshot("265598", "31"));
+            }
+            finally
+            {
+                m_fixture.Broker.Account.Subscriptions.Clear();
+            }
         }
     }
 }
