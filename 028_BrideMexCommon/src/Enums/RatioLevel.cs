@@ -2,19 +2,19 @@ namespace BrideMex.Common.Enums
 {
     public enum RatioLevel
     {
-        Default = 0,
-        Invaid = 1,
-        Level1 = 2,
-        Level10 = 3,
-        Level2 = 4,
-        Level3 = 5,
-        Level4 = 6,
-        Level5 = 7,
-        Level6 = 8,
-        Level7 = 9,
-        Level8 = 10,
-        Level9 = 11,
-        Seven = 12,
-        Three = 13
+        Invaid = 0,
+        Level1 = 1,
+        Level2 = 2,
+        Level3 = 3,
+        Level4 = 4,
+        Level5 = 5,
+        Level6 = 6,
+        Level7 = 7,
+        Level8 = 8,
+        Level9 = 9,
+        Level10 = 10,
+        Default = Level2,
+        Three = Level3,
+        Seven = Level7
     }
 }

@@ -8,7 +8,7 @@ namespace BrideMex.Common.StrategyTreeView
         AccountChild = 2,
         Button = 3,
         Category = 4,
-        ChildPage = 5,
+        ChildPage = None,
         Classify = 6,
         File = 7,
         Folder = 8,

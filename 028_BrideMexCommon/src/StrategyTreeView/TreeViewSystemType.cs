@@ -11,7 +11,7 @@ namespace BrideMex.Common.StrategyTreeView
         Classification = 2,
         Custom = 3,
         ExecuteSystem = 4,
-        ExecutingOverview = 5,
+        ExecutingOverview = SmartOrderUI,
         Favorite = 6,
         FavoriteSystem = 7,
         FilterUI = 8,

@@ -76,7 +76,7 @@ namespace Program.Tests.BrideMexUtilities
 
             var again = new StrategySettingStorage(file, "BrideMexSettings");
             Assert.Equal("2", again.Load("Layout"));
-            Assert.Equal("14", again.Load()["TreeFontSize"]);
+            Assert.Equal("14", again.Load()[ConfigEnum.TreeFontSize.ToString()]);
             Assert.Null(again.Load("Missing"));
 
             Assert.True(again.Delete(new[] { "Layout" }));
