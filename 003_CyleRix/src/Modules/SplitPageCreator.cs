@@ -82,6 +82,7 @@ namespace CyleRix.Modules
             // The font-size stream subscription is never disposed, so it keeps the view alive for
             // as long as the stream lives.
             s.Subscribe((double size) => { view.FontSize = size; });
+            view.Name = MethodBase.GetCurrentMethod().Name;
             return view;
         }
         private UIElement GetUserSplitPage()
