@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using BrideMex.Utilities.Performance;
 using CyleRix.Properties;
+using CyleRix.StrategySettingWizard.Enums;
 using CyleRix.StrategySettingWizard.Interface;
 using CyleRix.ViewModel;
+using Xceed.Wpf.Toolkit;
 
 namespace CyleRix.StrategySettingWizard.View.PartView
 {
@@ -16,6 +21,20 @@ namespace CyleRix.StrategySettingWizard.View.PartView
         public TradeScriptBasicSettingPartView()
         {
             InitializeComponent();
+
+            // The step providers hand in the wizard's view model: this step shows its basic
+            // settings and the trade settings' real-trade account.
+            uxStrategyName.SetBinding(TextBox.TextProperty, new Binding("BasicSettingViewModel.StrategyName") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            uxComment.SetBinding(TextBox.TextProperty, "BasicSettingViewModel.Comments");
+            uxScriptSearchBox.SetBinding(DataContextProperty, "BasicSettingViewModel.TradeScriptSearchViewModel");
+            uxParameterView.SetBinding(DataContextProperty, "BasicSettingViewModel.ParameterViewModel");
+            uxExecutingSymbolSelector.ItemsSource = Enum.GetValues(typeof(SymbolState));
+            uxExecutingSymbolSelector.SetBinding(Selector.SelectedItemProperty, "BasicSettingViewModel.ExecutingSymbol");
+            uxRealTrade.ContentTemplate = (DataTemplate)Resources["RealTradeTemplate"];
+            uxRealTrade.SetBinding(ContentProperty, "TradeSettingViewModel.RealTrade");
+            uxTradeReportWaitingTime.SetBinding(IntegerUpDown.ValueProperty, "BasicSettingViewModel.TradeReportWaitingTime");
+            uxTradeReportWaitingTime.SetBinding(IsEnabledProperty, "BasicSettingViewModel.TradeReportWaitingTimeEnable.IsEnabled");
+            uxCustomPositionView.SetBinding(DataContextProperty, "BasicSettingViewModel.CustomPosition.Value");
         }
 
         /// <summary>
