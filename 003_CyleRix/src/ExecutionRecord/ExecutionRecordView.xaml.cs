@@ -41,6 +41,7 @@ namespace CyleRix.ExecutionRecord
         public ExecutionRecordView()
         {
             InitializeComponent();
+            uxDetailColumn.DisplayMemberBinding = new System.Windows.Data.Binding("Data.Message");
 
             _historyCache = new Dictionary<string, ExecutionHistoryResult>();
             // Index 0 is always the "last execution" entry and stands for realtime mode; past runs
