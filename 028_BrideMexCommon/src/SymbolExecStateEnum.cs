@@ -9,12 +9,12 @@ namespace BrideMex.Common
         Preparing = 1,
         Prepare = Preparing,
         Executing = 2,
-        Running = Executing,
+        Running = Stop,
         Waiting = 3,
         Waitting = Waiting,
         Error = 4,
         DaqTimeOut = 5,
-        Finished = 6,
+        Finished = Stop,
         ReserveStoped = 7,
         WaitStop = 8
     }

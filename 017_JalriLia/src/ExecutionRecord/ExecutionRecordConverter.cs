@@ -449,7 +449,6 @@ namespace JalriLia.ExecutionRecord
             switch (type)
             {
                 case ActionType.Order:
-                case ActionType.Filled:
                 case ActionType.SOOrder:
                 case ActionType.SOFilled:
                     return ExecutionRecordMessageColor.Yellow;

@@ -45,7 +45,7 @@ namespace BrideMex.Common.Enums
         EXQStockList = 33,
         EncryptDate = 34,
         Failed = 35,
-        Filled = 36,
+        Filled = SOFilled,
         GeneralAT = 37,
         HasChild = 38,
         Info = 39,
@@ -54,7 +54,7 @@ namespace BrideMex.Common.Enums
         Init_Parameter = 42,
         Init_XQStockList = 43,
         MainAxisSkip = 44,
-        Matched = 45,
+        Matched = SOFilled,
         Miscellaneous_Log = 46,
         Modify = 47,
         NoChild = 48,
@@ -68,7 +68,7 @@ namespace BrideMex.Common.Enums
         OrderStopLosed = 56,
         OtherSymbol = 57,
         OtherSymbolA = 58,
-        OutputAlert = 59,
+        OutputAlert = SymbolAlert,
         OutputGrayAlert = 60,
         OutputMessage = 61,
         PartialFilled = 62,
@@ -84,8 +84,8 @@ namespace BrideMex.Common.Enums
         Rejected = 72,
         RuntimeError = 73,
         RuntimeWarning = 74,
-        SA_ALERT_TRANSACTION_ALERT = 75,
-        SA_SIMULATOR_FILLED = 76,
+        SA_ALERT_TRANSACTION_ALERT = SymbolAlert,
+        SA_SIMULATOR_FILLED = SOFilled,
         SOCancelAllOrders = 77,
         SOCancelAllOrdersBlocked = 78,
         SOCancelAllOrdersCompleted = 79,
@@ -140,6 +140,6 @@ namespace BrideMex.Common.Enums
         TradeServerStateATReconnect = 128,
         UserError = 129,
         XQStockList = 130,
-        XSError = 131
+        XSError = SymbolError
     }
 }

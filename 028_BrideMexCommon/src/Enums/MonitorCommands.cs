@@ -7,7 +7,7 @@ namespace BrideMex.Common.Enums
         RecordHistory = 2,
         TradeServerStateChange = 3,
         UpdateAccountList = 4,
-        UpdateStrategyDetailRT = 5,
-        UpdateStrategyState = 6
+        UpdateStrategyDetailRT = 8,
+        UpdateStrategyState = 9
     }
 }

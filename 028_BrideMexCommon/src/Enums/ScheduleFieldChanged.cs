@@ -6,9 +6,9 @@ namespace BrideMex.Common.Enums
         startTime = StartTime,
         Enable = 1,
         EnableSetting = Enable,
-        ExecuteSetting = 2,
-        ExecutionTime = 3,
-        Time = 4,
-        schedulerType = 5
+        ExecuteSetting = Enable,
+        ExecutionTime = StartTime,
+        Time = StartTime,
+        schedulerType = Enable
     }
 }

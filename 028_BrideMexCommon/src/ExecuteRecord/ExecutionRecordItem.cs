@@ -1,4 +1,5 @@
 using System;
+using BrideMex.Common.BianryDataFormat;
 using BrideMex.Common.Enums;
 
 namespace BrideMex.Common.ExecuteRecord
@@ -28,7 +29,16 @@ namespace BrideMex.Common.ExecuteRecord
 
         public ExecutionRecordMessageColor MessageBrush { get; set; }
 
-        public int Section { get; set; }
+        private int? _section;
+
+        /// <summary>
+        /// The fill's section; a row made from a live fill record reads it from the record.
+        /// </summary>
+        public int Section
+        {
+            get => _section ?? (RecordData is SOFilled filled ? filled.Section : 0);
+            set => _section = value;
+        }
 
         /// <summary>
         /// The binary record the row was made from, when it came from the trading engine.

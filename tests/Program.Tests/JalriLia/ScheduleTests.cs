@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrideMex;
+using BrideMex.Common.Enums;
 using BrideMex.Common.Events;
 using BrideMex.Common.StrategyTreeView;
 using global::JalriLia;
@@ -32,6 +33,7 @@ namespace Program.Tests.JalriLia
             {
                 var setting = new StrategyScheduleSetting { StrategyID = s.ID, StartTime = "09:00", EndTime = "13:30", Enable = true };
                 Assert.True(XSTradeScheduleManager.ScheduleManager.SaveScheduleSetting(setting));
+                Assert.Equal(ScheduleFieldChanged.ExecuteSetting, changes.Last().fieldChanged);
                 Assert.Contains(XSTradeScheduleManager.ScheduleManager.GetEnableScheduleStrategySetting(), x => x.StrategyID == s.ID);
                 Assert.Contains(Tree.TreeViewManager.GetScheduleMember(), x => x.ItemId == s.ID);
 
@@ -40,6 +42,7 @@ namespace Program.Tests.JalriLia
                 Assert.True(XSTradeScheduleManager.ScheduleManager.SaveScheduleSetting(later));
                 Assert.Equal(s.ID, changes.Last().ID);
                 Assert.Equal("10:00", changes.Last().StartTime);
+                Assert.Equal(ScheduleFieldChanged.ExecutionTime, changes.Last().fieldChanged);
 
                 BrideMexMgr.Instance.LogOut();
                 BrideMexMgr.Instance.Login();

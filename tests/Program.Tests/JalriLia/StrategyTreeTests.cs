@@ -55,6 +55,12 @@ namespace Program.Tests.JalriLia
 
             Assert.True(tree.ReNameTreeItem(strategy.ID, " 均線策略二 "));
             Assert.Equal("均線策略二", Engine.Instance.GetStrategyName(strategy.ID));
+            Assert.Equal("均線策略二", tree.GetTreeItemSourceById(strategy.ID).ItemName);
+
+            // Pushed to the phone only: the push group lists it as such.
+            tree.PushToPhoneProcess(new[] { strategy.ID }, true);
+            Engine.Instance.SetStrategyPushTarget(strategy.ID, PushTarget.PhoneMessage);
+            Assert.Equal(TreeViewItemSubType.OnlyApp, tree.GetIntegralTree().Single(i => i.SystemType == TreeViewSystemType.Push && i.ItemId == strategy.ID).SubType);
 
             var copy = Engine.Instance.GetClonedStrategy(strategy.ID);
             copy.Notes = "盤中";
