@@ -222,7 +222,7 @@ namespace JalriLia
             //更新舊版本策略參數
             if (bUpdate == true)
             {
-                foreach (var s in _strategyList)
+                foreach (var s in _strategyList.Where(p => p.Type != StrategyType.System))
                 {
                     if (s.Type == StrategyType.MarketInventory)
                     {

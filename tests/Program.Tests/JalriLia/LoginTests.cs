@@ -41,6 +41,26 @@ namespace Program.Tests.JalriLia
             Assert.Equal(StrategyType.System, Engine.Instance.GetStrategyType(system.ID));
             // A preset strategy is not the user's: it cannot be renamed.
             Assert.False(Engine.Instance.RenameStrategy(system.ID, "改名"));
+
+            // A new user's first login counts as an upgrade; the second still has one copy.
+            string userFolder = Path.Combine(_f.Root, "user2");
+            Directory.CreateDirectory(userFolder);
+            try
+            {
+                _f.App.SetSetting("User.XSFolder", userFolder);
+                for (int login = 0; login < 2; login++)
+                {
+                    BrideMexMgr.Instance.LogOut();
+                    BrideMexMgr.Instance.Login();
+                    Assert.Single(Engine.Instance.GetStrategyIDList(), system.ID);
+                }
+            }
+            finally
+            {
+                _f.App.SetSetting("User.XSFolder", _f.UserFolder);
+                BrideMexMgr.Instance.LogOut();
+                BrideMexMgr.Instance.Login();
+            }
         });
     }
 }
