@@ -2,7 +2,8 @@
 // strategies it was told to run and the records of each run; it answers start/stop commands with
 // the binary records the program parses (BrideMex.Common.BianryDataFormat, sequential layout)
 // and XSATFrame queries (records, counts, run times, filled positions) from what it has recorded.
-// It runs no scripts: fills happen when the caller reports one with ReportFill.
+// It runs no scripts: fills happen when the caller reports one with ReportFill. State notices
+// (start, symbol start, stop) go to the program but are not kept among a run's records.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,8 +39,9 @@ namespace XSTradeEngine
             public List<string> Symbols = new List<string>();
             public bool Running;
             public Dictionary<string, Tuple<int, double>> Positions = new Dictionary<string, Tuple<int, double>>();
-            public Dictionary<string, List<DealDetailData>> Deals = new Dictionary<string, List<DealDetailData>>();
         }
+
+        private static readonly HashSet<ActionType> Notices = new HashSet<ActionType> { ActionType.ATStartUI, ActionType.SymbolInit, ActionType.ATStop, ActionType.StrategyStop, ActionType.Start };
 
         private readonly object _lock = new object();
         private readonly Dictionary<string, Run> _runs = new Dictionary<string, Run>();
@@ -112,6 +114,14 @@ namespace XSTradeEngine
                 {
                     StopRun(id, cmd.Value<string>("Reason"));
                 }
+                else if (type == XSATAction.Log)
+                {
+                    SendLogs(id, cmd.SelectToken("Extra.Logs") as JArray);
+                }
+                else if (type == XSATAction.AddSymbol)
+                {
+                    AddSymbols(id, cmd["Data"].Values<string>());
+                }
                 else if (type == XSATAction.StopSymbol)
                 {
                     foreach (var symbol in cmd["Data"].Values<string>())
@@ -154,7 +164,7 @@ namespace XSTradeEngine
             {
                 StrategyID = data.Value<string>("ID"),
                 InstanceID = cmd.Value<long>("InstanceID"),
-                ExecTime = DateTime.Parse(cmd.Value<string>("StartTime"), null, System.Globalization.DateTimeStyles.RoundtripKind)
+                ExecTime = cmd.Value<DateTime>("StartTime")
             };
             var logs = cmd.SelectToken("Extra.Logs") as JArray;
             // A start that carries the program's start-failure record is only logged.
@@ -174,13 +184,7 @@ namespace XSTradeEngine
                 }
                 times.Add(run.ExecTime);
             }
-            if (logs != null)
-            {
-                foreach (JObject log in logs)
-                {
-                    Send(run.StrategyID, (ActionType)log.Value<int>("ActionType"), log.Value<string>("SymbolID"), null);
-                }
-            }
+            SendLogs(run.StrategyID, logs);
             if (failed)
             {
                 return;
@@ -189,6 +193,34 @@ namespace XSTradeEngine
             foreach (var symbol in run.Symbols)
             {
                 Send(run.StrategyID, ActionType.SymbolInit, symbol, new SymbolInit());
+            }
+        }
+
+        /// <summary>The program's own log lines become records of the strategy's run.</summary>
+        private void SendLogs(string strategyID, JArray logs)
+        {
+            foreach (JObject log in logs ?? new JArray())
+            {
+                Send(strategyID, (ActionType)log.Value<int>("ActionType"), log.Value<string>("SymbolID"), null);
+            }
+        }
+
+        /// <summary>Symbols added to a running strategy start as at its start.</summary>
+        private void AddSymbols(string strategyID, IEnumerable<string> symbols)
+        {
+            var added = new List<string>();
+            lock (_lock)
+            {
+                if (!_runs.TryGetValue(strategyID, out var run) || !run.Running)
+                {
+                    return;
+                }
+                added = symbols.Where(s => !string.IsNullOrEmpty(s) && !run.Symbols.Contains(s)).Distinct().ToList();
+                run.Symbols.AddRange(added);
+            }
+            foreach (var symbol in added)
+            {
+                Send(strategyID, ActionType.SymbolInit, symbol, new SymbolInit());
             }
         }
 
@@ -237,14 +269,13 @@ namespace XSTradeEngine
                     return;
                 }
                 run.Running = false;
-                // The stop record carries the run's closing statement: each traded symbol with its deals.
-                var statement = new StrategyStatement { StrategyID = strategyID, SymbolProfitCount = run.Deals.Count };
+                // The stop record carries the run's closing statement: each traded symbol with its
+                // position; its deals went out with the fills.
+                var statement = new StrategyStatement { StrategyID = strategyID, SymbolProfitCount = run.Positions.Count };
                 tail.AddRange(Bytes(statement));
-                foreach (var deals in run.Deals)
+                foreach (var pos in run.Positions)
                 {
-                    int qty = run.Positions.TryGetValue(deals.Key, out var pos) ? pos.Item1 : 0;
-                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = strategyID, SymbolID = deals.Key, LotMultiplier = 1, Position = qty, DealCount = deals.Value.Count }));
-                    tail.AddRange(deals.Value.SelectMany(d => Bytes(d)));
+                    tail.AddRange(Bytes(new SymbolProfitData { StrategyID = strategyID, SymbolID = pos.Key, LotMultiplier = 1, Position = pos.Value.Item1 }));
                 }
             }
             Send(strategyID, ActionType.ATStop, string.Empty, new ATStop { Cause = reason ?? string.Empty }, tail.ToArray(), hasStrategyStatement: true);
@@ -273,14 +304,6 @@ namespace XSTradeEngine
             string time = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             var filled = new SOFilled { BS = qty > 0 ? 0 : 1, Section = 3, IsInitPos = 0, Qty = qty, Price = price, DateTime = time, Label = string.Empty };
             var deal = new DealDetailData { Qty = qty, Price = price, Sec = 3, DealTime = time };
-            lock (_lock)
-            {
-                if (!run.Deals.TryGetValue(symbol, out var deals))
-                {
-                    run.Deals[symbol] = deals = new List<DealDetailData>();
-                }
-                deals.Add(deal);
-            }
             var symbolStatement = new SymbolStatementData { StrategyID = strategyID, SymbolID = symbol, Position = pos.Item1, AveragePrice = pos.Item2 };
             var profit = new SymbolProfitData { StrategyID = strategyID, SymbolID = symbol, LotMultiplier = 1, Position = pos.Item1, DealCount = 1 };
             var statement = new StrategyStatement
@@ -315,8 +338,11 @@ namespace XSTradeEngine
                         EventSerialID = ++_serial,
                         Data = payload
                     };
-                    _records.Add(rec);
-                    _strategyOf[rec] = strategyID;
+                    if (!Notices.Contains(action))
+                    {
+                        _records.Add(rec);
+                        _strategyOf[rec] = strategyID;
+                    }
                 }
                 var header = new ATResultData
                 {
@@ -380,6 +406,15 @@ namespace XSTradeEngine
                     case "GetSize":
                         response["Size"] = _records.Sum(r => r.Data.Length);
                         break;
+                    case "SetKeepDays":
+                        // Records of runs started more than Days days ago are dropped.
+                        var cutoff = DateTime.Now.AddDays(-frame.Value<int>("Days"));
+                        _records.RemoveAll(r => r.ExecTime < cutoff);
+                        foreach (var runTimes in _execTimes.Values)
+                        {
+                            runTimes.RemoveAll(t => t < cutoff);
+                        }
+                        break;
                     default:
                         break;
                 }
@@ -396,7 +431,7 @@ namespace XSTradeEngine
             string keyword = filter.Value<string>("SymbolKeyword") ?? string.Empty;
             DateTime? until = filter["TriggerTime"] == null ? (DateTime?)null : filter.Value<DateTime>("TriggerTime");
             return _records.Where(r => StrategyOf(r) == strategyID
-                    && (dt == null || Math.Abs((r.ExecTime - dt.Value).TotalSeconds) < 1)
+                    && (dt == null || r.ExecTime == dt.Value)
                     && (actions.Count == 0 || actions.Contains((int)r.Action))
                     && r.SymbolID.Contains(keyword)
                     && (until == null || r.TriggerTime <= until.Value))

@@ -51,14 +51,15 @@ namespace Program.Tests.JalriLia
                 Assert.True(history.OK);
                 DateTime run = history.ExecutionHistory.Single();
 
-                // The run's records include the engine's start and stop records; the fills are two.
-                Assert.Equal(7, new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, null).FetchCount());
+                // The engine's start and stop notices are not records of the run: the fills are two.
+                Assert.Equal(2, new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, null).FetchCount());
                 var pages = new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, new SearchCondition { Actions = { ActionType.SOFilled } });
                 Assert.Equal(2, pages.FetchCount());
                 var first = pages.FetchRange(0, 1).Single();
                 var second = pages.FetchRange(1, 1).Single();
                 Assert.Equal(ActionType.SOFilled, first.Type);
                 Assert.Equal(2, ((SOFilled)first.RecordData).Qty);
+                Assert.Contains("股數:2 價格:100", first.Message);
                 Assert.Equal(-1, ((SOFilled)second.RecordData).Qty);
                 Assert.Equal("台積電", first.StockName);
                 Assert.Equal(ExecutionRecordActionTypeColor.Sell, second.TypeBrush);
@@ -72,8 +73,37 @@ namespace Program.Tests.JalriLia
                 }
                 var lines = File.ReadAllLines(csv, Encoding.Default);
                 Assert.Equal(3, lines.Length);
+                Assert.Equal(lines[1].Split(',').Length, lines[0].Split(',').Length);
                 Assert.Contains("台積電", lines[1]);
                 Assert.StartsWith("\"" + first.TriggerTime.ToString("yyyyMMdd"), lines[1]);
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+
+        [Fact]
+        public void EachRunKeepsItsOwnRecordsUntilTheKeepDaysDropThem() => EngineFixture.Host(() =>
+        {
+            // Two runs one after the other, as a rule started within the same second.
+            string id = RunWithFills("兩次執行", "2317.TW", Tuple.Create(3, 100.0));
+            try
+            {
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(id) == StrategyState.Ready));
+                Assert.True(Engine.Instance.Execute(id, ExecuteBy.Manual));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(id) == StrategyState.Executing));
+                _f.Engine.ReportFill(id, "2317.TW", 5, 101.0);
+                Engine.Instance.Stop(id, StopBy.Manual, false);
+                Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(id)));
+
+                var runs = new ExecutionRecordReader().GetExecutionHistory(id).Result.ExecutionHistory;
+                Assert.Equal(2, runs.Count);
+                var quantities = runs.Select(run => new PagedDataProvider(id, run, ExecutionRecordOrdering.TriggerTimeAsc, null).FetchRange(0, 10).Select(r => ((SOFilled)r.RecordData).Qty).Single());
+                Assert.Equal(new[] { 3, 5 }, quantities);
+
+                global::BrideMex.ExecutionRecordUtil.SetKeepDays(0);
+                Assert.True(EngineFixture.Eventually(() => new ExecutionRecordReader().GetExecutionHistory(id).Result.ExecutionHistory.Count == 0));
             }
             finally
             {
@@ -96,13 +126,17 @@ namespace Program.Tests.JalriLia
                 Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(s.ID, "2454.TW").Position == 2));
                 Assert.Equal(1000m, profits.GetStrategySymbolPosition(s.ID, "2454.TW").Price);
                 Assert.True(_f.Quotes.IsSubscribed("2454.TW"));
+                // Running, the profit follows the quote: 2 * (1010 - 1000), then 2 * (1025 - 1000).
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 20m));
+                _f.Quotes.SetQuote("2454.TW", 1025, 990);
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 50m));
 
-                // Stopped, the symbol's profit comes from the run's deals in the engine's closing
-                // statement, valued at the quote's last price: 2 * (1010 - 1000).
+                // Stopped, the engine's closing statement keeps it at the quote's last price.
                 Engine.Instance.Stop(s.ID, StopBy.Manual, false);
                 Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(s.ID)));
-                Assert.True(EngineFixture.Eventually(() => profits.GetStrategyDayProfit(s.ID) == 20m));
-                Assert.Equal(20m, profits.GetStrategySymbolDayProfit(s.ID, "2454.TW"));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(s.ID) == StrategyState.Ready));
+                Assert.Equal(50m, profits.GetStrategyDayProfit(s.ID));
+                Assert.Equal(50m, profits.GetStrategySymbolDayProfit(s.ID, "2454.TW"));
             }
             finally
             {
