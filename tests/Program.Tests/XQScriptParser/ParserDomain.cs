@@ -10,30 +10,16 @@ namespace Program.Tests.XQScriptParser
     /// <summary>
     /// Runs the parser in an application domain of its own: the parts' settings come from the
     /// program's configuration file (its Logger section), which the test host does not have, and
-    /// the field tables from the program's system folder, which here is a temporary one holding
-    /// the fields the test scripts use.
+    /// the field tables from the program's system folder, the XS folder the build lays out beside
+    /// the assemblies.
     /// </summary>
     public sealed class ParserDomain : IDisposable
     {
         private readonly AppDomain m_domain;
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "xqparser_" + Guid.NewGuid().ToString("N"));
 
-        public ParserDomain()
+        public ParserDomain(string systemDir = null)
         {
-            Directory.CreateDirectory(Path.Combine(m_dir, "Config"));
-            string taFields =
-                "<FieldSec>" +
-                Field("Close", "C", 1) + Field("Open", "O", 2) + Field("High", "H", 3) + Field("Low", "L", 4) + Field("Volume", "V", 5) +
-                "</FieldSec>";
-            foreach (var file in new[] { "XSTAField.xml", "XSQuoteField.xml", "XSFilterField.xml", "XSSymbolInfoField.xml" })
-            {
-                string text = file == "XSTAField.xml" ? taFields : "<FieldSec />";
-                // The program joins the folder as Config\<file>: written both ways, so the path
-                // resolves with and without MONO_IOMAP.
-                File.WriteAllText(Path.Combine(m_dir, "Config", file), text);
-                File.WriteAllText(Path.Combine(m_dir, "Config\\" + file), text);
-            }
-
             var setup = new AppDomainSetup
             {
                 ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
@@ -41,14 +27,7 @@ namespace Program.Tests.XQScriptParser
             };
             m_domain = AppDomain.CreateDomain("parser", null, setup);
             Runner = (ScriptRunner)m_domain.CreateInstanceAndUnwrap(typeof(ScriptRunner).Assembly.FullName, typeof(ScriptRunner).FullName);
-            Runner.Init(m_dir + Path.DirectorySeparatorChar);
-        }
-
-        private static string Field(string name, string abbr, int id)
-        {
-            return $"<Field ELId=\"{id}\" XQField=\"{name}\" XQTAId=\"{id}\" Type=\"1\" ScriptType=\"1;2;3;4;5;6;7\" FieldType=\"3\" " +
-                   $"Category=\"0\" Freq=\"8;9;10\" Unit=\"\" Group=\"0\" Realtime=\"1\" IsSupportTA=\"true\">" +
-                   $"<Names codepage=\"1252\"><![CDATA[{name}]]></Names><Abbrs><![CDATA[{name}]]><![CDATA[{abbr}]]></Abbrs></Field>";
+            Runner.Init(systemDir ?? AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/XS/");
         }
 
         public ScriptRunner Runner { get; }
@@ -56,7 +35,6 @@ namespace Program.Tests.XQScriptParser
         public void Dispose()
         {
             AppDomain.Unload(m_domain);
-            try { Directory.Delete(m_dir, true); } catch (IOException) { }
         }
 
         /// <summary>The part of a test that runs inside the parser's domain.</summary>
