@@ -35,14 +35,17 @@ namespace XQScriptParser
 
         /// <summary>
         /// A function returns by assigning its own name (or RetVal); inside a local rank the
-        /// rank's name stands for its RetVal. Returns null for any other name.
+        /// rank's name stands for its RetVal; Ret is RetVal's short name wherever RetVal is
+        /// declared (the value-function wrappers 010 and 030 write "ret = value1"). Returns null
+        /// for any other name.
         /// </summary>
         public static IVarBase HandleReturnValue(int nScopeIndex, string strText, VarMap varMap, ScriptDoc script, string strLocalRankName, ELNodeInfo info)
         {
             bool isReturnName =
                 (!string.IsNullOrEmpty(strLocalRankName) && strText.Equals(strLocalRankName, StringComparison.OrdinalIgnoreCase))
                 || ((script.Scripttype == (int)ScriptType.Function || script.Scripttype == (int)ScriptType.ValueFunction)
-                    && (strText.Equals(script.Name, StringComparison.OrdinalIgnoreCase) || strText.Equals("RetVal", StringComparison.OrdinalIgnoreCase)));
+                    && (strText.Equals(script.Name, StringComparison.OrdinalIgnoreCase) || strText.Equals("RetVal", StringComparison.OrdinalIgnoreCase)))
+                || strText.Equals("Ret", StringComparison.OrdinalIgnoreCase);
             if (!isReturnName)
                 return null;
             return varMap.GetVar(nScopeIndex, "RetVal") ?? varMap.GetVar(0, "RetVal");

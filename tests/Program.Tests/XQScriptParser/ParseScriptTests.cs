@@ -1,4 +1,6 @@
 using System.Linq;
+using BrideVo.Common;
+using BrideVo.Common.Script;
 using BrideVo.Script;
 using Xunit;
 
@@ -73,6 +75,12 @@ namespace Program.Tests.XQScriptParser
                 "Spread = Series - Series[Len] + Doubled(k) + total / Len;\n");
             Assert.Null(function.Error);
             Assert.Equal(new[] { "Series", "Len" }, function.Inputs.Select(i => i.Substring(0, i.IndexOf('='))));
+
+            // The value-function wrapper of a numeric function returns through Ret.
+            var doubled = new ScriptDoc { Name = "Doubled", Scripttype = (int)ScriptType.Function, RetType = ELType.Numeric };
+            doubled.ParamList.Add(new BrideVo.Script.Property.Arg.Param("x", "x", ELType.Numeric, ArgSubType.None, "", false, false, false, false));
+            ScriptDoc wrapper = doubled.ToValueFunction();
+            Assert.Null(m_domain.Runner.Parse(ScriptType.ValueFunction, wrapper.Name, wrapper.XS).Error);
         }
 
         [Theory]
@@ -102,6 +110,17 @@ namespace Program.Tests.XQScriptParser
 
             var assigned = m_domain.Runner.Parse(ScriptType.Indicator, "Undef", "total = 1;\n");
             Assert.Equal("E1008", assigned.ErrorCode);
+        }
+
+        [Fact]
+        public void WithoutTheFieldLists_ScriptsFailE1001WithTheCause()
+        {
+            using (var domain = new ParserDomain(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nofields") + "/"))
+            {
+                var r = domain.Runner.Parse(ScriptType.Indicator, "NoFields", "plot1(Close);\n");
+                Assert.Equal("E1001", r.ErrorCode);
+                Assert.Contains("XSTAField.xml", r.Error);
+            }
         }
 
         [Fact]
