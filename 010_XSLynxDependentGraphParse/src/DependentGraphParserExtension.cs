@@ -55,8 +55,8 @@ namespace XSLynxDependentGraphParse
                         // Union appends any input script the build order left out, so every
                         // caller-facing task still gets completed.
                         sorted = sorted.Union(scripts);
-                        config.EstablishCompileStatus(sorted);
                     }
+                    config.EstablishCompileStatus(sorted);
 
                     Dictionary<ScriptDoc, System.Threading.Tasks.Task<object>> task_map = new Dictionary<ScriptDoc, System.Threading.Tasks.Task<object>>();
 

@@ -54,11 +54,18 @@ namespace Program.Tests.XSLynxDependentGraphParse
         }
     
         // What 033's compile window does for -appid X -userid Y (TinyWindowViewModel.CompileAllAsync
-        // without the window): the user's stored scripts in build order, compiled in parallel.
-        [Fact]
-        public void UsersScriptsAreCompiledInParallelInBuildOrder() => CompileDomain.Run(ParallelCompileIn);
+        // without the window): the user's stored scripts in build order, compiled in parallel; its
+        // all-users window (XSUserModel.CompileAsync) passes the build order as already ordered.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UsersScriptsAreCompiledInParallelInBuildOrder(bool skipOrdered) => CompileDomain.Run(skipOrdered ? (Action)ParallelCompileOrderedIn : ParallelCompileIn);
 
-        private static void ParallelCompileIn()
+        private static void ParallelCompileOrderedIn() => ParallelCompile(true);
+
+        private static void ParallelCompileIn() => ParallelCompile(false);
+
+        private static void ParallelCompile(bool skipOrdered)
         {
             string app = "G" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
@@ -74,7 +81,7 @@ namespace Program.Tests.XSLynxDependentGraphParse
             WorkItem stage = config.CreateWorkStageAsync().Result;
 
             var ordered = parser.GetBuildOrder(scripts, tracker, CancellationToken.None).ToList();
-            IDictionary<ScriptDoc, System.Threading.Tasks.Task<object>> tasks = parser.ParallelCompileAsync(config, ordered, storage, tracker, stage.WorkingDirectory, CancellationToken.None);
+            IDictionary<ScriptDoc, System.Threading.Tasks.Task<object>> tasks = parser.ParallelCompileAsync(config, ordered, storage, tracker, stage.WorkingDirectory, CancellationToken.None, skipOrdered);
             System.Threading.Tasks.Task.WaitAll(tasks.Values.ToArray());
 
             Assert.Equal(2, tasks.Count);
