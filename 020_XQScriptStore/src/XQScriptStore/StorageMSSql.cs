@@ -19,7 +19,7 @@ namespace XQScriptStore
     /// <summary>
     /// The users' scripts on the SQL Server the compile form (033) reads all users from (setting
     /// SqlDB): one table per script type, as in the SQLite store, each row keyed by AppId, UserId
-    /// and Id. Requests are the SQLite store's (AppId, UserId, Type, Id; Status for the compile
+    /// and Id. Requests are the SQLite store's (AppId, UserId, Type, Id, Name; Status for the compile
     /// status); DryRun leaves the server unchanged.
     /// </summary>
     public class StorageMSSql : IStorage
@@ -63,6 +63,11 @@ namespace XQScriptStore
                             {
                                 cmd.CommandText += " and Id=@Id";
                                 cmd.Parameters.AddWithValue("@Id", q["Id"]);
+                            }
+                            if (q.ContainsKey("Name"))
+                            {
+                                cmd.CommandText += " and Name=@Name";
+                                cmd.Parameters.AddWithValue("@Name", q["Name"]);
                             }
                             if (q.ContainsKey("Status"))
                             {
