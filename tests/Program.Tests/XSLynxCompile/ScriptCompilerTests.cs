@@ -141,6 +141,33 @@ namespace Program.Tests.XSLynxCompile
             }
         }
 
+        // The daily script log keeps each compile (CompileScriptAsync, as 010 and 033 compile).
+        [Fact]
+        public void EachCompileOfTheDayIsLogged() => CompileDomain.Run(EachCompileIsLoggedIn);
+
+        private static void EachCompileIsLoggedIn()
+        {
+            string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc script = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "Logged", "plot1(Close - Open);\n");
+            for (int i = 0; i < 2; i++)
+            {
+                var stage = config.CreateWorkStage();
+                var result = (System.Collections.Generic.IDictionary<string, object>)new ScriptCompiler(stage).CompileScriptAsync(new CompileRequest
+                {
+                    WorkStage = stage,
+                    Lang = "TW",
+                    Script = script,
+                    Storage = storage,
+                    Tracker = new FunctionTracker(config) { Storage = storage },
+                }).Result;
+                Assert.False(result.ContainsKey("Failed"), string.Join(", ", result));
+            }
+
+            Assert.Equal(2, new StorageScriptLog().QueryScriptsAsync(new { AppId = config.AppID, UserId = "U1", Type = script.Scripttype, Id = script.ID }).Result.Count());
+        }
+
         [Fact]
         public void InitPreparsesTheFunctionLibrary() => CompileDomain.Run(InitIn);
 

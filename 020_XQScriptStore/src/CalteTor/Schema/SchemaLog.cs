@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 
 namespace CalteTor.Schema
 {
     /// <summary>
-    /// 每日腳本紀錄 (StorageScriptLog) 的資料結構：表格同 v6.1，名稱為 "log"
+    /// 每日腳本紀錄 (StorageScriptLog) 的資料結構：表格同 v6.1，名稱為 "log"；每次編譯新增一列，
+    /// 同一腳本一天可有多列，所以 Id 不是主鍵
     /// </summary>
     public class SchemaLog : SchemaVersion6Point1, ISchema
     {
@@ -17,6 +19,11 @@ namespace CalteTor.Schema
         /// </summary>
         internal SchemaLog()
         {
+            foreach (Column id in this.Tables.SelectMany(t => t).Where(c => c.PrimaryKey))
+            {
+                id.PrimaryKey = false;
+                id.Unique = false;
+            }
         }
     }
 }
