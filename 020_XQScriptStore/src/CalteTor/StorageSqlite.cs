@@ -61,7 +61,12 @@ namespace CalteTor
                         var schema = (ver.Version as object).ToString().SelectSchema();
                         if (schema != Schema)
                         {
-                            schema.MigrateTo(Schema, conn, trans);
+                            // A v3 file is the older store's: its helper re-encodes the old
+                            // encoding and then migrates the layout.
+                            if (schema is SchemaVersion3)
+                                XQScriptStore.StoreSqlite.CheckDbVersion(conn, null, null);
+                            else
+                                schema.MigrateTo(Schema, conn, trans);
                             trans.Commit();
                             // SQLite does not allow VACUUM inside a transaction, so it runs only
                             // after the migration has been committed.
@@ -123,7 +128,7 @@ namespace CalteTor
             else if (args.ContainsKey("AppId") && args.ContainsKey("UserId"))
             {
                 var builder = new SQLiteConnectionStringBuilder();
-                builder.DataSource = string.Format("{0}{1}{2}\\{3}\\{4}_{5}_script.sqlite", WorkingDirectory, GlobalConfig.DataDir, q.AppId, q.UserId, q.AppId, q.UserId);
+                builder.DataSource = string.Format("{0}{1}{2}{6}{3}{6}{4}_{5}_script.sqlite", WorkingDirectory, GlobalConfig.DataDir, q.AppId, q.UserId, q.AppId, q.UserId, System.IO.Path.DirectorySeparatorChar);
                 return builder;
             }
             else throw new ArgumentException("StorageSqlite 無法建立適當的連線字串。");

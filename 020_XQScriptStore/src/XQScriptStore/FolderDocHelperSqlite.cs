@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.SQLite;
+using BrideVo.Common;
 using BrideVo.Script;
 
 namespace XQScriptStore
@@ -11,7 +12,7 @@ namespace XQScriptStore
         {
             get;
             set;
-        }
+        } = GlobalConfig.XSFolder;
 
         /// <summary>
         /// Select is lazy, but Find returns a List, so the rows are already read before the

@@ -78,13 +78,12 @@ namespace XQScriptStore
 			// 重新建立資料庫
 			if(bCreate)
 				createDatabase(conn);
-			else
-				CheckDbVersion(conn, appid, userid);
+			CheckDbVersion(conn, appid, userid);
 
 			return conn;
 		}
 
-		private static void CheckDbVersion(SQLiteConnection db, string appid, string userid)
+		internal static void CheckDbVersion(SQLiteConnection db, string appid, string userid)
 		{
 			using(var trans = db.BeginTransaction())
 			{
@@ -173,10 +172,9 @@ namespace XQScriptStore
 							throw new InvalidDataException(string.Format("轉換腳本時發生錯誤。共 {0} 個腳本，轉換成功 {1} 個。", list.Count, updated_count));
 					}
 
-					verRow.Version = GlobalConfig.SqliteVersion;
-					// The version table holds a single row, so an update with no condition
-					// rewrites that row.
-					SQLiteHelper.Update(db, TABLE_VERSION, verRow);
+					// The tables are now v3's with the current encoding: the schema migration
+					// brings them to the current layout and stamps its version.
+					CalteTor.Schema.SchemaExtensions.MigrateTo(CalteTor.Schema.SchemaExtensions.SelectSchema("3"), CalteTor.Schema.SchemaExtensions.SelectSchema(GlobalConfig.SqliteVersion), db, trans);
 				}
 
 				trans.Commit();
@@ -201,7 +199,7 @@ namespace XQScriptStore
 
 			// The version row is inserted after the commit, outside the transaction.
 			VersionRow verRow = new VersionRow();
-			verRow.Version = GlobalConfig.SqliteVersion;
+			verRow.Version = "3";
 			SQLiteHelper.Insert(conn, TABLE_VERSION, verRow);
 		}
 	}

@@ -41,7 +41,7 @@ namespace XQScriptStore
       /// This is passed to StoreSqlite.GetSqliteDB on every call, together with the app, user and
       /// group, to pick which SQLite database to open.
       /// </summary>
-      public string WorkingDirectory { get; set; }
+      public string WorkingDirectory { get; set; } = GlobalConfig.XSFolder;
 
       /// <summary>
       /// Looks up one script by its Name column in the table for its script type. It returns null

@@ -1,4 +1,5 @@
 using System.Data.SQLite;
+using BrideVo.Common;
 using BrideVo.Script;
 
 namespace XQScriptStore
@@ -9,7 +10,7 @@ namespace XQScriptStore
         {
             get;
             set;
-        }
+        } = GlobalConfig.XSFolder;
 
         /// <summary>
         /// Each call opens its own database for the given app, user and group under

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using BrideVo.Common;
 using BrideVo.Common.Script;
 using BrideVo.Script;
@@ -26,6 +27,8 @@ namespace Program.Tests.XQLynx
             string args = $"-appid {app} -uid U1 -scriptid {script.ID} -type 2";
 
             Assert.Equal(0, XQLynxCompileHelper.Parse(args));
+            // Parse's result is in the store Compile reads.
+            Assert.Equal(CompileStatus.OK, storage.QueryScriptsAsync(new { AppId = script.AppID, UserId = "U1", Type = script.Scripttype, Id = script.ID }).Result.Single().CompileStatus);
             Assert.Equal(0, XQLynxCompileHelper.Compile(args));
 
             var config = GlobalConfig.GetConfigAsync(app, "U1").Result;

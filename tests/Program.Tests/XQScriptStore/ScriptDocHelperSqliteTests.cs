@@ -5,7 +5,8 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using BrideVo.Common;
 using BrideVo.Script;
-using BrideVo.Util;
+using CalteTor;
+using CalteTor.Schema;
 using JDEncryptUtilWrap;
 using XQScriptStore;
 using Xunit;
@@ -15,12 +16,10 @@ namespace Program.Tests.XQScriptStore
     // The store helpers as GlobalConfig loads them, by the assembly-qualified names it holds.
     public class ScriptDocHelperSqliteTests
     {
-        private static T Load<T>(string assemblyQualifiedName, string workingDirectory)
-        {
-            T helper = GlobalConfig.CreateInstance<T>(assemblyQualifiedName);
-            helper.GetType().GetProperty("WorkingDirectory").SetValue(helper, workingDirectory);
-            return helper;
-        }
+        // The helpers work in the store's folder (XSFolder), the one StorageSqlite works in.
+        private static T Load<T>(string assemblyQualifiedName) => GlobalConfig.CreateInstance<T>(assemblyQualifiedName);
+
+        private static string NewApp() => "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         private static ScriptDoc NewSensor(string name)
         {
@@ -41,30 +40,32 @@ namespace Program.Tests.XQScriptStore
 
         private static void ScriptFolderAndVersionAreStoredByTheHelpersGlobalConfigLoadsIn()
         {
-            string dir = StoreConfig.NewWorkingDirectory();
-            var scripts = Load<IScriptDocHelper>(GlobalConfig.scriptStoreAssemblyQualifiedName, dir);
-            var folders = Load<IFolderDocHelper>(GlobalConfig.folderStoreAssemblyQualifiedName, dir);
-            var versions = Load<IVersionDocHelper>(GlobalConfig.versionStoreAssemblyQualifiedName, dir);
+            string app = NewApp();
+            var scripts = Load<IScriptDocHelper>(GlobalConfig.scriptStoreAssemblyQualifiedName);
+            var folders = Load<IFolderDocHelper>(GlobalConfig.folderStoreAssemblyQualifiedName);
+            var versions = Load<IVersionDocHelper>(GlobalConfig.versionStoreAssemblyQualifiedName);
 
             ScriptDoc sensor = NewSensor("Breakout");
-            Assert.Equal(1, scripts.InsertScript("A", "U", "", sensor));
-            ScriptDoc found = scripts.FindScriptDocByName("A", "U", "", "Breakout", sensor.Scripttype);
+            Assert.Equal(1, scripts.InsertScript(app, "U", "", sensor));
+            ScriptDoc found = scripts.FindScriptDocByName(app, "U", "", "Breakout", sensor.Scripttype);
             Assert.Equal(sensor.ID, found.ID);
             Assert.Equal(sensor.XS, found.XS);
             Assert.Equal("owner", found.Identify);
             Assert.Equal("alerts", found.Folder.Name);
 
             sensor.XS = "ret = close < open;";
-            Assert.Equal(1, scripts.UpdateScript("A", "U", "", sensor));
-            Assert.Equal(sensor.XS, scripts.FindScriptDocByGUID("A", "U", "", sensor.ID, sensor.Scripttype).XS);
+            Assert.Equal(1, scripts.UpdateScript(app, "U", "", sensor));
+            Assert.Equal(sensor.XS, scripts.FindScriptDocByGUID(app, "U", "", sensor.ID, sensor.Scripttype).XS);
+            // The store reads the same file.
+            Assert.Equal(sensor.XS, new StorageSqlite().QueryScriptsAsync(new { AppId = app, UserId = "U", Type = sensor.Scripttype, Id = sensor.ID }).Result.Single().XS);
 
-            Assert.Equal(1, folders.InsertFolder("A", "U", "", new FolderDoc { Name = "alerts", ScriptType = ScriptType.Sensor }));
-            Assert.Equal(ScriptType.Sensor, folders.FindFolderDoc("A", "U", "", "alerts", ScriptType.Sensor).ScriptType);
-            Assert.Equal("6.1", versions.FindVersionDoc("A", "U", "").Version);
+            Assert.Equal(1, folders.InsertFolder(app, "U", "", new FolderDoc { Name = "alerts", ScriptType = ScriptType.Sensor }));
+            Assert.Equal(ScriptType.Sensor, folders.FindFolderDoc(app, "U", "", "alerts", ScriptType.Sensor).ScriptType);
+            Assert.Equal("6.1", versions.FindVersionDoc(app, "U", "").Version);
 
-            Assert.Equal(1, scripts.RemoveScriptByGUID("A", "U", "", sensor.ID, sensor.Scripttype));
-            Assert.Null(scripts.FindScriptDocByGUID("A", "U", "", sensor.ID, sensor.Scripttype));
-            Assert.Throws<Exception>(() => scripts.FindScriptDocByGUID("A", "U", "", sensor.ID, (int)ScriptType.AutoTrade));
+            Assert.Equal(1, scripts.RemoveScriptByGUID(app, "U", "", sensor.ID, sensor.Scripttype));
+            Assert.Null(scripts.FindScriptDocByGUID(app, "U", "", sensor.ID, sensor.Scripttype));
+            Assert.Throws<Exception>(() => scripts.FindScriptDocByGUID(app, "U", "", sensor.ID, (int)ScriptType.AutoTrade));
         }
 
         private static string OldEncoding(string text)
@@ -75,41 +76,53 @@ namespace Program.Tests.XQScriptStore
             finally { JDEncryptUtil.FreeBuffer(ptr); }
         }
 
-        [Fact]
-        public void VersionThreeScriptsInTheOldEncodingAreReencodedOnOpen() => StoreConfig.Run(VersionThreeScriptsInTheOldEncodingAreReencodedOnOpenIn);
-
-        private static void VersionThreeScriptsInTheOldEncodingAreReencodedOnOpenIn()
+        /// <summary>A version 3 store as SchemaVersion3 describes it, holding the sensor in the old encoding.</summary>
+        private static string VersionThreeStore(ScriptDoc sensor)
         {
-            string dir = StoreConfig.NewWorkingDirectory();
-            var scripts = Load<IScriptDocHelper>(GlobalConfig.scriptStoreAssemblyQualifiedName, dir);
-            ScriptDoc sensor = NewSensor("Legacy");
-            scripts.InsertScript("A", "U", "", sensor);
-
-            // Turn the file into a version 3 one: every encrypted column in the old encoding.
-            string[] columns = { "StatusMask", "XS", "ParamList", "PlotList", "Extra", "Identify" };
-            using (var conn = new SQLiteConnection("DATA SOURCE=" + dir + System.IO.Path.Combine("Data", "A", "U", "A_U_script.sqlite")))
+            string app = NewApp();
+            string file = GlobalConfig.XSFolder + System.IO.Path.Combine("Data", app, "U", app + "_U_script.sqlite");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+            var encoded = new Dictionary<string, string>
+            {
+                ["StatusMask"] = sensor.StatusMask, ["XS"] = sensor.XS, ["ParamList"] = sensor.ParamList.ToString(),
+                ["PlotList"] = sensor.PlotList.ToString(), ["Extra"] = sensor.Extra.ToString(), ["Identify"] = sensor.Identify,
+            };
+            using (var conn = new SQLiteConnection("DATA SOURCE=" + file))
+            using (var cmd = new SQLiteCommand(StatementBuilder.Build(SchemaExtensions.SelectSchema("3")) + "insert into Version values ('3');" +
+                "insert into Sensor (ID, Name, Folder, " + string.Join(",", encoded.Keys) + ") values (@ID, @Name, 'alerts', " + string.Join(",", encoded.Keys.Select(c => "@" + c)) + ");", conn))
             {
                 conn.Open();
-                var values = new Dictionary<string, string>();
-                using (var read = new SQLiteCommand("select " + string.Join(",", columns) + " from Sensor", conn))
-                using (var reader = read.ExecuteReader())
-                {
-                    reader.Read();
-                    foreach (string column in columns)
-                        values[column] = OldEncoding(Utils.Decrypt(reader.GetString(reader.GetOrdinal(column))));
-                }
-                using (var write = new SQLiteCommand("update Sensor set " + string.Join(",", columns.Select(c => c + "=@" + c)) + "; update Version set Version='3';", conn))
-                {
-                    foreach (string column in columns)
-                        write.Parameters.AddWithValue("@" + column, values[column]);
-                    write.ExecuteNonQuery();
-                }
+                cmd.Parameters.AddWithValue("@ID", sensor.ID);
+                cmd.Parameters.AddWithValue("@Name", sensor.Name);
+                foreach (var column in encoded)
+                    cmd.Parameters.AddWithValue("@" + column.Key, OldEncoding(column.Value));
+                cmd.ExecuteNonQuery();
             }
+            return app;
+        }
 
-            ScriptDoc found = scripts.FindScriptDocByGUID("A", "U", "", sensor.ID, sensor.Scripttype);
+        [Fact]
+        public void VersionThreeStoreIsReencodedAndMigratedByEitherStore() => StoreConfig.Run(VersionThreeStoreIsReencodedAndMigratedByEitherStoreIn);
+
+        private static void VersionThreeStoreIsReencodedAndMigratedByEitherStoreIn()
+        {
+            ScriptDoc sensor = NewSensor("Legacy");
+            // Opened by the helpers first: read back, and the store's next insert fits the layout.
+            string app = VersionThreeStore(sensor);
+            ScriptDoc found = Load<IScriptDocHelper>(GlobalConfig.scriptStoreAssemblyQualifiedName).FindScriptDocByGUID(app, "U", "", sensor.ID, sensor.Scripttype);
             Assert.Equal("ret = close > open;", found.XS);
             Assert.Equal("owner", found.Identify);
-            Assert.Equal("6.1", Load<IVersionDocHelper>(GlobalConfig.versionStoreAssemblyQualifiedName, dir).FindVersionDoc("A", "U", "").Version);
+            ScriptDoc next = NewSensor("Next");
+            next.AppID = app;
+            next.UserID = "U";
+            new StorageSqlite().InsertScriptsAsync(next).Wait();
+
+            // Opened by the store first.
+            app = VersionThreeStore(sensor);
+            ScriptDoc read = new StorageSqlite().QueryScriptsAsync(new { AppId = app, UserId = "U", Type = sensor.Scripttype, Id = sensor.ID }).Result.Single();
+            Assert.Equal("ret = close > open;", read.XS);
+            Assert.Equal("owner", read.Identify);
+            Assert.Equal("6.1", Load<IVersionDocHelper>(GlobalConfig.versionStoreAssemblyQualifiedName).FindVersionDoc(app, "U", "").Version);
         }
 
         [Fact]

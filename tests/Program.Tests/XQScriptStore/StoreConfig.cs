@@ -10,7 +10,7 @@ namespace Program.Tests.XQScriptStore
 {
     /// <summary>
     /// The store reads its settings through GlobalConfig from the program's config file (schema
-    /// version, log folder, a &lt;Logger&gt; section). The test host's config has none of them, so
+    /// version, log folder, a &lt;Logger&gt; section, its folder). The test host's config has none of them, so
     /// the store tests run in an application domain of their own whose config file has them, the
     /// test host's binding redirects kept.
     /// </summary>
@@ -62,7 +62,7 @@ namespace Program.Tests.XQScriptStore
         private static Runner CreateRunner()
         {
             Directory.CreateDirectory(Root);
-            return CreateRunner("XQScriptStore tests", AppDomain.CurrentDomain.BaseDirectory, Root + "store.config", Root + "log/");
+            return CreateRunner("XQScriptStore tests", AppDomain.CurrentDomain.BaseDirectory, Root + "store.config", Root + "log/", Setting("XSFolder", Root));
         }
 
         /// <summary>

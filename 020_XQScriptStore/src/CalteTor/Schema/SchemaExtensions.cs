@@ -287,9 +287,10 @@ namespace CalteTor.Schema
         /// <returns>解密結果</returns>
         public static String Decrypt(String cypher)
         {
+            // An empty column (a v3 script without Identify) stays empty.
             if (cypher == null)
             {
-                throw new ArgumentNullException("解密對象不能為空。");
+                return null;
             }
 
             // ptr starts at zero so the finally block still has a defined value to free if

@@ -38,11 +38,11 @@ namespace CalteTor.Schema
         #region Methods
 
         /// <summary>
-        /// v3 的表格即 XQScriptStore 以 ScriptRow 建立的表格：欄位名稱同其屬性，加密欄位為舊編碼 (SecString)。
+        /// v3 的表格即 XQScriptStore 以 ScriptRow 建立的表格 (Function 到 ValueFunction 六種)：欄位名稱同其屬性，加密欄位為舊編碼 (SecString)。
         /// </summary>
         private static List<SchemaTable> BuildTables()
         {
-            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Select(k => new SchemaTable
+            List<SchemaTable> tables = Enum.GetNames(typeof(ScriptType)).Skip(1).Take(6).Select(k => new SchemaTable
             {
                 Name = k,
                 Columns = new Column[]
