@@ -545,7 +545,7 @@ namespace DAQEngineComm
                 if (string.IsNullOrEmpty(strFolder))
                 {
 
-                    strFolder = new Uri(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase)).LocalPath;
+                    strFolder = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 }
                 if (string.IsNullOrEmpty(strAPPID))
                 {
@@ -554,7 +554,7 @@ namespace DAQEngineComm
                     
                 string strAppPath = strFolder + "\\" + strAPPID + ".exe";                
                 string sChkProcessName = System.IO.Path.GetFileNameWithoutExtension(strAppPath).ToLower();
-                System.Diagnostics.Process[] allprocs = System.Diagnostics.Process.GetProcesses();
+                System.Diagnostics.Process[] allprocs = System.Diagnostics.Process.GetProcessesByName(sChkProcessName);
                 foreach (System.Diagnostics.Process proc in allprocs)
                 {
                     if (proc.ProcessName.ToLower() == sChkProcessName)

@@ -21,9 +21,9 @@ namespace Program.Tests.DAQEngineComm
     }
 
     /// <summary>
-    /// Runs the data-engine stand-in (stubs/DAQEngine: daq.exe, which starts DAQEngine.exe) for the
-    /// tests and connects DAQEngineCommMgr to it. Tests that use it share the "DAQEngine" collection
-    /// so they run one at a time.
+    /// Runs the data-engine stand-in (stubs/DAQEngine: daq.exe, which starts DAQEngine.exe, copied
+    /// beside the tests) for the tests and connects DAQEngineCommMgr to it. Tests that use it share
+    /// the "DAQEngine" collection so they run one at a time.
     /// </summary>
     public static class EngineHost
     {
@@ -32,21 +32,16 @@ namespace Program.Tests.DAQEngineComm
 
         static string FindDaqExe()
         {
-            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "stubs", "DAQEngine", "bin")))
-                dir = dir.Parent;
-            if (dir == null)
-                throw new InvalidOperationException("stubs/DAQEngine is not built");
-            return Directory.GetFiles(Path.Combine(dir.FullName, "stubs", "DAQEngine", "bin"), "daq.exe", SearchOption.AllDirectories)
-                .OrderByDescending(File.GetLastWriteTimeUtc).First();
+            return Path.Combine(Path.GetDirectoryName(typeof(DAQEngineCommMgr).Assembly.Location), "daq.exe");
         }
 
         public static void Start()
         {
             if (s_Daq != null && !s_Daq.HasExited)
                 return;
-            // daq.exe starts again under its own name and starts the engine.
-            Process.Start(new ProcessStartInfo(FindDaqExe()) { UseShellExecute = false }).WaitForExit();
+            // The client starts daq.exe beside it unless one runs; daq.exe starts again under its own
+            // name and starts the engine.
+            DAQEngineCommMgr.instance.OpenXQAPP();
             WaitUntil(() => Ours("daq").Length > 0 && Ours("DAQEngine").Length > 0, 10000);
             s_Daq = Ours("daq").First();
             // Ready once the engine hands out its port.
@@ -68,13 +63,14 @@ namespace Program.Tests.DAQEngineComm
         {
             if (s_Daq == null)
                 return;
+            int[] pids = Ours("daq").Concat(Ours("DAQEngine")).Select(p => p.Id).ToArray();
             if (!s_Daq.HasExited)
                 s_Daq.Kill();
             s_Daq.WaitForExit();
             s_Daq = null;
             s_bConnected = false;
-            // The engine ends itself once its host is gone.
-            WaitUntil(() => Ours("DAQEngine").Length == 0, 10000);
+            // The engine ends itself once its host is gone; both are found by name until reaped.
+            WaitUntil(() => pids.All(pid => !Directory.Exists("/proc/" + pid)), 10000);
         }
 
         /// <summary>Starts the engine and brings up the client as the add-in does, once.</summary>
@@ -83,10 +79,21 @@ namespace Program.Tests.DAQEngineComm
             Start();
             if (s_bConnected)
                 return;
-            if (!DAQEngineCommMgr.instance.Init(true))
-                throw new InvalidOperationException("DAQEngineCommMgr.Init failed");
-            if (!WaitUntil(() => DAQEngineCommMgr.instance.GetMainGroup(1) != null && DAQEngineCommMgr.instance.GetAllExchangeIDs().Length > 0, 15000))
-                throw new TimeoutException("symbol cache not filled");
+            // Init connects anew; the symbol cache outlives the old connection, so wait for the new one too.
+            bool bUp = false;
+            ConnectStatusDelegate onStatus = b => bUp = b;
+            DAQEngineCommMgr.instance.OnConnectStatus += onStatus;
+            try
+            {
+                if (!DAQEngineCommMgr.instance.Init(true))
+                    throw new InvalidOperationException("DAQEngineCommMgr.Init failed");
+                if (!WaitUntil(() => bUp && DAQEngineCommMgr.instance.GetMainGroup(1) != null && DAQEngineCommMgr.instance.GetAllExchangeIDs().Length > 0, 15000))
+                    throw new TimeoutException("symbol cache not filled");
+            }
+            finally
+            {
+                DAQEngineCommMgr.instance.OnConnectStatus -= onStatus;
+            }
             s_bConnected = true;
         }
 
