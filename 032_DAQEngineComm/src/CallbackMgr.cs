@@ -194,7 +194,7 @@ namespace DAQEngineComm
             {
                 return false;
             }
-            return table.RefQuoteField(callback, eField);
+            return table.UnRefQuoteField(callback, eField);
         }
         public bool RefTick(string sFullID, IRTDataCallback callback, int nTickID)
         {

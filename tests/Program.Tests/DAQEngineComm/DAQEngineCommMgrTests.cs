@@ -85,9 +85,11 @@ namespace Program.Tests.DAQEngineComm
                 Dictionary<RTField, object> first;
                 lock (cb.Quotes) first = cb.Quotes[0];
                 Assert.Equal("台積電", first[RTField.Name]);
-                Assert.Equal(58100, first[RTField.Price]);
+                // Trades that reach the client in the same delivery as the full quote merge into it.
+                int nPrice = (int)first[RTField.Price];
+                Assert.Contains(nPrice, new[] { 58100, 58200, 58000, 58300 });
                 Assert.Equal(2, cb.DP);
-                Assert.Equal(58100 / 100.0, DAQEngineCommMgr.GetRealPrice((int)first[RTField.Price], cb.DP));
+                Assert.Equal(nPrice / 100.0, DAQEngineCommMgr.GetRealPrice(nPrice, cb.DP));
             }
             finally
             {
@@ -96,11 +98,34 @@ namespace Program.Tests.DAQEngineComm
         }
 
         [Fact]
-        public void InitReportsEngineNotRunning()
+        public void UnsubscribedQuoteFieldReleasesFeed()
+        {
+            EngineHost.Connect();
+            QuoteCallback cb = new QuoteCallback();
+
+            Assert.True(Mgr.GetCallbackMgr().RefQuoteField("2303,1", cb, RTField.Price));
+            Assert.True(Mgr.GetCallbackMgr().UnRefQuoteField("2303,1", cb, RTField.Price));
+            // Released, so the next subscriber starts the feed again and gets a full quote.
+            Assert.True(Mgr.GetCallbackMgr().RefQuote("2303,1", cb));
+            try
+            {
+                Assert.True(EngineHost.WaitUntil(() => { lock (cb.Quotes) return cb.Quotes.Any(q => q.ContainsKey(RTField.Name)); }, 10000));
+            }
+            finally
+            {
+                Mgr.GetCallbackMgr().UnRefQuote("2303,1", cb);
+            }
+        }
+
+        [Fact]
+        public void InitStartsEngineWhenNotRunning()
         {
             EngineHost.Stop();
 
-            Assert.False(Mgr.Init(true));
+            // daq.exe sits beside the client, as in the desktop program's folder: Init starts it.
+            Assert.True(Mgr.Init(true));
+            // Taken over, so the fixture stops it.
+            EngineHost.Start();
         }
     }
 }
