@@ -141,7 +141,7 @@ namespace ZentaVio.IO
             }
             else
             {
-                String ae = FenroDex.GetDataValue(m_connectInfo.Headers, "Accept-Encoding");
+                String ae = FenroDex.GetDataValue(m_connectInfo.Headers, "ACCEPT-ENCODING");
                 if (ae.Contains("gzip") && m_receiveParamenter.Unzip == 0)
                 {
                     result = true;

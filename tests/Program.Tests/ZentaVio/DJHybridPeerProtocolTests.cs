@@ -87,6 +87,8 @@ namespace Program.Tests.ZentaVio
             }
         }
 
+        private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
+
         private static string ReadHttpResponse(NetworkStream stream)
         {
             byte[] buffer = new byte[8192];
@@ -95,7 +97,8 @@ namespace Program.Tests.ZentaVio
             {
                 int n = stream.Read(buffer, 0, buffer.Length);
                 Assert.True(n > 0);
-                text.Append(Encoding.UTF8.GetString(buffer, 0, n));
+                // one char per byte, so Content-Length counts the body and a gzip body stays whole
+                text.Append(Latin1.GetString(buffer, 0, n));
                 string s = text.ToString();
                 int headEnd = s.IndexOf("\r\n\r\n", StringComparison.Ordinal);
                 if (headEnd < 0)
@@ -183,6 +186,14 @@ namespace Program.Tests.ZentaVio
                     stream.Write(command, 0, command.Length);
                     string answered = ReadHttpResponse(stream);
                     Assert.EndsWith("{\"ctx\":\"ctx1\",\"c\":\"k7\",\"p\":\"echo:hello\"}", answered);
+
+                    // a client that accepts gzip gets the reply gzipped
+                    byte[] zipped = Encoding.ASCII.GetBytes("GET /app/hp/CMD?_ctx=ctx1&_key=k8&p=hi HTTP/1.1\r\nHost: 127.0.0.1\r\nAccept-Encoding: gzip\r\n\r\n");
+                    stream.Write(zipped, 0, zipped.Length);
+                    string gzipped = ReadHttpResponse(stream);
+                    Assert.Contains("\r\nContent-Encoding: gzip\r\n", gzipped);
+                    byte[] body = Latin1.GetBytes(gzipped.Substring(gzipped.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4));
+                    Assert.Equal("{\"ctx\":\"ctx1\",\"c\":\"k8\",\"p\":\"echo:hi\"}", Encoding.UTF8.GetString(FenroDex.UnGunZipMessage(body)));
 
                     // an action the protocol does not know is refused with 404
                     byte[] other = Encoding.ASCII.GetBytes("GET /app/hp/OTHER HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
