@@ -86,6 +86,8 @@ namespace ExcelHost
         {
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.Run(new HostForm());
+            // The spreadsheet ends its process when it closes, whatever threads the add-in left running.
+            Environment.Exit(0);
         }
     }
 }
