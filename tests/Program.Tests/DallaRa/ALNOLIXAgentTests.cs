@@ -30,6 +30,7 @@ namespace Program.Tests.DallaRa
 
         private ALNOLIXAgent CreateAgent()
         {
+            OmsData.ClearSavedBooks();
             ALNOLIXAgent agent = ALNOLIXServer.CreateOMSAgent(m_fixture.Config);
             Assert.NotNull(agent);
             return agent;

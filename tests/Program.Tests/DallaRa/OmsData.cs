@@ -41,6 +41,19 @@ namespace Program.Tests.DallaRa
             return port;
         }
 
+        /// <summary>
+        /// The twins (001, 025) share the process's log service, so both keep their saved books in one
+        /// data folder and number their agents from 1 alike: each test's agent starts with none saved.
+        /// </summary>
+        public static void ClearSavedBooks()
+        {
+            string logDir = global::ZentaVio.DJSingleton<global::ZentaVio.DJLogService>.Instance().WriteProcessor?.LogDir;
+            if (logDir != null && Directory.Exists(Path.Combine(logDir, "data")))
+            {
+                Directory.Delete(Path.Combine(logDir, "data"), true);
+            }
+        }
+
         public static string Config(int port, string part)
         {
             string logDir = Path.Combine(Path.GetTempPath(), "omstests_" + part + "_" + Guid.NewGuid().ToString("N"));

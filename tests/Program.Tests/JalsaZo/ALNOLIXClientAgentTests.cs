@@ -31,6 +31,7 @@ namespace Program.Tests.JalsaZo
 
         private ALNOLIXClientAgent CreateAgent()
         {
+            OmsData.ClearSavedBooks();
             ALNOLIXClientAgent agent = ALNOLIXClientServer.CreateOMSClientAgent(m_fixture.Config);
             Assert.NotNull(agent);
             return agent;

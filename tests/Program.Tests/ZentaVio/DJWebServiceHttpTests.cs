@@ -131,7 +131,8 @@ namespace Program.Tests.ZentaVio
         {
             int port = FreePort();
             DJWebServiceClientServer client = new DJWebServiceClientServer();
-            client.Config.SetConfigStr("<Config><LogService/><ConnnectManager remoteIP='127.0.0.1' remotePort='" + port + "' queryTimeout='1000' /></Config>");
+            // The client sets up the process's one log service; it gets a folder as the agents' configs give it.
+            client.Config.SetConfigStr("<Config><LogService logDir='" + Path.Combine(Path.GetTempPath(), "zentaviotests") + "'/><ConnnectManager remoteIP='127.0.0.1' remotePort='" + port + "' queryTimeout='1000' /></Config>");
             client.InitializeService();
             client.StartService();
             try
