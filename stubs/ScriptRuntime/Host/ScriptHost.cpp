@@ -11,7 +11,7 @@
 
 typedef ScriptBase* (*CreateScriptFn)(const char* szScriptName, IScriptContext* ctx);
 
-class HostContext : public IScriptContext, public IScriptRuntimeExtSvcPlot
+class HostContext : public IScriptContext, public IScriptRuntimeExtSvcPlot, public IScriptRuntimeExtSvcLoop
 {
 public:
 	HostContext(const std::string& strFolder, std::istream& bars) : m_strFolder(strFolder)
@@ -43,7 +43,12 @@ public:
 		return create(strClass.c_str(), this);
 	}
 
-	void* GetExtService(EXTSVCTYPE type) { return type == EXTSVCTYPE::$Plot ? (IScriptRuntimeExtSvcPlot*)this : NULL; }
+	void* GetExtService(EXTSVCTYPE type)
+	{
+		if (type == EXTSVCTYPE::$Loop)
+			return (IScriptRuntimeExtSvcLoop*)this;
+		return type == EXTSVCTYPE::$Plot ? (IScriptRuntimeExtSvcPlot*)this : NULL;
+	}
 	int GetBarCount() { return (int)m_bars.size(); }
 
 	// A field of a bar; 0 before the first bar.
@@ -70,6 +75,11 @@ public:
 			m_plots.resize(nIndex + 1, NULL);
 		m_plots[nIndex] = pLine;
 	}
+
+	// The stand-in lets each loop run as the script says: it has no debugger or limit to apply.
+	void BeginLoop() {}
+	void OnLoop() {}
+	void EndLoop() {}
 
 	void Print()
 	{

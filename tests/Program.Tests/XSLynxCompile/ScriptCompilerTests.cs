@@ -176,10 +176,11 @@ namespace Program.Tests.XSLynxCompile
             string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
             var storage = new StorageSqlite();
-            // The indicator passes a field and its input to the function; it also keeps a value
+            // The indicator passes a field and its input to the function, which sums in a loop; it also keeps a value
             // once, picks one by switch and averages through a built-in.
             ScriptDoc function = NewScript(config.AppID, config.UserID, ScriptType.Function, "Mom",
-                "input: Price(numericseries), Len(numericsimple);\nMom = Price - Price[Len];\n");
+                "input: Price(numericseries), Len(numericsimple);\nvariable: k(0), d(0);\nd = 0;\n" +
+                "for k = 0 to Len - 1 begin d = d + Price[k] - Price[k + 1]; end;\nMom = d;\n");
             ScriptDoc indicator = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "UseMom",
                 "input: N(2);\nvariable: first(0), s(0);\nonce first = Close;\nswitch (CurrentBar) begin\n  case 1, 2: s = High;\n  default: s = Low;\nend;\n" +
                 "plot1(Mom(Close, N));\nplot2(first + s);\nplot3(Average(Close, 2));\n");
