@@ -243,26 +243,19 @@ namespace JalriLia
             }
             else
             {
-                DateTime tomorrowEndTime = todayEndTime.AddDays(1);
-                // Past midnight, nowTime is already on the next day, so tomorrowEndTime is always
-                // later than it and this side is true from 00:00 up to 23:59 today. In practice
-                // the OR makes almost any time pass the interval test.
-                isTimeInScheduleInterval = nowTime >= todayStartTime || nowTime <= tomorrowEndTime;
+                // The window that holds now opened yesterday when now is before today's end, else
+                // it opens today and ends tomorrow.
+                if (nowTime <= todayEndTime)
+                    todayStartTime = todayStartTime.AddDays(-1);
+                else
+                    todayEndTime = todayEndTime.AddDays(1);
+                isTimeInScheduleInterval = nowTime >= todayStartTime && nowTime <= todayEndTime;
             }
 
             if (isTimeInScheduleInterval)
             {
-                if (startTime <= endTime)
-                {
-                    if (lastExecuteTime >= todayStartTime && lastExecuteTime <= todayEndTime)
-                        return false;
-                }
-                else
-                {
-                    DateTime tomorrowEndTime = todayEndTime.AddDays(1);
-                    if (lastExecuteTime >= todayStartTime && lastExecuteTime <= tomorrowEndTime)
-                        return false;
-                }
+                if (lastExecuteTime >= todayStartTime && lastExecuteTime <= todayEndTime)
+                    return false;
 
                 return true;
             }

@@ -64,15 +64,13 @@ namespace Program.Tests.JalriLia
         public void ARunInsideTheWindowIsNotRepeatedTheSameDay()
         {
             var manager = XSTradeScheduleManager.ScheduleManager;
-            string start = DateTime.Now.AddMinutes(-30).ToString("HH:mm");
+            // Opens an hour ahead and ends half an hour ahead: an overnight window that holds now at any hour.
+            string start = DateTime.Now.AddMinutes(60).ToString("HH:mm");
             string end = DateTime.Now.AddMinutes(30).ToString("HH:mm");
-            if (string.CompareOrdinal(start, end) > 0)
-            {
-                return; // the window would cross midnight
-            }
             Assert.True(manager.CanRunSchedule(start, end, DateTime.MinValue));
             Assert.False(manager.CanRunSchedule(start, end, DateTime.Now.AddMinutes(-1)));
             Assert.False(manager.CanRunSchedule(DateTime.Now.AddMinutes(10).ToString("HH:mm"), DateTime.Now.AddMinutes(20).ToString("HH:mm"), DateTime.MinValue));
+            Assert.False(manager.CanRunSchedule(DateTime.Now.AddMinutes(20).ToString("HH:mm"), DateTime.Now.AddMinutes(-20).ToString("HH:mm"), DateTime.MinValue));
         }
     }
 }
