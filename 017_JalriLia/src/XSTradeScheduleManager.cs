@@ -236,12 +236,7 @@ namespace JalriLia
             DateTime nowTime = DateTime.Now;
             DateTime todayStartTime = DateTime.Today.Add(startTime);
             DateTime todayEndTime = DateTime.Today.Add(endTime);
-            bool isTimeInScheduleInterval = false;
-            if (startTime <= endTime)
-            {
-                isTimeInScheduleInterval = nowTime >= todayStartTime && nowTime <= todayEndTime;
-            }
-            else
+            if (startTime > endTime)
             {
                 // The window that holds now opened yesterday when now is before today's end, else
                 // it opens today and ends tomorrow.
@@ -249,8 +244,8 @@ namespace JalriLia
                     todayStartTime = todayStartTime.AddDays(-1);
                 else
                     todayEndTime = todayEndTime.AddDays(1);
-                isTimeInScheduleInterval = nowTime >= todayStartTime && nowTime <= todayEndTime;
             }
+            bool isTimeInScheduleInterval = nowTime >= todayStartTime && nowTime <= todayEndTime;
 
             if (isTimeInScheduleInterval)
             {
