@@ -94,7 +94,7 @@ namespace DallaRa
             {
                 RowKey = FenroDex.GetDataValue(node, "RowKey", string.Empty),
                 SortKey = FenroDex.GetDataValueLong(node, "SortKey", "0"),
-                ContractValue = FenroDex.GetDataValueInt(node, "ContractValue", "0"),
+                ContractValue = FenroDex.GetDataValueDouble(node, "ContractValue", "0"),
                 TDate = FenroDex.GetDataValueInt(node, "TDate", "0"),
                 TT = FenroDex.GetDataValueInt(node, "TT", "0"),
                 Bid = FenroDex.GetDataValue(node, "Bid", string.Empty),
