@@ -46,9 +46,8 @@ namespace DallaRa
         public static ALNOLIXObjectFuturePosition Create(XmlNode node)
         {
             ALNOLIXObjectFuturePosition futureInventory = new ALNOLIXObjectFuturePosition();
-            // The saved attribute is read as "RowKey" but GetRow writes it as "InfoKey", so
-            // InfoKey comes back empty after a save and reload.
-            futureInventory.InfoKey = FenroDex.GetDataValue(node, "RowKey", string.Empty);
+            // The key is read from the "InfoKey" attribute that GetRow writes.
+            futureInventory.InfoKey = FenroDex.GetDataValue(node, "InfoKey", string.Empty);
             futureInventory.StatementRowKey = FenroDex.GetDataValue(node, "StatementRowKey", string.Empty);
             futureInventory.TDate = FenroDex.GetDataValueInt(node, "TDate", "0");
             futureInventory.TT = FenroDex.GetDataValueInt(node, "TT", "0");
