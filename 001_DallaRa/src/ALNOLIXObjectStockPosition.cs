@@ -41,7 +41,7 @@ namespace DallaRa
         {
             ALNOLIXObjectStockPosition position = new ALNOLIXObjectStockPosition()
             {
-				InfoKey = FenroDex.GetDataValue(node, "RowKey", string.Empty),
+				InfoKey = FenroDex.GetDataValue(node, "InfoKey", FenroDex.GetDataValue(node, "RowKey", string.Empty)),
                 StatementRowKey = FenroDex.GetDataValue(node, "StatementRowKey", string.Empty),
                 TSE = FenroDex.GetDataValueInt(node, "TSE", "1"),
                 TDate = FenroDex.GetDataValueInt(node, "TDate", "0"),
