@@ -1027,8 +1027,8 @@ namespace DallaRa
         }
 
         /// <summary>
-        /// Rebuilds one key from scratch. It clears its statements and removes it from both of
-        /// today's position books, then replays its stored matches in sorted order. Returns -1 if
+        /// Rebuilds one key from scratch. It clears its statements and offset statements, resets it
+        /// in both of today's position books from yesterday's, then replays its stored matches in sorted order. Returns -1 if
         /// any replayed match fails and 1 otherwise. Yesterday's books are not touched.
         /// </summary>
         private int SetStatementRedo(string tradeId)
@@ -1038,6 +1038,10 @@ namespace DallaRa
             if (m_statements.ContainsKey(tradeId))
             {
                 m_statements[tradeId].Clear();
+            }
+            if (m_offsetStatements.ContainsKey(tradeId))
+            {
+                m_offsetStatements.Remove(tradeId);
             }
 
             Dictionary<string, ALNOLIXFutureMatchsInfo> kvpMatchsInfo;
@@ -1055,6 +1059,17 @@ namespace DallaRa
             {
                 kvpPositions[tradeId].Clear();
                 kvpPositions.Remove(tradeId);
+            }
+            foreach (var bsYdy in new string[] { "B", "S" })
+            {
+                var kvpPositionsYdy = FindPositionsYesterday(bsYdy);
+                if (kvpPositionsYdy.ContainsKey(tradeId))
+                {
+                    foreach (var kvpPositon in kvpPositionsYdy[tradeId].Positions)
+                    {
+                        AddPosition(kvpPositon.Value.Clone());
+                    }
+                }
             }
             kvpMatchsInfo = m_matchs;
             if (kvpMatchsInfo.ContainsKey(tradeId))
