@@ -1353,6 +1353,7 @@ namespace DallaRa
                                 offsetStatement.Cost = cost_statement;
                                 offsetStatement.Profit = net_profit;
                                 offsetStatement.OrderType = position.OrderType;
+                                offsetStatement.DayTradeType = position.DayTradeType;
                                 offsetStatement.TDate_Master = positionMaster.TDate;
                                 offsetStatement.OrderNo_Master = positionMaster.OrderNo;
                                 offsetStatement.MatchNo_Master = positionMaster.MatchNo;
