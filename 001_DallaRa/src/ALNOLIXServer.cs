@@ -69,8 +69,9 @@ namespace DallaRa
 		#region ========== Interface ========== 
 
 		/// <summary>
-		/// Only the first call builds, initializes and starts the server; later calls reuse it and
-		/// ignore their own config. The lock keeps two callers from both starting a server.
+		/// Only the first call, or the first after CloseOMSAllAgent, builds, initializes and starts
+		/// the server; later calls reuse it and ignore their own config. The lock keeps two callers
+		/// from both starting a server.
 		/// </summary>
 		private static ALNOLIXServer CreateServer(string config)
 		{
@@ -227,7 +228,7 @@ namespace DallaRa
 			try
 			{
 				// This does nothing when no agent has ever been created. It stops every service
-				// and agent but leaves OMSServer set, so CreateServer will not build a new one.
+				// and agent and clears OMSServer, so CreateServer builds a new one next time.
 				if (OMSServer != null)
 				{
 					StringBuilder mesg = new StringBuilder();
@@ -237,6 +238,7 @@ namespace DallaRa
 					lock (m_lockObj)
 					{
 						OMSServer.FinishService();
+						OMSServer = null;
 					}
 				}
 			}
@@ -413,9 +415,12 @@ namespace DallaRa
 			}
 
 			// 暫停代理人服務
-			foreach (KeyValuePair<string, ALNOLIXAgent> allKV in m_agents)
-            {
-				allKV.Value.SuspendTask(value);
+			lock (m_lockObj)
+			{
+				foreach (KeyValuePair<string, ALNOLIXAgent> allKV in m_agents)
+				{
+					allKV.Value.SuspendTask(value);
+				}
 			}
 
 			if (m_agent != null)
@@ -494,9 +499,12 @@ namespace DallaRa
 			m_webService.GetCommInfo(mesg, type);
 
 			// 取得代理人服務
-			foreach (KeyValuePair<string, ALNOLIXAgent> allKV in m_agents)
+			lock (m_lockObj)
 			{
-				allKV.Value.GetMonitorInfo(mesg, type);
+				foreach (KeyValuePair<string, ALNOLIXAgent> allKV in m_agents)
+				{
+					allKV.Value.GetMonitorInfo(mesg, type);
+				}
 			}
 
 			if (m_agent != null)

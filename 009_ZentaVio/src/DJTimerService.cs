@@ -116,6 +116,7 @@ namespace ZentaVio
                 this.m_watchTime.Change(0, DJConstant.WATCHPROCESSORTIME);
             }
             m_isStart = 1;
+            m_isShutdown = 0;
             return 1;
         }
         public override int SuspendService(int value)
@@ -152,6 +153,10 @@ namespace ZentaVio
             {
                 this.m_watchTime.Dispose();
             }
+            // The timers are disposed, so the next InitializeService builds them again.
+            SystemEvents.TimeChanged -= new EventHandler(SystemEventsTimeChanged);
+            m_isInit = 0;
+            m_isStart = 0;
             m_isShutdown = 1;
             return 1;
         }
