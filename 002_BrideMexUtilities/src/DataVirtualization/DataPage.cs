@@ -51,6 +51,7 @@ namespace BrideMex.Utilities.DataVirtualization
                 if (index < this.Items.Count)
                 {
                     this.Items[index].Data = newItems[index];
+                    this.Items[index].IsEnable = true;
                 }
                 else
                 {
