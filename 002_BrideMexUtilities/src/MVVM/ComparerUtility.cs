@@ -51,9 +51,9 @@ namespace BrideMex.Utilities.MVVM
         {
             var leftV = propGetter(left);
             var rightV = propGetter(right);
-            // Compares right to left, which gives descending order. For values 1 and 2 it returns
-            // positive.
-            return rightV.CompareTo(leftV);
+            // Compares left to right, which gives ascending order. For values 1 and 2 it returns
+            // negative.
+            return leftV.CompareTo(rightV);
         }
     }
 }
