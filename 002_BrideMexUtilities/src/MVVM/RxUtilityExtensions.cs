@@ -549,6 +549,7 @@ namespace BrideMex.Utilities.MVVM
         {
             // Produces Count^Count sequences with repetition. For 3 items that is 27 arrays, so
             // cost grows very fast.
+            if (input.Count == 0) return new IList<T>[] { new T[0] };
             return GetPermutationsWithRept(input, input.Count).Select(i => i.ToArray());
         }
 
