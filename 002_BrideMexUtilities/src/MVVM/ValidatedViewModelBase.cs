@@ -26,6 +26,8 @@ namespace BrideMex.Utilities.MVVM
 
         private Subject<string> _errorPropertyNameSequence = new Subject<string>();
 
+        private HashSet<string> _pendingErrorNames = new HashSet<string>();
+
         #region 檢查錯誤
         private bool _hasErrors;
         public bool HasErrors
@@ -138,9 +140,12 @@ namespace BrideMex.Utilities.MVVM
             else
             {
                 // Copies the input into a new set, so duplicates collapse and later changes to the
-                // caller's sequence are not seen. An empty sequence leaves an empty entry, which
-                // still makes HasErrors true.
+                // caller's sequence are not seen. An empty sequence removes the entry.
                 _errosByPropertyName[propertyName] = new HashSet<string>(errors);
+                if (_errosByPropertyName[propertyName].Count == 0)
+                {
+                    _errosByPropertyName.Remove(propertyName);
+                }
             }
 
             RaiseErrorsChanged(propertyName);
@@ -246,6 +251,10 @@ namespace BrideMex.Utilities.MVVM
                 ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
                 _errorPropertyNameSequence.OnNext(propertyName);
             }
+            else
+            {
+                _pendingErrorNames.Add(propertyName);
+            }
         }
 
         private void ErrorNotifyChanged()
@@ -253,12 +262,13 @@ namespace BrideMex.Utilities.MVVM
             switch (ErrorNotify)
             {
                 case ErrorNotifyState.Enabled:
-                    // Switching to Enabled replays every property that has errors, so bindings
-                    // pick up changes made while Disabled. NonRetrospective gets no such replay.
-                    foreach (var name in _errosByPropertyName.Keys)
+                    // Switching to Enabled replays every property that has errors or changed while
+                    // Disabled, so bindings pick up those changes. NonRetrospective gets no such replay.
+                    foreach (var name in _errosByPropertyName.Keys.Union(_pendingErrorNames).ToArray())
                     {
                         RaiseErrorsChanged(name);
                     }
+                    _pendingErrorNames.Clear();
 
                     break;
 
