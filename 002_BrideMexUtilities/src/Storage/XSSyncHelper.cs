@@ -474,9 +474,9 @@ namespace BrideMex.Utilities.Storage
                 }
             }
             catch (Exception ex) {
-                // A parse failure is only logged. ret is still 0 here, so the caller gets success
-                // with an empty list.
+                // A parse failure is logged and reported as -1 with an empty list.
                 LogManager.Error("XSSyncHelper", "Parse requestList xml error: " + ex.ToString());
+                return -1;
             }
 
             return ret;
