@@ -20,9 +20,9 @@ namespace CyleRix.Components.ComboBoxs
     private void PushStateCombo_Loaded(object sender, RoutedEventArgs e)
     {
       // 手動設定
-      if (PushStateComboBox.Template.FindName("PART_Button", PushStateComboBox) is XSPathButton)
+      if (PushStateComboBox.Template.FindName("PART_Button", PushStateComboBox) is XSPathButton xsPathButton)
       {
-        var xsPathButton = new XSPathButton(ImageType.PushToPhoneDisable, "推播");
+        xsPathButton.SetButton(ImageType.PushToPhoneDisable, "推播");
         xsPathButton.Height = 16;
         xsPathButton.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#808080"));
         xsPathButton.ToolTip = "點擊開啟推播";
