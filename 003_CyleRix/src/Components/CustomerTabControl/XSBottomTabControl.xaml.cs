@@ -542,7 +542,8 @@ namespace CyleRix.Components.CustomerTabControl
             // frame as executing.
             if (state == StrategyState.Stop)
             {
-                this.ChangeEditButtonEnable(true);
+                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                    this.ChangeEditButtonEnable(true);
                 this.ChangeTabColor(id, false);
             }
             else if (state == StrategyState.Start)
@@ -562,17 +563,20 @@ namespace CyleRix.Components.CustomerTabControl
             }
             else if (state == StrategyState.StopOnTime)
             {
-                ChangeEditButtonEnable(true);
+                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                    ChangeEditButtonEnable(true);
                 ChangeTabColor(id, false);
             }
             else if (state == StrategyState.Pause)
             {
-                ChangeEditButtonEnable(false);
+                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                    ChangeEditButtonEnable(false);
                 ChangeTabColor(id, false);
             }
             else
             {
-                ChangeEditButtonEnable(false);
+                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                    ChangeEditButtonEnable(false);
                 ChangeTabColor(id, true);
             }
 
