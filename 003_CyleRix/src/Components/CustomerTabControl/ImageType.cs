@@ -1,8 +1,8 @@
 namespace CyleRix.Components.CustomerTabControl
 {
   /// <summary>
-  /// ScheduleEnable is value 0. XSPathButton.OnApplyTemplate uses it to mean that no image should
-  /// be applied.
+  /// ScheduleEnable is value 0, so a button built from an IConType also holds it; XSPathButton
+  /// tells the two apart by how it was built.
   /// </summary>
   public enum ImageType
   {

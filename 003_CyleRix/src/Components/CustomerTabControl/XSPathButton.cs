@@ -58,6 +58,7 @@ namespace CyleRix.Components.CustomerTabControl
     private double _pathWidth;
     private string _title;
     private ImageType _imageType;
+    private bool _isImageButton;
 
     #endregion Field
 
@@ -96,6 +97,7 @@ namespace CyleRix.Components.CustomerTabControl
       _isOnApplied = false;
       _title = title;
       _imageType = imageType;
+      _isImageButton = true;
       SetButton(imageType, title);
     }
 
@@ -192,10 +194,9 @@ namespace CyleRix.Components.CustomerTabControl
       }
       _isOnApplied = true;
       IsHighlight = _isHighlight;
-      // ScheduleEnable is the enum's default value, so a button built from an IConType also reads
-      // as ScheduleEnable. Skipping it keeps such a button in path mode instead of switching it to
-      // an image.
-      if (_imageType != ImageType.ScheduleEnable)
+      // Only a button built from an ImageType is switched to an image here, so a button built from
+      // an IConType stays in path mode.
+      if (_isImageButton)
       {
         SetButton(_imageType, _title);
       }
