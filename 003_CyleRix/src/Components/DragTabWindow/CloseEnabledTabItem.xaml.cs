@@ -676,7 +676,8 @@ namespace CyleRix.Components.DragTabWindow
             double closeButtonRight = closeButtonLeft + _closeButton.Width + 1;
             double closeButtonTop = closeButtonPoint.Y - 1;
             double closeButtonBottom = closeButtonTop + _closeButton.Height + 1;
-            if (mousePoint.X >= closeButtonLeft &&
+            if (_closeButton.Visibility == Visibility.Visible &&
+                mousePoint.X >= closeButtonLeft &&
                 mousePoint.X <= closeButtonRight &&
                 mousePoint.Y >= closeButtonTop &&
                 mousePoint.Y <= closeButtonBottom)
