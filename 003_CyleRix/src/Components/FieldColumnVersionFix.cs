@@ -21,7 +21,7 @@ namespace CyleRix.Components
         public static void FixSymbolProfitVersion(VersionInfoReader versionStorage)
         {
             var version = string.Empty;
-            versionStorage.Get(VersionInfoKey.SymbolProfitVersion, out version);
+            versionStorage.Get(VersionInfoKey.Interactive_FieldVersion, out version);
             int currentVersion = -1;
             // On missing or non-numeric text, TryParse sets currentVersion to 0, so an unset
             // version counts as version 0 and the migration runs.
