@@ -155,11 +155,12 @@ namespace CyleRix.Components.SearchTextBox
                 //調整延伸列表的寬度
                 SetWidth();
 
-                // This sets the child and StaysOpen but leaves IsOpen untouched. OnLostFocus later
+                // This sets the child and StaysOpen and opens the popup. OnLostFocus later
                 // clears StaysOpen so the popup can close on an outside click.
                 _popup.StaysOpen = true;
                 _popup.Child = item;
                 _popup.ClipToBounds = false;
+                _popup.IsOpen = true;
             }
         }
 
@@ -439,6 +440,11 @@ namespace CyleRix.Components.SearchTextBox
 
             // Only one of the search and clear icons is visible at a time: search when the box is
             // empty, clear otherwise.
+            if (_clearIconBorder == null || _searchIconBorder == null)
+            {
+                return;
+            }
+
             if (Text.Length == 0)
             {
                 _clearIconBorder.Visibility = Visibility.Collapsed;
