@@ -220,7 +220,7 @@ namespace CyleRix.Components.Splitter
 
                     // The divider takes its enabled state from the tuple's Item2. Where no tuple
                     // is found at that position it keeps the GridSplitter default.
-                    Tuple<double, bool, GridUnitType> right = lengths.ElementAtOrDefault(i - 1);
+                    Tuple<double, bool, GridUnitType> right = lengths.ElementAtOrDefault((i - 1) / 2);
 
                     if (right != null)
                     {
@@ -864,7 +864,14 @@ namespace CyleRix.Components.Splitter
             {
                 // Only whichever direction the grid uses has definitions, so at most one branch
                 // applies.
-                grid.RowDefinitions.RemoveRange(0, grid.RowDefinitions.Count - grid.Children.Count);
+                for (int i = grid.RowDefinitions.Count - 1; i >= 0; i--)
+                {
+                    int row = i;
+                    if (!grid.Children.Cast<UIElement>().Any(c => Grid.GetRow(c) == row))
+                    {
+                        grid.RowDefinitions.RemoveAt(i);
+                    }
+                }
                 for (int i = 0; i < grid.RowDefinitions.Count; i++)
                 {
                     Grid.SetRow(grid.Children[i], i);
@@ -872,7 +879,14 @@ namespace CyleRix.Components.Splitter
             }//判断列定义
             else if (grid.ColumnDefinitions.Count > 0 && grid.ColumnDefinitions.Count > grid.Children.Count)
             {
-                grid.ColumnDefinitions.RemoveRange(0, grid.ColumnDefinitions.Count - grid.Children.Count);
+                for (int i = grid.ColumnDefinitions.Count - 1; i >= 0; i--)
+                {
+                    int column = i;
+                    if (!grid.Children.Cast<UIElement>().Any(c => Grid.GetColumn(c) == column))
+                    {
+                        grid.ColumnDefinitions.RemoveAt(i);
+                    }
+                }
                 for (int i = 0; i < grid.ColumnDefinitions.Count; i++)
                 {
                     Grid.SetColumn(grid.Children[i], i);
@@ -1003,6 +1017,14 @@ namespace CyleRix.Components.Splitter
                 _containers.Remove(container);
                 collection.Remove(container);
                 collection.Insert(0, dockElement);
+            }
+            else if (dockElement is SplitContainer)
+            {//首位为普通控件时，容器不再参与布局
+                SplitContainer docked = dockElement as SplitContainer;
+                docked.IsControlFocus = false;
+                docked.Dispose();
+                _containers.Remove(docked);
+                Current = null;
             }
         }
         #endregion
