@@ -30,8 +30,8 @@ namespace CyleRix.Components.XSTextBox
                     return;
                 }
                 item.Value = (int)e.NewValue;
-                // While set, AdjustValue only clamps the text and does not copy it over the Value
-                // that was just assigned from outside.
+                // While set, AdjustValue clamps the Value that was just assigned from outside
+                // instead of parsing the text.
                 item._changeSourceFromValue = true;
                 item.Update();
                 item._changeSourceFromValue = false;
@@ -188,7 +188,8 @@ namespace CyleRix.Components.XSTextBox
         {
             // int.TryParse accepts a leading '+', so the box's own "+3" parses back. For
             // non-numeric text Value stays unchanged, and ShowText then replaces the text.
-            if (int.TryParse(Text, out int result))
+            int result = Value;
+            if (_changeSourceFromValue || int.TryParse(Text, out result))
             {
                 if (result > Maximum)
                 {
