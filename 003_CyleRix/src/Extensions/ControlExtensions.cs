@@ -118,7 +118,7 @@ namespace CyleRix.Extensions
                              FontSize = tabItem.FontSize,
                              WindowStartupLocation = WindowStartupLocation.Manual,
                              SizeToContent = SizeToContent.Manual,
-                             StrategyID = tabItem.StrategyInfo.Guid
+                             StrategyID = tabItem.StrategyInfo?.Guid
                          };
 			UIElement content;
 			// Strategy tabs get a fresh split page built for their system and item type; other
@@ -144,17 +144,17 @@ namespace CyleRix.Extensions
             StrategyState strategyState = StrategyState.UnExecutable;
             // "ExecutingOverview" is not a single strategy; its border shows Executing while any
             // strategy is running and Stop otherwise.
-            if (tabItem.StrategyInfo.Guid == "ExecutingOverview")
+            if (tabItem.StrategyInfo?.Guid == "ExecutingOverview")
             {
                 strategyState = JalriLia.JalriLia.Instance.GetExecutingList().Count > 0 ? StrategyState.Executing : StrategyState.Stop;
             }
-            else
+            else if (tabItem.StrategyInfo != null)
             {
                 strategyState = JalriLia.JalriLia.Instance.GetStrategyState(tabItem.StrategyInfo.Guid);
             }
             // Border colour is set before Show so the window first appears already in its state
             // colour.
-            window.SetBorderColor(tabItem.StrategyInfo.Guid, strategyState);
+            window.SetBorderColor(tabItem.StrategyInfo?.Guid, strategyState);
             window.Show();
             window.Activate();
             window.Focus();
