@@ -438,10 +438,17 @@ namespace CyleRix.MatchOrderInfo.Views
 
         private void InitLoad_Task()
         {
+            StrategyInfo info = _strategyInfo;
             Task.Run(() => 
             {
-                List<MatchOrderRecord> records = JalriLia.JalriLia.Instance.GetStrategyMatchOrderRecord(_strategyInfo.Guid);
-                StrategyCatchDataLoad(records);
+                List<MatchOrderRecord> records = JalriLia.JalriLia.Instance.GetStrategyMatchOrderRecord(info.Guid);
+                // Only the load for the strategy still shown applies its rows.
+                this.Dispatcher.InvokeAsync(new Action(() =>
+                {
+                    if (_strategyInfo != info)
+                        return;
+                    StrategyCatchDataLoad(records);
+                }));
             });
         }
 
