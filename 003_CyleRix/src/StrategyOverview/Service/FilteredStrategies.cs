@@ -75,7 +75,7 @@ namespace CyleRix.StrategyOverview.Service
 
                 string account = this._strategyMgr.GetStrategyTradeAccountID(id);
 
-                if (this._strategyMgr.IsStrategyEnableRealDeal(id))
+                if (this._strategyMgr.IsStrategyEnableRealDeal(id) && BrideMexMgr.Instance.XQTradeHelperWrapper.IsTradeAccountsLogin(account))
                 {
                     if (this._accounts.Contains(account))
                     {
@@ -88,8 +88,8 @@ namespace CyleRix.StrategyOverview.Service
                 }
                 else
                 {
-                    // A strategy without live trading is grouped under the TradeDisableID entry
-                    // rather than under its own account.
+                    // A strategy without live trading, or whose account is not logged in, is grouped
+                    // under the TradeDisableID entry rather than under its own account.
                     if (this._accounts.Contains(StrategyOverviewEventSource.TradeDisableID))
                     {
                         this.AddStrategy(id);
