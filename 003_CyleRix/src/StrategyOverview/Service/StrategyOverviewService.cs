@@ -317,7 +317,6 @@ namespace CyleRix.StrategyOverview.Service
                     }
                     else
                     {
-                        DragWindowManager.Instance.SetWindowActivate(strategyResult.Item1 as Window);
                         if (strategyResult.Item1 is TabWindow tabWindow)
                         {
                             // Detached windows show the border colour of OnTime while anything
