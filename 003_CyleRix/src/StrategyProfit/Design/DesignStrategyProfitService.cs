@@ -48,7 +48,7 @@ namespace CyleRix.StrategyProfit.Design
 
         void IStrategyProfitService.JumpToDetail(string strategyName)
         {
-            OnJumpedToDetail(strategyName);
+            OnJumpedToDetail?.Invoke(strategyName);
         }
 
         OverviewProfitData IStrategyProfitService.UpdateOverviewProfit(string id)
