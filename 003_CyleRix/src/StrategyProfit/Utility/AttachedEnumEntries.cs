@@ -177,7 +177,14 @@ namespace CyleRix.StrategyProfit.Utility
               // Clear are dropped.
               if (!this._ignoreConditionsSet.Keys.ToArray().Any(c => c(data)))
               {
-                await consume(data);
+                try
+                {
+                  await consume(data);
+                }
+                catch (Exception)
+                {
+                  // A failing item does not end the loop; later items are still consumed.
+                }
               }
               break;
 
