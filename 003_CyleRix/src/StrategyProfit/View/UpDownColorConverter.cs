@@ -18,8 +18,8 @@ namespace CyleRix.StrategyProfit.View
 		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			double resultDouble;
-			// Anything that does not parse falls back to ZeroColor; a null value throws here.
-			if (double.TryParse(value.ToString(), out resultDouble))
+			// Anything that does not parse, including a null value, falls back to ZeroColor.
+			if (double.TryParse(value == null ? null : value.ToString(), out resultDouble))
 			{
 				if (resultDouble > 0.0) { return PositiveColor; }
 				if (resultDouble < 0.0) { return NegativeColor; }
