@@ -38,6 +38,13 @@ namespace CyleRix.StrategySettingWizard.Behaviors
         }
         public const string CommandPropertyName = "Command";
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            if (Parameters != null && Parameters.Any())
+                PropertyChanged(this, new DependencyPropertyChangedEventArgs(ParametersProperty, null, Parameters));
+        }
+
         /// <summary>
         /// Runs only when Parameters changes, so a later change to Command does not rebuild the
         /// links; set Command before Parameters.
@@ -46,6 +53,8 @@ namespace CyleRix.StrategySettingWizard.Behaviors
         {
             ClickableParametersBehavior obj = dpo as ClickableParametersBehavior;
             FlowDocument doc = obj.AssociatedObject;
+            if (doc == null)
+                return;
             IEnumerable<string> enu = e.NewValue as IEnumerable<string>;
             ICommand command = obj.Command;
             // Cleared first so an empty list leaves the document blank instead of showing the
