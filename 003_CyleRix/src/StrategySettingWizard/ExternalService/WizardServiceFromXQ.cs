@@ -379,7 +379,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
             }
             else
             {
-                var selectedTuple = source.First(i => Equal(i.Item2, takenKey));
+                var selectedTuple = source.FirstOrDefault(i => Equal(i.Item2, takenKey));
                 if (selectedTuple != default(Tuple<string, string>))
                 {
                     var valueString = selectedTuple.Item1;
@@ -455,7 +455,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
             }
 
             int index = -1;
-            var selectedTuple = typeMap.First(i => i.Item1 == symbolGroupType);
+            var selectedTuple = typeMap.FirstOrDefault(i => i.Item1 == symbolGroupType);
             if (selectedTuple != default(Tuple<SymbolGroupType, string>))
             {
                 var valueString = selectedTuple.Item2;
@@ -1652,11 +1652,10 @@ namespace CyleRix.StrategySettingWizard.ExternalService
                 var loginTriggerSeq = Observable
                     .Merge(winLoginSeq, initialSeq);
 
-                // Read once when the getter runs. Later logins replay this same value rather than
-                // reading it again.
-                var authentication = AppInfoManager.GetAutoTradeAuth();
+                // Read again on every trigger, so each login reports the current value.
+                Func<AutoTradeAuth> authentication = () => AppInfoManager.GetAutoTradeAuth();
 
-                var result = loginTriggerSeq.Select(_ => authentication);
+                var result = loginTriggerSeq.Select(_ => authentication());
 
                 return result;
             }
