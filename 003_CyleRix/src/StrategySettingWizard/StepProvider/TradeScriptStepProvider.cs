@@ -144,7 +144,7 @@ namespace CyleRix.StrategySettingWizard.StepProvider
             var vm = _viewModel.TradeSettingViewModel;
             var view = new TradeScriptTradeSettingPartView()
             {
-                DataContext = vm
+                DataContext = _viewModel
             };
             StepInfo info = new StepInfo()
             {
