@@ -64,7 +64,7 @@ namespace CyleRix.StrategySettingWizard.Utility
         /// <summary>
         /// 預設出場止損(元) - 最大值
         /// </summary>
-        public static int DollarMaximum { get { return 42; } }
+        public static int DollarMaximum { get { return int.MaxValue; } }
         /// <summary>
         /// 批次回測It交易日數 - 最小值
         /// </summary>
