@@ -101,6 +101,7 @@ namespace CyleRix.StrategySettingWizard.View.Component
                 // This decrements the count taken in the constructor, so that the next notice
                 // opened can count down again.
                 scheduleWindowCount--;
+                _timer.Stop();
             }
         }
 
