@@ -64,6 +64,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
 
                 _defaultType = selections.First();
                 PriceType = _defaultType;
+                RaisePropertyChanged(() => CurrentPrice);
             }
         }
         ViewEnum.ClosePositionType _closePositionType;
