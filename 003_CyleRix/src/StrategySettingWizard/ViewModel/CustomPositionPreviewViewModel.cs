@@ -657,7 +657,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                                             // The format-and-parse round trip drops the time of
                                             // day; it gives the same result as
                                             // LastExecuteTime.Date.
-                                            DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                                            DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                                             p.CreatePositionTime = d.ToString("yyyy/MM/dd HH:mm:ss.fff");
                                         }
                                     }
@@ -787,6 +787,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
             if (s == null)
             {
                 var ps = new List<TradePosition>();
+                if (LoadCustomPositionFromXS(out ps))
                 ModifiedArgs.CustomPositions = ps.Select(
                         pos =>
                             new CustomPositionRowData
@@ -865,7 +866,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                             }
                             else
                             {
-                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                                 p.CreatePositionTime = d.ToString("yyyy/MM/dd HH:mm:ss.fff");
                             }
                         }
@@ -960,7 +961,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                             }
                             else
                             {
-                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                                 p.CreatePositionTime = d.ToString("yyyy/MM/dd HH:mm:ss.fff");
                             }
                         }
@@ -1073,7 +1074,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                             }
                             else
                             {
-                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                                DateTime d = DateTime.ParseExact(_strategy.LastExecuteTime.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                                 p.CreatePositionTime = d.ToString("yyyy/MM/dd HH:mm:ss.fff");
                             }
                         }
