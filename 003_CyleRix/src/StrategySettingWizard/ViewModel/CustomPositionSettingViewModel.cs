@@ -521,6 +521,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
 					this.SaveInventoryData();
 				}
 
+				_strategy.TradeParameter.IsAutoSyncWhilePositionChange = this.IsAutoSyncWhilePositionChange;
 				CustomPositionArgs args = new CustomPositionArgs()
 				{
 					Source = this.Source,
