@@ -145,11 +145,11 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                         row.AccountPrice = 0;
                     }
 
-                    var initPosition = setting.InitPosition.FirstOrDefault((s) => s.Symbol == tradeSymbolID);
-                    // The saved entry time is restored only in the successful-query branch.
-                    // Otherwise the midnight default stays.
-                    row.CreatePositionTime = initPosition == null ? createTime : initPosition.Entry;
                 }
+
+                var initPosition = setting.InitPosition.FirstOrDefault((s) => s.Symbol == tradeSymbolID);
+                // The saved entry time is restored when present. Otherwise the midnight default stays.
+                row.CreatePositionTime = initPosition == null ? createTime : initPosition.Entry;
 
                 rows.Add(row);
             }
@@ -188,9 +188,9 @@ namespace CyleRix.StrategySettingWizard.ViewModel
 
                     var list = strategy.TradeParameter.InitPosition;
 
-                    // Only the first row is saved. First throws if Rows is empty, for example
-                    // before loading finishes.
-                    var row = this.Rows.First();
+                    // Each row is saved in turn.
+                    foreach (var row in this.Rows)
+                    {
                     var inStrategySymbolID = JalriLia.JalriLia.Instance.GetTradeSymbolID(row.SymbolID);
                     Boolean added = false;
 
@@ -228,6 +228,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                         };
 
                         list.Add(newPositionEntry);
+                    }
                     }
 
                     // The strategy is persisted with history before the caller receives cloned
