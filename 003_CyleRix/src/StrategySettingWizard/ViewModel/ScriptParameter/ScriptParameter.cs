@@ -254,9 +254,8 @@ namespace CyleRix.StrategySettingWizard.ViewModel.ScriptParameter
                 }
                 else 
                 {
-                    // This assumes SelectedItem is not null when SymbolData holds a non-account
-                    // type.
-                    if (SymbolData.SymbolGroupType == SelectedItem.Value)
+                    // Nothing selected also skips the popup for a non-account type.
+                    if (SelectedItem == null || SymbolData.SymbolGroupType == SelectedItem.Value)
                         return;
                 }
             }
