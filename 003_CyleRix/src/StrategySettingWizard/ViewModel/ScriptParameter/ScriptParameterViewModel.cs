@@ -96,12 +96,14 @@ namespace CyleRix.StrategySettingWizard.ViewModel.ScriptParameter
 
 
         /// <summary>
-        /// The error subscription stays alive after Dispose, and HasErrors or ExportToStrategy
-        /// would fail once _parameters is null.
+        /// Dispose releases the error subscription and leaves an empty parameter list, so
+        /// HasErrors and ExportToStrategy can still enumerate Parameters.
         /// </summary>
         public void Dispose()
         {
-            _parameters = null;
+            _parametersErrorSubscriber.Dispose();
+            _parametersErrorSubscriber = System.Reactive.Disposables.Disposable.Empty;
+            _parameters = new IParameterItem[0];
         }
     }
 }
