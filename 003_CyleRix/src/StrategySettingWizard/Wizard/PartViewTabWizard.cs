@@ -74,9 +74,8 @@ namespace CyleRix.StrategySettingWizard.Wizard
 
             CancelCommand = new RelayCommand(() => {
                 base.CancelCommand.Execute(null);
-                // The cancel path also calls the finish callback; the cancel callback is not
-                // invoked here.
-                _onFinish();
+                // Runs the wizard's cancel callback after the base cancel work.
+                _onCancel();
             }, () => base.CancelCommand.CanExecute(null), false);
 
             base.CancelCommand.CanExecuteChanged += (o, e) => CancelCommand.RaiseCanExecuteChanged();
