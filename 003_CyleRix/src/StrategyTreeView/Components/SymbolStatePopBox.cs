@@ -60,7 +60,8 @@ namespace CyleRix.StrategyTreeView.Components
 
             _popupBox = this.GetTemplateChild("Popup") as PopupNonTopmost;
             //设置popbox的偏移位置，只为Popup的偏移，mask在上面或下面都不影响Popup
-            _popupBox.CustomPopupPlacementCallback = placePopup;
+            if (_popupBox != null)
+                _popupBox.CustomPopupPlacementCallback = placePopup;
             // Window and DPI events are only hooked once the popup part exists.
             if (_popupBox != null)
             {
@@ -91,7 +92,7 @@ namespace CyleRix.StrategyTreeView.Components
             {
                 double popboxWidth = popupSize.Width;
                 double mysqlButtonWidth = targetSize.Width;
-                if (_isReLeftDistanceWidth)
+                if (_isReLeftDistanceWidth && _win != null)
                 {
                     // Button position relative to the window; only the X coordinate is used.
                     Point buttonPoint = this.TranslatePoint(new Point(), _win);
