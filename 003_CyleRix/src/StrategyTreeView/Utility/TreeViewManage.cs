@@ -707,7 +707,7 @@ namespace CyleRix.StrategyTreeView.Utility
 
         /// <summary>
         /// Search runs at once on the first keystroke and then starts the timer. While the timer
-        /// runs, later keystrokes only update _searchCode.
+        /// runs, later keystrokes update _searchCode and mark a search as pending for the tick.
         /// </summary>
         public void OnSearchBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -724,6 +724,10 @@ namespace CyleRix.StrategyTreeView.Utility
             {
                 SearchAction();
                 _searchTimer.Start();
+            }
+            else
+            {
+                _searchTimer.Tag = true;
             }
         }
 
@@ -1651,8 +1655,8 @@ namespace CyleRix.StrategyTreeView.Utility
 
                 foreach (var item in items)
                 {
-                    // Stopping a whole section always passes true, whatever the checkbox says.
-                    JalriLia.JalriLia.Instance.Stop(item, StopBy.Manual, true);
+                    // The dialog checkbox decides whether the stop also acts on orders.
+                    JalriLia.JalriLia.Instance.Stop(item, StopBy.Manual, result.IsChecked.GetValueOrDefault());
                 }
             }
         }
