@@ -8,11 +8,11 @@ namespace CyleRix.Themes
     {
         private static System.Drawing.Brush CustomProperty = null;
         /// <summary>
-        /// The attached property is registered as "CustomProperty" while its accessors are
+        /// The attached property is registered as "SpecialColor" to match its accessors
         /// GetSpecialColor and SetSpecialColor, and its default is the null static field.
         /// </summary>
         public static readonly DependencyProperty SpecialColorProperty = 
-            DependencyProperty.RegisterAttached("CustomProperty", typeof(System.Drawing.Brush), 
+            DependencyProperty.RegisterAttached("SpecialColor", typeof(System.Drawing.Brush), 
                 typeof(ExampleExtension), new PropertyMetadata(CustomProperty));
         
         public static System.Drawing.Brush GetSpecialColor(DependencyObject obj)
