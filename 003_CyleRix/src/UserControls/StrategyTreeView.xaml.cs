@@ -526,7 +526,7 @@ namespace CyleRix.UserControls
             {
                 e.Effects = DragDropEffects.None;
             }
-            else if (!ChildFolderCheck(target, drag))
+            else if (!ChildFolderCheck(target, drag) || _multiSelectedList.Any(s => !ChildFolderCheck(target, s)))
             {
                 e.Effects = DragDropEffects.None;
             }
@@ -561,7 +561,7 @@ namespace CyleRix.UserControls
             {
                 e.Effects = DragDropEffects.None;
             }
-            else if (!ChildFolderCheck(target, drag))
+            else if (!ChildFolderCheck(target, drag) || _multiSelectedList.Any(s => !ChildFolderCheck(target, s)))
             {
                 e.Effects = DragDropEffects.None;
             }
