@@ -222,11 +222,12 @@ namespace CyleRix.UserControls
                         Bean.StrategyName = text;
                     }
                     break;
-                // Setting changes refresh the account text for any id, not only the shown
-                // strategy; RefreshAccountInfo still writes the result into this view's model.
+                // Setting changes refresh the account text only for the shown strategy, since
+                // RefreshAccountInfo writes the result into this view's model.
                 case StrategyChangeEnum.SettingChange:
                     Logger.LogUI.Info(nameof(TradeInformationView), $"StrategyChangeEnum.SettingChange, strategyId={id}");
-                    RefreshAccountInfo(id);
+                    if (_strategy != null && _strategy.Guid == id)
+                        RefreshAccountInfo(id);
                     break;
             }
         }
