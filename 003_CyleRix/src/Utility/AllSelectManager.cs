@@ -27,7 +27,7 @@ namespace CyleRix.Utility
 
         private CompositeDisposable _disposer = new CompositeDisposable();
         private Subject<bool> _clearSequence = new Subject<bool>();
-        private bool _isRefreshExecuted;
+        private bool _isRefreshExecuted = true;
         public List<string> RowIDList = new List<string>();
         private bool _isAllSelected;
         private bool _isEnabledAllSelect;
