@@ -344,18 +344,17 @@ namespace CyleRix.Utility
 
                 if (arg.Source == CustomPositionSource.LastExec)
                 {
-                    // InitPosition is replaced with the user's rows before the comparison. Because
-                    // of that, lastList holds the new values, and `selected` holds the values
-                    // loaded when the frame was built.
-                    tradeParameter.InitPosition = arg.CustomPositions.Select(ToPosition).ToList();
+                    // lastList holds the values loaded when the frame was built, and `selected`
+                    // holds the user's rows. InitPosition is replaced with those rows after the
+                    // comparison.
 
                     // For every unchanged symbol, an added symbol, a removed symbol, or changed
                     // time, quantity or price marks the positions as modified. Once set, a true
                     // value from before is never cleared.
-                    var selected = args.CustomPositions;
+                    var selected = arg.CustomPositions;
                     var modified = tradeParameter.IsPositionModified;
 
-                    var lastList = tradeParameter.InitPosition.ToDictionary(p => p.Symbol, p => p);
+                    var lastList = args.CustomPositions.Select(ToPosition).ToDictionary(p => p.Symbol, p => p);
                     var currList = selected.ToDictionary(p => p.SymbolID, p => p);
 
                     foreach (var kvp in currList)
@@ -401,6 +400,7 @@ namespace CyleRix.Utility
                         }
                     }
 
+                    tradeParameter.InitPosition = selected.Select(ToPosition).ToList();
                     strategy.TradeParameter.IsPositionModified = modified;
 
                     tradeParameter.IsAutoExecSymbolHasPosition = arg.IsAutoExecuteSymbolHasPosition;
@@ -559,7 +559,7 @@ namespace CyleRix.Utility
             Action<IList<ICustomPositionRowData>> OnFinish = (arg) =>
             {
                 // The window is closed first, so failures while applying do not leave it open. Any
-                // exception is swallowed, and a later symbol is skipped once an earlier one
+                // exception is shown to the user, and a later symbol is skipped once an earlier one
                 // throws.
                 window.Close();
 
@@ -587,7 +587,7 @@ namespace CyleRix.Utility
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex) { ((IMessageService)serv).ShowErrorMessage(ex.Message); }
             };
 
             RevisePositionViewModel vm = new RevisePositionViewModel(strategy.ID, symbolIDs, serv, (r) =>
@@ -702,8 +702,8 @@ namespace CyleRix.Utility
 
             AddSymbolViewModel viewModel = new AddSymbolViewModel(serv, strategy.ID, (r, bKeepSymbol) =>
             {
-                // An empty selection or any zero position is rejected with a message, and the
-                // dialog stays open for correction.
+                // An empty selection or any zero or empty position or price is rejected with a
+                // message, and the dialog stays open for correction.
                 if (r.Count == 0)
                 {
                     string errorMessage = Properties.Resources.ExecutingSymbolErrorPrefix + Properties.Resources.SymbolState_Symbol;
@@ -712,7 +712,7 @@ namespace CyleRix.Utility
                 }
                 else if (r.Any(row =>
                 {
-                    return row.Position == 0;
+                    return (row.Position ?? 0) == 0 || row.Price == null;
                 }))
                 {
                     string errorMessage = Properties.Resources.PositionZeroErrorMsg;
