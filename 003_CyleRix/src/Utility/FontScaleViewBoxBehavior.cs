@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -62,6 +63,9 @@ namespace CyleRix.Utility
         protected override void OnAttached()
         {
             _viewbox.Stretch = Stretch.None;
+            _viewbox.Loaded += OnLoadEvent;
+            DependencyPropertyDescriptor.FromProperty(TextElement.FontSizeProperty, typeof(Viewbox))
+                .AddValueChanged(_viewbox, OnFontChange);
         }
 
         private void OnFontChange(object o, System.EventArgs e)
