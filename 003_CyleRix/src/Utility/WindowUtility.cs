@@ -111,10 +111,16 @@ namespace CyleRix.Utility
                 parent.IsEnabled = false;
                 parent.ResizeMode = ResizeMode.NoResize;
                 //参考：https://learn.microsoft.com/en-us/dotnet/api/system.windows.window?view=windowsdesktop-9.0#understanding-the-modality-of-a-window
-                new ShowAndWaitHelper(window).ShowAndWait();
-                //参考：https://learn.microsoft.com/en-us/dotnet/api/system.windows.window.isenabled?view=windowsdesktop-9.0#remarks
-                parent.IsEnabled = isEnable;
-                parent.ResizeMode = resizeMode;
+                try
+                {
+                    new ShowAndWaitHelper(window).ShowAndWait();
+                }
+                finally
+                {
+                    //参考：https://learn.microsoft.com/en-us/dotnet/api/system.windows.window.isenabled?view=windowsdesktop-9.0#remarks
+                    parent.IsEnabled = isEnable;
+                    parent.ResizeMode = resizeMode;
+                }
                 // Without this, focus does not return to the owner after the child closes.
                 parent.Focus();
             }
