@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Interactivity;
 
 namespace CyleRix.Utility.XamlExtension
@@ -26,10 +27,12 @@ namespace CyleRix.Utility.XamlExtension
             if (!AssociatedObject.IsDropDownOpen)
             {
                 e.Handled = true;
-                // The event is raised on the logical Parent, which must be a FrameworkElement; a
-                // null parent throws here.
+                // The event is raised on the logical Parent, or on the visual parent when there is
+                // no logical parent.
                 var eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta) { RoutedEvent = UIElement.MouseWheelEvent, Source = sender };
-                ((FrameworkElement)AssociatedObject.Parent).RaiseEvent(eventArg);
+                var parent = AssociatedObject.Parent as UIElement ?? VisualTreeHelper.GetParent(AssociatedObject) as UIElement;
+                if (parent != null)
+                    parent.RaiseEvent(eventArg);
             }
         }
     }
