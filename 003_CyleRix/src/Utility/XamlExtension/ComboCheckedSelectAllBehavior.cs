@@ -116,11 +116,12 @@ namespace CyleRix.Utility.XamlExtension
                 .Where(i => !selectedReentrant.IsReentrant)
                 .FromItemsSource();
 
-            // This timer ticks every second for the life of the view. Its subscription is not
+            // This timer ticks every second while the behavior is attached. Its subscription is
             // added to _disposer.
             Observable.Interval(TimeSpan.FromSeconds(1))
                 .ObserveOnDispatcher()
-                .Subscribe(_ => { if (_box.SelectedItemsOverride != null) { return; } if (SelectedItems != null) { return; } });
+                .Subscribe(_ => { if (_box.SelectedItemsOverride != null) { return; } if (SelectedItems != null) { return; } })
+                .DisposeBy(_disposer);
 
             var selectedItemsNotifySubject = new Subject<object>();
 
@@ -156,11 +157,11 @@ namespace CyleRix.Utility.XamlExtension
             });
 
             // Each selected value is looked up in the latest item dictionary. A value that is not
-            // in ItemList throws KeyNotFoundException here.
+            // in ItemList is skipped.
             var selectedItemsSequence = selectedItemsSource
                 .DistinctUntilChanged(isSameSelection)
                 .Merge(selectedItemsSequenceRaw)
-                .WithLatestFrom(itemDictionarySequence, (rawSelected, dict) => (rawSelected.Select(i => dict[i]).ToArray().ToIList()));
+                .WithLatestFrom(itemDictionarySequence, (rawSelected, dict) => (rawSelected.Where(i => dict.ContainsKey(i)).Select(i => dict[i]).ToArray().ToIList()));
 
             // The published sequences start only when compositeConnector.Connect runs at the end,
             // after every subscriber is attached.
