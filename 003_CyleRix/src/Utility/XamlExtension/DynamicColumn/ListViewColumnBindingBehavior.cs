@@ -21,6 +21,7 @@ namespace CyleRix.Utility.XamlExtension.DynamicColumn
     internal class ListViewColumnBindingBehavior : Behavior<ListView>, IListViewColumnBindingBehavior, IDisposable
     {
         private CompositeDisposable _disposer = new CompositeDisposable();
+        private SerialDisposable _viewDisposer = new SerialDisposable();
         private Subject<ResourceDictionary> _dataTemplateSourceSubject = new Subject<ResourceDictionary>();
         private Subject<IList<IColumnInfo>> _columnInfosSubject = new Subject<IList<IColumnInfo>>();
 
@@ -100,6 +101,7 @@ namespace CyleRix.Utility.XamlExtension.DynamicColumn
         public void Dispose()
         {
             this._disposer.Dispose();
+            this._viewDisposer.Dispose();
         }
 
         protected override void OnAttached()
@@ -157,6 +159,9 @@ namespace CyleRix.Utility.XamlExtension.DynamicColumn
 
         private void InitializeEvent()
         {
+            var viewDisposer = new CompositeDisposable();
+            this._viewDisposer.Disposable = viewDisposer;
+
             var dataTemplateSource = this._dataTemplateSourceSubject.StartWith(this.DataTemplateSource);
             // Cleared while a reorder is written back to ColumnInfos, so that write does not
             // rebuild the columns the user just moved.
@@ -236,7 +241,7 @@ namespace CyleRix.Utility.XamlExtension.DynamicColumn
                     this.ColumnInfos = newInfos;
                     columnInfosChangedExternal = true;
                 })
-                .DisposeBy(_disposer);
+                .DisposeBy(viewDisposer);
 
             // columns generate
             columnSource
@@ -246,7 +251,7 @@ namespace CyleRix.Utility.XamlExtension.DynamicColumn
                     columns.Clear();
                     resultColumn.Foreach(columns.Add);
                 })
-                .DisposeBy(_disposer);
+                .DisposeBy(viewDisposer);
         }
 
         /// <summary>
