@@ -35,7 +35,7 @@ namespace CyleRix.Utility.XamlExtension
                     () =>
                     {
                         Thickness padding = control.Padding;
-                        padding.Right = (double)e.NewValue;
+                        padding.Right = GetRightPadding(control);
                         control.Padding = padding;
                     };
 
@@ -65,8 +65,15 @@ namespace CyleRix.Utility.XamlExtension
                     toSet();
                 };
 
-                // A new handler is added on every change of RightPadding and none is removed.
+                // A new handler is added on every change of RightPadding; it is released on unload
+                // and added again on load.
                 parentChange.AddValueChanged(control, handler);
+                control.Unloaded += (o, ee) => parentChange.RemoveValueChanged(control, handler);
+                control.Loaded += (o, ee) =>
+                {
+                    parentChange.RemoveValueChanged(control, handler);
+                    parentChange.AddValueChanged(control, handler);
+                };
             }
         }
 
