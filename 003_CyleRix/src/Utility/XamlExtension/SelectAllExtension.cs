@@ -20,13 +20,13 @@ namespace CyleRix.Utility.XamlExtension
         /// <summary>
         /// Turns each items-source value into a sequence of its current contents. An observable
         /// collection emits again on each CollectionChanged. Any value that is not an
-        /// IList&lt;object&gt;, null included, becomes one empty list.
+        /// IList, null included, becomes one empty list.
         /// </summary>
         public static IObservable<IList<object>> FromItemsSource(this IObservable<object> itemsSourceSequence)
         {
             return itemsSourceSequence.Select(raw =>
             {
-                if (raw is IList<object> list)
+                if (raw is IList list)
                 {
                     if (raw is INotifyCollectionChanged obserableList)
                     {
@@ -35,11 +35,11 @@ namespace CyleRix.Utility.XamlExtension
                         return Observable.Merge(
                             Observable.FromEventPattern(obserableList, "CollectionChanged").Select(_ => true),
                             Observable.Return(true))
-                            .Select(_ => (IList<object>)list);
+                            .Select(_ => raw as IList<object> ?? list.Cast<object>().ToList());
                     }
                     else
                     {
-                        var sourceList = list;
+                        var sourceList = raw as IList<object> ?? list.Cast<object>().ToList();
                         return Observable.Return(sourceList);
                     }
                 }
