@@ -140,6 +140,10 @@ namespace XQScriptParser.Node
 
         public SESetAlign(SESetAlign node) : base(node)
         {
+            FncName = node.FncName;
+            FieldName = node.FieldName;
+            Alignmode = node.Alignmode;
+            AlignNode = node.AlignNode;
         }
 
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)
@@ -580,6 +584,8 @@ namespace XQScriptParser.Node
 
         public SetBackBar(SetBackBar node) : base(node)
         {
+            Freq = node.Freq;
+            nFreq = node.nFreq;
         }
 
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)
