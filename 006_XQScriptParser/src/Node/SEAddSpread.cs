@@ -54,6 +54,8 @@ namespace XQScriptParser.Node
         public SEAddSpread(SEAddSpread node)
             : base(node)
         {
+            PriceExpr = node.PriceExpr;
+            OffsetExpr = node.OffsetExpr;
         }
         public override SENode Clone()
         {
