@@ -51,8 +51,8 @@ namespace XQScriptParser.Node
 
         public override SENode NodeToBackRef(SENode nodeBB)
         {
-            m_nodeLeft.NodeToBackRef(nodeBB);
-            m_nodeRight.NodeToBackRef(nodeBB);
+            m_nodeLeft = m_nodeLeft.NodeToBackRef(nodeBB);
+            m_nodeRight = m_nodeRight.NodeToBackRef(nodeBB);
             return this;
         }
 
