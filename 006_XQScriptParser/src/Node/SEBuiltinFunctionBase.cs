@@ -130,19 +130,20 @@ namespace XQScriptParser.Node
       bArgCountFixed  = true;
 
       var        HaveFoundNamedParam = false;
+      var        originalArgs        = (SENodeList) Arguments.Clone();
       // Loops over the table's arity, which is safe because CheckArgCount has already made
       // Arguments.Count equal to it.
       for ( var i = 0; i < nCount; i++ )
       {
         var nArgIndex = i;
-        if( Arguments[ i ] is SENamedParam ) // 명명된 인자가 처음 검출되면
+        if( originalArgs[ i ] is SENamedParam ) // 명명된 인자가 처음 검출되면
         {
           if ( !HaveFoundNamedParam && !BIFNameParser.Global.IsSupportNamedParameter( FunctionLiteral ) )
           {
             throw new ELException( "E1060", LineNumber, LinePosition, new object[] { FunctionLiteral } );
           }
 
-          var param = Arguments[ i ] as SENamedParam;
+          var param = originalArgs[ i ] as SENamedParam;
 
           // A named argument is written into the slot its name maps to, and that slot is then
           // type-checked. The error message still reports position i+1.
@@ -360,7 +361,9 @@ namespace XQScriptParser.Node
 
     protected SEBuiltinFunctionBase( SEBuiltinFunctionBase node ) : base( node )
     {
-      Arguments       = node.Arguments;
+      Arguments       = node.Arguments != null ? (SENodeList) node.Arguments.Clone() : null;
+      m_bneedCtx      = node.m_bneedCtx;
+      BackReference   = node.BackReference;
       Parser          = node.Parser;
       FunctionLiteral = node.FunctionLiteral;
       bArgCountFixed  = node.bArgCountFixed;
