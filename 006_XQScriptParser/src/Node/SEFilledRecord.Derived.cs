@@ -41,6 +41,7 @@ namespace XQScriptParser.Node
 
     public SEFilledRecord( SEFilledRecord node ) : base( node )
     {
+      idxNode = node.idxNode;
     }
 
     public override SENode Clone()
