@@ -225,7 +225,7 @@ namespace XQScriptParser.Node
         public SEFunction(SEFunction node)
             : base(node)
         {
-            m_args = node.m_args;
+            m_args = (node.m_args != null) ? (SENodeList)node.m_args.Clone() : null;
             m_strFncName = node.m_strFncName;
             m_bneedCtx = node.m_bneedCtx;
             m_bArgCountFixed = node.m_bArgCountFixed;
