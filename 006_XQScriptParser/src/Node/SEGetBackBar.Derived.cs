@@ -44,6 +44,8 @@ namespace XQScriptParser.Node
 
     public SEGetBackBar(SEGetBackBar node) : base(node)
     {
+      Freq = node.Freq;
+      nFreq = node.nFreq;
     }
 
     /// <summary>
