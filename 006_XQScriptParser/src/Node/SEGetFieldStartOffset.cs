@@ -115,23 +115,23 @@ namespace XQScriptParser.Node
 			{
 				if (BackReference == null)
 				{
-					// The EL text uses the class name, not the script function name.
-					return "SEGetFieldStartOffset(" + Arguments[FieldIdx].TokenText + "," + Arguments[FreqIdx].TokenText + ")";
+					// The EL text uses the script function name.
+					return NodeName + "(" + Arguments[FieldIdx].TokenText + "," + Arguments[FreqIdx].TokenText + ")";
 				}
 				else
 				{
-					return "SEGetFieldStartOffset(" + Arguments[FieldIdx].TokenText + "," + Arguments[FreqIdx].TokenText + ")[" + BackReference.GetELCode() + "]";
+					return NodeName + "(" + Arguments[FieldIdx].TokenText + "," + Arguments[FreqIdx].TokenText + ")[" + BackReference.GetELCode() + "]";
 				}
 			}
 			else
 			{
 				if (BackReference == null)
 				{
-					return "SEGetFieldStartOffset(" + Arguments[FieldIdx].TokenText + ")";
+					return NodeName + "(" + Arguments[FieldIdx].TokenText + ")";
 				}
 				else
 				{
-					return "SEGetFieldStartOffset(" + Arguments[FieldIdx].TokenText + ")[" + BackReference.GetELCode() + "]";
+					return NodeName + "(" + Arguments[FieldIdx].TokenText + ")[" + BackReference.GetELCode() + "]";
 				}
 			}
 		}
