@@ -45,6 +45,7 @@ namespace XQScriptParser.Node
 
 		public SEGetInfo(SEGetInfo node) : base(node)
 		{
+			infoType = node.infoType;
 		}
 
 		public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
