@@ -8,7 +8,7 @@ namespace XQScriptParser.Node
 {
 	/// <summary>
 	/// Compiles a shared-value read. Global form takes one to three arguments and may name a space
-	/// and a frequency; local form takes at most one argument.
+	/// and a frequency; local form takes exactly one argument.
 	/// </summary>
 	class SEGetSharedValue : SESharedValueBase
 	{
@@ -25,7 +25,7 @@ namespace XQScriptParser.Node
 					throw new ELException("E1035", LineNumber, LinePosition, FunctionLiteral, "1 ~ 3");
 				}
 			}
-			else if (Arguments.Count > 1)
+			else if (Arguments.Count != 1)
 			{
 				throw new ELException("E1035", LineNumber, LinePosition, FunctionLiteral, 1);
 			}
