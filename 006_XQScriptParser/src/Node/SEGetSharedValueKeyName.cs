@@ -7,7 +7,7 @@ namespace XQScriptParser.Node
 {
     /// <summary>
     /// Key name by index: the global form takes the index plus an optional space and frequency, and
-    /// the local form takes at most the index.
+    /// the local form takes exactly the index.
     /// </summary>
     internal class SEGetSharedValueKeyName : SESharedValueBase
     {
@@ -28,8 +28,8 @@ namespace XQScriptParser.Node
             }
             else
             {
-                // The local form allows zero arguments, yet translation reads Arguments[0].
-                if (Arguments.Count > 1)
+                // The local form needs exactly one argument, since translation reads Arguments[0].
+                if (Arguments.Count != 1)
                 {
                     throw new ELException("E1035", LineNumber, LinePosition, FunctionLiteral, 1);
                 }
