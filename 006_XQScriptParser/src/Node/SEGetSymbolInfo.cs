@@ -87,6 +87,8 @@ namespace XQScriptParser.Node
         public SEGetSymbolInfo(SEGetSymbolInfo node)
             : base(node)
         {
+            FieldName = node.FieldName;
+            IsSupportTA = node.IsSupportTA;
         }
 
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
