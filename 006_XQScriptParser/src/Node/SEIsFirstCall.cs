@@ -32,6 +32,7 @@ namespace XQScriptParser.Node
         public SEIsFirstCall(SEIsFirstCall node)
             : base(node)
         {
+            firstcallType = node.firstcallType;
         }
 
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
