@@ -80,6 +80,10 @@ namespace XQScriptParser.Node
         public SEIsMarketPrice(SEIsMarketPrice node)
             : base(node)
         {
+            nFreqIdx = node.nFreqIdx;
+            nPriceIdx = node.nPriceIdx;
+            Price = node.Price;
+            Freq = node.Freq;
         }
 
         public override SENode Clone()
