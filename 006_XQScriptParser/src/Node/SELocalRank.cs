@@ -98,6 +98,8 @@ namespace XQScriptParser.Node
             : base(node)
         {
             m_strExpression = node.m_strExpression;
+            m_nRankIndex = node.m_nRankIndex;
+            m_Operator = node.m_Operator;
             Arguments = node.Arguments;
         }
 
