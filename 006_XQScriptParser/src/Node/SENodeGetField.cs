@@ -401,11 +401,9 @@ namespace XQScriptParser.Node
                     }
                     else
                     {
-                        // When this symbol has no entry for nFreq yet, the symbol's whole
-                        // frequency map is replaced with a map that holds only nFreq.
-                        var tmpdict = new Dictionary<int, HashSet<int>>();
-                        tmpdict.Add(nFreq, new HashSet<int> { FieldID.XQTAId });
-                        Parser.CurrentScript.AnalysisField.symbol_freq_field[symbol]= tmpdict;
+                        // When this symbol has no entry for nFreq yet, an entry for nFreq is
+                        // added to the symbol's existing frequency map.
+                        Parser.CurrentScript.AnalysisField.symbol_freq_field[symbol].Add(nFreq, new HashSet<int> { FieldID.XQTAId });
                     }
                 }
                 else
