@@ -35,9 +35,9 @@ namespace XQScriptParser.Node
 
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
         {
-            // Also formatted with the current culture, which can write a comma into the generated
-            // C++ source.
-            return Value.ToString();
+            // Formatted with the invariant culture, so the generated C++ source always uses a
+            // decimal point.
+            return Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override SENode NodeToBackRef(ELParserImp Parser, SENode nodeBB)
