@@ -65,8 +65,10 @@ namespace XQScriptParser.Node
                 m_strPlotNum = args[0].GetELCode();
                 m_strFuncName += m_strPlotNum;
 
-                // args[1] is indexed unchecked, so plot with a single argument fails here rather
-                // than with a script error.
+                // plot(n, value) needs the value argument as well as the number.
+                if (args.Count < 2)
+                    throw new ELException("E1038", Parser.GetTokenLineNumber(0), Parser.GetTokenLinePosition(0));
+
                 if (args[1].Type != ELType.Number && args[1].Type != ELType.Bool)
                 {
                     throw new ELException("E1004", args[1].LineNumber, args[1].LinePosition, strFuncName, args[1].GetELCode());
@@ -199,6 +201,11 @@ namespace XQScriptParser.Node
             m_nodeIndex = plot.m_nodeIndex;
             m_strFuncName = plot.m_strFuncName;
             m_plot = plot.m_plot;
+            m_nNum = plot.m_nNum;
+            m_nPositionArgCount = plot.m_nPositionArgCount;
+            m_strPlotNum = plot.m_strPlotNum;
+            IsPlotN = plot.IsPlotN;
+            m_ArgIndex = plot.m_ArgIndex;
         }
 
         /// <summary>
