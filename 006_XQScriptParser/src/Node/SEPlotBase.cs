@@ -38,11 +38,20 @@ namespace XQScriptParser.Node
         }
 
         /// <summary>
-        /// The copy constructor copies nothing from node, so a clone keeps none of the plot fields.
+        /// The copy constructor copies the plot fields from node and shares its argument lists.
         /// </summary>
         protected SEPlotBase(SEPlotBase node)
             : base(node)
         {
+            FuncName = node.FuncName;
+            PlotNumber = node.PlotNumber;
+            MyPlot = node.MyPlot;
+            StrPlotNumber = node.StrPlotNumber;
+            ValueNodes = node.ValueNodes;
+            MyPlotType = node.MyPlotType;
+            MyArgIndex = node.MyArgIndex;
+            Arguments = node.Arguments;
+            Parser = node.Parser;
         }
 
         public override SENode Clone()
