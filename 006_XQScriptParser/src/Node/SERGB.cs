@@ -52,12 +52,12 @@ namespace XQScriptParser.Node
         
         
         /// <summary>
-        /// m_rgb is not copied, so a cloned node's GetColorCode would dereference null.
+        /// m_rgb is copied so that a cloned node's GetColorCode uses the same colour.
         /// </summary>
         public SERGB(SERGB rgb)
             : base(rgb)
         {
-            
+            m_rgb = rgb.m_rgb == null ? null : new RGB(rgb.m_rgb.Red, rgb.m_rgb.Green, rgb.m_rgb.Blue);
         }
 
         // DEEP-COPY METHOD
