@@ -28,7 +28,7 @@ namespace XQScriptParser.Node
                     });
                 }
             }
-            else if (this.Arguments.Count > 1)
+            else if (this.Arguments.Count != 1)
             {
                 throw new ELException("E1035", this.LineNumber, this.LinePosition, new object[]
                 {
@@ -58,8 +58,8 @@ namespace XQScriptParser.Node
                     });
                 }
             }
-            // args[0] is read without a count check, so an empty argument list is not covered by a
-            // coded error.
+            // args[0] is read directly; the count checks above already reject an empty argument
+            // list with a coded error.
             if (IsOnlyWhiteSpace(args[0].GetELCode()))
             {
                 throw new ELException("E1084", args.LineNumber, args[0].LinePosition, new object[]
