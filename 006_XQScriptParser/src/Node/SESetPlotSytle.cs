@@ -114,6 +114,10 @@ namespace XQScriptParser.Node
             m_nodeIndex = plotStyle.m_nodeIndex;
             m_strFuncName = plotStyle.m_strFuncName;
             m_nodeOffset = plotStyle.m_nodeOffset;
+            m_nNum = plotStyle.m_nNum;
+            m_plot = plotStyle.m_plot;
+            m_ArgIndex = plotStyle.m_ArgIndex;
+            m_PlotStyle = plotStyle.m_PlotStyle;
         }
 
         /// <summary>
