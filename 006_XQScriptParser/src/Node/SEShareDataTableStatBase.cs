@@ -169,6 +169,9 @@ namespace XQScriptParser.Node
             this.Scope = node.Scope;
             this.Parser = node.Parser;
             this.Arguments = new SENodeList(node.Arguments); ;
+            this.NodeName = node.NodeName;
+            this.m_MaxCount = node.m_MaxCount;
+            this.m_MinCount = node.m_MinCount;
         }
         public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
         {
