@@ -28,9 +28,9 @@ namespace XQScriptParser.Node
                 {
                     throw new ELException("E1037", Arguments[1].LineNumber, Arguments[1].LinePosition, NodeName, 2, ELType.Number);
                 }
-                // The cast assumes that a Number-typed second argument is an SENumber literal.
+                // The value is checked only when the second argument is an SENumber literal.
                 // Only the values 0, 1 and 2 are accepted.
-                if (((SENumber)Arguments[1]).Value != 0 && ((SENumber)Arguments[1]).Value != 1 && ((SENumber)Arguments[1]).Value != 2)
+                if (Arguments[1] is SENumber && ((SENumber)Arguments[1]).Value != 0 && ((SENumber)Arguments[1]).Value != 1 && ((SENumber)Arguments[1]).Value != 2)
                 {
                     throw new ELException("E1037", Arguments[1].LineNumber, Arguments[1].LinePosition, NodeName, 2, "0, 1, 2");
                 }
