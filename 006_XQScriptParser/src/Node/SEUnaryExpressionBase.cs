@@ -39,7 +39,7 @@ namespace XQScriptParser.Node
 
         public override SENode NodeToBackRef(SENode nodeBB)
         {
-            m_nodeExpr.NodeToBackRef(nodeBB);
+            m_nodeExpr = m_nodeExpr.NodeToBackRef(nodeBB);
             return this;
         }
 
