@@ -204,6 +204,7 @@ namespace XQScriptParser.Node
 			}
 
 			string strSet = null;
+			string strIdx = string.Empty;
 			if (m_var.IsArray)
 			{
 				if (Arguments == null)
@@ -225,18 +226,18 @@ namespace XQScriptParser.Node
 						if (bFirst)
 							bFirst = false;
 						else
-							strSet += ", ";
+							strIdx += ", ";
 
 						if (node is SENumber)
 						{
 							SENumber number = node as SENumber;
-							strSet += number.GetValRoundOff;
+							strIdx += number.GetValRoundOff;
 						}
 						else
-							strSet += "INT(" + node.NodeTranslate(translator, bBreak, nTab) + ")";
+							strIdx += "INT(" + node.NodeTranslate(translator, bBreak, nTab) + ")";
 					}
 				}
-				strSet += ");";
+				strSet += strIdx + ");";
 			}
 			else
 			{
@@ -269,7 +270,8 @@ namespace XQScriptParser.Node
 			{
 				translator.AddCPPEvalBarStatement(
 					UtilityTranslate.cppDebugDumpVar(m_var.Name, m_var.IsSerial.ToString().ToLower(),
-					"(double)" + UtilityTranslate.cppName(m_var) + ".Get(0)", ELType.ELDouble));
+					"(double)" + UtilityTranslate.cppName(m_var) + (m_var.IsInput ? "->" : ".") + "Get(0" +
+					(m_var.IsArray ? "," + m_var.ArrayDim + "," + strIdx : "") + ")", ELType.ELDouble));
 				translator.AddCPPEvalBarStatement("\r\n");
 			}
 
