@@ -209,7 +209,7 @@ namespace XQScriptParser.Object
                 }
                 else
                 {
-                    fsec = Global.ScriptTypeCache[script_type];
+                    fsec = script_type.Is(ScriptType.None) ? Global.m_Fields : Global.ScriptTypeCache[script_type];
                 }
 
                 abbr = abbr.Trim('\"').ToLower();
@@ -346,7 +346,7 @@ namespace XQScriptParser.Object
                 }
                 else
                 {
-                    fsec = Global.ScriptTypeCache[stype];
+                    fsec = stype.Is(ScriptType.None) ? Global.m_Fields : Global.ScriptTypeCache[stype];
                 }
 
                 return fsec.GetChilds<Field>().FirstOrDefault(fid => fid.GetNames().Any(name => name.Contains(fname)));
