@@ -92,8 +92,8 @@ namespace XQScriptParser.Object
 
             int nDimIndex = 0;
 
-            // Dimension number counts only variable nodes, so with indices (n, 5, m) n gets
-            // dimension 0 and m dimension 1.
+            // Dimension number counts every index node, so with indices (n, 5, m) n gets
+            // dimension 0 and m dimension 2.
             foreach (SENode node in m_listIndices)
             {
                 
@@ -114,8 +114,9 @@ namespace XQScriptParser.Object
 
                     // Each bar, the index variable is set to the array's current max index for its
                     // dimension, indented by nTab tabs.
-                    translator.AddCPPEvalBarStatement(string.Format("{0}{1}[0] = {2}->GetDesc().GetDimMaxIndex({3});", strTab, UtilityTranslate.cppName(varNode.GetVar), UtilityTranslate.cppName(this.m_var), nDimIndex++));
+                    translator.AddCPPEvalBarStatement(string.Format("{0}{1}[0] = {2}->GetDesc().GetDimMaxIndex({3});", strTab, UtilityTranslate.cppName(varNode.GetVar), UtilityTranslate.cppName(this.m_var), nDimIndex));
                 }
+                nDimIndex++;
             }
 
             return null;
