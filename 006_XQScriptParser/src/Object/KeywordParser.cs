@@ -26,8 +26,8 @@ namespace XQScriptParser.Object
 						mystrXmlKeyWord = reader.ReadToEnd();
 					}
 					xmlKeyWord.LoadXml(mystrXmlKeyWord);
-					// Each query below matches only when the document root has that name, so one
-					// Keyword.xml can fill only sets whose root it uses; the rest stay empty.
+					// The ControlFlow, Declaration and DeclarationType queries match only under a
+					// KeyWord root; Field and BIF entries are read under whichever root is used.
 					foreach (XmlElement xmlElem in xmlKeyWord.SelectNodes("/KeyWord/ControlFlow"))
 					{
 						ELControlFlow.Add(xmlElem.GetAttribute("name"));
@@ -36,7 +36,7 @@ namespace XQScriptParser.Object
 					{
 						ELDeclaration.Add(xmlElem.GetAttribute("name"));
 					}
-					foreach (XmlElement xmlElem in xmlKeyWord.SelectNodes("/FieldSec/Field"))
+					foreach (XmlElement xmlElem in xmlKeyWord.SelectNodes("/*/Field"))
 					{
 						ELField.Add(xmlElem.GetAttribute("name"));
 					}
@@ -44,7 +44,7 @@ namespace XQScriptParser.Object
 					{
 						ELDeclarationType.Add(xmlElem.GetAttribute("name"));
 					}
-					foreach (XmlElement xmlElem in xmlKeyWord.SelectNodes("/BIFSec/BIF"))
+					foreach (XmlElement xmlElem in xmlKeyWord.SelectNodes("/*/BIF"))
 					{
 						ELBif.Add(xmlElem.GetAttribute("name"));
 					}
