@@ -336,8 +336,7 @@ namespace XQScriptParser.Object
 
         public bool Match(string arg)
         {
-            m_Identifier.Contains(arg.ToString());
-            return true;
+            return m_Identifier.Contains(arg.ToString());
         }
 
         public override string ToString()
