@@ -135,7 +135,7 @@ namespace XQScriptParser.Var
         /// <summary>
         /// Returns the 1-based position of the named variable among input variables in enumeration
         /// order, or 0 if it is not an input. For example, with inputs A, B and C, B gives 2. Keys
-        /// are compared with ==, which is case-sensitive, unlike the lookups in this map.
+        /// are compared with this map's comparer, which ignores case, like the lookups in this map.
         /// </summary>
         public int GetInputIndex(string strName)
         {
@@ -148,7 +148,7 @@ namespace XQScriptParser.Var
                 {
                     if (var.Value.IsInput)
                     {
-                        if (var.Key == strName)
+                        if (this.Comparer.Equals(var.Key, strName))
                         {
                             return index;
                         }
