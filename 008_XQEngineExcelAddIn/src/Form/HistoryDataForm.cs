@@ -1411,7 +1411,7 @@ namespace XQEngineExcelAddIn.Form
                     // The full "code.market" token is searched with a limit of 1, and its first
                     // result is taken as the match.
                     SearchInfo[] arSymbol = DAQEngineCommMgr.instance.QuerySearchSymbol(arKeyWord[0], 1, null);    //Index [0]為商品代碼
-                    if (arSymbol != null)
+                    if (arSymbol != null && arSymbol.Length > 0)
                     {
                         sExactSymbolID = arSymbol[0].SymInfo.sID;
                         sExactSymbolName = arSymbol[0].SymInfo.sName;
