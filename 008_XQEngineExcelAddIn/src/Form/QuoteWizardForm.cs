@@ -1199,7 +1199,9 @@ namespace XQEngineExcelAddIn.Form
 
         private void Step2_AddFieldBtn_Click(object sender, EventArgs e)
         {
-            var list = this.Step2_QueryFieldListView.SelectedItems;
+            var list = new List<ListViewItem>();
+            foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
+                list.Add(sel);
             if (list.Count == 0)
                 return;
 
@@ -1234,7 +1236,9 @@ namespace XQEngineExcelAddIn.Form
             }
             else //其他按鍵加入所有已選取的欄位(shift、ctrl)
             {
-                var list = this.Step2_QueryFieldListView.SelectedItems;
+                var list = new List<ListViewItem>();
+                foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
+                    list.Add(sel);
                 if (list.Count == 0)
                 {
                     return;
