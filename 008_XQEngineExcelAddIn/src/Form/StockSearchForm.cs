@@ -229,14 +229,15 @@ namespace XQEngineExcelAddIn.Form
 
                 List<TreeNode> nodes = new List<TreeNode>();
                 m_ctsTask = new CancellationTokenSource();
+                CancellationTokenSource ctsInit = m_ctsTask;
                 m_Task = Task.Factory.StartNew(() =>
                 {
                     // 查商品組
                     foreach (GroupFields group in groupList)
                     {
-                        // Each query takes the source current at that moment; a group whose
+                        // Each query uses the source created for this load; a group whose
                         // sub-group query was cancelled or returned null is left out of the tree.
-                        CancellationTokenSource ctsTmp = m_ctsTask;
+                        CancellationTokenSource ctsTmp = ctsInit;
                         GroupFields[] subGroupList = DAQEngineCommMgr.instance.QueryListSubGroupID(group.nGroupType, group.sGroupID, ctsTmp);
                         if (!ctsTmp.IsCancellationRequested && subGroupList != null)
                         {
@@ -253,8 +254,10 @@ namespace XQEngineExcelAddIn.Form
                         }
                     }
 
-                    // The tree is rebuilt on the UI thread even when every group was skipped,
-                    // which leaves it empty.
+                    // Unless the load was cancelled, the tree is rebuilt on the UI thread even
+                    // when every group was skipped, which leaves it empty.
+                    if (ctsInit.IsCancellationRequested)
+                        return;
                     this.BeginInvoke(new MethodInvoker(() =>
                     {
                         QueryStockTreeView.BeginUpdate();
@@ -304,9 +307,10 @@ namespace XQEngineExcelAddIn.Form
                 if ((!m_Task.IsCanceled || !m_Task.IsCompleted || !m_Task.IsFaulted) && m_Task.Status != TaskStatus.RanToCompletion)
                 {
                     m_ctsTask.Cancel();
-                    // Blocks until the token's wait handle is signalled, which Cancel on the line
-                    // above does at once; the task itself is not awaited.
+                    // Blocks until the token's wait handle is signalled and the previous task has
+                    // ended, so two runs never fill the shared results at once.
                     m_ctsTask.Token.WaitHandle.WaitOne();
+                    try { m_Task.Wait(); } catch (AggregateException) { }
                 }
             }
             // Posted rather than set directly because Search runs on the timer's thread pool
