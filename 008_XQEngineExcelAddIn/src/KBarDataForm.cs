@@ -137,6 +137,11 @@ namespace XQEngineExcelAddIn
                     SelectFreq.ExcelName = sNew;
                     return;
                 }
+                // The shared info may already carry the adjusted name from an earlier conversion.
+                if (NormalToAdjustFreqMap.ContainsValue(sOld))
+                {
+                    return;
+                }
                 // A frequency with no mapping gets this marker name, so an unmapped frequency
                 // shows up in the output instead of silently keeping the raw frequency.
                 SelectFreq.ExcelName = "ConvertNormalFreqToAdjust_Failed";
@@ -379,6 +384,7 @@ namespace XQEngineExcelAddIn
                         }
                     }
                     m_ctsTask = new CancellationTokenSource();
+                    CancellationTokenSource taskCTS = m_ctsTask;
 
                     // 搜尋任務開啟
                     m_Task = Task.Factory.StartNew(() =>
@@ -392,10 +398,10 @@ namespace XQEngineExcelAddIn
                                 return;
                             }
 
-                            // The source is copied to a local so that the cancellation check below
-                            // tests this task's own token. A newer search may replace m_ctsTask in
-                            // the meantime.
-                            CancellationTokenSource thisTaskCTS = m_ctsTask;
+                            // The source is captured before the task starts, so that the cancellation
+                            // check below tests this task's own token. A newer search may replace
+                            // m_ctsTask in the meantime.
+                            CancellationTokenSource thisTaskCTS = taskCTS;
                             SearchInfo[] serach_info = DAQEngineCommMgr.instance.QuerySearchSymbol(sSymbol, 1, thisTaskCTS);
 
                             //　使用者已經取消
