@@ -218,14 +218,14 @@ namespace XQEngineExcelAddIn
                     // When the area under the current cell already holds any value, the search
                     // moves to later sheets, starting right after the active one; sheets before it
                     // are never tried.
-                    if (!CheckSpace_AnyValue(cell, lDataCount, dlgPopup.ResultHistFieldTypeList.Count))
+                    if (!CheckSpace_AnyValue(cell, lDataCount + 1, dlgPopup.ResultHistFieldTypeList.Count))
                     {
                         int nSheetCount = GlobalData.ThisApp.Application.Worksheets.Count;
                         int nIndex;
                         for (nIndex = GlobalData.ThisApp.Application.ActiveSheet.Index + 1; nIndex <= nSheetCount; nIndex++)
                         {
                             cell = GlobalData.ThisApp.Application.Worksheets[nIndex].Cells;
-                            if (CheckSpace_AnyValue(cell, lDataCount, dlgPopup.ResultHistFieldTypeList.Count))
+                            if (CheckSpace_AnyValue(cell, lDataCount + 1, dlgPopup.ResultHistFieldTypeList.Count))
                             {
                                 break;
                             }
@@ -342,7 +342,7 @@ namespace XQEngineExcelAddIn
                                         }
                                         else
                                         {
-                                            cell[row + iRow, col + iFieldIndex] = "=" + "ALDEDOR|Hist!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + sStartDate + "-" + sEndDate + "-" + sFieldID + "-" + iRow + "-Single" + (char)39;
+                                            cell[row + iRow, col + iFieldIndex] = "=" + "ALDEDOR|Hist!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + sStartDate + "-" + sEndDate + "-" + lDataCount + "-" + sFieldID + "-" + iRow + "-Single" + (char)39;
                                         }
                                     }
                                 }
@@ -620,9 +620,8 @@ namespace XQEngineExcelAddIn
 
                 case FrequencyType.eHalfYear:
                     {
-                        lCount = (Microsoft.VisualBasic.DateAndTime.DateDiff(Microsoft.VisualBasic.DateInterval.Quarter,
-                            dtStartDate.Date, dtEndDate.Date,
-                            Microsoft.VisualBasic.FirstDayOfWeek.Sunday, Microsoft.VisualBasic.FirstWeekOfYear.Jan1) / 2 + 1);
+                        lCount = ((dtEndDate.Date.Year * 2 + (dtEndDate.Date.Month - 1) / 6)
+                            - (dtStartDate.Date.Year * 2 + (dtStartDate.Date.Month - 1) / 6) + 1);
                     }
                     break;
 
