@@ -44,9 +44,9 @@ namespace ZentaVio.Business
                     }
                     else if (ch >= 'A' && ch <= 'Z')
                     {
-                        // Upper-case letters map as A=0 ... J=9, K=0, while lower-case letters
-                        // below start at a=1. The two mappings differ by one.
-                        chTemp = (((int)(ch - 'A')) % 10).ToString();
+                        // Upper-case letters map as A=1 ... I=9, J=0, the same as lower-case
+                        // letters below, which start at a=1.
+                        chTemp = (((int)(ch + 1 - 'A')) % 10).ToString();
                     }
                     else if (ch >= 'a' && ch <= 'z')
                     {
