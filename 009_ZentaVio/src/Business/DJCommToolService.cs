@@ -821,6 +821,10 @@ namespace ZentaVio.Business
                 string commId = GetCommIdByXQId(xqId);
                 XmlNode node = pairs.Value;
                 DJCommInfo commInfo = GetCommInfoData(exchId, commId);
+                if (commInfo == null)
+                {
+                    continue;
+                }
 
                 int dp = commInfo.DP;
                 double price = FenroDex.GetDataValueDouble(node, name, "0");
