@@ -161,8 +161,8 @@ namespace ZentaVio.Business
             byte[] value = buffer;
             string value_mesg = string.Empty;
 
-            // Input longer than the field is returned unchanged and is not truncated, so the built
-            // message can outgrow SendTotalSize.
+            // Input longer than the field is cut to the field size, so the built message stays
+            // within SendTotalSize.
             int t_size = Math.Max(0, size - buffer.Length);
             if (t_size > 0)
             {
@@ -197,6 +197,11 @@ namespace ZentaVio.Business
                     Array.Copy(t_bs, 0, value, t_index, t_size2);
                     t_index += t_size2;
                 }
+            }
+            else if (buffer.Length > size)
+            {
+                value = new byte[size];
+                Array.Copy(buffer, 0, value, 0, size);
             }
             result = value;
             return result;
@@ -263,8 +268,8 @@ namespace ZentaVio.Business
         }
         public byte[] GetSendBuffer()
         {
-            // The result length is fixed at the declared total. A field set longer than its size
-            // makes the copy throw.
+            // The result length is fixed at the declared total. Each field is padded or cut to its
+            // declared size.
             byte[] result = new byte[this.m_send_total_size];
             // Padding must run before copying, so that cleared or never-set fields fill their full
             // width.
