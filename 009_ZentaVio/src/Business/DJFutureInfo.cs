@@ -137,11 +137,13 @@ namespace ZentaVio.Business
         /// <returns></returns>
         public DJFutureSymbolInfo Clone()
         {
-            // Type and Cust are not copied, so a clone keeps their default values.
+            // Type and Cust are copied along with the other fields.
             DJFutureSymbolInfo result = new DJFutureSymbolInfo();
 
             result.Name = this.Name;
             result.Currency = this.Currency;
+            result.Type = this.Type;
+            result.Cust = this.Cust;
 
             result.XQSymbol = this.XQSymbol;
             result.TradeSymbol = this.TradeSymbol;
