@@ -158,6 +158,7 @@ namespace ZentaVio.Business
                 m_symbolToKeys[exchId] = new Hashtable();
             }
             string exchCode = FenroDex.GetDataValue(source.ConfigNode, "exchCode");
+            m_exchCodeToExchIDs[exchCode] = exchId;
             // The absolute XPath searches the whole owning document.
             XmlNodeList nl = dataNode.SelectNodes("//Item");
             for (int i = 0; i < nl.Count; ++i)
@@ -341,7 +342,7 @@ namespace ZentaVio.Business
         {
             DJIBCommInfo rlt = null;
 
-            // This depends on m_exchCodeToExchIDs, which nothing in this class fills. An unmatched
+            // This depends on m_exchCodeToExchIDs, which ProcessNode fills per source. An unmatched
             // code yields an empty exchId and a null result.
             String exchCode = GetExchCodeByXQId(xqId);
             String id = GetCommIdByXQId(xqId);
