@@ -59,7 +59,7 @@ namespace ZentaVio.Business
         }
         public override int InitializeTask()
         {
-            Int32 returnCode = 1;
+            Int32 returnCode = 0;
             UInt32 result = DJIBMDataQueueAPI.CWB_OK;
             StringBuilder sb = new StringBuilder();
             try
@@ -84,7 +84,7 @@ namespace ZentaVio.Business
                 m_promptMode = FenroDex.GetDataValue(conf, "promptMode", String.Empty);
 
                 // Each step runs only while result is still CWB_OK, so the first failure skips
-                // everything after it. The failure is logged, but returnCode stays 1 either way.
+                // everything after it. The failure is logged and returnCode stays 0.
                 if (result == DJIBMDataQueueAPI.CWB_OK && m_errHandle == IntPtr.Zero)
                 {
                     result = DJIBMDataQueueAPI.cwbSV_CreateErrHandle(ref m_errHandle);
@@ -182,6 +182,7 @@ namespace ZentaVio.Business
                     // Base initialisation, which the service loop depends on, is only reached when
                     // every step above returned CWB_OK.
                     base.InitializeTask();
+                    returnCode = 1;
                 }
                 else
                 {
