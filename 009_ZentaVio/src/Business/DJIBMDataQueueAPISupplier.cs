@@ -72,7 +72,7 @@ namespace ZentaVio.Business
         /// <returns></returns>
         public override int InitializeTask()
         {
-            int ret = 1;
+            int ret = 0;
             UInt32 retApi = DJIBMDataQueueAPI.CWB_OK;
             StringBuilder sbMesg = new StringBuilder();
             try
@@ -192,6 +192,7 @@ namespace ZentaVio.Business
                     // The base task starts only after every step succeeded; on failure the service
                     // stays without an event loop.
                     base.InitializeTask();
+                    ret = 1;
                 }
                 else
                 {
@@ -370,9 +371,11 @@ namespace ZentaVio.Business
                             {
                                 ret = 1;
                             }
-                            // For binary messages the whole shared buffer, padding included, is
+                            // For binary messages the whole record, padding included, is
                             // logged.
-                            LogSend(m_recordBuffer);
+                            buffer = new byte[m_recordSize];
+                            Array.Copy(m_recordBuffer, 0, buffer, 0, m_recordSize);
+                            LogSend(buffer);
 
                         }
                         break;
