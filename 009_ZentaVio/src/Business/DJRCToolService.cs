@@ -226,9 +226,9 @@ namespace ZentaVio.Business
             }
             if (cur != null)
             {
-                // Only the current-symbol buffer is cleared; the trade-id buffer keeps keys from
-                // the load before last, so codes that disappear can still resolve to an old tool.
+                // Both spare buffers are cleared before they are refilled.
                 rcTempTools.Clear();
+                rcTempTradeIdTools.Clear();
 
                 nodes = cur.SelectNodes("//Item");
                 for (int i = 0; i < nodes.Count; i++)
