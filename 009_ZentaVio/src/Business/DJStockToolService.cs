@@ -35,6 +35,7 @@ namespace ZentaVio.Business
         /// </summary>
         private Hashtable m_tempStockInfo = new Hashtable();
         private Hashtable m_stockInfos = new Hashtable();
+        private Hashtable m_exchStockIds = new Hashtable();
 
         public override int InitializeService()
         {
@@ -164,6 +165,15 @@ namespace ZentaVio.Business
            
 
             m_tempStockInfo.Clear();
+            Hashtable oldIds = m_exchStockIds[source0.ExchId] as Hashtable;
+            foreach (DictionaryEntry entry in stockInfos)
+            {
+                if (oldIds == null || !oldIds.Contains(entry.Key))
+                {
+                    m_tempStockInfo[entry.Key] = entry.Value;
+                }
+            }
+            Hashtable newIds = new Hashtable();
 
             Hashtable data1s = new Hashtable();
             if (source1 != null)
@@ -209,6 +219,7 @@ namespace ZentaVio.Business
                     }
 
                     m_tempStockInfo[id] = stockInfo;
+                    newIds[id] = id;
                 }
             }
             // A table with no rows leaves the previous data in place.
@@ -216,6 +227,7 @@ namespace ZentaVio.Business
             {
                 m_stockInfos = m_tempStockInfo;
                 m_tempStockInfo = stockInfos;
+                m_exchStockIds[exchId1] = newIds;
                 nRet = nodes.Count;
             }
             return nRet;
