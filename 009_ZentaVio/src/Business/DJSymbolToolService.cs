@@ -553,9 +553,12 @@ namespace ZentaVio.Business
                     //未被修改
                     if (state == HttpStatusCode.NotModified)
                     {
-                        DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
-                        source.Daily = newUrlInfo.Url;
-                        source.DailyHosts = newUrlInfo.Hosts;
+                        if (string.IsNullOrEmpty(source.Proxy))
+                        {
+                            DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
+                            source.Daily = newUrlInfo.Url;
+                            source.DailyHosts = newUrlInfo.Hosts;
+                        }
                         retValue = 0;
                         break;
                     }
@@ -568,7 +571,7 @@ namespace ZentaVio.Business
                         //非Big5的編碼由XML宣告決定
                         Encoding dataEncoding = Encoding.GetEncoding(950);
                         XmlDeclaration decl = node.FirstChild as XmlDeclaration;
-                        if (decl != null)
+                        if (decl != null && !string.IsNullOrEmpty(decl.Encoding))
                         {
                             dataEncoding = Encoding.GetEncoding(decl.Encoding);
                         }
@@ -612,10 +615,13 @@ namespace ZentaVio.Business
                         }
 
                         // Stores back the URL and host list built from the host that answered.
-                        // With a proxy, this writes the proxy form into Daily.
-                        DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
-                        source.Daily = newUrlInfo.Url;
-                        source.DailyHosts = newUrlInfo.Hosts;
+                        // With a proxy, Daily is left as configured.
+                        if (string.IsNullOrEmpty(source.Proxy))
+                        {
+                            DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
+                            source.Daily = newUrlInfo.Url;
+                            source.DailyHosts = newUrlInfo.Hosts;
+                        }
                         // Any non-null node counts as fetched (1), even with zero records. In that
                         // case RemoteDataOK stays 0.
                         retValue = 1;
@@ -782,9 +788,12 @@ namespace ZentaVio.Business
                     //未被修改
                     if (state == HttpStatusCode.NotModified)
                     {
-                        DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
-                        source.Daily = newUrlInfo.Url;
-                        source.DailyHosts = newUrlInfo.Hosts;
+                        if (string.IsNullOrEmpty(source.Proxy))
+                        {
+                            DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
+                            source.Daily = newUrlInfo.Url;
+                            source.DailyHosts = newUrlInfo.Hosts;
+                        }
                         retValue = 0;
                         break;
                     }
@@ -829,9 +838,12 @@ namespace ZentaVio.Business
                             source.LastUpdateTime = DateTime.Now;
                             source.LastUpdateCount = count;
                         }
-                        DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
-                        source.Daily = newUrlInfo.Url;
-                        source.DailyHosts = newUrlInfo.Hosts;
+                        if (string.IsNullOrEmpty(source.Proxy))
+                        {
+                            DJUrlInfo newUrlInfo = FenroDex.CreateNewUrlInfo(hosts, url, host);
+                            source.Daily = newUrlInfo.Url;
+                            source.DailyHosts = newUrlInfo.Hosts;
+                        }
                         retValue = 1;
                         break;
                     }
@@ -981,8 +993,12 @@ namespace ZentaVio.Business
             string retValue = null;
             string dir = "symbolcache";
             DJLogService log = DJSingleton<DJLogService>.Instance();
-            // Unlike SetSymbolCache, this does not check whether WriteProcessor is null. A missing
+            // Returns null when no log writer is set up. A missing
             // file returns null, which the callers treat as no cache.
+            if (log.WriteProcessor == null)
+            {
+                return retValue;
+            }
             string path = (string.IsNullOrEmpty(log.WriteProcessor.SubDir)) ? string.Format(@"{0}\{1}", log.WriteProcessor.LogDir, dir) : string.Format(@"{0}\{1}\{2}", log.WriteProcessor.LogDir, log.WriteProcessor.SubDir, dir);
             string path2 = string.Format(@"{0}\{1}", path, fileName);
             lock (m_locjObj)
@@ -991,7 +1007,15 @@ namespace ZentaVio.Business
                 {
                     if (File.Exists(path2))
                     {
-                        retValue = File.ReadAllText(path2);                        
+                        // Read back with the encoding the file was written in: the XML
+                        // declaration's when it names one, else Big5.
+                        byte[] bytes = File.ReadAllBytes(path2);
+                        retValue = Encoding.GetEncoding(950).GetString(bytes);
+                        System.Text.RegularExpressions.Match decl = System.Text.RegularExpressions.Regex.Match(retValue, "^<\\?xml[^>]*encoding=\"([^\"]+)\"");
+                        if (decl.Success)
+                        {
+                            retValue = Encoding.GetEncoding(decl.Groups[1].Value).GetString(bytes);
+                        }
                     }
                 }
                 catch (Exception e)
