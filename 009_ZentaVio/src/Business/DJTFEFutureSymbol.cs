@@ -81,7 +81,7 @@ namespace ZentaVio.Business
             // The regex is unanchored, so a match may cover only part of the code; group 4 holds
             // the slash that marks a spread, groups 5 to 7 the second leg.
             Match match = m_regex.Match(symb);
-            if (!match.Success || match.Groups.Count < 8)
+            if (!match.Success || match.Groups.Count < 8 || (match.Groups[4].Success && !match.Groups[6].Success))
             {
                 data.Kind = DJFUTURES_ERROR;		// 商品代號不正確
                 return;
