@@ -105,7 +105,7 @@ namespace ZentaVio.Business
 				// naked option
 				if (!m.Groups[5].Success )
 				{
-					Hashtable exinfo = DJParseExpire(m.Groups[3].Captures[0].Value, m.Groups[4].Captures[0].Value);
+					Hashtable exinfo = DJParseExpire(m.Groups[3].Value, m.Groups[4].Value);
 					if ( exinfo == null )
 					{
 						data.Kind = DJTFEOptionsSymbol.DJOPTIONS_ERROR;
@@ -142,7 +142,7 @@ namespace ZentaVio.Business
 							data.Stpr = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec );
 							data.Capu = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
 
-							data.Sesy = data.Symb;
+							data.Sesy = m.Groups[6].Success ? m.Groups[6].Captures[0].Value : data.Symb;
 							data.Seed = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"exdt","0",0) );
 							data.Sesp = DJParseStrike( m.Groups[7].Captures[0].Value, data.Prec2 );
 							data.Secp = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
@@ -220,7 +220,7 @@ namespace ZentaVio.Business
 							data.Stpr = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec );
 							data.Capu = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
 
-							data.Sesy = data.Symb;
+							data.Sesy = m.Groups[6].Success ? m.Groups[6].Captures[0].Value : data.Symb;
 							data.Seed = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"exdt","0",0) );
 							data.Sesp = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec2 );
 							data.Secp = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"capu","0",0) );
@@ -259,7 +259,7 @@ namespace ZentaVio.Business
 							data.Stpr = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec );
 							data.Capu = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
 
-							data.Sesy = data.Symb;
+							data.Sesy = m.Groups[6].Success ? m.Groups[6].Captures[0].Value : data.Symb;
 							data.Seed = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"exdt","0",0) );
 							data.Sesp = DJParseStrike( m.Groups[7].Captures[0].Value, data.Prec2 );
 							data.Secp = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"capu","0",0) );
@@ -298,7 +298,7 @@ namespace ZentaVio.Business
 							data.Capu = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
 							data.Losh = DJOPTIONS_SELL;
 
-							data.Sesy = data.Symb;
+							data.Sesy = m.Groups[6].Success ? m.Groups[6].Captures[0].Value : data.Symb;
 							data.Seed = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"exdt","0",0) );
 							data.Sesp = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec2 );
 							data.Secp = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"capu","0",0) );
@@ -316,7 +316,7 @@ namespace ZentaVio.Business
 						else
 						{
 							data.Agls = DJOPTIONS_SELL;
-							data.Kind = DJTFEOptionsSymbol.DJOPTIONS_CONVERSION;
+							data.Kind = DJTFEOptionsSymbol.DJOPTIONS_REVERSAL;
 
 							data.Symb = m.Groups[1].Captures[0].Value;
 							data.Exdt = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"exdt","0",0) );
@@ -324,7 +324,7 @@ namespace ZentaVio.Business
 							data.Capu = Convert.ToInt32( FenroDex.GetDataValue(exinfo,"capu","0",0) );
 							data.Losh = DJOPTIONS_BUY;
 
-							data.Sesy = data.Symb;
+							data.Sesy = m.Groups[6].Success ? m.Groups[6].Captures[0].Value : data.Symb;
 							data.Seed = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"exdt","0",0) );
 							data.Sesp = DJParseStrike( m.Groups[2].Captures[0].Value, data.Prec2 );
 							data.Secp = Convert.ToInt32( FenroDex.GetDataValue(exinfo2,"capu","0",0) );
