@@ -722,10 +722,10 @@ namespace ZentaVio.Business
             miniutes = Convert.ToInt32(leftTime.Substring(2, 2));
             seconds = Convert.ToInt32(leftTime.Substring(4, 2));
             DateTime switchTimeDT = new DateTime(baseDT.Year, baseDT.Month, baseDT.Day, hours, miniutes, seconds);
-            // The switch time is moved to the next day when it is later on the clock than the
-            // start. Example: start 09:00 and switch 20:00 give a switch at 20:00 on the next day,
+            // The switch time is moved to the previous day when it is later on the clock than the
+            // start. Example: start 09:00 and switch 20:00 give a switch at 20:00 on the previous day,
             // so the switch always comes before the start it belongs to.
-            switchTimeDT = (startTimeDT < switchTimeDT) ? switchTimeDT.AddDays(1) : switchTimeDT;
+            switchTimeDT = (startTimeDT < switchTimeDT) ? switchTimeDT.AddDays(-1) : switchTimeDT;
             dt.SwitchDateTime = switchTimeDT;
 
             leftTime = DJDateInfo.GetTimeInfo(tradeTimeSession.EndTime.ToString().PadLeft(6, '0'), 2);
