@@ -277,9 +277,9 @@ namespace ZentaVio.Business
             }
             set
             {
-                // The assigned value is ignored; every set replaces the manager with a new empty
-                // DJBranchManager, and until the first set the getter returns null.
-                m_branch = new DJBranchManager();
+                // The assigned value is stored as given, and until the first set the getter
+                // returns null.
+                m_branch = value;
             }
         }
         #endregion
