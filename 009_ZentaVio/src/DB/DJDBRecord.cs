@@ -76,12 +76,12 @@ namespace ZentaVio.DB
                         DateTime dateValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
                         // Type 6 is written as date and time and type 7 as date only. The same
                         // formats are used in UPDATE and WHERE so that stored text compares equal.
-                        valueStatment.AppendFormat(" '{0}',", dateValue.ToString("yyyy/MM/dd HH:mm:ss"));
+                        valueStatment.AppendFormat(" '{0}',", dateValue.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
                     }
                     else if (field.Type == 7)
                     {
                         DateTime dateValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
-                        valueStatment.AppendFormat(" '{0}',", dateValue.ToString("yyyy/MM/dd"));
+                        valueStatment.AppendFormat(" '{0}',", dateValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -124,13 +124,21 @@ namespace ZentaVio.DB
                     else if (field.Type == 6)
                     {
                         DateTime dateValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
-                        valueStatment.AppendFormat(" {0}='{1}',", field.Name, dateValue.ToString("yyyy/MM/dd HH:mm:ss"));
+                        valueStatment.AppendFormat(" {0}='{1}',", field.Name, dateValue.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
                     }
                     else if (field.Type == 7)
                     {
                         DateTime dateValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
-                        valueStatment.AppendFormat(" {0}='{1}',", field.Name, dateValue.ToString("yyyy/MM/dd"));
+                        valueStatment.AppendFormat(" {0}='{1}',", field.Name, dateValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture));
                     }
+                }
+            }
+            if (valueStatment.Length == 0)
+            {
+                foreach (DJDBField field in m_keyFields.Values)
+                {
+                    valueStatment.AppendFormat(" {0}={0},", field.Name);
+                    break;
                 }
             }
             commandText.Append(valueStatment.ToString().TrimEnd(','));
@@ -292,12 +300,12 @@ namespace ZentaVio.DB
                         else if (field.Type == 6)
                         {
                             DateTime paramValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
-                            commandText.AppendFormat(" {0}='{1}' AND", field.Name, paramValue.ToString("yyyy/MM/dd HH:mm:ss"));
+                            commandText.AppendFormat(" {0}='{1}' AND", field.Name, paramValue.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
                         }
                         else if (field.Type == 7)
                         {
                             DateTime paramValue = Convert.ToDateTime(FenroDex.GetDataValue(record, field.Name, string.Empty));
-                            commandText.AppendFormat(" CONVERT(VARCHAR, {0}, 111)='{1}' AND", field.Name, paramValue.ToString("yyyy/MM/dd"));
+                            commandText.AppendFormat(" CONVERT(VARCHAR, {0}, 111)='{1}' AND", field.Name, paramValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -602,9 +610,9 @@ namespace ZentaVio.DB
         {
             DJTranstionResult result = new DJTranstionResult();
             int count = 0;
-            // The lookup filters on every field the record carries, not only the key. A row that
-            // differs in a non-key value is treated as absent and inserted.
-            Hashtable oldRecord = GetRecord(record, null);
+            // The lookup filters on the key fields the record carries. A row that differs only
+            // in a non-key value is found and updated.
+            Hashtable oldRecord = GetRecord(GetKeyRecord(record), null);
             if (oldRecord == null)
             {
                 count = InsertRecord(record);
