@@ -295,7 +295,7 @@ namespace ZentaVio.DB
                 {
                     StringBuilder logMessage = new StringBuilder();
                     logMessage.AppendFormat("DJDBSQLCommand::ExecuteReader() OK (Cost:{0}) \r\n", timeStampCost);
-                    logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                    logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                     this.GenerateLogMessage(logMessage);
                     FenroDex.Log(logMessage, 10);
                 }
@@ -316,7 +316,7 @@ namespace ZentaVio.DB
 
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommand::ExecuteReader() Error({0}) \r\n", eXSQL.Number);
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eXSQL);
             }
@@ -326,7 +326,7 @@ namespace ZentaVio.DB
                 if (reader != null) reader.Close();
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommand::ExecuteReader() Error \r\n");
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eX);
             }
@@ -371,7 +371,7 @@ namespace ZentaVio.DB
                 {
                     StringBuilder logMessage = new StringBuilder();
                     logMessage.AppendFormat("DJDBSQLCommand::ExecuteNonQuery() OK ({0})\r\n", result.ToString());
-                    logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                    logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                     this.GenerateLogMessage(logMessage);
                     FenroDex.Log(logMessage, 10);
                 }
@@ -381,7 +381,7 @@ namespace ZentaVio.DB
                 m_command.Cancel();
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommand::ExecuteNonQuery() Error \r\n");
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eX);
             }
