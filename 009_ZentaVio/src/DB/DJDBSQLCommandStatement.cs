@@ -232,7 +232,7 @@ namespace ZentaVio.DB
                 {
                     StringBuilder logMessage = new StringBuilder();
                     logMessage.AppendFormat("DJDBSQLCommandStatement::ExecuteReader() OK (Cost:{0}) \r\n", timeStampCost);
-                    logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                    logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                     this.GenerateLogMessage(logMessage);
                     FenroDex.Log(logMessage, 10);
                 }
@@ -249,7 +249,7 @@ namespace ZentaVio.DB
 
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommandStatement::ExecuteReader() Error({0}) \r\n", eXSQL.Number);
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eXSQL);
             }
@@ -259,7 +259,7 @@ namespace ZentaVio.DB
                 if (reader != null) reader.Close();
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommandStatement::ExecuteReader() Error \r\n");
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eX);
             }
@@ -303,7 +303,7 @@ namespace ZentaVio.DB
                 {
                     StringBuilder logMessage = new StringBuilder();
                     logMessage.AppendFormat("DJDBSQLCommandStatement::ExecuteNonQuery() OK ({0})\r\n", result.ToString());
-                    logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                    logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                     this.GenerateLogMessage(logMessage);
                     FenroDex.Log(logMessage, 10);
                 }
@@ -313,7 +313,7 @@ namespace ZentaVio.DB
                 m_command.Cancel();
                 StringBuilder logMessage = new StringBuilder();
                 logMessage.AppendFormat("DJDBSQLCommandStatement::ExecuteNonQuery() Error \r\n");
-                logMessage.AppendFormat((m_logMessage != null) ? m_logMessage : string.Empty);
+                logMessage.Append((m_logMessage != null) ? m_logMessage : string.Empty);
                 this.GenerateLogMessage(logMessage);
                 FenroDex.LogException(logMessage, eX);
             }
