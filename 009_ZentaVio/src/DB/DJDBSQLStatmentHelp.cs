@@ -162,6 +162,7 @@ namespace ZentaVio.DB
                 StringBuilder msg = new StringBuilder();
                 msg.AppendFormat("DJDBSQLStatmentHelp::BeginTransaction() Error {0}", ex.Message);
                 FenroDex.LogException(msg, ex, 10, null);
+                throw;
             }
 
         }
@@ -182,9 +183,11 @@ namespace ZentaVio.DB
             catch (Exception ex)
             {
                 m_transaction = null;
+                m_command.Transaction = null;
                 StringBuilder msg = new StringBuilder();
                 msg.AppendFormat("DJDBSQLStatmentHelp::CommitTransaction() Error {0}", ex.Message);
                 FenroDex.LogException(msg, ex, 10, null);
+                throw;
             }
         }
 
@@ -279,7 +282,7 @@ namespace ZentaVio.DB
             bool RetValue=false;
             if (m_connection != null)
             {
-                m_connection.ConnectIsOpen();
+                RetValue = m_connection.ConnectIsOpen();
             }
             return RetValue;
         }
