@@ -198,7 +198,7 @@ namespace ZentaVio.DB
             bool RetValue=false;
             if (m_connection != null)
             {
-                m_connection.ConnectIsOpen();
+                RetValue = m_connection.ConnectIsOpen();
             }
             return RetValue;
         }
