@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace ZentaVio
 {
@@ -194,7 +195,15 @@ namespace ZentaVio
                     Int32 rt;
                     if ((m_direction & RECV) != 0)
                     {
-                        rt = ServiceTask();
+                        try
+                        {
+                            rt = ServiceTask();
+                        }
+                        catch (Exception e)
+                        {
+                            Trace.TraceError(e.ToString());
+                            rt = ERROR;
+                        }
                         if (rt == ERROR_EXITTASK)
                             break;
                         if (rt == ERROR_TIMEOUT)
@@ -215,7 +224,15 @@ namespace ZentaVio
                             // Result codes: positive counts as success, 0 puts the request back
                             // for another try, ERROR_NOREDO drops it as failed, ERROR_EXITTASK
                             // counts as success and stops the worker.
-                            rt = request.Call();
+                            try
+                            {
+                                rt = request.Call();
+                            }
+                            catch (Exception e)
+                            {
+                                Trace.TraceError(e.ToString());
+                                rt = ERROR_NOREDO;
+                            }
                             if (rt > 0)
                                 FenroDex.IncrementInt(ref m_MOK, 1);
                             else if (rt == 0)
@@ -237,8 +254,9 @@ namespace ZentaVio
                 }
                 EndTask();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Trace.TraceError(e.ToString());
                 // After an exception the task is disposed only when a shutdown was requested;
                 // EndTask runs in both paths.
                 if (m_shutdown == 1)
