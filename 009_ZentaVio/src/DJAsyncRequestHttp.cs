@@ -61,9 +61,9 @@ namespace ZentaVio
 
             CreateSendLog("\r\n", sb, string.Empty);
 
-            var uri = string.Empty;
-            // The message body goes in the method slot, and uri stays empty, so what gets sent
-            // depends on this argument order.
+            var uri = Address;
+            // The message body goes in the method slot, so what gets sent depends on this
+            // argument order.
             var method = SendData;
             // An empty Method falls back to GET.
             var verb = string.IsNullOrEmpty(Method) ? "GET" : Method;
