@@ -425,9 +425,9 @@ namespace ZentaVio
                         {
                             errorCode = DJConstant.ERROR_ASYNC_SEND_API_CODE;
                             errorMesg = DJConstant.ERROR_ASYNC_SEND_API_MESG;
-                            // This failure is reported with empty error code and message. The
-                            // codes are used only in the send log below.
-                            Processors.AddTask(this, null, string.Empty, request.Id, request.Kind, string.Empty, string.Empty);
+                            // This failure is reported through AddTask with the error code and
+                            // message, which are also used in the send log below.
+                            Processors.AddTask(this, null, string.Empty, request.Id, request.Kind, errorCode, errorMesg);
                         }
                         StringBuilder log = new StringBuilder();
                         request.CreateSendLog(string.Empty, log, string.Format("({0})({1})", errorCode, errorMesg));
