@@ -428,6 +428,18 @@ namespace ZentaVio
         {
             string time = head.Mesg;
             string token = head.Value;
+            // The timer service sends timer_token as the value, which defaults to timer_id.
+            if (token != FenroDex.GetDataValue(this.Config.ConfNode, "timer_token", m_time_id))
+                return;
+            foreach (DictionaryEntry pair in m_requestStates)
+            {
+                DJHttpRequestState state = pair.Value as DJHttpRequestState;
+                if (state == null)
+                    continue;
+                state.IsTimeout = 1;
+                state.Abort();
+                state.Dispose();
+            }
             m_requestStates.Clear();
             m_modules.Clear();
             m_moduleAdds.Clear();
