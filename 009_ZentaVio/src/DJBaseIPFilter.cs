@@ -18,6 +18,7 @@ namespace ZentaVio
 
         private Dictionary<string, DJIPFilter> m_ipFilters = new Dictionary<string, DJIPFilter>();
         private Hashtable m_localIPs = new Hashtable();
+        private FileSystemWatcher m_watcher = null;
 
         public int WatchConfig { get; private set; } = 0;
 
@@ -80,6 +81,7 @@ namespace ZentaVio
                         watcher.IncludeSubdirectories = false;
                         watcher.EnableRaisingEvents = true;
                         watcher.Changed += new FileSystemEventHandler(IPFilterFileChanged);
+                        m_watcher = watcher;
 
                         ipFilters = cfgNode;
                     }
