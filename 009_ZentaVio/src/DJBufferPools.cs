@@ -136,13 +136,16 @@ namespace ZentaVio
         public void CheckInBuffer(DJBuffer buffer)
         {
             // buffer.Size must map to the same class it was checked out from, or the buffer goes
-            // to a different pool or is dropped. This lookup takes no lock.
+            // to a different pool or is dropped. This lookup holds the pools lock.
             Int32 key = GetSizeKey(buffer.Size);
             if (key > 0)
             {
-                if (m_bufferPools.ContainsKey(key))
+                lock (m_bufferPools)
                 {
-                    m_bufferPools[key].CheckInBuffer(buffer);
+                    if (m_bufferPools.ContainsKey(key))
+                    {
+                        m_bufferPools[key].CheckInBuffer(buffer);
+                    }
                 }
             }
         }
