@@ -159,8 +159,8 @@ namespace ZentaVio
                     djBuffer = m_djBuffes[djBuffersIndex];
                     currentBuffer = djBuffer.Buffer;
                     currentOffset = djBuffer.Offset + dataIndex;
-                    // Current counts bytes held by this block, so Size - Current is its free room.
-                    writeCount = Math.Min(djBuffer.Size - djBuffer.Current, count);
+                    // The free room runs from the write offset to the block's end.
+                    writeCount = Math.Min(djBuffer.Size - dataIndex, count);
 
                     // Zero room while bytes remain means the indexes and the block counts
                     // disagree; the state is logged and the write stops part-way.
@@ -225,14 +225,18 @@ namespace ZentaVio
                 int encodedOffset = this.m_encodingDJBuffer.Offset;
 
                 int count = Math.Min(encodingCount, mesgRemainSize);
+                if (count < mesgRemainSize && count > 1 && char.IsHighSurrogate(mesg[currentMesgIndex + count - 1]))
+                {
+                    count--;
+                }
                 int encodedSize = encoding.GetBytes(mesg, currentMesgIndex, count, encodedBuffer, encodedOffset);
 
                 this.Write(encodedBuffer, encodedOffset, encodedSize);
 
-                // Advances by the full chunk size, not by count, so on the last pass
-                // mesgRemainSize goes to zero or below and ends the loop.
-                currentMesgIndex += encodingCount;
-                mesgRemainSize -= encodingCount;
+                // Advances by the chars encoded, so on the last pass mesgRemainSize goes to zero
+                // and ends the loop.
+                currentMesgIndex += count;
+                mesgRemainSize -= count;
             }
 
             m_encodingDJBuffer.Current = 0;
