@@ -116,7 +116,8 @@ namespace ZentaVio
                         int inCount      = Math.Min(encodingCount, count);
                         int outCount     = encoding.GetBytes(mesg, readOffset, inCount, outBuffer, outOffset);
 
-                        Write(outBuffer, outOffset, outCount);
+                        if (Write(outBuffer, outOffset, outCount) == 0)
+                            return 0;
                         readOffset += encodingCount;
 
                         count -= inCount;
@@ -150,7 +151,8 @@ namespace ZentaVio
 
             bufferStream.GetBuffers((sourceBuffer, sourceOffset, sourceCount) =>
             {
-                Write(sourceBuffer, sourceOffset, sourceCount);
+                if (Write(sourceBuffer, sourceOffset, sourceCount) == 0)
+                    ret = 0;
                 return 1;
             });
 
@@ -168,7 +170,8 @@ namespace ZentaVio
 
             bufferStream.GetBuffers((sourceBuffer, sourceOffset, sourceCount) =>
             {
-                Write(sourceBuffer, sourceOffset, sourceCount);
+                if (Write(sourceBuffer, sourceOffset, sourceCount) == 0)
+                    ret = 0;
                 return 1;
             });
 
@@ -219,7 +222,7 @@ namespace ZentaVio
 
                     byte[] writeBuffer = djBuffer.Buffer;
                     int writeOffset    = djBuffer.Offset + dataIndex;
-                    int writeCount     = Math.Min(djBuffer.Size - djBuffer.Current, count);
+                    int writeCount     = Math.Min(djBuffer.Size - dataIndex, count);
 
                     // 디버깅
                     if((writeCount == 0 && i != startIndex) ||
