@@ -33,7 +33,9 @@ namespace ZentaVio
             {
                 // Look for new parameters (-,/ or --) and a
                 // possible enclosed value (=,:)
-                Parts = Spliter.Split(Txt, 3);
+                Parts = (Parameter != null && !Txt.StartsWith("-") && !Txt.StartsWith("/"))
+                    ? new string[] { Txt }
+                    : Spliter.Split(Txt, 3);
 
                 // One part is a bare value, two are a switch alone, three are a switch with a
                 // value joined by = or :.
