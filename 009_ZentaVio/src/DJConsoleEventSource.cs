@@ -60,7 +60,7 @@ namespace ZentaVio
             }
 
             Console.WriteLine("Input Xml Data");
-            // This loop never exits. Each read takes at most ReadLineBufferSize bytes, so longer
+            // This loop runs until standard input ends. Each read takes at most ReadLineBufferSize bytes, so longer
             // input is split across several events. A multi-byte character can be cut at that
             // boundary.
             while (true)
@@ -68,6 +68,10 @@ namespace ZentaVio
                 Stream stream = Console.OpenStandardInput(m_readLineBufferSize);
                 byte[] bytes = new byte[m_readLineBufferSize];
                 int count = stream.Read(bytes, 0, m_readLineBufferSize);
+                if (count <= 0)
+                {
+                    return -2;
+                }
 
                 string reads = Console.InputEncoding.GetString(bytes, 0, count);
                 // The same content object is reused for every console event.
