@@ -153,6 +153,10 @@ namespace ZentaVio
             string text = FenroDex.GetDataValue(head.Mesg, string.Empty);
             string name = FenroDex.GetDataValue(head.Value, string.Empty);
             // A TIME event drops every pending merge, along with the events it had gathered.
+            foreach (DictionaryEntry entry in m_eventMergeInfos)
+            {
+                this.SetEventMergeCount(entry.Value as DJEventMergeInfo);
+            }
             m_eventMergeInfos.Clear();
         }
 
