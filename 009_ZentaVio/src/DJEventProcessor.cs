@@ -141,6 +141,7 @@ namespace ZentaVio
             foreach (object obj in contents)
             {
                 DJEventContent content = (DJEventContent)obj;
+                m_content = content;
                 ServiceContent(content);
             }
         }
@@ -193,6 +194,10 @@ namespace ZentaVio
                 StringBuilder mesg = new StringBuilder();
                 mesg.Append("ServiceTask Error");                
                 FenroDex.LogException(mesg.ToString(), exp, 10, null);
+            }
+            finally
+            {
+                m_nowEventTick = 0;
             }
 
             rtnValue = status;
