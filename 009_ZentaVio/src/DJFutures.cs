@@ -339,7 +339,7 @@ namespace ZentaVio
             {
                 foreach(string subToken in m_tokenFuturesMap[token])
                 {
-                    if (m_futuresTokenMap.ContainsKey(subToken))
+                    if (m_futuresTokenMap.ContainsKey(subToken) && m_futuresTokenMap[subToken] == token)
                     {
                         m_futuresTokenMap.Remove(subToken);
                     }
