@@ -186,6 +186,7 @@ namespace ZentaVio
             }
             catch (WebException ex)
             {
+                if (ex.Response != null) ex.Response.Close();
                 StringBuilder s = new StringBuilder();
                 s.AppendFormat("DJHttpComm::Request HttpWebResponse Sync() Error {0} ", ex.Message);
                 FenroDex.LogException(s, ex, 10);
@@ -372,6 +373,7 @@ namespace ZentaVio
             }
             catch (WebException ex)
             {
+                if (ex.Response != null) ex.Response.Close();
                 StringBuilder s = new StringBuilder();
                 s.AppendFormat("DJHttpComm::RespCallback() Error {0} ", ex.Message);
                 FenroDex.LogException(s, ex, 10);
