@@ -75,7 +75,7 @@ namespace ZentaVio
                                 new string[] { "Gen_1_heap_size_MBytes",                 "Gen 1 heap size",                    "{0:00}", "1048576" },
                                 new string[] { "Gen_1_Promoted_MBytes_Sec",              "Gen 1 Promoted Bytes/Sec",           "{0:00}", "1048576" },
                                 new string[] { "Gen_2_heap_size_MBytes",                 "Gen 2 heap size",                    "{0:00}", "1048576" },
-                                new string[] { "Large_Object_Heap_size MBytes",          "Large Object Heap size",             "{0:00}", "1048576" },
+                                new string[] { "Large_Object_Heap_size_MBytes",          "Large Object Heap size",             "{0:00}", "1048576" },
                                 new string[] { "Process_ID",                             "Process ID",                         "" },
                                 new string[] { "Promoted_Finalization-Memory_from_Gen_0_MBytes", "Promoted Finalization-Memory from Gen 0", "{0:00}", "1048576" },
                                 new string[] { "Promoted_Memory_from_Gen_0_MBytes",      "Promoted Memory from Gen 0",         "{0:00}", "1048576" },
@@ -219,8 +219,8 @@ namespace ZentaVio
                     // Format must contain a {0} placeholder. A bad format string throws and stops
                     // the whole line for this cycle.
                     string text = string.IsNullOrEmpty(info.Format) ?  intValue.ToString() : string.Format(info.Format, intValue);
-                    // The attribute name is the dictionary key, so names with spaces (such as
-                    // "Large_Object_Heap_size MBytes") do not produce well-formed XML attributes.
+                    // The attribute name is the dictionary key, so names with spaces do not
+                    // produce well-formed XML attributes.
                     builder.AppendFormat(" {0}='{1}'", pair.Key, text);
                 }
 
