@@ -72,9 +72,9 @@ namespace ZentaVio
             serialData.MinValue = minValue;
             serialData.MaxValue = maxValue;
             InitSerialData(serialData);
-            // A lock object exists only for keys set up here; CheckOutSerial and SetSerial on any
-            // other key fail on the null lock.
-            m_lockObjMap[keyName] = new object();
+            // The lock object for a key is created on first use, here or in CheckOutSerial and
+            // SetSerial.
+            GetLockObj(keyName);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace ZentaVio
             int rtn = 0;
             // The read, increment and write must happen under one lock per key, otherwise two
             // callers could get the same value.
-            lock(m_lockObjMap[keyName])
+            lock(GetLockObj(keyName))
             {
                 DJSerialData serialData = GetSerialData(keyName);
                 if (serialData != null)
@@ -153,7 +153,7 @@ namespace ZentaVio
         /// <param name="serial"></param>
         public void SetSerial(string keyName,int serial)
         {
-            lock (m_lockObjMap[keyName])
+            lock (GetLockObj(keyName))
             {
                 CheckInSerial(keyName, serial);
             }
@@ -161,6 +161,20 @@ namespace ZentaVio
 
         #endregion
         #region inter function
+
+        private object GetLockObj(string keyName)
+        {
+            lock (m_lockObjMap.SyncRoot)
+            {
+                object lockObj = m_lockObjMap[keyName];
+                if (lockObj == null)
+                {
+                    lockObj = new object();
+                    m_lockObjMap[keyName] = lockObj;
+                }
+                return lockObj;
+            }
+        }
 
         /// <summary>
         /// Doubles single quotes so key names can be placed inside quoted SQL literals.
