@@ -72,8 +72,6 @@ namespace ZentaVio
             // Upper bound of the stored counter; after it the counter wraps to 0 and numbers
             // repeat.
             m_step = Convert.ToInt32(FenroDex.GetDataValue(conf, "step", "1000", 2));
-            DJTimerService timerService = DJSingleton<DJTimerService>.Instance();
-            timerService.AddTimeListen(conf, this);
             m_time = FenroDex.GetDataValue(conf, "timer_time", string.Empty, 0);
             m_time_id = FenroDex.GetDataValue(conf, "timer_id", string.Empty, 0);
             string dataSource = FenroDex.GetDataValue(conf, "dataSource", string.Empty, 0);
@@ -86,6 +84,8 @@ namespace ZentaVio
                     new DJSerialManager();
                 m_serialManager.Init(sqlConfig);
                 m_serialManager.InitSerial("SERIAL", 0, m_step);
+                DJTimerService timerService = DJSingleton<DJTimerService>.Instance();
+                timerService.AddTimeListen(conf, this);
                 // The stored counter is taken one ahead and reduced by one: the first checkout of
                 // 1 gives block 0, numbers 1..dirtyCount.
                 m_value = m_serialManager.CheckOutSerial("SERIAL") - 1;
@@ -109,9 +109,12 @@ namespace ZentaVio
         {
             // The timer resets the stored counter to 0, so numbering starts again from block 0
             // after each reset.
-            m_serialManager.SetSerial("SERIAL", 0);
-            m_value = m_serialManager.CheckOutSerial("SERIAL") - 1;
-            m_serial = 0;
+            lock (m_lock)
+            {
+                m_serialManager.SetSerial("SERIAL", 0);
+                m_value = m_serialManager.CheckOutSerial("SERIAL") - 1;
+                m_serial = 0;
+            }
             System.Text.StringBuilder bs = new System.Text.StringBuilder();
             bs.AppendFormat("DJSerialManagerDirty::ReloadData (Value:{0})",
                                                         m_value.ToString());
@@ -127,6 +130,8 @@ namespace ZentaVio
             int rtn = 0;
             // When the block runs out, a new stored value is fetched; with dirtyCount 1000 and
             // value 3 the numbers run 3001..4000.
+            lock (m_lock)
+            {
             if ((m_serial >= m_dirtyCount))
             {
                 m_serial = 0;
@@ -141,9 +146,10 @@ namespace ZentaVio
             }
             else
             {
-                // Neither this method nor its caller locks, so concurrent callers can share
-                // m_serial and receive the same number.
+                // The counter update and the computation run under one lock, so each caller
+                // receives its own number.
                 rtn = (m_value) * m_dirtyCount + (m_serial);
+            }
             }
             return rtn;
         }
@@ -181,5 +187,6 @@ namespace ZentaVio
         private string m_time = string.Empty;
         private DJSerialManager m_serialManager;
         private string m_time_id = string.Empty;
+        private readonly object m_lock = new object();
     }
 }
