@@ -135,6 +135,8 @@ namespace ZentaVio
                         // Data larger than maxSize is packed through the batch stream into several
                         // packet elements and sent as one SendPackets call; the stream is cleaned
                         // right after the element list is built.
+                        lock(m_resourceLockObj)
+                        {
                         DJBufferStream tmpBS=Resource.SendBatchBufferStream;
                         tmpBS.Write(buffer,offset,count);
                         List<SendPacketsElement> elements=new List<SendPacketsElement>();
@@ -146,6 +148,7 @@ namespace ZentaVio
                         tmpBS.Clean();
                         SocketResource.SendAsync.SendPacketsElements=elements.ToArray();
                         SocketBase.SendPacketsAsync(SocketResource.SendAsync);
+                        }
                         
                     }
                 }
