@@ -434,10 +434,15 @@ namespace ZentaVio
                 }
                 EndTask();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // An exception, including an interrupt during sleep, ends the thread. Dispose
-                // still runs if a shutdown was requested.
+                // still runs if a shutdown was requested. Other errors are traced and counted in Failed.
+                if (!(ex is System.Threading.ThreadInterruptedException))
+                {
+                    FenroDex.IncrementInt(ref m_fail, 1);
+                    System.Diagnostics.Trace.TraceError("{0} worker stopped: {1}", TaskName, ex);
+                }
                 if (m_shutdown == 1)
                     ExitTask();
                 EndTask();
