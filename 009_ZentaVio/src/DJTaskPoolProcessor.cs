@@ -405,11 +405,13 @@ namespace ZentaVio
             int index = create;
             StringBuilder indexStr = new StringBuilder();
             bool isHash = (index > 0 ? true : false);
+            Dictionary<int, T> processors = new Dictionary<int, T>(m_processors);
+            SortedDictionary<int, T> sortProcessors = new SortedDictionary<int, T>(m_sortProcessors, DJComparer<int>.Descend);
             while (index > 0)
             {
-                int i = m_processors.Count;
+                int i = processors.Count;
                 indexStr.AppendFormat("{0},", i);
-                T processor = new T();
+                T processor = CreateContentProcessor(node);
                 processor.PoolProcessor = this;
                 processor.Index = i;
                 processor.ID = m_id;
@@ -418,10 +420,12 @@ namespace ZentaVio
                 processor.InitializeTask();
                 processor.StartTask(1);
                 m_resources.Push(processor);
-                m_processors.Add(i, processor);
-                m_sortProcessors.Add(i, processor);
+                processors.Add(i, processor);
+                sortProcessors.Add(i, processor);
                 index--;
             }
+            m_processors = processors;
+            m_sortProcessors = sortProcessors;
             total = m_processors.Count;
             if (isHash)
             {
