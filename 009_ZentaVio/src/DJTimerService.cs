@@ -239,7 +239,14 @@ namespace ZentaVio
                         // Runs synchronously while m_listenDic is locked. An observer that adds or
                         // removes a time listener on another thread will block until this returns,
                         // and a slow observer delays every other listener.
-                        RunObserver(1, listen.Observer, listen.Token);
+                        try
+                        {
+                            RunObserver(1, listen.Observer, listen.Token);
+                        }
+                        catch (Exception ex)
+                        {
+                            FenroDex.Log("DJTimerService::TimeListenElapsed " + ex.ToString(), 10, "time");
+                        }
                         // Moves forward from the planned time, not from now, so after a long pause
                         // the listener fires on each tick until it catches up.
                         CaleNextDateTime(listen);
@@ -260,7 +267,14 @@ namespace ZentaVio
                     if (alarm.BeforeTicks + alarm.Offsetticks <= now.Ticks)
                     {
                         alarm.BeforeTicks = now.Ticks;
-                        RunObserver(2, alarm.Observer, alarm.Token);
+                        try
+                        {
+                            RunObserver(2, alarm.Observer, alarm.Token);
+                        }
+                        catch (Exception ex)
+                        {
+                            FenroDex.Log("DJTimerService::TimeAlarmElapsed " + ex.ToString(), 10, "time");
+                        }
                     }
                 }
             }
