@@ -106,9 +106,9 @@ namespace ZentaVio
                 }
                 while (current > 0)
                 {
-                    // The buffer's Current is used as the read size, so a supplied temp buffer
-                    // must have Current set to its free space.
-                    Int32 count = source.Read(djBuffer.Buffer, djBuffer.Offset, djBuffer.Current);
+                    // The buffer's Current is used as the largest read size, so a supplied temp
+                    // buffer must have Current set to its free space.
+                    Int32 count = source.Read(djBuffer.Buffer, djBuffer.Offset, (Int32)Math.Min((Int64)djBuffer.Current, current));
                     if (count <= 0)
                     {
                         break;
@@ -119,9 +119,8 @@ namespace ZentaVio
                     {
                         callback(1, djBuffer.Buffer, djBuffer.Offset, count);
                     }
-                    // Length of 1000 with 48 KB reads: one read returns up to 49152 bytes and
-                    // current goes negative, ending the loop. All bytes read are written even past
-                    // m_length.
+                    // Each read is capped at the remaining length, so nothing past m_length is
+                    // read or written.
                     current = current - count;
                 }
                 if (callback != null)
