@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using System.Reflection;
+using System.Security;
 
 namespace ZentaVio
 {
@@ -180,7 +181,7 @@ namespace ZentaVio
             {
                 m_confNode = null;
                 StringBuilder mesg = new StringBuilder();
-                mesg.AppendFormat("DJXMLConfig::SetConfigStr() Error ({0})({1})", ex.Message, str);
+                mesg.AppendFormat("DJXMLConfig::SetConfigStr() Error ({0})", ex.Message);
                 FenroDex.LogException(mesg, ex, 10);
             }
             return 1;
@@ -565,13 +566,12 @@ namespace ZentaVio
                         {
                             string id = pair.Key;
                             string value = pair.Value;
-                            // Values are inserted as raw text with no escaping, so a value holding
-                            // markup characters can make the reload fail. In that case ConfNode
-                            // ends up null.
+                            // Values are escaped before insertion, so markup characters in a
+                            // value stay plain text and the reload still parses.
                             string flag = "{%" + id + "%}";
                             if (!string.IsNullOrEmpty(id) && content.Contains(flag))
                             {
-                                content =  content.Replace(flag, value);
+                                content =  content.Replace(flag, SecurityElement.Escape(value));
                                 hasReplace = 1;
                             }
                         }
