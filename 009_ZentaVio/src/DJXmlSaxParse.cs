@@ -6,6 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using System.ServiceModel;
+using System.Security;
 
 
 namespace ZentaVio
@@ -241,10 +242,9 @@ namespace ZentaVio
                                     {
                                         if (xmlSB != null)
                                         {
-                                            // Values are re-emitted in single quotes without
-                                            // escaping, so a value containing a quote yields
-                                            // malformed XML.
-                                            xmlSB.AppendFormat("{0}='{1}' ", reader.Name, reader.Value);
+                                            // Values are re-emitted in single quotes with
+                                            // XML escaping applied.
+                                            xmlSB.AppendFormat("{0}='{1}' ", reader.Name, SecurityElement.Escape(reader.Value));
                                         }
                                         if(itemMap != null)
                                         {
@@ -365,7 +365,7 @@ namespace ZentaVio
                     key = keyObj.ToString();
                     value = valueObj.ToString();
                     if(key != "cdata" && key != "TagName")
-                        sb.AppendFormat(" {0}='{1}'", key, value);
+                        sb.AppendFormat(" {0}='{1}'", key, SecurityElement.Escape(value));
                 }
             }
             // 如果有<![CDATA[  ]]>，附加到XML之后
