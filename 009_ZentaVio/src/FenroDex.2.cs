@@ -1821,7 +1821,7 @@ namespace ZentaVio
             StringBuilder strBuilder = new StringBuilder();
             StringBuilder keyBuilder = new StringBuilder();
             StringBuilder valueBuilder = new StringBuilder();
-            Encoding coding = (encoding == null) ? Encoding.Unicode : encoding;
+            Encoding coding = (encoding == null) ? Encoding.Default : encoding;
 
             for (int i = 0; i < count; i++)
             {
@@ -1829,7 +1829,7 @@ namespace ZentaVio
                 strBuilder.AppendFormat("{0}", Marshal.PtrToStringAnsi(ptr));
                 // Advances past the string just read plus its zero terminator, using its byte
                 // length in the given encoding.
-                ptr = new IntPtr(ptr.ToInt32() + coding.GetBytes(strBuilder.ToString()).Length + 1);
+                ptr = new IntPtr(ptr.ToInt64() + coding.GetBytes(strBuilder.ToString()).Length + 1);
 
                 if (i % 2 == 1)
                 {
@@ -2333,8 +2333,8 @@ namespace ZentaVio
             string str = string.Empty;
 
             string location = System.Reflection.Assembly.GetAssembly(obj.GetType()).Location;
-            string[] tags = location.Split('.');
-            string fileName = tags[0] + ".xml";
+            string[] tags = Path.GetFileName(location).Split('.');
+            string fileName = Path.Combine(Path.GetDirectoryName(location), tags[0] + ".xml");
             str = fileName;
 
             return str;
@@ -2712,7 +2712,7 @@ namespace ZentaVio
                     {
                         // 起碼要從Index(1)開始以後的Index才會碰到'>'
                         // 所以如果(begin == 0) 基本上都是'<'  沒有','
-                        isNeedCombine = true;
+                        isNeedCombine = (message.IndexOf(',') > -1);
                     }
                 }
 
@@ -3596,6 +3596,7 @@ namespace ZentaVio
                     {
                         return response;
                     }
+                    webEx.Response.Close();
                 }
 
                 throw;
@@ -4131,7 +4132,7 @@ namespace ZentaVio
                     else if (total > 0)
                     {
                         // 本次都沒有找... 且還有資料...
-                        int cpyLen = match.Length;
+                        int cpyLen = match.Length - 1;
                         // 不能等於原本的位置
                         if (stream.Position - cpyLen >= orgPos)
                         {
@@ -4169,7 +4170,7 @@ namespace ZentaVio
             Buffer.BlockCopy(buffer, offset, main, 0, length);
             for (int i = Array.IndexOf(main, match[0], 0);
                 i >= 0 && i <= (main.Length - match.Length);
-                i = Array.IndexOf(main, match[0], i + match.Length))
+                i = Array.IndexOf(main, match[0], i + 1))
             {
                 Buffer.BlockCopy(main, i, compBuf, 0, match.Length);
                 if (compBuf.SequenceEqual(match))
