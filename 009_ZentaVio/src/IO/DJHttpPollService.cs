@@ -35,6 +35,7 @@ namespace ZentaVio.IO
         /// or an earlier run fail to decrypt.
         /// </summary>
         private byte[] m_encryptKey = CreateEncryptKey();
+        private byte[] m_macKey = CreateEncryptKey();
         private RandomNumberGenerator m_randomKey = RandomNumberGenerator.Create();
 
         public DJEventProcessor Processor { get; set; }
@@ -402,7 +403,8 @@ namespace ZentaVio.IO
         }
 
         /// <summary>
-        /// Token layout is ciphertext followed by the 16-byte IV, Base32-encoded. A new random IV
+        /// Token layout is ciphertext followed by the 16-byte IV and a 32-byte HMAC-SHA256 tag over
+        /// both, Base32-encoded. A new random IV
         /// is used on every call, so the same key gives a different token each time. Empty input
         /// gives an empty string.
         /// </summary>
@@ -422,7 +424,17 @@ namespace ZentaVio.IO
                 Array.Copy(data, 0, encryData, 0, data.Length);
                 Array.Copy(iv, 0, encryData, data.Length, iv.Length);
 
-                retValue = FenroDex.ToBase32String(encryData);
+                byte[] mac;
+                using (HMACSHA256 hmac = new HMACSHA256(m_macKey))
+                {
+                    mac = hmac.ComputeHash(encryData);
+                }
+
+                byte[] token = new Byte[encryData.Length + mac.Length];
+                Array.Copy(encryData, 0, token, 0, encryData.Length);
+                Array.Copy(mac, 0, token, encryData.Length, mac.Length);
+
+                retValue = FenroDex.ToBase32String(token);
             }
 
             return retValue;
@@ -435,7 +447,7 @@ namespace ZentaVio.IO
             {
                 if (!String.IsNullOrEmpty(data))
                 {
-                    Byte[] encryData = FenroDex.FromBase32String(data);
+                    Byte[] encryData = VerifyContextMac(FenroDex.FromBase32String(data));
 
                     Byte[] iv = new Byte[16];
                     // A token shorter than 16 bytes makes a negative length here; the catch turns
@@ -457,6 +469,31 @@ namespace ZentaVio.IO
             return retValue;
         }
 
+
+        private byte[] VerifyContextMac(byte[] token)
+        {
+            int bodyLength = token.Length - 32;
+            byte[] body = new byte[bodyLength];
+            Array.Copy(token, 0, body, 0, bodyLength);
+
+            byte[] mac;
+            using (HMACSHA256 hmac = new HMACSHA256(m_macKey))
+            {
+                mac = hmac.ComputeHash(body);
+            }
+
+            int diff = 0;
+            for (int i = 0; i < 32; i++)
+            {
+                diff |= mac[i] ^ token[bodyLength + i];
+            }
+            if (diff != 0)
+            {
+                throw new CryptographicException();
+            }
+
+            return body;
+        }
 
         private static byte[] CreateEncryptKey()
         {
