@@ -59,9 +59,9 @@ namespace ZentaVio.IO
             {
                 Int64 contentLength = request.ContentLength;
 
-                // A zero ContentLength is given a 65535-byte buffer. The loop stops when Read
+                // A zero or unset ContentLength is given a 65535-byte buffer. The loop stops when Read
                 // returns 0, or when the buffer is full and Read is asked for 0 bytes.
-                contentLength = contentLength == 0 ? 65535 : contentLength;
+                contentLength = contentLength <= 0 ? 65535 : contentLength;
 
                 Byte[] buffer = new Byte[contentLength];
 
