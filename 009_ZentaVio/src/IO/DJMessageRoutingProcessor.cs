@@ -251,8 +251,15 @@ namespace ZentaVio.IO
             byte[] bytes = content.Obj as byte[];
             DJBuffer buf = new DJBuffer(bytes);
             // The result string is not checked; if decoding fails, the message is null and the
-            // next line throws.
+            // packet is logged and dropped.
             string packetResult = ZentaVio.NORTALIN.DJXQMPacketMessage.GetPacketMessage(this.Metadata, buf, ref message2, ref packetMessage);
+            if (message2 == null)
+            {
+                StringBuilder errMesg = new StringBuilder();
+                errMesg.AppendFormat("DJMessageRoutingProcessor::ProcessROUTINGRECEIVE Error({0})", packetResult);
+                FenroDex.Log(errMesg, 10, null);
+                return;
+            }
             ZentaVio.NORTALIN.DJXQMPacketValue packetValue = message2.Value;
             DJRoutingObjectRouting routing = new DJRoutingObjectRouting();
             routing.SetPacketValue(packetValue);
