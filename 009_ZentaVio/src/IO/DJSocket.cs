@@ -512,6 +512,7 @@ namespace ZentaVio.IO
                     // The full header must be present before the address is copied: 16 + 4 + 4 + 2
                     // + 2 = 28 bytes for IPv4, and 16 + 16 + 16 + 2 + 2 = 52 for IPv6.
                     int oneLen = tagIS_IPV4 == 1 ? len_ipv4 : len_ipv6;
+                    oneLen = Math.Max(oneLen, len_cmd_fam + ((buffer[offset + 14] << 8) | buffer[offset + 15]));
                     if (count < oneLen)
                     {
                         ret = 0;
@@ -530,17 +531,16 @@ namespace ZentaVio.IO
                     // port follows both the source and destination addresses. For IPv4 the port
                     // sits at offset + 16 + 8, i.e. bytes 24..25.
                     Array.Copy(buffer, offset + len_cmd_fam, dataIp, 0, dataLen_IP);
-                    Array.Copy(buffer, offset + len_cmd_fam + dataLen_IP, dataPort, 0, dataLen_Port);
+                    Array.Copy(buffer, offset + len_cmd_fam + dataLen_IP * 2, dataPort, 0, dataLen_Port);
 
                     int port = FenroDex.GetHostUInt16FromNetWorkByte(dataPort, 0, dataPort.Length);
 
                     IPAddress ipAddress = new IPAddress(dataIp);
 
                     iPEndPoint = new IPEndPoint(ipAddress, port);
-                    // proxySize is set from the fixed lengths 28 or 52, not from the 2-byte length
-                    // field. Any TLVs after the addresses are therefore left in the buffer for the
-                    // caller.
-                    proxySize = tagIS_IPV4 == 1 ? len_ipv4 : len_ipv6;
+                    // proxySize is set from the 2-byte length field, never less than the fixed
+                    // lengths 28 or 52, so any TLVs after the addresses are skipped as well.
+                    proxySize = Math.Max(tagIS_IPV4 == 1 ? len_ipv4 : len_ipv6, len_cmd_fam + ((buffer[offset + 14] << 8) | buffer[offset + 15]));
                 }
 
                 //---------------------------------------------------------------------------------------
@@ -719,12 +719,12 @@ namespace ZentaVio.IO
 
                 SocketError error;
                 bool blocking = SocketBase.Socket.Blocking;
+                int trr = SocketBase.Socket.ReceiveTimeout;
                 SocketBase.Socket.ReceiveTimeout = 1;
                 int count = SocketBase.Socket.Receive(receiveBuffer.Buffer, receiveBuffer.Offset, receiveBuffer.Size, SocketFlags.None, out error);
 
-                // A value of 0 means an infinite timeout, so the configured ReceiveTimeout from
-                // Init is not restored after the probe.
-                SocketBase.Socket.ReceiveTimeout = 0;
+                // The previous ReceiveTimeout is restored after the probe.
+                SocketBase.Socket.ReceiveTimeout = trr;
                 if (error == SocketError.TimedOut)
                 {
                     SocketBase.Socket.Blocking = blocking;
