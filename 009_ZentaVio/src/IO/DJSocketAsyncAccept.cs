@@ -148,6 +148,7 @@ namespace ZentaVio.IO
                     {
                         Socket acceptSocket = base.SocketResource.ReceiveAsync.AcceptSocket;
                         this.SetSocketToContainer(acceptSocket);
+                        base.SocketResource.ReceiveAsync.AcceptSocket = null;
                     }
                     base.StartOK(DateTime.Now.Ticks.ToString(), string.Empty);
                     num = 1;
