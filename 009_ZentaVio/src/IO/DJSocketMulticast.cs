@@ -49,7 +49,7 @@ namespace ZentaVio.IO
             IPAddress localAddress = IPAddress.Parse(remoteIP);
             localEndPoint = DJSocketBase.GetIPEndPoint(localIP, localPort, 1, 1); 
 
-            socketBase.Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            socketBase.Socket = new Socket(localEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
             socketBase.Socket.SetSocketOption(SocketOptionLevel.Udp, SocketOptionName.Debug, 1);
             // ReuseAddress lets several processes on the host bind the same port and all receive
             // the group traffic.
@@ -77,7 +77,7 @@ namespace ZentaVio.IO
                 if (localAddress != IPAddress.Broadcast)
                 {
                     // Joins the group on the interface given by the local endpoint address.
-                    socketBase.Socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(localAddress, localEndPoint.Address));
+                    socketBase.Socket.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.AddMembership, new IPv6MulticastOption(localAddress, localEndPoint.Address.ScopeId));
                 }
             }
             else
