@@ -506,6 +506,10 @@ namespace ZentaVio.IO
             foreach (DictionaryEntry entry in m_channelSerialMap)
             {
                 DJDuplicateSocketProxyPeer nextProxyPeer = entry.Value as DJDuplicateSocketProxyPeer;
+                if (nextProxyPeer == null)
+                {
+                    continue;
+                }
                 minPeer = minPeer == null ? nextProxyPeer : minPeer;
                 // Uses >=, so among equal counts the entry met later in Hashtable order wins, and
                 // that order is unspecified.
