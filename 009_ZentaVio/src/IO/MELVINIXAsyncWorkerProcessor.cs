@@ -67,11 +67,14 @@ namespace ZentaVio.IO
 			mesg.AppendFormat("<MELVINIXAsyncChannels>");
 			// Runs on the caller's thread over the map; GetChannels is the route that reads it on
 			// the processor thread.
-			foreach (KeyValuePair<string, MELVINIXAsyncChannel> pair in m_channelsDic)
+			lock (m_channelsDic)
 			{
-				mesg.AppendFormat("<MELVINIXAsyncChannel ");
-				pair.Value.GetMonitorInfo(mesg, type);
-				mesg.AppendFormat(" />");
+				foreach (KeyValuePair<string, MELVINIXAsyncChannel> pair in m_channelsDic)
+				{
+					mesg.AppendFormat("<MELVINIXAsyncChannel ");
+					pair.Value.GetMonitorInfo(mesg, type);
+					mesg.AppendFormat(" />");
+				}
 			}
 			mesg.AppendFormat("</MELVINIXAsyncChannels>");
 			mesg.AppendFormat("</MELVINIXAsyncWorkerProcessor>");
@@ -163,14 +166,20 @@ namespace ZentaVio.IO
 				{
 					// Added before resource and init; every failure below removes it again and
 					// closes the channel.
-					m_channelsDic.Add(channel.Serial, channel);
+					lock (m_channelsDic)
+					{
+						m_channelsDic.Add(channel.Serial, channel);
+					}
 
 					Container.ResourceManager.AttachResource(channel);
 					if (channel.Resource != null && channel.Init() > 0)
 					{
 						if (channel.ProcessADDCHANNEL() < 1)
 						{
-							m_channelsDic.Remove(channel.Serial);
+							lock (m_channelsDic)
+							{
+								m_channelsDic.Remove(channel.Serial);
+							}
 							channel.Container.CloseChannel(channel);
 
 							StringBuilder stateMessage = new StringBuilder();
@@ -181,7 +190,10 @@ namespace ZentaVio.IO
 					}
 					else
 					{
-						m_channelsDic.Remove(channel.Serial);
+						lock (m_channelsDic)
+						{
+							m_channelsDic.Remove(channel.Serial);
+						}
 						channel.Container.CloseChannel(channel);
 
 						StringBuilder stateMessage = new StringBuilder();
@@ -201,7 +213,10 @@ namespace ZentaVio.IO
 			{
 				if (m_channelsDic.ContainsKey(channel.Serial))
 				{
-					m_channelsDic.Remove(channel.Serial);
+					lock (m_channelsDic)
+					{
+						m_channelsDic.Remove(channel.Serial);
+					}
 				}
 			}
 
