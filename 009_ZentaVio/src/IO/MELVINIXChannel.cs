@@ -343,8 +343,11 @@ namespace ZentaVio.IO
                 } while (true);
 
                 // Received bytes are added once for the whole loop, and this also updates the
-                // last-receive tick even when the total is 0.
-                AddTotalReceiveCount(receiveTotalCount);
+                // last-receive tick, but only when the total is above 0.
+                if (receiveTotalCount > 0)
+                {
+                    AddTotalReceiveCount(receiveTotalCount);
+                }
 
                 receiveSize = receiveTotalCount;
             }
