@@ -196,10 +196,9 @@ namespace ZentaVio.MessageBasic
             {
                 while (offset < bufend)
                 {
-                    // A CR LF is only looked for while at least five bytes are left from this
-                    // position. So a terminator in the last four bytes is missed: for count 7 with
-                    // CR LF at 5 and 6, the loop stops at offset 3 and returns nothing.
-                    if (offset + 5 > bufend) break;
+                    // A CR LF is only looked for while at least two bytes are left from this
+                    // position, so a terminator that ends the buffer is still found.
+                    if (offset + 2 > bufend) break;
                     if (buffer[offset] == '\r')
                     {
                         // A CR that is the final byte cannot be paired with an LF yet, so scanning
