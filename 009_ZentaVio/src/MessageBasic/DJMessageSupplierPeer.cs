@@ -75,9 +75,8 @@ namespace ZentaVio.MessageBasic
             {
                 while (offset < bufend)
                 {
-                    // Same rule as the connection: no CR LF is looked for in the last four bytes
-                    // of the buffer.
-                    if (offset + 5 > bufend) break;
+                    // A CR LF needs two bytes, so scanning stops at the last byte of the buffer.
+                    if (offset + 2 > bufend) break;
                     if (buffer[offset] == '\r')
                     {
                         if (offset == bufend - 1) break;
