@@ -86,7 +86,7 @@ namespace JalsaZo
                 }
             }
 
-            // Read outside the lock; it is only ever assigned once, inside the lock above.
+            // Read outside the lock; it is assigned inside the lock above.
             server = OMSServer;
 
             return server;
@@ -214,8 +214,8 @@ namespace JalsaZo
         }
 
         /// <summary>
-        /// Finishes every agent and the shared services but leaves OMSServer set, so a later
-        /// CreateOMSClientAgent reuses the finished server rather than building a new one.
+        /// Finishes every agent and the shared services and clears OMSServer, so a later
+        /// CreateOMSClientAgent builds a new server.
         /// </summary>
         public static void CloseOMSClientAllAgent()
         {
@@ -229,6 +229,7 @@ namespace JalsaZo
                     lock (m_lockObj)
                     {
                         OMSServer.FinishService();
+                        OMSServer = null;
                     }
                 }
             }
@@ -382,12 +383,15 @@ namespace JalsaZo
                 m_processor.SuspendTask(value);
             }
 
-            // This loop and the ones in FinishService and GetCommInfo walk m_agents without the
-            // lock, so an agent added or removed meanwhile can break the enumeration.
-            foreach (KeyValuePair<string, ALNOLIXClientAgent> va in m_agents)
+            // This loop and the one in GetCommInfo take the lock, so an agent added or removed
+            // meanwhile cannot break the enumeration.
+            lock (m_lockObj)
             {
-                ALNOLIXClientAgent agent = va.Value;
-                agent.SuspendTask(value);
+                foreach (KeyValuePair<string, ALNOLIXClientAgent> va in m_agents)
+                {
+                    ALNOLIXClientAgent agent = va.Value;
+                    agent.SuspendTask(value);
+                }
             }
 
             m_webService.SuspendService(value);
@@ -453,10 +457,13 @@ namespace JalsaZo
 
             m_webService.GetCommInfo(mesg, type);
 
-            foreach (KeyValuePair<string, ALNOLIXClientAgent> va in m_agents)
+            lock (m_lockObj)
             {
-                ALNOLIXClientAgent agent = va.Value;
-                agent.GetMonitorInfo(mesg, type);
+                foreach (KeyValuePair<string, ALNOLIXClientAgent> va in m_agents)
+                {
+                    ALNOLIXClientAgent agent = va.Value;
+                    agent.GetMonitorInfo(mesg, type);
+                }
             }
 
             if (m_processor != null)
