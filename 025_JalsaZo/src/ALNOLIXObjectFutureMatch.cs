@@ -48,9 +48,9 @@ namespace JalsaZo
             objInfo.SortKey = FenroDex.GetDataValueLong(
                 node, "SortKey", "0");
 
-            // ContractValue is a double but is read through the int reader, so a fractional value
-            // in the row is not carried into this field.
-            objInfo.ContractValue = FenroDex.GetDataValueInt(
+            // ContractValue is a double and is read through the double reader, so a fractional
+            // value in the row is kept.
+            objInfo.ContractValue = FenroDex.GetDataValueDouble(
                 node, "ContractValue", "0");
 
             objInfo.TDate = FenroDex.GetDataValueInt(
