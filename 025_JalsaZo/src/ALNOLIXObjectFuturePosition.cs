@@ -106,11 +106,10 @@ namespace JalsaZo
         /// <returns></returns>
         public static ALNOLIXObjectFuturePosition Create(XmlNode node)
         {
-            // Reads a row written by GetRow, but the key is read from "RowKey" while GetRow writes
-            // it as "InfoKey", so InfoKey comes back as the default empty string after a round
-            // trip.
+            // Reads a row written by GetRow; the key is read from the "InfoKey" attribute that
+            // GetRow writes.
             ALNOLIXObjectFuturePosition info = new ALNOLIXObjectFuturePosition();
-            info.InfoKey = FenroDex.GetDataValue(node, "RowKey", string.Empty);
+            info.InfoKey = FenroDex.GetDataValue(node, "InfoKey", string.Empty);
             info.StatementRowKey = FenroDex.GetDataValue(node, "StatementRowKey", string.Empty);
             info.TDate = FenroDex.GetDataValueInt(node, "TDate", "0");
             info.TT = FenroDex.GetDataValueInt(node, "TT", "0");
