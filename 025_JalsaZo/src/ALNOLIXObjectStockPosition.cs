@@ -38,14 +38,14 @@ namespace JalsaZo
 		public decimal E50083 = 0;
 
 		/// <summary>
-		/// Reads the RowKey attribute into InfoKey, while GetRow writes InfoKey under its own name,
-		/// so a row written here loses InfoKey on reading back. DayTradeType defaults to 1 here but
+		/// Reads the InfoKey attribute that GetRow writes (or else RowKey) into InfoKey, so a row
+		/// written here keeps InfoKey on reading back. DayTradeType defaults to 1 here but
 		/// to 0 on a new object.
 		/// </summary>
 		public static ALNOLIXObjectStockPosition Create(XmlNode node)
 		{
 			ALNOLIXObjectStockPosition position = new ALNOLIXObjectStockPosition();
-			position.InfoKey = ZentaVio.FenroDex.GetDataValue(node, "RowKey", string.Empty);
+			position.InfoKey = ZentaVio.FenroDex.GetDataValue(node, "InfoKey", ZentaVio.FenroDex.GetDataValue(node, "RowKey", string.Empty));
 			position.StatementRowKey = ZentaVio.FenroDex.GetDataValue(node, "StatementRowKey", string.Empty);
 			position.TSE = ZentaVio.FenroDex.GetDataValueInt(node, "TSE", "1");
 			position.TDate = ZentaVio.FenroDex.GetDataValueInt(node, "TDate", "0");
@@ -145,7 +145,7 @@ namespace JalsaZo
 		}
 
 		/// <summary>
-		/// Writes InfoKey, unlike Create, which reads RowKey.
+		/// Writes InfoKey, which Create reads back.
 		/// </summary>
 		public void GetRow(System.Text.StringBuilder sb)
 		{
