@@ -1057,20 +1057,23 @@ namespace JalsaZo
         }
 
         /// <summary>
-        /// Rebuilds one trade id from scratch after a match reports -1. Its statements and today's
-        /// positions are dropped, then every stored match for it is replayed in sorted order.
-        /// Positions from earlier days that were loaded into today's maps are lost for that trade
-        /// id, so the replay only sees what its own matches open.
+        /// Rebuilds one trade id from scratch after a match reports -1. Its statements, offset
+        /// statements and today's positions are dropped, today's positions are seeded again from
+        /// yesterday's, then every stored match for it is replayed in sorted order.
         /// </summary>
         private int SetStatementRedo(string tradeId)
         {
             int result = 1;
 
-            // Offset statements for this trade id are not cleared here, so after a replay they
-            // hold both the old entries and the new ones.
+            // Offset statements for this trade id are cleared too, so a replay does not add its
+            // entries to the old ones.
             if (m_statements.ContainsKey(tradeId))
             {
                 m_statements[tradeId].Clear();
+            }
+            if (m_offsetStatements.ContainsKey(tradeId))
+            {
+                m_offsetStatements.Remove(tradeId);
             }
 
             Dictionary<string, ALNOLIXFuturePositionsInfo> targetPos = FindPositions("S");
@@ -1085,6 +1088,19 @@ namespace JalsaZo
             {
                 targetPos[tradeId].Clear();
                 targetPos.Remove(tradeId);
+            }
+
+            // Today's books are seeded again from yesterday's for this trade id, as SetMatchs does.
+            foreach (string bs in new string[] { "B", "S" })
+            {
+                Dictionary<string, ALNOLIXFuturePositionsInfo> yesterdayPos = FindPositionsYesterday(bs);
+                if (yesterdayPos.ContainsKey(tradeId))
+                {
+                    foreach (KeyValuePair<string, ALNOLIXObjectFuturePosition> pPair in yesterdayPos[tradeId].Positions)
+                    {
+                        AddPosition(pPair.Value.Clone());
+                    }
+                }
             }
 
             Dictionary<string, ALNOLIXFutureMatchsInfo> targetMatch = m_matchs;
