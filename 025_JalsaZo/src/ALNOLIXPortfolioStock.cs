@@ -1326,6 +1326,7 @@ namespace JalsaZo
                         offsetStatement.Cost = master;
                         offsetStatement.Profit = profit;
                         offsetStatement.OrderType = position.OrderType;
+                        offsetStatement.DayTradeType = position.DayTradeType;
                         offsetStatement.TDate_Master = positionMaster.TDate;
                         offsetStatement.OrderNo_Master = positionMaster.OrderNo;
                         offsetStatement.MatchNo_Master = positionMaster.MatchNo;
