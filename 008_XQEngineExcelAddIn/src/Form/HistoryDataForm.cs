@@ -1498,7 +1498,10 @@ namespace XQEngineExcelAddIn.Form
         /// <param name="e"></param>
         private void Step2_AddFieldBtn_Click(object sender, EventArgs e)
         {
-            ListView.SelectedListViewItemCollection SelectedItems = this.Step2_QueryFieldListView.SelectedItems;
+            // Copied, since each add refreshes the query list and empties its live selection.
+            List<ListViewItem> SelectedItems = new List<ListViewItem>();
+            foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
+                SelectedItems.Add(sel);
             if (SelectedItems.Count == 0) return;
 
             for (int i = 0; i < SelectedItems.Count; ++i)
@@ -1534,7 +1537,9 @@ namespace XQEngineExcelAddIn.Form
             }
             else
             {
-                ListView.SelectedListViewItemCollection SelectedItems = this.Step2_QueryFieldListView.SelectedItems;
+                List<ListViewItem> SelectedItems = new List<ListViewItem>();
+                foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
+                    SelectedItems.Add(sel);
                 if (SelectedItems.Count == 0) return;
 
                 for (int i = 0; i < SelectedItems.Count; ++i)
