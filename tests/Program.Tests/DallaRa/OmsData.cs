@@ -32,6 +32,12 @@ namespace Program.Tests.DallaRa
         public const string FutureMatchs = "<Data><Row RowKey='FM1' SortKey='1' ContractValue='200' TDate='20261211' Aid='7701234' OrderNo='F0002' MatchNo='1' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='S' Qty='1' Price='23100' OrderType='1' MatchDate='20261211' MatchTime='091500000' /></Data>";
         public const string OtherFutureMatchs = "<Data><Row RowKey='FM2' SortKey='1' ContractValue='50' TDate='20261211' Aid='7701234' OrderNo='F0003' MatchNo='1' ProductType='F' Symbol='MXF' TradeId='MXF202612' BS='B' Qty='1' Price='23100' OrderType='0' MatchDate='20261211' MatchTime='091500000' /></Data>";
 
+        /// <summary>A fill closing 1 lot of the futures account's long position, booked under its trade id.</summary>
+        public static string FutureCloseMatch(string rowKey, string sortKey, string orderNo, string matchTime)
+        {
+            return "<Data><Row RowKey='" + rowKey + "' SortKey='" + sortKey + "' ContractValue='200' TDate='20261211' Aid='7701234' OrderNo='" + orderNo + "' MatchNo='" + sortKey + "' ProductType='F' Symbol='TXF' TradeId='TXF202612' AgsyId='TXF202612' BS='S' Qty='1' Price='23100' OrderType='1' MatchDate='20261211' MatchTime='" + matchTime + "' /></Data>";
+        }
+
         public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

@@ -74,6 +74,31 @@ namespace Program.Tests.JalsaZo
         }
 
         [Fact]
+        public void FuturesMatchArrivingOutOfOrderIsReplayedAgainstYesterdaysPosition()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+            agent.SetFutureExpenseArgs(OmsData.FutureExpenseArgs);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => p.Contains("F0001"));
+
+            // Both lots are closed; the earlier fill arrives second, so the trade id is replayed.
+            agent.SetFutureMatch(OmsData.FutureCloseMatch("FM5", "5", "F0005", "100000000"), OmsData.FutureAid);
+            OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => s.Contains("F0005"));
+            agent.SetFutureMatch(OmsData.FutureCloseMatch("FM3", "3", "F0003", "093000000"), OmsData.FutureAid);
+
+            string statements = OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => s.Contains("F0003") && s.Contains("F0005"));
+            // Each close offsets one of yesterday's lots, once.
+            foreach (XmlElement statement in OmsData.Rows(statements))
+            {
+                XmlNodeList offsets = statement.SelectNodes("Sub/Row");
+                Assert.Equal(1, offsets.Count);
+                Assert.Equal("F0001", ((XmlElement)offsets[0]).GetAttribute("OrderNo"));
+                Assert.Equal("20000", ((XmlElement)offsets[0]).GetAttribute("Profit"));
+            }
+            Assert.Equal(2, OmsData.Rows(statements).Count);
+        }
+
+        [Fact]
         public void PositionListingKeepsEachSymbolsLotsApart()
         {
             ALNOLIXClientAgent agent = CreateAgent();
