@@ -162,6 +162,19 @@ namespace Program.Tests.DallaRa
         }
 
         [Fact]
+        public void AgentCreatedAfterClosingAllIsServedAgain()
+        {
+            CreateAgent();
+            ALNOLIXServer.CloseOMSAllAgent();
+
+            ALNOLIXAgent agent = CreateAgent();
+
+            Assert.Contains("<Result state='1'/>", OmsData.Get("http://127.0.0.1:" + m_fixture.Port + "/oms/status.getMessage?command=1000"));
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            Assert.Contains("F0001", OmsData.WaitFor(() => agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty), p => p.Contains("F0001")));
+        }
+
+        [Fact]
         public void UnknownAccountsAndMalformedRecordsLeaveNoData()
         {
             ALNOLIXAgent agent = CreateAgent();
