@@ -84,6 +84,39 @@ namespace Program.Tests.BrideMexUtilities
             Assert.Throws<ArgumentException>(() => new StrategySettingStorage(file, ""));
         }
 
+        /// <summary>The host with a cloud server that answers every sync request with the given reply.</summary>
+        private class ReplyingHost : XQHost.XQAppInfoManager, BrideMex.Interface.Manager.IXQAppInfoManager
+        {
+            private readonly string _reply;
+
+            public ReplyingHost(string folder, string reply) : base("user1", folder, folder)
+            {
+                _reply = reply;
+            }
+
+            public new int ExecSync_Request(int frameHeader, string requestXML, int flag, out string resultXML, string osLang)
+            {
+                resultXML = _reply;
+                return 0;
+            }
+        }
+
+        [Fact]
+        public void SyncListThatCannotBeReadIsNotTakenAsAnEmptyServer()
+        {
+            // The server's record lacks its RefCount, so the list cannot be read.
+            var host = new ReplyingHost(_dir, "<Result status='0'><UserAutoTrade SID='S1' UpdateTime='20261201-120000' /></Result>");
+            var result = new SyncCheckResult
+            {
+                Local = new List<SyncListUnit> { new SyncListUnit { SID = "S1", UpdateTime = new DateTime(2026, 12, 1, 12, 0, 0) } },
+                Insert = new List<SyncListUnit>(),
+                Upload = new List<SyncListUnit>(),
+                Delete = new List<SyncListUnit>()
+            };
+
+            Assert.NotEqual(0, XSSyncHelper.CheckSyncList(host, BrideMex.Interface.Manager.XSSyncHeaderEnum.AutoTrade, ref result));
+        }
+
         [Fact]
         public void VersionInfoIsKeptUnderTheKeyName()
         {
