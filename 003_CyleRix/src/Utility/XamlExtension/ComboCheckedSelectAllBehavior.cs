@@ -92,9 +92,9 @@ namespace CyleRix.Utility.XamlExtension
             var itemListSequenceRaw = this.PropertySequence(ItemListProperty, i => i.ItemList)
                 .Select(itemListRaw =>
                 {
-                    // Throws if ItemList is not an IList<object>. A list of a value type such as
-                    // IList<int> fails this cast too.
-                    var itemList = (IList<object>)itemListRaw;
+                    // Throws if ItemList is not an IList; a typed list such as IList<int> is read
+                    // as objects.
+                    var itemList = ((System.Collections.IList)itemListRaw).Cast<object>();
                     // The select-all entry is appended last, so its position is always after every
                     // real item.
                     return new[] { itemList.Select(v => new Item() { IsSelectAll = false, Value = v }),
