@@ -669,6 +669,8 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                     this.IsAutoExecuteSymbolHasPosition = args.IsAutoExecuteSymbolHasPosition;
                     this.IsAutoExecuteSymbolHasPosition_AccountHolding = args.IsAutoExecuteSymbolHasPosition_AccountHolding;
                     this.IsAutoExecuteWhilePositionChange = args.IsAutoExecuteWhilePositionChange;
+                    // The setting dialog writes the auto-sync choice into the same strategy, not into args.
+                    this.IsAutoSyncWhilePositionChange = this._strategy.TradeParameter.IsAutoSyncWhilePositionChange;
                     // Pushing the modified args runs the HandleSubset rebuild, which keeps the
                     // positions set above and takes the flags from args.
                     this._strategyModified.OnNext(args);
