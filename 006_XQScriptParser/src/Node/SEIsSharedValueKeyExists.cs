@@ -7,7 +7,7 @@ namespace XQScriptParser.Node
 { 
     /// <summary>
     /// Compiles the shared-value key-exists check. The global form takes 1 to 3 arguments and the
-    /// local form at most one.
+    /// local form exactly one.
     /// </summary>
     class SEIsSharedValueKeyExists : SESharedValueBase
     {
@@ -29,7 +29,7 @@ namespace XQScriptParser.Node
                     });
                 }
             }
-            else if (this.Arguments.Count > 1)
+            else if (this.Arguments.Count != 1)
             {
                 throw new ELException("E1035", this.LineNumber, this.LinePosition, new object[]
                 {
@@ -59,8 +59,8 @@ namespace XQScriptParser.Node
                     });
                 }
             }
-            // Reads args[0] directly, so an empty argument list fails here with an indexing error
-            // rather than a coded error.
+            // args[0] is read directly; the count checks above already reject an empty argument
+            // list with a coded error.
             if(IsOnlyWhiteSpace(args[0].GetELCode()))
             {
                 throw new ELException("E1084", args.LineNumber, args[0].LinePosition, new object[]
