@@ -425,7 +425,7 @@ namespace XQScriptParser.Node
             InitFunction(FuncName, (BrideVo.Script.ScriptType)Parser.CurrentScript.Scripttype, args, Parser.CurrentScript);
             if (IsGlobal)
             {
-                // The global form takes 2 to 4 arguments; the local form takes at most 2.
+                // The global form takes 2 to 4 arguments; the local form takes exactly 2.
                 if (Arguments.Count < 2 || Arguments.Count > 4)
                 {
                     throw new ELException("E1035", LineNumber, LinePosition, FunctionLiteral, "2 ~ 4");
@@ -433,7 +433,7 @@ namespace XQScriptParser.Node
             }
             else
             {
-                if (Arguments.Count > 2)
+                if (Arguments.Count != 2)
                 {
                     throw new ELException("E1035", LineNumber, LinePosition, FunctionLiteral, 2);
                 }
