@@ -133,5 +133,23 @@ namespace Program.Tests.XQScriptParser
             Assert.Equal("E1016", m_domain.Runner.Parse(ScriptType.Indicator, "Type", "variable: a(0);\na = \"x\";\n").ErrorCode);
             Assert.Equal("E1022", m_domain.Runner.Parse(ScriptType.Indicator, "Typed", "input: Len(numericsimple);\n").ErrorCode);
         }
+
+        [Fact]
+        public void PlainPlotWithOnlyItsNumber_IsAScriptError()
+        {
+            var r = m_domain.Runner.Parse(ScriptType.Indicator, "PlotNoValue", "plot(1);\n");
+            Assert.Equal("E1038", r.ErrorCode);
+        }
+
+        [Fact]
+        public void InputIndex_IgnoresTheCaseOfTheName()
+        {
+            // The language ignores case, so an input is found whatever case a reference uses.
+            var map = new global::XQScriptParser.Var.VarMap();
+            map.CreateVar("Len", ELType.Numeric, false, false, false, true, 0, false);
+            map.CreateVar("Sym", ELType.String, false, false, false, true, 0, false);
+            Assert.Equal(2, map.GetInputIndex("Sym"));
+            Assert.Equal(2, map.GetInputIndex("SYM"));
+        }
     }
 }
