@@ -114,11 +114,13 @@ namespace ZentaVio
                         byte[] outBuffer = m_encodingDJBuffer.Buffer;
                         int outOffset    = m_encodingDJBuffer.Offset;
                         int inCount      = Math.Min(encodingCount, count);
+                        if (inCount < count && inCount > 1 && char.IsHighSurrogate(mesg[readOffset + inCount - 1]))
+                            inCount--;
                         int outCount     = encoding.GetBytes(mesg, readOffset, inCount, outBuffer, outOffset);
 
                         if (Write(outBuffer, outOffset, outCount) == 0)
                             return 0;
-                        readOffset += encodingCount;
+                        readOffset += inCount;
 
                         count -= inCount;
                     }
