@@ -45,5 +45,21 @@ namespace Program.Tests.ZentaVio
                 Assert.Equal(string.Empty, service.GetPriceClose("HK", "2330"));
             }
         }
+
+        [Fact]
+        public void SellSideConversionCodeParsesAsReversal()
+        {
+            // "-" code sold: first (call) leg bought, second (put) leg sold.
+            DJTFEOptions parsed = DJTFEOptionsSymbol.DJSetOption(1, "TXO17000C5-O5", 0, 0, 0, DJTFEOptionsSymbol.DJOPTIONS_SELL, 0, 0, 0, 0, 1);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_BUY, parsed.Losh);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_SELL, parsed.Sels);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_REVERSAL, parsed.Kind);
+
+            // The composer names the same legs the same kind and code.
+            DJTFEOptions built = DJTFEOptionsSymbol.DJSetOption(3, parsed.Symb, parsed.Exdt, parsed.Stpr, parsed.Capu, parsed.Losh,
+                parsed.Sesy, parsed.Seed, parsed.Sesp, parsed.Secp, parsed.Sels, 1, 1);
+            Assert.Equal(parsed.Kind, built.Kind);
+            Assert.Equal("TXO17000C5-O5", built.Agsy);
+        }
     }
 }

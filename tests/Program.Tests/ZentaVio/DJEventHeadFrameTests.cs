@@ -78,5 +78,24 @@ namespace Program.Tests.ZentaVio
             Array.Copy(huge, 0, buffer, 24, 4);
             Assert.Throws<InvalidDataException>(() => FenroDex.ProcessorSocketEventReceive(buffer, 0, buffer.Length, 0));
         }
+
+        [Fact]
+        public void BufferStreamWriteAfterPartialReadKeepsBytesInOrder()
+        {
+            DJBufferPool pool = new DJBufferPool();
+            pool.Init(2, 8, true);
+            DJBufferStream stream = new DJBufferStream();
+            stream.BufferPool = pool;
+            stream.Init();
+
+            stream.Write(new byte[] { 1, 2, 3, 4, 5, 6 }, 0, 6);
+            byte[] head = new byte[4];
+            Assert.Equal(4, stream.Read(head, 0, 4));
+            // Two bytes are left in the 8-byte block (the last of its pool array), so this write
+            // must spill into the next block.
+            stream.Write(new byte[] { 7, 8, 9, 10, 11 }, 0, 5);
+
+            Assert.Equal(new byte[] { 5, 6, 7, 8, 9, 10, 11 }, stream.ReadAll());
+        }
     }
 }
