@@ -101,6 +101,8 @@ namespace ZentaVio.IO
             }
             catch (Exception ex)
             {
+                WebException webEx = ex as WebException;
+                if (webEx != null && webEx.Response != null) webEx.Response.Close();
                 StringBuilder bld = new StringBuilder();
                 bld.AppendFormat("DJHttpChunkedRequest::Start Error ({0})", ex.Message);
                 GenerateLogMessage(bld);
