@@ -296,8 +296,13 @@ namespace ZentaVio
                 }
                 EndTask();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!(ex is System.Threading.ThreadInterruptedException))
+                {
+                    FenroDex.IncrementInt(ref m_fail, 1);
+                    System.Diagnostics.Trace.TraceError("{0} worker stopped: {1}", TaskName, ex);
+                }
                 if (m_shutdown == 1)
                     ExitTask();
                 EndTask();
