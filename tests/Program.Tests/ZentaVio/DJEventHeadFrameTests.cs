@@ -97,5 +97,22 @@ namespace Program.Tests.ZentaVio
 
             Assert.Equal(new byte[] { 5, 6, 7, 8, 9, 10, 11 }, stream.ReadAll());
         }
+
+        [Fact]
+        public void SupplierSplitReturnsFrameEndingTheBuffer()
+        {
+            byte[] data = System.Text.Encoding.ASCII.GetBytes("01AB\r\n");
+            var fromConnect = new global::ZentaVio.MessageBasic.DJMessageSupplierConnect().SplitReceiveMessage(data, 0, data.Length);
+            var fromPeer = new global::ZentaVio.MessageBasic.DJMessageSupplierPeer().SplitReceiveMessage(data, 0, data.Length);
+            Assert.Equal(6, Assert.Single(fromConnect).Current);
+            Assert.Equal(6, Assert.Single(fromPeer).Current);
+        }
+
+        [Fact]
+        public void SearchBinaryFindsMatchAfterPartialStart()
+        {
+            byte[] main = System.Text.Encoding.ASCII.GetBytes("<<Hello>");
+            Assert.Equal(1, FenroDex.SearchBinary(main, 0, main.Length, System.Text.Encoding.ASCII.GetBytes("<Hello")));
+        }
     }
 }

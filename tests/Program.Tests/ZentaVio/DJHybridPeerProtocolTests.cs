@@ -206,5 +206,31 @@ namespace Program.Tests.ZentaVio
                 listener.FinishService();
             }
         }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(7)]   // one NOOP TLV (type, 2-byte length, 4 bytes) after the addresses
+        public void ProxyV2HeaderGivesSourcePortAndFullSize(int tlv)
+        {
+            byte[] header = new byte[28 + tlv];
+            byte[] signature = { 0x0D, 0x0A, 0x0D, 0x0A, 0x00, 0x0D, 0x0A, 0x51, 0x55, 0x49, 0x54, 0x0A };
+            Array.Copy(signature, header, 12);
+            header[12] = 0x21;                 // version 2, PROXY
+            header[13] = 0x11;                 // TCP over IPv4
+            header[15] = (byte)(12 + tlv);     // length of what follows the 16-byte fixed part
+            byte[] addresses = { 192, 168, 1, 10, 10, 0, 0, 1, 0xC3, 0x50, 0x01, 0xBB };
+            Array.Copy(addresses, 0, header, 16, 12);
+            if (tlv > 0)
+            {
+                header[28] = 0x04;
+                header[30] = 4;
+            }
+
+            System.Net.IPEndPoint endPoint = null;
+            int proxySize = 0;
+            Assert.Equal(1, DJSocketBase.GetIPEndPointProxyProtocolV2(ref endPoint, ref proxySize, header, 0, header.Length));
+            Assert.Equal("192.168.1.10:50000", endPoint.ToString());
+            Assert.Equal(28 + tlv, proxySize);
+        }
     }
 }
