@@ -540,9 +540,11 @@ namespace CyleRix.Components.CustomerTabControl
             // Stop and StopOnTime unlock editing; Pause keeps editing locked but clears the
             // executing frame. Any other state, Running included, locks editing and marks the
             // frame as executing.
+            // Only the control showing that strategy changes its edit button.
+            bool isShown = this._strategyInfo != null && this._strategyInfo.Guid == id;
             if (state == StrategyState.Stop)
             {
-                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                if (isShown)
                     this.ChangeEditButtonEnable(true);
                 this.ChangeTabColor(id, false);
             }
@@ -563,19 +565,19 @@ namespace CyleRix.Components.CustomerTabControl
             }
             else if (state == StrategyState.StopOnTime)
             {
-                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                if (isShown)
                     ChangeEditButtonEnable(true);
                 ChangeTabColor(id, false);
             }
             else if (state == StrategyState.Pause)
             {
-                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                if (isShown)
                     ChangeEditButtonEnable(false);
                 ChangeTabColor(id, false);
             }
             else
             {
-                if (this._strategyInfo != null && this._strategyInfo.Guid == id)
+                if (isShown)
                     ChangeEditButtonEnable(false);
                 ChangeTabColor(id, true);
             }
