@@ -59,12 +59,12 @@ namespace CyleRix.StrategyTreeView.Components
             }
 
             _popupBox = this.GetTemplateChild("Popup") as PopupNonTopmost;
-            //设置popbox的偏移位置，只为Popup的偏移，mask在上面或下面都不影响Popup
-            if (_popupBox != null)
-                _popupBox.CustomPopupPlacementCallback = placePopup;
-            // Window and DPI events are only hooked once the popup part exists.
+            // The placement and the window and DPI events are only set up once the popup part
+            // exists.
             if (_popupBox != null)
             {
+                //设置popbox的偏移位置，只为Popup的偏移，mask在上面或下面都不影响Popup
+                _popupBox.CustomPopupPlacementCallback = placePopup;
                 RegEvent();
             }
         }
