@@ -1499,9 +1499,7 @@ namespace XQEngineExcelAddIn.Form
         private void Step2_AddFieldBtn_Click(object sender, EventArgs e)
         {
             // Copied, since each add refreshes the query list and empties its live selection.
-            List<ListViewItem> SelectedItems = new List<ListViewItem>();
-            foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
-                SelectedItems.Add(sel);
+            List<ListViewItem> SelectedItems = this.Step2_QueryFieldListView.SelectedItems.Cast<ListViewItem>().ToList();
             if (SelectedItems.Count == 0) return;
 
             for (int i = 0; i < SelectedItems.Count; ++i)
@@ -1537,9 +1535,7 @@ namespace XQEngineExcelAddIn.Form
             }
             else
             {
-                List<ListViewItem> SelectedItems = new List<ListViewItem>();
-                foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
-                    SelectedItems.Add(sel);
+                List<ListViewItem> SelectedItems = this.Step2_QueryFieldListView.SelectedItems.Cast<ListViewItem>().ToList();
                 if (SelectedItems.Count == 0) return;
 
                 for (int i = 0; i < SelectedItems.Count; ++i)

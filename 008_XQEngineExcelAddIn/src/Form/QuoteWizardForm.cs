@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -1199,9 +1200,7 @@ namespace XQEngineExcelAddIn.Form
 
         private void Step2_AddFieldBtn_Click(object sender, EventArgs e)
         {
-            var list = new List<ListViewItem>();
-            foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
-                list.Add(sel);
+            var list = this.Step2_QueryFieldListView.SelectedItems.Cast<ListViewItem>().ToList();
             if (list.Count == 0)
                 return;
 
@@ -1236,9 +1235,7 @@ namespace XQEngineExcelAddIn.Form
             }
             else //其他按鍵加入所有已選取的欄位(shift、ctrl)
             {
-                var list = new List<ListViewItem>();
-                foreach (ListViewItem sel in this.Step2_QueryFieldListView.SelectedItems)
-                    list.Add(sel);
+                var list = this.Step2_QueryFieldListView.SelectedItems.Cast<ListViewItem>().ToList();
                 if (list.Count == 0)
                 {
                     return;
