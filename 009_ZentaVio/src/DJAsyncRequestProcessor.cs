@@ -917,11 +917,11 @@ namespace ZentaVio
         public DJAsyncRequestJobProcessor CheckoutSendProcessor()
         {
             DJAsyncRequestJobProcessor processor = null;
-            // Interlocked.Increment wraps from int.MaxValue to int.MinValue; reading the counter
-            // as unsigned keeps the index non-negative after the wrap. With 3 workers, counter 7
-            // picks worker 7 % 3 = 1.
+            // Interlocked.Increment wraps from int.MaxValue to int.MinValue; clearing the sign bit
+            // keeps the index non-negative after the wrap. With 3 workers, counter 7 picks worker
+            // 7 % 3 = 1.
             int index = Interlocked.Increment(ref m_sendIndex);
-            index = (int)(unchecked((uint)index) % (uint)m_sendCount);
+            index &= int.MaxValue;
             // This is only reached when m_sendCount > 0, so the modulo never divides by zero.
             // Calling it directly with a count of 0 or -1 would throw.
             index %= m_sendCount;
@@ -935,7 +935,7 @@ namespace ZentaVio
             // Picks a receive worker round-robin, the same way CheckoutSendProcessor does, with
             // the same wrap at int.MinValue. The callers only use it when m_receiveCount > 0.
             int index = Interlocked.Increment(ref m_receiveIndex);
-            index = (int)(unchecked((uint)index) % (uint)m_receiveCount);
+            index &= int.MaxValue;
             index %= m_receiveCount;
             processor = m_receiveProcessors[index];
             return processor;

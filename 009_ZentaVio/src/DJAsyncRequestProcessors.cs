@@ -287,10 +287,10 @@ namespace ZentaVio
             else
             {
                 // Interlocked keeps concurrent callers from reading the same counter value.
-                // Reading the counter as unsigned keeps the index non-negative once the counter
-                // wraps past int.MaxValue into negative values.
+                // Clearing the sign bit keeps the index non-negative once the counter wraps past
+                // int.MaxValue into negative values.
                 int index = Interlocked.Increment(ref m_index);
-                index = (int)(unchecked((uint)index) % (uint)m_count);
+                index &= int.MaxValue;
                 index = index % m_count;
                 p = m_processors[index];
             }

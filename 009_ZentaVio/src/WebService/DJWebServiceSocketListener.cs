@@ -174,7 +174,7 @@ namespace ZentaVio.WebService
 		{
 			DJWebServiceSocketProcessor resultValue = null;
 			int index = Interlocked.Increment(ref m_processIndex);
-			index = (int)(unchecked((uint)index) % (uint)m_processCount);
+			index &= int.MaxValue;
 			index = index % m_processCount;
 			resultValue = m_processors[index];
 			return resultValue;
