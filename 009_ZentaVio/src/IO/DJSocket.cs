@@ -486,6 +486,7 @@ namespace ZentaVio.IO
                 }
 
                 int tagIS_IPV4 = -1;
+                int headerLen = 0;
                 if (ret > 0)
                 {
                     byte flag = buffer[offset + proxyV2Head.Length + 1];
@@ -512,8 +513,8 @@ namespace ZentaVio.IO
                     // The full header must be present before the address is copied: 16 + 4 + 4 + 2
                     // + 2 = 28 bytes for IPv4, and 16 + 16 + 16 + 2 + 2 = 52 for IPv6.
                     int oneLen = tagIS_IPV4 == 1 ? len_ipv4 : len_ipv6;
-                    oneLen = Math.Max(oneLen, len_cmd_fam + ((buffer[offset + 14] << 8) | buffer[offset + 15]));
-                    if (count < oneLen)
+                    headerLen = Math.Max(oneLen, len_cmd_fam + ((buffer[offset + 14] << 8) | buffer[offset + 15]));
+                    if (count < headerLen)
                     {
                         ret = 0;
                     }
@@ -540,7 +541,7 @@ namespace ZentaVio.IO
                     iPEndPoint = new IPEndPoint(ipAddress, port);
                     // proxySize is set from the 2-byte length field, never less than the fixed
                     // lengths 28 or 52, so any TLVs after the addresses are skipped as well.
-                    proxySize = Math.Max(tagIS_IPV4 == 1 ? len_ipv4 : len_ipv6, len_cmd_fam + ((buffer[offset + 14] << 8) | buffer[offset + 15]));
+                    proxySize = headerLen;
                 }
 
                 //---------------------------------------------------------------------------------------
