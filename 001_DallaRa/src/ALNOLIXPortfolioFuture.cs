@@ -1028,8 +1028,9 @@ namespace DallaRa
 
         /// <summary>
         /// Rebuilds one key from scratch. It clears its statements and offset statements, resets it
-        /// in both of today's position books from yesterday's, then replays its stored matches in sorted order. Returns -1 if
-        /// any replayed match fails and 1 otherwise. Yesterday's books are not touched.
+        /// in both of today's position books from yesterday's, then replays its stored matches in
+        /// sorted order. Returns -1 if any replayed match fails and 1 otherwise. Yesterday's books
+        /// are not touched.
         /// </summary>
         private int SetStatementRedo(string tradeId)
         {
