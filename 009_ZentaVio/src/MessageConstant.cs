@@ -825,7 +825,7 @@ namespace IO
                     }
 
                     sb.Remove(0, sb.Length);
-                    sb.AppendFormat("{0}<Result result='{1}' serial='{2}' />", "<?xml version='1.0' encoding='utf-8' ?>", result.ToString(), strSerial.ToString());
+                    sb.AppendFormat("{0}<Result result='{1}' serial='{2}' />", "<?xml version='1.0' encoding='utf-8' ?>", result.ToString(), System.Security.SecurityElement.Escape(strSerial.ToString()));
                    
                     byte[] buffer = DJConstant.ENCODING.GetBytes(sb.ToString());
 
