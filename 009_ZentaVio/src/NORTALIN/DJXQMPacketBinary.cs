@@ -13,7 +13,7 @@ namespace ZentaVio.NORTALIN
         public static Encoding ENCODING = Encoding.UTF8;
 
         public static Regex BCDREGEX = new Regex(
-                 @"[^x00\x03-\x06\x30-\x39]", RegexOptions.Compiled
+                 @"[^\x00\x03-\x06\x30-\x39]", RegexOptions.Compiled
                  | RegexOptions.IgnoreCase
                  );
 
