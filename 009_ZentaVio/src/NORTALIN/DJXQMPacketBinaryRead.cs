@@ -31,6 +31,7 @@ namespace ZentaVio.NORTALIN
             //防止自定义类型出现终结符
             int len = temp.Length - offset - 2;
             buffer = GetSubBuffer(djBuffer, len);
+            djBuffer.Forward(len);
             temp.Value = GetPacketObj(temp.Version, buffer);
             packetMessage = temp;
             djBuffer.Forward(1);
@@ -61,6 +62,7 @@ namespace ZentaVio.NORTALIN
             //防止自定义类型出现终结符
             int len = temp.Length - offset - 2;
             tempBuffer = GetSubBuffer(djBuffer, len);
+            djBuffer.Forward(len);
             buffer = tempBuffer.GetByte();
             djBuffer.Forward(1);
             return buffer;

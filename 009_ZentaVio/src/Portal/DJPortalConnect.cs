@@ -173,6 +173,8 @@ namespace ZentaVio.Portal
             // CONNECT and ALIVE packets are dropped here. Every other type is logged as
             // receive_data and passed to the processor as a PACKET event. The return value is
             // always 1.
+            int offset = djBuffer.Offset;
+            int count = djBuffer.Current;
             Packet packet = DJPortalPeer.CreateReceivePacket(djBuffer);
 
             if (packet.Type == Packet.CONNECT)
@@ -184,7 +186,7 @@ namespace ZentaVio.Portal
             else
             {
                 //Log to RawTxRx.
-                this.LogByte(m_remoteIPSpace, djBuffer.Buffer, djBuffer.Offset, djBuffer.Current, 2, 1);
+                this.LogByte(m_remoteIPSpace, djBuffer.Buffer, offset, count, 2, 1);
 
                 /********************************************************************************/
                 DJEventContent djEventContent = new DJEventContent();

@@ -63,6 +63,8 @@ namespace ZentaVio.Portal {
         public override Int32 EndReceiveMessage(DJBuffer djBuffer) {
             Int32 nRet = 1;
 
+            Int32 offset = djBuffer.Offset;
+            Int32 count = djBuffer.Current;
             Packet receivePacket = CreateReceivePacket(djBuffer);
 
             if(receivePacket.Type == Packet.CONNECT) {
@@ -72,7 +74,7 @@ namespace ZentaVio.Portal {
                 SendMessage(alive.Head, FenroDex.GetDJEventItemMap(alive));
             }
             else {
-                LogByte(m_remoteIPSpace, djBuffer.Buffer, djBuffer.Offset, djBuffer.Current, 2, 1);
+                LogByte(m_remoteIPSpace, djBuffer.Buffer, offset, count, 2, 1);
                 DJEventContent content = new DJEventContent();
                 content.Head.EventName = "PACKET";
                 content.Head.Value = Serial;
