@@ -21,6 +21,7 @@ namespace ZentaVio.NORTALIN
             int j = 0;
             bool k = false;
             bool l = false;
+            bool esc = false;
             byte[] dataBuffer = djBuffer.Buffer;
             // 123 is '{'. Anything else at position 0 is not a JSON packet.
             if (djBuffer.GetByte(0) != 123)
@@ -29,15 +30,16 @@ namespace ZentaVio.NORTALIN
             }
             foreach (byte current in djBuffer)
             {
-                // The byte before the current one decides whether a quote is escaped; at position
-                // 0 there is no previous byte, so 0 is used.
+                // The bytes before the current one decide whether a quote is escaped; a backslash
+                // that is itself escaped does not escape the next byte.
                 byte currentPrev = i > 0 ? djBuffer.GetByte(i - 1) : (byte)0;
                 // 34 is '"' and 92 is '\'. An unescaped quote toggles the in-string flag so braces
                 // inside string values are not counted.
-                if (current == 34 && currentPrev != 92)
+                if (current == 34 && !esc)
                 {
                     k = !k;
                 }
+                esc = current == 92 && !esc;
                 // Braces only change the depth outside strings, so {"a":"}"} still closes at its
                 // last byte.
                 if (current == 123 && !k)
@@ -445,12 +447,19 @@ namespace ZentaVio.NORTALIN
                 {
                     WriteString(stream, "[");
                     // Counts down so a comma follows every item except the last. A null item
-                    // writes nothing but still gets its comma.
+                    // is written as null.
                     int times = listValues.Count;
                     foreach (DJXQMPacketValue item in listValues)
                     {
                         --times;
-                        WriteValue(stream, item, callback);
+                        if (item == null || item.IsNull)
+                        {
+                            WriteString(stream, "null");
+                        }
+                        else
+                        {
+                            WriteValue(stream, item, callback);
+                        }
                         if (times > 0)
                         {
                             WriteString(stream, ",");
