@@ -12,8 +12,8 @@ namespace ZentaVio.NORTALIN
     public class DJXQMPacketValue
     {
         /// <summary>
-        /// Type codes start at 3. The values 0 and 1 are tested separately by IsNumber_Absolute and
-        /// IsNumber_Relative, so these constants must not be renumbered into that range.
+        /// Type codes start at 3. The values 0 and 1 are Kind values of a NUMBER, tested by
+        /// IsNumber_Absolute and IsNumber_Relative.
         /// </summary>
         public const int NUMBER = 3;
         public const int STRING = 4;
@@ -90,17 +90,16 @@ namespace ZentaVio.NORTALIN
             get { return Type == DJXQMPacketValue.BYTE; }
         }
         /// <summary>
-        /// This tests Type, not Kind, and no creator here ever sets Type to 0. A value made by
-        /// CreatePacketValueAbsoluteNumber therefore reports false here, because that method puts 0
-        /// into Kind.
+        /// This tests Kind on a NUMBER. A value made by CreatePacketValueAbsoluteNumber therefore
+        /// reports true here, because that method puts 0 into Kind.
         /// </summary>
         public bool IsNumber_Absolute
         {
-            get { return Type == 0; }
+            get { return Type == DJXQMPacketValue.NUMBER && Kind == 0; }
         }
         public bool IsNumber_Relative
         {
-            get { return Type == 1; }
+            get { return Type == DJXQMPacketValue.NUMBER && Kind == 1; }
         }
 
         /// <summary>
@@ -169,7 +168,7 @@ namespace ZentaVio.NORTALIN
                 if (dic.ContainsKey(key))
                 {
                     DJXQMPacketValue pv = dic[key];
-                    if (pv.IsNull == false)
+                    if (pv != null && pv.IsNull == false)
                     {
                         if (pv.IsNumber || pv.IsString)
                         {
