@@ -701,7 +701,7 @@ namespace ZentaVio.NORTALIN
 
         /// <summary>
         /// The number is held as text and written in the first form that parses. An int is tried
-        /// first, then a double, then a long.
+        /// first, then a double for text that is not a long, then a long.
         /// </summary>
         static public void WriteValueNumber(MemoryStream stream, DJXQMPacketValue packetValue)
         {
@@ -734,10 +734,10 @@ namespace ZentaVio.NORTALIN
                     if (!ret)
                     {
                         double num = 0;
-                        // Any text that parses as a double but not as an int ends up here. That
-                        // includes fractions, and also integers too large for an int, so those are
-                        // written as 8-byte doubles.
-                        if (double.TryParse(temp, out num))
+                        long longNum = 0;
+                        // Any text that parses as a double but not as an int or a long ends up
+                        // here. That includes fractions, which are written as 8-byte doubles.
+                        if (!long.TryParse(temp, out longNum) && double.TryParse(temp, out num))
                         {
                             ret = true;
                             stream.WriteByte(DJXQMPacketMsgPack.MP_DOUBLE);
@@ -751,7 +751,7 @@ namespace ZentaVio.NORTALIN
                         if (long.TryParse(temp, out num))
                         {
                             ret = true;
-                            if (num >= DJXQMPacketMsgPack.MAX_64BIT_LONG && num <= DJXQMPacketMsgPack.MAX_64BIT_LONG)
+                            if (num >= DJXQMPacketMsgPack.MIN_64BIT_LONG && num <= DJXQMPacketMsgPack.MAX_64BIT_LONG)
                             {
                                 stream.WriteByte(DJXQMPacketMsgPack.MP_INT64);
                                 byte[] buffer = FenroDex.GetNetWorkByteFromHostInt64(num);
@@ -1125,10 +1125,12 @@ namespace ZentaVio.NORTALIN
                         }
                         break;
                     default:
-                        // Unmatched types fall through to GetPacketValueAnys. For a type none of
-                        // its cases accept, that calls back into this method with the same object,
-                        // so the two recurse into each other without end.
-                        packetValue2 = DJXQMPacketObject.GetPacketValueAnys(obj);
+                        // Unmatched types fall through to GetPacketValueAnys when it has a case
+                        // for them. Any other type gives null.
+                        if (obj is Dictionary<string, object> || obj is List<object> || obj is Dictionary<string, DJXQMPacketValue> || obj is List<DJXQMPacketValue> || obj is DJXQMPacketValue)
+                        {
+                            packetValue2 = DJXQMPacketObject.GetPacketValueAnys(obj);
+                        }
                         break;
                 }
             }
