@@ -204,7 +204,7 @@ namespace ZentaVio.WebService
                     }
                     else
                     {
-                        taskContent.CallBack(-2, taskContent);
+                        timeOut = false;
                     }
                 }
 
@@ -225,8 +225,7 @@ namespace ZentaVio.WebService
                 }
                 else
                 {
-                    // This second -2 path is reached only after the callback at the expired branch
-                    // has already fired.
+                    // This -2 path reports a task whose expiry tick has passed.
                     taskContent.CallBack(-2, taskContent);
                 }
             }
