@@ -91,6 +91,7 @@ public class DJWebServiceCountProcessor : DJEventAgendaProcessor,IDJObserver
     public void GetUnFinishInfo(StringBuilder mesg, int type)
     {
         mesg.AppendFormat("<Counts>");
+        lock (m_lockObj)
         foreach (KeyValuePair<string, int> kvp in m_counts)
         {
             string id = kvp.Key;
