@@ -195,7 +195,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
                 string connectionId = (items.Length > 1 ? items[0] : string.Empty);
                 spName = (items.Length > 1 ? items[1] : string.Empty);
                 IDJDBConnecttion connection0 = Server.CheckOutDBConnection(connectionId);
-                GetSqlCommand(connection0, spName, buildConnection);
+                GetSqlCommand(connection0, spName0, buildConnection);
                 Server.CheckInDBConnection(connection0);
             }
             else
@@ -299,6 +299,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
         IDJDBCommand sqlCommand = GetSqlCommand(connection, spName, 0);
         if (sqlCommand == null)
         {
+            Server.CheckInDBConnection(connection);
             Server.PrepareErrorMessage(wsContent, ERROR_DB_CODE, string.Empty);
             i = -2;
         }
@@ -347,7 +348,6 @@ public class DJWebServiceDbModule:DJWebServiceModule
                     }
                 }
             }
-            Server.CheckInDBConnection(connection);
             
             pm.Stop(0);
             // The procedure's return value is read only after a successful execution. Otherwise
@@ -381,6 +381,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
             {
                 i = 1;
             }
+            Server.CheckInDBConnection(connection);
         }
         return i;
     }
