@@ -90,8 +90,14 @@ namespace ZentaVio.WebService
                         {
                             ret.ContentLength64 = dataStream.GetLength();
                         }
-                        dataStream.WriteToTarget(stream, zip);
-                        dataStream.Dispose();
+                        try
+                        {
+                            dataStream.WriteToTarget(stream, zip);
+                        }
+                        finally
+                        {
+                            dataStream.Dispose();
+                        }
                         stream.Close();
                     }
                     else if (buffer != null && buffer.Length > 0)
@@ -130,6 +136,16 @@ namespace ZentaVio.WebService
                     {
                     }
                     FenroDex.LogException(sb.ToString(), e);
+                }
+                finally
+                {
+                    try
+                    {
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
