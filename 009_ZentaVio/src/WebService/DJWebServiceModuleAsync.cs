@@ -288,9 +288,9 @@ namespace ZentaVio.WebService
                     foreach (KeyValuePair<string, DJAsyncRequest> item in requests.Requests)
                     {
                         DJAsyncRequest request = item.Value;
+                        wsContent = request.SendToken as DJWebServiceContext;
                         request.ConvertReceive();
 
-                        wsContent = request.SendToken as DJWebServiceContext;
                         if (wsContent.LogLevel > 0)
                         {
                             request.CreateReceiveLog("\r\n", request.LogSB, string.Empty);
@@ -333,6 +333,14 @@ namespace ZentaVio.WebService
                 StringBuilder sb = new StringBuilder();
                 sb.AppendFormat("DJWebServiceModuleAsync::ProcessSendRequestsFinish() Error");
                 Server.LogExceptionMessage(sb.ToString(), e);
+                if (wsContent == null)
+                {
+                    if (PoolProcessor.PoolType == "1" && PoolProcessor.HightWaterMark > 0)
+                    {
+                        Server.RemovePoolCount(PoolProcessor.ID);
+                    }
+                    return;
+                }
                 //模块内部的未知错误
                 string code = "-3002";
                 string errMesg = "Exception";
