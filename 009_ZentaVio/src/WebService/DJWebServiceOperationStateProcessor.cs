@@ -279,14 +279,14 @@ namespace ZentaVio.WebService
         public bool IsStopOperation()
         {
             bool result = false;
-            // Any stop value other than OFF always returns true. With stop OFF, the result is true
+            // Any stop value other than OFF always returns true. With stop OFF, the result is false
             // when no window is configured. When a window exists, it is true only while the
             // current time is inside that window.
             if (m_stop == DJDefine.OFF)
             {
                 if (m_suspendInfo == null)
                 {
-                    result = true;
+                    result = false;
                 }
                 else
                 {
