@@ -218,7 +218,7 @@ namespace ZentaVio.WebService
                         if (!string.IsNullOrEmpty(wsContext.ErrorCode))
                         {
                             //Error
-                            sb.AppendFormat(XML_ERROR_STRING, wsContext.ErrorCode, wsContext.ErrorMessage, wsContext.ExtraMessage, DateTime.Now);
+                            sb.AppendFormat(XML_ERROR_STRING, wsContext.ErrorCode, FenroDex.XmlEncode(wsContext.ErrorMessage), FenroDex.XmlEncode(wsContext.ExtraMessage), DateTime.Now);
                         }
                         else
                         {
@@ -319,7 +319,7 @@ namespace ZentaVio.WebService
 
                         if (!string.IsNullOrEmpty(wsContext.ResponseCDATA))
                         {
-                            sb.AppendFormat("\"CDATA\":\"{0}\"", wsContext.ResponseCDATA);
+                            sb.AppendFormat("{0}\"CDATA\":\"{1}\"", (!string.IsNullOrEmpty(wsContext.ErrorCode)) ? "," : "", JsonEscape(wsContext.ResponseCDATA));
                         }
 
                         // The two braces close the Result object and then the root object.
@@ -354,6 +354,27 @@ namespace ZentaVio.WebService
                     FenroDex.LogException(sb.ToString(), y, 10, null);
                 }
             }
+        }
+
+        private static string JsonEscape(string s)
+        {
+            StringBuilder b = new StringBuilder();
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': b.Append("\\\""); break;
+                    case '\\': b.Append("\\\\"); break;
+                    case '\n': b.Append("\\n"); break;
+                    case '\r': b.Append("\\r"); break;
+                    case '\t': b.Append("\\t"); break;
+                    default:
+                        if (c < ' ') b.AppendFormat("\\u{0:x4}", (int)c);
+                        else b.Append(c);
+                        break;
+                }
+            }
+            return b.ToString();
         }
 
 
