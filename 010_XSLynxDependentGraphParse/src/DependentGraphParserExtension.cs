@@ -127,7 +127,7 @@ namespace XSLynxDependentGraphParse
                                     // scripts get a caller-facing result.
                                     if (tasks.ContainsKey(s))
                                     {
-                                        tasks[s].SetResult(r);
+                                        tasks[s].TrySetResult(r);
                                     }
 
                                     // Completes the shared status so non-pioneer scripts waiting
@@ -143,7 +143,7 @@ namespace XSLynxDependentGraphParse
 
                                     if (tasks.ContainsKey(s))
                                     {
-                                        tasks[s].SetException(e);
+                                        tasks[s].TrySetException(e);
                                     }
                                     s.CompileStatusSource.Tcs.SetException(e);
                                     throw;
@@ -155,7 +155,7 @@ namespace XSLynxDependentGraphParse
                                     var e = ex.InnerException ?? ex;
                                     if (tasks.ContainsKey(s))
                                     {
-                                        tasks[s].SetException(e);
+                                        tasks[s].TrySetException(e);
                                     }
                                     s.CompileStatusSource.Tcs.SetException(e);
                                     throw;
@@ -198,12 +198,12 @@ namespace XSLynxDependentGraphParse
                                 // continuation receives the WhenAll task, a faulted or cancelled
                                 // dependency still reaches compile_task, which compiles
                                 // regardless.
-                                task = System.Threading.Tasks.Task.WhenAll(utask).ContinueWith(compile_task, ctoken)
-                                    .ContinueWith(prev => prev.Result.Result, ctoken);
+                                task = System.Threading.Tasks.Task.WhenAll(utask).ContinueWith(compile_task)
+                                    .ContinueWith(prev => prev.Result.Result);
                             }
                             else
                             {
-                                task = System.Threading.Tasks.Task.Run(() => compile_task(null).Result, ctoken);
+                                task = System.Threading.Tasks.Task.Run(() => compile_task(null).Result);
                             }
 
                             
@@ -234,6 +234,11 @@ namespace XSLynxDependentGraphParse
                                 {
                                     var e = ex.Flatten().InnerException;
                                     tasks[s].SetException(e);
+                                    throw;
+                                }
+                                catch(Exception ex)
+                                {
+                                    tasks[s].SetException(ex);
                                     throw;
                                 }
                             }).ContinueWith(prev => prev.Result.Result);
@@ -277,7 +282,7 @@ namespace XSLynxDependentGraphParse
                     }
                     return;
                 }
-            }, ctoken);
+            });
 
 
 
