@@ -155,6 +155,7 @@ namespace XQScriptTranslator
             m_builderCPPInitFncNULL = new StringBuilder();
 
             m_IsDebugMode = IsDebug;
+            m_BreakPointLine = 0;
         }
 
         //////////////////////////////////////////////////////////////////////////
