@@ -487,7 +487,7 @@ namespace CyreLia
                             {
                                 state = CreateOAuthAccessToken(oauth_token, oauth_verifier);
                                 StringBuilder rs = new StringBuilder();
-                                rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER AccessToken (oauth_token:{0})(oauth_verifier:{1})(accessToken:{2})(type:{3})(result:{4})(index:{5})", oauth_token, oauth_verifier, m_oAuthState.AccessToken, type, state, i.ToString());
+                                rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER AccessToken (oauth_token:{0})(type:{1})(result:{2})(index:{3})", oauth_token, type, state, i.ToString());
                                 Server.LogInfoMessage(rs.ToString(), "change", 10, "agent\\" + m_agentName);
 
                                 if (state <= 0)
@@ -532,7 +532,7 @@ namespace CyreLia
                         {
                             state = CreateOAuthLiveSessionToken();
                             StringBuilder rs = new StringBuilder();
-                            rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER Live Session Token (liveSessionToken:{0})(type:{1})(result:{2})(index:{3})", m_oAuthState.LiveSessionToken, type, state, i.ToString());
+                            rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER Live Session Token (type:{0})(result:{1})(index:{2})", type, state, i.ToString());
                             Server.LogInfoMessage(rs.ToString(), "change", 10, "agent\\" + m_agentName);
 
                             if (state <= 0)
@@ -647,7 +647,7 @@ namespace CyreLia
                 if ((type & (int)Math.Pow(2, 4)) > 0)
                 {
                     StringBuilder rs = new StringBuilder();
-                    rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER Set Token ((type:{0})(accessToken:{1})(liveSessionToken:{2})", type, m_oAuthState.AccessToken, m_oAuthState.LiveSessionToken);
+                    rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCREATEBROKER Set Token ((type:{0})", type);
                     Server.LogInfoMessage(rs.ToString(), "change", 10, "agent\\" + m_agentName);
 
                     DJEventContent dec = new DJEventContent();
@@ -1678,6 +1678,7 @@ namespace CyreLia
             int retrySleep = m_retrySleep;
 
             aid = FenroDex.GetDataValue(aid, string.Empty);
+            string requestedAid = aid;
             aid = CheckFinAccount(aid);
             string liveSessionToken = m_oAuthState.LiveSessionToken;
             string accessToken = m_oAuthState.AccessToken;
@@ -1754,7 +1755,7 @@ namespace CyreLia
                             opSb.Append("<Row ");
 
                             string accountIsVg = Server.GetJsonDataString(jObj, "account");
-                            if (!string.IsNullOrEmpty(aid) && aid != accountIsVg)
+                            if (!string.IsNullOrEmpty(requestedAid) && requestedAid != accountIsVg)
                             {
                                 continue;
                             }
@@ -2532,7 +2533,13 @@ namespace CyreLia
                 Thread alertFormThread                              = null;
                 
                 Application.EnableVisualStyles();                   
-                Application.SetCompatibleTextRenderingDefault(false);
+                try
+                {
+                    Application.SetCompatibleTextRenderingDefault(false);
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
                 XmlNode alertSubscriptionConfig                     = (m_uiConfigNode != null) ? m_uiConfigNode.SelectSingleNode("Subscription/AlertForm") : null;
                 alertForm.Config.SetConfig(alertSubscriptionConfig);
@@ -2800,7 +2807,13 @@ namespace CyreLia
                 Thread alertFormThread = null;
 
                 Application.EnableVisualStyles();
-                Application.SetCompatibleTextRenderingDefault(false);
+                try
+                {
+                    Application.SetCompatibleTextRenderingDefault(false);
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
                 XmlNode loginConfig = (m_uiConfigNode != null) ? m_uiConfigNode.SelectSingleNode("LoginAlertForm") : null;
                 alertForm.Config.SetConfig(loginConfig);
@@ -3056,7 +3069,13 @@ namespace CyreLia
             try
             {
                 Application.EnableVisualStyles();
-                Application.SetCompatibleTextRenderingDefault(false);
+                try
+                {
+                    Application.SetCompatibleTextRenderingDefault(false);
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
                 XmlNode accountConfig = (m_uiConfigNode != null) ? m_uiConfigNode.SelectSingleNode("AccountForm") : null;
                 accountForm.Config.SetConfig(accountConfig);
@@ -3359,7 +3378,13 @@ namespace CyreLia
                 Thread loginFormThread = null;
 
                 Application.EnableVisualStyles();
-                Application.SetCompatibleTextRenderingDefault(false);
+                try
+                {
+                    Application.SetCompatibleTextRenderingDefault(false);
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
                 XmlNode loginConfig = (m_uiConfigNode != null) ? m_uiConfigNode.SelectSingleNode("LoginForm") : null;
                 loginForm.Config.SetConfig(loginConfig);
@@ -3481,7 +3506,7 @@ namespace CyreLia
             else
             {
                 StringBuilder sb1 = new StringBuilder();
-                sb1.AppendFormat("TalteVelAgent::LoginFormNavigationCompleted CreateBrokerSession OK {5} (request_token:{0})(oauth_token:{1})(oauth_verifier:{2})(access_token:{3})(live_session_token:{4})(createSessionType:{5})", request_token, oauth_token, oauth_verifier, accessToken, liveSessionToken, createSessionType);
+                sb1.AppendFormat("TalteVelAgent::LoginFormNavigationCompleted CreateBrokerSession OK (request_token:{0})(oauth_token:{1})(createSessionType:{2})", request_token, oauth_token, createSessionType);
                 Server.LogInfoMessage(sb1.ToString(), "login", 10, "agent\\" + m_agentName);
 
 
@@ -4099,9 +4124,10 @@ namespace CyreLia
             m_futures.InitFuture(token);
 
             DJEventContent content                  = new DJEventContent();
-            content.Head.EventName                  = "OAUTHSESSIONCREATE";
+            content.Head.EventName                  = "OAUTHSESSIONCREATEBROKER";
             content.Head.Value                      = string.Format("{0}:{1}", oauth_token, oauth_verifier);
             content.Head.Mesg                       = token;
+            content.Head.Type                       = 2 + 1;
             SendMessage(content);
 
             string code                             = m_futures.GetFuture(token, timeout);
