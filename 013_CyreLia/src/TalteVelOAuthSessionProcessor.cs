@@ -271,7 +271,7 @@ namespace CyreLia
 							DJEventContent djv = new DJEventContent();
 							ProcessAUTH(djv.Head, FenroDex.GetDJEventItemMap(djv));
 						}
-						else if(expire == 1)
+						else
 						{
 							if (expire == 1)
 							{
