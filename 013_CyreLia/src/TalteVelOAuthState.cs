@@ -149,10 +149,10 @@ namespace CyreLia
 			{
 				try
 				{
-					// GetDirectoryName returns empty for a bare filename. Directory.Exists is then
-					// false and CreateDirectory throws, so the save is logged as failed.
+					// GetDirectoryName returns empty for a bare filename. No directory is then
+					// created and the file is written relative to the current directory.
 					string dir0 = System.IO.Path.GetDirectoryName(filename);
-					if (!System.IO.Directory.Exists(dir0)) { System.IO.Directory.CreateDirectory(dir0); }
+					if (!string.IsNullOrEmpty(dir0) && !System.IO.Directory.Exists(dir0)) { System.IO.Directory.CreateDirectory(dir0); }
 					// Every public member, token strings included, is written to the file as plain
 					// JSON.
 					string data = JsonMapper.ToJson(this);
