@@ -659,8 +659,8 @@ namespace CyreLia
 
         /// <summary>
         /// Drives the connection from a token change. It opens a channel from the empty state,
-        /// closes the channel when the session changes under the same access token, and otherwise
-        /// only stores the session.
+        /// closes the channel when the session changes under the same access token, renews the
+        /// channel when the access token changes, and otherwise only stores the session.
         /// </summary>
         private void ProcessSETTOKEN(DJEventHead head, Hashtable itemMap)
         {
@@ -723,6 +723,24 @@ namespace CyreLia
                     mesg.AppendFormat("TalteVelOAuthWebSocketProcessor::ProcessSETTOKEN Same Session OK (session_token:{0})", MaskToken(m_session_token));
                     Agent.Server.LogInfoMessage(mesg.ToString(), "change", (int)EVMETECLogRank.LR_WARNING, "agent\\" + Agent.AgentName);
                 }
+            }
+            else if ((string.IsNullOrEmpty(old_access_token) == false) && (string.IsNullOrEmpty(new_access_token) == false) && (string.IsNullOrEmpty(new_session_token) == false))
+            {
+                // The access token changed. Both tokens are stored, the old channel is closed and a
+                // new channel is added here, because the close path only reconnects when the close
+                // event carries the stored access token.
+                m_access_token = new_access_token;
+                m_session_token = new_session_token;
+
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("TalteVelOAuthWebSocketProcessor::ProcessSETTOKEN Renew Socket OK (session_token:{0})", MaskToken(m_session_token));
+                Agent.Server.LogInfoMessage(mesg.ToString(), "change", (int)EVMETECLogRank.LR_WARNING, "agent\\" + Agent.AgentName);
+
+                m_connectServer.Container.CloseChannelByKey(m_peerKey);
+
+                XmlNode element = this.Config.ConfNode;
+                TalteVelWebSocketAsyncConnect connect = this.CreateConnect(element, m_access_token, m_session_token);
+                m_connectServer.Container.AddChannel(connect);
             }
 
             StringBuilder message1 = new StringBuilder();
