@@ -120,6 +120,7 @@ namespace XQSensorExecLogUI.Behavior
         #endregion
         #region Private Member
         ScrollAction _lastAction;
+        private EventHandler _tagChangedHandler;
         #endregion
         #region Method
         protected override void OnAttached()
@@ -136,6 +137,21 @@ namespace XQSensorExecLogUI.Behavior
             base.OnDetaching();
             AssociatedObject.Loaded -= GetScrollViewer;
             ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged -= OnListBox_CollectionChanged;
+            DetachScrollViewer();
+        }
+
+        private void DetachScrollViewer()
+        {
+            if (_scrollViewer == null)
+            {
+                return;
+            }
+            _scrollViewer.ScrollChanged -= ScrollChanged;
+            if (_tagChangedHandler != null)
+            {
+                DependencyPropertyDescriptor.FromProperty(ScrollViewer.TagProperty, typeof(ScrollViewer)).RemoveValueChanged(_scrollViewer, _tagChangedHandler);
+                _tagChangedHandler = null;
+            }
         }
 
         private void OnListBox_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -153,6 +169,7 @@ namespace XQSensorExecLogUI.Behavior
         }
         private void GetScrollViewer(object sender, RoutedEventArgs e)
         {
+            DetachScrollViewer();
             _scrollViewer = this.GetDescendantByType(AssociatedObject, typeof(ScrollViewer)) as ScrollViewer;
             if (_scrollViewer == null)
             {
@@ -166,7 +183,7 @@ namespace XQSensorExecLogUI.Behavior
             // Changes to Tag are observed here, so setting Tag from outside acts as a scroll
             // request.
             var d = DependencyPropertyDescriptor.FromProperty(ScrollViewer.TagProperty, typeof(ScrollViewer));
-            d.AddValueChanged(_scrollViewer, (o, args) =>
+            _tagChangedHandler = (o, args) =>
             {
                 switch ((ScrollAction)_scrollViewer.Tag)
                 {
@@ -201,7 +218,8 @@ namespace XQSensorExecLogUI.Behavior
                 // Stored after the switch so the next change can compare against the state before
                 // it.
                 _lastAction = (ScrollAction)_scrollViewer.Tag;
-            });
+            };
+            d.AddValueChanged(_scrollViewer, _tagChangedHandler);
         }
         private void ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
