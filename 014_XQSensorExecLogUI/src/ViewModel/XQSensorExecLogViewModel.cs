@@ -191,7 +191,9 @@ namespace XQSensorExecLogUI.ViewModel
             {
                 // To preserve selected date
                 long OldFormattedDate = SelectedDate.FormattedDate;
+                _init = false;
                 InitDateCombo();
+                _init = true;
                 SelectedDate = Dates.FirstOrDefault(d => d.FormattedDate == OldFormattedDate) ?? Dates[0];
             });
         }
