@@ -148,6 +148,8 @@ namespace JalriLia.AutoTest
                 }
 
                 //最后一个策略开关完成后才输出信息和建立该档案
+                lock (_lockObj)
+                {
                 if (JalriLia.Instance.GetExecutingList(false).Count == 0)
                 {
                     // This check runs on every state change while testing is on, so the marker
@@ -160,6 +162,7 @@ namespace JalriLia.AutoTest
                     {
                         File.Create(_strFullPath);
                     }
+                }
                 }
             }
         }
