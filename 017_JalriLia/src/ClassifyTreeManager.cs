@@ -630,8 +630,9 @@ namespace JalriLia
             items.RemoveAll(x => x.ItemId == "UserRoot");
             persistStorage.SaveRange(items);
             
-            // Appends the preset file's items without clearing the earlier ones, so importing more
-            // than once can leave duplicate entries in _regularSource.
+            // Entries with the imported ids are dropped first, then the preset file's items are
+            // loaded again; ids already present are not added twice.
+            _regularSource.RemoveAll(x => items.Any(i => i.ItemId == x.ItemId));
             PresetItemLoad();
             LayoutReload?.Invoke(null, null);
         }
@@ -815,7 +816,7 @@ namespace JalriLia
                     if (name != string.Empty) item.ItemName = name;
                 }
             }
-            this._regularSource.AddRange(data);
+            this._regularSource.AddRange(data.Where(d => !_regularSource.Any(r => r.ItemId == d.ItemId)).ToList());
         }
         /// <summary>
         /// 常用項目
