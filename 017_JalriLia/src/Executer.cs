@@ -542,9 +542,12 @@ namespace JalriLia
 
             BrideMex.Utilities.Logger.Logger.LogManager.Debug(json);
 
-            // Each send replaces the shared source. CancelTimeout therefore reaches only the
-            // latest command, and earlier timers can still fire.
-            _ctSource = new CancellationTokenSource();
+            // Only a timed send replaces the shared source, so an untimed log message does not
+            // revive a timer whose command was already answered.
+            if (timeout > 0)
+            {
+                _ctSource = new CancellationTokenSource();
+            }
 
             _proxyClient.SendData(json);
 
