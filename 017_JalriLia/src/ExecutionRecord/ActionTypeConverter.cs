@@ -82,7 +82,7 @@ namespace JalriLia.ExecutionRecord
                 // fill label.
                 if (data.Section != 3)
                 {
-                    return Properties.Resource.BT_SOFilled;
+                    return Properties.Resource.ActionType_SOFilled;
                 }
                 // A BS of 0 means bid. Every other BS value, not just 1, falls through to ask.
                 if (data.BS == 0)
