@@ -41,9 +41,8 @@ namespace JalriLia
                     }
                 }
 
-                // Releases by strategy.SymbolGroupID, while the reference was taken with
-                // arg.GroupID.
-                XQSymbolGroupUtil?.UnRefFilterStockResult(strategy.ID, strategy.SymbolGroupID);
+                // Releases by arg.GroupID, the group the reference was taken with.
+                XQSymbolGroupUtil?.UnRefFilterStockResult(strategy.ID, arg.GroupID);
                 return;
             })), errMsg);
         }
