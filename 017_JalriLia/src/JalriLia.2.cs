@@ -223,10 +223,8 @@ namespace JalriLia
             exportSetting.OldStylePath = false;
             exportSetting.IncludeScript = true;   //包括导出脚本
             exportSetting.IncludeFilterStock = true;   //包括导出选股
-            // The result of Export is ignored, so this method returns true even when packaging
-            // fails; errMsg still carries the message.
-            this.Export(exportTreeItems, exportSetting, IntPtr.Zero, out errMsg);
-            return true;
+            // The result of Export is returned; errMsg carries the message on failure.
+            return this.Export(exportTreeItems, exportSetting, IntPtr.Zero, out errMsg);
         }
 
         public bool Export(IEnumerable<StrategyTreeItemSource> exportItems, XSTradeStrategyExportSetting exportSetting,
@@ -520,9 +518,8 @@ namespace JalriLia
                                 else
                                 {
                                     // Formatting and then parsing with the invariant culture
-                                    // removes the time of day. A culture whose date separator is
-                                    // not "/" would make ParseExact throw.
-                                    var effectDate = DateTime.ParseExact(strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                    // removes the time of day.
+                                    var effectDate = DateTime.ParseExact(strategy.LastExecuteTime.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture), "yyyy/MM/dd", CultureInfo.InvariantCulture);
                                     position.Entry = effectDate.ToString("yyyy/MM/dd HH:mm:ss.fff");
                                 }
                             }
@@ -537,7 +534,7 @@ namespace JalriLia
                                 }
                                 else
                                 {
-                                    var effectDate = DateTime.ParseExact(strategy.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                    var effectDate = DateTime.ParseExact(strategy.LastExecuteTime.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture), "yyyy/MM/dd", CultureInfo.InvariantCulture);
                                     position.Entry = effectDate.ToString("yyyy/MM/dd HH:mm:ss.fff");
                                 }
                             }
