@@ -84,13 +84,12 @@ namespace JalriLia
                             return false;
                         }
 
-                        XSTradeStrategyExecRecord execRecord = new XSTradeStrategyExecRecord { StrategyID = strategyID, InstanceNum = _instanceID, ExecTime = DateTime.Now };
+                        XSTradeStrategyExecRecord execRecord = new XSTradeStrategyExecRecord { StrategyID = strategyID, InstanceNum = Interlocked.Increment(ref _instanceID) - 1, ExecTime = DateTime.Now };
 
-                        // The record keeps the instance number read before this increment, so each
-                        // run gets the counter's current value and the next Execute sees one
+                        // The record keeps the counter's value from before its atomic increment, so
+                        // each run gets the counter's current value and the next Execute sees one
                         // higher. For example, with _instanceID at 7 this run is instance 7 and
                         // the next is 8.
-                        Interlocked.Increment(ref _instanceID);
                         _execRecord.Add(execRecord);
 
                         lock (_strategyLock)
