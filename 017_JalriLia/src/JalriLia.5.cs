@@ -744,8 +744,7 @@ namespace JalriLia
                     return;
 
                 case ActionType.OrderFilled:
-                    symbol.state = SymbolExecStateEnum.Error;
-                    break;
+                    return;
 
                 default:
                     return;
