@@ -341,7 +341,7 @@ namespace JalriLia
 
             ActionType actionType = (ActionType)info.ActionType;
             // Stays a bare object when the action has no registered record type or its parse
-            // throws. The casts below would then throw InvalidCastException, for example for
+            // throws. The record-specific handling below is then skipped, for example for
             // Filled, XSError, PlaySound or SymbolResetPosition.
             object recordData = new object();
             if (ATResultParser.RecordDataTypes.ContainsKey(actionType))
@@ -371,7 +371,8 @@ namespace JalriLia
                 case ActionType.XSError:
                     processStrategySymbolState(info.StrategyID, info.SymbolID, info.ActionType);
                     //檢查fillLimit樣式
-                    CheckFieldLimit(info.StrategyID, (SymbolError)recordData);
+                    if (recordData is SymbolError)
+                        CheckFieldLimit(info.StrategyID, (SymbolError)recordData);
                     break;
 
                 case ActionType.Placed:
@@ -383,6 +384,8 @@ namespace JalriLia
                     processStrategySymbolState(info.StrategyID, info.SymbolID, info.ActionType);
                     break;
                 case ActionType.Filled:
+                    if (!(recordData is SOFilled))
+                        break;
                     SOFilled soFilled = (SOFilled)recordData;
                     // Only section 3 of a fill plays the strategy fill sound. Other sections still
                     // flow through to statements and records.
@@ -392,6 +395,8 @@ namespace JalriLia
                     }
                     break;
                 case ActionType.PlaySound:
+                    if (!(recordData is PlaySound))
+                        break;
                     PlaySound ds = (PlaySound)recordData;
                     playXSFilledSound(ds.Sound, info.StrategyID);
                     break;
@@ -401,6 +406,8 @@ namespace JalriLia
                 case ActionType.SymbolResetPosition:
                     // With Sync set, the position manager handles the reset and the local
                     // init-position lookup is skipped.
+                    if (!(recordData is GetSymbolResetPosition))
+                        break;
                     if (((GetSymbolResetPosition)recordData).Sync)
                     {
                         _tradeAccountPositionManager.OnSymbolResetPositionReceived(info.StrategyID, info.SymbolID);
@@ -442,7 +449,7 @@ namespace JalriLia
             // Any fill with IsInitPos other than 0 or 2 is treated as a reset when the strategy
             // statement is applied.
             bool isReset = false;
-            if (actionType == ActionType.Filled)
+            if (actionType == ActionType.Filled && recordData is SOFilled)
             {
                 SOFilled soFilled = (SOFilled)recordData;
                 // A value of 2 returns before the symbol and strategy statements are read. Their
