@@ -242,9 +242,9 @@ namespace JalriLia
                                 }
                                 else
                                 {
-                                    // Formatting to a date and parsing it back drops the time of
-                                    // day, leaving midnight of the last execution date.
-                                    DateTime date = DateTime.ParseExact(s.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                    // Taking the date part drops the time of day, leaving
+                                    // midnight of the last execution date.
+                                    DateTime date = s.LastExecuteTime.Date;
                                     tp.Entry = date.ToString("yyyy/MM/dd HH:mm:ss.fff");
                                 }
                             }
@@ -262,7 +262,7 @@ namespace JalriLia
                                 }
                                 else
                                 {
-                                    DateTime date = DateTime.ParseExact(s.LastExecuteTime.ToString("yyyy/MM/dd"), "yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                    DateTime date = s.LastExecuteTime.Date;
                                     tp.Entry = date.ToString("yyyy/MM/dd HH:mm:ss.fff");
                                 }
                             }
