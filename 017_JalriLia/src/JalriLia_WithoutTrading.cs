@@ -68,7 +68,7 @@ namespace JalriLia
 			}
 
 			List<Tuple<string, int, double, bool, string>> initPosition = new List<Tuple<string, int, double, bool, string>>();
-			foreach (var symbol in newSymbols)
+			foreach (var symbol in newSymbols.Distinct())
 			{
 				foreach (var position in InitPostionSource)
 				{
@@ -168,7 +168,7 @@ namespace JalriLia
         /// <summary>
         /// Builds the pre-execute queue for one executer from the strategy's symbol group, then
         /// from script arguments. Returns false only when the strategy is not in AT state or a
-        /// group lookup fails; true does not mean the run succeeded, since filter-stock steps
+        /// group, cloud result or file step ends the run; true does not mean the run succeeded, since filter-stock steps
         /// finish later in callbacks.
         /// </summary>
         private bool execute(Executer executer, ExecuteBy act)
@@ -201,6 +201,8 @@ namespace JalriLia
                 case SymbolGroupType.CloudFilterStock:
                     {
                         PreExecuteCloudFilterStock(executer);
+                        if (GetExecuter(strategy.ID) == null)
+                            return false;
                     }
                     break;
 
@@ -219,6 +221,8 @@ namespace JalriLia
                 case SymbolGroupType.StockFile:
                     {
                         PreExecuteFile(executer);
+                        if (GetExecuter(strategy.ID) == null)
+                            return false;
                     }
                     break;
 
