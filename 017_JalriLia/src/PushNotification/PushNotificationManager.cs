@@ -363,7 +363,7 @@ namespace JalriLia.PushNotification
 
             if (_recordReader != null) _recordReader.OpenRead(id);
 
-            DateTime checkPoint = Convert.ToDateTime(timeStamp);
+            DateTime.TryParse(timeStamp, out DateTime checkPoint);
             List<ExecutionRecordItem> itemLists = new List<ExecutionRecordItem>();
             DateTime execTime = DateTime.Now;
 
@@ -593,13 +593,11 @@ namespace JalriLia.PushNotification
                                 isOK = false;
                                 break;
                             }
-                            // The entry is removed after the first part sends. When
-                            // MakeATErrorList built several parts and a later one fails, the queue
-                            // keeps the key but the dictionary no longer has it. The next tick
-                            // then skips the key by its ContainsKey check and does not count it.
-                            _ATErrorDict.Remove(dictKey);
+                            // The entry is removed only after every part has sent, so a failed
+                            // part leaves the key and its items in place for the next tick.
                         }
                         if (!isOK) break;
+                        _ATErrorDict.Remove(dictKey);
                         times++;
                     }
                 }
@@ -691,7 +689,7 @@ namespace JalriLia.PushNotification
             if (strategy == null) return result;
 
             // An empty list for the key yields no messages. The caller then counts the key as sent
-            // and removes it from the queue without removing it from the dictionary.
+            // and removes it from both the queue and the dictionary.
             if (_ATErrorDict[key].FirstOrDefault() == null) return result;
             ActionType type = _ATErrorDict[key].First().Type;
             string typeMsg = _ATErrorDict[key].First().TypeString;
