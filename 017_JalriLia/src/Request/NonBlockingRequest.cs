@@ -103,6 +103,7 @@ namespace JalriLia.Request
             // These are cleared before sending so a reply from an earlier request is not reported
             // as the answer to this one.
             _isReady = false;
+            _isConnectError = false;
             ResponseData = null;
             string json = frame.Content.ToString();
 
