@@ -150,13 +150,8 @@ namespace JalriLia.XSATFrame.Client
                     Dt = dt.ToString("o"),
                     Filter = new
                     {
-                        StrategyId = _strategyID,
-                        Dt = dt.ToString("o"),
-                        Filter = new
-                        {
-                            Actions = JArray.FromObject(new ActionType[] { }),
-                            SymbolKeyword = ""
-                        }
+                        Actions = JArray.FromObject(new ActionType[] { }),
+                        SymbolKeyword = ""
                     }
                 }
             });
