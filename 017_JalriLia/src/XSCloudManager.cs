@@ -142,14 +142,16 @@ namespace JalriLia
             string dbPath = JalriLia.Instance.UserConfig.UserDataPath;
 
             // Local data is deleted before the cloud items are saved. An exception between these
-            // steps is swallowed and can leave the store empty or partly written.
+            // steps restores the previous local items and is logged.
             if(File.Exists(dbPath))
             {
                 try
                 {
 
                     StrategyDataStorage<StrategyTreeItemSource> storage = new StrategyDataStorage<StrategyTreeItemSource>(dbPath);
-
+                    var localSource = storage.Load();
+                    try
+                    {
                     //先刪除現有資料
                     storage.DeleteAll();
 
@@ -160,10 +162,18 @@ namespace JalriLia
                     // The time is stored JSON-serialized, so it can be read back later through
                     // Convert<DateTime>.
                     reader.Update(VersionInfoKey.ModifyTime , JsonConvert.SerializeObject(_coludInfo.UpdateTime));
+                    }
+                    catch
+                    {
+                        storage.DeleteAll();
+                        storage.SaveRange(localSource);
+                        throw;
+                    }
 
                 }
                 catch(Exception exe)
                 {
+                    Logger.LogUI.Info($"Sync Time:{DateTime.Now} > {exe}");
                     return;
                 }
             }
