@@ -153,7 +153,10 @@ namespace JalriLia
                             // the strategy object gets the same name so that the tree and the
                             // strategy agree.
                             imp_target.ItemName = "(New) " + imp_target.ItemName;
-                            xsTrade.Name = imp_target.ItemName;
+                            if (xsTrade != null)
+                            {
+                                xsTrade.Name = imp_target.ItemName;
+                            }
                             Save(imp_target, xsTrade);
                         }
                     }
@@ -197,7 +200,10 @@ namespace JalriLia
                                 // stored one that shares its old id. The strategy object takes the
                                 // same id so that the tree item and the strategy stay linked.
                                 imp_target.ItemId = Guid.NewGuid().ToString();
-                                xsTrade.ID = imp_target.ItemId;
+                                if (xsTrade != null)
+                                {
+                                    xsTrade.ID = imp_target.ItemId;
+                                }
                                 Save(imp_target, xsTrade);
                             }
                         }
@@ -217,6 +223,10 @@ namespace JalriLia
                                 var xsTrade = _xsTrades.Find(f => f.ID == imp_target.ItemId);
                                 // The stored item with the matching name is updated in place, and
                                 // the imported id is not used.
+                                if (xsTrade != null)
+                                {
+                                    xsTrade.ID = FindByNameAndSameNode.ItemId;
+                                }
                                 Update(FindByNameAndSameNode, xsTrade);
                             }
                         }
@@ -248,6 +258,7 @@ namespace JalriLia
                                 {
                                     item.ParentItemId = FindByNameAndSameNode.ItemId;
                                 }
+                                imp_target.ItemId = FindByNameAndSameNode.ItemId;
                             }
                             else if (imp_target.ItemType == TreeViewItemType.Strategy)
                             {
@@ -257,8 +268,11 @@ namespace JalriLia
                                 // a "(New) " prefixed name.
                                 imp_target.ItemId = Guid.NewGuid().ToString();
                                 imp_target.ItemName = "(New) " + imp_target.ItemName;
-                                xsTrade.ID = imp_target.ItemId;
-                                xsTrade.Name = imp_target.ItemName;
+                                if (xsTrade != null)
+                                {
+                                    xsTrade.ID = imp_target.ItemId;
+                                    xsTrade.Name = imp_target.ItemName;
+                                }
                                 Save(imp_target, xsTrade);
                             }
                         }
