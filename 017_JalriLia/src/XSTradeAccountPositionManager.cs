@@ -59,7 +59,10 @@ namespace JalriLia
         {
             JalriLia.Instance.StrategyStateChange -= OnStateChange;
             _tradeHelperWrapper.TradeRecordArrive -= OnMatchOrderRecord;
-            _orderNoSet.Clear();
+            lock (_matchLock)
+            {
+                _orderNoSet.Clear();
+            }
         }
 
         /// <summary>
@@ -215,14 +218,14 @@ namespace JalriLia
             }
 
             // De-duplicates by order number, so each order is applied at most once until Logout
-            // clears the set. The check and the add happen outside _matchLock, so two threads can
-            // both pass the check for the same order.
-            if (_orderNoSet.Contains(tradeRecord.OrderNo))
+            // clears the set. The check and the add happen together under _matchLock.
+            lock (_matchLock)
             {
-                return;
+                if (!_orderNoSet.Add(tradeRecord.OrderNo))
+                {
+                    return;
+                }
             }
-
-            _orderNoSet.Add(tradeRecord.OrderNo);
 
             TradePosition tradePosition = null;
             // Positions are plain lists inside concurrent dictionaries, and the arithmetic changes
@@ -512,7 +515,7 @@ namespace JalriLia
                     var symbols = s.ExecSymbols.Select(symExec => symExec.SymbolID).ToArray();
                     if (symbols.Count() > 0)
                     {
-                        if (symbols.Contains(tradeRecord.Symbol))
+                        if (symbols.Any(sym => JalriLia.Instance.GetTradeSymbolID(sym) == tradeRecord.Symbol))
                         {
                             return;
                         }
