@@ -679,9 +679,9 @@ namespace JalriLia
                     symbolProfit.SubscribDone = true;
                 }
                 // Live ticks recalculate only when a real price arrived, the symbol holds a
-                // position and the price moved; force bypasses all three, so statement loads
-                // always recompute even with the Int32.MinValue sentinel.
-                if (force || (price != Int32.MinValue && symbolProfit.HasPosition() && symbolProfit.PrePrice != price))
+                // position and the price moved; force bypasses the last two, so statement loads
+                // recompute whenever a real price is known.
+                if (price != Int32.MinValue && (force || (symbolProfit.HasPosition() && symbolProfit.PrePrice != price)))
                 {
                     symbolProfit.ReCalculateProfit(price, sp.TradeFeeType, sp.Fee);
 
