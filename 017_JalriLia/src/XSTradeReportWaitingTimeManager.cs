@@ -59,7 +59,15 @@ namespace JalriLia
             if (cloudSyncAutoTrade)
             {
                 CloudDetail<TradeReportWaitingTimeSetting> coludInfo;
-                this.DownLoadFromCloud(out coludInfo);
+                if (!this.DownLoadFromCloud(out coludInfo))
+                {
+                    Logger.LogManager.Error("XSTradeReportWaitingTimeManager Login : DownLoadFromCloud failed!");
+                    if (!string.IsNullOrEmpty(dbVerStr))
+                    {
+                        _tradeReportWaitingTimeSettings.AddRange(_persistStorage.Load());
+                    }
+                    return;
+                }
                 List<TradeReportWaitingTimeSetting> cloudTradeReportWaitingTimeSettings = new List<TradeReportWaitingTimeSetting>();
                 if (coludInfo != null)
                 {
@@ -190,7 +198,7 @@ namespace JalriLia
             {
                 Logger.LogManager.Debug("ATTradeReportWaitingTime source null");
             }
-            return ret == 0;
+            return ret == 0 && (coludInfo != null || string.IsNullOrEmpty(outPage));
         }
 
         /// <summary>
