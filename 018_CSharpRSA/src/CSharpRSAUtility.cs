@@ -10,7 +10,7 @@ namespace CSharpRSA
         // 生成RSA公钥和私钥对
         public Tuple<string, string> CSharpRSA_GenerateRSAKeys()
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
             string publicKey = rsa.ToXmlString(false);  // 公钥
             string privateKey = rsa.ToXmlString(true);  // 私钥
 
@@ -46,8 +46,16 @@ namespace CSharpRSA
             {
                 var data = new byte[input.Length];
                 input.Read(data, 0, data.Length);
-                var encryptedData = rsa.Encrypt(data, false);
-                output.Write(encryptedData, 0, encryptedData.Length);
+                int blockSize = rsa.KeySize / 8 - 11;
+                int offset = 0;
+                do
+                {
+                    var block = new byte[Math.Min(blockSize, data.Length - offset)];
+                    Array.Copy(data, offset, block, 0, block.Length);
+                    var encryptedData = rsa.Encrypt(block, false);
+                    output.Write(encryptedData, 0, encryptedData.Length);
+                    offset += blockSize;
+                } while (offset < data.Length);
             }
         }
 
@@ -62,8 +70,14 @@ namespace CSharpRSA
             {
                 var data = new byte[input.Length];
                 input.Read(data, 0, data.Length);
-                var decryptedData = rsa.Decrypt(data, false);
-                output.Write(decryptedData, 0, decryptedData.Length);
+                int blockSize = rsa.KeySize / 8;
+                for (int offset = 0; offset < data.Length; offset += blockSize)
+                {
+                    var block = new byte[Math.Min(blockSize, data.Length - offset)];
+                    Array.Copy(data, offset, block, 0, block.Length);
+                    var decryptedData = rsa.Decrypt(block, false);
+                    output.Write(decryptedData, 0, decryptedData.Length);
+                }
             }
         }
     }
