@@ -82,7 +82,11 @@ namespace CalteTor
                 {
                     GlobalConfig.Logger.LogInfo("File not Exists: " + builder.DataSource + ".");
                     conn_mem.Open();
-                    FormatDatabase(conn_mem);
+                    using (var trans_mem = conn_mem.BeginTransaction())
+                    {
+                        FormatDatabase(conn_mem, trans_mem);
+                        trans_mem.Commit();
+                    }
                     // The data folder may not exist yet on first use, so it is created before
                     // SQLite opens the file.
                     if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(builder.DataSource))))
