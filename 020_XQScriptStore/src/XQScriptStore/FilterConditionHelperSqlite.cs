@@ -259,22 +259,34 @@ namespace XQScriptStore
                 // BeginTransaction commits it first.
                 BeginTransaction();
 
-                SQLiteHelper.Truncate(m_conn, RCTableName);
-                SQLiteHelper.Truncate(m_conn, IdxTableName);
-
-                foreach (BrideVo.Common.RankCondition r in rcs)
+                try
                 {
-                    // A rank condition with an empty FreqField is dropped from the rebuilt table
-                    // entirely, not just left unindexed.
-                    if (!string.IsNullOrEmpty(r.FreqField))
-                    {
-                        // InsertRankCondition takes m_lock again. That is allowed because Monitor
-                        // locks can be re-entered by the same thread.
-                        InsertRankCondition(r, RCTableName, IdxTableName);
-                    }
-                }
+                    SQLiteHelper.Truncate(m_conn, RCTableName);
+                    SQLiteHelper.Truncate(m_conn, IdxTableName);
 
-                EndTransaction();
+                    foreach (BrideVo.Common.RankCondition r in rcs)
+                    {
+                        // A rank condition with an empty FreqField is dropped from the rebuilt table
+                        // entirely, not just left unindexed.
+                        if (!string.IsNullOrEmpty(r.FreqField))
+                        {
+                            // InsertRankCondition takes m_lock again. That is allowed because Monitor
+                            // locks can be re-entered by the same thread.
+                            InsertRankCondition(r, RCTableName, IdxTableName);
+                        }
+                    }
+
+                    EndTransaction();
+                }
+                catch
+                {
+                    if (m_trans != null)
+                    {
+                        m_trans.Rollback();
+                        m_trans = null;
+                    }
+                    throw;
+                }
             }
         }
 
