@@ -131,8 +131,10 @@ namespace XQScriptStore
 							// is itself a value type and would otherwise go through int.Parse.
 							if(typeof(DateTime) == prop.PropertyType)
 								prop.SetValue(element, DateTime.Parse(obj.ToString()), null);
-							else if(prop.PropertyType.IsEnum || prop.PropertyType.IsValueType)
+							else if(prop.PropertyType.IsEnum)
 								prop.SetValue(element, int.Parse(obj.ToString()), null);
+							else if(prop.PropertyType.IsValueType)
+								prop.SetValue(element, Convert.ChangeType(obj, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType), null);
 							else if(typeof(string) == prop.PropertyType)
 								prop.SetValue(element, obj.ToString());
 							else
