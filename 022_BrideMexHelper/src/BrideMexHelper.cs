@@ -151,9 +151,13 @@ namespace BrideMexHelper
 
         public bool Lua_OpenWizzardWithScript(string strGroupID, string strScriptID, SCRIPT_CATEGORY category)
         {
-            // The return value is ignored, so OpenWizzardWithScript is called even when the
-            // strategy center is not logged in yet; m_mainWindow may still be null at that point.
-            ShowStrategyCenter();
+            // OpenWizzardWithScript is only called once the strategy center has been shown;
+            // otherwise false is returned, since m_mainWindow may still be null at that point.
+            if (!ShowStrategyCenter())
+            {
+                return false;
+            }
+
             return m_mainWindow.OpenWizzardWithScript(strGroupID, strScriptID, (int)category);
         }
 
