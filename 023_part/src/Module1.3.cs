@@ -160,11 +160,11 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Returns 1 when bit 0 of the mode word at offset 24 is clear. A mode of 0 gives 1; a mode of
-    /// 1 gives 0.
+    /// Returns 1 when bit 0 of the mode word at offset 24 is set. A mode of 0 gives 0; a mode of
+    /// 1 gives 1.
     /// </summary>
     internal static unsafe int IsLoading(CArchive* self) {
-        return ~*(int*)((nint)self + 24) & 1;
+        return *(int*)((nint)self + 24) & 1;
     }
 
     internal static unsafe void SetAt(CMapStringToPtr* self, sbyte* key, void* newValue) {
