@@ -94,7 +94,7 @@ namespace TalteVelUI
 			this.m_webView.AllowExternalDrop = true;
 			this.m_webView.CreationProperties = null;
 			this.m_webView.DefaultBackgroundColor = System.Drawing.Color.White;
-			this.m_webView.Location = new System.Drawing.Point( top, left );
+			this.m_webView.Location = new System.Drawing.Point( left, top );
 			this.m_webView.Name = name;
 			this.m_webView.Size = new System.Drawing.Size( width, height );
 			this.m_webView.TabIndex = 0;
