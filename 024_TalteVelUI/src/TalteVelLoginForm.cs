@@ -106,7 +106,7 @@ namespace TalteVelUI
 			this.m_loginWebView.AllowExternalDrop = true;
 			this.m_loginWebView.CreationProperties = null;
 			this.m_loginWebView.DefaultBackgroundColor = System.Drawing.Color.White;
-			this.m_loginWebView.Location = new System.Drawing.Point( top, left );
+			this.m_loginWebView.Location = new System.Drawing.Point( left, top );
 			this.m_loginWebView.Name = name;
 			this.m_loginWebView.Size = new System.Drawing.Size( width, height );
 			this.m_loginWebView.TabIndex = 0;
