@@ -256,8 +256,8 @@ namespace JalsaZo
             DJEventContent item = new DJEventContent();
             item.Head.EventName = head.EventName;
 
-            m_stockProcessor.SendMessage(item);
-            m_futureProcessor.SendMessage(item);
+            if (m_stockProcessor != null) { m_stockProcessor.SendMessage(item); }
+            if (m_futureProcessor != null) { m_futureProcessor.SendMessage(item); }
 
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("ALNOLIXClientAgent::ProcessCLEAN OK ");
