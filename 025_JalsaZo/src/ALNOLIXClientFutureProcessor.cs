@@ -151,14 +151,18 @@ namespace JalsaZo
             List<ALNOLIXClientData> pdatas = Agent.Server.DataProcessor.GetDataFromFiles(pdata);
             foreach (ALNOLIXClientData pd in pdatas)
             {
+                if (pd.Account == "DATA")
+                {
+                    continue;
+                }
                 DJXmlConfig pConfig = new DJXmlConfig();
                 pConfig.SetConfigStr(pd.Data);
                 if (pConfig.ConfNode != null)
                 {
                     ALNOLIXPortfolioFuture portfolio = new ALNOLIXPortfolioFuture();
                     portfolio.SetConfigNode(pConfig.ConfNode);
-                    // This lookup also returns the "DATA" record. Its XML still goes through a
-                    // portfolio's SetConfigNode and is stored under the key "DATA".
+                    // This lookup also returns the "DATA" record, which is skipped above so it is
+                    // never stored as a portfolio.
                     m_portfolios[pd.Account] = portfolio;
                 }
             }
