@@ -140,14 +140,14 @@ namespace JalsaZo
             ALNOLIXClientData djDataA = new ALNOLIXClientData();
             djDataA.AgentName = Agent.AgentName;
             djDataA.Type = "S";
-            // Loads every saved record of type "S". Each record that parses becomes the portfolio
-            // for items.Account. The settings come from the "DATA" record above.
+            // Loads every saved record of type "S". Each record that parses, other than "DATA",
+            // becomes the portfolio for items.Account. The settings come from the "DATA" record above.
             List<ALNOLIXClientData> djDatas = Agent.Server.DataProcessor.GetDataFromFiles(djDataA);
             foreach (ALNOLIXClientData items in djDatas)
             {
                 DJXmlConfig itemsConfig = new DJXmlConfig();
                 itemsConfig.SetConfigStr(items.Data);
-                if (itemsConfig.ConfNode != null)
+                if (itemsConfig.ConfNode != null && items.Account != "DATA")
                 {
                     ALNOLIXPortfolioStock portfolio = new ALNOLIXPortfolioStock();
                     portfolio.SetConfigNode(itemsConfig.ConfNode);
