@@ -153,9 +153,9 @@ namespace JalsaZo
             ALNOLIXObjectFutureStatement info = new ALNOLIXObjectFutureStatement();
             info.Portfolio = portfolio;
             info.RowKey = FenroDex.GetDataValue(node, "RowKey", string.Empty);
-            // ContractValue is read as an int, so a fractional contract value that was saved loses
+            // ContractValue is read as a double, so a fractional contract value that was saved keeps
             // its fraction when reloaded.
-            info.ContractValue = FenroDex.GetDataValueInt(node, "ContractValue", "0");
+            info.ContractValue = FenroDex.GetDataValueDouble(node, "ContractValue", "0");
             info.TDate = FenroDex.GetDataValueInt(node, "TDate", "0");
             info.TT = FenroDex.GetDataValueInt(node, "TT", "0");
             info.Bid = FenroDex.GetDataValue(node, "Bid", string.Empty);
