@@ -51,8 +51,8 @@ namespace BrideVo.Common.Event
             {
                 return;
             }
-            // The cast to XmlElement throws InvalidCastException on comment or text child nodes.
-            foreach (XmlElement ev in Post.ChildNodes)
+            // Only element child nodes are read; comment and text nodes are skipped.
+            foreach (XmlElement ev in Post.ChildNodes.OfType<XmlElement>())
             {
                 if (ev.Name.Equals("SyncDLL"))
                 {
