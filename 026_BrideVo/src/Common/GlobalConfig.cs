@@ -260,9 +260,8 @@ namespace BrideVo.Common
         {
             void loadPropertiesFromConfig()
             {
-                // Getter-only properties are included too; SetValue on those can throw when the
-                // key is present.
-                foreach(PropertyInfo p in typeof(GlobalConfig).GetProperties().Where(p => p.GetCustomAttribute<Configurable>() != null))
+                // Getter-only properties are skipped; they keep their built-in values.
+                foreach(PropertyInfo p in typeof(GlobalConfig).GetProperties().Where(p => p.CanWrite && p.GetCustomAttribute<Configurable>() != null))
                 {
                     Configurable att = p.GetCustomAttribute<Configurable>();
                     string name = att.name ?? p.Name;
@@ -587,16 +586,16 @@ namespace BrideVo.Common
         {
             if(!disposing)
                 return;
-            if(IsDisposed)
-                return;
-            --ReferenceCount;
-            if(ReferenceCount > 0)
-                return;
-            // The count is lowered before the semaphore is taken, so a GetConfigAsync that gets in
-            // first can return a config that is about to be removed.
+            // The count is lowered while the semaphore is held, so it cannot interleave with a
+            // GetConfigAsync that hands out the same config.
             await semaphore.WaitAsync();
             try
             {
+                if(IsDisposed)
+                    return;
+                --ReferenceCount;
+                if(ReferenceCount > 0)
+                    return;
                 IsDisposed = true;
                 using(new TimeMeasureLogger("logout", AppID, UserID))
                 {
