@@ -40,13 +40,18 @@ namespace BrideVo.Common.HttpHelper
 
         public async Task<QueryResponse> QueryFinfo(String AppID, String UserID, String FileName)
         {
+            bool acquired = false;
             try
             {
                 //等待信號量可用
-                await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                acquired = await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                if (!acquired)
+                {
+                    return new QueryResponse { IsSuccessed = false, Finfo = string.Empty, ex = new TimeoutException("Semaphore wait timed out.") };
+                }
 
-                // The arguments are inserted without URL encoding.
-                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/fileinfo.aspx?aid={1}&uid={2}&disk={3}&filename={4}", Host, AppID, UserID, disk, FileName);
+                // The file name is URL encoded; the other arguments are inserted as is.
+                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/fileinfo.aspx?aid={1}&uid={2}&disk={3}&filename={4}", Host, AppID, UserID, disk, Uri.EscapeDataString(FileName ?? String.Empty));
 
                 try
                 {
@@ -77,7 +82,7 @@ namespace BrideVo.Common.HttpHelper
             }
             finally
             {
-                semaphore.Release();
+                if (acquired) semaphore.Release();
             }
         }
 
@@ -87,10 +92,15 @@ namespace BrideVo.Common.HttpHelper
         /// </summary>
         public async Task<int> PostDLLAsync(String AppID, String UserID, String DLLPath, String FileName, String Finfo)
         {
+            bool acquired = false;
             try
             {
                 //等待信號量可用
-                await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                acquired = await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                if (!acquired)
+                {
+                    return (int)HttpStatusCode.InternalServerError;
+                }
 
                 #region 參數檢查
                 // An ArgumentException thrown here still releases the semaphore through finally.
@@ -112,7 +122,7 @@ namespace BrideVo.Common.HttpHelper
                 #endregion
 
 
-                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/upload.aspx?aid={1}&uid={2}&disk={3}&filename={4}&Finfo={5}&vercheck=0", Host, AppID, UserID, disk, FileName, Finfo);
+                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/upload.aspx?aid={1}&uid={2}&disk={3}&filename={4}&Finfo={5}&vercheck=0", Host, AppID, UserID, disk, Uri.EscapeDataString(FileName ?? String.Empty), Uri.EscapeDataString(Finfo ?? String.Empty));
 
 
                 try
@@ -144,7 +154,7 @@ namespace BrideVo.Common.HttpHelper
             }
             finally
             {
-                semaphore.Release();
+                if (acquired) semaphore.Release();
             }
         }
 
@@ -154,12 +164,17 @@ namespace BrideVo.Common.HttpHelper
         /// </summary>
         public async Task<int> DeleteDLLAsync(String AppID, String UserID, String FileName)
         {
+            bool acquired = false;
             try
             {
                 //等待信號量可用
-                await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                acquired = await semaphore.WaitAsync(new TimeSpan(0, 0, 30));
+                if (!acquired)
+                {
+                    return (int)HttpStatusCode.InternalServerError;
+                }
 
-                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/delete.aspx?aid={1}&uid={2}&disk={3}&filename={4}", Host, AppID, UserID, disk, FileName);
+                String requestUri = String.Format("http://{0}/PeltaRen/PrivoZo/delete.aspx?aid={1}&uid={2}&disk={3}&filename={4}", Host, AppID, UserID, disk, Uri.EscapeDataString(FileName ?? String.Empty));
 
                 try
                 {
@@ -182,7 +197,7 @@ namespace BrideVo.Common.HttpHelper
             finally
             {
                 //釋放信號量
-                semaphore.Release();
+                if (acquired) semaphore.Release();
             }
 
         }
