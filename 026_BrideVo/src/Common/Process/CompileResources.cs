@@ -13,24 +13,24 @@ namespace BrideVo.Common.Process
         {
             get
             {
-                // Matches on the last four characters. A path shorter than four characters throws
-                // ArgumentOutOfRangeException when the sequence is enumerated.
-                return m_resources.Where(f => f.Substring(f.Length-4).Equals(".cpp", System.StringComparison.OrdinalIgnoreCase));
+                // Matches on the last four characters. A path shorter than four characters does not
+                // match.
+                return m_resources.Where(f => f.EndsWith(".cpp", System.StringComparison.OrdinalIgnoreCase));
             }
         }
         public IEnumerable<string> HeaderFiles
         {
             get
             {
-                // A path with fewer than two characters throws ArgumentOutOfRangeException here.
-                return m_resources.Where(f => f.Substring(f.Length-2).Equals(".h", System.StringComparison.OrdinalIgnoreCase));
+                // A path with fewer than two characters does not match.
+                return m_resources.Where(f => f.EndsWith(".h", System.StringComparison.OrdinalIgnoreCase));
             }
         }
         public IEnumerable<string> DllFiles
         {
             get
             {
-                return m_resources.Where(f => f.Substring(f.Length-4).Equals(".dll", System.StringComparison.OrdinalIgnoreCase));
+                return m_resources.Where(f => f.EndsWith(".dll", System.StringComparison.OrdinalIgnoreCase));
             }
         }
 
