@@ -48,10 +48,11 @@ namespace BrideVo.Common.Process
             {
                 proc.Start();
 
-                // Standard error is read to the end before standard output. A child that fills the
-                // stdout pipe buffer while this read blocks can stall both processes.
-                m_std_error.Append(proc.StandardError.ReadToEnd());
+                // Standard error is read in the background while standard output is read, so a
+                // full pipe buffer on either stream cannot stall both processes.
+                var errTask = proc.StandardError.ReadToEndAsync();
                 m_std_output.Append(proc.StandardOutput.ReadToEnd());
+                m_std_error.Append(errTask.Result);
 
                 // This wait starts only after both streams have closed, so the timeout does not
                 // limit the time spent reading.
@@ -157,6 +158,8 @@ namespace BrideVo.Common.Process
                 sw.Stop();
                 try
                 {
+                    // Waits until the asynchronous output and error readers have delivered all data.
+                    proc.WaitForExit();
                     m_std_output = stdout;
                     m_std_error = stderr;
                     tcs.SetResult(new ProcessResult
