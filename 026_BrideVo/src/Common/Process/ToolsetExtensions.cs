@@ -73,7 +73,7 @@ namespace BrideVo.Common.Process
                 var _dllName = output_file.Substring(0,output_file.LastIndexOf('.'));
                 var settor = (toolset as ToolsetMsvc140);
                 var platform = settor.Platform ?? "";
-                var compiler = $"{settor.Compiler} {settor.Optimize} /I\"{toolset.IncludePath}\" /Yu\"{GlobalConfig.XSFolder}{GlobalConfig.IncDir}{settor.PrecompiledHeaderName}.pch\" /Yc /Fd{ settor.PrecompiledHeaderName}.pdb /FI\"{GlobalConfig.XSFolder}{GlobalConfig.IncDir}{settor.PrecompiledHeaderName}.pch\" /Fo{settor.ObjectDir}\\ "
+                var compiler = $"{settor.Compiler} {settor.Optimize} /I\"{toolset.IncludePath}\" /Yu\"{GlobalConfig.XSFolder}{GlobalConfig.IncDir}{settor.PrecompiledHeaderName}.pch\" /Fd{ settor.PrecompiledHeaderName}.pdb /FI\"{GlobalConfig.XSFolder}{GlobalConfig.IncDir}{settor.PrecompiledHeaderName}.pch\" /Fo{settor.ObjectDir}\\ "
                     + string.Join(" ",in_files.Select(f => $"\"{f}\""));
                 // Each object file name is the input path with its extension replaced. For
                 // example, "s.cpp" becomes "s.obj", and every input must contain a '.'.
