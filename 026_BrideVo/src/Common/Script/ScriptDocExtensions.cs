@@ -103,8 +103,8 @@ namespace BrideVo.Common.Script
         // 找到script下所有使用到的function
         public static IEnumerable<ScriptDoc> GetWholeReferencedScripts(this ScriptDoc script)
         {
-            // Result can hold duplicates, because a script's direct references are appended before
-            // the check that stops repeat visits.
+            // Result holds each referenced script once, each added before its own references are
+            // visited.
             List<ScriptDoc> scripts = new List<ScriptDoc>();
             GetReferencedScripts(script, scripts);
             return scripts;
@@ -113,10 +113,10 @@ namespace BrideVo.Common.Script
         {
             // Stops recursion once a script is already in the list, which also ends reference
             // cycles.
-            if (scripts.Contains(script)) return;
-            scripts.AddRange(script.ReferencedScripts);
             foreach (var sc in script.ReferencedScripts)
             {
+                if (scripts.Contains(sc)) continue;
+                scripts.Add(sc);
                 GetReferencedScripts(sc, scripts);
             }
         }
