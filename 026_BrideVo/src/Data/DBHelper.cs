@@ -64,6 +64,8 @@ public class DbHelper
 					{
 						info.SetValue( one, Enum.ToObject( info.FieldType , obj ) );
 					}
+					else if ( null != Nullable.GetUnderlyingType( info.FieldType ) )
+						info.SetValue( one, Convert.ChangeType( obj , Nullable.GetUnderlyingType( info.FieldType ) ) );
 					else if ( true == info.FieldType.IsGenericType )
 					{
 						// Generic fields such as List<T> are XML-deserialized from the column text
@@ -102,7 +104,7 @@ public class DbHelper
 				if ( prop.PropertyType.IsEnum )
 					prop.SetValue( one , Convert.ToInt32( obj ) , null );
 				else
-					prop.SetValue( one , Convert.ChangeType( obj , prop.PropertyType ) , null );
+					prop.SetValue( one , Convert.ChangeType( obj , Nullable.GetUnderlyingType( prop.PropertyType ) ?? prop.PropertyType ) , null );
 			}
 
 			tmp.Add( one );
