@@ -97,14 +97,14 @@ namespace BrideVo.Data
             {
                 // queries is read as alternating pairs: even positions are column names pasted
                 // into the SQL text, odd positions are values. For ("A",1,"B",2) the clause is
-                // "A=? and B=?" with values 1 and 2.
-                cmd = new SqlCommand(string.Format("SELECT * FROM {0} WHERE {1} COLLATE NOCASE", sTable, string.Join(" and ",
-                    Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) == 0)).Select((int i) => string.Format("{0}=?", queries[i])).ToArray()))
-                );
-                // The odd-position values are handed to AddRange as plain objects in the same
-                // order as the "?" markers; an odd-length array leaves the last column with no
+                // "A=@p0 and B=@p2" with values 1 and 2.
+                cmd = new SqlCommand(string.Format("SELECT * FROM {0} WHERE {1}", sTable, string.Join(" and ",
+                    Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) == 0)).Select((int i) => string.Format("{0}=@p{1}", queries[i], i)).ToArray()))
+                , conn);
+                // The odd-position values are added as parameters named after the marker of the
+                // column before them; an odd-length array leaves the last column with no
                 // value.
-                cmd.Parameters.AddRange(Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) != 0)).Select((int i) => queries[i]).ToArray());
+                cmd.Parameters.AddRange(Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) != 0)).Select((int i) => ComposeStoreProcedureParam(string.Format("@p{0}", i - 1), queries[i])).ToArray());
             }
             var dr = cmd.ExecuteReader();
             // Only public instance members declared on T itself are mapped; inherited members are
@@ -134,14 +134,14 @@ namespace BrideVo.Data
                     continue;
                 var fieldType = (model as FieldInfo).FieldType;
                 // A generic-typed field, such as a List, is stored as its XML serialization text,
-                // decoded as ASCII.
+                // read back as UTF-8 text.
                 if (fieldType.IsGenericType)
                 {
                     XmlSerializer xs = new XmlSerializer(fieldType);
                     MemoryStream mtem = new MemoryStream();
                     xs.Serialize(mtem, val);
                     mtem.Position = 0;
-                    val = System.Text.Encoding.ASCII.GetString(mtem.ToArray());
+                    val = new StreamReader(mtem, System.Text.Encoding.UTF8).ReadToEnd();
                 }
                 lsNames.Add(model.Name);
                 lsData.Add(val);
@@ -158,8 +158,8 @@ namespace BrideVo.Data
 
             // The placeholder count is the number of non-null members kept, so names and values
             // line up one to one.
-            SqlCommand cmd= new SqlCommand(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", sTable, string.Join(",", lsNames.ToArray()), string.Join(",", Enumerable.Repeat<string>("?", lsData.Count()).ToArray())), conn);
-            cmd.Parameters.AddRange(lsData.ToArray());
+            SqlCommand cmd= new SqlCommand(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", sTable, string.Join(",", lsNames.ToArray()), string.Join(",", Enumerable.Range(0, lsData.Count()).Select((int i) => string.Format("@p{0}", i)).ToArray())), conn);
+            cmd.Parameters.AddRange(Enumerable.Range(0, lsData.Count).Select((int i) => ComposeStoreProcedureParam(string.Format("@p{0}", i), lsData[i])).ToArray());
             return cmd.ExecuteNonQuery();
         }
         /// <summary>
@@ -186,9 +186,9 @@ namespace BrideVo.Data
                     MemoryStream mtem = new MemoryStream();
                     xs.Serialize(mtem, val);
                     mtem.Position = 0;
-                    val = System.Text.Encoding.ASCII.GetString(mtem.ToArray());
+                    val = new StreamReader(mtem, System.Text.Encoding.UTF8).ReadToEnd();
                 }
-                members.Add(string.Format("{0}=?", model.Name));
+                members.Add(string.Format("{0}=@p{1}", model.Name, param.Count));
                 param.Add(val);
             }
             foreach (var model in updateObject.GetType().GetProperties(flags).Where((MemberInfo member) => (member.GetCustomAttributes(typeof(SqliteIgnoreAttribute), false)).FirstOrDefault() == null))
@@ -196,10 +196,10 @@ namespace BrideVo.Data
                 var val = (model as PropertyInfo).GetValue(updateObject, null);
                 if (val == null)
                     continue;
-                members.Add(string.Format("{0}=?", model.Name));
+                members.Add(string.Format("{0}=@p{1}", model.Name, param.Count));
                 param.Add(val);
             }
-            // SET values come first and WHERE values after them, matching the order of the "?"
+            // SET values come first and WHERE values after them, matching the numbering of the @p
             // markers in the command text.
             var allParam = param.ToList();
             var strWhere = string.Empty;
@@ -207,14 +207,14 @@ namespace BrideVo.Data
             {
                 strWhere = string.Format("WHERE {0}", string.Join(" and ",
                     Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) == 0)).
-                    Select((int i) => string.Format("{0}=?", queries[i])).ToArray())
+                    Select((int i) => string.Format("{0}=@p{1}", queries[i], param.Count + i / 2)).ToArray())
                 );
                 allParam.AddRange(Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) != 0)).Select((int i) => queries[i]).ToArray());
             }
             // An empty queries array gives an UPDATE with no WHERE, which changes every row of the
             // table.
-            SqlCommand cmd = new SqlCommand(string.Format("UPDATE {0} SET {1} {2}",sTable, string.Join(",", members.ToArray()), strWhere));
-            cmd.Parameters.AddRange(allParam.ToArray());
+            SqlCommand cmd = new SqlCommand(string.Format("UPDATE {0} SET {1} {2}",sTable, string.Join(",", members.ToArray()), strWhere), conn);
+            cmd.Parameters.AddRange(allParam.Select((object v, int i) => ComposeStoreProcedureParam(string.Format("@p{0}", i), v)).ToArray());
             // Returns 0 without touching the database when the connection is null or the table
             // name is empty.
             return cmd.ExecuteNonQuery();
@@ -233,9 +233,9 @@ namespace BrideVo.Data
             else
             {
                 cmd = new SqlCommand(string.Format("DELETE FROM {0} WHERE {1}", sTable, string.Join(" and ",
-                    Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) == 0)).Select((int i) => string.Format("{0}=?", queries[i])).ToArray()))
-                );
-                cmd.Parameters.AddRange(Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) != 0)).Select((int i) => queries[i]).ToArray());
+                    Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) == 0)).Select((int i) => string.Format("{0}=@p{1}", queries[i], i)).ToArray()))
+                , db);
+                cmd.Parameters.AddRange(Enumerable.Range(0, queries.Length).Where((int i) => ((i & 1) != 0)).Select((int i) => ComposeStoreProcedureParam(string.Format("@p{0}", i - 1), queries[i])).ToArray());
             }
             return cmd.ExecuteNonQuery();
         }
