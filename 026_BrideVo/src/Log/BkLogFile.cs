@@ -202,11 +202,28 @@ namespace BrideVo.Log
         {
             // The timer is paused while flushing so callbacks do not overlap, then rearmed
             // afterward.
-            m_timer.Change(-1, m_nFlushFreq * 1000);
+            Timer timer = m_timer;
+            if (timer == null)
+                return;
+
+            try
+            {
+                timer.Change(-1, m_nFlushFreq * 1000);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
 
             Flush();
 
-            m_timer.Change(m_nFlushFreq * 1000, m_nFlushFreq * 1000);
+            try
+            {
+                timer.Change(m_nFlushFreq * 1000, m_nFlushFreq * 1000);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         //////////////////////////////////////////////////////////////////////////
