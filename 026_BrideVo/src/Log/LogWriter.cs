@@ -21,9 +21,11 @@ namespace BrideVo.Log
 				time = string.Format("{0:HH:mm:ss}:{1:000}", Now, Now.Millisecond);
 			}
 			sFormat = time + " " + sMsg;
-		    // The NeedEncrypt flag is not checked here; every line goes through Utils.Encrypt.
-		    sFormat = Utils.Encrypt(sFormat);
-            Write(sFileName, sFormat);
+		    // Lines go through Utils.Encrypt only when NeedEncrypt is set.
+		    if (NeedEncrypt) {
+		        sFormat = Utils.Encrypt(sFormat);
+		    }
+            Write(sFileName, "{0}", sFormat);
 		}
 
         public static void Write(string sFileName, string sFormat, params object[] arg)
@@ -52,8 +54,7 @@ namespace BrideVo.Log
 					DJLibrary.Utility.FileHelper.EnsureFolderExists(sFileName);
 					writer = new StreamWriter(sFileName, true, Encoding.GetEncoding(950));
 				}
-				// Write formats a second time, so text written by WriteWithTime that contains
-				// braces can throw here.
+				// Write formats sFormat with arg, so literal braces in sFormat must be escaped.
 				writer.WriteLine(sFormat, arg);
 			}
 			finally
