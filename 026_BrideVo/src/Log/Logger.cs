@@ -89,11 +89,13 @@ namespace BrideVo.Log
 
 			LoggerSectionHandler handle = new LoggerSectionHandler();
 			m_arrSinkList = (ArrayList) handle.Create(null, null, node);
+			if (m_logEncrypt)
+				SetLogEncrypt(true);
 		}
 
 		/// <summary>
-		/// The flag is stored and applied only to sinks that exist now; sinks configured later do
-		/// not get it.
+		/// The flag is stored and applied to sinks that exist now; SetConfig applies it to sinks
+		/// configured later.
 		/// </summary>
 		public static void SetLogEncrypt(bool NeedEncrypt)
 		{
@@ -454,10 +456,10 @@ namespace BrideVo.Log
                                 else if (args[n] is double)
                                     val = ((double)args[n]).ToString(m.Groups[2].Value.Substring(1));
                                 else
-                                    val = args[n].ToString ();
+                                    val = (args[n] == null) ? string.Empty : args[n].ToString ();
 							}
 							else
-								val = args[n].ToString ();
+								val = (args[n] == null) ? string.Empty : args[n].ToString ();
 
 							ss.Append(val);
 						}
