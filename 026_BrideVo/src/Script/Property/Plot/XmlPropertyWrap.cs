@@ -141,6 +141,7 @@ namespace BrideVo.Script.Property.Plot
 			axis = plotStyle.axis;
 			DecimalFormat = (int)plotStyle.valueFormat;
 			NumFormat = plotStyle.valueDP;
+			checkbox = plotStyle.checkBox;
 			colors = plotStyle.colors;
 			BorderColor = plotStyle.borderColor;
 			Fills = plotStyle.fills;
