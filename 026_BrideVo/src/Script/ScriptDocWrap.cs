@@ -204,7 +204,7 @@ namespace BrideVo.Script
 			// RemoveEmptyEntries means leading blank lines are skipped and the first line with
 			// text is taken as the header. An empty input leaves no entries and indexing [0]
 			// throws.
-			var annotationDoc = xs.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)[0];
+			var annotationDoc = xs.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)[0];
 			return annotationDoc.TrimStart('{').TrimEnd('}').Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
@@ -229,9 +229,15 @@ namespace BrideVo.Script
 
 		private string GetXSCode(string xs)
 		{
-			// If the content has no line break, IndexOf returns -1 and the body starts at index
-			// NewLine.Length - 1, dropping the first characters instead of the header.
-			return xs.Substring(xs.IndexOf(Environment.NewLine) + Environment.NewLine.Length);
+			// Leading blank lines are skipped; the body starts after the header's line break,
+			// whichever of "\r\n", "\n" or "\r" it is. Content with no line break has no body.
+			var text = xs.TrimStart('\r', '\n');
+			int nl = text.IndexOfAny(new[] { '\r', '\n' });
+			if (nl < 0)
+				return string.Empty;
+			if (text[nl] == '\r' && nl + 1 < text.Length && text[nl + 1] == '\n')
+				nl++;
+			return text.Substring(nl + 1);
 		}
 
 		private int ConvertScriptTypeString(string type)
