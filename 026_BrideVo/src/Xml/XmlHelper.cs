@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -115,7 +116,7 @@ namespace BrideVo.Xml
             try
             {
                 // Language picks the declared encoding: TW gives big5, CN gives gb2312, any other
-                // non-empty value gives "EN", and null or empty gives utf-8.
+                // non-empty value, as well as null or empty, gives utf-8.
                 if (strLang != null && !string.IsNullOrEmpty(strLang))
                 {
                     if (strLang.Equals(GlobalConfig.CULTURE.TW.ToString(), StringComparison.OrdinalIgnoreCase))
@@ -123,7 +124,7 @@ namespace BrideVo.Xml
                     else if (strLang.Equals(GlobalConfig.CULTURE.CN.ToString(), StringComparison.OrdinalIgnoreCase))
                         xmldecl = doc.CreateXmlDeclaration(sVersion, @"gb2312", null);
                     else
-                        xmldecl = doc.CreateXmlDeclaration(sVersion, @"EN", null);
+                        xmldecl = doc.CreateXmlDeclaration(sVersion, @"utf-8", null);
                 }
                 else
                     xmldecl = doc.CreateXmlDeclaration(sVersion, @"utf-8", null);
@@ -158,7 +159,9 @@ namespace BrideVo.Xml
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(reader.ReadToEnd());
                 XmlDeclaration xmlDeclaration = doc.ChildNodes.OfType<XmlDeclaration>().FirstOrDefault();
-                // A file without an XML declaration fails here, since xmlDeclaration is then null.
+                // A file without an XML declaration or without a declared encoding is kept as read.
+                if (xmlDeclaration == null || string.IsNullOrEmpty(xmlDeclaration.Encoding))
+                    return doc;
                 Encoding NewEncode = Encoding.GetEncoding(xmlDeclaration.Encoding);
                 // Reference comparison relies on Encoding.GetEncoding returning the same cached
                 // UTF8 instance as Encoding.UTF8.
@@ -503,12 +506,14 @@ namespace BrideVo.Xml
 
                     string file_name = script.Name;
                     // Characters that are invalid in file names are swapped for their full-width
-                    // forms so the script name still works as a file name; other invalid
-                    // characters are not handled.
+                    // forms so the script name still works as a file name; control characters
+                    // are removed.
                     file_name = file_name.Replace("*", "＊");
                     file_name = file_name.Replace(">", "＞");
                     file_name = file_name.Replace("<", "＜");
                     file_name = file_name.Replace(@"/", @"／");
+                    foreach (char c in Path.GetInvalidFileNameChars())
+                        file_name = (c > ' ' && c < (char)0x7F) ? file_name.Replace(c, (char)(c + 0xFEE0)) : file_name.Replace(c.ToString(), string.Empty);
                     string filename = Path.Combine(taget_relaized_folder, file_name + @".xs");
 
                     string str_script = @"{@type:filter}" + "\n" + script.XS;
@@ -741,6 +746,10 @@ namespace BrideVo.Xml
                 // reads as true, matching the "0"/"1" form written above.
                 return (value == "0") ? false : true;
             }
+            if (type == typeof(DateTime) && DateTime.TryParseExact(value, @"yyyyMMdd-HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt))
+            {
+                return dt;
+            }
             Type untype = Nullable.GetUnderlyingType(type);
             return Convert.ChangeType(value, untype ?? type);
         }
@@ -861,10 +870,9 @@ namespace BrideVo.Xml
                 XmlName xn = (XmlName)prop.GetCustomAttributes(typeof(XmlName), false).FirstOrDefault();
                 if (xn != null)
                     str_NameAttr = xn.Name;
-                // The presence test uses the member name while the value is read through the
-                // XmlName name, so a property renamed by XmlName is only filled when the element
-                // also carries an attribute under the member name.
-                if (TargetNode.HasAttribute(prop.Name))
+                // The presence test and the read both use the standardized XmlName or member
+                // name, matching the attribute name written by MappingFieldsToAttributes.
+                if (TargetNode.HasAttribute(FieldNameStandardization(str_NameAttr)))
                 {
                     // Only properties are recorded here; attributes consumed by fields below are
                     // not added, so they also reach the ExtraAttributes dictionary.
@@ -882,7 +890,7 @@ namespace BrideVo.Xml
                 XmlName xn = (XmlName)field.GetCustomAttributes(typeof(XmlName), false).FirstOrDefault();
                 if (xn != null)
                     str_NameAttr = xn.Name;
-                if (TargetNode.HasAttribute(str_NameAttr))
+                if (TargetNode.HasAttribute(FieldNameStandardization(str_NameAttr)))
                 {
                     field.SetValue(obj, CustomConversion(TargetNode.GetAttribute(FieldNameStandardization(str_NameAttr)), field.FieldType));
                 }
