@@ -246,6 +246,7 @@ namespace BrideMex.Common.Script
             this.Type = arg.Type;
             this.DBLSubType = arg.DBLSubType;
             this.DBLSubValue = arg.DBLSubValue;
+            this.SymbolGroupType = arg.SymbolGroupType;
             this.GroupID = arg.GroupID;
         }
 
