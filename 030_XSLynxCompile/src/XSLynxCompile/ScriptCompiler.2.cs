@@ -283,6 +283,10 @@ namespace XSLynxCompile
                     }
                 }
                 catch (Exception e) {
+                    if (response.Status != BrideVo.Script.CompileStatus.Error && response.Status != BrideVo.Script.CompileStatus.Compile_Fail) {
+                        response.Status = BrideVo.Script.CompileStatus.Error;
+                        response.Message = e.Message;
+                    }
                     Global.Logger.LogError($"{e} {request}");
                 }
                 finally {
