@@ -273,7 +273,7 @@ namespace XSLynxCompile
                                 if (i != 0)
                                 {
                                     // get parent folder path
-                                    sParentPath = "/" + script.Folder.Name.Substring(0, sParentPath.Length - Folders[i].Length);
+                                    sParentPath = "/" + string.Join("/", Folders, 0, i) + "/";
                                 }
                                 else
                                 {
@@ -505,8 +505,15 @@ namespace XSLynxCompile
                     #endregion
 
                 }
-                catch
+                catch (Exception e)
                 {
+                    if (response.Status == CompileStatus.OK)
+                    {
+                        e = e.Normalize();
+                        GlobalConfig.Logger.Error(e, "{0}", request);
+                        response.Status = CompileStatus.BUILD_ERR;
+                        response.Message = e.Message;
+                    }
                 }
                 finally
                 {
