@@ -342,9 +342,9 @@ namespace XSLynxCompile {
                                 if (istracked)
                                 {
                                     // When the plot list is equal to the stored one, the stored
-                                    // instance is kept. A null stored list also leads to this
-                                    // assignment, which makes the script's plot list null.
-                                    if (existingDoc.PlotList?.Equals(script.PlotList) ?? true)
+                                    // instance is kept. A null stored list keeps the script's
+                                    // own plot list.
+                                    if (existingDoc.PlotList?.Equals(script.PlotList) ?? false)
                                         script.PlotList = existingDoc.PlotList;
                                 }
                                 if (istracked && script.ParamList.Equals(existingDoc.ParamList))
