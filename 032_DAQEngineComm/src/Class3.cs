@@ -157,7 +157,7 @@ namespace DAQEngineComm
                 // The >= check rejects a range that ends exactly at the buffer end, which would
                 // otherwise be readable.
                 if (nStartIdx + nMaxSize >= this.Frame.Length)    return ret;
-                int idx = nStartIdx;
+                int idx = nStartIdx + nMaxSize - 1;
                 for (int i = nStartIdx; i < nStartIdx+nMaxSize; i++)
                 {
                     // 遇到ASCII 30-125以外的字元即為ID結束
@@ -169,9 +169,8 @@ namespace DAQEngineComm
                         break;
                     }
                 }
-                // If no byte ends the ID, idx stays at nStartIdx and only one character is
-                // returned, not nMaxSize. A terminator at nStartIdx gives length zero and an empty
-                // string.
+                // If no byte ends the ID, all nMaxSize characters are returned. A terminator at
+                // nStartIdx gives length zero and an empty string.
                 ret = System.Text.Encoding.ASCII.GetString(Frame, nStartIdx, idx - nStartIdx + 1);
             }
             catch (System.Exception ex)
@@ -542,11 +541,11 @@ namespace DAQEngineComm
                 if (bufFrame[idxStart + idx] == cSplit) break;
                 idx++;
             }
+            sResult = System.Text.Encoding.Default.GetString(bufFrame, idxStart, idx).Trim();
             if (idx == nLength)
             {
                 idx--;
             }
-            sResult = System.Text.Encoding.Default.GetString(bufFrame, idxStart, idx).Trim();
             return true;
         }
 
