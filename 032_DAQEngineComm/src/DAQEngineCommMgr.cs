@@ -1826,7 +1826,7 @@ namespace DAQEngineComm
                 {
                     return sRet;
                 }
-                int nEndIdx = nStartIdx;
+                int nEndIdx = nStartIdx + _SymbolIDLength - 1;
                 for (int i = nStartIdx; i < (nStartIdx + _SymbolIDLength); i++)
                 {
                     if (data.Frame[i] < 0x1E || data.Frame[i] > 0x7D)
