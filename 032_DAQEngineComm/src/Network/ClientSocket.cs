@@ -146,7 +146,7 @@ namespace DAQEngineComm.Network
         public void Connect()
         {
             // Dns.GetHostEntry blocks and throws on failure. When Connect runs from a callback,
-            // that exception propagates out of the callback.
+            // the failure is logged and the connect is retried after ReconnectInterval.
             var ip_host = Dns.GetHostEntry(Host);
             if (ip_host.AddressList.Length == 0)  
             {
@@ -190,7 +190,7 @@ namespace DAQEngineComm.Network
             {
                 LogError("ConnectCallback Error " + ex.ToString());
                 System.Threading.Thread.Sleep(ReconnectInterval);
-                Connect();
+                ConnectWithRetry();
             }
         }
 
@@ -334,7 +334,24 @@ namespace DAQEngineComm.Network
         {
             LogInfo("Reconnecting...");
             Disconnect();
-            Connect();
+            ConnectWithRetry();
+        }
+
+        private void ConnectWithRetry()
+        {
+            while (true)
+            {
+                try
+                {
+                    Connect();
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    LogError("Connect Error " + ex.ToString());
+                    System.Threading.Thread.Sleep(ReconnectInterval);
+                }
+            }
         }
 
 
