@@ -198,7 +198,7 @@ namespace DAQEngineComm.Network
 
 
         /// <summary>
-        /// Compacts queued data to index 0 of a new array. When shrinking, the bytes past nNewSize
+        /// Compacts queued data to index 0 of a new array. When shrinking, the bytes past nNewSize - 1
         /// are dropped.
         /// </summary>
         public bool AdjustBufferSize(int nNewSize)
@@ -209,7 +209,7 @@ namespace DAQEngineComm.Network
                     return true;
 
                 byte[] tmpBuffer = new byte[nNewSize];
-                int nSize = Math.Min(nNewSize, QueuedSize);
+                int nSize = Math.Max(0, Math.Min(nNewSize - 1, QueuedSize));
                 if(nSize > 0)
                 {
                     int nLeft = m_nSize - m_nReadPtr;
@@ -223,8 +223,7 @@ namespace DAQEngineComm.Network
                 }
                 m_nReadPtr = 0;
                 m_nWritePtr = nSize;
-                // If the data exactly fills the new array, the write pointer wraps to 0, which
-                // then reads as empty.
+                // One slot is kept empty, so the write pointer only wraps to 0 for an empty array.
                 if (m_nWritePtr >= nNewSize)
                     m_nWritePtr = 0;
 
