@@ -89,17 +89,22 @@ namespace DAQEngineComm.RT
                         if (xmlSymbolDef != null)
                         {
                             m_SymbolRWLock.EnterWriteLock();
-                            RTItem rtItem1 = new RTItem(ref sSymbolID, nSymbolType, xmlSymbolDef);
-                            // Checked again under the write lock, so the item is stored only if no
-                            // entry exists for the key.
-                            if (!m_SymbolMap.TryGetValue(sSymbolID, out rtItem))
+                            try
                             {
-                                rtItem = rtItem1;
-                                m_SymbolMap[sSymbolID] = rtItem;
+                                RTItem rtItem1 = new RTItem(ref sSymbolID, nSymbolType, xmlSymbolDef);
+                                // Checked again under the write lock, so the item is stored only if no
+                                // entry exists for the key.
+                                if (!m_SymbolMap.TryGetValue(sSymbolID, out rtItem))
+                                {
+                                    rtItem = rtItem1;
+                                    m_SymbolMap[sSymbolID] = rtItem;
+                                }
                             }
-                            // A throw from the RTItem constructor would skip this exit and leave
-                            // the write lock held.
-                            m_SymbolRWLock.ExitWriteLock();
+                            finally
+                            {
+                                // This exit runs even when the RTItem constructor throws.
+                                m_SymbolRWLock.ExitWriteLock();
+                            }
                         }
                     }
                 }
