@@ -660,7 +660,7 @@ namespace DAQEngineComm.RT
         DDivStock = 590,
         DDivMoney = 591,
         DAccumulatedRevenue = 592,
-        DNetProfit = 583,
+        DNetProfit = 593,
         DProfitMargin = 594,
         DOperatingProfitRatio = 595,
         DNetProfitMargin = 596,
