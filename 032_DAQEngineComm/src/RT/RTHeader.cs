@@ -616,9 +616,9 @@ namespace DAQEngineComm.RT
                         }
                         else
                         {
-                            // This passes an int literal, so it picks the int overload and writes
-                            // 0 into the integer map, not the double map.
-                            SetFieldData(nFieldID, 0);
+                            // This passes a double literal, so it picks the double overload and
+                            // writes 0 into the double map.
+                            SetFieldData(nFieldID, 0.0);
                         }
                         break;
                 }
