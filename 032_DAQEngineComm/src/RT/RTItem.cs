@@ -542,11 +542,10 @@ namespace DAQEngineComm.RT
                                 // still reports success.
                                 if (BidAskIdx == 0)
                                 {
-                                    // The argument order differs from the ProcPullTickList
-                                    // parameters: FrameSize lands in nLength, RecordSize in
-                                    // nTickBoxIdx and FrameIndex in nRecordCount. The tick box is
-                                    // therefore looked up by RecordSize.
-                                    ProcPullTickList(frameData.Frame, frameData.CurrentPos + FrameStructLength, frameData.FrameSize, RecordSize, StartIndex, RecordCount, FrameIndex);
+                                    // FrameSize lands in nLength and FrameIndex in nTickBoxIdx,
+                                    // so the tick box is looked up by FrameIndex; RecordSize,
+                                    // StartIndex and RecordCount follow in parameter order.
+                                    ProcPullTickList(frameData.Frame, frameData.CurrentPos + FrameStructLength, frameData.FrameSize, FrameIndex, RecordSize, StartIndex, RecordCount);
                                 }
                                 bRet = true;
                             }
