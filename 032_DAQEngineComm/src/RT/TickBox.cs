@@ -205,9 +205,8 @@ namespace DAQEngineComm.RT
                 }
                 else
                 {
-                    // Position 0 is never returned in the non-time-series case, because the check
-                    // requires nTickIdx > 0.
-                    if (m_TickList.Count > nTickIdx && nTickIdx > 0)
+                    // Any position from 0 to Count - 1 is returned in the non-time-series case.
+                    if (m_TickList.Count > nTickIdx && nTickIdx >= 0)
                     {
                         t = m_TickList[nTickIdx];
                     }
@@ -678,10 +677,11 @@ namespace DAQEngineComm.RT
                 idxOffset += nIdxParsed + Consts.FRAME_SEGMENT_DIVIDER_LENGTH;
                 nLeftLength -= (nIdxParsed + Consts.FRAME_SEGMENT_DIVIDER_LENGTH);
                 nIdxParsed = 0;
-                // A malformed record is skipped, but nTickIdx is not advanced. The following
-                // records shift down one index.
+                // A malformed record is skipped, and nTickIdx still advances so the following
+                // records keep their indexes.
                 if (dataList == null || dataList.Count < 1 || typeFieldList.Count > dataList.Count)
                 {
+                    ++nTickIdx;
                     continue;
                 }
 
