@@ -38,9 +38,12 @@ namespace DAQEngineComm.RT
                     value = tick.lTotalVolume;
                     break;
                 case RTField.InOut:
-                    // Parses the InOut char as a digit. A non-digit such as ' ' makes int.Parse
-                    // throw a FormatException instead of returning false.
-                    value = int.Parse(tick.cInOut.ToString());
+                    // Parses the InOut char as a digit. A non-digit such as ' ' returns false
+                    // and leaves the failure sentinel in value.
+                    int inOut;
+                    if (!int.TryParse(tick.cInOut.ToString(), out inOut))
+                        return false;
+                    value = inOut;
                     break;
                 default:
                     return false;
