@@ -20,8 +20,8 @@ namespace DAQEngineComm.RT
         }
 
         /// <summary>
-        /// This switch has no default branch. An unmapped field returns true with value left at
-        /// -999999999, unlike the other boxes.
+        /// An unmapped field returns false with value left at
+        /// -999999999.
         /// </summary>
         public override Boolean GetValue(IRTTick tickbase, RTField field, out int value)
         {
@@ -54,6 +54,8 @@ namespace DAQEngineComm.RT
                 case RTField.TotalAskSize:
                     value = tick.lTotalAskSize;
                     break;
+                default:
+                    return false;
             }
             return true;
         }
