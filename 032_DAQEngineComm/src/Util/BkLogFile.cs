@@ -188,9 +188,20 @@ namespace DAQEngineComm.Util
 		private void OnTimer(Object objSender)
 		{
 			// The timer is paused during Flush so a slow write cannot overlap the next tick.
-			m_timer.Change(Timeout.Infinite,m_nFlushFreq * 1000);
-			Flush();
-			m_timer.Change(m_nFlushFreq * 1000,m_nFlushFreq * 1000);
+			Timer timer = m_timer;
+			if (timer == null)
+			{
+				return;
+			}
+			try
+			{
+				timer.Change(Timeout.Infinite,m_nFlushFreq * 1000);
+				Flush();
+				timer.Change(m_nFlushFreq * 1000,m_nFlushFreq * 1000);
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
 
 		private class LogData
