@@ -41,7 +41,7 @@ namespace DAQEngineComm.Util
             int size = Marshal.SizeOf(typeof(T));
             byte[] bytes = new byte[size];
             IntPtr p = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(s, p, true);
+            Marshal.StructureToPtr(s, p, false);
             Marshal.Copy(p, bytes, 0, size);
             Marshal.FreeHGlobal(p);
             return bytes;
