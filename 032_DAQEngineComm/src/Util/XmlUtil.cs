@@ -32,7 +32,7 @@ namespace DAQEngineComm.Util
             }
             if (node.ChildNodes.Count != 0)
             {
-                return node.ChildNodes[0].Value.Trim();
+                return (node.ChildNodes[0].Value ?? "").Trim();
             }
             return "";
         }
