@@ -213,6 +213,9 @@ public class TinyWindowViewModel : ViewModelBase {
                             if (prev.IsCanceled) {
                                 cts.Token.ThrowIfCancellationRequested();
                             }
+                            if (prev.IsFaulted) {
+                                prev.GetAwaiter().GetResult();
+                            }
                             var now = DateTime.UtcNow;
                             InvokeOnUI(() => {
                                 // The first finished script clears the greeting and the ordering
