@@ -222,6 +222,7 @@ namespace XSLynxCompileForm.Models
                         this.Text = tasks.FirstOrDefault(t => t.Value.IsCompleted == false).Key?.Name;
                     }
                 }
+                await Task.WhenAll(tasks.Values);
                 sw.Stop();
                 // On success the status shows total compile time.
                 this.Text = sw.Elapsed.ToString();
