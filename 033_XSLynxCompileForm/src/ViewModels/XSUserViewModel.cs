@@ -121,6 +121,8 @@ namespace XSLynxCompileForm.ViewModels
                     })
                     using (cts)
                     {
+                        try
+                        {
                         await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             Users.Clear();
@@ -223,7 +225,7 @@ namespace XSLynxCompileForm.ViewModels
                                 // oldest.
                                 if (Users.Count >= maxUserHistory)
                                 {
-                                    var f = Users.FirstOrDefault(i => !tasks.ContainsKey(i)) ?? tasks.FirstOrDefault(i => i.Value.IsCompleted).Key;
+                                    var f = Users.FirstOrDefault(i => !tasks.ContainsKey(i)) ?? Users.FirstOrDefault(i => tasks[i].IsCompleted);
                                     if (f == null)
                                     {
                                         Users.RemoveAt(0);
@@ -297,11 +299,22 @@ namespace XSLynxCompileForm.ViewModels
                         // Wait for all the compilation tasks to be completed before disposing the resources.
                         await Task.WhenAll(tasks.Values);
 
-                        // m_cts is cleared under the lock so a new Start can run. If Cancel
-                        // already cleared it, this still sets null.
-                        await semaphore.WaitAsync();
-                        m_cts = null;
-                        semaphore.Release();
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.LogException(e);
+                        }
+                        finally
+                        {
+                            // m_cts is cleared under the lock so a new Start can run. If Cancel
+                            // already cleared it, a newer run's source is left in place.
+                            await semaphore.WaitAsync();
+                            if (m_cts == cts)
+                            {
+                                m_cts = null;
+                            }
+                            semaphore.Release();
+                        }
                     }
                 });
 #pragma warning restore CS4014
