@@ -242,7 +242,7 @@ namespace ZentaVio.WebService
             // added rows are not written.
             if (!string.IsNullOrEmpty(wsContext.ErrorCode))
             {
-                message.AppendFormat(DJWebServiceTemplate.XML_ERROR_STRING, wsContext.ErrorCode, wsContext.ErrorMessage, wsContext.ExtraMessage, DateTime.Now);
+                message.AppendFormat(DJWebServiceTemplate.XML_ERROR_STRING, wsContext.ErrorCode, SecurityElement.Escape(wsContext.ErrorMessage), SecurityElement.Escape(wsContext.ExtraMessage), DateTime.Now);
             }
             else
             {
