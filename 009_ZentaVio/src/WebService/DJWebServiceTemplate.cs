@@ -307,8 +307,8 @@ namespace ZentaVio.WebService
                             //Error
                             sb.Append("\"Error\":{");
                             sb.AppendFormat("\"{0}Code\":\"{1}\" ,", prx, wsContext.ErrorCode);
-                            sb.AppendFormat("\"{0}Msg\":\"{1}\" ,", prx, wsContext.ErrorMessage);
-                            sb.AppendFormat("\"{0}ExtraMsg\":\"{1}\" ", prx, wsContext.ExtraMessage);
+                            sb.AppendFormat("\"{0}Msg\":\"{1}\" ,", prx, JsonEscape(wsContext.ErrorMessage));
+                            sb.AppendFormat("\"{0}ExtraMsg\":\"{1}\" ", prx, JsonEscape(wsContext.ExtraMessage));
                             sb.Append("}");
                         }
                         else
@@ -359,6 +359,7 @@ namespace ZentaVio.WebService
         private static string JsonEscape(string s)
         {
             StringBuilder b = new StringBuilder();
+            if (s == null) return string.Empty;
             foreach (char c in s)
             {
                 switch (c)
