@@ -114,5 +114,32 @@ namespace Program.Tests.ZentaVio
             byte[] main = System.Text.Encoding.ASCII.GetBytes("<<Hello>");
             Assert.Equal(1, FenroDex.SearchBinary(main, 0, main.Length, System.Text.Encoding.ASCII.GetBytes("<Hello")));
         }
+
+        [Fact]
+        public void JsonPacketWhoseStringEndsInBackslashIsFramed()
+        {
+            string first = "{\"p_ver\":\"C1\",\"p\":{\"dir\":\"C:\\\\\"},\"p_no\":1}";
+            string second = "{\"p_ver\":\"C1\",\"p\":{},\"p_no\":2}";
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(first + second);
+            var packets = global::ZentaVio.NORTALIN.DJXQMPacketMessage.GeneratePacketBuffers(data, 0, data.Length);
+            Assert.Equal(2, packets.Count);
+            Assert.Equal(first, packets[0].GetString(System.Text.Encoding.UTF8));
+            Assert.Equal(second, packets[1].GetString(System.Text.Encoding.UTF8));
+        }
+
+        [Fact]
+        public void MsgPackKeepsLargeIntegerExactly()
+        {
+            var map = new System.Collections.Generic.Dictionary<string, global::ZentaVio.NORTALIN.DJXQMPacketValue>();
+            // field keys are numbers, as the metadata codes them
+            map["5"] = global::ZentaVio.NORTALIN.DJXQMPacketValue.CreatePacketValueNumber("12345678901234567", 0, 0);
+            DJBuffer body = global::ZentaVio.NORTALIN.DJXQMPacketMsgPack.SetPacketObj(global::ZentaVio.NORTALIN.DJXQMPacketValue.CreatePacketValueObject(map, 0, 0));
+            // the packet carries the compress flag ahead of the body, as the binary writer puts it
+            byte[] packet = new byte[body.Current + 1];
+            packet[0] = (byte)'0';
+            Array.Copy(body.GetByte(), 0, packet, 1, body.Current);
+            var read = global::ZentaVio.NORTALIN.DJXQMPacketMsgPack.GetPacketObj(new DJBuffer(packet));
+            Assert.Equal("12345678901234567", read.GetPacketValueDictionary("5"));
+        }
     }
 }

@@ -149,6 +149,39 @@ namespace Program.Tests.ZentaVio
         }
     
         [Fact]
+        public void JsonExceptionReplyIsValidJson()
+        {
+            int port = FreePort();
+            DJWebService webService = StartWebService(Config(port));
+            try
+            {
+                DJWebServiceContext wsContext = new DJWebServiceContext();
+                wsContext.ContentType = "application/json";
+                wsContext.XmlEncoding = "utf-8";
+                DJWebServiceTemplate.PrepareExceptionContent(webService, wsContext, new InvalidOperationException("Order 1 failed"), "Order 1");
+                DJWebServiceTemplate.PrepareResponseContent(webService, wsContext);
+
+                LitJson.JsonData reply = LitJson.JsonMapper.ToObject(wsContext.ResponseMessage);
+                Assert.Equal(DJWebServiceTemplate.ERROR_PARSE_CODE, reply["Result"]["Error"]["@Code"].ToString());
+                Assert.Contains("Order 1 failed", reply["Result"]["CDATA"].ToString());
+            }
+            finally
+            {
+                webService.FinishService();
+            }
+        }
+
+        [Fact]
+        public void OperationStateWithoutStopWindowKeepsRunning()
+        {
+            DJWebServiceOperationStateProcessor processor = new DJWebServiceOperationStateProcessor();
+            processor.Stop = DJDefine.OFF;
+            Assert.False(processor.IsStopOperation());
+            processor.Stop = DJDefine.ON;
+            Assert.True(processor.IsStopOperation());
+        }
+
+        [Fact]
         public void BaseServerAnswersGetMessage()
         {
             int port = FreePort();
