@@ -168,7 +168,7 @@ namespace JalriLia
         /// <summary>
         /// Builds the pre-execute queue for one executer from the strategy's symbol group, then
         /// from script arguments. Returns false only when the strategy is not in AT state or a
-        /// group, cloud result or file step ends the run; true does not mean the run succeeded, since filter-stock steps
+        /// group, symbol check, cloud result or file step ends the run; true does not mean the run succeeded, since filter-stock steps
         /// finish later in callbacks.
         /// </summary>
         private bool execute(Executer executer, ExecuteBy act)
@@ -193,6 +193,8 @@ namespace JalriLia
                     {
                         LogManager.Info("preCheckSymbol done");
                     }
+                    else
+                        return false;
 
                     break;
 
@@ -252,6 +254,8 @@ namespace JalriLia
                         {
                             LogManager.Info("preCheckSymbol done");
                         }
+                        else
+                            return false;
                     }
                     break;
 
