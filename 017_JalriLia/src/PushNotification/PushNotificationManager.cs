@@ -962,7 +962,7 @@ namespace JalriLia.PushNotification
 
             if (_recordReader != null) _recordReader.OpenRead(id);
 
-            DateTime checkPoint = Convert.ToDateTime(timeStamp);
+            DateTime.TryParse(timeStamp, out DateTime checkPoint);
             List<ExecutionRecordItem> itemLists = new List<ExecutionRecordItem>();
             DateTime execTime = DateTime.Now;
 
