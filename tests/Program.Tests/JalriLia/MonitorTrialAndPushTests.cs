@@ -82,6 +82,26 @@ namespace Program.Tests.JalriLia
         });
 
         [Fact]
+        public void AHistoryRequestWithAnUnreadableTimestampIsStillAnswered() => EngineFixture.Host(() =>
+        {
+            string id = StrategyTreeTests.AddStrategy("時間戳記", "2330.TW");
+            int sent = _f.App.SentMessages.Count;
+            try
+            {
+                Assert.True(Engine.Instance.Execute(id, ExecuteBy.Manual));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(id) == StrategyState.Executing));
+                BrideMexMgr.Instance.ProcessATMonitorCmd(new JObject { ["Action"] = (int)ATMointorAction.HistoryRecord, ["ID"] = id, ["Timestamp"] = "09:00 today" }.ToString());
+                Assert.True(EngineFixture.Eventually(() => Sent(sent).Any(m => m.Item1 == "Monitor" + (int)MonitorCommands.RecordHistory && m.Item2.Contains(id))));
+                Engine.Instance.Stop(id, StopBy.Manual, false);
+                Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(id)));
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+
+        [Fact]
         public void LicenceLimitsRefuseRunsBeyondTheLevel() => EngineFixture.Host(() =>
         {
             string minute5 = StrategyTreeTests.AddStrategy("五分鐘", "2330.TW", freq: 9);

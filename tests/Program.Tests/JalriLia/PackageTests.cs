@@ -56,6 +56,25 @@ namespace Program.Tests.JalriLia
         });
 
         [Fact]
+        public void AnExportWhoseFolderCannotBeMadeReportsFailure() => EngineFixture.Host(() =>
+        {
+            string id = StrategyTreeTests.AddStrategy("無法匯出", "2330.TW");
+            string notFolder = Path.Combine(_f.Root, "plain-file");
+            File.WriteAllText(notFolder, "a file, not a folder");
+            string package = Path.Combine(notFolder, "strategy.xat");
+            try
+            {
+                Assert.False(BrideMexMgr.Instance.ExportStrategyByIDs(new List<string> { id }, package, out string error));
+                Assert.NotEqual(string.Empty, error);
+                Assert.False(File.Exists(package));
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { id });
+            }
+        });
+
+        [Fact]
         public void AFileThatIsNoPackageIsRefused() => EngineFixture.Host(() =>
         {
             string notPackage = Path.Combine(_f.Root, "notes.xat");

@@ -143,5 +143,30 @@ namespace Program.Tests.JalriLia
                 Tree.TreeViewManager.RemoveItem(new List<string> { s.ID });
             }
         });
+
+        [Fact]
+        public void WithNoQuoteAtAllTheProfitKeepsTheEnginesFigure() => EngineFixture.Host(() =>
+        {
+            // 2317.TW has neither a last price nor a reference price in the quote stand-in.
+            var s = StrategyTreeTests.NewStrategy("無報價損益", "2317.TW");
+            Tree.TreeViewManager.CreateStrategy(Tree.TreeViewManager.GetRootItemBySystemType(TreeViewSystemType.User), s);
+            try
+            {
+                Assert.True(Engine.Instance.Execute(s.ID, ExecuteBy.Manual));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(s.ID) == StrategyState.Executing));
+                var profits = Engine.Instance.ProfitManager;
+                _f.Engine.ReportFill(s.ID, "2317.TW", 2, 100.0);
+                Assert.True(EngineFixture.Eventually(() => profits.GetStrategySymbolPosition(s.ID, "2317.TW").Position == 2));
+                Engine.Instance.Stop(s.ID, StopBy.Manual, false);
+                Assert.True(EngineFixture.Eventually(() => !_f.Engine.IsRunning(s.ID)));
+                Assert.True(EngineFixture.Eventually(() => Engine.Instance.GetStrategyState(s.ID) == StrategyState.Ready));
+                // No price to value the holding with: the engine's statement (0) stands.
+                Assert.Equal(0m, profits.GetStrategySymbolDayProfit(s.ID, "2317.TW"));
+            }
+            finally
+            {
+                Tree.TreeViewManager.RemoveItem(new List<string> { s.ID });
+            }
+        });
     }
 }
