@@ -69,8 +69,8 @@ public class DbHelper
 					else if ( true == info.FieldType.IsGenericType )
 					{
 						// Generic fields such as List<T> are XML-deserialized from the column text
-						// using the system default encoding.
-						MemoryStream ms = new MemoryStream( System.Text.Encoding.Default.GetBytes( obj as string ) );
+						// as UTF-8, the encoding SqlHelper writes it in.
+						MemoryStream ms = new MemoryStream( System.Text.Encoding.UTF8.GetBytes( obj as string ) );
 						XmlSerializer xs = new XmlSerializer( info.FieldType );
 						info.SetValue( one, xs.Deserialize( ms ) );
 					}
