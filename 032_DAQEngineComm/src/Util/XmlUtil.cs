@@ -19,7 +19,7 @@ namespace DAQEngineComm.Util
             }
             if (node.ChildNodes.Count != 0)
             {
-                return node.ChildNodes[0].Value.Trim();
+                return (node.ChildNodes[0].Value ?? "").Trim();
             }
             return "";
         }
