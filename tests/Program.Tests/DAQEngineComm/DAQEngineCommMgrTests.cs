@@ -118,6 +118,31 @@ namespace Program.Tests.DAQEngineComm
         }
 
         [Fact]
+        public void SymbolIDFillingAllSixteenBytesIsReadWhole()
+        {
+            // A frame's symbol field holding an ID as long as the field, followed by the next field.
+            FrameData data = new FrameData { Frame = new byte[32] };
+            System.Text.Encoding.ASCII.GetBytes("TXO202412W1C2300").CopyTo(data.Frame, 4);
+
+            Assert.Equal("TXO202412W1C2300", Mgr.GetFrameSymbolID(data, 4));
+            Assert.Equal("TXO202412W1C2300", data.GetFrameSymbolID(4, 16));
+        }
+
+        [Fact]
+        public void LastFieldWithoutSeparatorKeepsItsLastDigit()
+        {
+            byte[] buf = System.Text.Encoding.ASCII.GetBytes("12\u001D345");
+            int idx = 0;
+            int n;
+
+            Assert.True(FrameData.TryGetInt(buf, 0, buf.Length, 0x1D, ref idx, out n));
+            Assert.Equal(12, n);
+            int nNext = idx + 1;
+            Assert.True(FrameData.TryGetInt(buf, nNext, buf.Length - nNext, 0x1D, ref idx, out n));
+            Assert.Equal(345, n);
+        }
+
+        [Fact]
         public void InitStartsEngineWhenNotRunning()
         {
             EngineHost.Stop();
