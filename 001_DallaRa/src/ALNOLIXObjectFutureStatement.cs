@@ -67,9 +67,9 @@ namespace DallaRa
             ALNOLIXObjectFutureStatement futureStatement = new ALNOLIXObjectFutureStatement();
             futureStatement.Portfolio = portfolio;
             futureStatement.RowKey = FenroDex.GetDataValue(node, "RowKey", string.Empty);
-            // ContractValue is read as an int, so a saved fractional contract value loses its
+            // ContractValue is read as a double, so a saved fractional contract value keeps its
             // fraction on reload.
-            futureStatement.ContractValue = FenroDex.GetDataValueInt(node, "ContractValue", "0");
+            futureStatement.ContractValue = FenroDex.GetDataValueDouble(node, "ContractValue", "0");
             futureStatement.TDate = FenroDex.GetDataValueInt(node, "TDate", "0");
             futureStatement.TT = FenroDex.GetDataValueInt(node, "TT", "0");
             futureStatement.Bid = FenroDex.GetDataValue(node, "Bid", string.Empty);
