@@ -301,8 +301,8 @@ namespace JalsaZo
 
         /// <summary>
         /// Day-end rollover: positions are snapshot by their own key, each one's own Clearing step
-        /// is run, and the results become both yesterday's and today's book. After that, the day's
-        /// matches and statements are dropped.
+        /// is run, and the results become both yesterday's and today's book. The day's matches
+        /// and statements are dropped as well.
         /// </summary>
         public void Clearing()
         {
@@ -314,13 +314,13 @@ namespace JalsaZo
                 position.Clearing();
             }
 
-            SetPositions(posisionList, 1);
-
             m_matchs.Clear();
             m_statements.Clear();
             m_offsetStatements.Clear();
             m_positionsB.Clear();
             m_positionsS.Clear();
+
+            SetPositions(posisionList, 1);
         }
 
         /// <summary>
@@ -743,8 +743,8 @@ namespace JalsaZo
 
         /// <summary>
         /// Reduces positions of one side and trade id, oldest first by the positions' sort order,
-        /// and writes one offset statement per position it touches. The return value is always 0 in
-        /// the shown code, so callers that test it for a remainder never see one.
+        /// and writes one offset statement per position it touches. The return value is the
+        /// quantity of the statement that no position could cover.
         /// </summary>
         private decimal OffsetPosition(int direction, int leg, string tradeId, string bs, ALNOLIXObjectFutureStatement statementMaster)
         {
@@ -874,6 +874,7 @@ namespace JalsaZo
                 }
             }
 
+            result = qty;
             return result;
         }
 
