@@ -234,9 +234,8 @@ namespace DallaRa
 
         }
         /// <summary>
-        /// End-of-day roll. Today's open positions are carried into yesterday, and all of today's
-        /// matches, statements, offset statements and positions are dropped. SetMatchs rebuilds
-        /// today from yesterday later.
+        /// End-of-day roll. All of today's matches, statements, offset statements and positions
+        /// are dropped, and today's open positions are carried into both yesterday and today.
         /// </summary>
         public void Clearing()
         {
@@ -247,15 +246,15 @@ namespace DallaRa
             {
                 pst.Clearing();
             }
-            // Passing 1 makes SetPositions fill both yesterday and today. The lines below then
-            // empty today again, so only yesterday keeps the carried positions.
-            SetPositions(positions, 1);
-
             m_matchs.Clear();
             m_statements.Clear();
             m_offsetStatements.Clear();
             m_positionsB.Clear();
             m_positionsS.Clear();
+
+            // Passing 1 makes SetPositions fill both yesterday and today, after today was emptied
+            // above, so both keep the carried positions.
+            SetPositions(positions, 1);
         }
 
         /// <summary>
@@ -863,7 +862,8 @@ namespace DallaRa
                 }
             }
 
-            // Always returns 0, so the "> 0" checks made by callers never fire.
+            // Returns the quantity no position could cover, which the "> 0" checks of callers test.
+            retValue = qty_master;
             return retValue;
         }
 
