@@ -30,12 +30,22 @@ namespace Program.Tests.DallaRa
         public const string FutureExpenseArgs = "<Data><Row id='FEE' key='F_TXF' value='60' /><Row id='TAX' key='F_TXF' value='0.00002' /></Data>";
         public const string FuturePositions = "<Data><Row RowKey='FP1' TDate='20261210' Aid='7701234' OrderNo='F0001' MatchNo='1' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='B' Qty='2' Price='23000' OrderType='0' E50001='9200000' E50056='100' E50081='9200100' E50083='9200000' /></Data>";
         public const string FutureMatchs = "<Data><Row RowKey='FM1' SortKey='1' ContractValue='200' TDate='20261211' Aid='7701234' OrderNo='F0002' MatchNo='1' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='S' Qty='1' Price='23100' OrderType='1' MatchDate='20261211' MatchTime='091500000' /></Data>";
+        public const string FutureOrders = "<Data><Row RowKey='FO1' TDate='20261211' Aid='7701234' OrderNo='F0002' ProductType='F' Symbol='TXF' TradeId='TXF202612' BS='S' Qcurrent='1' Price='23100' OrderType='1' /></Data>";
         public const string OtherFutureMatchs = "<Data><Row RowKey='FM2' SortKey='1' ContractValue='50' TDate='20261211' Aid='7701234' OrderNo='F0003' MatchNo='1' ProductType='F' Symbol='MXF' TradeId='MXF202612' BS='B' Qty='1' Price='23100' OrderType='0' MatchDate='20261211' MatchTime='091500000' /></Data>";
 
         /// <summary>A fill closing 1 lot of the futures account's long position, booked under its trade id.</summary>
         public static string FutureCloseMatch(string rowKey, string sortKey, string orderNo, string matchTime)
         {
             return "<Data><Row RowKey='" + rowKey + "' SortKey='" + sortKey + "' ContractValue='200' TDate='20261211' Aid='7701234' OrderNo='" + orderNo + "' MatchNo='" + sortKey + "' ProductType='F' Symbol='TXF' TradeId='TXF202612' AgsyId='TXF202612' BS='S' Qty='1' Price='23100' OrderType='1' MatchDate='20261211' MatchTime='" + matchTime + "' /></Data>";
+        }
+
+        /// <summary>The day-end event the agents get for their futures book.</summary>
+        public static global::ZentaVio.DJEventContent FutureClearing()
+        {
+            global::ZentaVio.DJEventContent content = new global::ZentaVio.DJEventContent();
+            content.Head.EventName = "CLEARING";
+            content.Head.Value = "FUTURE";
+            return content;
         }
 
         public static int FreePort()

@@ -99,6 +99,24 @@ namespace Program.Tests.JalsaZo
         }
 
         [Fact]
+        public void FuturesDayEndCarriesOpenPositionIntoTodaysBook()
+        {
+            ALNOLIXClientAgent agent = CreateAgent();
+            agent.SetFutureExpenseArgs(OmsData.FutureExpenseArgs);
+            agent.SetFuturePositions(OmsData.FuturePositions, OmsData.FutureAid, string.Empty);
+            agent.SetFutureOrders(OmsData.FutureOrders, OmsData.FutureAid);
+            agent.SetFutureMatchs(OmsData.FutureMatchs, OmsData.FutureAid);
+            OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => OmsData.Rows(s).Count == 1);
+
+            // Day end drops the day's statements; the lot left open stays in the book.
+            agent.SendMessage(OmsData.FutureClearing());
+            Assert.Equal(string.Empty, OmsData.WaitFor(() => agent.GetFutureStatements(string.Empty, OmsData.FutureAid, string.Empty), s => s.Length == 0));
+
+            Dictionary<string, string> positions = OmsData.QtyByOrder(agent.GetFuturePositions(0, string.Empty, OmsData.FutureAid, string.Empty));
+            Assert.Equal(new[] { "F0001=1" }, positions.Select(p => p.Key + "=" + p.Value));
+        }
+
+        [Fact]
         public void PositionListingKeepsEachSymbolsLotsApart()
         {
             ALNOLIXClientAgent agent = CreateAgent();
