@@ -1886,6 +1886,7 @@ namespace CyreLia
             int retrySleep = m_retrySleep;
 
             aid = FenroDex.GetDataValue(aid, string.Empty);
+            string requestedAid = aid;
             aid = CheckFinAccount(aid);
             conid = FenroDex.GetDataValue(conid, string.Empty);
             string liveSessionToken = m_oAuthState.LiveSessionToken;
@@ -1937,7 +1938,7 @@ namespace CyreLia
                             opSb.Append("<Row ");
 
                             string accountIsVg = Server.GetJsonDataString(jObj, "acctId");
-                            if (!string.IsNullOrEmpty(aid) && aid != accountIsVg)
+                            if (!string.IsNullOrEmpty(requestedAid) && requestedAid != accountIsVg)
                             {
                                 continue;
                             }
@@ -2054,6 +2055,7 @@ namespace CyreLia
             int retrySleep = m_retrySleep;
 
             aid = FenroDex.GetDataValue(aid, string.Empty);
+            string requestedAid = aid;
             aid = CheckFinAccount(aid);
             string liveSessionToken = m_oAuthState.LiveSessionToken;
             string accessToken = m_oAuthState.AccessToken;
@@ -2143,7 +2145,7 @@ namespace CyreLia
                                 opSb.Append("<Row ");
 
                                 string accountIsVg = Server.GetJsonDataString(jObj, "acctId");
-                                if (!string.IsNullOrEmpty(aid) && aid != accountIsVg)
+                                if (!string.IsNullOrEmpty(requestedAid) && requestedAid != accountIsVg)
                                 {
                                     continue;
                                 }
