@@ -454,8 +454,8 @@ namespace CyreLia
 
             StringBuilder rs = new StringBuilder();
             rs.AppendFormat("TalteVelAgent::ProcessWEKSOCKETMESSAGE OK");
-            rs.AppendFormat("(old_access_token:{0})(old_session_token:{1})", odl_access_token, old_session_token);
-            rs.AppendFormat("(new_access_token:{0})(new_session_token:{1})", access_token, session_token);
+            rs.AppendFormat("(old_session_token:{0})", old_session_token);
+            rs.AppendFormat("(new_session_token:{0})", session_token);
             rs.AppendFormat("(message:{0})", jsonMessage);
             Server.LogInfoMessage(rs.ToString(), "websocket", 10, "message\\" + m_agentName);
         }
@@ -726,7 +726,7 @@ namespace CyreLia
 
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCHANGE OK");
-            sb.AppendFormat("(access_token:{0})(session:{1})(athenticated:{2})", m_oAuthState.AccessToken, m_oAuthState.Session, m_oAuthState.Authenticated);
+            sb.AppendFormat("(session:{0})(athenticated:{1})", m_oAuthState.Session, m_oAuthState.Authenticated);
             Server.LogInfoMessage(sb.ToString(), "change", 10, "agent\\" + m_agentName);
 
 
@@ -750,8 +750,8 @@ namespace CyreLia
 
             StringBuilder rs = new StringBuilder();
             rs.AppendFormat("TalteVelAgent::ProcessOAUTHSESSIONCHANGE OK \r\n");
-            rs.AppendFormat("(old_access_token:{0})(old_session:{1})(old_athenticated:{2})\r\n", old_access_token, old_session, old_athenticated);
-            rs.AppendFormat("(new_access_token:{0})(new_session:{1})(new_athenticated:{2})\r\n", m_oAuthState.AccessToken, m_oAuthState.Session, m_oAuthState.Authenticated);
+            rs.AppendFormat("(old_session:{0})(old_athenticated:{1})\r\n", old_session, old_athenticated);
+            rs.AppendFormat("(new_session:{0})(new_athenticated:{1})\r\n", m_oAuthState.Session, m_oAuthState.Authenticated);
             Server.LogInfoMessage(rs.ToString(), "all", 10, "agent\\" + m_agentName);
         }
         private void ProcessCLEAN(DJEventHead head, Hashtable itemMap)
@@ -3616,7 +3616,7 @@ namespace CyreLia
                         TalteVelOAuth.TickleBundle tickleBundle   = OAuth.SessionTickle(access_token, live_session_token);
 
                         StringBuilder sb11                          = new StringBuilder();
-                        sb11.AppendFormat("TalteVelAgent::LoginFormNavigationCompleted SessionTickle (request_token:{0})(oauth_token:{1})(oauth_verifier:{2})(access_token:{3})(live_session_token:{4})(response:{5})(index:{6})", request_token, oauth_token, oauth_verifier, m_oAuthState.AccessToken, m_oAuthState.LiveSessionToken, tickleBundle.response, i.ToString());
+                        sb11.AppendFormat("TalteVelAgent::LoginFormNavigationCompleted SessionTickle (request_token:{0})(oauth_token:{1})(oauth_verifier:{2})(response:{3})(index:{4})", request_token, oauth_token, oauth_verifier, tickleBundle.response, i.ToString());
                         Server.LogInfoMessage(sb11.ToString(), "login", 10, "agent\\" + m_agentName);
 
                         finishAccounts                              = tickleBundle.isOk;
