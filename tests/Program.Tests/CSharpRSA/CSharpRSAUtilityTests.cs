@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using CSharpRSA;
 using Xunit;
 
@@ -28,6 +29,25 @@ namespace Program.Tests.CSharpRSA
                 Assert.NotEqual(File.ReadAllBytes(raw), File.ReadAllBytes(enc));
                 rsa.CSharpRSA_DecryptFile(keys.Item2, enc, dec);
                 Assert.Equal("account=12345", File.ReadAllText(dec));
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void FileLongerThanOneKeyBlockRoundTrips()
+        {
+            var rsa = new CSharpRSAUtility();
+            var keys = rsa.CSharpRSA_GenerateRSAKeys();
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string raw = Path.Combine(dir, "raw.txt"), enc = Path.Combine(dir, "raw.enc"), dec = Path.Combine(dir, "raw.dec");
+                string text = string.Join(";", Enumerable.Range(1, 100).Select(i => "account=" + i));
+                File.WriteAllText(raw, text);
+                rsa.CSharpRSA_EncryptFile(keys.Item1, raw, enc);
+                rsa.CSharpRSA_DecryptFile(keys.Item2, enc, dec);
+                Assert.Equal(text, File.ReadAllText(dec));
             }
             finally { Directory.Delete(dir, true); }
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Xml;
+using BrokerStandIn;
 using CyreLia;
 using Xunit;
 
@@ -36,6 +38,30 @@ namespace Program.Tests.CyreLia
             Assert.True(agent.OAuthState.LiveSessionTokenExpireTick > DateTime.Now.Ticks);
             Assert.True(TalteVelFixture.WaitFor(() => agent.OAuthState.Authenticated == 1));
             Assert.Equal(m_fixture.Broker.Account.FindByAccessToken(agent.OAuthState.AccessToken).SessionId, agent.OAuthState.Session);
+        }
+
+        [Fact]
+        public void CreateSessionHandsBackTheAccessAndLiveSessionTokens()
+        {
+            TalteVelAgent agent = m_fixture.Server.CreateAgent();
+            string requestToken = string.Empty;
+            NameValueCollection redirect = Browser.SignIn(agent.GetAuthUrl(ref requestToken), m_fixture.Broker.Account.UserName, m_fixture.Broker.Account.Password);
+            string accessToken = string.Empty, liveSessionToken = string.Empty;
+
+            Assert.Equal(string.Empty, agent.CreateSession(redirect["oauth_token"], redirect["oauth_verifier"], 5000, ref accessToken, ref liveSessionToken));
+            Assert.False(string.IsNullOrEmpty(accessToken));
+            Assert.False(string.IsNullOrEmpty(liveSessionToken));
+        }
+
+        [Fact]
+        public void ChangedBrokerSessionRenewsTheLiveSessionToken()
+        {
+            TalteVelAgent agent = m_fixture.SignedInAgent();
+            string liveSessionToken = agent.OAuthState.LiveSessionToken;
+
+            m_fixture.Broker.Account.FindByAccessToken(agent.OAuthState.AccessToken).SessionId = "another-session";
+
+            Assert.True(TalteVelFixture.WaitFor(() => agent.OAuthState.LiveSessionToken != liveSessionToken, 30000));
         }
 
         [Fact]
