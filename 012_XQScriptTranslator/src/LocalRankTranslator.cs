@@ -68,6 +68,7 @@ namespace XQScriptTranslator
             m_builderCPPInitFncNULL = new StringBuilder();
 
             m_IsDebugMode = IsDebug;
+            m_BreakPointLine = 0;
 
             m_builderLocalRankHeader = new StringBuilder();
             m_builderLocalRankCPP = new StringBuilder();
