@@ -65,6 +65,7 @@ namespace XQScriptTranslator
 
             m_builderCPPInitFncNULL = new StringBuilder();
             m_IsDebugMode = IsDebug;
+            m_BreakPointLine = 0;
 
             m_builderLocalFuncHeader = new StringBuilder();
             m_builderLocalFuncCPP = new StringBuilder();
