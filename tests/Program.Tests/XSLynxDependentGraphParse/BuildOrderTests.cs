@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using BrideVo.Common;
+using BrideVo.Common.Data;
 using BrideVo.Common.Script;
 using BrideVo.Script;
 using CalteTor;
@@ -93,6 +94,93 @@ namespace Program.Tests.XSLynxDependentGraphParse
             }
             Assert.All(storage.QueryScriptsAsync(new[] { ScriptType.Indicator, ScriptType.AutoTrade }.Select(t => new { AppId = app, UserId = "U1", Type = t })).Result,
                 s => Assert.Equal(CompileStatus.OK, s.CompileStatus));
+        }
+        // A compile started with a token that is already cancelled ends every script's task
+        // cancelled instead of leaving it pending.
+        [Fact]
+        public void CompileStartedWithACancelledTokenEndsCancelled() => CompileDomain.Run(AlreadyCancelledIn);
+
+        private static void AlreadyCancelledIn()
+        {
+            string app = "G" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc script = ScriptCompilerTests.NewScript(app, "U1", ScriptType.Indicator, "Range", "plot1(High - Low);\n");
+            var tracker = new FunctionTracker(config) { Storage = storage };
+
+            var tasks = new DependentGraphParser(config).ParallelCompileAsync(config, new[] { script }, storage, tracker,
+                config.CreateWorkStageAsync().Result.WorkingDirectory, new CancellationToken(true), true);
+
+            Assert.True(EndWithin(tasks.Values), "the compile tasks did not end");
+            Assert.All(tasks.Values, t => Assert.True(t.IsCanceled));
+        }
+
+        // Cancelling while a called function still compiles (every script already queued): the
+        // caller's task, and that of a second compile of the same script waiting on the first, end.
+        [Fact]
+        public void CancelWhileAFunctionCompilesEndsTheCallerAndItsSharedCompile() => CompileDomain.Run(CancelWhileAFunctionCompilesIn);
+
+        private static void CancelWhileAFunctionCompilesIn()
+        {
+            string app = "G" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            var storage = new StorageSqlite();
+            ScriptDoc function = ScriptCompilerTests.NewScript(app, "U1", ScriptType.Function, "Gap", "Gap = Close - Open;\n");
+            ScriptDoc indicator = ScriptCompilerTests.NewScript(app, "U1", ScriptType.Indicator, "UseGap", "plot1(Gap);\n");
+            var tracker = new FunctionTracker(config) { Storage = storage };
+            var parser = new DependentGraphParser(config);
+            string dir = config.CreateWorkStageAsync().Result.WorkingDirectory;
+            var ordered = parser.GetBuildOrder(new[] { function, indicator }, tracker, CancellationToken.None).ToList();
+            var held = new HeldStorage(storage);
+
+            using (var cts = new CancellationTokenSource())
+            {
+                var first = parser.ParallelCompileAsync(config, ordered, held, tracker, dir, cts.Token, true);
+                Assert.True(held.Entered.Wait(TimeSpan.FromMinutes(1)), "the function's compile did not start");
+                ScriptDoc again = new ScriptDoc(indicator);
+                var second = parser.ParallelCompileAsync(config, new[] { again }, storage, tracker, dir, CancellationToken.None, true);
+                Assert.True(SpinWait.SpinUntil(() => again.CompileStatusSource != null, TimeSpan.FromMinutes(1)));
+                Thread.Sleep(500);
+                cts.Cancel();
+                held.Release.Set();
+
+                Assert.True(EndWithin(first.Values.Concat(second.Values)), "the compile tasks did not end");
+                Assert.Equal(System.Threading.Tasks.TaskStatus.RanToCompletion, first[function].Status);
+                Assert.NotEqual(System.Threading.Tasks.TaskStatus.RanToCompletion, first[indicator].Status);
+                Assert.NotEqual(System.Threading.Tasks.TaskStatus.RanToCompletion, second[again].Status);
+            }
+        }
+
+        private static bool EndWithin(IEnumerable<System.Threading.Tasks.Task> tasks) =>
+            System.Threading.Tasks.Task.WhenAll(tasks).ContinueWith(_ => { }).Wait(TimeSpan.FromMinutes(2));
+
+        /// <summary>The store, with the first script query held until Release is set.</summary>
+        private class HeldStorage : IStorage
+        {
+            private readonly IStorage m_inner;
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+
+            public HeldStorage(IStorage inner) { m_inner = inner; }
+
+            public bool DryRun { get => m_inner.DryRun; set => m_inner.DryRun = value; }
+
+            public System.Threading.Tasks.Task<IEnumerable<ScriptDoc>> QueryScriptsAsync(object q)
+            {
+                if (Entered.IsSet)
+                    return m_inner.QueryScriptsAsync(q);
+                Entered.Set();
+                return System.Threading.Tasks.Task.Run(() => { Release.Wait(); return m_inner.QueryScriptsAsync(q); });
+            }
+
+            public System.Threading.Tasks.Task<IEnumerable<ScriptCompileInfo>> QueryScriptCompileInfosAsync(object q) => m_inner.QueryScriptCompileInfosAsync(q);
+            public System.Threading.Tasks.Task InsertScriptsAsync(object q) => m_inner.InsertScriptsAsync(q);
+            public System.Threading.Tasks.Task UpdateScriptsAsync(object q) => m_inner.UpdateScriptsAsync(q);
+            public System.Threading.Tasks.Task DeleteScriptsAsync(object q) => m_inner.DeleteScriptsAsync(q);
+            public System.Threading.Tasks.Task<IEnumerable<FolderDoc>> QueryScriptFoldersAsync(object q) => m_inner.QueryScriptFoldersAsync(q);
+            public System.Threading.Tasks.Task InsertScriptFoldersAsync(object q) => m_inner.InsertScriptFoldersAsync(q);
+            public System.Threading.Tasks.Task UpdateScriptFoldersAsync(object q) => m_inner.UpdateScriptFoldersAsync(q);
+            public System.Threading.Tasks.Task DeleteScriptFoldersAsync(object q) => m_inner.DeleteScriptFoldersAsync(q);
         }
     }
 }
