@@ -146,6 +146,20 @@ namespace Program.Tests.XQScriptStore
         }).GetAwaiter().GetResult();
 
         [Fact]
+        public void DryRunOnAUserWithoutAStoreLeavesAStoreLaterRunsOpen() => StoreConfig.Run(DryRunOnAUserWithoutAStoreIn);
+
+        private static void DryRunOnAUserWithoutAStoreIn() => Task.Run(async () =>
+        {
+            string dir = StoreConfig.NewWorkingDirectory();
+            Assert.Empty(await new StorageSqlite { WorkingDirectory = dir, DryRun = true }.QueryScriptsAsync(new { AppId = "A", UserId = "U", Type = (int)ScriptType.Function }));
+
+            var storage = new StorageSqlite { WorkingDirectory = dir };
+            ScriptDoc script = NewScript("Later", "value1 = close;");
+            await storage.InsertScriptsAsync(script);
+            Assert.Equal(script.ID, (await storage.QueryScriptsAsync(new { AppId = "A", UserId = "U", Type = script.Scripttype })).Single().ID);
+        }).GetAwaiter().GetResult();
+
+        [Fact]
         public void FailedRequestsChangeNothingAndMissingFilesAreReported() => StoreConfig.Run(FailedRequestsChangeNothingAndMissingFilesAreReportedIn);
 
         private static void FailedRequestsChangeNothingAndMissingFilesAreReportedIn()
