@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Security;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 
@@ -242,7 +241,7 @@ namespace ZentaVio.WebService
             // added rows are not written.
             if (!string.IsNullOrEmpty(wsContext.ErrorCode))
             {
-                message.AppendFormat(DJWebServiceTemplate.XML_ERROR_STRING, wsContext.ErrorCode, SecurityElement.Escape(wsContext.ErrorMessage), SecurityElement.Escape(wsContext.ExtraMessage), DateTime.Now);
+                message.AppendFormat(DJWebServiceTemplate.XML_ERROR_STRING, wsContext.ErrorCode, FenroDex.XmlEncode(wsContext.ErrorMessage), FenroDex.XmlEncode(wsContext.ExtraMessage), DateTime.Now);
             }
             else
             {
@@ -252,9 +251,9 @@ namespace ZentaVio.WebService
                     message.Append("<Row ");
                     foreach (KeyValuePair<string, string> attribute in row.Attributes)
                     {
-                        // Keys and values are written verbatim inside single quotes, in dictionary
-                        // enumeration order.
-                        message.AppendFormat("{0}='{1}' ", attribute.Key, SecurityElement.Escape(attribute.Value));
+                        // Keys are written verbatim and values escaped inside single quotes, in
+                        // dictionary enumeration order.
+                        message.AppendFormat("{0}='{1}' ", attribute.Key, FenroDex.XmlEncode(attribute.Value));
                     }
                     message.AppendFormat(">");
                     if (!string.IsNullOrEmpty(row.InnerText))
@@ -273,7 +272,7 @@ namespace ZentaVio.WebService
                         message.AppendFormat("<{0} ", tagName);
                         foreach (KeyValuePair<string, string> attribute in row.Attributes)
                         {
-                            message.AppendFormat("{0}='{1}' ", attribute.Key, SecurityElement.Escape(attribute.Value));
+                            message.AppendFormat("{0}='{1}' ", attribute.Key, FenroDex.XmlEncode(attribute.Value));
                         }
                         message.AppendFormat(">");
                         if (!string.IsNullOrEmpty(row.InnerText))
@@ -327,8 +326,8 @@ namespace ZentaVio.WebService
             {
                 message.Append("\"Error\":{");
                 message.AppendFormat("\"{0}Code\":\"{1}\" ,", prefix, wsContext.ErrorCode);
-                message.AppendFormat("\"{0}Msg\":\"{1}\" ,", prefix, EscapeJson(wsContext.ErrorMessage));
-                message.AppendFormat("\"{0}ExtraMsg\":\"{1}\" ", prefix, EscapeJson(wsContext.ExtraMessage));
+                message.AppendFormat("\"{0}Msg\":\"{1}\" ,", prefix, DJWebServiceTemplate.JsonEscape(wsContext.ErrorMessage));
+                message.AppendFormat("\"{0}ExtraMsg\":\"{1}\" ", prefix, DJWebServiceTemplate.JsonEscape(wsContext.ExtraMessage));
                 message.Append("}");
             }
             else
@@ -370,7 +369,7 @@ namespace ZentaVio.WebService
                             }
                             // Only attributes are written here. InnerText is never written in JSON
                             // output, and values are escaped.
-                            message.AppendFormat("\"{0}{1}\": \"{2}\"", prefix, attribute.Key, EscapeJson(attribute.Value));
+                            message.AppendFormat("\"{0}{1}\": \"{2}\"", prefix, attribute.Key, DJWebServiceTemplate.JsonEscape(attribute.Value));
                         }
                         message.Append("}");
                     }
@@ -417,7 +416,7 @@ namespace ZentaVio.WebService
                                 {
                                     message.Append(", ");
                                 }
-                                message.AppendFormat("\"{0}{1}\": \"{2}\"", prefix, attribute.Key, EscapeJson(attribute.Value));
+                                message.AppendFormat("\"{0}{1}\": \"{2}\"", prefix, attribute.Key, DJWebServiceTemplate.JsonEscape(attribute.Value));
                             }
                             message.Append("}");
                         }
@@ -432,42 +431,6 @@ namespace ZentaVio.WebService
             result = message.ToString();
 
             return result;
-        }
-
-        /// <summary>
-        /// JSON字串跳脫
-        /// </summary>
-        /// <param name="value">字串</param>
-        /// <returns>跳脫後字串</returns>
-        private static string EscapeJson(string value)
-        {
-            if (string.IsNullOrEmpty(value))
-            {
-                return value;
-            }
-            StringBuilder sb = new StringBuilder(value.Length);
-            foreach (char c in value)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < ' ')
-                        {
-                            sb.AppendFormat("\\u{0:x4}", (int)c);
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-                        break;
-                }
-            }
-            return sb.ToString();
         }
     }
 }

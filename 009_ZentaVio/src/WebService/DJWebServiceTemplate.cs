@@ -356,7 +356,7 @@ namespace ZentaVio.WebService
             }
         }
 
-        private static string JsonEscape(string s)
+        internal static string JsonEscape(string s)
         {
             StringBuilder b = new StringBuilder();
             if (s == null) return string.Empty;
