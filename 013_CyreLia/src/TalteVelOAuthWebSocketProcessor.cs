@@ -61,7 +61,7 @@ namespace CyreLia
         /// example, "abcdef12" becomes "abcd****", and a token of length four or less becomes
         /// "****". A null or empty token is returned as it is.
         /// </summary>
-        private static string MaskToken(string token)
+        internal static string MaskToken(string token)
         {
             if (string.IsNullOrEmpty(token))
             {

@@ -161,14 +161,9 @@ namespace CyreLia
 
         public override void GenerateLogMessage(StringBuilder sb)
         {
-            sb.AppendFormat("(access_token:{0})(session_token:{1})", MaskToken(m_access_token), MaskToken(m_session_token) );
+            sb.AppendFormat("(access_token:{0})(session_token:{1})", TalteVelOAuthWebSocketProcessor.MaskToken(m_access_token), TalteVelOAuthWebSocketProcessor.MaskToken(m_session_token) );
             base.GenerateLogMessage(sb);
             m_socketBase.GenerateLogMessage(sb);
-        }
-
-        private static string MaskToken(string token)
-        {
-            return string.IsNullOrEmpty(token) ? "empty" : "***(" + token.Length + ")";
         }
 
         public override void GetMonitorInfo(StringBuilder mesg, int type)
