@@ -168,8 +168,8 @@ namespace JalriLia
         /// <summary>
         /// Builds the pre-execute queue for one executer from the strategy's symbol group, then
         /// from script arguments. Returns false only when the strategy is not in AT state or a
-        /// group, symbol check, cloud result or file step ends the run; true does not mean the run succeeded, since filter-stock steps
-        /// finish later in callbacks.
+        /// group, symbol check, cloud result or file step ends the run; true does not mean the
+        /// run succeeded, since filter-stock steps finish later in callbacks.
         /// </summary>
         private bool execute(Executer executer, ExecuteBy act)
         {

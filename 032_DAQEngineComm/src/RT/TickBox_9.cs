@@ -20,8 +20,7 @@ namespace DAQEngineComm.RT
         }
 
         /// <summary>
-        /// An unmapped field returns false with value left at
-        /// -999999999.
+        /// An unmapped field returns false with value left at -999999999.
         /// </summary>
         public override Boolean GetValue(IRTTick tickbase, RTField field, out int value)
         {
