@@ -30,9 +30,8 @@ namespace ZentaVio.NORTALIN
             }
             foreach (byte current in djBuffer)
             {
-                // The bytes before the current one decide whether a quote is escaped; a backslash
-                // that is itself escaped does not escape the next byte.
-                byte currentPrev = i > 0 ? djBuffer.GetByte(i - 1) : (byte)0;
+                // esc is set after an unescaped backslash, so the quote that follows it is
+                // escaped; a backslash that is itself escaped does not escape the next byte.
                 // 34 is '"' and 92 is '\'. An unescaped quote toggles the in-string flag so braces
                 // inside string values are not counted.
                 if (current == 34 && !esc)
