@@ -58,7 +58,7 @@ namespace JalriLia
             }
             // Server, profit, storage and schedule cleanup run outside the lock so the strategy
             // lock is not held during I/O.
-            deleteStrategyOnerrServer(idList);
+            deleteStrategyOnServer(idList);
             _profitManager.DeleteProfit(idList);
             _persistStorage.DeleteRange(idList);
             XSTradeScheduleManager.ScheduleManager.DeleteScheduleSetting(idList);

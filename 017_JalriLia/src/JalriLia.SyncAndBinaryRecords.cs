@@ -36,7 +36,7 @@ namespace JalriLia
                 })
             };
         }
-        private TriggerRecord genATStartFaildRecord(Executer executer, string cause)
+        private TriggerRecord genATStartFailedRecord(Executer executer, string cause)
         {
             return new TriggerRecord
             {
@@ -311,7 +311,7 @@ namespace JalriLia
             return ret;
         }
 
-        private int deleteStrategyOnerrServer(List<string> deleteList)
+        private int deleteStrategyOnServer(List<string> deleteList)
         {
             if (!_cloudSync)
             {

@@ -261,7 +261,7 @@ namespace JalriLia
                     BrideMex.Utilities.Logger.Logger.LogManager.Warn($"{executer.Strategy.Name} has been stopped");
                     return;
                 }
-                TriggerRecord record = genATStartFaildRecord(executer, message);
+                TriggerRecord record = genATStartFailedRecord(executer, message);
                 executer.Strategy.LastErrorMsg = message;
                 executer.AddCustomExecuteRecord(record);
                 executer.Execute();

@@ -184,7 +184,7 @@ namespace JalriLia
         private IXQAppInfoManager _xqApp;
         private bool             _monitoring = false;
 
-        public bool Monitoting => _monitoring;
+        public bool Monitoring => _monitoring;
 
         private System.Timers.Timer _heartbeatTimer = new System.Timers.Timer();
 

@@ -94,7 +94,7 @@ namespace JalriLia.PushNotification
         public bool Monitor_IsMonitoring()
         {
             if (_monitor == null) return false;
-            return _monitor.Monitoting;
+            return _monitor.Monitoring;
         }
 
         public void Monitor_Launch()
