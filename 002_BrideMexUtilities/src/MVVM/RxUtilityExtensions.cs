@@ -129,9 +129,7 @@ namespace BrideMex.Utilities.MVVM
 
             // Concat keeps the initial value strictly ahead of change notifications. A change
             // raised between the read and the event subscription is missed.
-            var sequence = Observable.Concat(startup, inner);
-
-            return sequence;
+            return Observable.Concat(startup, inner);
         }
         public static IObservable<TThis> ObservePropertyWithInitial<TThis>(
            this TThis obj,
@@ -140,8 +138,7 @@ namespace BrideMex.Utilities.MVVM
         {
             var inner = obj.ObserveProperty<TThis>(propertyName);
 
-            var sequence = Observable.Concat(Observable.Return(obj), inner);
-            return sequence;
+            return Observable.Concat(Observable.Return(obj), inner);
         }
         public static IObservable<T> ObserveProperty<TThis, T>(
             this TThis obj,
@@ -530,8 +527,7 @@ namespace BrideMex.Utilities.MVVM
         {
             return SubscribeWithDisposePrevious(valueSequence.Select(v => new Lazy<IDisposable>(() =>
             {
-                var disposable = disposeSelect(v);
-                return disposable;
+                return disposeSelect(v);
             })));
         }
 
