@@ -222,8 +222,7 @@ namespace JalriLia
         {
             // Lazy: the tree is walked only when enumerated, so changes made to _regularSource
             // before then are seen.
-            IEnumerable<StrategyTreeItemSource> members = FindTreeMember(parent);
-            return members;
+            return FindTreeMember(parent);
         }
         /// <summary>
         /// 遞迴找到所有子成員
@@ -265,8 +264,7 @@ namespace JalriLia
         /// <returns></returns>
         public StrategyTreeItemSource GetRootItemBySystemType(TreeViewSystemType systemType)
         {
-            StrategyTreeItemSource root = _regularSource.FindAll(w => w.SystemType == systemType && w.ItemType == TreeViewItemType.Root).FirstOrDefault();
-            return root;
+            return _regularSource.FindAll(w => w.SystemType == systemType && w.ItemType == TreeViewItemType.Root).FirstOrDefault();
         }
         /// <summary>
         /// 找尋項目

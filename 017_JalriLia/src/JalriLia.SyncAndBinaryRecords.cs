@@ -306,9 +306,7 @@ namespace JalriLia
                     Data = JsonConvert.SerializeObject(DataTransferObject.XSTradeStrategyDTOConverter.Convert(s))
                 };
             }).ToList();
-            var ret = XSSyncHelper.Upload(XQAppWrapper, XSSyncHeaderEnum.AutoTrade, toUploadData, out _, insert);
-
-            return ret;
+            return XSSyncHelper.Upload(XQAppWrapper, XSSyncHeaderEnum.AutoTrade, toUploadData, out _, insert);
         }
 
         private int deleteStrategyOnServer(List<string> deleteList)
@@ -317,9 +315,7 @@ namespace JalriLia
             {
                 return -1;
             }
-            var ret = XSSyncHelper.Delete(XQAppWrapper, XSSyncHeaderEnum.AutoTrade, deleteList);
-
-            return ret;
+            return XSSyncHelper.Delete(XQAppWrapper, XSSyncHeaderEnum.AutoTrade, deleteList);
         }
         
         #endregion

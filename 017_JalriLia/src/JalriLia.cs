@@ -407,8 +407,7 @@ namespace JalriLia
         public List<string> GetSymbolList(string id)
         {
             var strategy = getStrategyRef(id);
-            var list = strategy.Symbols.Split(',').ToList<string>();
-            return list;
+            return strategy.Symbols.Split(',').ToList<string>();
         }
 
         public List<string> GetStrategyIDList()

@@ -716,8 +716,7 @@ namespace JalriLia
 
             public List<StrategyScheduleSetting> GetAllScheduleSettingList()
             {
-                List<StrategyScheduleSetting> copiedList = _allScheduleSettingList.ToList();
-                return copiedList;
+                return _allScheduleSettingList.ToList();
             }
             /// <summary>
             /// target is always set. On a hit it is a copy, so changing it does not change the

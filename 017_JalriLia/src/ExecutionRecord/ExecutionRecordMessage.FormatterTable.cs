@@ -97,10 +97,9 @@ namespace JalriLia.ExecutionRecord
             // string. If the payload lacks either member, the dynamic binder throws at run time
             // rather than failing to compile. A format string with an index beyond {1} makes
             // string.Format throw a FormatException.
-            var message = string.Format(Resource.ExecutionRecord_Fmt_SymbolResetPositionEnd,
+            return string.Format(Resource.ExecutionRecord_Fmt_SymbolResetPositionEnd,
                 dynamic.Position,
                 dynamic.AvgPrice);
-            return message;
         }
 
         /// <summary>

@@ -1052,8 +1052,7 @@ namespace JalriLia.PushNotification
         }
         public string UpdateStateTest(XSTradeStrategy strategy)
         {
-            string result = string.Empty;
-            return result;
+            return string.Empty;
         }
 
         public string UpdateAccountListTest()
