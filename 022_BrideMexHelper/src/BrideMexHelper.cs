@@ -258,17 +258,17 @@ namespace BrideMexHelper
             // The dialog is created without being shown (last argument false) so its owner can be
             // set to the native parent window before it is shown modally. The checkbox starts
             // ticked, so related orders are deleted unless the user clears it.
-            XSMessageBoxResult n = XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, "停止", "尚有執行中的自動交易, 是否立即停止?(XQ關閉後會自動停止)", "刪除相關委託", isChecked, null, XSMessageBoxButtonType.ConfirmCancel, false);
-            WindowInteropHelper helper = new WindowInteropHelper((Window)n.MessageBox);
+            XSMessageBoxResult result = XSMessageBox.ShowDialog(XSMessageBoxIconType.Warning, "停止", "尚有執行中的自動交易, 是否立即停止?(XQ關閉後會自動停止)", "刪除相關委託", isChecked, null, XSMessageBoxButtonType.ConfirmCancel, false);
+            WindowInteropHelper helper = new WindowInteropHelper((Window)result.MessageBox);
             helper.Owner = parent;
-            ((Window)n.MessageBox).ShowDialog();
-            if (n.MessageBox.ButtonState == XSMessageBoxButtonType.Confirm)
+            ((Window)result.MessageBox).ShowDialog();
+            if (result.MessageBox.ButtonState == XSMessageBoxButtonType.Confirm)
             {
                 bool deleteOrders;
-                bool? checkedState = n.MessageBox.IsChecked;
+                bool? checkedState = result.MessageBox.IsChecked;
                 if (checkedState.HasValue)
                 {
-                    deleteOrders = n.MessageBox.IsChecked.Value;
+                    deleteOrders = result.MessageBox.IsChecked.Value;
                 }
                 else
                 {
