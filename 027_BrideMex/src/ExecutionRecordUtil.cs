@@ -16,14 +16,14 @@ namespace BrideMex
         {
             // A null frame, a failed request or a reply with no "Size" all report 0, so 0 cannot
             // tell an empty log from an unknown size.
-            QueryLogFrame f = FrameBuilder.Create("").GetExecutionLogDbSize();
-            if (f == null)
+            QueryLogFrame frame = FrameBuilder.Create("").GetExecutionLogDbSize();
+            if (frame == null)
                 return 0;
             int sizeMB = 0;
             BlockingRequest request = new BlockingRequest(
                 JalriLia.JalriLia.Instance.XSTradeProxyClient);
             JToken token;
-            if (request.Request(f) == RequestStatus.OK && request.ResponseData.TryGetValue("Size", out token))
+            if (request.Request(frame) == RequestStatus.OK && request.ResponseData.TryGetValue("Size", out token))
             {
                 // Bytes to megabytes, rounded to nearest: 1572864 bytes (1.5 MiB) becomes 2, and
                 // anything under 524288 bytes reports 0.
