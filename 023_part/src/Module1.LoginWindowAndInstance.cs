@@ -216,7 +216,7 @@ internal partial class Module1
     /// <summary>
     /// The matching placement delete frees nothing.
     /// </summary>
-    unsafe internal static void delete(void* A_0, void* A_1, __clr_placement_new_t A_2) { }
+    unsafe internal static void delete(void* memory, void* place, __clr_placement_new_t tag) { }
     /// <summary>
     /// Placement form: nothing is allocated, and the given address is returned as is.
     /// </summary>
@@ -361,10 +361,10 @@ internal partial class Module1
     #region CBrokerInfoData
 
     /// <summary>
-    /// Always runs bzg. The 16 bytes are freed only when bit 0 of A_0 is set. The pointer is
+    /// Always runs bzg. The 16 bytes are freed only when bit 0 of flags is set. The pointer is
     /// returned in both cases.
     /// </summary>
-    unsafe internal static void* bzf (CBrokerInfoData* self, uint A_0) { bzg((CBrokerInfoData*)self); if ((A_0 & 1) != 0u) delete(self, (uint)16); return self; }
+    unsafe internal static void* bzf (CBrokerInfoData* self, uint flags) { bzg(self); if ((flags & 1) != 0u) delete(self, (uint)16); return self; }
 
     #endregion // CBrokerInfoData
 
@@ -511,16 +511,16 @@ internal partial class Module1
     /// first. When it is set, the count is read and the array is resized to it before cay fills the
     /// slots, so the array always matches the stored count.
     /// </summary>
-    unsafe internal static void cas(jp* self, CArchive* A_0)
+    unsafe internal static void cas(jp* self, CArchive* ar)
     {
-        if ((*(int*)(((byte*)A_0) + 24) & 1) == 0)
-            cwk(A_0, (uint)*(int*)(((byte*)self) + 8));
+        if ((*(int*)(((byte*)ar) + 24) & 1) == 0)
+            cwk(ar, (uint)*(int*)(((byte*)self) + 8));
         else
         {
-            uint n = cwj(A_0);
+            uint n = cwj(ar);
             caw(self, (int)n, -1);
         }
-        cay((CArchive*)(A_0), *(CBrokerInfoData***)(((byte*)self) + 4), *(int*)(((byte*)self) + 8));
+        cay(ar, *(CBrokerInfoData***)(((byte*)self) + 4), *(int*)(((byte*)self) + 8));
     }
 
     #endregion // jp
@@ -544,10 +544,9 @@ internal partial class Module1
         if ((nCount != 0) && (pElements == null)) AfxThrowInvalidArgException();
         if ((*(int*)(((byte*)ar) + 24) & 1) == 0)
         {
-            uint nBytesLeft = (uint)nCount;
+            uint nElementsLeft = (uint)nCount;
             CBrokerInfoData** pElementsLoop = pElements;
-            uint nBytesThisTime;
-            uint num;
+            uint nElementsThisTime;
             if (nCount != 0)
             {
                 do
@@ -555,46 +554,43 @@ internal partial class Module1
                     // Chunks are capped at 536870911 elements, so the byte count of 536870911 * 4
                     // = 2147483644 still fits in both uint and int. For example, 3 elements move
                     // in one pass of 12 bytes.
-                    if (nBytesLeft >= 536870911u)
-                        num = 536870911u;
+                    if (nElementsLeft >= 536870911u)
+                        nElementsThisTime = 536870911u;
                     else
-                        num = nBytesLeft;
-                    nBytesThisTime = num;
-                    cwi(ar, (void*)pElementsLoop, nBytesThisTime * 4);
-                    nBytesLeft -= nBytesThisTime;
+                        nElementsThisTime = nElementsLeft;
+                    cwi(ar, (void*)pElementsLoop, nElementsThisTime * 4);
+                    nElementsLeft -= nElementsThisTime;
                     // Advances by the bytes just moved, so the next chunk starts right after the
                     // last element handled.
-                    pElementsLoop = (CBrokerInfoData**)(((int)(nBytesThisTime * 4)) + ((byte*)pElementsLoop));
-                } while (nBytesLeft > 0);
+                    pElementsLoop = (CBrokerInfoData**)(((int)(nElementsThisTime * 4)) + ((byte*)pElementsLoop));
+                } while (nElementsLeft > 0);
             }
         }
         else
         {
-            uint nBytesLeft = (uint)nCount;
+            uint nElementsLeft = (uint)nCount;
             CBrokerInfoData** pElementsLoop = pElements;
-            uint nBytesThisTime;
-            uint num;
+            uint nElementsThisTime;
             uint n;
             if (nCount != 0)
             {
                 do
                 {
-                    if (nBytesLeft >= 536870911u)
-                        num = 536870911u;
+                    if (nElementsLeft >= 536870911u)
+                        nElementsThisTime = 536870911u;
                     else
-                        num = nBytesLeft;
-                    nBytesThisTime = num;
-                    n = nBytesThisTime * 4;
+                        nElementsThisTime = nElementsLeft;
+                    n = nElementsThisTime * 4;
                     // A short transfer raises an archive exception with cause 3. The remaining
                     // elements are left as they are.
-                    if (cwh((CArchive*)(ar), pElementsLoop, (uint)n) != n)
+                    if (cwh(ar, pElementsLoop, n) != n)
                     {
                         AfxThrowArchiveException(3, null);
                         return;
                     }
-                    nBytesLeft -= nBytesThisTime;
-                    pElementsLoop = (CBrokerInfoData**)(((int)(nBytesThisTime * 4)) + ((byte*)pElementsLoop));
-                } while (nBytesLeft > 0);
+                    nElementsLeft -= nElementsThisTime;
+                    pElementsLoop = (CBrokerInfoData**)(((int)(nElementsThisTime * 4)) + ((byte*)pElementsLoop));
+                } while (nElementsLeft > 0);
             }
         }
     }
