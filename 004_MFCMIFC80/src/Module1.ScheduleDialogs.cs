@@ -67,7 +67,7 @@ internal partial class Module1
                     // with cause 3 instead of leaving part of the array unfilled.
                     if (eiq(ar, (void*)current, bytes) != bytes)
                     {
-                        AfxThrowArchiveException(3, 0);
+                        AfxThrowArchiveException(CArchiveException.endOfFile, 0);
                         return;
                     }
                     remaining -= chunk;

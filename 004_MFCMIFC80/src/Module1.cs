@@ -296,7 +296,7 @@ internal partial class Module1 {
         if ((int)x <= 0) {
             result = x;
         } else {
-            result = (uint)(int)((x & (uint)65535) | (uint)7 << 16 | 2147483648U);
+            result = (x & 65535u) | 7u << 16 | 2147483648U;
         }
 
         return (int)result;
