@@ -866,7 +866,7 @@ namespace MFCMIFC80
             return SendMessageA(*(HWND__ **)((int)self + 32), 4354, nCode, (int)hItem);
         }
 
-        internal static void delete(void *A_0, void *A_1, j.__clr_placement_new_t A_2)
+        internal static void delete(void *pointer, void *where, j.__clr_placement_new_t placement)
         {
         }
 
