@@ -882,7 +882,7 @@ internal partial class Module1
         std._Zero_then_variadic_args_t*  b,
         float*  e)
     {
-        *(float*) a = *(float*) e;
+        *(float*) a = *e;
         return a;
     }
 
@@ -1220,7 +1220,7 @@ internal partial class Module1
         std._Zero_then_variadic_args_t  __unnamed000,
         float*  b)
     {
-        *(float*) a = *(float*) b;
+        *(float*) a = *b;
         return a;
     }
 
