@@ -182,15 +182,15 @@ internal partial class Module1
         // only next links. Reorder these steps and a node ends up pointing at itself or at the
         // wrong neighbour. _Before must not lie inside the range. An empty range (_First equal to
         // _Last) leaves the list unchanged.
-        std.anb* num2 = (std.anb*)(*(int*)((nint)_First + 4));
-        *(int*)num2 = (int)_Last;
-        std.anb* num3 = (std.anb*)(*(int*)((nint)_Last + 4));
-        *(int*)num3 = (int)_Before;
-        std.anb* num4 = (std.anb*)(*(int*)((nint)_Before + 4));
-        *(int*)num4 = (int)_First;
-        *(int*)((nint)_Before + 4) = (int)num3;
-        *(int*)((nint)_Last + 4) = (int)num2;
-        *(int*)((nint)_First + 4) = (int)num4;
+        std.anb* firstPrev = (std.anb*)(*(int*)((nint)_First + 4));
+        *(int*)firstPrev = (int)_Last;
+        std.anb* lastPrev = (std.anb*)(*(int*)((nint)_Last + 4));
+        *(int*)lastPrev = (int)_Before;
+        std.anb* beforePrev = (std.anb*)(*(int*)((nint)_Before + 4));
+        *(int*)beforePrev = (int)_First;
+        *(int*)((nint)_Before + 4) = (int)lastPrev;
+        *(int*)((nint)_Last + 4) = (int)firstPrev;
+        *(int*)((nint)_First + 4) = (int)beforePrev;
         return _Last;
     }
 
@@ -278,12 +278,12 @@ internal partial class Module1
 
     internal unsafe static uint ekp(std.dg* _Keyval)
     {
-        uint num, num3;
-        uint num2 = (uint)(*(int*)((nint)_Keyval + 16));
-        sbyte* ptr = ftd((std.gk*)_Keyval);
-        num3 = 2166136261u;
-        num = 0u;
-        if (0u < num2)
+        uint index, hash;
+        uint length = (uint)(*(int*)((nint)_Keyval + 16));
+        sbyte* chars = ftd((std.gk*)_Keyval);
+        hash = 2166136261u;
+        index = 0u;
+        if (0u < length)
         {
             do
             {
@@ -291,12 +291,12 @@ internal partial class Module1
                 // 2^32. The length comes from offset 16 of the key. An empty key returns the
                 // starting value 2166136261 unchanged. For a single byte b the result is
                 // (2166136261 ^ b) * 16777619 mod 2^32.
-                num3 = ((*(byte*)((nint)ptr + (int)num)) ^ num3) * 16777619u;
-                num = num + 1;
+                hash = ((*(byte*)((nint)chars + (int)index)) ^ hash) * 16777619u;
+                index = index + 1;
             }
-            while (num < num2);
+            while (index < length);
         }
-        return num3;
+        return hash;
     }
 
     internal unsafe static void ekr(std.jd* self, uint _Newcapacity)
@@ -497,21 +497,21 @@ internal partial class Module1
 
     internal unsafe static uint emc(sbyte* _First, uint _Count)
     {
-        uint num, num3;
-        num3 = 2166136261u;
-        num = 0u;
+        uint index, hash;
+        hash = 2166136261u;
+        index = 0u;
         if (0u < _Count)
         {
             do
             {
                 // Same FNV-1a loop as ekp, but over a raw pointer and count. It gives the same
                 // hash as ekp for the same bytes.
-                num3 = ((*(byte*)(num + (nint)_First)) ^ num3) * 16777619u;
-                num = num + 1;
+                hash = ((*(byte*)(index + (nint)_First)) ^ hash) * 16777619u;
+                index = index + 1;
             }
-            while (num < _Count);
+            while (index < _Count);
         }
-        return num3;
+        return hash;
     }
 
     internal unsafe static int* emd(std.jq* _Al, uint* _Count)
@@ -613,15 +613,15 @@ internal partial class Module1
 
     internal unsafe static std.amz* emv(std.amz* _Before, std.amz* _First, std.amz* _Last)
     {
-        std.amz* num2 = (std.amz*)(*(int*)((nint)_First + 4));
-        *(int*)num2 = (int)_Last;
-        std.amz* num3 = (std.amz*)(*(int*)((nint)_Last + 4));
-        *(int*)num3 = (int)_Before;
-        std.amz* num4 = (std.amz*)(*(int*)((nint)_Before + 4));
-        *(int*)num4 = (int)_First;
-        *(int*)((nint)_Before + 4) = (int)num3;
-        *(int*)((nint)_Last + 4) = (int)num2;
-        *(int*)((nint)_First + 4) = (int)num4;
+        std.amz* firstPrev = (std.amz*)(*(int*)((nint)_First + 4));
+        *(int*)firstPrev = (int)_Last;
+        std.amz* lastPrev = (std.amz*)(*(int*)((nint)_Last + 4));
+        *(int*)lastPrev = (int)_Before;
+        std.amz* beforePrev = (std.amz*)(*(int*)((nint)_Before + 4));
+        *(int*)beforePrev = (int)_First;
+        *(int*)((nint)_Before + 4) = (int)lastPrev;
+        *(int*)((nint)_Last + 4) = (int)firstPrev;
+        *(int*)((nint)_First + 4) = (int)beforePrev;
         return _Last;
     }
 
@@ -816,14 +816,14 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool eoh(std.dg* _Left, std.dg* _Right)
     {
-        uint num;
-        sbyte* ptr;
-        uint num2 = (uint)(*(int*)((nint)_Right + 16));
-        ptr = ftd((std.gk*)_Right);
-        num = (uint)(*(int*)((nint)_Left + 16));
+        uint leftLength;
+        sbyte* rightChars;
+        uint rightLength = (uint)(*(int*)((nint)_Right + 16));
+        rightChars = ftd((std.gk*)_Right);
+        leftLength = (uint)(*(int*)((nint)_Left + 16));
         // Keys are equal only when their lengths at offset 16 match and every byte matches. Two
         // empty keys compare equal.
-        return eor(ftd((std.gk*)_Left), num, ptr, num2);
+        return eor(ftd((std.gk*)_Left), leftLength, rightChars, rightLength);
     }
 
     internal unsafe static int* eoi(std.jq* self, uint _Count)

@@ -249,35 +249,34 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void eur(std.adp* a, uint _Newsize, std._Value_init_tag* _Val)
     {
-        int num = *(int*)((nint)a + 4);
-        int num2 = *(int*)a;
-        uint num3 = (uint)(num - num2 >> 2);
-        if (_Newsize < num3)
+        int lastAddress = *(int*)((nint)a + 4);
+        int firstAddress = *(int*)a;
+        uint size = (uint)(lastAddress - firstAddress >> 2);
+        if (_Newsize < size)
         {
-            ATL.dd* num4 = (ATL.dd*)((int)(_Newsize * 4u) + num2);
-            ATL.dd* num5 = (ATL.dd*)num;
-            ATL.dd* num6 = num4;
-            if ((nint)num4 != (nint)num5)
+            ATL.dd* newLast = (ATL.dd*)((int)(_Newsize * 4u) + firstAddress);
+            ATL.dd* oldLast = (ATL.dd*)lastAddress;
+            ATL.dd* element = newLast;
+            if ((nint)newLast != (nint)oldLast)
             {
                 do
                 {
-                    fot(num6);
-                    num6 = (ATL.dd*)((nint)num6 + 4);
+                    fot(element);
+                    element = (ATL.dd*)((nint)element + 4);
                 }
-                while ((nint)num6 != (nint)num5);
+                while ((nint)element != (nint)oldLast);
             }
-            *(int*)((nint)a + 4) = (int)num4;
+            *(int*)((nint)a + 4) = (int)newLast;
         }
-        else if (_Newsize > num3)
+        else if (_Newsize > size)
         {
             // Capacity in elements is (end - begin) >> 2.
-            if (_Newsize > (uint)(*(int*)((nint)a + 8) - num2 >> 2))
+            if (_Newsize > (uint)(*(int*)((nint)a + 8) - firstAddress >> 2))
             {
                 ewb(a, _Newsize, _Val);
                 return;
             }
-            ATL.dd* num7 = (ATL.dd*)num;
-            *(int*)((nint)a + 4) = ewc(num7, _Newsize - num3, (std.adq*)a);
+            *(int*)((nint)a + 4) = ewc((ATL.dd*)lastAddress, _Newsize - size, (std.adq*)a);
         }
     }
     internal static unsafe std.aep* eus(std.aep* a, std._One_then_variadic_args_t __unnamed000, std.adq* _Val1)
@@ -838,24 +837,24 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint ezd(std.ado* a, uint _Newsize)
     {
-        uint num = (uint)((*(int*)((nint)a + 8) - *(int*)a) / 24);
-        uint num2 = djx(a);
-        uint num4 = num >> 1;
-        if (num > num2 - num4)
+        uint capacity = (uint)((*(int*)((nint)a + 8) - *(int*)a) / 24);
+        uint maxSize = djx(a);
+        uint half = capacity >> 1;
+        if (capacity > maxSize - half)
         {
-            return num2;
+            return maxSize;
         }
-        uint num5 = num4 + num;
-        uint num6;
-        if (num5 >= _Newsize)
+        uint grown = half + capacity;
+        uint newCapacity;
+        if (grown >= _Newsize)
         {
-            num6 = num5;
+            newCapacity = grown;
         }
         else
         {
-            num6 = _Newsize;
+            newCapacity = _Newsize;
         }
-        return num6;
+        return newCapacity;
     }
     /// <summary>
     /// Runs only when a new buffer was allocated, shown by a non-null pointer at offset 4. It
@@ -866,16 +865,16 @@ internal partial class Module1
     {
         if (*(int*)((nint)a + 4) != default)
         {
-            ATL.dd* num = (ATL.dd*)(*(int*)((nint)a + 16));
-            ATL.dd* num2 = (ATL.dd*)(*(int*)((nint)a + 12));
-            if (num2 != num)
+            ATL.dd* last = (ATL.dd*)(*(int*)((nint)a + 16));
+            ATL.dd* element = (ATL.dd*)(*(int*)((nint)a + 12));
+            if (element != last)
             {
                 do
                 {
-                    fot(num2);
-                    num2 = (ATL.dd*)((nint)num2 + 4);
+                    fot(element);
+                    element = (ATL.dd*)((nint)element + 4);
                 }
-                while (num2 != num);
+                while (element != last);
             }
             csx(*(int*)((nint)a + 4), (uint)(*(int*)((nint)a + 8) << 2));
         }
@@ -887,22 +886,22 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ezf(std.adp* a, ATL.dd* _Newvec, uint _Newsize, uint _Newcapacity)
     {
-        int num = *(int*)a;
-        if (num != default)
+        int firstAddress = *(int*)a;
+        if (firstAddress != default)
         {
-            ATL.dd* num2 = (ATL.dd*)(*(int*)((nint)a + 4));
-            ATL.dd* num3 = (ATL.dd*)num;
-            if (num3 != num2)
+            ATL.dd* last = (ATL.dd*)(*(int*)((nint)a + 4));
+            ATL.dd* element = (ATL.dd*)firstAddress;
+            if (element != last)
             {
                 do
                 {
-                    fot(num3);
-                    num3 = (ATL.dd*)((nint)num3 + 4);
+                    fot(element);
+                    element = (ATL.dd*)((nint)element + 4);
                 }
-                while (num3 != num2);
+                while (element != last);
             }
-            uint num4 = (uint)(*(int*)a);
-            csx(num4, (uint)((int)((uint)(*(int*)((nint)a + 8)) - num4) >> 2 << 2));
+            uint first = (uint)(*(int*)a);
+            csx(first, (uint)((int)((uint)(*(int*)((nint)a + 8)) - first) >> 2 << 2));
         }
         *(int*)a = (int)_Newvec;
         *(int*)((nint)a + 4) = (int)((int)_Newsize * 4 + (nint)_Newvec);
