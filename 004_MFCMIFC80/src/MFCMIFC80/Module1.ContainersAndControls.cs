@@ -1,4 +1,3 @@
-using MFCMIFC80;
 using System.Runtime.InteropServices;
 
 namespace MFCMIFC80
