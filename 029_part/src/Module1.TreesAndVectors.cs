@@ -358,23 +358,23 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void evi(std.atx* a)
     {
-        std.aty* ptr = (std.aty*)(*(int*)a);
-        if (ptr != null)
+        std.aty* first = (std.aty*)(*(int*)a);
+        if (first != null)
         {
-            std.aty* ptr2 = (std.aty*)(*(int*)((nint)a + 4));
-            std.aty* ptr3 = ptr;
-            if (ptr3 != ptr2)
+            std.aty* last = (std.aty*)(*(int*)((nint)a + 4));
+            std.aty* element = first;
+            if (element != last)
             {
                 do
                 {
-                    fot((ATL.dd*)((nint)ptr3 + 4));
-                    ptr3 = (std.aty*)((nint)ptr3 + 8);
+                    fot((ATL.dd*)((nint)element + 4));
+                    element = (std.aty*)((nint)element + 8);
                 }
-                while (ptr3 != ptr2);
+                while (element != last);
             }
-            uint num = (uint)(*(int*)a);
+            uint block = (uint)(*(int*)a);
             // Capacity bytes are ((end - begin) >> 3) << 3. For example, 5 slots give 40 bytes.
-            csx(num, (uint)((int)((uint)(*(int*)((nint)a + 8)) - num) >> 3 << 3));
+            csx(block, (uint)((int)((uint)(*(int*)((nint)a + 8)) - block) >> 3 << 3));
             *(int*)a = 0;
             *(int*)((nint)a + 4) = 0;
             *(int*)((nint)a + 8) = 0;
@@ -386,23 +386,23 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void evj(std.aua* a)
     {
-        ImportResult* ptr = (ImportResult*)(*(int*)a);
-        if (ptr != null)
+        ImportResult* first = (ImportResult*)(*(int*)a);
+        if (first != null)
         {
-            ImportResult* ptr2 = (ImportResult*)(*(int*)((nint)a + 4));
-            ImportResult* ptr3 = ptr;
-            if (ptr3 != ptr2)
+            ImportResult* last = (ImportResult*)(*(int*)((nint)a + 4));
+            ImportResult* element = first;
+            if (element != last)
             {
                 do
                 {
-                    ert(ptr3);
-                    ptr3 = (ImportResult*)((nint)ptr3 + 20);
+                    ert(element);
+                    element = (ImportResult*)((nint)element + 20);
                 }
-                while (ptr3 != ptr2);
+                while (element != last);
             }
-            uint num = (uint)(*(int*)a);
+            uint block = (uint)(*(int*)a);
             // Capacity bytes are (end - begin) / 20 * 20. For example, 4 slots give 80 bytes.
-            csx(num, (uint)((*(int*)((nint)a + 8) - (int)num) / 20 * 20));
+            csx(block, (uint)((*(int*)((nint)a + 8) - (int)block) / 20 * 20));
             *(int*)a = 0;
             *(int*)((nint)a + 4) = 0;
             *(int*)((nint)a + 8) = 0;
@@ -900,8 +900,8 @@ internal partial class Module1
                 }
                 while (element != last);
             }
-            uint first = (uint)(*(int*)a);
-            csx(first, (uint)((int)((uint)(*(int*)((nint)a + 8)) - first) >> 2 << 2));
+            uint block = (uint)(*(int*)a);
+            csx(block, (uint)((int)((uint)(*(int*)((nint)a + 8)) - block) >> 2 << 2));
         }
         *(int*)a = (int)_Newvec;
         *(int*)((nint)a + 4) = (int)((int)_Newsize * 4 + (nint)_Newvec);
