@@ -39,7 +39,7 @@ namespace JalriLia
         /// <param name="IsAutoExecSymbolHasPosition">if set to <c>true</c> [is automatic execute symbol has position].</param>
         private void ModifyExecutingSymbol(string strategyID, string extraSymbols, bool IsAutoExecSymbolHasPosition = false)
         {
-            //case 573，在執行條件中若有多商品模式時
+            //在執行條件中若有多商品模式時
             //因為定時執行後商品會新增至strategy.symbols,但ATS上的
             //Executer.Symbols並不會更新，若策略同時又在Realtime或Fixed
             //模式，選擇商品時看不到新增的股票。
@@ -70,7 +70,7 @@ namespace JalriLia
             HashSet<string> newSet = new HashSet<string>();
             HashSet<string> tradeIDSet = new HashSet<string>();
 
-            //case 875 - B. 多商品交易策略, 當條件滿足需要新增其他股票時, 若此股票的TradeID已存在交易商品中, 則略過該筆商品
+            //多商品交易策略, 當條件滿足需要新增其他股票時, 若此股票的TradeID已存在交易商品中, 則略過該筆商品
 
             foreach (var extra in extras)
             {
@@ -525,7 +525,6 @@ namespace JalriLia
                         {
                             if (!SoundManager.AddToPlayList(soundSetting.BuySoundPath, strategyID, "buy"))
                             {
-                                //case #2803
                                 string failMessage = string.Format(Resource.SoundNotExist, Resource.Bid, Path.GetFileName(soundSetting.BuySoundPath));
                                 _executionRecordManager.AddCustomExecutionRecord(System.DateTime.Now, "", strategyID, ActionType.StrategyInfo, failMessage);
                             }
@@ -537,7 +536,6 @@ namespace JalriLia
                         {
                             if (!SoundManager.AddToPlayList(soundSetting.SellSoundPath, strategyID, "sell"))
                             {
-                                //case #2803
                                 string failMessage = string.Format(Resource.SoundNotExist, Resource.Ask, Path.GetFileName(soundSetting.SellSoundPath));
                                 _executionRecordManager.AddCustomExecutionRecord(System.DateTime.Now, "", strategyID, ActionType.StrategyInfo, failMessage);
                             }
