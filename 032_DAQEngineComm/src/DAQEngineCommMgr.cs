@@ -2152,21 +2152,21 @@ namespace DAQEngineComm
                 string sReqParam = string.Format("{0},{1}", sKeyword, nMaxCount);
                 waiter = this.GetRequestNumber(eReqType, sReqParam);
 
-                byte[] strTempData = null; 
+                byte[] bufKeyword = null; 
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData = Encoding.GetEncoding("big5").GetBytes(sKeyword);
+                    bufKeyword = Encoding.GetEncoding("big5").GetBytes(sKeyword);
                 }
                 else
                 {
-                    strTempData = Encoding.GetEncoding("gb2312").GetBytes(sKeyword);
+                    bufKeyword = Encoding.GetEncoding("gb2312").GetBytes(sKeyword);
                 }
 
                 data.AddRange(BitConverter.GetBytes(waiter.RequestNumber));
                 data.AddRange(BitConverter.GetBytes(nMaxCount));
                 data.AddRange(BitConverter.GetBytes(0));
-                data.AddRange(BitConverter.GetBytes(strTempData.Length));
-                data.AddRange(strTempData);
+                data.AddRange(BitConverter.GetBytes(bufKeyword.Length));
+                data.AddRange(bufKeyword);
 
                 waiter.IsOK = SendFrame(MakeFrame(data));
             }
@@ -2189,21 +2189,21 @@ namespace DAQEngineComm
                 string sReqParam = string.Format("{0};{1}", sKeyword, nMaxCount);
                 waiter = this.GetRequestNumber(eReqType, sReqParam);
 
-                byte[] strTempData = null;
+                byte[] bufKeyword = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData = Encoding.GetEncoding("big5").GetBytes(sKeyword);
+                    bufKeyword = Encoding.GetEncoding("big5").GetBytes(sKeyword);
                 }
                 else
                 {
-                    strTempData = Encoding.GetEncoding("gb2312").GetBytes(sKeyword);
+                    bufKeyword = Encoding.GetEncoding("gb2312").GetBytes(sKeyword);
                 }
 
                 data.AddRange(BitConverter.GetBytes(waiter.RequestNumber));
                 data.AddRange(BitConverter.GetBytes(nMaxCount));
                 data.AddRange(BitConverter.GetBytes(0));
-                data.AddRange(BitConverter.GetBytes(strTempData.Length));
-                data.AddRange(strTempData);
+                data.AddRange(BitConverter.GetBytes(bufKeyword.Length));
+                data.AddRange(bufKeyword);
 
                 waiter.IsOK = SendFrame(MakeFrame(data));
             }
@@ -2226,40 +2226,40 @@ namespace DAQEngineComm
                 string sReqParam = sExchIDs + sSymbolID; ;
                 waiter = this.GetRequestNumber(eReqType, sReqParam);
 
-                byte[] strTempData1 = null;
+                byte[] bufExchIDs = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData1 = Encoding.GetEncoding("big5").GetBytes(sExchIDs); 
+                    bufExchIDs = Encoding.GetEncoding("big5").GetBytes(sExchIDs); 
                 }
                 else
                 {
-                    strTempData1 = Encoding.GetEncoding("gb2312").GetBytes(sExchIDs); 
+                    bufExchIDs = Encoding.GetEncoding("gb2312").GetBytes(sExchIDs); 
                 }
 
-                byte[] strTempData2 = null;
+                byte[] bufSymbolID = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData2 = Encoding.GetEncoding("big5").GetBytes(sSymbolID); 
+                    bufSymbolID = Encoding.GetEncoding("big5").GetBytes(sSymbolID); 
                 }
                 else
                 {
-                    strTempData2 = Encoding.GetEncoding("gb2312").GetBytes(sSymbolID);
+                    bufSymbolID = Encoding.GetEncoding("gb2312").GetBytes(sSymbolID);
                 }
 
-                byte[] strTempData3 = null;
+                byte[] bufReqParam = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData3 = Encoding.GetEncoding("big5").GetBytes(sReqParam);
+                    bufReqParam = Encoding.GetEncoding("big5").GetBytes(sReqParam);
                 }
                 else
                 {
-                    strTempData3 = Encoding.GetEncoding("gb2312").GetBytes(sReqParam);
+                    bufReqParam = Encoding.GetEncoding("gb2312").GetBytes(sReqParam);
                 }
 
                 data.AddRange(BitConverter.GetBytes(waiter.RequestNumber));
-                data.AddRange(BitConverter.GetBytes(strTempData2.Length));
-                data.AddRange(BitConverter.GetBytes(strTempData1.Length));
-                data.AddRange(strTempData3);
+                data.AddRange(BitConverter.GetBytes(bufSymbolID.Length));
+                data.AddRange(BitConverter.GetBytes(bufExchIDs.Length));
+                data.AddRange(bufReqParam);
 
                 waiter.IsOK = SendFrame(MakeFrame(data));
             }
@@ -2282,63 +2282,63 @@ namespace DAQEngineComm
                 string sReqParam = sGroupID + sSubGroup1 + sSubGroup2 + sSubGroup3; ;
                 waiter = this.GetRequestNumber(eReqType, sReqParam);
 
-                byte[] strTempData1 = null;
+                byte[] bufGroupID = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData1 = Encoding.GetEncoding("big5").GetBytes(sGroupID);
+                    bufGroupID = Encoding.GetEncoding("big5").GetBytes(sGroupID);
                 }
                 else
                 {
-                    strTempData1 = Encoding.GetEncoding("gb2312").GetBytes(sGroupID);
+                    bufGroupID = Encoding.GetEncoding("gb2312").GetBytes(sGroupID);
                 }
 
-                byte[] strTempData2 = null;
+                byte[] bufSubGroup1 = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData2 = Encoding.GetEncoding("big5").GetBytes(sSubGroup1);
+                    bufSubGroup1 = Encoding.GetEncoding("big5").GetBytes(sSubGroup1);
                 }
                 else
                 {
-                    strTempData2 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup1);
+                    bufSubGroup1 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup1);
                 }
 
-                byte[] strTempData3 = null;
+                byte[] bufSubGroup2 = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData3 = Encoding.GetEncoding("big5").GetBytes(sSubGroup2);
+                    bufSubGroup2 = Encoding.GetEncoding("big5").GetBytes(sSubGroup2);
                 }
                 else
                 {
-                    strTempData3 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup2);
+                    bufSubGroup2 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup2);
                 }
 
 
-                byte[] strTempData4 = null;
+                byte[] bufSubGroup3 = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData4 = Encoding.GetEncoding("big5").GetBytes(sSubGroup3);
+                    bufSubGroup3 = Encoding.GetEncoding("big5").GetBytes(sSubGroup3);
                 }
                 else
                 {
-                    strTempData4 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup3);
+                    bufSubGroup3 = Encoding.GetEncoding("gb2312").GetBytes(sSubGroup3);
                 }
 
-                byte[] strTempData5 = null;
+                byte[] bufReqParam = null;
                 if (GlobalData.IsBIG5)
                 {
-                    strTempData5 = Encoding.GetEncoding("big5").GetBytes(sReqParam);
+                    bufReqParam = Encoding.GetEncoding("big5").GetBytes(sReqParam);
                 }
                 else
                 {
-                    strTempData5 = Encoding.GetEncoding("gb2312").GetBytes(sReqParam);
+                    bufReqParam = Encoding.GetEncoding("gb2312").GetBytes(sReqParam);
                 }
 
                 data.AddRange(BitConverter.GetBytes(waiter.RequestNumber));
-                data.AddRange(BitConverter.GetBytes(strTempData1.Length));
-                data.AddRange(BitConverter.GetBytes(strTempData2.Length));
-                data.AddRange(BitConverter.GetBytes(strTempData3.Length));
-                data.AddRange(BitConverter.GetBytes(strTempData4.Length));
-                data.AddRange(strTempData5);
+                data.AddRange(BitConverter.GetBytes(bufGroupID.Length));
+                data.AddRange(BitConverter.GetBytes(bufSubGroup1.Length));
+                data.AddRange(BitConverter.GetBytes(bufSubGroup2.Length));
+                data.AddRange(BitConverter.GetBytes(bufSubGroup3.Length));
+                data.AddRange(bufReqParam);
 
                 waiter.IsOK = SendFrame(MakeFrame(data));
             }
