@@ -13,7 +13,7 @@ namespace XQRTDExcelX64
         public RTDUpdateEventHandler OnRTDUpdateEventHandler;
         private IRtdServer _server;
         private string _rtdServerName;
-        private List<int> _myTopId = new List<int>();
+        private List<int> _myTopicIds = new List<int>();
         private int _HeartbeatInterval = 1;
 
         public RTDUpdateEvent(RTDUpdateEventHandler rTDUpdateEventHandler,
@@ -50,11 +50,11 @@ namespace XQRTDExcelX64
         {
             // Every tracked topic is disconnected before the list is cleared. A topic added twice
             // is disconnected twice.
-            foreach (int id in _myTopId)
+            foreach (int id in _myTopicIds)
             {
                 _server.DisconnectData(id);
             }
-            _myTopId.Clear();
+            _myTopicIds.Clear();
         }
 
         public object Subscribe(int topicID, string args)
@@ -63,7 +63,7 @@ namespace XQRTDExcelX64
             // Only one argument string is forwarded as a one-element array. The inner server sees
             // Strings.GetValue(0) only.
             object[] o = new object[] { args };
-            _myTopId.Add(topicID);
+            _myTopicIds.Add(topicID);
             Array strings = o;
             bool newDataFlag = true;
             result = _server.ConnectData(topicID, ref strings, ref newDataFlag);
@@ -77,7 +77,7 @@ namespace XQRTDExcelX64
         public void UnSubscribe(int topicID)
         {
             _server.DisconnectData(topicID);
-            _myTopId.Remove(topicID);
+            _myTopicIds.Remove(topicID);
         }
 
         public int HeartbeatInterval
