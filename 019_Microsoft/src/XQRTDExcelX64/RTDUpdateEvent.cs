@@ -59,16 +59,13 @@ namespace XQRTDExcelX64
 
         public object Subscribe(int topicID, string args)
         {
-            object result;
             // Only one argument string is forwarded as a one-element array. The inner server sees
             // Strings.GetValue(0) only.
             object[] o = new object[] { args };
             _myTopicIds.Add(topicID);
             Array strings = o;
             bool newDataFlag = true;
-            result = _server.ConnectData(topicID, ref strings, ref newDataFlag);
-
-            return result;
+            return _server.ConnectData(topicID, ref strings, ref newDataFlag);
         }
 
         /// <summary>
