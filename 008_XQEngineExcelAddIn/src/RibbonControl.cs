@@ -422,7 +422,7 @@ namespace XQEngineExcelAddIn
                 int col = nColStart;
 
                 string sExcelDataSource = dlgPopup.SelectFreq.ExcelName;
-                int nFieldCount = dlgPopup.DataCount;
+                int nBarCount = dlgPopup.DataCount;
 
                 Tuple<string, string> item = dlgPopup.ResultDataStockNO;
                 // Without a selected security nothing is written; the space check has already run
@@ -434,8 +434,8 @@ namespace XQEngineExcelAddIn
 
                 cell[row, col] = item.Item1 + "(" + item.Item2 + ")";
 
-                int nFieldCount2 = dlgPopup.ResultQuoteFieldIDList.Count;
-                for (int iFieldIndex = 1; iFieldIndex < nFieldCount2; iFieldIndex++)
+                int nFieldCount = dlgPopup.ResultQuoteFieldIDList.Count;
+                for (int iFieldIndex = 1; iFieldIndex < nFieldCount; iFieldIndex++)
                 {
                     // Headers here show the raw field IDs rather than display names; column 0
                     // holds the security caption.
@@ -447,13 +447,13 @@ namespace XQEngineExcelAddIn
                 {
                     if (dlgPopup.UseSingleFormulaOnCell == true)
                     {
-                        for (long iRow = 0; iRow < nFieldCount; iRow++)
+                        for (long iRow = 0; iRow < nBarCount; iRow++)
                         {
                             for (int iCol = 0; iCol < dlgPopup.ResultQuoteFieldIDList.Count; iCol++)
                             {
                                 // The Kline topic addresses a value by row and column index, not
                                 // by a field ID, so the column order must match the server's.
-                                cell[row + iRow, col + iCol] = "=" + "ALDEDOR|Kline!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + nFieldCount + "-" + iRow + "-" + iCol + (char)39;
+                                cell[row + iRow, col + iCol] = "=" + "ALDEDOR|Kline!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + nBarCount + "-" + iRow + "-" + iCol + (char)39;
                             }
                         }
                     }
@@ -464,20 +464,19 @@ namespace XQEngineExcelAddIn
 
                         object from = cell[row - nBiasRow, col - nBiasCol];
                         int toColIndex = cell.Column;
-                        // One array formula covers nFieldCount (the bar count) rows by
-                        // nFieldCount2 columns, computed with the same bias arithmetic as the
-                        // history path.
-                        object to = cell[row + nFieldCount - 1 - nBiasRow, (col + nFieldCount2) - toColIndex];
-                        cell.Range[from, to].FormulaArray = "=" + "ALDEDOR|Kline!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + nFieldCount + (char)39;
+                        // One array formula covers nBarCount rows by nFieldCount columns,
+                        // computed with the same bias arithmetic as the history path.
+                        object to = cell[row + nBarCount - 1 - nBiasRow, (col + nFieldCount) - toColIndex];
+                        cell.Range[from, to].FormulaArray = "=" + "ALDEDOR|Kline!" + (char)39 + item.Item2 + "-" + sExcelDataSource + "-" + nBarCount + (char)39;
                     }
                 }
                 else
                 {
-                    for (long iRow = 0; iRow < nFieldCount; iRow++)
+                    for (long iRow = 0; iRow < nBarCount; iRow++)
                     {
                         for (int iCol = 0; iCol < dlgPopup.ResultQuoteFieldIDList.Count; iCol++)
                         {
-                            cell[row + iRow, col + iCol] = string.Format("=RTD(\"xqrtd.rtdserver\",,\"{0}\")", "KLine-" + item.Item2 + "-" + sExcelDataSource + "-" + nFieldCount + "-" + iRow + "-" + iCol);
+                            cell[row + iRow, col + iCol] = string.Format("=RTD(\"xqrtd.rtdserver\",,\"{0}\")", "KLine-" + item.Item2 + "-" + sExcelDataSource + "-" + nBarCount + "-" + iRow + "-" + iCol);
                         }
                     }
                 }
