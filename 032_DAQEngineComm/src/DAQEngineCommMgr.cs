@@ -1205,8 +1205,7 @@ namespace DAQEngineComm
         }
         public static int GetIntPrice(double value, int nDP)
         {
-            int p = (int)(value * _base[nDP] + 0.5);
-            return p;
+            return (int)(value * _base[nDP] + 0.5);
         }
         public RTItem GetRTItem(string sFullID, bool bIsRTID = true)
         {
