@@ -222,7 +222,7 @@ namespace DAQEngineComm.RT
                     bOk = true;
                 }
                 else
-                    value = -999999999;
+                    value = RTFieldValue._RT_NullValue;
             }
             else
             {
@@ -232,7 +232,7 @@ namespace DAQEngineComm.RT
                     bOk = true;
                 }
                 else
-                    value = -999999999;
+                    value = RTFieldValue._RT_NullValue;
             }
             m_RWLock.ExitReadLock();
             return bOk;
@@ -251,7 +251,7 @@ namespace DAQEngineComm.RT
                 bOk = true;
             }
             else
-                value = -999999999;
+                value = RTFieldValue._RT_NullValue;
             m_RWLock.ExitReadLock();
             return bOk;
         }
@@ -265,7 +265,7 @@ namespace DAQEngineComm.RT
                 bOk = true;
             }
             else
-                value = -999999999.0;
+                value = RTFieldValue._RT_NullValue;
             m_RWLock.ExitReadLock();
             return bOk;
         }
@@ -342,7 +342,7 @@ namespace DAQEngineComm.RT
                     bOk = true;
                 }
                 else
-                    mapField[tag] = -999999999;
+                    mapField[tag] = RTFieldValue._RT_NullValue;
             }
             m_RWLock.ExitReadLock();
             return bOk;
@@ -363,7 +363,7 @@ namespace DAQEngineComm.RT
                     bOk = true;
                 }
                 else
-                    mapField[tag] = -999999999;
+                    mapField[tag] = RTFieldValue._RT_NullValue;
             }
             m_RWLock.ExitReadLock();
             return bOk;

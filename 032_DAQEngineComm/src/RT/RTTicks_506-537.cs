@@ -21,7 +21,7 @@ namespace DAQEngineComm.RT
         {
             // The sentinel -999999999 is left in the out value whenever false is returned: for a
             // null tick, a tick of another record type, or a field this record does not carry.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             // A null tick and a tick of another record type both return false rather than
             // throwing, so a mismatched accessor reads nothing.
@@ -224,7 +224,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -392,7 +392,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -521,7 +521,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -637,7 +637,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -712,7 +712,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -830,7 +830,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -900,7 +900,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -956,7 +956,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -1119,7 +1119,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -1280,7 +1280,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -1384,7 +1384,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -1488,7 +1488,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;
@@ -1610,7 +1610,7 @@ namespace DAQEngineComm.RT
 
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null)
                 return false;

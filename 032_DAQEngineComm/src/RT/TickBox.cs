@@ -391,7 +391,7 @@ namespace DAQEngineComm.RT
                 return GetValue(tickbase, field, out value);
             }
 
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             return false;
         }
         public virtual bool GetValue(int nTickIdx, RTField field, out string value)
@@ -413,7 +413,7 @@ namespace DAQEngineComm.RT
                 return GetValue(tickbase, field, out value);
             }
 
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             return false;
         }
         /// <summary>
@@ -422,7 +422,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public virtual bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             return false;
         }
         public virtual bool GetValue(IRTTick tickbase, RTField field, out string value)
@@ -432,7 +432,7 @@ namespace DAQEngineComm.RT
         }
         public virtual bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             return false;
         }
 

@@ -24,7 +24,7 @@ namespace DAQEngineComm.RT
         {
             // Sentinel returned whenever the call fails: a null tick, a tick of another class or
             // an unsupported field.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
 

@@ -22,7 +22,7 @@ namespace DAQEngineComm.RT
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
             // Sentinel left in value whenever the call returns false.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
 

@@ -20,7 +20,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
 

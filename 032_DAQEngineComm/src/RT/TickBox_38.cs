@@ -27,7 +27,7 @@ namespace DAQEngineComm.RT
         {
             // The sentinel is set before any check, so every false return hands back -999999999
             // rather than a stale value.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

@@ -19,7 +19,7 @@ namespace DAQEngineComm.RT
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
             // The sentinel -999999999 is returned on every failure.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

@@ -26,7 +26,7 @@ namespace DAQEngineComm.RT
         {
             // The sentinel -999999999 is set first, so callers can tell a failed read even when
             // they ignore the return value.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

@@ -25,7 +25,7 @@ namespace DAQEngineComm.RT
         {
             // The sentinel -999999999 is set first, so a failed read is recognisable even if the
             // return value is ignored.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

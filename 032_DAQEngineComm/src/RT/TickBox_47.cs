@@ -23,7 +23,7 @@ namespace DAQEngineComm.RT
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
             // Failures leave value at -999999999.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

@@ -19,7 +19,7 @@ namespace DAQEngineComm.RT
         {
             // Sentinel reported whenever the lookup fails: a null or foreign tick, or a field this
             // record does not carry.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
 

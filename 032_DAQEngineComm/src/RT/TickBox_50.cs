@@ -17,7 +17,7 @@ namespace DAQEngineComm.RT
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
             // Failure sentinel, returned together with false.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
 

@@ -24,7 +24,7 @@ namespace DAQEngineComm.RT
         {
             // The out value is set before any early return, so on a false result callers see
             // -999999999.0 rather than a real figure.
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null) return false;
 
             RTTick_56 tick = tickbase as RTTick_56;
@@ -99,7 +99,7 @@ namespace DAQEngineComm.RT
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
             // Same placeholder rule as the double reader: every false return leaves -999999999.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null) return false;
 

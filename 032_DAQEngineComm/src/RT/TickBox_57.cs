@@ -18,7 +18,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null) return false;
 
             RTTick_57 tick = tickbase as RTTick_57;
@@ -85,7 +85,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null) return false;
 

@@ -18,7 +18,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null) return false;
 
             RTTick_58 tick = tickbase as RTTick_58;
@@ -40,7 +40,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null) return false;
 

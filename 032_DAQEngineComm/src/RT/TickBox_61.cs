@@ -18,7 +18,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null) return false;
 
             RTTick_61 tick = tickbase as RTTick_61;
@@ -45,7 +45,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
 
             if (tickbase == null) return false;
 

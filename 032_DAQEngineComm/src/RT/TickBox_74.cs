@@ -25,7 +25,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override Boolean GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;
@@ -63,7 +63,7 @@ namespace DAQEngineComm.RT
         /// </summary>
         public override Boolean GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
             {
                 return false;

@@ -24,7 +24,7 @@ namespace DAQEngineComm.RT
         {
             // Sentinel returned whenever the method returns false. Callers must check the bool and
             // not the value, because a real field could hold the same number.
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             // A null tick and a tick of another record kind both fail quietly with false and do
             // not throw.
             if (tickbase == null)
@@ -45,7 +45,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_62 tick = tickbase as RTTick_62;
@@ -122,7 +122,7 @@ namespace DAQEngineComm.RT
         {
             // Each overload sets its own sentinel before any check, so the out value is defined on
             // every return path.
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_63 tick = tickbase as RTTick_63;
@@ -215,7 +215,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_64 tick = tickbase as RTTick_64;
@@ -322,7 +322,7 @@ namespace DAQEngineComm.RT
         /* get double */
         public override bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_65 tick = tickbase as RTTick_65;
@@ -342,7 +342,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_65 tick = tickbase as RTTick_65;
@@ -410,7 +410,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_66 tick = tickbase as RTTick_66;
@@ -500,13 +500,13 @@ namespace DAQEngineComm.RT
         {
             // This kind exposes no double fields, so every double read fails and leaves the
             // sentinel.
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             return false;
         }
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_67 tick = tickbase as RTTick_67;
@@ -569,7 +569,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_68 tick = tickbase as RTTick_68;
@@ -664,7 +664,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_69 tick = tickbase as RTTick_69;
@@ -761,7 +761,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_7 tick = tickbase as RTTick_7;
@@ -855,7 +855,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_70 tick = tickbase as RTTick_70;
@@ -931,7 +931,7 @@ namespace DAQEngineComm.RT
         /* get double */
         public override bool GetValue(IRTTick tickbase, RTField field, out double value)
         {
-            value = -999999999.0;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_71 tick = tickbase as RTTick_71;
@@ -956,7 +956,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_71 tick = tickbase as RTTick_71;
@@ -1029,7 +1029,7 @@ namespace DAQEngineComm.RT
         /* get int */
         public override bool GetValue(IRTTick tickbase, RTField field, out int value)
         {
-            value = -999999999;
+            value = RTFieldValue._RT_NullValue;
             if (tickbase == null)
                 return false;
             RTTick_72 tick = tickbase as RTTick_72;
