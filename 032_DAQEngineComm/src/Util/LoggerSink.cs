@@ -72,8 +72,8 @@ namespace DAQEngineComm.Util
 			// it enabled.
 			if(node.Attributes["Enable"]!=null)
 			{
-				string b = node.Attributes["Enable"].Value;
-				if(b == "0")
+				string sEnable = node.Attributes["Enable"].Value;
+				if(sEnable == "0")
 				{
 					m_fEnabled = false;
 				}
