@@ -72,7 +72,7 @@ namespace CyleRix.UserControls {
             }
             // The cast picks the private overload that places rows on the panel rather than
             // recursing into this one.
-            this.AddItems((IEnumerable<XSSelecterItem>)this._rowItems);
+            this.AddItems(this._rowItems);
         }
 
         public IEnumerable<XSSelecterItem> SelectedItems {
@@ -130,7 +130,7 @@ namespace CyleRix.UserControls {
         private void Timer_Elapsed(object sender, ElapsedEventArgs e) {
             this.Dispatcher.InvokeAsync(() => {
                 if (string.IsNullOrEmpty(this.SearchTextBox.Text)) {
-                    this.AddItems((IEnumerable<XSSelecterItem>)this._rowItems);
+                    this.AddItems(this._rowItems);
                 }
                 else {
                     var text = this.SearchTextBox.Text;

@@ -459,7 +459,7 @@ namespace CyleRix.Utility
             Func<string> CaculateLocalHistory = () =>
             {
                 XQScriptSetting setting = strategy.ScriptSetting;
-                PreExecuteState state = setting.EnableHistory ? (PreExecuteState)WizardStrategyBuilder.PreExecuteTime.ConvertBack(setting.TotalbarType) : PreExecuteState.None;
+                PreExecuteState state = setting.EnableHistory ? WizardStrategyBuilder.PreExecuteTime.ConvertBack(setting.TotalbarType) : PreExecuteState.None;
                 int count = setting.Totalbar;
                 DateTime untilOn = setting.TotalbarDate;
                 switch (state)

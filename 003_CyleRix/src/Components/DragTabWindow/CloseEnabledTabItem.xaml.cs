@@ -513,7 +513,7 @@ namespace CyleRix.Components.DragTabWindow
                     actualDpiX = 96 * source.CompositionTarget.TransformToDevice.M11;
                     actualDpiY = 96 * source.CompositionTarget.TransformToDevice.M22;
                 }
-                contextMenu.LayoutTransform = new ScaleTransform(dpi / (actualDpiX / (double)96), dpi / (actualDpiY / (double)96));
+                contextMenu.LayoutTransform = new ScaleTransform(dpi / (actualDpiX / 96), dpi / (actualDpiY / 96));
                 contextMenu.IsOpen = true;
             }
         }

@@ -1254,7 +1254,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel
             var scriptSetting = s.ScriptSetting;
             this.History.Enabled = true;
             this.History.Type = scriptSetting.EnableHistory
-                ? (PreExecuteState)WizardStrategyBuilder.PreExecuteTime.ConvertBack(scriptSetting.DateType)
+                ? WizardStrategyBuilder.PreExecuteTime.ConvertBack(scriptSetting.DateType)
                 : PreExecuteState.None;
             this.History.Count = scriptSetting.Days;
             this.History.Date = scriptSetting.Date;

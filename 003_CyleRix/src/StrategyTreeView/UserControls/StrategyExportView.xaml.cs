@@ -165,7 +165,7 @@ namespace CyleRix.StrategyTreeView.UserControls
                 // Ticking sets ancestors from their direct children and, for a folder, ticks every
                 // visible descendant. Unticking clears all descendants first, then recomputes
                 // ancestors, so each parent reflects whether any direct child stays ticked.
-                var item = (TreeViewItem)this.FindParent<TreeViewItem>(checkBox);
+                var item = this.FindParent<TreeViewItem>(checkBox);
                 if (item == null) { return; }
                 UpperItemExportStatusChange(item);
                 var headersource = item.Header as ExportHeaderSource;
@@ -176,7 +176,7 @@ namespace CyleRix.StrategyTreeView.UserControls
             }
             else
             {
-                var item = (TreeViewItem)this.FindParent<TreeViewItem>(checkBox);
+                var item = this.FindParent<TreeViewItem>(checkBox);
                 if (item == null) { return; }
                 UnderItemExportStatusChange(item, false, true);
                 UpperItemExportStatusChange(item);

@@ -30,7 +30,7 @@ namespace CyleRix.Utility.XamlExtension
 
         public object ItemList
         {
-            get { return (object)GetValue(ItemListProperty); }
+            get { return GetValue(ItemListProperty); }
             set { SetValue(ItemListProperty, value); }
         }
 
@@ -40,7 +40,7 @@ namespace CyleRix.Utility.XamlExtension
 
         public object SelectedItems
         {
-            get { return (object)GetValue(SelectedItemsProperty); }
+            get { return GetValue(SelectedItemsProperty); }
             set { SetValue(SelectedItemsProperty, value); }
         }
 
@@ -50,7 +50,7 @@ namespace CyleRix.Utility.XamlExtension
 
         public object SelectAllHeader
         {
-            get { return (object)GetValue(SelectAllHeaderProperty); }
+            get { return GetValue(SelectAllHeaderProperty); }
             set { SetValue(SelectAllHeaderProperty, value); }
         }
 

@@ -327,7 +327,7 @@ namespace CyleRix.Utility.XamlExtension
             var gridViewColumn = d as GridViewColumn;
             if (gridViewColumn == null) return;
 
-            if (!(bool)GetIsVisible(gridViewColumn))
+            if (!GetIsVisible(gridViewColumn))
             {
                 // The current width is saved before it is set to 0, so showing the column again
                 // can restore it.
