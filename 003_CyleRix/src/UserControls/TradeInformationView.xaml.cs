@@ -466,8 +466,7 @@ namespace CyleRix.UserControls
         }
         public object GetTemporaryData()
         {
-            object result = null;
-            return result;
+            return null;
         }
         private void TradeInformationView_SizeChanged(object sender, SizeChangedEventArgs e)
         {

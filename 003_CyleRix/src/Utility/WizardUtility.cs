@@ -246,15 +246,13 @@ namespace CyleRix.Utility
             {
                 strategy.ScriptSetting.Script = script;
             }
-            var result2 = OpenWizardImplementation(out result, default, 0, strategy, null, null, nameChecker, owner);
-            return result2;
+            return OpenWizardImplementation(out result, default, 0, strategy, null, null, nameChecker, owner);
         }
         public static bool ModifyStrategy(XSTradeStrategy inputStrategy, int jumpIndex = -1)
         {
             var nameChecker = NameCheckerForModifyStrategy(() => inputStrategy) ;
             // The default of -1 opens the wizard without jumping to a page.
-            var result = OpenWizardImplementation(out var _, default, jumpIndex, inputStrategy, null, null, nameChecker);
-            return result;
+            return OpenWizardImplementation(out var _, default, jumpIndex, inputStrategy, null, null, nameChecker);
         }
 
 
@@ -322,8 +320,7 @@ namespace CyleRix.Utility
         /// </summary>
         public static bool DebugModifyStrategy(XSTradeStrategy inputStrategy, IStrategySettingWizardService serv, Action<Window> doOnWindow, int jumpIndex = -1)
         {
-            var result = OpenWizardImplementation(out var _, serv, jumpIndex, inputStrategy, doOnWindow);
-            return result;
+            return OpenWizardImplementation(out var _, serv, jumpIndex, inputStrategy, doOnWindow);
         }
         /// <summary>
         /// The manager is created on first use and shared by every wizard call.

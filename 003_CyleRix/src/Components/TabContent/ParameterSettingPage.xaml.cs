@@ -215,8 +215,7 @@ namespace CyleRix.Components.TabContent
 
         public object GetTemporaryData()
         {
-            var data = "123";
-            return data;
+            return "123";
         }
 
         /// <summary>

@@ -389,8 +389,7 @@ namespace CyleRix.StrategyOverview.View
             // A single account is wrapped into a one-element array. A null value gives an array
             // holding one null.
             var account = (OverviewAccount)value;
-            var lst = new[] { account };
-            return lst;
+            return new[] { account };
         }
     }
 }

@@ -135,8 +135,7 @@ namespace CyleRix.StrategyProfit.Service
         {
             DragReorderListViewModel data = new DragReorderListViewModel();
             data.InitItems(rows);
-            DragReorderViewModel drag = new DragReorderViewModel(data);
-            return drag;
+            return new DragReorderViewModel(data);
         }
 
         private IList<DragReorderListItemViewModel> ToRows(IList<IColumnSetting> settings)

@@ -658,8 +658,7 @@ namespace CyleRix.StrategyProfit.ViewModel
                  filtered = data.Where(i => filter.Invoke(i)).OrderBy(i => i, comparer).ToArray();
                  nonFiltered = data.Where(i => !filter.Invoke(i));
                  var partialRow = filtered.Take(50); // 描繪較少的前幾筆後，再描繪全部保持流暢。
-                 var result = dataToRows(partialRow);
-                 return result;
+                 return dataToRows(partialRow);
              })));
 
             // Reads `filtered` and `nonFiltered` captured by the first pass. It depends on
@@ -668,8 +667,7 @@ namespace CyleRix.StrategyProfit.ViewModel
             var remainingRows = Observable.FromAsync(() => Task.Run((Func<IList<SymbolProfitRow>>)(() =>
              {
                  var remaining = nonFiltered.Concat(filtered.Skip(50));
-                 var result = dataToRows(remaining);
-                 return result;
+                 return dataToRows(remaining);
              })));
             // `IsDataReady` goes back to true only when the second batch arrives. An empty second
             // batch still sets it, even though the `Where` below drops that batch.

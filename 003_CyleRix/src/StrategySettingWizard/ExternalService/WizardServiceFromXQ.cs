@@ -523,8 +523,7 @@ namespace CyleRix.StrategySettingWizard.ExternalService
 
         private static string GetSymbolName(string id)
         {
-            string name = XqSymbolUtil.GenGroupSymbolShowName(SymbolGroupType.Symbol, id);
-            return name;
+            return XqSymbolUtil.GenGroupSymbolShowName(SymbolGroupType.Symbol, id);
         }
 
         string ISymbolNameGetter.GetSymbolName(string id)

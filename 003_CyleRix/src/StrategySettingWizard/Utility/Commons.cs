@@ -88,8 +88,7 @@ namespace CyleRix.StrategySettingWizard.Utility
                 }
             }
 
-            RelayCommand<string> cmd = new RelayCommand<string>(openUrl, true);
-            return cmd;
+            return new RelayCommand<string>(openUrl, true);
         }
 
         /// <summary>

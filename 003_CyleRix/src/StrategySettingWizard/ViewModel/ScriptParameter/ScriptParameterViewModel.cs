@@ -70,8 +70,7 @@ namespace CyleRix.StrategySettingWizard.ViewModel.ScriptParameter
         {
             get
             {
-                var hasErrors = Parameters.Any(i => i.HasErrors);
-                return hasErrors;
+                return Parameters.Any(i => i.HasErrors);
             }
         }
 
