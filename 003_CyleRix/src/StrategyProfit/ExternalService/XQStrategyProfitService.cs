@@ -207,29 +207,27 @@ namespace CyleRix.StrategyProfit.ExternalService
     {
       // A null reference means the manager holds no profit entry for this strategy and symbol
       // pair; the false return lets the caller keep its current values.
-      var fe = ProfitManager.GetStrategySymbolProfitRef(ID.StrategyID, ID.SymbolID);
+      var symbolProfit = ProfitManager.GetStrategySymbolProfitRef(ID.StrategyID, ID.SymbolID);
 
-      if (fe == null)
+      if (symbolProfit == null)
       {
         resultData = null;
         return false;
       }
 
-      DetailProfitData sm = new DetailProfitData
+      resultData = new DetailProfitData
       {
-        AskDeal = fe.ProfitData.QuantitySold,
-        BidDeal = fe.ProfitData.QuantityBought,
-        IntradayProfit = fe.SectionCProfit,
+        AskDeal = symbolProfit.ProfitData.QuantitySold,
+        BidDeal = symbolProfit.ProfitData.QuantityBought,
+        IntradayProfit = symbolProfit.SectionCProfit,
         StrategyName = this.StrategyManager.GetStrategyName(ID.StrategyID),
-        StrategyPosition = fe.ProfitData.Position,
-        StrategyProfit = fe.TotalProfit,
+        StrategyPosition = symbolProfit.ProfitData.Position,
+        StrategyProfit = symbolProfit.TotalProfit,
         SymbolName = GetSymbolName(ID.SymbolID),
-        TraderPosition = fe.ProfitData.RealtimeFilled,
-        ValidEntructedAsk = fe.ProfitData.QuantitySelling,
-        ValidEntructedBid = fe.ProfitData.QuantityBuying
+        TraderPosition = symbolProfit.ProfitData.RealtimeFilled,
+        ValidEntructedAsk = symbolProfit.ProfitData.QuantitySelling,
+        ValidEntructedBid = symbolProfit.ProfitData.QuantityBuying
       };
-
-      resultData = sm;
 
       return true;
     }
@@ -394,9 +392,9 @@ namespace CyleRix.StrategyProfit.ExternalService
     {
       // An unknown strategy is reported as not enabled for real deals rather than raising an
       // error.
-      var e = StrategyManager.GetClonedStrategy(strategyID);
-      if (e == null) return false;
-      return e.TradeParameter.Account.EnableRealDeal;
+      var strategy = StrategyManager.GetClonedStrategy(strategyID);
+      if (strategy == null) return false;
+      return strategy.TradeParameter.Account.EnableRealDeal;
     }
 
     public bool IsStrategyRunning(string strategyID)

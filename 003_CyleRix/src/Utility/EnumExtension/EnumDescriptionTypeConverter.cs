@@ -24,8 +24,8 @@ namespace CyleRix.Utility.EnumExtension {
         }
 
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType) {
-            if (value is Enum obj1 && destinationType == typeof(string))
-                return GetEnumDescription(obj1);
+            if (value is Enum enumValue && destinationType == typeof(string))
+                return GetEnumDescription(enumValue);
 
             // A member name converted to string yields that member's description.
             return (value is string name && destinationType == typeof(string)) ? GetEnumDescription(this.EnumType, name) : base.ConvertTo(context, culture, value, destinationType);
