@@ -18,31 +18,31 @@ namespace CyleRix.Utility
         private class SelectableItem<T1> : ISelectableItem<T1>
         {
             private SelectableItemFactory<T1> _factory;
-            private T1 _v;
+            private T1 _value;
             private CompositeDisposable _disposer;
 
             bool ISelectableItem<T1>.IsSelected
             {
-                get { return _factory.IsSelectedGetter(_v); }
-                set { _factory.IsSelectedSetter(_v, value); }
+                get { return _factory.IsSelectedGetter(_value); }
+                set { _factory.IsSelectedSetter(_value, value); }
             }
             IObservable<bool> ISelectableItem<T1>.IsSelectedNotifySequence
             {
-                get { return _factory.IsSelectedNotifySequence(_v); }
+                get { return _factory.IsSelectedNotifySequence(_value); }
             }
 
             bool ISelectableItem<T1>.IsFiltered
             {
-                get { return _factory.IsFilteredGetter(_v); }
+                get { return _factory.IsFilteredGetter(_value); }
             }
             IObservable<bool> ISelectableItem<T1>.IsFilteredNotifySequence
             {
-                get { return _factory.IsFilteredNotifySequence(_v); }
+                get { return _factory.IsFilteredNotifySequence(_value); }
             }
 
             T1 ISelectableItem<T1>.Value
             {
-                get { return _v; }
+                get { return _value; }
             }
 
 
@@ -57,7 +57,7 @@ namespace CyleRix.Utility
                 // Holds the subscriptions that the manager adds in Attach; it is disposed on
                 // detach or Clear.
                 this._disposer = new CompositeDisposable();
-                this._v = value;
+                this._value = value;
             }
 
         }
