@@ -28,8 +28,7 @@ public class DbHelper
 			get
 			{
 				//依照此格式轉換，否則會有誤差
-				DateTime result = DateTime.Parse( DateTime.Now.ToString( "yyyy/MM/dd HH:mm:ss.fff" ) );
-				return result;
+				return DateTime.Parse( DateTime.Now.ToString( "yyyy/MM/dd HH:mm:ss.fff" ) );
 			}
 		}
 	}

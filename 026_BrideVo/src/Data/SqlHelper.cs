@@ -270,8 +270,7 @@ namespace BrideVo.Data
             // The reader is disposed even if the mapping throws.
             using (var dr = cmd.ExecuteReader())
             {
-                var result = DbHelper.ConvertData<T>(dr, false, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
-                return result;
+                return DbHelper.ConvertData<T>(dr, false, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
             }
         }
         /// <summary>

@@ -139,8 +139,7 @@ namespace BrideVo.Common.HttpHelper
                     // into 500.
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
-                    int status = Int32.Parse(response.Headers.GetValues("Status").FirstOrDefault());
-                    return status;
+                    return Int32.Parse(response.Headers.GetValues("Status").FirstOrDefault());
                 }
                 catch (HttpRequestException ex)
                 {
@@ -181,8 +180,7 @@ namespace BrideVo.Common.HttpHelper
                     var response = await _httpClient.GetAsync(requestUri);
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
-                    int status = Int32.Parse(response.Headers.GetValues("Status").FirstOrDefault());
-                    return status;
+                    return Int32.Parse(response.Headers.GetValues("Status").FirstOrDefault());
                 }
                 catch (HttpRequestException ex)
                 {

@@ -79,8 +79,7 @@ namespace BrideVo.Common.Process
                 // example, "s.cpp" becomes "s.obj", and every input must contain a '.'.
                 var linker = settor.Linker + $" /OUT:\"{ _dllName}.dll\" /INCREMENTAL \"{ GlobalConfig.XSFolder}{GlobalConfig.LibDir}{settor.PrecompiledHeaderName}.lib\" /MANIFEST:NO /DEBUG /PDB:\"{ _dllName}.pdb\" /SUBSYSTEM:WINDOWS /MACHINE:{settor.Machine} /TLBID:1 /DYNAMICBASE /NXCOMPAT /IMPLIB:\"{ _dllName}.lib\" /DLL "
                     + string.Join(" ", in_files.Select(f => $"\"{f.Substring(0,f.LastIndexOf('.')) }.obj\""));
-                var makeCommand = platform + " && " + compiler + " && " + linker;
-                return makeCommand;
+                return platform + " && " + compiler + " && " + linker;
             }
 
             if(toolset is ToolsetGcc)
