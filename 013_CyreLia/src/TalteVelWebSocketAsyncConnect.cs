@@ -225,8 +225,7 @@ namespace CyreLia
 
         public virtual int DoAcceptProtocal()
         {
-            int ret = 1;
-            return ret;
+            return 1;
         }
 
         public override void Begin()
@@ -352,8 +351,7 @@ namespace CyreLia
 
         public virtual int ProcessSendMessage(DJEventHead head, Hashtable itemMap)
         {
-            int ret = 0;
-            return ret;
+            return 0;
         }
     }
 }
