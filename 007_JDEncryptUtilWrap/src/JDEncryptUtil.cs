@@ -320,8 +320,7 @@ namespace JDEncryptUtilWrap
                 strB.Append(t[i].ToString("X2"));
             }
 
-            string encrypted = strB.ToString();
-            return encrypted;
+            return strB.ToString();
         }
 
         /// <summary>
@@ -362,8 +361,7 @@ namespace JDEncryptUtilWrap
 
             // Decoding with the same system code page as SysJust_Encrypt round-trips the text only
             // on machines that share that code page.
-            string decrypted = Encoding.Default.GetString(res2);
-            return decrypted;
+            return Encoding.Default.GetString(res2);
         }
 
         private static byte HexToByte(string hex)
