@@ -291,7 +291,7 @@ namespace JDEncryptUtilWrap
             // system code page, not the Encoding property. SysJust_Decrypt must decode with that
             // same encoding.
             byte[] input_bytes = Encoding.Default.GetBytes(plain.ToString());
-            byte[] t;
+            byte[] cipherBytes;
 
 
             // The returned status is not inspected here, so a permission problem would only show
@@ -300,13 +300,13 @@ namespace JDEncryptUtilWrap
 
 
             // 加密
-            EncryptStatus encryptStatus = Encrypt.EnCode(input_bytes, out t);
+            EncryptStatus encryptStatus = Encrypt.EnCode(input_bytes, out cipherBytes);
 
 
             // 檢查加密結果
             if (encryptStatus.Code != EncryptStatusCode.Success)
             {
-                // If EnCode reports anything other than Success, t is not read.
+                // If EnCode reports anything other than Success, cipherBytes is not read.
                 throw new InvalidOperationException($"EnCode: {encryptStatus.Code}, {encryptStatus.Message}");
             }
 
@@ -315,9 +315,9 @@ namespace JDEncryptUtilWrap
             StringBuilder strB = new StringBuilder();
             // Each byte becomes two uppercase hex digits. For example, {0x0A, 0xFF} becomes
             // "0AFF", so the output length is always twice the ciphertext length.
-            for (int i = 0; i < t.Length; i++)
+            for (int i = 0; i < cipherBytes.Length; i++)
             {
-                strB.Append(t[i].ToString("X2"));
+                strB.Append(cipherBytes[i].ToString("X2"));
             }
 
             return strB.ToString();
@@ -329,29 +329,29 @@ namespace JDEncryptUtilWrap
         /// </summary>
         public static string SysJust_Decrypt(object encrypted)
         {
-            string ts = encrypted.ToString();
+            string hexText = encrypted.ToString();
 
             // Two characters make one byte, and integer division drops a trailing odd character.
             // For example, "0AF" gives one byte, 0x0A.
-            byte[] ts2 = new byte[ts.Length / 2];
+            byte[] cipherBytes = new byte[hexText.Length / 2];
 
             string temp;
             int index = 0;
-            for (int i = 0; i < ts2.Length; ++i)
+            for (int i = 0; i < cipherBytes.Length; ++i)
             {
                 // index advances by 2 per byte, so character pairs are read strictly left to
                 // right.
-                temp = ts[index].ToString() + ts[index + 1].ToString();
+                temp = hexText[index].ToString() + hexText[index + 1].ToString();
                 // A non-hex pair such as "G1" makes byte.Parse throw a FormatException.
-                ts2[i] = HexToByte(temp);
+                cipherBytes[i] = HexToByte(temp);
                 index += 2;
             }
-            byte[] res2;
+            byte[] plainBytes;
 
 
             // 執行解密
             Encrypt.Permission();
-            EncryptStatus decryptStatus = Encrypt.DeCode(ts2, out res2);
+            EncryptStatus decryptStatus = Encrypt.DeCode(cipherBytes, out plainBytes);
 
             // 檢查解密結果
             if (decryptStatus.Code != EncryptStatusCode.Success)
@@ -361,7 +361,7 @@ namespace JDEncryptUtilWrap
 
             // Decoding with the same system code page as SysJust_Encrypt round-trips the text only
             // on machines that share that code page.
-            return Encoding.Default.GetString(res2);
+            return Encoding.Default.GetString(plainBytes);
         }
 
         private static byte HexToByte(string hex)
