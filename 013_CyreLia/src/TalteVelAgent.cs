@@ -2075,15 +2075,15 @@ namespace CyreLia
                             {
                                 responses.Add(response);
 
-                                int ds1 = _jsonData1.Count;
-                                int ds2 = 0;
+                                int rowCount = _jsonData1.Count;
+                                int pageSize = 0;
                                 foreach (JsonData jObj in _jsonData1)
                                 {
-                                    ds2 = Server.GetJsonDataInt(jObj, "pageSize");
+                                    pageSize = Server.GetJsonDataInt(jObj, "pageSize");
                                     break;
                                 }
 
-                                if (ds1 > ds2)
+                                if (rowCount > pageSize)
                                 {
                                     pageId++;
                                 }
@@ -2347,34 +2347,34 @@ namespace CyreLia
                                 itemMap["symbol"]   = Server.GetJsonDataString(jObj, "name");
                                 itemMap["cate"]     = Server.GetJsonDataString(jObj, "assetClass");
 
-                                JsonData jd1        = Server.GetJsonDataJData(jObj, "bond");
-                                itemMap["faceValue"] = Server.GetJsonDataDouble(jd1, "principalValue").ToString();
+                                JsonData bond       = Server.GetJsonDataJData(jObj, "bond");
+                                itemMap["faceValue"] = Server.GetJsonDataDouble(bond, "principalValue").ToString();
 
-                                JsonData jd21       = Server.GetJsonDataJData(jd1, "si");
-                                if (jd21 != null)
+                                JsonData securityIds = Server.GetJsonDataJData(bond, "si");
+                                if (securityIds != null)
                                 {
-                                    foreach (JsonData jObj21 in jd21)
+                                    foreach (JsonData securityId in securityIds)
                                     {
-                                        string key21= Server.GetJsonDataString(jObj21, "is");
-                                        if(key21 == "ISIN")
+                                        string idType = Server.GetJsonDataString(securityId, "is");
+                                        if(idType == "ISIN")
                                         {
-                                            itemMap["isin"] = Server.GetJsonDataString(jObj21, "id");
+                                            itemMap["isin"] = Server.GetJsonDataString(securityId, "id");
                                             break;
                                         }
                                     }
                                 }
 
-                                JsonData jd25       = Server.GetJsonDataJData(jd1, "bondContract");
-                                if(jd25 != null)
+                                JsonData bondContracts = Server.GetJsonDataJData(bond, "bondContract");
+                                if(bondContracts != null)
                                 {
-                                    foreach (JsonData jObj25 in jd25)
+                                    foreach (JsonData bondContract in bondContracts)
                                     {
-                                        JsonData jd26   = Server.GetJsonDataJData(jObj25, "hb");
-                                        if(jd26 != null)
+                                        JsonData hb     = Server.GetJsonDataJData(bondContract, "hb");
+                                        if(hb != null)
                                         {
-                                            foreach (JsonData jObj26 in jd26)
+                                            foreach (JsonData hbItem in hb)
                                             {
-                                                itemMap["lotSize"] = Server.GetJsonDataDouble(jObj26, "mt").ToString();
+                                                itemMap["lotSize"] = Server.GetJsonDataDouble(hbItem, "mt").ToString();
                                                 break;
                                             }
                                         }
