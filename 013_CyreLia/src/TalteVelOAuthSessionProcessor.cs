@@ -102,8 +102,8 @@ namespace CyreLia
         {
             // Only the listed event names are handled; any other name falls through and is
             // ignored.
-            string val00 = FenroDex.GetDataValue(head.EventName, string.Empty, 0);
-            switch (val00)
+            string eventName = FenroDex.GetDataValue(head.EventName, string.Empty, 0);
+            switch (eventName)
             {
                 case "AUTH":
                     ProcessAUTH(head, itemMap);

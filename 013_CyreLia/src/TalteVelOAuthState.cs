@@ -118,7 +118,7 @@ namespace CyreLia
 		/// </summary>
 		public static TalteVelOAuthState Load(string filename)
 		{
-			TalteVelOAuthState val00 = null;
+			TalteVelOAuthState state = null;
 			if (!string.IsNullOrEmpty(filename))
 			{
 				try
@@ -126,7 +126,7 @@ namespace CyreLia
 					if (System.IO.File.Exists(filename))
 					{
 						string data = System.IO.File.ReadAllText(filename, System.Text.Encoding.UTF8);
-						val00 = JsonMapper.ToObject<TalteVelOAuthState>(data);
+						state = JsonMapper.ToObject<TalteVelOAuthState>(data);
 					}
 				}
 				catch(Exception ex)
@@ -136,7 +136,7 @@ namespace CyreLia
 					FenroDex.LogException(mesg, ex, 10, null);
 				}
 			}
-			return val00;
+			return state;
 		}
 	
 		/// <summary>
@@ -151,8 +151,8 @@ namespace CyreLia
 				{
 					// GetDirectoryName returns empty for a bare filename. No directory is then
 					// created and the file is written relative to the current directory.
-					string dir0 = System.IO.Path.GetDirectoryName(filename);
-					if (!string.IsNullOrEmpty(dir0) && !System.IO.Directory.Exists(dir0)) { System.IO.Directory.CreateDirectory(dir0); }
+					string dir = System.IO.Path.GetDirectoryName(filename);
+					if (!string.IsNullOrEmpty(dir) && !System.IO.Directory.Exists(dir)) { System.IO.Directory.CreateDirectory(dir); }
 					// Every public member, token strings included, is written to the file as plain
 					// JSON.
 					string data = JsonMapper.ToJson(this);

@@ -296,14 +296,14 @@ namespace CyreLia
             {
             }
             byte[] text = bjBuffer.GetByte();
-            DJEventContent djtaskContent_2 = new DJEventContent();
-            djtaskContent_2.Head.EventName = "WEBSOCKETRECEIVE";
-            djtaskContent_2.Head.Value = m_access_token;
+            DJEventContent content = new DJEventContent();
+            content.Head.EventName = "WEBSOCKETRECEIVE";
+            content.Head.Value = m_access_token;
             // Value carries the access token and Mesg the session token, the same layout as the
             // WEBSOCKETCLOSE event, so the processor can tie received data to this session.
-            djtaskContent_2.Head.Mesg = m_session_token;
-            djtaskContent_2.Obj = text;
-            OAuthWebSocketProcessor.SendMessage(djtaskContent_2);
+            content.Head.Mesg = m_session_token;
+            content.Obj = text;
+            OAuthWebSocketProcessor.SendMessage(content);
             return 1;
         }
 
