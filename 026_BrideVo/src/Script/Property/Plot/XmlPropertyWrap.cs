@@ -227,21 +227,21 @@ namespace BrideVo.Script.Property.Plot
 			// Keeps this plot's entry count for colors. Example: this "1,2,3" and source "7,8"
 			// gives "7,8,3"; this "1,2" and source "7,8,9" gives "7,8". A null source leaves
 			// colors unchanged; a null current value throws.
-			var n1 = colors.Split(',').Count();
-			var n2 = plot.colors == null ? 0 : plot.colors.Split(',').Count();
-			if (n2 == n1)
+			var currentCount = colors.Split(',').Count();
+			var sourceCount = plot.colors == null ? 0 : plot.colors.Split(',').Count();
+			if (sourceCount == currentCount)
 			{
 				this.colors = plot.colors;
 			}
-			else if (n1 > n2 && n2 != 0)
+			else if (currentCount > sourceCount && sourceCount != 0)
 			{
 				var tempCurrent = this.colors.Split(',');
-				this.colors = string.Format(@"{0},{1}", plot.colors, string.Join(@",", tempCurrent.Skip(n2).Take(n1 - n2).ToArray()));
+				this.colors = string.Format(@"{0},{1}", plot.colors, string.Join(@",", tempCurrent.Skip(sourceCount).Take(currentCount - sourceCount).ToArray()));
 			}
-			else if (n1 < n2)
+			else if (currentCount < sourceCount)
 			{
 				var tempPlot = plot.colors.Split(',');
-				this.colors = string.Join(@",", tempPlot.Take(n1).ToArray());
+				this.colors = string.Join(@",", tempPlot.Take(currentCount).ToArray());
 			}
 		}
 	}
