@@ -132,7 +132,7 @@ namespace XSLynxCompileForm.Models
             var storage = new XQScriptStore.StorageMSSql() { DryRun = this.DryRun };
 
             this.Text = "查詢腳本";
-            var mm = await storage.QueryScriptsAsync(new
+            var scripts = await storage.QueryScriptsAsync(new
             {
                 AppId = this.AppId,
                 UserId = this.UserId,
@@ -144,7 +144,7 @@ namespace XSLynxCompileForm.Models
                 cancel_token.ThrowIfCancellationRequested();
                 // Groups names case-insensitively, then by type; only auto-trade (entry) groups are cut to
                 // their newest entry by UpdateTime, other types keep all rows.
-                mm = mm.GroupBy(s => s.Name, StringComparer.OrdinalIgnoreCase)
+                scripts = scripts.GroupBy(s => s.Name, StringComparer.OrdinalIgnoreCase)
                     .SelectMany(g => g.GroupBy(s => s.Scripttype).SelectMany(gg =>
                     {
                         //依類型處理, 進入點只處理最新一筆.
@@ -162,18 +162,18 @@ namespace XSLynxCompileForm.Models
 
                 // Only function and auto-trade (entry) scripts are compiled; other types are dropped after the
                 // Entry reduction.
-                mm = mm.Where(s => allowScriptTypes.Contains((BrideVo.Script.ScriptType)s.Scripttype));
+                scripts = scripts.Where(s => allowScriptTypes.Contains((BrideVo.Script.ScriptType)s.Scripttype));
 
                 // A missing or unparsable ForceCompile setting counts as false, leaving only
                 // uncompiled scripts or succeeded ones whose target file is out of date.
                 if (!bool.TryParse(BrideVo.Common.GlobalConfig.Configuration.AppSettings("ForceCompile"), out var forceCompile) || !forceCompile)
                 {
-                    mm = mm.Where(s => s.Compiled == false || (s.Succeeded && !BrideVo.Common.Script.ScriptDocExtensions.IsTargetFileUpToDate(s, config, BrideVo.Common.EngineMode.None, null).Result));
+                    scripts = scripts.Where(s => s.Compiled == false || (s.Succeeded && !BrideVo.Common.Script.ScriptDocExtensions.IsTargetFileUpToDate(s, config, BrideVo.Common.EngineMode.None, null).Result));
                 }
 
                 // With nothing left to compile the method returns before building a parser or
                 // dependency graph.
-                if (!mm.Any())
+                if (!scripts.Any())
                 {
                     this.Text = "沒有腳本需要編譯。";
                     return;
@@ -183,7 +183,7 @@ namespace XSLynxCompileForm.Models
 
                 this.Text = "分析相依性中 ...";
                 var tracker = new XSLynxCompile.FunctionTracker(config) { Storage = storage };
-                var build_order = parser.GetBuildOrder(mm, tracker, cancel_token, false);
+                var build_order = parser.GetBuildOrder(scripts, tracker, cancel_token, false);
 
                 cancel_token.ThrowIfCancellationRequested();
 
@@ -207,10 +207,10 @@ namespace XSLynxCompileForm.Models
                     var listRunToCompletion = tasks.Where(t => done.Contains(t.Key) == false && t.Value.IsCompleted);
                     if (listRunToCompletion.Any() == false)
                     {
-                        var tts = tasks.Keys.Except(done).Select(kk => tasks[kk]).ToArray();
+                        var pendingTasks = tasks.Keys.Except(done).Select(script => tasks[script]).ToArray();
                         // When nothing new has finished, block until any unfinished task
                         // completes; cancellation throws OperationCanceledException here.
-                        Task.WaitAny(tts, cancel_token);
+                        Task.WaitAny(pendingTasks, cancel_token);
                     }
                     else
                     {
