@@ -191,19 +191,19 @@ public class TinyWindowViewModel : ViewModelBase {
                     return i;
                 });
 
-                var g = new FunctionTracker(this.Config) { Storage = storage };
+                var tracker = new FunctionTracker(this.Config) { Storage = storage };
 
                 Status = App.FindResource("buildCompileOrder");
                 IsIndeterminate = true;
-                var p = new DependentGraphParser(this.Config);
+                var parser = new DependentGraphParser(this.Config);
                 // ToList fixes the order once, so the IndexOf lookups in the progress handler see
                 // the same list the compile ran from.
-                var ordered = p.GetBuildOrder(scripts, g, cts.Token).ToList();
+                var ordered = parser.GetBuildOrder(scripts, tracker, cts.Token).ToList();
                 Status = App.FindResource("readyToCompile");
                 ScriptsToCompile = scripts.Count();
 
                 var startAt = DateTime.UtcNow;
-                await Task.WhenAll(p.ParallelCompileAsync(this.Config, ordered, storage, g, stage.WorkingDirectory, cts.Token)
+                await Task.WhenAll(parser.ParallelCompileAsync(this.Config, ordered, storage, tracker, stage.WorkingDirectory, cts.Token)
                     .Select(async k => {
                         ScriptDoc script = k.Key;
                         // The continuation is given cts.Token, so after cancel it is itself
