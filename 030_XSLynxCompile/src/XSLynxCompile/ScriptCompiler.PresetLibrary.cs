@@ -132,8 +132,8 @@ namespace XSLynxCompile
                         // Type is added only after the rebuild, so the rebuild query carries
                         // Preset and Table but the folder query and delete also filter by Type.
                         query.Type = (int)request.Type;
-                        var td = await storage.QueryScriptFoldersAsync((object)query);
-                        if (td.Any())
+                        var folders = await storage.QueryScriptFoldersAsync((object)query);
+                        if (folders.Any())
                         {
                             await storage.DeleteScriptFoldersAsync((object)query);
                         }
