@@ -84,15 +84,15 @@ namespace TalteVelUI
 		{
 		    double dpiResize = 0;
 		    Graphics graphic = this.CreateGraphics();
-		    float vsNTDpiX = 96f;
-		    float vsNTDpiY = 96f;
+		    float baseDpi = 96f;
+		    float dpi = 96f;
 		    try
 		    {
-		        vsNTDpiY = graphic.DpiX;
+		        dpi = graphic.DpiX;
 		    }
 		    finally
 		    {
-		        dpiResize = vsNTDpiY / vsNTDpiX;
+		        dpiResize = dpi / baseDpi;
 		        graphic.Dispose();
 		    }
 		    
