@@ -28,25 +28,25 @@ namespace Antlr
             m_rewriter = new TokenStreamRewriter(tokens);
 
             //是否需要空格
-            m_is_blank_before[13] = false;
+            m_is_blank_before[FormatterLexer.Comma] = false;
             // Entries are indexed by token type, so each type used here must stay below the table
             // size of 64.
-            m_is_blank_before[15] = false;
-            m_is_blank_before[1] = false;
-            m_is_blank_before[11] = false;
-            m_is_blank_after[11] = false;
-            m_is_blank_before[12] = false;
-            m_is_blank_before[9] = false;
-            m_is_blank_after[9] = false;
-            m_is_blank_before[10] = false;
-            m_is_blank_before[14] = false;
-            m_is_blank_after[14] = false;
-            m_is_blank_before[46] = false;
-            m_is_blank_after[46] = false;
-            m_is_blank_before[47] = false;
-            m_is_blank_after[47] = false;
-            m_is_blank_after[48] = false;
-            m_is_blank_after[48] = false;
+            m_is_blank_before[FormatterLexer.Semi] = false;
+            m_is_blank_before[FormatterLexer.RParen] = false;
+            m_is_blank_before[FormatterLexer.LBracket] = false;
+            m_is_blank_after[FormatterLexer.LBracket] = false;
+            m_is_blank_before[FormatterLexer.RBracket] = false;
+            m_is_blank_before[FormatterLexer.LParen] = false;
+            m_is_blank_after[FormatterLexer.LParen] = false;
+            m_is_blank_before[FormatterLexer.Colon] = false;
+            m_is_blank_before[FormatterLexer.ColonEq] = false;
+            m_is_blank_after[FormatterLexer.ColonEq] = false;
+            m_is_blank_before[FormatterLexer.Newline] = false;
+            m_is_blank_after[FormatterLexer.Newline] = false;
+            m_is_blank_before[FormatterLexer.BlockComment] = false;
+            m_is_blank_after[FormatterLexer.BlockComment] = false;
+            m_is_blank_after[FormatterLexer.LineComment] = false;
+            m_is_blank_after[FormatterLexer.LineComment] = false;
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Antlr
 
                 // Never adds a space after a type-46 token, nor before a token that
                 // ExitUNARYEXP_UNARY marked.
-                if (pre_token.Type != 46 && !m_no_blank_before.Contains(index))
+                if (pre_token.Type != FormatterLexer.Newline && !m_no_blank_before.Contains(index))
                 {
                     // An operator position forces a space; otherwise a space is added only when
                     // both tables allow it.
