@@ -123,7 +123,7 @@ namespace XQScriptTranslator
 
             // Symbols are collected as a ';'-separated list; the trailing separator is trimmed and
             // the rest is emitted as one C++ string literal.
-            string sSymbol = "\"" + m_builderCPPSymbol.ToString().TrimEnd(';').ToString() + "\"";
+            string sSymbol = "\"" + m_builderCPPSymbol.ToString().TrimEnd(';') + "\"";
             string sSymbolGroupField = CombineSymbolGroupField();
 
             string sRetType = "ScriptFnc<" + m_sRetType + ">";

@@ -310,7 +310,7 @@ namespace XQScriptParser.Node
 
     protected virtual string GetArgList( IELTranslator translator, bool bBreak, int nTab )
     {
-      var args = (string) null;
+      string args = null;
       for (var i = 0; i < Arguments.Count; i++)
       {
         // Integer arguments are given a (double) cast so that they match the double overloads in

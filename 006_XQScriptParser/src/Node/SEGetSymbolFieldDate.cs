@@ -69,7 +69,7 @@ namespace XQScriptParser.Node
             // is upper-cased, so "2330.tw" and "2330.TW" produce the same code.
             if (Arguments[SymbolIdx] is SEVarRefNode)
             {
-                sSymbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.ToString().Replace("\"",""));
+                sSymbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.Replace("\"",""));
             }
             else
             {

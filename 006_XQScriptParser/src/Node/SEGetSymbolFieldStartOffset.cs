@@ -60,7 +60,7 @@ namespace XQScriptParser.Node
             // upper-cased.
             if (Arguments[SymbolIdx] is SEVarRefNode)
             {
-                sSymbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.ToString().Replace("\"", ""));
+                sSymbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.Replace("\"", ""));
             }
             else
             {

@@ -66,7 +66,7 @@ namespace XQScriptParser.Node
 			// literal symbol is upper-cased.
 			if (Arguments[SymbolIdx] is SEVarRefNode)
 			{
-				sTR_SYMBOL = "_" + (varmap.GetInputIndex((Arguments[SymbolIdx].TokenText.ToString().Replace("\"", "")))).ToString();
+				sTR_SYMBOL = "_" + (varmap.GetInputIndex((Arguments[SymbolIdx].TokenText.Replace("\"", "")))).ToString();
 			}
 			else
 			{

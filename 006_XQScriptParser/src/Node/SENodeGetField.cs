@@ -263,7 +263,7 @@ namespace XQScriptParser.Node
             if(Param!=null && Param.GetELCode() != "")
             {
                 if (Param is SEVarRefNode)
-                    p = string.Format(", \"{0}\", {1}", "_" + varmap.GetInputIndex(Param.TokenText.ToString().Replace(@"""", "")).ToString(), (int)Param.Type);
+                    p = string.Format(", \"{0}\", {1}", "_" + varmap.GetInputIndex(Param.TokenText.Replace(@"""", "")).ToString(), (int)Param.Type);
                 else
                 {
                     switch (Param.Type)
@@ -342,7 +342,7 @@ namespace XQScriptParser.Node
             if (param_node != null && param_node.GetELCode() != "")
             {
                 if (param_node is SEVarRefNode)
-                    return string.Format("_{0}", varmap.GetInputIndex(param_node.TokenText.ToString().Replace(@"""", "")));
+                    return string.Format("_{0}", varmap.GetInputIndex(param_node.TokenText.Replace(@"""", "")));
                 else
                     return TranslateOption(param_node, translator, false, 0).Replace("\"", "");
             }
@@ -359,7 +359,7 @@ namespace XQScriptParser.Node
             if (param_node != null && param_node.GetELCode() != "")
             {
                 if (param_node is SEVarRefNode)
-                    p = string.Format("_{0}", varmap.GetInputIndex(param_node.TokenText.ToString().Replace(@"""", "")));
+                    p = string.Format("_{0}", varmap.GetInputIndex(param_node.TokenText.Replace(@"""", "")));
                 else
                 {
                     // This reads the Param property, not param_node, so the caller is expected to
@@ -892,7 +892,7 @@ namespace XQScriptParser.Node
         {
             string symbol = string.Empty;
             if (Arguments[SymbolIdx] is SEVarRefNode)
-                symbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.ToString().Replace(@"""", "")).ToString();
+                symbol = "_" + varmap.GetInputIndex(Arguments[SymbolIdx].TokenText.Replace(@"""", "")).ToString();
             else if (ExceptionSIDParser.Global.IsDefined(Arguments[SymbolIdx].GetELCode()))
             {
                 symbol = ExceptionSIDParser.Global.GetAttr(Arguments[SymbolIdx].GetELCode());

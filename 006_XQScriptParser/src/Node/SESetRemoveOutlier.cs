@@ -53,16 +53,16 @@ namespace XQScriptParser.Node
             else if (realIdx == 1)
             {
                 // The only allowed name is Value, compared without case.
-                if (!(((SENamedParam)(object)Arguments[realIdx]).Name.Equals("Value", StringComparison.OrdinalIgnoreCase)))
+                if (!(((SENamedParam)Arguments[realIdx]).Name.Equals("Value", StringComparison.OrdinalIgnoreCase)))
                 {
                     throw new ELException("E1059", Arguments[realIdx].NodeInfo, new object[]
                     {
                         this.FunctionLiteral,
                         realIdx + 1,
-                        ((SENamedParam)(object)Arguments[realIdx]).Name
+                        ((SENamedParam)Arguments[realIdx]).Name
                     });
                 }
-                Value = ((SENamedParam)(object)Arguments[realIdx]).Value;
+                Value = ((SENamedParam)Arguments[realIdx]).Value;
                 // Value must be a Float that is constant before execution, since it goes into an
                 // init statement.
                 if (Value.Type != ELType.Float || !ELUtils.UpdateAndCheckPreExecConstOfNode(Value, parser.CurrentScript))
