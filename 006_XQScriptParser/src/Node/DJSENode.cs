@@ -314,7 +314,7 @@ namespace XQScriptParser.Node
             Script.Extra.Remove(typeof(BrideVo.Script.Property.Extra.FirstBarDate));
             Script.Extra.Set(fbd);
             Script.Extra.Remove(typeof(BrideVo.Script.Property.Extra.IsScriptSetTB));
-            bif = $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";          
+            bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";          
             translator.AddCPPEvalInitStatement(bif + ";");
             return "";
         }
@@ -485,13 +485,13 @@ namespace XQScriptParser.Node
             {
                 if (Arguments[0].Type == BrideVo.Common.ELType.STRING)
                 {
-                    return $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab)}, {Arguments[1].NodeTranslate(translator, bBreak, nTab)})";
+                    return $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab)}, {Arguments[1].NodeTranslate(translator, bBreak, nTab)})";
                 }
                 else
                 {
                     // A numeric key is wrapped in quotes so the generated call always receives a
                     // string key.
-                    return $"{"BIF"}::{FunctionLiteral}(this, \"{Arguments[0].NodeTranslate(translator, bBreak, nTab)}\", {Arguments[1].NodeTranslate(translator, bBreak, nTab)})";
+                    return $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, \"{Arguments[0].NodeTranslate(translator, bBreak, nTab)}\", {Arguments[1].NodeTranslate(translator, bBreak, nTab)})";
                 }
             }
             string Space = string.Empty;
@@ -506,10 +506,10 @@ namespace XQScriptParser.Node
             string args = $", \"{Space}\", {sFreq}";
             if (Arguments[0].Type == BrideVo.Common.ELType.STRING)
             {
-                return $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab)}, {Arguments[1].NodeTranslate(translator, bBreak, nTab)}" + args + ")";
+                return $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab)}, {Arguments[1].NodeTranslate(translator, bBreak, nTab)}" + args + ")";
             }
 
-            return $"{"BIF"}::{FunctionLiteral}(this, \"{Arguments[0].NodeTranslate(translator, bBreak, nTab)}\", {Arguments[1].NodeTranslate(translator, bBreak, nTab)}" + args + ")";
+            return $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, \"{Arguments[0].NodeTranslate(translator, bBreak, nTab)}\", {Arguments[1].NodeTranslate(translator, bBreak, nTab)}" + args + ")";
 
         }
         public SESetSharedValue(SESetSharedValue node) : base(node)
@@ -542,7 +542,7 @@ namespace XQScriptParser.Node
         }
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)
         {
-            string bif = $"{"BIF"}::{FunctionLiteral}(this, {GetArgList(translator, bBreak, nTab).TrimEnd(',')})";          
+            string bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {GetArgList(translator, bBreak, nTab).TrimEnd(',')})";          
             translator.AddCPPEvalInitStatement(bif + ";");            
             return "";
         }
@@ -613,10 +613,10 @@ namespace XQScriptParser.Node
                 {
                     val = "1"
                 });
-                bif = $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";
+                bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";
                
             }
-            bif = $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')}, {Freq})";
+            bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')}, {Freq})";
             translator.AddCPPEvalInitStatement(bif + ";");            
             return "";
         }
@@ -673,7 +673,7 @@ namespace XQScriptParser.Node
             Script.Extra.Remove(typeof(BrideVo.Script.Property.Extra.TotalBar));
             Script.Extra.Set(tb);
             Script.Extra.Remove(typeof(BrideVo.Script.Property.Extra.IsScriptSetFBD));
-            bif = $"{"BIF"}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";         
+            bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {Arguments[0].NodeTranslate(translator, bBreak, nTab).TrimEnd(',')})";         
             translator.AddCPPEvalInitStatement(bif + ";");
             return "";
         }
@@ -700,7 +700,7 @@ namespace XQScriptParser.Node
 
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)
         {
-            string bif = $"{"BIF"}::{FunctionLiteral}(this, {GetArgList(translator, bBreak, nTab).TrimEnd(',')})";
+            string bif = $"{STRING_BUILTIN_FUNC_NAME}::{FunctionLiteral}(this, {GetArgList(translator, bBreak, nTab).TrimEnd(',')})";
             // The call goes into the generated constructor, so it runs once per instance rather
             // than on every bar.
             translator.AddCPPConstructorStatement(bif + ";");
@@ -739,7 +739,7 @@ namespace XQScriptParser.Node
         {
             // The function name is fixed and no this pointer is passed, unlike the other built-ins
             // here.
-            return $"{"BIF"}::StrCompare({GetArgList(translator, bBreak, nTab).TrimEnd(',')})";
+            return $"{STRING_BUILTIN_FUNC_NAME}::StrCompare({GetArgList(translator, bBreak, nTab).TrimEnd(',')})";
         }
 
         public override SENode Clone()

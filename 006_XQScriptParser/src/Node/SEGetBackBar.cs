@@ -54,7 +54,7 @@ namespace XQScriptParser.Node
     public override string NodeTranslate(IELTranslator translator, bool bBreak, int nTab)
     {
             return string.Format("{0}::{1}(this, {2})",
-                                 "BIF", FunctionLiteral, Freq );
+                                 STRING_BUILTIN_FUNC_NAME, FunctionLiteral, Freq );
     }
 
     public override SENode Clone()

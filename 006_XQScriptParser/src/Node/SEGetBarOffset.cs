@@ -59,12 +59,12 @@ namespace XQScriptParser.Node
 			// variant, with the offset last in both.
 			if ( 1 == Arguments.Count )
 			{
-				return string.Format( "{0}::{1}(this, {2}, {3})", "BIF", FunctionLiteral,
+				return string.Format( "{0}::{1}(this, {2}, {3})", STRING_BUILTIN_FUNC_NAME, FunctionLiteral,
 															Arguments[0].NodeTranslate(translator, bBreak, nTab), args);
 			}
 			else
 			{
-				return string.Format( "{0}::{1}{2}(this, {3}, {4}, {5})", "BIF", FunctionLiteral, "SupportTime",
+				return string.Format( "{0}::{1}{2}(this, {3}, {4}, {5})", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, "SupportTime",
 															Arguments[0].NodeTranslate(translator, bBreak, nTab),
 															Arguments[1].NodeTranslate(translator, bBreak, nTab),
 															args);

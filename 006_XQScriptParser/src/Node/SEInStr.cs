@@ -30,11 +30,11 @@ namespace XQScriptParser.Node
             // third.
             if (Arguments.Count == 2)
             {
-                return string.Format("{0}::{1}({2}, {3}, 1)", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab));
+                return string.Format("{0}::{1}({2}, {3}, 1)", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab));
             }
             else
             {
-                return string.Format("{0}::{1}({2}, {3}, {4})", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab), Arguments[2].NodeTranslate(translator, bBreak, nTab));
+                return string.Format("{0}::{1}({2}, {3}, {4})", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab), Arguments[2].NodeTranslate(translator, bBreak, nTab));
             }
         }
 

@@ -49,7 +49,7 @@ namespace XQScriptParser.Node
             }
 
             // With no arguments sArguments is null and TrimEnd throws.
-            return string.Format("{0}::{1}({2}{3})", "BIF", FunctionLiteral, sParams, sArguments.TrimEnd(','));
+            return string.Format("{0}::{1}({2}{3})", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, sParams, sArguments.TrimEnd(','));
         }
 
         public override SENode Clone()

@@ -54,11 +54,11 @@ namespace XQScriptParser.Node
             // arguments.
             if (Arguments.Count == 1)
             {
-                return string.Format("{0}::{1}({2}, 0)", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab));
+                return string.Format("{0}::{1}({2}, 0)", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab));
             }
             else
             {
-                return string.Format("{0}::{1}({2}, {3})", "BIF", FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab));
+                return string.Format("{0}::{1}({2}, {3})", STRING_BUILTIN_FUNC_NAME, FunctionLiteral, Arguments[0].NodeTranslate(translator, bBreak, nTab), Arguments[1].NodeTranslate(translator, bBreak, nTab));
             }
         }
 
