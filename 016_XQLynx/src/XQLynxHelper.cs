@@ -258,36 +258,36 @@ namespace XQLynx
 		/// </summary>
 		public static int ConvertToScriptType(string strScriptType)
 		{
-			int scriptType = 0;
+			int scriptType = (int)BrideVo.Script.ScriptType.None;
 			// ToUpper uses the current culture, so names are matched according to it.
 			switch(strScriptType.ToUpper())
 			{
 				case "INDICATOR":
-					scriptType = 2;
+					scriptType = (int)BrideVo.Script.ScriptType.Indicator;
 					break;
 
 				case "FUNCTION":
-					scriptType = 1;
+					scriptType = (int)BrideVo.Script.ScriptType.Function;
 					break;
 
 				case "SENSOR":
-					scriptType = 3;
+					scriptType = (int)BrideVo.Script.ScriptType.Sensor;
 					break;
 
 				case "FILTER":
-					scriptType = 4;
+					scriptType = (int)BrideVo.Script.ScriptType.Filter;
 					break;
 
 				case "RANK":
-					scriptType = 5;
+					scriptType = (int)BrideVo.Script.ScriptType.Rank;
 					break;
 
 				case "VALUEFUNCTION":
-					scriptType = 6;
+					scriptType = (int)BrideVo.Script.ScriptType.ValueFunction;
 					break;
 
 				default:
-					scriptType = 0;
+					scriptType = (int)BrideVo.Script.ScriptType.None;
 					break;
 			}
 			return scriptType;
