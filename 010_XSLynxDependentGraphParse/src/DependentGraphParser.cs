@@ -385,8 +385,7 @@ namespace XSLynxDependentGraphParse
                             FieldPriority = FieldPriority?.ToList()
                         };
                         parser.SetAnalysisMode(AnalysisMode);
-                        var r = parser.Parse(caller);
-                        tcs.SetResult(r);
+                        tcs.SetResult(parser.Parse(caller));
                     }
                     catch (Exception ex)
                     {
@@ -446,8 +445,8 @@ namespace XSLynxDependentGraphParse
 
     internal class CyclicException : Exception
     {
-        public CyclicException(string x, string y)
-            : base($"circular reference in \"{x}\" and \"{y}\"")
+        public CyclicException(string callee, string caller)
+            : base($"circular reference in \"{callee}\" and \"{caller}\"")
         { }
     }
 }
