@@ -221,8 +221,7 @@ namespace XQScriptTranslator
 
             // Include guard label, for example ClassName "Cabc" gives "__CABC_H__".
             string sLabel = "__" + ClassName.ToUpper() + "_H__";
-            string sH2 = string.Format(m_Template.CodeH, new object[] { sLabel, "Sensor", ClassName, "ScriptBase", m_builderHMember.ToString() });
-            return sH2;
+            return string.Format(m_Template.CodeH, new object[] { sLabel, "Sensor", ClassName, "ScriptBase", m_builderHMember.ToString() });
         }
     }
 }

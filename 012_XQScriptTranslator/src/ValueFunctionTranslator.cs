@@ -127,13 +127,11 @@ namespace XQScriptTranslator
             // SetOutputName stores the call, or the index is off by one.
             if (!m_dicSetOutputNameList.ContainsKey(nNum))
             {
-                string str = $"[SETOUTPUTNAME{ nNum }_0]";
-                return str;
+                return $"[SETOUTPUTNAME{ nNum }_0]";
             }
             else
             {
-                string str = $"[SETOUTPUTNAME{ nNum }_{ m_dicSetOutputNameList[nNum].Count() }]";
-                return str;
+                return $"[SETOUTPUTNAME{ nNum }_{ m_dicSetOutputNameList[nNum].Count() }]";
             }
         }
 
@@ -145,13 +143,11 @@ namespace XQScriptTranslator
         {
             if (!m_dicOutputFieldList.ContainsKey(nNum))
             {
-                string str = $"[OUTPUTFIELD{ nNum }_0]";
-                return str;
+                return $"[OUTPUTFIELD{ nNum }_0]";
             }
             else
             {
-                string str = $"[OUTPUTFIELD{ nNum }_{ m_dicOutputFieldList[nNum].Count() }]";
-                return str;
+                return $"[OUTPUTFIELD{ nNum }_{ m_dicOutputFieldList[nNum].Count() }]";
             }
         }
 
