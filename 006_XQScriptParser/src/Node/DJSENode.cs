@@ -378,11 +378,11 @@ namespace XQScriptParser.Node
 
         public override string NodeTranslate(BrideVo.Common.IELTranslator translator, bool bBreak, int nTab)
         {
-            string b = "\"\"";
+            string emptyCppString = "\"\"";
          
             // With no sound argument, an empty C++ string literal is used, so the generated call
             // always has a sound parameter.
-            string sound = soundNode?.NodeTranslate(translator, bBreak, nTab) ?? b;
+            string sound = soundNode?.NodeTranslate(translator, bBreak, nTab) ?? emptyCppString;
 
             if (sound == null)
             {

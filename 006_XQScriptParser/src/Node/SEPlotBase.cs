@@ -295,7 +295,7 @@ namespace XQScriptParser.Node
         protected void HandlePlotList(ScriptDoc script)
         {
             string sTitle = string.Empty;
-            int num = PlotNumber;
+            int plotNumber = PlotNumber;
             int style = 0;
             int col = 0;
             int col2 = 0;
@@ -404,7 +404,7 @@ namespace XQScriptParser.Node
                 col2 = 0x00FF00;
             }
 
-            this.MyPlot = new Plot(sTitle, num, col, col2, MyPlotType, style, width, serverid, axis, scaleNDigit, scaleLabel, hide, visible, false, line);
+            this.MyPlot = new Plot(sTitle, plotNumber, col, col2, MyPlotType, style, width, serverid, axis, scaleNDigit, scaleLabel, hide, visible, false, line);
 
             CheckPlotType(Parser.CurrentScript);
 

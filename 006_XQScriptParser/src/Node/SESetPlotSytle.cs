@@ -185,9 +185,9 @@ namespace XQScriptParser.Node
             {
                 // m_PlotStyle.label holds the string literal's EL code, which may already include
                 // quotes. It is wrapped in another pair of quotes here.
-                string s1 = string.Format("BIF::SetPlotLabel(this, (double){0}, \"{1}\");", m_nNum, m_PlotStyle.label);
+                string labelStatement = string.Format("BIF::SetPlotLabel(this, (double){0}, \"{1}\");", m_nNum, m_PlotStyle.label);
 
-                translator.AddCPPEvalBarStatement(s1);
+                translator.AddCPPEvalBarStatement(labelStatement);
             }
 
             // <2> 確定是不是需要使用extSvcPlot，如果需要就Initial它

@@ -128,11 +128,11 @@ namespace XQScriptParser.Node
 			TimerMode timerMode = new TimerMode() { val = string.Empty };
 			// TimerMode always holds four slots; non-literal or missing arguments are stored as
 			// -1, e.g. "0,-1,-1,-1," for a single-argument call.
-			for (int num = 0; num < 4; num++)
+			for (int idx = 0; idx < 4; idx++)
 			{
-                if (num < Arguments.Count && Arguments[num] is SENumber)
+                if (idx < Arguments.Count && Arguments[idx] is SENumber)
 				{
-                    timerMode.val += string.Format("{0},", Arguments[num].TokenText);
+                    timerMode.val += string.Format("{0},", Arguments[idx].TokenText);
 				}
 				else
 				{
