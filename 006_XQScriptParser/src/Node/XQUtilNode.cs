@@ -186,7 +186,7 @@ namespace XQScriptParser.Node
 			// A numeric back reference becomes a fixed offset baked into the argument; any other
 			// back-reference expression has to be evaluated, so it goes through HandleExprArg.
 			SENode BB = arg.BackReference;
-			string temp;
+			string sNewExpr;
 
 			if (BB != null)
 			{
@@ -194,14 +194,14 @@ namespace XQScriptParser.Node
 				{
 					// With a back reference the frequency slot is written as 0 and the rounded
 					// offset follows it, e.g. a back reference of 3 gives "..., 0, 3)".
-					temp = String.Format(
+					sNewExpr = String.Format(
 						"new FieldArgument_{0}(this, \"\", {1}, {2}, 0, {3})",
 						UtilityTranslate.ELTypeToString(arg.Type),
 						arg.FieldID.XQField,
 						(int)arg.FieldID.FieldType,
 						(BB as SENumber).GetValRoundOff);
 				
-					return new HandleFieldArg(Parser, arg, para, temp, nIdx);
+					return new HandleFieldArg(Parser, arg, para, sNewExpr, nIdx);
 				}
 				else
 					return new HandleExprArg(Parser, arg, para, nIdx);
@@ -210,13 +210,13 @@ namespace XQScriptParser.Node
 			{
 				// With no back reference, frequency and offset are left out of the constructor
 				// call entirely.
-				string temp2 = String.Format(
+				string sNewExprNoBackRef = String.Format(
 					"new FieldArgument_{0}(this, \"\", {1}, {2})",
 					UtilityTranslate.ELTypeToString(arg.Type),
 					arg.FieldID.XQField,
 					(int)arg.FieldID.FieldType);
 
-				return new HandleFieldArg(Parser, arg, para, temp2, nIdx);
+				return new HandleFieldArg(Parser, arg, para, sNewExprNoBackRef, nIdx);
 			}
 		}
 
@@ -345,13 +345,11 @@ namespace XQScriptParser.Node
 					Params = string.Empty;
 			}
 
-			string temp = String.Format(
+			m_sNewExpr = String.Format(
 				"new FieldArgument_{0}(this, \"\", {1}, {2}, {3}, {4}{5})",
 				UtilityTranslate.ELTypeToString(arg.Type),
 				arg.FieldID.XQField,
 				(int)arg.FieldID.FieldType, arg.sFreq, nOffset, Params);
-
-			m_sNewExpr = temp;
 
 			return m_sNewExpr;
 		}
@@ -394,13 +392,13 @@ namespace XQScriptParser.Node
 				throw new ELException("E1037", Parser.m_parser.LineNumber, Parser.m_parser.LinePosition,
 					m_fncName, nIdx + 1, "Ref");
 
-			string temp = String.Format(
+			string sNewExpr = String.Format(
 					"new FieldArgument_{0}(this, \"\", {1}, {2})",
 					UtilityTranslate.ELTypeToString(arg.Type),
 					arg.FieldID.XQField,
 					(int)arg.FieldID.FieldType);
 
-			return new HandleGetQuoteArg(Parser, arg, para, temp, nIdx);
+			return new HandleGetQuoteArg(Parser, arg, para, sNewExpr, nIdx);
 		}
 
 		#endregion
@@ -442,14 +440,14 @@ namespace XQScriptParser.Node
 
 			// The symbol node is translated with no translator, so it has to produce its text
 			// without one.
-			string temp = String.Format(
+			string sNewExpr = String.Format(
 				"new FieldArgument_{0}(this, {1}, {2}, {3})",
 				UtilityTranslate.ELTypeToString(arg.Type),
 				arg.SESymbolNode.NodeTranslate(null, false, 0),
 				arg.FieldID.XQField,
 				(int)arg.FieldID.FieldType);
 
-			return new HandleGetSymbolQuoteArg(Parser, arg, para, temp, nIdx);
+			return new HandleGetSymbolQuoteArg(Parser, arg, para, sNewExpr, nIdx);
 		}
 
 		#endregion		
@@ -510,12 +508,12 @@ namespace XQScriptParser.Node
 			{
 				// {0} is filled later with the dereference marker and {1} with the class name,
 				// giving e.g. "new VarArgument_X(this, *Cls::v)".
-				string temp =
+				string sNewExpr =
 					String.Format("new VarArgument_{0}(this, {1}{2}::{3})",
 					UtilityTranslate.ELTypeToString(arg.Type), "{0}", "{1}",
 					UtilityTranslate.cppName(arg.GetVar));
 
-				return new HandleVarArg(Parser, arg, temp, para, arg.GetVar.IsInput, nIdx);
+				return new HandleVarArg(Parser, arg, sNewExpr, para, arg.GetVar.IsInput, nIdx);
 			}
 			else if (BB is SENumber)
 			{
@@ -524,12 +522,12 @@ namespace XQScriptParser.Node
 				if ((BB as SENumber).GetValRoundOff != 0  && para.IsRef)
 					throw new ELException("E1037", arg.LineNumber, arg.LinePosition, m_fncName, nIdx + 1, "Ref");
 
-				string temp =
+				string sNewExpr =
 					String.Format("new VarArgument_{0}(this, {1}{2}::{3}, {4})",
 					UtilityTranslate.ELTypeToString(arg.Type), "{0}", "{1}",
 					UtilityTranslate.cppName(arg.GetVar), (BB as SENumber).GetValRoundOff);
 
-				return new HandleVarArg(Parser, arg, temp, para, arg.GetVar.IsInput, nIdx);
+				return new HandleVarArg(Parser, arg, sNewExpr, para, arg.GetVar.IsInput, nIdx);
 			}
 			else
 				return new HandleExprArg(Parser, arg, para, nIdx);
@@ -604,12 +602,12 @@ namespace XQScriptParser.Node
 				// is an error.
 				if (arg.BB == null && arg.GetListIndices == null)
 				{
-					string temp =
+					string sNewExpr =
 						String.Format("new VarArrayArgument_{0}(this, {1}{2})",
 						UtilityTranslate.ELTypeToString(arg.Type), deref,
 						UtilityTranslate.cppName(arg.GetVar));
 
-					return new HandleVarArrayArg(Parser, arg, temp, nIdx);
+					return new HandleVarArrayArg(Parser, arg, sNewExpr, nIdx);
 				}
 				else				
 					throw new ELException("E1037", arg.LineNumber, arg.LinePosition, m_fncName, nIdx + 1, "Array");
@@ -663,10 +661,10 @@ namespace XQScriptParser.Node
 						foreach (int val in listConstants)
 							strConstants += ", " + val.ToString();
 						
-						string temp = String.Format("new VarArrayElementArgument_{0}<{1}>(this, {2}, {3}{4})",
+						string sNewExpr = String.Format("new VarArrayElementArgument_{0}<{1}>(this, {2}, {3}{4})",
 							UtilityTranslate.ELTypeToString(arg.Type), "{0}",
 							UtilityTranslate.cppName(arg.GetVar), listConstants.Count, strConstants);
-						return new HandleVarArrayElementConstant(Parser, arg, temp, nIdx);
+						return new HandleVarArrayElementConstant(Parser, arg, sNewExpr, nIdx);
 					}
 					else
 					{

@@ -317,8 +317,7 @@ namespace XQScriptParser.Object
         {
             // The first argument is always an empty string literal, and an empty BackRef becomes
             // 0.
-            string sCompose = string.Format("{0}->GetValue(\"\", {1}, {2})", Svc.Name, Methods[queries.MethodName].ID, string.IsNullOrEmpty(queries.BackRef) ? "0" : queries.BackRef);
-            return sCompose;
+            return string.Format("{0}->GetValue(\"\", {1}, {2})", Svc.Name, Methods[queries.MethodName].ID, string.IsNullOrEmpty(queries.BackRef) ? "0" : queries.BackRef);
         }
     }
 
