@@ -253,7 +253,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             {
                 if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.Function && m_parser.CurrentScript.Name.ToLower() == "retmsg"))
                 {
-                    var retmsg = (SENode)new SERetMsg(node, Visit(context.expression()), (ScriptType)m_parser.CurrentScript.Scripttype);
+                    var retmsg = new SERetMsg(node, Visit(context.expression()), (ScriptType)m_parser.CurrentScript.Scripttype);
                     return new SEFuncExpStatement(node, retmsg);
                 }
             }
@@ -261,7 +261,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             {
                 if (!(m_parser.CurrentScript.Scripttype == (int)ScriptType.Function && m_parser.CurrentScript.Name.ToLower() == "retsound"))
                 {
-                    var retsound = (SENode)new SERetSound(node, Visit(context.expression()), m_parser.CurrentScript);
+                    var retsound = new SERetSound(node, Visit(context.expression()), m_parser.CurrentScript);
                     return new SEFuncExpStatement(node, retsound);
                 }
             }
@@ -271,7 +271,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             if (_left == null)
                 _left = ELUtils.HandleReturnValue(varMap.GetCurrentScopeIndex(), identifier, varMap, m_parser.CurrentScript, varMap.GetLocalRank(varMap.GetCurrentScopeIndex())?.LocalRankName ?? "", node);
             if (_left == null) throw new ELException("E1008", node, identifier);
-            return new SEAssignmentStatement(node, _left, (SENode)new SEAssignMethod(node, context.op.Text), Visit(context.expression()), null, (ScriptType)m_parser.CurrentScript.Scripttype, m_scriptTree);
+            return new SEAssignmentStatement(node, _left, new SEAssignMethod(node, context.op.Text), Visit(context.expression()), null, (ScriptType)m_parser.CurrentScript.Scripttype, m_scriptTree);
         }
         public override SENode VisitASSIGNMENT_IDENTIFIER_LBRACKET_RBRACKET([NotNull] ELParser.ASSIGNMENT_IDENTIFIER_LBRACKET_RBRACKETContext context) {
             var varMap = m_scriptTree.GetCurrentVarMap();
@@ -284,7 +284,7 @@ using Antlr; using Antlr4.Runtime; using System; using BrideVo; using XQScriptPa
             if (_left.IsSerial && !_left.IsArray) throw new ELException("E1032", node);
             if (!_left.IsArray) throw new ELException("E1033", node, name);
             var arguments = new SENodeList(node, Visit(context.arguments()));
-            return new SEAssignmentStatement(node, _left, (SENode)new SEAssignMethod(node, context.op.Text), Visit(context.expression()), arguments, (ScriptType)m_parser.CurrentScript.Scripttype, m_scriptTree);
+            return new SEAssignmentStatement(node, _left, new SEAssignMethod(node, context.op.Text), Visit(context.expression()), arguments, (ScriptType)m_parser.CurrentScript.Scripttype, m_scriptTree);
         }
         public override SENode VisitFUNCTION_IDENTIFIER([NotNull] ELParser.FUNCTION_IDENTIFIERContext context) {
             var node = new ELNodeInfo(context);

@@ -260,7 +260,7 @@ namespace XQScriptParser.Node
         }
 
 
-        protected SESharedValueBase(ELParserImp parser, SENodeList args = (SENodeList)null)
+        protected SESharedValueBase(ELParserImp parser, SENodeList args = null)
             : base(parser, null)
         {
             Arguments = args;

@@ -231,7 +231,7 @@ namespace XQScriptParser.Node
         }
 
 
-        protected SETradeBase(ELParserImp parser, SENodeList args = (SENodeList)null)
+        protected SETradeBase(ELParserImp parser, SENodeList args = null)
             : base(parser, null)
         {
             Arguments = args;
