@@ -176,7 +176,7 @@ namespace XQScriptParser.Node
         {
             // Bar frequency may only be set in script type 4. Other types fail with E1030, which
             // names the culture name of the current type.
-            if(script.Scripttype != 4) 
+            if(script.Scripttype != (int)BrideVo.Script.ScriptType.Filter) 
             { 
                 throw new ELException("E1030", LineNumber, LinePosition, NodeName, ((BrideVo.Script.ScriptType)script.Scripttype).ToCultureName());
             }
