@@ -165,8 +165,8 @@ namespace XQScriptTranslator
                     {
                         // With 40 files, the 41st script (count 40) goes to file 0 again. The file
                         // is opened with append, so several scripts share one .cpp file.
-                        int n = nPresetScriptCount % CppFileMaxCount;
-                        sFN = string.Format("{0}{1}_{2}.cpp", WorkItem.TempDirectory, n, WorkItem.UniformResourceIdentifier);
+                        int nFileIndex = nPresetScriptCount % CppFileMaxCount;
+                        sFN = string.Format("{0}{1}_{2}.cpp", WorkItem.TempDirectory, nFileIndex, WorkItem.UniformResourceIdentifier);
 
                         // h文件放重命名后的xs公式名称
                         sHFN = WorkItem.TempDirectory + script.ClassName + "_" + WorkItem.UniformResourceIdentifier + ".h";
