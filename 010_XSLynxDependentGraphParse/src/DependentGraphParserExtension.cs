@@ -266,9 +266,9 @@ namespace XSLynxDependentGraphParse
                 {
                     // Cancellation before or during scheduling cancels every caller task still
                     // pending; already completed ones are left as they are.
-                    foreach(var s in tasks.Values)
+                    foreach(var t in tasks.Values)
                     {
-                        s.TrySetCanceled();
+                        t.TrySetCanceled();
                     }
                     return;
                 }
