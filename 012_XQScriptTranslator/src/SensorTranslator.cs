@@ -194,7 +194,7 @@ namespace XQScriptTranslator
             string sMsg = "return \"\";";
             // Drops the trailing separator, so "1,5;2,5;" becomes "\"1,5;2,5\"". With no fields
             // this gives "\"\"".
-            string sTATA = "\"" + m_builderCPPTAField.ToString().TrimEnd(new char[] { ';' }) + "\"";
+            string sTAField = "\"" + m_builderCPPTAField.ToString().TrimEnd(new char[] { ';' }) + "\"";
             string sSymbol = "\"" + m_builderCPPSymbol.ToString().TrimEnd(new char[] { ';' }) + "\"";
             // Preset scripts include the header named ClassName_URI.h, which matches the header
             // file name TranslateHelper writes for preset users. Other scripts include URI.h.
@@ -203,7 +203,7 @@ namespace XQScriptTranslator
             // template. Inserting or moving an entry shifts every later slot.
             string sCPPCode = string.Format(m_Template.CodeCPP, new object[] { sIncludeFile, "Sensor", "", ClassName, "ScriptBase"
                 , m_builderCPPConstructor.ToString(), m_builderCPPDestructor.ToString(), m_builderCPPArgInit.ToString(), m_builderCPPEvalInit.ToString(), m_builderCPPPreEvalBar.ToString(), m_builderCPPEvalBar.ToString()
-                , sResult, sMsg, sTATA, sSymbol, m_builderCPPMemberFunc.ToString(), "\"\"", m_builderCPPEvalBar_Catch.ToString(), m_builderCPPInitFncNULL.ToString()});
+                , sResult, sMsg, sTAField, sSymbol, m_builderCPPMemberFunc.ToString(), "\"\"", m_builderCPPEvalBar_Catch.ToString(), m_builderCPPInitFncNULL.ToString()});
 
             return sCPPCode;
         }
