@@ -35,14 +35,14 @@ namespace XQScriptParser
         public IELTree ParseScript(ScriptDoc script, IFunctionTracker func_map)
         {
             ELParserImp parser = null;
-            Plots sciptPlots = null;
+            Plots scriptPlots = null;
 
             // The Plots built here is a snapshot of the plots the script declared before parsing.
             // Parsing may rewrite script.PlotList.
             using (new BrideVo.Util.Utils.TimeMeasureLogger(new object[] { "Init parser", script }))
             {
                 parser = new ELParserImp(func_map, m_config);
-                sciptPlots = new Plots(script.PlotList);
+                scriptPlots = new Plots(script.PlotList);
                 // The result is unused, but the Arg constructor still runs against the parameter
                 // list.
                 var arg = new Arg(script.ParamList);
@@ -61,7 +61,7 @@ namespace XQScriptParser
                 // the same number. Plots that are new keep their own style.
                 foreach (var plot in script.PlotList.GetPlotCollection())
                 {
-                    var testPlot = sciptPlots.GetPlotCollection().Where(w => w.number == plot.number).FirstOrDefault();
+                    var testPlot = scriptPlots.GetPlotCollection().Where(w => w.number == plot.number).FirstOrDefault();
                     if (testPlot != null)
                     {
                         // major 如果已經有定義 PP ，就直接拿來用
