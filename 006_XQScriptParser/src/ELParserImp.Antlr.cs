@@ -229,9 +229,9 @@ namespace XQScriptParser
                 if (freqs.Contains(XSFreq.Aggregate3Day) && !freqs.Contains(XSFreq.Min3))
                     freqs.Insert(freqs.IndexOf(XSFreq.Aggregate3Day) + 1, XSFreq.Min3);
 
-                var x = new BrideVo.Script.Property.Extra.script();
-                x.Query<freq>().support = string.Join(";", freqs.Select(p => ((int)p).ToString()));
-                CurrentScript.Extra.Set(x);
+                var scriptExtra = new BrideVo.Script.Property.Extra.script();
+                scriptExtra.Query<freq>().support = string.Join(";", freqs.Select(p => ((int)p).ToString()));
+                CurrentScript.Extra.Set(scriptExtra);
             }
 
             CurrentScript.PlotList.Sort();
