@@ -116,63 +116,63 @@ public class DJReportDataIndex
         }
         try
         {
-            string dataValue = FenroDex.GetDataValue(sdframe.Head, "2", "", 0);
-            string str3 = FenroDex.GetDataValue(sdframe.Head, "3", "", 0);
+            string headField2 = FenroDex.GetDataValue(sdframe.Head, "2", "", 0);
+            string headField3 = FenroDex.GetDataValue(sdframe.Head, "3", "", 0);
             // The key part is BID followed by AID. A string argument ignores the "0000000" numeric
             // format, so AID goes in as stored. It is not zero-padded, and the key length varies
             // with the data.
-            string str4 = string.Format("{0}{1:0000000}", FenroDex.GetDataValue(sdframe.Data, BID.ToString(), "", 0), FenroDex.GetDataValue(sdframe.Data, AID.ToString(), "", 0));
-            string str5 = "";
-            string data = FenroDex.GetDataValue(sdframe.Head, "8", "", 0);
+            string key = string.Format("{0}{1:0000000}", FenroDex.GetDataValue(sdframe.Data, BID.ToString(), "", 0), FenroDex.GetDataValue(sdframe.Data, AID.ToString(), "", 0));
+            string body = "";
+            string layout = FenroDex.GetDataValue(sdframe.Head, "8", "", 0);
             // Head field "8" chooses the layout family. GARVANEX has its own stock and futures
             // layouts but shares the default recap layout. Any value other than the two named ones
             // uses the default layouts.
-            if (data == "EVTAVIK")
+            if (layout == "EVTAVIK")
             {
                 if (type == "03")
                 {
-                    str5 = GetFixReportTW_EVTAVIK(sdframe);
+                    body = GetFixReportTW_EVTAVIK(sdframe);
                 }
                 else if (type == "04")
                 {
-                    str5 = GetFixReportTFE_EVTAVIK(sdframe);
+                    body = GetFixReportTFE_EVTAVIK(sdframe);
                 }
                 else if (type == "02")
                 {
-                    str5 = GetFixReportRC_EVTAVIK(sdframe);
+                    body = GetFixReportRC_EVTAVIK(sdframe);
                 }
             }
-            else if (data == "GARVANEX")
+            else if (layout == "GARVANEX")
             {
                 if (type == "03")
                 {
-                    str5 = GetFixReportTW_GARVANEX(sdframe);
+                    body = GetFixReportTW_GARVANEX(sdframe);
                 }
                 else if (type == "04")
                 {
-                    str5 = GetFixReportTFE_GARVANEX(sdframe);
+                    body = GetFixReportTFE_GARVANEX(sdframe);
                 }
                 else if (type == "02")
                 {
-                    str5 = GetFixReportRC(sdframe);
+                    body = GetFixReportRC(sdframe);
                 }
             } else {
                 if (type == "03")
                 {
-                    str5 = GetFixReportTW(sdframe);
+                    body = GetFixReportTW(sdframe);
                 }
                 else if (type == "04")
                 {
-                    str5 = GetFixReportTFE(sdframe);
+                    body = GetFixReportTFE(sdframe);
                 }
                 else if (type == "02")
                 {
-                    str5 = GetFixReportRC(sdframe);
+                    body = GetFixReportRC(sdframe);
                 }
             }
             // Each builder returns "" when BID or AID is missing or too long. In that case no
             // header is emitted, so the caller never sees a header with an empty body.
-            if (str5 == "")
+            if (body == "")
             {
                 return "";
             }
@@ -182,15 +182,15 @@ public class DJReportDataIndex
             // fields.
             StringBuilder builder = new StringBuilder();
             builder.Append("04");
-            builder.Append(str3.PadRight(8).Substring(0, 8));
-            builder.AppendFormat(dataValue.PadRight(8).Substring(0, 8));
+            builder.Append(headField3.PadRight(8).Substring(0, 8));
+            builder.AppendFormat(headField2.PadRight(8).Substring(0, 8));
             builder.Append("0001");
             // The lengths use "0000" format, so 4 digits for lengths up to 9999. Example: a
             // 280-character body is written as "0280".
-            builder.AppendFormat("{0:0000}", str4.Length);
-            builder.AppendFormat("{0:0000}", str5.Length);
-            builder.Append(str4);
-            builder.Append(str5);
+            builder.AppendFormat("{0:0000}", key.Length);
+            builder.AppendFormat("{0:0000}", body.Length);
+            builder.Append(key);
+            builder.Append(body);
             str = builder.ToString();
         }
         catch (Exception exception)
@@ -219,37 +219,37 @@ public class DJReportDataIndex
         }
         try
         {
-            string dataValue = FenroDex.GetDataValue(sdframe.Head, "2", "", 0);
-            string str3 = FenroDex.GetDataValue(sdframe.Head, "3", "", 0);
-            string str4 = string.Format("{0}{1:0000000}", FenroDex.GetDataValue(sdframe.Data, BID.ToString(), "", 0), FenroDex.GetDataValue(sdframe.Data, AID.ToString(), "", 0));
-            string str5 = "";
+            string headField2 = FenroDex.GetDataValue(sdframe.Head, "2", "", 0);
+            string headField3 = FenroDex.GetDataValue(sdframe.Head, "3", "", 0);
+            string key = string.Format("{0}{1:0000000}", FenroDex.GetDataValue(sdframe.Data, BID.ToString(), "", 0), FenroDex.GetDataValue(sdframe.Data, AID.ToString(), "", 0));
+            string body = "";
             if (type == "03")
             {
-                str5 = GetFixReportTW_128(sdframe);
+                body = GetFixReportTW_128(sdframe);
             }
             else if (type == "04")
             {
-                str5 = GetFixReportTFE(sdframe);
+                body = GetFixReportTFE(sdframe);
             }
             else if (type == "02")
             {
-                str5 = GetFixReportRC(sdframe);
+                body = GetFixReportRC(sdframe);
             }
-            if (str5 == "")
+            if (body == "")
             {
                 return "";
             }
             StringBuilder builder = new StringBuilder();
             builder.Append("08");
-            builder.Append(str3.PadRight(8).Substring(0, 8));
-            builder.AppendFormat(dataValue.PadRight(8).Substring(0, 8));
+            builder.Append(headField3.PadRight(8).Substring(0, 8));
+            builder.AppendFormat(headField2.PadRight(8).Substring(0, 8));
             // This field is 8 characters here, against 4 in the "04" header, so every later offset
             // in this header is 4 greater.
             builder.Append("00000001");
-            builder.AppendFormat("{0:0000}", str4.Length);
-            builder.AppendFormat("{0:0000}", str5.Length);
-            builder.Append(str4);
-            builder.Append(str5);
+            builder.AppendFormat("{0:0000}", key.Length);
+            builder.AppendFormat("{0:0000}", body.Length);
+            builder.Append(key);
+            builder.Append(body);
             str = builder.ToString();
         }
         catch (Exception exception)
@@ -268,16 +268,16 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportTW(SDFrame sdframe)
     {
-        string str4;
-        string str5;
-        string str6;
+        string matchNo;
+        string seqNo;
+        string time2;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
 
 
-        if (((dataValue == "") || (str3 == "")) || ((dataValue.Length > 4) || (str3.Length > 7)))
+        if (((bid == "") || (aid == "")) || ((bid.Length > 4) || (aid.Length > 7)))
         {
             return "";
         }
@@ -286,23 +286,23 @@ public class DJReportDataIndex
         builder.Append("03");
         
         builder.Append(FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0).PadRight(2).Substring(0, 2));
-        builder.Append(dataValue.PadRight(4).Substring(0, 4));
-        builder.Append(str3.PadRight(7).Substring(0, 7));
+        builder.Append(bid.PadRight(4).Substring(0, 4));
+        builder.Append(aid.PadRight(7).Substring(0, 7));
         builder.Append(FenroDex.GetDataValue(data, ORDERNO.ToString(), "", 0).PadRight(5).Substring(0, 5));
         builder.Append(FenroDex.GetDataValue(data, TT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, OT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(6).Substring(0, 6));
         // The price is scaled to hundredths, and the numeric format rounds it to a whole number.
         // Example: 12.35 becomes 1235, written as "00001235".
-        double num = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
-        builder.AppendFormat("{0:00000000}", num);
+        double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
+        builder.AppendFormat("{0:00000000}", price);
         builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        double num2 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        double num3 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
         // Quantities are whole numbers padded to 8 digits. Example: 5000 becomes "00005000".
-        builder.AppendFormat("{0:00000000}", num2);
-        builder.AppendFormat("{0:00000000}", num3);
+        builder.AppendFormat("{0:00000000}", qty);
+        builder.AppendFormat("{0:00000000}", qtyBefore);
         builder.Append(FenroDex.GetDataValue(data, DATE.ToString(), "", 0).PadRight(8).Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, TIME.ToString(), "", 0).PadRight(6).Substring(0, 6));
         builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
@@ -310,12 +310,12 @@ public class DJReportDataIndex
         // MATCHNO keeps its rightmost 8 characters. Example: "1234567890" gives "34567890". A
         // shorter value is space-padded on the right first, so the substring start is never
         // negative.
-        str4 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
-        builder.Append(str4.Substring(str4.Length - 8, 8));
+        matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
+        builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
         // SEQNO is padded to 20 and split across the layout: characters 0-7 go here, and
         // characters 8-19 go after MATCHQTYFLAG. Anything past 20 characters is dropped.
-        str5 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-        builder.Append(str5.Substring(0, 8));
+        seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+        builder.Append(seqNo.Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, SETTLETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, RBROKERID.ToString(), "", 0).PadRight(4).Substring(0, 4));
         builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
@@ -325,17 +325,17 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, MATCHQTYFLAG.ToString(), "", 0).PadRight(1).Substring(0, 1));
         // This is the second part of the SEQNO split started above. Padding SEQNO to 20 is what
         // keeps Substring(8, 12) in range.
-        builder.Append(str5.Substring(8, 12));
+        builder.Append(seqNo.Substring(8, 12));
         builder.Append(FenroDex.GetDataValue(data, ERRORCODE.ToString(), "", 0).PadRight(3).Substring(0, 3));
         builder.Append(FenroDex.GetDataValue(data, ROID.ToString(), "", 0).PadRight(16).Substring(0, 16));
         builder.Append(FenroDex.GetDataValue(data, ORDERKIND.ToString(), "", 0).PadRight(1).Substring(0, 1));
         // Dots are removed before the 9-character cut. Example: "093001.123" becomes "093001123".
-        str6 = FenroDex.GetDataValue(data, TIME2.ToString(), "", 0).Replace(".", "");
-        builder.Append(str6.PadRight(9).Substring(0, 9));
+        time2 = FenroDex.GetDataValue(data, TIME2.ToString(), "", 0).Replace(".", "");
+        builder.Append(time2.PadRight(9).Substring(0, 9));
         // This is the same PRICE again, now at four decimal places in 10 digits. Example: 12.35
         // becomes "0000123500".
-        double num4 = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 10000.0;
-        builder.AppendFormat("{0:0000000000}", num4);
+        double fourDecimalPrice = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 10000.0;
+        builder.AppendFormat("{0:0000000000}", fourDecimalPrice);
         // Trailing blanks bring the body up to this layout's fixed length.
         builder.Append("".PadRight(0x5B, ' '));
         str = builder.ToString();
@@ -350,41 +350,41 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportTW_128(SDFrame sdframe)
     {
-        string str3;
-        string str4;
+        string matchNo;
+        string seqNo;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str2 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        if ((((dataValue != "") && (str2 != "")) && (dataValue.Length <= 4)) && (str2.Length <= 7))
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        if ((((bid != "") && (aid != "")) && (bid.Length <= 4)) && (aid.Length <= 7))
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("03");
             builder.Append(FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0).PadRight(2).Substring(0, 2));
-            builder.Append(dataValue.PadRight(4).Substring(0, 4));
-            builder.Append(str2.PadRight(7).Substring(0, 7));
+            builder.Append(bid.PadRight(4).Substring(0, 4));
+            builder.Append(aid.PadRight(7).Substring(0, 7));
             builder.Append(FenroDex.GetDataValue(data, ORDERNO.ToString(), "", 0).PadRight(5).Substring(0, 5));
             builder.Append(FenroDex.GetDataValue(data, TT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, OT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(6).Substring(0, 6));
-            double num = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
-            builder.AppendFormat("{0:00000000}", num);
+            double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
+            builder.AppendFormat("{0:00000000}", price);
             builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            double num2 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-            double num3 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
-            builder.AppendFormat("{0:00000000}", num2);
-            builder.AppendFormat("{0:00000000}", num3);
+            double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+            double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+            builder.AppendFormat("{0:00000000}", qty);
+            builder.AppendFormat("{0:00000000}", qtyBefore);
             // A string argument ignores the numeric format, so DATE and TIME are written exactly
             // as stored, with no padding or cutting.
             builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
             builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
             builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
             builder.Append(FenroDex.GetDataValue(data, DATASRC.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            str3 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
-            builder.Append(str3.Substring(str3.Length - 8, 8));
-            str4 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-            builder.Append(str4.Substring(0, 8));
+            matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
+            builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
+            seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+            builder.Append(seqNo.Substring(0, 8));
             builder.Append(FenroDex.GetDataValue(data, SETTLETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, RBROKERID.ToString(), "", 0).PadRight(4).Substring(0, 4));
             builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
@@ -392,7 +392,7 @@ public class DJReportDataIndex
             builder.Append(FenroDex.GetDataValue(data, SUBID.ToString(), "", 0).PadRight(6).Substring(0, 6));
             builder.Append(FenroDex.GetDataValue(data, GMATCHNO.ToString(), "", 0).PadRight(2).Substring(0, 2));
             builder.Append(FenroDex.GetDataValue(data, MATCHQTYFLAG.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            builder.Append(str4.Substring(8, 12));
+            builder.Append(seqNo.Substring(8, 12));
             builder.Append(FenroDex.GetDataValue(data, ERRORCODE.ToString(), "", 0).PadRight(3).Substring(0, 3));
                        
             str = builder.ToString();
@@ -406,17 +406,17 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportTFE(SDFrame sdframe)
     {
-        string str5;
-        string str6;
+        string matchNo;
+        string seqNo;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
         // TRADETYPE is cut to one character up front, because it drives the two leg branches and
         // is also written into the body.
-        string str4 = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1);
+        string tradeType = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1);
 
-        if (((dataValue == "") || (str3 == "")) || ((dataValue.Length > 7) || (str3.Length > 7)))
+        if (((bid == "") || (aid == "")) || ((bid.Length > 7) || (aid.Length > 7)))
         {
             return "";
         }
@@ -436,26 +436,26 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, BS1.ToString(), "", 0).PadRight(1).Substring(0, 1));
         // The price is at three decimals, written as a sign character (" " or "-") and then 9
         // digits of the absolute value. Example: -1.5 becomes "-000001500".
-        double num2 = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 1000.0;
-        string str8 = (num2 >= 0.0) ? " " : "-";
-        if (str8 == "-")
+        double price = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 1000.0;
+        string sign = (price >= 0.0) ? " " : "-";
+        if (sign == "-")
         {
-            num2 *= -1.0;
+            price *= -1.0;
         }
         // Adding 1e-8 before Floor stops products like 12.345 * 1000 = 12344.999... from dropping
         // to 12344.
-        builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
-        if (str4 == "3")
+        builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
+        if (tradeType == "3")
         {
             builder.Append(FenroDex.GetDataValue(data, COMMID2.ToString(), "", 0).PadRight(10).Substring(0, 10));
             builder.Append(FenroDex.GetDataValue(data, BS2.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            num2 = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 1000.0;
-            str8 = (num2 >= 0.0) ? " " : "-";
-            if (str8 == "-")
+            price = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 1000.0;
+            sign = (price >= 0.0) ? " " : "-";
+            if (sign == "-")
             {
-                num2 *= -1.0;
+                price *= -1.0;
             }
-            builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
+            builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
         }
         else
         {
@@ -463,47 +463,47 @@ public class DJReportDataIndex
             // digits (10).
             builder.Append("".PadRight(0x15, ' '));
         }
-        double num3 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        double num4 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
         // Futures quantities are only 4 digits wide. Example: 12 becomes "0012".
-        builder.AppendFormat("{0:0000}", num3);
-        builder.AppendFormat("{0:0000}", num4);
+        builder.AppendFormat("{0:0000}", qty);
+        builder.AppendFormat("{0:0000}", qtyBefore);
         builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
         builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
         builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
         builder.Append(FenroDex.GetDataValue(data, DATASRC.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        str5 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
-        builder.Append(str5.Substring(str5.Length - 8, 8));
-        str6 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-        builder.Append(str6.Substring(0, 8));
+        matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
+        builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
+        seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+        builder.Append(seqNo.Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, PRGMINSQ.ToString(), "", 0).PadRight(10).Substring(0, 10));
         builder.Append(FenroDex.GetDataValue(data, SUBID.ToString(), "", 0).PadRight(6).Substring(0, 6));
         builder.Append(FenroDex.GetDataValue(data, GMATCHNO.ToString(), "", 0).PadRight(2).Substring(0, 2));
-        builder.Append(str4);
-        builder.Append(str6.Substring(8, 12));
+        builder.Append(tradeType);
+        builder.Append(seqNo.Substring(8, 12));
         // ERRORCODE is 4 characters here, against 3 in the stock layouts.
         builder.Append(FenroDex.GetDataValue(data, ERRORCODE.ToString(), "", 0).PadRight(4).Substring(0, 4));
         builder.Append(FenroDex.GetDataValue(data, ROID.ToString(), "", 0).PadRight(16).Substring(0, 16));
         builder.Append("                ");
         // PRICE1 is repeated at four decimals as a sign and 11 digits. This uses the format's
         // rounding, not Floor. Example: 1.5 becomes " 00000015000".
-        num2 = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
-        str8 = (num2 >= 0.0) ? " " : "-";
-        if (str8 == "-")
+        price = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
+        sign = (price >= 0.0) ? " " : "-";
+        if (sign == "-")
         {
-            num2 *= -1.0;
+            price *= -1.0;
         }
-        builder.AppendFormat("{0}{1:00000000000}", str8, num2);
-        if (str4 == "3")
+        builder.AppendFormat("{0}{1:00000000000}", sign, price);
+        if (tradeType == "3")
         {
-            num2 = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
-            str8 = (num2 >= 0.0) ? " " : "-";
-            if (str8 == "-")
+            price = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
+            sign = (price >= 0.0) ? " " : "-";
+            if (sign == "-")
             {
-                num2 *= -1.0;
+                price *= -1.0;
             }
-            builder.AppendFormat("{0}{1:00000000000}", str8, num2);
+            builder.AppendFormat("{0}{1:00000000000}", sign, price);
         }
         else
         {
@@ -523,19 +523,19 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportRC(SDFrame sdframe)
     {
-        string str2;
+        string opCode;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        if ((((dataValue != "") && (str3 != "")) && (dataValue.Length <= 4)) && (str3.Length <= 8))
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        if ((((bid != "") && (aid != "")) && (bid.Length <= 4)) && (aid.Length <= 8))
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("02");
-            str2 = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
+            opCode = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
             // Opcodes 40, 41 and 42 lead with MATCHNO. All other opcodes lead with SEQNO. Either
             // way the field is 8 characters.
-            if ((str2 != "40") && (str2 != "41") && (str2 != "42"))     
+            if ((opCode != "40") && (opCode != "41") && (opCode != "42"))     
             {
                 builder.Append(FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(8).Substring(0, 8));
             }
@@ -551,24 +551,24 @@ public class DJReportDataIndex
             builder.Append(FenroDex.GetDataValue(data, ORDERNO.ToString(), "", 0).PadRight(8).Substring(0, 8));
             builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
             builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
-            double num = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-            builder.AppendFormat("{0:00000000000}", num);
+            double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+            builder.AppendFormat("{0:00000000000}", qty);
             // The price is at six decimals in 14 digits. Example: 12.35 becomes 12350000, written
             // as "00000012350000".
-            double num2 = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 1000000.0;
-            builder.AppendFormat("{0:00000000000000}", num2);
+            double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 1000000.0;
+            builder.AppendFormat("{0:00000000000000}", price);
             builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(16).Substring(0, 16));
             // These blank runs are fixed fillers that keep the quantity and currency fields at
             // their offsets.
             builder.Append("      ");
-            num = FenroDex.GetDataValueDouble(data, QTYORG.ToString(), "0");
-            builder.AppendFormat("{0:00000000000}", num);
-            num = FenroDex.GetDataValueDouble(data, QTYMATCH.ToString(), "0");
-            builder.AppendFormat("{0:00000000000}", num);
-            num = FenroDex.GetDataValueDouble(data, QTYLEFT.ToString(), "0");
-            builder.AppendFormat("{0:00000000000}", num);
+            qty = FenroDex.GetDataValueDouble(data, QTYORG.ToString(), "0");
+            builder.AppendFormat("{0:00000000000}", qty);
+            qty = FenroDex.GetDataValueDouble(data, QTYMATCH.ToString(), "0");
+            builder.AppendFormat("{0:00000000000}", qty);
+            qty = FenroDex.GetDataValueDouble(data, QTYLEFT.ToString(), "0");
+            builder.AppendFormat("{0:00000000000}", qty);
             builder.Append("              ");
             builder.Append(FenroDex.GetDataValue(data, CURRENCY.ToString(), "", 0).PadRight(3).Substring(0, 3));
             builder.Append(FenroDex.GetDataValue(data, DATE.ToString(), "", 0).PadRight(8).Substring(0, 8));
@@ -584,28 +584,28 @@ public class DJReportDataIndex
     /// </summary>
     public static string GetFixReportTW_EVTAVIK(SDFrame sdframe)
     {
-        string str5;
-        string str6;
+        string matchNo;
+        string seqNo;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        string str4; 
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        string opCode; 
 
-        if (((dataValue == "") || (str3 == "")) || ((dataValue.Length > 4) || (str3.Length > 7)))
+        if (((bid == "") || (aid == "")) || ((bid.Length > 4) || (aid.Length > 7)))
         {
             return "";
         }
 
         StringBuilder builder = new StringBuilder();
         builder.Append("03");
-        str4 = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
-        builder.Append(str4.PadRight(2).Substring(0, 2));
-        builder.Append(dataValue.PadRight(4).Substring(0, 4));
-        builder.Append(str3.PadRight(7).Substring(0, 7));
+        opCode = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
+        builder.Append(opCode.PadRight(2).Substring(0, 2));
+        builder.Append(bid.PadRight(4).Substring(0, 4));
+        builder.Append(aid.PadRight(7).Substring(0, 7));
         // For opcodes 12, 22, 32 and 62, the order number slot is left blank whatever ORDERNO
         // holds.
-        if ((str4 == "12") || (str4 == "22") || (str4 == "32") || (str4 == "62"))
+        if ((opCode == "12") || (opCode == "22") || (opCode == "32") || (opCode == "62"))
         {
             builder.Append("     ");
         }
@@ -616,22 +616,22 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, TT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, OT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(6).Substring(0, 6));
-        double num = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
-        builder.AppendFormat("{0:00000000}", num);
+        double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
+        builder.AppendFormat("{0:00000000}", price);
         builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        double num2 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        double num3 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
-        builder.AppendFormat("{0:00000000}", num2);
-        builder.AppendFormat("{0:00000000}", num3);
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+        builder.AppendFormat("{0:00000000}", qty);
+        builder.AppendFormat("{0:00000000}", qtyBefore);
         builder.Append(FenroDex.GetDataValue(data, DATE.ToString(), "", 0).PadRight(8).Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, TIME.ToString(), "", 0).PadRight(6).Substring(0, 6));
         builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
         builder.Append(FenroDex.GetDataValue(data, DATASRC.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        str5 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);  
-        builder.Append(str5.Substring(str5.Length - 8, 8));
-        str6 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-        builder.Append(str6.Substring(0, 8));
+        matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);  
+        builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
+        seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+        builder.Append(seqNo.Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, SETTLETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, RBROKERID.ToString(), "", 0).PadRight(4).Substring(0, 4));
         builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
@@ -639,7 +639,7 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, SUBID.ToString(), "", 0).PadRight(6).Substring(0, 6));
         builder.Append(FenroDex.GetDataValue(data, GMATCHNO.ToString(), "", 0).PadRight(2).Substring(0, 2));
         builder.Append(FenroDex.GetDataValue(data, MATCHQTYFLAG.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        builder.Append(str6.Substring(8, 12));
+        builder.Append(seqNo.Substring(8, 12));
         builder.Append("".PadRight(3, ' '));
         str = builder.ToString();
         
@@ -658,11 +658,11 @@ public class DJReportDataIndex
         string str6;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        string str4 = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1);
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        string tradeType = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1);
 
-        if (((dataValue == "") || (str3 == "")) || ((dataValue.Length > 7) || (str3.Length > 7)))
+        if (((bid == "") || (aid == "")) || ((bid.Length > 7) || (aid.Length > 7)))
         {
             return "";
         }
@@ -695,14 +695,14 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, BS1.ToString(), "", 0).PadRight(1).Substring(0, 1));
         // The scale here is 10000, against 1000 in the default futures layout, in the same sign
         // plus 9 digits. Example: 1.5 becomes " 000015000".
-        double num2 = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
-        string str8 = (num2 >= 0.0) ? " " : "-";
-        if (str8 == "-")
+        double price = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
+        string sign = (price >= 0.0) ? " " : "-";
+        if (sign == "-")
         {
-            num2 *= -1.0;
+            price *= -1.0;
         }
-        builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
-        if (str4 == "3")
+        builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
+        if (tradeType == "3")
         {
             builder.Append(FenroDex.GetDataValue(data, COMMID2.ToString(), "", 0).PadRight(10).Substring(0, 10));
             builder.Append(FenroDex.GetDataValue(data, BS2.ToString(), "", 0).PadRight(1).Substring(0, 1));
@@ -714,23 +714,23 @@ public class DJReportDataIndex
             }
             else
             {
-                num2 = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
-                str8 = (num2 >= 0.0) ? " " : "-";
-                if (str8 == "-")
+                price = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
+                sign = (price >= 0.0) ? " " : "-";
+                if (sign == "-")
                 {
-                    num2 *= -1.0;
+                    price *= -1.0;
                 }
-                builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
+                builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
             }
         }
         else
         {
             builder.Append("".PadRight(0x15, ' '));
         }
-        double num3 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        double num4 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
-        builder.AppendFormat("{0:0000}", num3);
-        builder.AppendFormat("{0:0000}", num4);
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+        builder.AppendFormat("{0:0000}", qty);
+        builder.AppendFormat("{0:0000}", qtyBefore);
         builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
         builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
         // SALES keeps its rightmost 3 characters, not the first 3 as in the other layouts.
@@ -763,14 +763,14 @@ public class DJReportDataIndex
     /// </summary>
     public static string GetFixReportRC_EVTAVIK(SDFrame sdframe)
     {
-        string str2;
+        string opCode;
         string str = "";
         Hashtable data = sdframe.Data;
 
         StringBuilder builder = new StringBuilder();
         builder.Append("05");
-        str2 = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
-        if ((str2 != "40") && (str2 != "41") && (str2 != "42")) 
+        opCode = FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0);
+        if ((opCode != "40") && (opCode != "41") && (opCode != "42")) 
         {
             builder.Append(FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(8).Substring(0, 8));
         }
@@ -785,24 +785,24 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, ORDERNO.ToString(), "", 0).PadRight(15).Substring(0, 15));
         builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
         builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
-        double num = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        builder.AppendFormat("{0:00000000000}", num);
-        double num2 = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 1000000.0;
-        builder.AppendFormat("{0:00000000000000}", num2);
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        builder.AppendFormat("{0:00000000000}", qty);
+        double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 1000000.0;
+        builder.AppendFormat("{0:00000000000000}", price);
         builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(16).Substring(0, 16));
         builder.Append("      ");
-        num = FenroDex.GetDataValueDouble(data, QTYORG.ToString(), "0");
-        builder.AppendFormat("{0:00000000000}", num);
-        num = FenroDex.GetDataValueDouble(data, QTYMATCH.ToString(), "0");
-        builder.AppendFormat("{0:00000000000}", num);
-        num = FenroDex.GetDataValueDouble(data, QTYLEFT.ToString(), "0");
-        builder.AppendFormat("{0:00000000000}", num);
+        qty = FenroDex.GetDataValueDouble(data, QTYORG.ToString(), "0");
+        builder.AppendFormat("{0:00000000000}", qty);
+        qty = FenroDex.GetDataValueDouble(data, QTYMATCH.ToString(), "0");
+        builder.AppendFormat("{0:00000000000}", qty);
+        qty = FenroDex.GetDataValueDouble(data, QTYLEFT.ToString(), "0");
+        builder.AppendFormat("{0:00000000000}", qty);
         // MATCHAVG is at six decimals in 14 digits, like PRICE. Example: 10.5 becomes
         // "00000010500000".
-        num2 = FenroDex.GetDataValueDouble(data, MATCHAVG.ToString(), "0") * 1000000.0;
-        builder.AppendFormat("{0:00000000000000}", num2);
+        price = FenroDex.GetDataValueDouble(data, MATCHAVG.ToString(), "0") * 1000000.0;
+        builder.AppendFormat("{0:00000000000000}", price);
         builder.Append(FenroDex.GetDataValue(data, CURRENCY.ToString(), "", 0).PadRight(3).Substring(0, 3));
         builder.Append(FenroDex.GetDataValue(data, DATE.ToString(), "", 0).PadRight(8).Substring(0, 8));
         // A fixed literal block written the same way for every report.
@@ -819,40 +819,40 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportTW_GARVANEX(SDFrame sdframe)
     {
-        string str3;
-        string str4;
+        string matchNo;
+        string seqNo;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str2 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        if ((((dataValue != "") && (str2 != "")) && (dataValue.Length <= 4)) && (str2.Length <= 7))
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        if ((((bid != "") && (aid != "")) && (bid.Length <= 4)) && (aid.Length <= 7))
         {
 
             StringBuilder builder = new StringBuilder();
             builder.Append("03");
             builder.Append(FenroDex.GetDataValue(data, OPCODE.ToString(), "", 0).PadRight(2).Substring(0, 2));
-            builder.Append(dataValue.PadRight(4).Substring(0, 4));
-            builder.Append(str2.PadRight(7).Substring(0, 7));
+            builder.Append(bid.PadRight(4).Substring(0, 4));
+            builder.Append(aid.PadRight(7).Substring(0, 7));
             builder.Append(FenroDex.GetDataValue(data, ORDERNO.ToString(), "", 0).PadRight(5).Substring(0, 5));
             builder.Append(FenroDex.GetDataValue(data, TT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, OT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, STOCKID.ToString(), "", 0).PadRight(6).Substring(0, 6));
-            double num = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
-            builder.AppendFormat("{0:00000000}", num);
+            double price = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 100.0;
+            builder.AppendFormat("{0:00000000}", price);
             builder.Append(FenroDex.GetDataValue(data, PT.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, BS.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            double num2 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-            double num3 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
-            builder.AppendFormat("{0:00000000}", num2);
-            builder.AppendFormat("{0:00000000}", num3);
+            double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+            double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+            builder.AppendFormat("{0:00000000}", qty);
+            builder.AppendFormat("{0:00000000}", qtyBefore);
             builder.Append(FenroDex.GetDataValue(data, DATE.ToString(), "", 0).PadRight(8).Substring(0, 8));
             builder.Append(FenroDex.GetDataValue(data, TIME.ToString(), "", 0).PadRight(6).Substring(0, 6));
             builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
             builder.Append(FenroDex.GetDataValue(data, DATASRC.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            str3 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
-            builder.Append(str3.Substring(str3.Length - 8, 8));
-            str4 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-            builder.Append(str4.Substring(0, 8));
+            matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
+            builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
+            seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+            builder.Append(seqNo.Substring(0, 8));
             builder.Append(FenroDex.GetDataValue(data, SETTLETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
             builder.Append(FenroDex.GetDataValue(data, RBROKERID.ToString(), "", 0).PadRight(4).Substring(0, 4));
             builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
@@ -860,11 +860,11 @@ public class DJReportDataIndex
             builder.Append(FenroDex.GetDataValue(data, SUBID.ToString(), "", 0).PadRight(6).Substring(0, 6));
             builder.Append(FenroDex.GetDataValue(data, GMATCHNO.ToString(), "", 0).PadRight(2).Substring(0, 2));
             builder.Append(FenroDex.GetDataValue(data, MATCHQTYFLAG.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            builder.Append(str4.Substring(8, 12));
+            builder.Append(seqNo.Substring(8, 12));
             builder.Append(FenroDex.GetDataValue(data, ERRORCODE.ToString(), "", 0).PadRight(3).Substring(0, 3));
             builder.Append(FenroDex.GetDataValue(data, ORDERKIND.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            double num4 = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 10000.0;
-            builder.AppendFormat("{0:0000000000}", num4);
+            double fourDecimalPrice = FenroDex.GetDataValueDouble(data, PRICE.ToString(), "0") * 10000.0;
+            builder.AppendFormat("{0:0000000000}", fourDecimalPrice);
             builder.Append("".PadRight(0x74, ' '));
             str = builder.ToString();  
         }
@@ -880,15 +880,15 @@ public class DJReportDataIndex
     /// </summary>
     private static string GetFixReportTFE_GARVANEX(SDFrame sdframe)
     {
-        string str5;
-        string str6;
+        string matchNo;
+        string seqNo;
         string str = "";
         Hashtable data = sdframe.Data;
-        string dataValue = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
-        string str3 = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
-        string str4 = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1); 
+        string bid = FenroDex.GetDataValue(data, BID.ToString(), "", 0);
+        string aid = FenroDex.GetDataValue(data, AID.ToString(), "", 0);
+        string tradeType = FenroDex.GetDataValue(data, TRADETYPE.ToString(), "", 0).PadRight(1).Substring(0, 1); 
 
-        if (((dataValue == "") || (str3 == "")) || ((dataValue.Length > 7) || (str3.Length > 7)))
+        if (((bid == "") || (aid == "")) || ((bid.Length > 7) || (aid.Length > 7)))
         {
             return "";
         }
@@ -907,66 +907,66 @@ public class DJReportDataIndex
         builder.Append(FenroDex.GetDataValue(data, OPENCODE.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, COMMID1.ToString(), "", 0).PadRight(10).Substring(0, 10));
         builder.Append(FenroDex.GetDataValue(data, BS1.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        double num2 = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 1000.0;
-        string str8 = (num2 >= 0.0) ? " " : "-";
-        if (str8 == "-")
+        double price = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 1000.0;
+        string sign = (price >= 0.0) ? " " : "-";
+        if (sign == "-")
         {
-            num2 *= -1.0;
+            price *= -1.0;
         }
-        builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
-        if (str4 == "3")
+        builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
+        if (tradeType == "3")
         {
             builder.Append(FenroDex.GetDataValue(data, COMMID2.ToString(), "", 0).PadRight(10).Substring(0, 10));
             builder.Append(FenroDex.GetDataValue(data, BS2.ToString(), "", 0).PadRight(1).Substring(0, 1));
-            num2 = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 1000.0;
-            str8 = (num2 >= 0.0) ? " " : "-";
-            if (str8 == "-")
+            price = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 1000.0;
+            sign = (price >= 0.0) ? " " : "-";
+            if (sign == "-")
             {
-                num2 *= -1.0;
+                price *= -1.0;
             }
-            builder.AppendFormat("{0}{1:000000000}", str8, Math.Floor(num2 + 0.00000001));
+            builder.AppendFormat("{0}{1:000000000}", sign, Math.Floor(price + 0.00000001));
         }
         else
         {
             builder.Append("".PadRight(0x15, ' '));
         }
-        double num3 = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
-        double num4 = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
-        builder.AppendFormat("{0:0000}", num3);
-        builder.AppendFormat("{0:0000}", num4);
+        double qty = FenroDex.GetDataValueDouble(data, QTY.ToString(), "0");
+        double qtyBefore = FenroDex.GetDataValueDouble(data, QTYBEFORE.ToString(), "0");
+        builder.AppendFormat("{0:0000}", qty);
+        builder.AppendFormat("{0:0000}", qtyBefore);
         builder.AppendFormat("{0:00000000}", FenroDex.GetDataValue(data, DATE.ToString(), "", 0));
         builder.AppendFormat("{0:000000}", FenroDex.GetDataValue(data, TIME.ToString(), "", 0));
         builder.Append(FenroDex.GetDataValue(data, SALES.ToString(), "", 0).PadRight(3).Substring(0, 3));
         builder.Append(FenroDex.GetDataValue(data, DATASRC.ToString(), "", 0).PadRight(1).Substring(0, 1));
-        str5 = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
-        builder.Append(str5.Substring(str5.Length - 8, 8));
-        str6 = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
-        builder.Append(str6.Substring(0, 8));
+        matchNo = FenroDex.GetDataValue(data, MATCHNO.ToString(), "", 0).PadRight(8);
+        builder.Append(matchNo.Substring(matchNo.Length - 8, 8));
+        seqNo = FenroDex.GetDataValue(data, SEQNO.ToString(), "", 0).PadRight(20);
+        builder.Append(seqNo.Substring(0, 8));
         builder.Append(FenroDex.GetDataValue(data, PRGMTYPE.ToString(), "", 0).PadRight(1).Substring(0, 1));
         builder.Append(FenroDex.GetDataValue(data, PRGMINSQ.ToString(), "", 0).PadRight(10).Substring(0, 10));
         builder.Append(FenroDex.GetDataValue(data, SUBID.ToString(), "", 0).PadRight(6).Substring(0, 6));
         builder.Append(FenroDex.GetDataValue(data, GMATCHNO.ToString(), "", 0).PadRight(2).Substring(0, 2));
-        builder.Append(str4);
-        builder.Append(str6.Substring(8, 12));
+        builder.Append(tradeType);
+        builder.Append(seqNo.Substring(8, 12));
         builder.Append(FenroDex.GetDataValue(data, ERRORCODE.ToString(), "", 0).PadRight(4).Substring(0, 4));
         builder.Append(FenroDex.GetDataValue(data, ROID.ToString(), "", 0).PadRight(16).Substring(0, 16));
         builder.Append("                ");
-        num2 = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
-        str8 = (num2 >= 0.0) ? " " : "-";
-        if (str8 == "-")
+        price = FenroDex.GetDataValueDouble(data, PRICE1.ToString(), "0") * 10000.0;
+        sign = (price >= 0.0) ? " " : "-";
+        if (sign == "-")
         {
-            num2 *= -1.0;
+            price *= -1.0;
         }
-        builder.AppendFormat("{0}{1:00000000000}", str8, num2);
-        if (str4 == "3")
+        builder.AppendFormat("{0}{1:00000000000}", sign, price);
+        if (tradeType == "3")
         {
-            num2 = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
-            str8 = (num2 >= 0.0) ? " " : "-";
-            if (str8 == "-")
+            price = FenroDex.GetDataValueDouble(data, PRICE2.ToString(), "0") * 10000.0;
+            sign = (price >= 0.0) ? " " : "-";
+            if (sign == "-")
             {
-                num2 *= -1.0;
+                price *= -1.0;
             }
-            builder.AppendFormat("{0}{1:00000000000}", str8, num2);
+            builder.AppendFormat("{0}{1:00000000000}", sign, price);
         }
         else
         {
