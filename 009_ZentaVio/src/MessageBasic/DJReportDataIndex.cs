@@ -7,8 +7,7 @@ using System.Text;
 /// <summary>
 /// Index constants for the fields of an SDFrame. Data tables are keyed by the decimal text of these
 /// numbers, so BID is read with key "2" and SEQNO with key "27". ErrorMsg and ERRORMSG share index
-/// 60. The report builders below also use literal keys: "60" is ERRORMSG, and "1002" and "1003" are
-/// VELVIBEX_TERACOLS and VELVIBEX_RCMARK.
+/// 60.
 /// </summary>
 public class DJReportDataIndex
 {
@@ -972,12 +971,10 @@ public class DJReportDataIndex
         {
             builder.Append("".PadRight(12, ' '));
         }
-        // Key "60" is ERRORMSG, the same index as ERRORMSG and ErrorMsg above.
-        builder.Append(FenroDex.GetDataValue(data, "60", "", 0).PadRight(2).Substring(0, 2));
+        builder.Append(FenroDex.GetDataValue(data, ERRORMSG.ToString(), "", 0).PadRight(2).Substring(0, 2));
         builder.Append("".PadRight(0x31, ' '));
-        // Keys "1002" and "1003" are VELVIBEX_TERACOLS and VELVIBEX_RCMARK.
-        builder.Append(FenroDex.GetDataValue(data, "1002", "", 0).PadRight(4).Substring(0, 4));
-        builder.Append(FenroDex.GetDataValue(data, "1003", "", 0).PadRight(4).Substring(0, 4));
+        builder.Append(FenroDex.GetDataValue(data, VELVIBEX_TERACOLS.ToString(), "", 0).PadRight(4).Substring(0, 4));
+        builder.Append(FenroDex.GetDataValue(data, VELVIBEX_RCMARK.ToString(), "", 0).PadRight(4).Substring(0, 4));
         builder.Append(FenroDex.GetDataValue(data, SESSION.ToString(), "", 0).PadRight(1).Substring(0, 1));
 
 
