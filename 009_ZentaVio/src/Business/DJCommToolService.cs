@@ -657,38 +657,38 @@ namespace ZentaVio.Business
                 // Ids go through a dictionary first so that repeated ids are requested only once;
                 // batches are built from the distinct ids, in the order the dictionary enumerates
                 // them.
-                Dictionary<string, string> list1 = new Dictionary<string, string>();
+                Dictionary<string, string> distinctIds = new Dictionary<string, string>();
                 foreach (string commId in commIds)
                 {
-                    list1[commId] = commId;
+                    distinctIds[commId] = commId;
                 }
 
                 // Number of batches is the ceiling of distinct ids over the batch size, so 45
                 // distinct ids with a batch size of 20 give 3 batches of 20, 20 and 5, and 40 ids
                 // give exactly 2 batches.
-                int tmp = (list1.Count % concurrent == 0) ? (list1.Count / concurrent) : (list1.Count / concurrent + 1);
-                List<string>[] list2 = new List<string>[tmp];
+                int batchCount = (distinctIds.Count % concurrent == 0) ? (distinctIds.Count / concurrent) : (distinctIds.Count / concurrent + 1);
+                List<string>[] batches = new List<string>[batchCount];
                 int indexer = 0;
-                List<string> list3 = null;
-                foreach (KeyValuePair<string, string> pair in list1)
+                List<string> batch = null;
+                foreach (KeyValuePair<string, string> pair in distinctIds)
                 {
                     string commId = pair.Value;
                     // A new batch list starts every 20 ids, and indexer / concurrent selects its
                     // slot, so slot 0 holds ids 0 to 19, slot 1 holds ids 20 to 39, and so on.
                     if (indexer % concurrent == 0)
                     {
-                        list3 = new List<string>();
-                        list2[indexer / concurrent] = list3;
+                        batch = new List<string>();
+                        batches[indexer / concurrent] = batch;
                     }
-                    list3.Add(commId);
+                    batch.Add(commId);
                     indexer++;
                 }
 
                 string exchCode = string.IsNullOrEmpty(exchShift) ? exchId : exchShift;
 
-                for (int i = 0; i < list2.Length; i++)
+                for (int i = 0; i < batches.Length; i++)
                 {
-                    list3 = list2[i];
+                    batch = batches[i];
                     
                     string daily = source.Daily;
                     string dailyHosts = source.DailyHosts;
@@ -699,7 +699,7 @@ namespace ZentaVio.Business
                     #region build url
                     StringBuilder builder = new StringBuilder();
                     builder.Append("&a=");
-                    foreach (string commId in list3)
+                    foreach (string commId in batch)
                     {
                         builder.AppendFormat("{0},{1};", commId, exchCode);
                     }
