@@ -785,18 +785,18 @@ namespace ZentaVio.Business
             foreach (KeyValuePair<int, DJTradeTimeSession> kvp in sessions)
             {
                 DJTradeTimeSessionDateTime dt = this.CreateTradeTimeSessionDateTime(kvp.Value, baseDT);
-                var dt1 = dt.SwitchDateTime;
-                var dt2 = dt.StartDateTime;
-                var dt3 = dt.EndDateTime;
-                var dt4 = dt.TradeEndDateTime;
+                var switchTime = dt.SwitchDateTime;
+                var startTime = dt.StartDateTime;
+                var endTime = dt.EndDateTime;
+                var tradeEndTime = dt.TradeEndDateTime;
 
                 // These combine across sessions as earliest switch and start, and latest end and
                 // trade end. Example: sessions 09:30 to 11:30 and 13:00 to 15:00 give 09:30 to
                 // 15:00.
-                switchTimeDT = new DateTime(Math.Min(dt1.Ticks, switchTimeDT.Ticks));
-                startTimeDT = new DateTime(Math.Min(dt2.Ticks, startTimeDT.Ticks));
-                endTimeDT = new DateTime(Math.Max(dt3.Ticks, endTimeDT.Ticks));
-                tradeEndTimeDT = new DateTime(Math.Max(dt4.Ticks, tradeEndTimeDT.Ticks));
+                switchTimeDT = new DateTime(Math.Min(switchTime.Ticks, switchTimeDT.Ticks));
+                startTimeDT = new DateTime(Math.Min(startTime.Ticks, startTimeDT.Ticks));
+                endTimeDT = new DateTime(Math.Max(endTime.Ticks, endTimeDT.Ticks));
+                tradeEndTimeDT = new DateTime(Math.Max(tradeEndTime.Ticks, tradeEndTimeDT.Ticks));
             }
 
             info.SwitchDateTime = switchTimeDT;
