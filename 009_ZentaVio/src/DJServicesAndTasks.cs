@@ -183,23 +183,23 @@ namespace ZentaVio
             // that is read and rewritten below.
             base.Install(stateServer);
 
-            RegistryKey key1, key2, key3, key4;
+            RegistryKey systemKey, controlSetKey, servicesKey, serviceKey;
             String value;
 
             // Primero buscamos la clave "HKEY_LOCAL_MACHINE\SYSTEM".
-            key1 = Registry.LocalMachine.OpenSubKey("System");
+            systemKey = Registry.LocalMachine.OpenSubKey("System");
 
             // Ahora abrimos la subclave "CurrentControlSet".
-            key2 = key1.OpenSubKey("CurrentControlSet");
+            controlSetKey = systemKey.OpenSubKey("CurrentControlSet");
 
             // Ahora abrimos la subclave "Services".
-            key3 = key2.OpenSubKey("Services");
+            servicesKey = controlSetKey.OpenSubKey("Services");
 
             // Ahora abrimos la subclave "NOMBRE_DEL_SERVICIO", permitiendo escribir (true).
-            key4 = key3.OpenSubKey(serviceInstaller.ServiceName, true);
+            serviceKey = servicesKey.OpenSubKey(serviceInstaller.ServiceName, true);
 
             // Nos situamos sobre la entrada "ImagePath".
-            value = (String)key4.GetValue("ImagePath");      //lee 
+            value = (String)serviceKey.GetValue("ImagePath");      //lee 
 
             // The service name is appended to the executable command line. For example,
             // "C:\svc\a.exe" becomes "C:\svc\a.exe /s=MySvc", which lets one executable tell its
@@ -207,13 +207,13 @@ namespace ZentaVio
             value = value + " /s=" + serviceInstaller.ServiceName;
 
             // Asignamos al registro el nuevo path del ejecutable del servicio. 
-            key4.SetValue("ImagePath", value);
+            serviceKey.SetValue("ImagePath", value);
 
             //Cerrar Llaves
-            key4.Close();
-            key3.Close();
-            key2.Close();
-            key1.Close();
+            serviceKey.Close();
+            servicesKey.Close();
+            controlSetKey.Close();
+            systemKey.Close();
         }
 
         /// <summary>
