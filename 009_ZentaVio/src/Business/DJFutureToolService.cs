@@ -1575,7 +1575,6 @@ namespace ZentaVio.Business
         public DJFutureCommInfo GetNextCommInfoByTradeId(string tradeId)
         {
             DJFutureCommInfo result = null;
-            DJFutureCommInfo result2 = null;
             DJFutureCommInfo commInfo=GetCommInfoByTradeId(tradeId);
 
             // Both maps are captured once, so a reload during this call cannot pair an index from
@@ -1607,10 +1606,9 @@ namespace ZentaVio.Business
                         string key = string.Format("{0}_{1}",Cid, nextIndex);
                         // The last listed month has no "cid_index+1" entry, so the result is null
                         // there.
-                        result2 = m_commInfoKeyByCidIndexYM2.ContainsKey(key) ? m_commInfoKeyByCidIndexYM2[key] : null;
+                        result = m_commInfoKeyByCidIndexYM2.ContainsKey(key) ? m_commInfoKeyByCidIndexYM2[key] : null;
                     }
                 }
-            result = result2;
             return result;
         }
 
@@ -2489,7 +2487,6 @@ namespace ZentaVio.Business
 
         public Dictionary<string, Dictionary<string, string>> GetOtherTradeTime()
         {
-            Dictionary<string, Dictionary<string, string>> result1 = new Dictionary<string, Dictionary<string, string>>();
             Dictionary<string, Dictionary<string, string>> result = new Dictionary<string, Dictionary<string, string>>();
             string strToday = FenroDex.GetCurrentDate(EnumDateType.DateTime);
 
@@ -2528,8 +2525,8 @@ namespace ZentaVio.Business
                             string key = string.Format("{0}_{1}_{2}",
                                 tag, timeKey, session);
 
-                            Dictionary<string, string> item1 = FenroDex.GetDictionaryValue<string, Dictionary<string, string>>(result1, key);
-                            item1[prodID] = prodID;
+                            Dictionary<string, string> prodIDs = FenroDex.GetDictionaryValue<string, Dictionary<string, string>>(result, key);
+                            prodIDs[prodID] = prodID;
                         }
 
                     }
@@ -2538,7 +2535,6 @@ namespace ZentaVio.Business
 
             }
 
-            result = result1;
             return result;
         }
 
