@@ -1976,25 +1976,25 @@ namespace ZentaVio.Business
             // combination is built.
             if (!string.IsNullOrEmpty(symbol1))
             {
-                    DJTFEOptions result1 = GetTFEOptions(type,symbol1,month1,
+                    DJTFEOptions leg = GetTFEOptions(type,symbol1,month1,
                         price1,CP1,BS1);
-                    strSymb=result1.Symb;
-                    iExdt =result1.Exdt;
-                    fStpr=result1.StprValue;
-                    iCapu=result1.Capu;
-                    iLosh=result1.Losh;
-                    iPrec=result1.Prec;
+                    strSymb=leg.Symb;
+                    iExdt =leg.Exdt;
+                    fStpr=leg.StprValue;
+                    iCapu=leg.Capu;
+                    iLosh=leg.Losh;
+                    iPrec=leg.Prec;
             }
             if (!string.IsNullOrEmpty(symbol2))
             {
-                DJTFEOptions result1 = GetTFEOptions(type, symbol2, month2,
+                DJTFEOptions leg = GetTFEOptions(type, symbol2, month2,
                     price2, CP2, BS2);
-                strSymb2=result1.Symb;
-                iExdt2=result1.Exdt;
-                fStpr2=result1.StprValue;
-                iCapu2=result1.Capu;
-                iLosh2=result1.Losh;
-                iPrec2 = result1.Prec;
+                strSymb2=leg.Symb;
+                iExdt2=leg.Exdt;
+                fStpr2=leg.StprValue;
+                iCapu2=leg.Capu;
+                iLosh2=leg.Losh;
+                iPrec2 = leg.Prec;
             }
             result = DJTFEOptionsSymbol.DJSetOption((int)TFU.ChinaCombination, strSymb, iExdt, fStpr, iCapu, iLosh, strSymb2, iExdt2, fStpr2,
                 iCapu2, iLosh2, iPrec, iPrec2);
@@ -2023,25 +2023,25 @@ namespace ZentaVio.Business
 
             if (!string.IsNullOrEmpty(symbol1))
             {
-                DJTFEOptions result1 = GetTFEOptions(type, symbol1, month1,
+                DJTFEOptions leg = GetTFEOptions(type, symbol1, month1,
                     price1, CP1, BS1, tDate1);
-                strSymb = result1.Symb;
-                iExdt = result1.Exdt;
-                fStpr = result1.StprValue;
-                iCapu = result1.Capu;
-                iLosh = result1.Losh;
-                iPrec = result1.Prec;
+                strSymb = leg.Symb;
+                iExdt = leg.Exdt;
+                fStpr = leg.StprValue;
+                iCapu = leg.Capu;
+                iLosh = leg.Losh;
+                iPrec = leg.Prec;
             }
             if (!string.IsNullOrEmpty(symbol2))
             {
-                DJTFEOptions result1 = GetTFEOptions(type, symbol2, month2,
+                DJTFEOptions leg = GetTFEOptions(type, symbol2, month2,
                     price2, CP2, BS2, tDate2);
-                strSymb2 = result1.Symb;
-                iExdt2 = result1.Exdt;
-                fStpr2 = result1.StprValue;
-                iCapu2 = result1.Capu;
-                iLosh2 = result1.Losh;
-                iPrec2 = result1.Prec;
+                strSymb2 = leg.Symb;
+                iExdt2 = leg.Exdt;
+                fStpr2 = leg.StprValue;
+                iCapu2 = leg.Capu;
+                iLosh2 = leg.Losh;
+                iPrec2 = leg.Prec;
             }
             result = DJTFEOptionsSymbol.DJSetOption((int)TFU.ChinaCombination, strSymb, iExdt, fStpr, iCapu, iLosh, strSymb2, iExdt2, fStpr2,
                 iCapu2, iLosh2, iPrec, iPrec2);
