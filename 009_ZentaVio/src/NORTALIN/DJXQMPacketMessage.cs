@@ -16,7 +16,6 @@ namespace ZentaVio.NORTALIN
         {
             // 123 ('{') means JSON; any other first byte, including unknown ones, is reported as
             // binary (1), so 0 is never returned.
-            int returnVal = 0;
             int ret = 1;
             byte b = djBuffer.GetByte(0);
             if (b == 123)
@@ -27,8 +26,7 @@ namespace ZentaVio.NORTALIN
             {
                 ret = 1;
             }
-            returnVal = ret;
-            return returnVal;
+            return ret;
         }
         //生成数据包数组
         public static List<DJBuffer> GeneratePacketBuffers(byte[] buffer, int offset, int count)
@@ -36,7 +34,7 @@ namespace ZentaVio.NORTALIN
             List<DJBuffer> listData = new List<DJBuffer>();
             DJBuffer djBufferKit = new DJBuffer(buffer, offset, count);
             byte b = 0;
-            byte b2 = 0;
+            byte endByte = 0;
             // Cuts as many whole packets as possible from the front of the data; stops at the
             // first incomplete or unrecognised packet and returns those found so far.
             while (djBufferKit.Current > 0)
@@ -57,8 +55,8 @@ namespace ZentaVio.NORTALIN
                         // the packet is incomplete and parsing stops.
                         if (num > 0 && djBufferKit.Current >= num + 1)
                         {
-                            b2 = djBufferKit.GetByte(num);
-                            if (b2 == 2)
+                            endByte = djBufferKit.GetByte(num);
+                            if (endByte == 2)
                             {
                                 // Moves past the body and the end byte; the packet slice runs from
                                 // the start byte to just after the end byte.
