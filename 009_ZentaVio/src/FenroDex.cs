@@ -2378,7 +2378,7 @@ namespace ZentaVio
 
             //////// Serialize Not Include TotalSize
             toSendLength = DJSocketEventHeadSize.ValueSize;
-            toSend = FenroDex.GetNetWorkByteFromHostInt32((int)valBytes.Length);
+            toSend = FenroDex.GetNetWorkByteFromHostInt32(valBytes.Length);
             outMemStream.Write(toSend, 0, toSendLength);
 
             toSend = valBytes;
@@ -2441,7 +2441,7 @@ namespace ZentaVio
             byte[] keyBytes = DJConstant.ENCODING.GetBytes(key);
 
             toSendLength = DJSocketEventHeadSize.KeySize;
-            toSend = FenroDex.GetNetWorkByteFromHostInt32((int)keyBytes.Length);
+            toSend = FenroDex.GetNetWorkByteFromHostInt32(keyBytes.Length);
             outMemStream.Write(toSend, 0, toSendLength);
 
             toSendLength = keyBytes.Length;

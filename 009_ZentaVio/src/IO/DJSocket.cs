@@ -291,9 +291,9 @@ namespace ZentaVio.IO
             // The layout matches the native tcp_keepalive struct: onoff, keepalivetime and
             // keepaliveinterval, each a 4-byte int in host byte order, which is why the buffer is
             // 12 bytes long.
-            BitConverter.GetBytes((int)1).CopyTo(inValue, 0);
-            BitConverter.GetBytes((int)time).CopyTo(inValue, 4);//时间，单位毫秒
-            BitConverter.GetBytes((int)step).CopyTo(inValue, 8);//探测时间间隔，单位毫秒
+            BitConverter.GetBytes(1).CopyTo(inValue, 0);
+            BitConverter.GetBytes(time).CopyTo(inValue, 4);//时间，单位毫秒
+            BitConverter.GetBytes(step).CopyTo(inValue, 8);//探测时间间隔，单位毫秒
             // This uses the Socket property, so it throws if no socket has been assigned yet.
             // Values apply per socket and are given in milliseconds.
             Socket.IOControl(IOControlCode.KeepAliveValues, inValue, null);
