@@ -44,10 +44,10 @@ namespace ZentaVio.Business
 			DJTFEOptions ret = null;
 			DJTFEOptions opt = new DJTFEOptions() ;
 			
-			opt.Prec = (int)prec;
-			opt.Prec2 = (int)prec2;
+			opt.Prec = prec;
+			opt.Prec2 = prec2;
 			
-			switch((int)kind)
+			switch(kind)
 			{
 				case 1:
 					if ( IsCust(symb) )
@@ -518,13 +518,13 @@ namespace ZentaVio.Business
 			// gives "03" as a call and "O" gives "03" as a put.
 			if ( ch_Month >= ch_A && ch_Month <= ch_L ) 
 			{
-				month = ((int)(ch_Month - ch_A + 1)).ToString();
+				month = (ch_Month - ch_A + 1).ToString();
 				month=(month.Length==1?"0":"")+month;
 				capu=DJOPTIONS_CALL;
 			}
 			else if ( ch_Month >= ch_M && ch_Month <= ch_X ) 
 			{
-				month = ((int)(ch_Month - ch_M + 1)).ToString();
+				month = (ch_Month - ch_M + 1).ToString();
 				month=(month.Length==1?"0":"")+month;
 				capu=DJOPTIONS_PUT;
 			}
