@@ -43,7 +43,7 @@ namespace ZentaVio
         }
         public static string GetDate(int date, int type)
         {
-            DateTime time = BASEDATETIME.AddDays((double)date);
+            DateTime time = BASEDATETIME.AddDays(date);
             return GetDateInfo(time , type);
         }
 

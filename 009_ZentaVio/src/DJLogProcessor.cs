@@ -557,7 +557,7 @@ namespace ZentaVio
                             DJDateInfo.ConvertDate(dirName, out time);
 
                             // 加上参数
-                            time = time.AddDays((double)m_remainDate);
+                            time = time.AddDays(m_remainDate);
 
                             // 移除
                             stringBuilder.Remove(0, stringBuilder.Length);

@@ -416,7 +416,7 @@ namespace ZentaVio.DB
             // form, including the leading "@".
             if (m_command.Parameters.Contains(name))
             {
-                result = (object)m_command.Parameters[name].Value;
+                result = m_command.Parameters[name].Value;
             }
             return result;
         }
