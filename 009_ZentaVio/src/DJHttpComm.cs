@@ -14,7 +14,7 @@ namespace ZentaVio
         public static readonly int COOKIE_SET  = (int)Math.Pow(2, 5);
         public static readonly int COOKIE_SAVE = (int)Math.Pow(2, 6);
         public static int DefaultAsyncTimeout = 10*1000;
-        private HttpRequestCachePolicy m_noCatchPolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
+        private HttpRequestCachePolicy m_noCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
         public CookieContainer m_cookieContainer = new CookieContainer();
         private string m_contentType = string.Empty;
         public string ContentType
@@ -30,14 +30,14 @@ namespace ZentaVio
         {
             m_cookieContainer.Add(uri, cookie);
         }
-        public void AddCookie(Uri uri,string doamin,string path,string name,string value)
+        public void AddCookie(Uri uri,string domain,string path,string name,string value)
         {
-            Cookie a = new Cookie();
-            a.Domain = doamin;
-            a.Path = path;
-            a.Name = name;
-            a.Value = value;
-            m_cookieContainer.Add(uri, a);
+            Cookie cookie = new Cookie();
+            cookie.Domain = domain;
+            cookie.Path = path;
+            cookie.Name = name;
+            cookie.Value = value;
+            m_cookieContainer.Add(uri, cookie);
         }
         #endregion
 
@@ -453,7 +453,7 @@ namespace ZentaVio
                 request.KeepAlive = true;
                 request.ProtocolVersion = HttpVersion.Version10;
                 request.AllowWriteStreamBuffering = false;
-                request.CachePolicy = m_noCatchPolicy;
+                request.CachePolicy = m_noCachePolicy;
                 if (timeout != 0) request.Timeout = timeout;
 
                 if ((type & COOKIE_SET) != 0)
