@@ -84,7 +84,7 @@ namespace ZentaVio
         /// UTF-8 matches the encoding declared in XMLPREFIX.
         /// </summary>
         public static readonly Encoding ENCODING = System.Text.Encoding.UTF8;
-        public static HttpRequestCachePolicy NoHttpCatchPolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
+        public static HttpRequestCachePolicy NoHttpCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
         public static string CONFIGROOT = string.Empty;
         public static string PRIVATEROOT = string.Empty;
         

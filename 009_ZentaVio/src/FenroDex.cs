@@ -3128,7 +3128,7 @@ namespace ZentaVio
                 request.KeepAlive = true;
                 request.ProtocolVersion = HttpVersion.Version10;
                 request.AllowWriteStreamBuffering = false;
-                request.CachePolicy = DJConstant.NoHttpCatchPolicy;
+                request.CachePolicy = DJConstant.NoHttpCachePolicy;
                 request.CookieContainer = cookieContainer;
                 if (requestCallback != null)
                 {
@@ -3419,7 +3419,7 @@ namespace ZentaVio
                 request.KeepAlive = true;
                 request.ProtocolVersion = HttpVersion.Version10;
                 request.AllowWriteStreamBuffering = false;
-                request.CachePolicy = DJConstant.NoHttpCatchPolicy;
+                request.CachePolicy = DJConstant.NoHttpCachePolicy;
                 request.CookieContainer = cookieContainer;
 
                 // The request callback runs after the defaults are set, so it can override any of
