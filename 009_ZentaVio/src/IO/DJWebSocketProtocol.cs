@@ -127,16 +127,12 @@ namespace ZentaVio.IO
         
         public byte[] FrameText(string message)
         {
-            byte[] buffer = null;
-            buffer = m_handler.FrameText(message);
-            return buffer;
+            return m_handler.FrameText(message);
         }
 
         public byte[] FrameBinary(byte[] buffer)
         {
-            byte[] buffer2 = null;
-            buffer2 = m_handler.FrameBinary(buffer);
-            return buffer2;
+            return m_handler.FrameBinary(buffer);
         }
 
         /// <summary>
