@@ -27,11 +27,11 @@ namespace ZentaVio
             SendData = CreateMessage();
             CreateSendLog("\r\n", sb, string.Empty);
             string peerKey = ConnectManager.PeerKey;
-            byte[] buffer1 = DJConstant.ENCODING.GetBytes(Id);
-            byte[] buffer2 = DJConstant.ENCODING.GetBytes(SendData);
+            byte[] idBytes = DJConstant.ENCODING.GetBytes(Id);
+            byte[] dataBytes = DJConstant.ENCODING.GetBytes(SendData);
             // The frame holds the request id and then the body, so the reply can be matched to
             // this request by id.
-            byte[] obj = ZentaVio.WebService.DJWebServiceSocketListener.CreateMessageBuffer(buffer1, buffer2);
+            byte[] obj = ZentaVio.WebService.DJWebServiceSocketListener.CreateMessageBuffer(idBytes, dataBytes);
             SendObj = obj;
             DJEventContent content = new DJEventContent();
             content.Obj = obj;
