@@ -3460,17 +3460,13 @@ namespace ZentaVio
 
         public static HttpWebResponse GetHttpResponse(string url, string method, int timeout, CookieContainer cookieContainer, string contentType)
         {
-            HttpWebResponse response = null;
-            response = FenroDex.GetHttpResponse(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
-            return response;
+            return FenroDex.GetHttpResponse(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
         }
 
         public static HttpWebResponse GetHttpResponse(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            HttpWebResponse response = null;
-            response = FenroDex.GetHttpResponse(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
-            return response;
+            return FenroDex.GetHttpResponse(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
         }
 
         public delegate int GetHttpResponseErrorCallback(HttpWebRequest request, HttpWebResponse response, Exception e, long beginTick, long endTick);
@@ -3605,17 +3601,13 @@ namespace ZentaVio
 
         public static XmlNode GetHttpResponseNode(string url, string method, int timeout, CookieContainer cookieContainer = null, string contentType = null)
         {
-            XmlNode node = null;
-            node = FenroDex.GetHttpResponseNode(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
-            return node;
+            return FenroDex.GetHttpResponseNode(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
         }
 
         public static XmlNode GetHttpResponseNode(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            XmlNode node = null;
-            node = FenroDex.GetHttpResponseNode(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
-            return node;
+            return FenroDex.GetHttpResponseNode(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
         }
 
         public static XmlNode GetHttpResponseNode(string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
@@ -3659,17 +3651,13 @@ namespace ZentaVio
 
         public static XmlNode GetHttpResponseNodeExt(string url, string method, int timeout, CookieContainer cookieContainer, string contentType, Encoding encoding)
         {
-            XmlNode node = null;
-            node = FenroDex.GetHttpResponseNodeExt(null, url, method, null, timeout, cookieContainer, contentType, encoding, DJConstant.ENCODING, null, null);
-            return node;
+            return FenroDex.GetHttpResponseNodeExt(null, url, method, null, timeout, cookieContainer, contentType, encoding, DJConstant.ENCODING, null, null);
         }
 
         public static XmlNode GetHttpResponseNodeExt(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding encoding, Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            XmlNode node = null;
-            node = FenroDex.GetHttpResponseNodeExt(null, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, null);
-            return node;
+            return FenroDex.GetHttpResponseNodeExt(null, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, null);
         }
 
         public static XmlNode GetHttpResponseNodeExt(string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType, Encoding encoding,
@@ -3717,17 +3705,13 @@ namespace ZentaVio
 
         public static XPathDocument GetHttpResponseNavigator(string url, string method, int timeout, CookieContainer cookieContainer, string contentType)
         {
-            XPathDocument navi = null;
-            navi = FenroDex.GetHttpResponseNavigator(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
-            return navi;
+            return FenroDex.GetHttpResponseNavigator(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
         }
 
         public static XPathDocument GetHttpResponseNavigator(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            XPathDocument navi = null;
-            navi = FenroDex.GetHttpResponseNavigator(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
-            return navi;
+            return FenroDex.GetHttpResponseNavigator(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
         }
 
         public static XPathDocument GetHttpResponseNavigator(string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType, Encoding dataEncoding,
@@ -3761,25 +3745,19 @@ namespace ZentaVio
 
         public static string GetHttpResponseString(string url, string method, int timeout, CookieContainer cookieContainer, string contentType, Encoding encoding)
         {
-            string data = string.Empty;
-            data = FenroDex.GetHttpResponseString(null, url, method, null, timeout, cookieContainer, contentType, encoding, DJConstant.ENCODING, null, null);
-            return data;
+            return FenroDex.GetHttpResponseString(null, url, method, null, timeout, cookieContainer, contentType, encoding, DJConstant.ENCODING, null, null);
         }
 
         public static string GetHttpResponseString(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding encoding, Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            string data = string.Empty;
-            data = FenroDex.GetHttpResponseString(null, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, null);
-            return data;
+            return FenroDex.GetHttpResponseString(null, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, null);
         }
 
         public static string GetHttpResponseString(string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType, Encoding encoding,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback, GetHttpResponseErrorCallback responseErrorCallback)
         {
-            string data = string.Empty;
-            data = GetHttpResponseString(hosts, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, responseErrorCallback, null);
-            return data;
+            return GetHttpResponseString(hosts, url, method, postData, timeout, cookieContainer, contentType, encoding, dataEncoding, requestCallback, responseErrorCallback, null);
         }
 
         /// <summary>
@@ -3806,17 +3784,13 @@ namespace ZentaVio
 
         public static byte[] GetHttpResponseByte(string url, string method, int timeout, CookieContainer cookieContainer, string contentType)
         {
-            byte[] data = null;
-            data = FenroDex.GetHttpResponseByte(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
-            return data;
+            return FenroDex.GetHttpResponseByte(null, url, method, null, timeout, cookieContainer, contentType, DJConstant.ENCODING, null, null);
         }
 
         public static byte[] GetHttpResponseByte(string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback)
         {
-            byte[] data = null;
-            data = FenroDex.GetHttpResponseByte(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
-            return data;
+            return FenroDex.GetHttpResponseByte(null, url, method, postData, timeout, cookieContainer, contentType, dataEncoding, requestCallback, null);
         }
 
         /// <summary>
