@@ -16,9 +16,7 @@ namespace ZentaVio
         /// </summary>
         public override string CreateMessage()
         {
-            string content = string.Empty;
-            content = Body;
-            return content;
+            return Body;
         }
 
         public override Int32 SendAsync(StringBuilder sb, DJAsyncRequestPerfInfo perfInfo, DJAsyncRequestClient client)

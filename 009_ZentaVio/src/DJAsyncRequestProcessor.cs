@@ -796,16 +796,12 @@ namespace ZentaVio
 
         private string CheckoutBatchId()
         {
-            string value = string.Empty;
-            value = FenroDex.GetToken(ref m_seq, 10000);
-            return value;
+            return FenroDex.GetToken(ref m_seq, 10000);
         }
 
         public virtual string CheckoutId(DJAsyncRequest request)
         {
-            string value = string.Empty;
-            value = FenroDex.GetToken(ref m_seq, 10000);
-            return value;
+            return FenroDex.GetToken(ref m_seq, 10000);
         }
 
         /// <summary>

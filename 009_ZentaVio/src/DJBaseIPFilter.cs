@@ -135,9 +135,7 @@ namespace ZentaVio
 
         public bool IsLocalIP(string value)
         {
-            bool result = false;
-            result = m_localIPs.ContainsKey(value);
-            return result;
+            return m_localIPs.ContainsKey(value);
         }
 
         public bool IsPrivateIP(string value)

@@ -215,9 +215,7 @@ namespace ZentaVio
 
             public override int ReceiveSync(byte[] buffer,int offset, int count,int timeout)
             {
-               int ret=1;
-               ret=SocketBase.ReceiveSync(buffer,offset,count,timeout);
-               return ret;
+               return SocketBase.ReceiveSync(buffer,offset,count,timeout);
             }
 
             public virtual int OnAccept(Socket socket)

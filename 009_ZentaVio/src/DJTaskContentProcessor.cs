@@ -26,9 +26,7 @@ namespace ZentaVio
 
         public override int InitializeTask()
         {
-            int retCode = 0;
-            retCode = base.InitializeTask();
-            return retCode;
+            return base.InitializeTask();
         }
 
         public override int ProcessEventBefore()

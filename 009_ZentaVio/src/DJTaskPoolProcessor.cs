@@ -101,9 +101,7 @@ namespace ZentaVio
 
         public virtual T CreateContentProcessor(XmlNode node)
         {
-            T content = default(T);
-            content = new T();
-            return content;
+            return new T();
         }        
 
         public void TimeElapsed(object obj)
@@ -493,9 +491,7 @@ namespace ZentaVio
 
         public virtual T GetResource()
         {
-            T processor = default(T);
-            processor = CheckOutResource();
-            return processor;
+            return CheckOutResource();
         }
 
         public virtual int PrepareResource(T processor, DJEventContent content)

@@ -583,9 +583,7 @@ namespace ZentaVio {
         }
 
         public virtual DJWCFDataStream ProcessDefaultSetRequest(Hashtable itemMap, byte[] buffer, int offset, int count) {
-            DJWCFDataStream result = null;
-            result = GetProxyDataStream(itemMap);
-            return result;
+            return GetProxyDataStream(itemMap);
         }
 
         public virtual long ProcessDefaultSetRequest(Hashtable itemMap, Stream stream, ZentaVio.WebService.DJWebServiceContext wsContent) {
@@ -720,9 +718,7 @@ namespace ZentaVio {
         }
         //----------------------------------
         public string GenReceiveUrl(Hashtable itemMap) {
-            string result = string.Empty;
-            result = m_wchHost.GenReceiveUrl(itemMap);
-            return result;
+            return m_wchHost.GenReceiveUrl(itemMap);
         }
         /// <summary>
         /// 額外的通信訊息
@@ -789,9 +785,7 @@ namespace ZentaVio {
         }
 
         public bool IsLocalIP(string value) {
-            bool result = false;
-            result = m_localIPs.ContainsKey(value);
-            return result;
+            return m_localIPs.ContainsKey(value);
         }
 
         public bool IsIPFilter(string id, string value) {

@@ -1110,9 +1110,7 @@ namespace ZentaVio.Business
         /// <returns>最新成交价</returns>
         public string GetQuoteP(string exchId, string commId)
         {
-            string price = string.Empty;
-            price = GetQuotePrice(exchId, commId, "P").ToString();
-            return price;
+            return GetQuotePrice(exchId, commId, "P").ToString();
         }
 
         /// <summary>
@@ -1137,9 +1135,7 @@ namespace ZentaVio.Business
         /// <returns>昨收盘价</returns>
         public string GetQuotePC(string exchId, string commId)
         {
-            string price = string.Empty;
-            price = GetQuotePrice(exchId, commId, "PC").ToString();
-            return price;
+            return GetQuotePrice(exchId, commId, "PC").ToString();
         }
 
         /// <summary>

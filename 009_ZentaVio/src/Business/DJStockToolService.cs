@@ -282,9 +282,7 @@ namespace ZentaVio.Business
 
         public DJStockInfo GetStockInfoByTradeId(string tradeId)
         {
-            DJStockInfo info = null;
-            info = m_stockInfos[tradeId] as DJStockInfo;
-            return info;
+            return m_stockInfos[tradeId] as DJStockInfo;
         }
         public DJStockInfo GetTradeInfoByXQId(string XQId)
         {

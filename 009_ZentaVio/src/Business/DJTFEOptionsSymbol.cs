@@ -30,9 +30,7 @@ namespace ZentaVio.Business
 		}
 		public static DJTFEOptions DJSetOption(int kind,string symb,int exdt,int stpr,int capu,int losh,string sesy,int seed,int sesp,int secp,int sels,int prec)
 		{
-			DJTFEOptions ret = null;
-			ret=DJSetOption(kind,symb,exdt,stpr,capu,losh,sesy,seed,sesp,secp,sels,prec,prec);
-			return ret;
+			return DJSetOption(kind,symb,exdt,stpr,capu,losh,sesy,seed,sesp,secp,sels,prec,prec);
 		}
 		/// <summary>
 		/// Main entry. kind 1 parses an existing code in symb, kind 2 builds a single option from
@@ -563,9 +561,7 @@ namespace ZentaVio.Business
 		/// </summary>
 		private static int DJParseStrike(string stpr,int prec)
 		{
-			int ret = 0;
-			ret = FenroDex.GetDataValueInt(stpr,"0")*STRIKEPREC/prec;
-			return ret;
+			return FenroDex.GetDataValueInt(stpr,"0")*STRIKEPREC/prec;
 		}
 		/// <summary>
 		/// Inverse of DJParseStrike. For example, 12500 with prec 10 gives 1250, and callers pad it
@@ -573,9 +569,7 @@ namespace ZentaVio.Business
 		/// </summary>
 		private static int DJComposeStrike(string stpr,int prec)
 		{
-			int ret = 0;
-			ret = FenroDex.GetDataValueInt(stpr,"0")*prec/STRIKEPREC;
-			return ret;
+			return FenroDex.GetDataValueInt(stpr,"0")*prec/STRIKEPREC;
 		}
 		/// <summary>
 		/// Classifies a leg pair and composes the order code. The result always has "kind", and

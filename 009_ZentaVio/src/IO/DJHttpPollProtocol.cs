@@ -114,9 +114,7 @@ namespace ZentaVio.IO
         //HTTP PROTOCOL FUNCTION
         public Boolean HandlerExist()
         {
-            Boolean result = true;
-            result = m_connectInfo != null;
-            return result;
+            return m_connectInfo != null;
         }
 
         public Boolean IsConnect()

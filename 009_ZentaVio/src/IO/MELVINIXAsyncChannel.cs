@@ -605,9 +605,7 @@ namespace ZentaVio.IO
 
         public virtual Int32 ProcessADDCHANNEL()
         {
-            int ret = 0;
-            ret = Start();
-            return ret;
+            return Start();
         }
 
         public virtual void ProcessCLOSECHANNEL()

@@ -551,23 +551,17 @@ namespace ZentaVio.NORTALIN
 
         public static string GetStringFromDecimalChar(byte data)
         {
-            string result = string.Empty;
-            result = data.ToString("D");
-            return result;
+            return data.ToString("D");
         }
 
         public static string GetDecimalStringFromInt(int data)
         {
-            string result = string.Empty;
-            result = data.ToString("D");
-            return result;
+            return data.ToString("D");
         }
 
         public static string GetHexStringFromInt(int data)
         {
-            string result = string.Empty;
-            result = data.ToString("X");
-            return result;
+            return data.ToString("X");
         }
 
         public static void WriteToken(MemoryStream stream, byte token)

@@ -225,16 +225,12 @@ namespace ZentaVio.NORTALIN
         /// </summary>
         public static double GetObjectValueNumber(DJXQMPacketValue packetValue)
         {
-            double r = 0;
-            r = FenroDex.GetDataValueDouble(packetValue.GetString(), "0");
-            return r;
+            return FenroDex.GetDataValueDouble(packetValue.GetString(), "0");
         }
 
         public static string GetObjectValueString(DJXQMPacketValue packetValue)
         {
-            string r = string.Empty;
-            r = packetValue.GetString();
-            return r;
+            return packetValue.GetString();
         }
 
         /// <summary>
@@ -272,9 +268,7 @@ namespace ZentaVio.NORTALIN
 
         public static byte[] GetObjectValueByte(DJXQMPacketValue packetValue)
         {
-            byte[] r = null;
-            r = packetValue.Value as byte[];
-            return r;
+            return packetValue.Value as byte[];
         }
 
         /// <summary>

@@ -55,9 +55,7 @@ namespace ZentaVio.Portal {
         }
 
         public override List<DJBuffer> SplitReceiveMessage(byte[] buffer, Int32 offset, Int32 count) {
-            List<DJBuffer> djBuffers = new List<DJBuffer>();
-            djBuffers = DJXQMPacketMessage.GeneratePacketBuffers(buffer, offset, count);
-            return djBuffers;
+            return DJXQMPacketMessage.GeneratePacketBuffers(buffer, offset, count);
         }
 
         public override Int32 EndReceiveMessage(DJBuffer djBuffer) {

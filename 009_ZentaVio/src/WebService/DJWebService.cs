@@ -597,9 +597,7 @@ namespace ZentaVio.WebService
 
         public string GetModuleId(string moduleId)
         {
-            string value = string.Empty;
-            value = FenroDex.GetDataValue(m_moduleIDUppers, moduleId.ToUpper(), moduleId);
-            return value;
+            return FenroDex.GetDataValue(m_moduleIDUppers, moduleId.ToUpper(), moduleId);
         }
 
         public string GetPoolProcessorId(string modelId)
@@ -699,9 +697,7 @@ namespace ZentaVio.WebService
             wsContext.WaitTimeout = FenroDex.GetDataValueInt(wsContext.QueryMap, "_waitTimeout", "-1");
 
             //default
-            DJWebServiceContext value = null;
-            value = wsContext;
-            return value;
+            return wsContext;
         }
 
         public virtual DJWebServiceContext CreateWebServiceContext(string url)

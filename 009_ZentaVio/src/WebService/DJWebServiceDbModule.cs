@@ -392,9 +392,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
     /// <returns></returns>
     public virtual int GetCommandReturnInt(IDJDBCommand sqlCommand)
     {
-        int vaule=1;
-        vaule = sqlCommand.GetCommandReturnValue();
-        return vaule;
+        return sqlCommand.GetCommandReturnValue();
     }
     /// <summary>
     /// GenCommandResult

@@ -17,9 +17,7 @@ namespace ZentaVio.WebService
 
         public override int InitializeTask()
         {
-            int result = 1;
-            result = base.InitializeTask();
-            return result;
+            return base.InitializeTask();
         }
 
         public override void ProcessEvent(DJEventHead head, Hashtable itemMap)

@@ -11,9 +11,7 @@ namespace ZentaVio.WebService
 
 		public override int InitializeTask()
 		{
-			int resultValue = 0;
-			resultValue = base.InitializeTask();
-			return resultValue;
+			return base.InitializeTask();
 		}
 
 		public override int FinishTask()
