@@ -493,12 +493,10 @@ namespace ZentaVio.Business
         /// <returns>交易所Id</returns>
         public string GetExchIdByExchCode(string exchCode)
         {
-            string exchId = string.Empty;
             
             // An unknown code is returned unchanged, so callers may already pass an id and still
             // get it back.
-            exchId = FenroDex.GetDataValue(m_exchIds, exchCode, exchCode);
-            return exchId;
+            return FenroDex.GetDataValue(m_exchIds, exchCode, exchCode);
         }
 
         /// <summary>
@@ -508,11 +506,9 @@ namespace ZentaVio.Business
         /// <returns>交易所Code</returns>
         public string GetExchCodeByExchId(string exchId)
         {
-            string exchCode = string.Empty;
             
             // An unknown id is returned unchanged.
-            exchCode = FenroDex.GetDataValue(m_exchCodes, exchId, exchId);
-            return exchCode;
+            return FenroDex.GetDataValue(m_exchCodes, exchId, exchId);
         }
 
         /// <summary>
@@ -1026,11 +1022,9 @@ namespace ZentaVio.Business
         /// <returns>合约名称</returns>
         public string GetCommName(string xqId)
         {
-            string name = string.Empty;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            name = GetCommName(exchId, commId);
-            return name;
+            return GetCommName(exchId, commId);
         }
 
         /// <summary>
@@ -1054,11 +1048,9 @@ namespace ZentaVio.Business
         /// <returns>合约的手数</returns>
         public int GetLotSize(string xqId)
         {
-            int lotSize = 0;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            lotSize = GetLotSize(exchId, commId);
-            return lotSize;
+            return GetLotSize(exchId, commId);
         }
 
         /// <summary>
@@ -1120,11 +1112,9 @@ namespace ZentaVio.Business
         /// <returns>最新成交价</returns>
         public string GetQuoteP(string xqId)
         {
-            string price = string.Empty;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            price = GetQuoteP(exchId, commId);
-            return price;
+            return GetQuoteP(exchId, commId);
         }
 
         /// <summary>
@@ -1145,11 +1135,9 @@ namespace ZentaVio.Business
         /// <returns>昨收盘价</returns>
         public string GetQuotePC(string xqId)
         {
-            string price = string.Empty;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            price = GetQuotePC(exchId, commId);
-            return price;
+            return GetQuotePC(exchId, commId);
         }
 
         /// <summary>
@@ -1175,11 +1163,9 @@ namespace ZentaVio.Business
         /// <returns>最新成交价或昨收盘价</returns>
         public string GetQuotePPC(string xqId)
         {
-            string price = string.Empty;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            price = GetQuotePPC(exchId, commId);
-            return price;
+            return GetQuotePPC(exchId, commId);
         }
 
         /// <summary>
@@ -1203,11 +1189,9 @@ namespace ZentaVio.Business
         /// <returns>DP值</returns>
         public int GetDP(string xqId)
         {
-            int dp = 0;
             string exchId = GetExchIdByXQId(xqId);
             string commId = GetCommIdByXQId(xqId);
-            dp = GetDP(exchId, commId);
-            return dp;
+            return GetDP(exchId, commId);
         }
 
         /// <summary>

@@ -261,10 +261,8 @@ namespace ZentaVio.Business
         }
         public string GetSendMessage()
         {
-            string result = string.Empty;
             byte[] buffer = this.GetSendBuffer();
-            result = this.m_encoding.GetString(buffer);
-            return result;
+            return this.m_encoding.GetString(buffer);
         }
         public byte[] GetSendBuffer()
         {
@@ -365,14 +363,12 @@ namespace ZentaVio.Business
         /// </summary>
         public string GetRecvHeadMessage(int index)
         {
-            string result = string.Empty;
             string value = string.Empty;
             if (index >= 0 && this.m_field_recv_head.Length > index)
             {
                 value = FenroDex.GetDataValue(this.m_field_recv_head_mesg[index], string.Empty, 0);
             }
-            result = value;
-            return result;
+            return value;
         }
         /// <summary>
         /// The index is a message field number, not a position in the body array. Numbers below the
@@ -380,7 +376,6 @@ namespace ZentaVio.Business
         /// </summary>
         public string GetRecvBodyMessage(string[] body, int index)
         {
-            string result = string.Empty;
             int index2 = index - this.m_field_recv_head.Length;
             string value = string.Empty;
             if (index2 >= 0 && body.Length > index2)
@@ -391,8 +386,7 @@ namespace ZentaVio.Business
             {
                 value = this.GetRecvHeadMessage(index);
             }
-            result = value;
-            return result;
+            return value;
         }
         public bool IsData()
         {
@@ -417,7 +411,6 @@ namespace ZentaVio.Business
 
         private string ProcessRecvField(int index, byte[] buffer)
         {
-            string result = string.Empty;
             int startIndex = this.m_start_recv[index];
             int size = this.m_size_recv[index];
             int type = this.m_type_recv[index];
@@ -432,8 +425,7 @@ namespace ZentaVio.Business
             {
                 value = value.TrimEnd(new char[] { ' ' });
             }
-            result = value;
-            return result;
+            return value;
         }
     }
 }

@@ -830,15 +830,12 @@ namespace ZentaVio.Business
 
         private string GetOffsetTime(string time, int second)
         {
-            string strResult = string.Empty;
             time = DJDateInfo.GetOffsetTimeInfo(time, second);
-            strResult = DJDateInfo.GetTimeInfo(time, (int)TimeFormatType.ClientTime);
-            return strResult;
+            return DJDateInfo.GetTimeInfo(time, (int)TimeFormatType.ClientTime);
         }
 
         private string GetTradeStartTime(string startTime)
         {
-            string strResult = string.Empty;
             // The starts 150000 and 172500 are moved by -600, and every other start by -900.
             if (startTime == "150000" || startTime == "172500")
             {
@@ -848,8 +845,7 @@ namespace ZentaVio.Business
             {
                 startTime = DJDateInfo.GetOffsetTimeInfo(startTime, -900);
             }
-            strResult = DJDateInfo.GetTimeInfo(startTime, (int)TimeFormatType.ClientTime);
-            return strResult;
+            return DJDateInfo.GetTimeInfo(startTime, (int)TimeFormatType.ClientTime);
         }
 
         private Dictionary<int, string[]> CreateTradeTime(string xqSymbol, string value)

@@ -253,10 +253,8 @@ namespace ZentaVio.Business
         /// </summary>
         public String GetExchCodeByXQId(string xqId)
         {
-            String rlt = String.Empty;
             int idx = xqId.LastIndexOf('.');
-            rlt = xqId.Substring(idx + 1);
-            return rlt;
+            return xqId.Substring(idx + 1);
         }
 
 
@@ -321,10 +319,8 @@ namespace ZentaVio.Business
 
         public DJIBCommInfo GetIBCommInfoDataBySymbolExchange(string exchange, string symbol)
         {
-            DJIBCommInfo rlt = null;
             String exchId = GetExchIdBySymbolExchange(exchange, symbol);
-            rlt = GetIBCommInfoDataBySymbol(exchId, exchange, symbol);
-            return rlt;
+            return GetIBCommInfoDataBySymbol(exchId, exchange, symbol);
         }
         /// <summary>
         /// Resolves the exchId from the Currency_Symbol entry in the shared table, then looks up
@@ -332,10 +328,8 @@ namespace ZentaVio.Business
         /// </summary>
         public DJIBCommInfo GetIBCommInfoDataBySymbolCurrency(string currency, string symbol)
         {
-            DJIBCommInfo rlt = null;
             String exchId = GetExchIdBySymbolExchange(currency, symbol);
-            rlt = GetIBCommInfoDataBySymbol(exchId, symbol);
-            return rlt;
+            return GetIBCommInfoDataBySymbol(exchId, symbol);
         }
 
         public DJIBCommInfo GetIBCommInfoDataByXQId(string xqId)
@@ -357,18 +351,14 @@ namespace ZentaVio.Business
 
         public string GetExchIdBySymbolConId(string symbol, string conId)
         {
-            string rlt = String.Empty;
             string key3 = String.Format("{0}_{1}", symbol, conId);
-            rlt = FenroDex.GetDataValue(m_symbolToTTs, key3);
-            return rlt;
+            return FenroDex.GetDataValue(m_symbolToTTs, key3);
         }
 
         public string GetExchIdBySymbolExchange(string exchange, string symbol)
         {
-            string rlt = String.Empty;
             string key3 = String.Format("{0}_{1}", exchange, symbol);
-            rlt = FenroDex.GetDataValue(m_symbolToTTs, key3);
-            return rlt;
+            return FenroDex.GetDataValue(m_symbolToTTs, key3);
         }
 
         public string GetCommName(String exchId, string cate, string conId)

@@ -313,11 +313,9 @@ namespace ZentaVio.Business
 
         public DJRCTool GetRCToolByTradeId(string tradeId) 
         {
-            DJRCTool rcTool = null;
             // A Hashtable indexer returns null for a missing key, so an unknown trade id yields
             // null rather than an exception.
-            rcTool = m_tradeIdTools[tradeId] as DJRCTool;
-            return rcTool;
+            return m_tradeIdTools[tradeId] as DJRCTool;
         }
 
         public string GetXQSymbolByTradeId(string tradeId)

@@ -70,7 +70,6 @@ namespace ZentaVio.Business
         public int Init(XmlNode node)
         {
             // Init always returns 1; no step here sets a failure result.
-            int ret = 0;
 
             //1: 读取配置数据
             string id = FenroDex.GetDataValue(node, "id", string.Empty);
@@ -119,8 +118,7 @@ namespace ZentaVio.Business
             this.FileCache = fileCache;
             this.RequestAddCert = requestAddCert;
 
-            ret = 1;
-            return ret;
+            return 1;
         }
 
         /// <summary>

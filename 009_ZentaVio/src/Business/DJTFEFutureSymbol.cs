@@ -25,7 +25,6 @@ namespace ZentaVio.Business
         {
             // Kinds other than 1, 2 or 3 return an empty object whose Kind stays at its default
             // value.
-            DJTFEFutures data = null;
             DJTFEFutures result = new DJTFEFutures();
             switch (kind)
             {
@@ -63,8 +62,7 @@ namespace ZentaVio.Business
                     break;
             }
 
-            data = result;
-            return data;
+            return result;
         }
 
 
@@ -224,7 +222,6 @@ namespace ZentaVio.Business
         /// </summary>
         private static string DJGetSymbol(string symb, int exdt)
         {
-            string result = string.Empty;
             DJTFEFutures data = new DJTFEFutures();
             Hashtable table;
 
@@ -232,8 +229,7 @@ namespace ZentaVio.Business
             data.Symb = symb;
             data.Exdt = exdt;
             table = DJParseAgsy(data);
-            result = FenroDex.GetDataValue(table, "agsy", string.Empty, 0);
-            return result;
+            return FenroDex.GetDataValue(table, "agsy", string.Empty, 0);
         }
 
 
@@ -287,14 +283,12 @@ namespace ZentaVio.Business
         /// </summary>
         private static string DJComposeExpire(string exdt)
         {
-            string result = null;
             // Takes the last digit of the year and the two month digits from a yyyyMM value;
             // 202603 composes to "C6", month letter first, then year digit.
             string a = FenroDex.GetSubstring(exdt, 3, 1);
             string b = FenroDex.GetSubstring(exdt, 4, 2);
             string t = FenroDex.GetDataValue(m_ptionMonthMap, b, string.Empty, 0);
-            result = t + a;
-            return result;
+            return t + a;
         }
 
 

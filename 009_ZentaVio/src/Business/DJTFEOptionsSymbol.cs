@@ -39,7 +39,6 @@ namespace ZentaVio.Business
 		/// </summary>
 		public static DJTFEOptions DJSetOption(int kind,string symb,int exdt,int stpr,int capu,int losh,string sesy,int seed,int sesp,int secp,int sels,int prec,int prec2)
 		{
-			DJTFEOptions ret = null;
 			DJTFEOptions opt = new DJTFEOptions() ;
 			
 			opt.Prec = prec;
@@ -84,8 +83,7 @@ namespace ZentaVio.Business
 			// them.
 			opt.StprValue = (float)opt.Stpr/(float)STRIKEPREC;
 			opt.SespValue = (float)opt.Sesp/(float)STRIKEPREC;
-			ret = opt;
-			return ret;
+			return opt;
 		}
 	
 		/// <summary>
@@ -465,7 +463,6 @@ namespace ZentaVio.Business
 		/// </summary>
 		private static string DJGetSymbol(string symb,int exdt,int stpr,int capu,int prec)
 		{
-			string ret = string.Empty;
 			DJTFEOptions opt = new DJTFEOptions() ;
 
 			opt.Kind = DJTFEOptionsSymbol.DJOPTIONS_NAKED;
@@ -477,8 +474,7 @@ namespace ZentaVio.Business
 
 			Hashtable ret2 = DJParseAgsy(opt);
 
-			ret = FenroDex.GetDataValue(ret2,"agsy",string.Empty,0);
-			return ret;
+			return FenroDex.GetDataValue(ret2,"agsy",string.Empty,0);
 		}
 
 		private static void DJParseSymbol()
@@ -547,12 +543,10 @@ namespace ZentaVio.Business
 		/// </summary>
 		public static string DJComposeExpire(string exdt,string capu)
 		{
-			string ret = null;
 			string year = FenroDex.GetSubstring(exdt,3,1);
 			string month = FenroDex.GetSubstring(exdt,4,2);
 			string word = FenroDex.GetDataValue(m_ptionMonthMap,month+capu,string.Empty,0);
-			ret = word+year;
-			return ret;
+			return word+year;
 		}
 		/// <summary>
 		/// Scales a coded strike to the internal unit of STRIKEPREC per whole point. For example,

@@ -164,7 +164,6 @@ namespace ZentaVio.Business
         /// <returns>0：成功 !0：失败</returns>
         public virtual int InitializeService()
         {
-            int rc = 0;
             int iResult = 1;
             XmlNode timeConfig = null;
             XmlNode confNode = Config.ConfNode;
@@ -201,8 +200,7 @@ namespace ZentaVio.Business
             if (iResult > 0) iResult = CreateTradeTimeInfo(null, DateTime.Now);
             if (iResult > 0) iResult = InitializeTask();
 
-            rc = iResult;
-            return rc;
+            return iResult;
         }
 
         /// <summary>
@@ -218,7 +216,6 @@ namespace ZentaVio.Business
         /// <returns>计算结果</returns>
         public int CalculateTradeTime(string tts)
         {
-            int rc = 0;
             int iResult = 1;
 
             // The sessions must exist before the history is built, because CalculateWorkDate skips
@@ -232,8 +229,7 @@ namespace ZentaVio.Business
             // sessions just loaded.
             if (iResult > 0) SetTimeListen(tts);
 
-            rc = iResult;
-            return rc;
+            return iResult;
         }
 
         /// <summary>
@@ -770,7 +766,6 @@ namespace ZentaVio.Business
             // throws. With no sessions, the start and switch stay at DateTime.MaxValue and the end
             // stays at MinValue. AddDays in CalculateTradeTimeInfo then throws, and that exception
             // is caught and logged there.
-            DJTradeTimeSessionDateTime info2 = null;
 
             var tradeTimeSessions = m_tradeTimeSessions;
 
@@ -804,8 +799,7 @@ namespace ZentaVio.Business
             info.EndDateTime = endTimeDT;
             info.TradeEndDateTime = tradeEndTimeDT;
 
-            info2 = info;
-            return info2;
+            return info;
         }
 
         /// <summary>
@@ -856,7 +850,6 @@ namespace ZentaVio.Business
             // 10. Returns -1 when the date has no entry or when baseDT is after every stored
             // session. Sessions are checked in stored order, so the first one starting after
             // baseDT wins.
-            int rc = 0;
 
             var tradeTimeSessions = m_tradeTimeSessions;
             var holidays = m_holidays;
@@ -886,8 +879,7 @@ namespace ZentaVio.Business
                 }
             }
 
-            rc = key;
-            return rc;
+            return key;
         }
 
         /// <summary>
