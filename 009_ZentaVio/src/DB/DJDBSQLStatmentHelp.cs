@@ -72,7 +72,6 @@ namespace ZentaVio.DB
         /// </summary>
         public int Init(XmlNode configNode)
         {
-            int RetValue = 0;
             int kTempValue = 0;
 
             m_kind = 0;
@@ -100,8 +99,7 @@ namespace ZentaVio.DB
                 }
             }
 
-            RetValue = kTempValue;
-            return RetValue;
+            return kTempValue;
         }
 
         /// <summary>
@@ -109,7 +107,6 @@ namespace ZentaVio.DB
         /// </summary>
         public int Init(DJDBSQLConnecttion connection, XmlNode configNode)
         {
-            int RetValue = 0;
             int kTempValue = 0;
 
             m_kind = 1;
@@ -126,8 +123,7 @@ namespace ZentaVio.DB
                 kTempValue = m_command.Init(m_connection, configNode);
             }
 
-            RetValue = kTempValue;
-            return RetValue;
+            return kTempValue;
         }
 
         public override void DisposeManaged()
