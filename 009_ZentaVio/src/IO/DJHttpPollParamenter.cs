@@ -32,7 +32,6 @@ namespace ZentaVio.IO
         /// </summary>
         public string GetCommInfo()
         {
-            string comm = string.Empty;
             StringBuilder mesg = new StringBuilder();
             mesg.AppendFormat("Method={0}\r\n", Method);
             mesg.AppendFormat("Uri={0}\r\n", Uri);
@@ -46,8 +45,7 @@ namespace ZentaVio.IO
             mesg.AppendFormat("Padding={0}\r\n", Padding);
             mesg.AppendFormat("Buffer={0}\r\n", Buffer);
             mesg.AppendFormat("Unzip={0}\r\n", Unzip);
-            comm = mesg.ToString();
-            return comm;
+            return mesg.ToString();
         }
     }
 }

@@ -119,11 +119,9 @@ namespace ZentaVio.IO
 
         public Boolean IsConnect()
         {
-            Boolean result = false;
             // Action is upper-cased when built, so compare against upper case.
             // BuildReceiveParamenter must have run first.
-            result = m_receiveParamenter.Action == "CONNECT";
-            return result;
+            return m_receiveParamenter.Action == "CONNECT";
         }
 
         /// <summary>
@@ -182,7 +180,6 @@ namespace ZentaVio.IO
         /// </summary>
         public String GetSendContentType()
         {
-            String result = String.Empty;            
             Boolean isPadding = !String.IsNullOrEmpty(m_receiveParamenter.Padding);
             String contentType = String.Empty;
             if (m_receiveParamenter.Binary == 1)
@@ -193,8 +190,7 @@ namespace ZentaVio.IO
             {
                 contentType = isPadding ? "application/javascript;charset=UTF-8" : "application/json;charset=UTF-8";
             }
-            result = contentType;
-            return result;
+            return contentType;
         }
 
         public void BuildReceiveParamenter()

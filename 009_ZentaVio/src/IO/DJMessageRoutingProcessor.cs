@@ -39,7 +39,6 @@ namespace ZentaVio.IO
         /// </summary>
         public DJXQMPacketMetadata CreateMetaData()
         {
-            DJXQMPacketMetadata metadata = null;
             StringBuilder builder = new StringBuilder();
             builder.AppendFormat("<PacketMetadata>", new object[0]);
             builder.AppendFormat("{0}", DJXQMPacketObject.CreateMetadata("0", "1", "pt,cmd,param,data,mesg,logId,forward,back,path,tpath1,tpath2,tpath3,spath1,spath2,spath3,dire,token,contextKey", "Routing"));
@@ -47,8 +46,7 @@ namespace ZentaVio.IO
             DJXmlConfig config = new DJXmlConfig();
             config.SetConfigStr(builder.ToString(), null);
             XmlNode confNode = config.ConfNode;
-            metadata = DJXQMPacketMetadata.CreateMetadata(confNode);
-            return metadata;
+            return DJXQMPacketMetadata.CreateMetadata(confNode);
         }
 
         /// <summary>

@@ -119,10 +119,8 @@ namespace ZentaVio.IO
         
         public bool HandlerExist()
         {
-            bool exist = false;
             // True once a handshake is underway (data buffered) or complete.
-            exist = (m_handler != null) || (m_data.Count > 0);
-            return exist;
+            return (m_handler != null) || (m_data.Count > 0);
         }
         
         public byte[] FrameText(string message)

@@ -407,10 +407,8 @@ namespace ZentaVio.IO
         /// </summary>
         public virtual Int32 ProcessSendAsync(Byte[] buffer, Int32 offset, Int32 count, Int32 timeout, object token)
         {
-            int ret = 0;
             SendAsync(buffer, offset, count, count);
-            ret = 1;
-            return ret;
+            return 1;
         }
 
         /// <summary>

@@ -500,7 +500,6 @@ namespace ZentaVio.IO
         }
         private DJDuplicateSocketProxyPeer GetDuplicateProxyPeer()
         {
-            DJDuplicateSocketProxyPeer proxyPeer = null;
             DJDuplicateSocketProxyPeer minPeer = null;
             //by the minmum duplicate count
             foreach (DictionaryEntry entry in m_channelSerialMap)
@@ -518,8 +517,7 @@ namespace ZentaVio.IO
                     minPeer = nextProxyPeer;
                 }
             }
-            proxyPeer = minPeer;
-            return proxyPeer;
+            return minPeer;
         }
         /// <summary>
         /// Only moves the serial from the old key's list to the new key's list here. The event is
