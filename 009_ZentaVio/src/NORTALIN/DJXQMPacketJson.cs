@@ -108,7 +108,6 @@ namespace ZentaVio.NORTALIN
         //获取数据包信息
         public static DJXQMPacketMessage GetPacketMessage(DJBuffer djBuffer)
         {
-            DJXQMPacketMessage message = null;
             DJXQMPacketMessage msg = new DJXQMPacketMessage();
             // Decodes the whole slice as text and parses it as one JSON object with keys p_ver, p
             // and p_no; a missing key makes the indexer fail.
@@ -119,8 +118,7 @@ namespace ZentaVio.NORTALIN
             msg.No = FenroDex.GetDataValueInt(packetObj["p_no"].ToString(), "0");
             msg.Version = packetObj["p_ver"].ToString();
             msg.Value = GetPacketObj(packetObj["p"]);
-            message = msg;
-            return message;
+            return msg;
         }
         //获取数据包内容
         public static DJXQMPacketValue GetPacketObj(DJBuffer djBuffer)

@@ -121,7 +121,6 @@ namespace ZentaVio.NORTALIN
         //获取数据包内容
         public static string GetPacketValue(DJXQMPacketMetadata metadata, ref DJXQMPacketValue packetValue)
         {
-            string returnVal = string.Empty;
             string pt = string.Empty;
             if (packetValue != null && packetValue.Value != null && !packetValue.IsNull)
             {
@@ -139,25 +138,21 @@ namespace ZentaVio.NORTALIN
                 // pt is read after conversion so the packet type can come from the renamed field.
                 pt = packetValue.GetPacketValueDictionary("pt");
             }
-            returnVal = pt;
-            return returnVal;
+            return pt;
         }
         //获取数据包内容
         public static string GetPacketMessage(DJXQMPacketMetadata metadata, DJXQMPacketValue packetValue, ref DJXQMPacketMessage message, ref DJXQMPacketMessage logMessage)
         {
-            string returnVal = string.Empty;
             string pt = string.Empty;
             pt = GetPacketValue(metadata, ref packetValue);
             message.Value = packetValue;
             message.PacketName = GetPacketName(message, metadata);
             logMessage = CloneMessage(message);
-            returnVal = pt;
-            return returnVal;
+            return pt;
         }
         //获取数据包内容
         public static string GetPacketMessage(DJXQMPacketMetadata metadata, DJBuffer djBuffer, ref DJXQMPacketMessage message, ref DJXQMPacketMessage logMessage)
         {
-            string returnVal = string.Empty;
             string pt = string.Empty;
             int packetMode = GetPacketMode(djBuffer);
             if (packetMode == 1)                //二进制
@@ -176,8 +171,7 @@ namespace ZentaVio.NORTALIN
                 message.PacketName = GetPacketName(message, metadata);
                 logMessage = CloneMessage(message);
             }
-            returnVal = pt;
-            return returnVal;
+            return pt;
         }
         //获取数据包内容
         public static void GetPacketMessageByValue(string pt, DJXQMPacketMetadata metadata, DJBuffer djBuffer, ref DJXQMPacketMessage message, ref DJXQMPacketMessage logMessage)
@@ -227,7 +221,6 @@ namespace ZentaVio.NORTALIN
         //转换数据包内容
         public static DJXQMPacketValue ConvertReadPacketValue(DJXQMPacketValue packetValue, DJXQMPacketMetadata metadata, ref int counts)
         {
-            DJXQMPacketValue packetValueReturn = null;
             // One counter is shared through all nested sub-packets under "p"; going past
             // DJConstant.RECURSION throws.
             if (counts > DJConstant.RECURSION)
@@ -265,13 +258,11 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
-            packetValueReturn = packetValue;
-            return packetValueReturn;
+            return packetValue;
         }
         //转换包数据包内容
         public static DJXQMPacketValue ConvertReadPacketValue(string pt, DJXQMPacketValue packetValue, DJXQMPacketMetadata metadata, ref int counts)
         {
-            DJXQMPacketValue packetValueReturn = null;
             if (counts > DJConstant.RECURSION)
             {
                 throw new Exception();
@@ -292,25 +283,21 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
-            packetValueReturn = packetValue;
-            return packetValueReturn;
+            return packetValue;
         }
         //转换包数据包内容
         public static DJXQMPacketMessage ConvertReadMessage(DJXQMPacketMessage message, DJXQMPacketMetadata metadata)
         {
-            DJXQMPacketMessage returnVal = null;
             if (message.Value != null && !message.Value.IsNull)
             {
                 int counts = 0;
                 ConvertReadPacketValue(message.Value, metadata, ref counts);
             }
-            returnVal = message;
-            return returnVal;
+            return message;
         }
         //转换数据包内容
         public static DJXQMPacketValue ConvertWritePacketValue(DJXQMPacketValue packetValue, DJXQMPacketMetadata metadata, ref int counts)
         {
-            DJXQMPacketValue packetValueReturn = null;
             if (counts > DJConstant.RECURSION)
             {
                 throw new Exception();
@@ -343,20 +330,17 @@ namespace ZentaVio.NORTALIN
                 Dictionary<string, DJXQMPacketMetadata> childMetadata = metadata.ChildMetadatas[pt];
                 DJXQMPacketValue.ConvertWriteValue(packetValue, childMetadata);
             }
-            packetValueReturn = packetValue;
-            return packetValueReturn;
+            return packetValue;
         }
         //转换数据包内容
         public static DJXQMPacketMessage ConvertWriteMessage(DJXQMPacketMessage message, DJXQMPacketMetadata metadata)
         {
-            DJXQMPacketMessage returnVal = null;
             if (message.Value != null && !message.Value.IsNull)
             {
                 int counts = 0;
                 ConvertWritePacketValue(message.Value, metadata, ref counts);
             }
-            returnVal = message;
-            return returnVal;
+            return message;
         }
         //克隆数据包
         public static DJXQMPacketMessage CloneMessage(DJXQMPacketMessage message)

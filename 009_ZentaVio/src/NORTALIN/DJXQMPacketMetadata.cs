@@ -45,10 +45,8 @@ namespace ZentaVio.NORTALIN
         //生成数据包元数据
         public static DJXQMPacketMetadata CreateMetadata(XmlNode metadataNode)
         {
-            DJXQMPacketMetadata returnVal = null;
             int counts = 0;
-            returnVal = CreateMetadata(metadataNode, ref counts);
-            return returnVal;
+            return CreateMetadata(metadataNode, ref counts);
         }
         //生成数据包元数据
         private static DJXQMPacketMetadata CreateMetadata(XmlNode metadataNode, ref int counts)

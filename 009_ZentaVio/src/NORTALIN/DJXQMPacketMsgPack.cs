@@ -1144,7 +1144,6 @@ namespace ZentaVio.NORTALIN
         /// </summary>
         static public string GetPacketObjPT(DJXQMPacketValue packetValue)
         {
-            string ret = string.Empty;
 
             string pt = string.Empty;
             if (packetValue != null && packetValue.Value != null && !packetValue.IsNull)
@@ -1155,8 +1154,7 @@ namespace ZentaVio.NORTALIN
                     pt = packetValue.GetPacketValueDictionary("1");
                 }
             }
-            ret = pt;
-            return ret;
+            return pt;
         }
 
         /// <summary>
@@ -1165,11 +1163,9 @@ namespace ZentaVio.NORTALIN
         /// </summary>
         static public string CreateMetadata(string id, string kind, string value, string memo)
         {
-            string xml = string.Empty;
             StringBuilder builder = new StringBuilder();
             builder.AppendFormat("<PacketMetadata id=\"{0}\" kind=\"{1}\" value=\"{2}\" memo=\"{3}\" />", id, kind, value, memo);
-            xml = builder.ToString();
-            return xml;
+            return builder.ToString();
         }
     }
 }

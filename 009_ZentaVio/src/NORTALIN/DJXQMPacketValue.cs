@@ -277,42 +277,32 @@ namespace ZentaVio.NORTALIN
         /// </summary>
         public static double GetObjectDoubleDictionary(Dictionary<string, Object> objectValues, string key)
         {
-            double r = 0;
             string temp = DJXQMPacketValue.GetObjectValueStringDictionary(objectValues, key);
-            r = FenroDex.GetDataValueDouble(temp, "0");
-            return r;
+            return FenroDex.GetDataValueDouble(temp, "0");
         }
 
         public static float GetObjectSingleDictionary(Dictionary<string, Object> objectValues, string key)
         {
-            float r = 0;
             string temp = DJXQMPacketValue.GetObjectValueStringDictionary(objectValues, key);
-            r = FenroDex.GetDataValueSingle(temp, "0");
-            return r;
+            return FenroDex.GetDataValueSingle(temp, "0");
         }
 
         public static long GetObjectLongDictionary(Dictionary<string, Object> objectValues, string key)
         {
-            long r = 0;
             string temp = DJXQMPacketValue.GetObjectValueStringDictionary(objectValues, key);
-            r = FenroDex.GetDataValueLong(temp, "0");
-            return r;
+            return FenroDex.GetDataValueLong(temp, "0");
         }
 
         public static int GetObjectIntDictionary(Dictionary<string, Object> objectValues, string key)
         {
-            int r = 0;
             string temp = DJXQMPacketValue.GetObjectValueStringDictionary(objectValues, key);
-            r = FenroDex.GetDataValueInt(temp, "0");
-            return r;
+            return FenroDex.GetDataValueInt(temp, "0");
         }
 
         public static Int16 GetObjectShortDictionary(Dictionary<string, Object> objectValues, string key)
         {
-            Int16 r = 0;
             string temp = DJXQMPacketValue.GetObjectValueStringDictionary(objectValues, key);
-            r = FenroDex.GetDataValueShort(temp, "0");
-            return r;
+            return FenroDex.GetDataValueShort(temp, "0");
         }
 
         /// <summary>
@@ -463,7 +453,6 @@ namespace ZentaVio.NORTALIN
 
         public static DJXQMPacketValue ConvertReadValueArray(DJXQMPacketValue packetValue, Dictionary<string, DJXQMPacketMetadata> metadatas)
         {
-            DJXQMPacketValue r = null;
             if (packetValue != null && packetValue.IsNull == false)
             {
                 List<DJXQMPacketValue> packetValues = packetValue.Value as List<DJXQMPacketValue>;
@@ -483,13 +472,11 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
-            r = packetValue;
-            return r;
+            return packetValue;
         }
 
         public static DJXQMPacketValue ConvertReadValueObject(DJXQMPacketValue packetValue, Dictionary<string, DJXQMPacketMetadata> metadatas)
         {
-            DJXQMPacketValue r = null;
             if (packetValue != null && packetValue.IsNull == false)
             {
                 Dictionary<string, DJXQMPacketValue> packetValues = packetValue.Value as Dictionary<string, DJXQMPacketValue>;
@@ -517,8 +504,7 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
-            r = packetValue;
-            return r;
+            return packetValue;
         }
 
         /// <summary>
@@ -548,7 +534,6 @@ namespace ZentaVio.NORTALIN
 
         public static DJXQMPacketValue ConvertWriteValueArray(DJXQMPacketValue packetValue, Dictionary<string, DJXQMPacketMetadata> metadatas)
         {
-            DJXQMPacketValue r = null;
             if (packetValue != null && packetValue.IsNull == false)
             {
                 List<DJXQMPacketValue> packetValues = packetValue.Value as List<DJXQMPacketValue>;
@@ -566,13 +551,11 @@ namespace ZentaVio.NORTALIN
                 }
 
             }
-            r = packetValue;
-            return r;
+            return packetValue;
         }
 
         public static DJXQMPacketValue ConvertWriteValueObject(DJXQMPacketValue packetValue, Dictionary<string, DJXQMPacketMetadata> metadatas)
         {
-            DJXQMPacketValue r = null;
             if (packetValue != null && packetValue.IsNull == false)
             {
                 Dictionary<string, DJXQMPacketValue> packetValues = packetValue.Value as Dictionary<string, DJXQMPacketValue>;
@@ -596,8 +579,7 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
-            r = packetValue;
-            return r;
+            return packetValue;
         }
 
         /// <summary>
