@@ -158,7 +158,6 @@ namespace ZentaVio.Portal {
         }
 
         public static byte[] CreateSendBuffer(Int32 type, byte[] buffer) {
-            byte[] bufferAfter = null;
 
             Packet packet = new Packet();
             packet.Type = type;
@@ -170,19 +169,16 @@ namespace ZentaVio.Portal {
             buffer = memoryIn.ToArray();
             memoryIn.Dispose();
 
-            bufferAfter = buffer;
-            return bufferAfter;
+            return buffer;
         }
 
         public static Packet CreateReceivePacket(DJBuffer djBuffer) {
-            Packet portalContent = null;
 
             byte[] contentBuffer = DJXQMPacketBinaryRead.GetPacketBuffer(djBuffer);
 
             Packet content = Packet.CreateObject(contentBuffer);
 
-            portalContent = content;
-            return portalContent;
+            return content;
         }
 
     }

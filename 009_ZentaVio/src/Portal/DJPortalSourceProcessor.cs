@@ -137,14 +137,12 @@ namespace ZentaVio.Portal {
         }
 
         public DJBuffer GenByte() {
-            DJBuffer buffer = null;
             Dictionary<string, DJXQMPacketValue> slotsValue = new Dictionary<string, DJXQMPacketValue>();
             slotsValue["0"] = DJXQMPacketValue.CreatePacketValueNumber(this.Type.ToString(), 0, 0);
             slotsValue["1"] = DJXQMPacketValue.CreatePacketValueByte(this.Buffer, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
             DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            buffer = packetBuffer;
-            return buffer;
+            return packetBuffer;
         }
 
         public static Int32 CONNECT = 1;
@@ -172,15 +170,13 @@ namespace ZentaVio.Portal {
         }
 
         public DJBuffer GenByte() {
-            DJBuffer buffer = null;
             Dictionary<string, DJXQMPacketValue> slotsValue = new Dictionary<string, DJXQMPacketValue>();
             slotsValue["0"] = DJXQMPacketValue.CreatePacketValueNumber(this.Type.ToString(), 0, 0);
             slotsValue["1"] = DJXQMPacketValue.CreatePacketValueString(this.Date, 0, 0);
             slotsValue["2"] = DJXQMPacketValue.CreatePacketValueString(this.Time, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
             DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            buffer = packetBuffer;
-            return buffer;
+            return packetBuffer;
         }
 
     }
@@ -213,7 +209,6 @@ namespace ZentaVio.Portal {
         }
 
         public DJBuffer GenByte() {
-            DJBuffer buffer = null;
             Dictionary<string, DJXQMPacketValue> slotsValue = new Dictionary<string, DJXQMPacketValue>();
             slotsValue["0"] = DJXQMPacketValue.CreatePacketValueString(this.Token, 0, 0);
             slotsValue["1"] = DJXQMPacketValue.CreatePacketValueString(this.Command, 0, 0);
@@ -225,8 +220,7 @@ namespace ZentaVio.Portal {
             slotsValue["7"] = DJXQMPacketValue.CreatePacketValueString(this.Response, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
             DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            buffer = packetBuffer;
-            return buffer;
+            return packetBuffer;
         }
 
         public PortalInfo Clone() {

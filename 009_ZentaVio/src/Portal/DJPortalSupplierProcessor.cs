@@ -21,7 +21,6 @@ namespace ZentaVio.Portal
 
         public override int InitializeTask()
 		{
-			int result = 1;
 			
 			// <ZentaVioService initMethod="multiThread">
 			//	<Processor class="DJPortalSupplier.DJPortalSupplierProcessor" />
@@ -33,8 +32,7 @@ namespace ZentaVio.Portal
 			
 			FenroDex.Log( user.ToString(), 10, null );
 
-			result = base.InitializeTask();
-			return result;
+			return base.InitializeTask();
 		}
 
 		public override int StartTask(int threads)
