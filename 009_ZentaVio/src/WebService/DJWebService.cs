@@ -346,7 +346,6 @@ namespace ZentaVio.WebService
         public virtual DJDB.IDJDBConnecttion CreateDbConnection(XmlNode node)
         {
             //default
-            DJDB.IDJDBConnecttion dbConnection = null;
 
             //SQL
             string kind = FenroDex.GetDataValue(node, "kind", "1");
@@ -358,8 +357,7 @@ namespace ZentaVio.WebService
                     break;
             }
 
-            dbConnection = new DJDB.DJDBSQLConnecttion();
-            return dbConnection;
+            return new DJDB.DJDBSQLConnecttion();
         }
 
         public virtual void SetProcessorNode(XmlNode processorsNode, XmlNode processorNode)
@@ -375,11 +373,9 @@ namespace ZentaVio.WebService
         public virtual DJWebServicePoolProcessor CreatePoolProcessor(XmlNode node)
         {
             //default
-            DJWebServicePoolProcessor poolProcessor = null;
 
             //實作會自己new出相對的物件就好了
-            poolProcessor = new DJWebServicePoolProcessor();
-            return poolProcessor;
+            return new DJWebServicePoolProcessor();
         }
 
         public override int StartService()
@@ -609,11 +605,9 @@ namespace ZentaVio.WebService
 
         public DJWebServiceModule GetModule(String moduleID)
         {
-            DJWebServiceModule module = null;
             string processorId = GetPoolProcessorId(moduleID);
             DJWebServicePoolProcessor poolProcessor = m_poolProcessors[processorId];
-            module = poolProcessor.CheckOutModule(null, moduleID);
-            return module;
+            return poolProcessor.CheckOutModule(null, moduleID);
         }
 
         public void AddPoolCount(string id)
@@ -653,7 +647,6 @@ namespace ZentaVio.WebService
         public virtual DJWebServiceContext CreateWebServiceContext(HttpListenerContext context, int id)
         {
             //default
-            DJWebServiceContext value = null;
 
             DJWebServiceContext wsContext = new DJWebServiceContext();
             wsContext.Context = context;
@@ -675,8 +668,7 @@ namespace ZentaVio.WebService
             wsContext.ModuleID = FenroDex.GetDataValue(wsContext.QueryMap, "_module", string.Empty);
             wsContext.PoolType = FenroDex.GetDataValue(wsContext.QueryMap, "_poolType", string.Empty);
             wsContext.WaitTimeout = FenroDex.GetDataValueInt(wsContext.QueryMap, "_waitTimeout", "-1");
-            value = wsContext;
-            return value;
+            return wsContext;
         }
 
         public virtual DJWebServiceContext CreateWebServiceContext(string url, string clientIP)
@@ -703,7 +695,6 @@ namespace ZentaVio.WebService
         public virtual DJWebServiceContext CreateWebServiceContext(string url)
         {
             //default
-            DJWebServiceContext value = null;
 
             // 在 manage 這層
             DJWebServiceContext wsContext = new DJWebServiceContext();
@@ -724,8 +715,7 @@ namespace ZentaVio.WebService
             string fromAction = FenroDex.GetDataValue(wsContext.QueryMap, "fromAction", string.Empty).ToLower();
             string exIP = FenroDex.GetDataValue(wsContext.QueryMap, "exIP", string.Empty);
             wsContext.ClientIP = (fromAction == "socketorder") ? (exIP) : (string.Empty);
-            value = wsContext;
-            return value;
+            return wsContext;
         }
         /// <summary>
         /// 待淘汰，.net6不支援WCF
@@ -1185,11 +1175,9 @@ namespace ZentaVio.WebService
         /// <returns></returns>
         public string GetMessage(string id, string code, string defValue)
         {
-            string value = string.Empty;
             id = FenroDex.GetDataValue(id, string.Empty);
             code = FenroDex.GetDataValue(code, string.Empty);
-            value = FenroDex.GetDataValue(m_messages, id + "_" + code, defValue);
-            return value;
+            return FenroDex.GetDataValue(m_messages, id + "_" + code, defValue);
         }
 
         public XmlNode GetDbConnectionStringNode(string id)
@@ -1251,7 +1239,6 @@ namespace ZentaVio.WebService
 
         private DJDB.IDJDBCommandExt CreateSqlCommand(DJDB.IDJDBConnecttion connection, string sp_name)
         {
-            DJDB.IDJDBCommandExt value = null;
             DJDB.IDJDBCommandExt sqlCommand = connection.CreateDbCommand() as DJDB.IDJDBCommandExt;
             if (sp_name.Contains(":"))
             {
@@ -1259,8 +1246,7 @@ namespace ZentaVio.WebService
                 sp_name = tmpArray.Length > 1 ? tmpArray[1] : string.Empty;
             }
             int rslt = sqlCommand.Init(connection, -1, sp_name);    //-1->取WS中connection的timeout
-            value = sqlCommand;
-            return value;
+            return sqlCommand;
         }
         public DJDB.IDJDBCommandExt CheckoutSqlCommand(DJDB.IDJDBConnecttion connection, string spName)
         {

@@ -155,7 +155,6 @@ public class DJWebServiceDbModule:DJWebServiceModule
     /// <returns></returns>
     private IDJDBCommand CreateSqlCommand(IDJDBConnecttion connection, string spName)
     {
-        IDJDBCommand command=null;
         IDJDBCommand sqlCommand = connection.CreateDbCommand();
         // A name in the form "connectionId:procName" selects a connection other than the default
         // one. If the split yields only one item, both the id and the procedure name become empty.
@@ -173,8 +172,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
             XmlNode connectionNode = GetConnectionConfigNode(connectionId);
             int resInit = sqlCommand.Init(connection, connectionNode, spName);
         }
-        command = sqlCommand;
-        return command;
+        return sqlCommand;
     }
     /// <summary>
     /// GetSqlCommand
@@ -487,7 +485,6 @@ public class DJWebServiceDbModule:DJWebServiceModule
     /// <returns></returns>
     public byte[] GetHttpResponseByte(DJWebServiceContext wsContent, string simulate, string url, string method, int timeout, CookieContainer cookieContainer, string contentType)
     {
-        byte[] rspByte = null;
         byte[] rspByte2 = null;
         string sp = ID + "_q";
         DJPerformanceMeasure pm = GetPerformanceMeasure(sp);
@@ -517,8 +514,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
         // string variant above.
         wsContent.Log = GetPerformanceMeasureLog(pm, aid, string.Empty, m_spSB.ToString());
         wsContent.XmlLog = GetPerformanceMeasureLogXml(pm, aid, string.Empty, m_spSB.ToString());
-        rspByte = rspByte2;
-        return rspByte;
+        return rspByte2;
     }
     /// <summary>
     /// GetPerformanceMeasureLog
@@ -530,15 +526,13 @@ public class DJWebServiceDbModule:DJWebServiceModule
     /// <returns></returns>
     public virtual string GetPerformanceMeasureLog(DJPerformanceMeasure performanceMeasure, string aid, string code, string action)
     {
-        string log = string.Empty;
         DJPerformanceInfo performanceInfo = performanceMeasure.Item(0);
         string begin = DJDateInfo.GetTimeInfo(new DateTime(performanceInfo.LastBegin), 1);
         StringBuilder mesg = new StringBuilder();
         // Cost is Last divided by 10000, which turns ticks into milliseconds: 25,000,000 ticks
         // gives 2500.
         mesg.AppendFormat("Begin=[{0}] Cost=[{1}] AID=[{2}] Code=[{3}] Action=[{4}]\r\n", begin, (performanceInfo.Last / 10000).ToString(), aid, code, action);
-        log = mesg.ToString();
-        return log;
+        return mesg.ToString();
     }
     /// <summary>
     /// GetPerformanceMeasureLogXml
@@ -550,7 +544,6 @@ public class DJWebServiceDbModule:DJWebServiceModule
     /// <returns></returns>
     public virtual string GetPerformanceMeasureLogXml(DJPerformanceMeasure performanceMeasure, string aid, string code, string action)
     {
-        string log = string.Empty;
         DJPerformanceInfo performanceInfo = performanceMeasure.Item(0);
         string begin = DJDateInfo.GetTimeInfo(new DateTime(performanceInfo.LastBegin), 1);
         StringBuilder mesg = new StringBuilder();
@@ -560,8 +553,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
         mesg.AppendFormat(" aid='{0}'", aid);
         mesg.AppendFormat(" code='{0}'", code);
         mesg.AppendFormat(" />\r\n");
-        log = mesg.ToString();
-        return log;
+        return mesg.ToString();
     }
 
     /// <summary>

@@ -428,20 +428,16 @@ namespace ZentaVio.WebService
 
         public virtual byte[] CreateErrorOutputByte2(DJWebServiceContext wsContent, string code, string errMesg, string extraMesg)
         {
-            byte[] result = null;
             Encoding encoding = GetResponseEncoding(wsContent);
             string output = CreateErrorOutput2(wsContent, code, errMesg, extraMesg);
-            result = encoding.GetBytes(output);
-            return result;
+            return encoding.GetBytes(output);
         }
 
         public virtual string CreateErrorOutput2(DJWebServiceContext wsContent, string code, string errMesg, string extraMesg)
         {
-            string result = string.Empty;
             StringBuilder sb = new StringBuilder();
             CreateErrorXml2(wsContent, sb, code, errMesg, extraMesg);
-            result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         public virtual void CreateErrorXml2(DJWebServiceContext wsContent, StringBuilder sb, string code, string errMesg, string extraMesg)
@@ -460,20 +456,16 @@ namespace ZentaVio.WebService
 
         public virtual byte[] CreateErrorOutputByte(DJWebServiceContext wsContent, string code, string errMesg, string extraMesg)
         {
-            byte[] result = null;
             Encoding encoding = GetResponseEncoding(wsContent);
             string output = CreateErrorOutput(wsContent, code, errMesg, extraMesg);
-            result = encoding.GetBytes(output);
-            return result;
+            return encoding.GetBytes(output);
         }
 
         public virtual string CreateErrorOutput(DJWebServiceContext wsContent, string code, string errMesg, string extraMesg)
         {
-            string result = string.Empty;
             StringBuilder sb = new StringBuilder();
             CreateErrorXml(wsContent, sb, code, errMesg, extraMesg);
-            result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         public virtual void CreateErrorXml(DJWebServiceContext wsContent, StringBuilder sb, string code, string errMesg, string extraMesg)
@@ -492,20 +484,16 @@ namespace ZentaVio.WebService
 
         public virtual byte[] CreateOKOutputByte(DJWebServiceContext wsContent, StringBuilder dataSB)
         {
-            byte[] result = null;
             Encoding encoding = GetResponseEncoding(wsContent);
             string output = CreateOKOutput(wsContent, dataSB);
-            result = encoding.GetBytes(output);
-            return result;
+            return encoding.GetBytes(output);
         }
 
         public virtual string CreateOKOutput(DJWebServiceContext wsContent, StringBuilder dataSB)
         {
-            string result = string.Empty;
             StringBuilder sb = new StringBuilder();
             CreateOKXml(wsContent, sb, dataSB);
-            result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         public virtual void CreateOKXml(DJWebServiceContext wsContent, StringBuilder sb, StringBuilder rowSB)
@@ -524,20 +512,16 @@ namespace ZentaVio.WebService
 
         public virtual byte[] CreateOKOutputByte(DJWebServiceContext wsContent, string data)
         {
-            byte[] result = null;
             Encoding encoding = GetResponseEncoding(wsContent);
             string output = CreateOKOutput(wsContent, data);
-            result = encoding.GetBytes(output);
-            return result;
+            return encoding.GetBytes(output);
         }
 
         public virtual string CreateOKOutput(DJWebServiceContext wsContent, string data)
         {
-            string result = string.Empty;
             StringBuilder sb = new StringBuilder();
             CreateOKXml(wsContent, sb, data);
-            result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         public virtual void CreateOKXml(DJWebServiceContext wsContent, StringBuilder sb, string row)

@@ -125,7 +125,6 @@ namespace ZentaVio.WebService
 
 		public virtual DJWebServiceModule CreatePoolModule(XmlNode node, string assembly, string type)
 		{
-			DJWebServiceModule result = null;
 			DJWebServiceModule module = null;
 			if (
 				string.IsNullOrEmpty(assembly)
@@ -138,8 +137,7 @@ namespace ZentaVio.WebService
 			{
 				module = FenroDex.CreateType<DJWebServiceModule>(assembly, type);
 			}
-			result = module;
-			return result;
+			return module;
 		}
 
 		public override int FinishTask()
@@ -215,7 +213,6 @@ namespace ZentaVio.WebService
 
 		public override DJWebServiceContentProcessor GetResource()
 		{
-			DJWebServiceContentProcessor resultValue = null;
 			DJWebServiceContentProcessor processor = base.GetResource();
 			//自己的processor 没数据 且  共享率 非空且 不等于自己
 			if (processor == null && !string.IsNullOrEmpty(this.m_shareId) && m_shareId != this.ID)
@@ -228,13 +225,11 @@ namespace ZentaVio.WebService
 					processor = poolProcessor.CheckOutResource();
 				}
 			}
-			resultValue = processor;
-			return resultValue;
+			return processor;
 		}
 
 		public override int PrepareResource(DJWebServiceContentProcessor processor, DJEventContent content)
 		{
-			int resultValue = 0;
 
 			DJTaskContent taskContent = content.Obj as DJTaskContent;
 			DJWebServiceContext context = taskContent.Obj as DJWebServiceContext;
@@ -254,8 +249,7 @@ namespace ZentaVio.WebService
 			{
 				context.Module = CheckOutModule(processor, context.ModuleID);
 			}
-			resultValue = context.Module == null ? 0 : 1;
-			return resultValue;
+			return context.Module == null ? 0 : 1;
 		}
 	}
 }

@@ -172,12 +172,10 @@ namespace ZentaVio.WebService
 
 		public DJWebServiceSocketProcessor CheckoutProcessor()
 		{
-			DJWebServiceSocketProcessor resultValue = null;
 			int index = Interlocked.Increment(ref m_processIndex);
 			index &= int.MaxValue;
 			index = index % m_processCount;
-			resultValue = m_processors[index];
-			return resultValue;
+			return m_processors[index];
 		}
 	}
 }
