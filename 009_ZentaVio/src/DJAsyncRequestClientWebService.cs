@@ -21,7 +21,6 @@ namespace ZentaVio
 
         public override Int32 SendAsync(StringBuilder sb, DJAsyncRequestPerfInfo perfInfo, DJAsyncRequestClient client)
         {
-            Int32 ret = 0;
             SendData = CreateMessage();
             CreateSendLog("\r\n", sb, string.Empty);
             string peerKey = ConnectManager.PeerKey;
@@ -38,8 +37,7 @@ namespace ZentaVio
             // ParseResponse.
             ConnectManager.ConnectServer.SendMessageByKey(peerKey, content);
             perfInfo.APIEnd1 = DateTime.Now.Ticks;
-            ret = Const_one;
-            return ret;
+            return Const_one;
         }
 
         public object ResponseTask = null;

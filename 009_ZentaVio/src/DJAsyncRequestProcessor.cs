@@ -912,7 +912,6 @@ namespace ZentaVio
 
         public DJAsyncRequestJobProcessor CheckoutSendProcessor()
         {
-            DJAsyncRequestJobProcessor processor = null;
             // Interlocked.Increment wraps from int.MaxValue to int.MinValue; clearing the sign bit
             // keeps the index non-negative after the wrap. With 3 workers, counter 7 picks worker
             // 7 % 3 = 1.
@@ -921,20 +920,17 @@ namespace ZentaVio
             // This is only reached when m_sendCount > 0, so the modulo never divides by zero.
             // Calling it directly with a count of 0 or -1 would throw.
             index %= m_sendCount;
-            processor = m_sendProcessors[index];
-            return processor;
+            return m_sendProcessors[index];
         }
 
         public DJAsyncRequestJobProcessor CheckoutReceiveProcessor()
         {
-            DJAsyncRequestJobProcessor processor = null;
             // Picks a receive worker round-robin, the same way CheckoutSendProcessor does, with
             // the same wrap at int.MinValue. The callers only use it when m_receiveCount > 0.
             int index = Interlocked.Increment(ref m_receiveIndex);
             index &= int.MaxValue;
             index %= m_receiveCount;
-            processor = m_receiveProcessors[index];
-            return processor;
+            return m_receiveProcessors[index];
         }
     }
 }

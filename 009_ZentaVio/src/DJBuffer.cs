@@ -179,12 +179,10 @@ namespace ZentaVio
         /// <returns>카운트</returns>
         public int GetByte(byte[] buffer, int offset, int count)
         {
-            int iRet = 0;
             count = Math.Min(count, Current);
             System.Array.Copy(Buffer, Offset, buffer, offset, count);
 
-            iRet = count;
-            return iRet;
+            return count;
         }
 
         /// <summary>

@@ -292,7 +292,6 @@ namespace ZentaVio
         private int FillBuffer(DJBuffer fillBuffer,
             byte[] sourceBuffer, int offset, int count)
         {
-            int rtn = 0;
             // Copies at most the room left in this chunk; the caller moves on to the next chunk
             // for the rest.
             int size = fillBuffer.Size - fillBuffer.Current;
@@ -300,8 +299,7 @@ namespace ZentaVio
             Array.Copy(sourceBuffer, offset,
                 fillBuffer.Buffer, fillBuffer.Offset +
                 fillBuffer.Current, size);
-            rtn = size;
-            return rtn;
+            return size;
         }
 
         /// <summary>

@@ -78,7 +78,6 @@ namespace ZentaVio
         /// </summary>
         private Int32 GetSizeKey(Int32 size)
         {
-            Int32 rt = 0;
             Int32 key = 0;
             if (size <= (5 * 1024)) //5K
                 key = 5 * 1024;
@@ -98,8 +97,7 @@ namespace ZentaVio
                 key = 512 * 1024 * 1024;
             else if (size <= (1024 * 1024 * 1024)) //1024M
                 key = 1024 * 1024 * 1024;
-            rt = key;
-            return rt;
+            return key;
         }
 
         public DJBuffer CheckOutBuffer(Int32 size)

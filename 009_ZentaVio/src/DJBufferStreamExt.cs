@@ -187,13 +187,11 @@ namespace ZentaVio
         /// <returns>0: 실패</returns>
         public int Write(MemoryStream stream)
         {
-            int ret = 1;
             stream.Seek(0, SeekOrigin.Begin);
             byte[] buffer = stream.GetBuffer();
             int offset = 0;
             int count = (int)stream.Length;
-            ret = Write(buffer, offset, count);
-            return ret;
+            return Write(buffer, offset, count);
         }
 
         /// <summary>

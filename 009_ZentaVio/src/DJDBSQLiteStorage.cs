@@ -23,10 +23,8 @@ namespace ZentaVio
         }
         public virtual int Init(int dirtyCount, string dataSource, int cacheSize)
         {
-            int rt = 0;
             DirtyCount = dirtyCount;
-            rt = OpenDb(dataSource, cacheSize);
-            return rt;
+            return OpenDb(dataSource, cacheSize);
         }
 
         int OpenDb(string dataSource, int cacheSize)

@@ -439,11 +439,9 @@ namespace ZentaVio
         /// </summary>
         public bool IsHealthy()
         {
-            bool bFlag = false;
             StringBuilder log = new StringBuilder();
             GenHealthyDaemonLog(log , 0);
-            bFlag = log.ToString().Contains("FAIL") ? false : true;
-            return bFlag;
+            return log.ToString().Contains("FAIL") ? false : true;
         }
 
         public void GenHealthyDaemonLog(StringBuilder sb, int type)

@@ -373,7 +373,6 @@ namespace ZentaVio
         /// </summary>
         public bool AddEventMergeInfo(string key, string value, long delay, Object obj, Object info, IDJSendMessage processor, bool firstRun)
         {
-            bool result = true;
             bool bOK = true;
 
             this.SetEventMergeCount(key, 1);
@@ -393,8 +392,7 @@ namespace ZentaVio
             content.Obj = mergeInfo;
             this.SendMessage(content);
 
-            result = bOK;
-            return result;
+            return bOK;
         }
     }
 }

@@ -153,7 +153,6 @@ namespace ZentaVio
         /// </summary>
         private int ServiceContent(DJEventContent content)
         {
-            int rtnValue = 0;
 
             int status = -1;
 
@@ -200,8 +199,7 @@ namespace ZentaVio
                 m_nowEventTick = 0;
             }
 
-            rtnValue = status;
-            return rtnValue;
+            return status;
         }
 
         public virtual void ProcessSetEventCount(DJEventContent content)

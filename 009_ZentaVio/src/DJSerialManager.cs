@@ -85,10 +85,8 @@ namespace ZentaVio
         /// <returns></returns>
         public int GetSerial(string keyName)
         {
-            int rtn = 0;
             DJSerialData serialData = GetSerialData(keyName);
-            rtn = serialData.KeyValue;
-            return rtn;
+            return serialData.KeyValue;
         }
 
         /// <summary>

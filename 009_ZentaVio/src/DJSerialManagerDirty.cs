@@ -160,10 +160,8 @@ namespace ZentaVio
         /// <returns></returns>
         public int GetCurrentSerial()
         {
-            int rtn = 0;
             // Returns the last number given out, not the next one.
-            rtn = m_value * m_dirtyCount + m_serial;
-            return rtn;
+            return m_value * m_dirtyCount + m_serial;
         }
 
 

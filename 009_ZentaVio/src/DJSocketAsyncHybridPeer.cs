@@ -451,7 +451,6 @@ namespace ZentaVio
             /// </summary>
             public int CreateKind(byte[] buffer,int offset,int count)
             {
-                int ret=0;
                 if(m_kind==0)
                 {
                     if(IsWebSocket(buffer,offset,count))
@@ -478,8 +477,7 @@ namespace ZentaVio
                     }
                 }
 
-                ret=m_kind;
-                return ret;
+                return m_kind;
             }
 
             bool IsWebSocket(byte[] buffer,int offset,int count)

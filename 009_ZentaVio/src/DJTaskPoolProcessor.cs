@@ -55,7 +55,6 @@ namespace ZentaVio
 
         public override int InitializeTask()
         {
-            int funcInt = 0;
 
             XmlNode node = base.Config.ConfNode;
             for (int i = 0; i < m_sendBuffer.Length; ++i)
@@ -95,8 +94,7 @@ namespace ZentaVio
                     m_monitorProcessors.Add(i.ToString(), processor);
                 }
             }
-            funcInt = base.InitializeTask();
-            return funcInt;
+            return base.InitializeTask();
         }
 
         public virtual T CreateContentProcessor(XmlNode node)

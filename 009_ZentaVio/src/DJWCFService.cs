@@ -927,7 +927,6 @@ namespace ZentaVio {
         }
 
         private bool CheckIPValue(string rule, string value) {
-            bool result = false;
 
             bool isIPValueOK = true;
 
@@ -999,8 +998,7 @@ namespace ZentaVio {
                     }
                 }
             }
-            result = isIPValueOK;
-            return result;
+            return isIPValueOK;
         }
 
         public delegate void ProcessRequestStreamCallback(int type, byte[] buffer, int offset, int count);

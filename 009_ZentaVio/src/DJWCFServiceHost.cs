@@ -262,7 +262,6 @@ namespace ZentaVio {
         }
 
         public string GenReceiveUrl(Hashtable itemMap) {
-            string gen = string.Empty;
             StringBuilder sb = new StringBuilder();
             //裡面定義要轉換成真正的query
             string data = FenroDex.GetDataValue(itemMap, "query_url");
@@ -270,8 +269,7 @@ namespace ZentaVio {
                 sb.Append(data);
             }
 
-            gen = sb.ToString();
-            return gen;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -364,7 +362,6 @@ namespace ZentaVio {
 
         [System.Obsolete("待淘汰，.net6不支援WCF及WebBodyFormatMessageProperty")]
         private Message CreateWCFMessage(MessageVersion version, string action, string contentType, DJWCFStreamWriterDelegate writer) {
-            Message ret = null;
 
             DJWCFBodyWriter buffer = new DJWCFBodyWriter(writer);
 
@@ -375,8 +372,7 @@ namespace ZentaVio {
             response.Headers[HttpResponseHeader.ContentType] = contentType;
 
             message.Properties.Add(HttpResponseMessageProperty.Name, response);
-            ret = message;
-            return ret;
+            return message;
         }        
 
     }

@@ -347,7 +347,6 @@ namespace ZentaVio
         /// <returns></returns>
         public static string DeserializeS(Hashtable itemMap)
         {
-            string mesg = string.Empty;
             // 开始分析
             object keyObj;
             object valueObj;
@@ -379,8 +378,7 @@ namespace ZentaVio
             {
                 sb.AppendFormat(" />", tagName.ToString());
             }
-            mesg = sb.ToString();
-            return mesg;
+            return sb.ToString();
         }
         #region 对象解析处理
         public int Serialize(string mesg, EventParseSerializeCallback callback)

@@ -240,7 +240,6 @@ namespace ZentaVio
         /// </summary>
         public static string FormatException(Exception expection)
         {
-            String str = string.Empty;
             StringBuilder sb = new StringBuilder();
 
             sb.AppendFormat("Type:{0}{1}{2}", expection.GetType(), "\r\n", "\r\n");
@@ -256,8 +255,7 @@ namespace ZentaVio
                 sb.AppendFormat("Data:{0},Value:{1}{2}", item.Key, item.Value, "\r\n");
             }
 
-            str = sb.ToString();
-            return str;
+            return sb.ToString();
         }
 
         public static string XmlEncode(string str)
@@ -1492,12 +1490,10 @@ namespace ZentaVio
 
         public static string GetDataValueDoubleToString(double value)
         {
-            string data = string.Empty;
 
             // Prints up to 20 fraction digits with trailing zeros dropped and no exponent form,
             // for example 1.50 gives "1.5".
-            data = value.ToString("0.####################");
-            return data;
+            return value.ToString("0.####################");
         }
 
         /// <summary>
@@ -1778,13 +1774,11 @@ namespace ZentaVio
         /// </summary>
         public static string ReadStringFromStream(Stream stream, Encoding encoding)
         {
-            string result = null;
             Encoding coding = (encoding == null) ? Encoding.Unicode : encoding;
             byte[] buffer = new byte[stream.Length];
             stream.Read(buffer, 0, (int)stream.Length);
 
-            result = coding.GetString(buffer, 0, buffer.Length);
-            return result;
+            return coding.GetString(buffer, 0, buffer.Length);
         }
 
         public static string GetLastWin32ErrorMessgaeByCode(int dwError, bool showCode)
@@ -1874,12 +1868,10 @@ namespace ZentaVio
         /// </summary>
         public static string GetToken(ref int token, int max = (int)DJConstant.DJ_SEQU_NUM)
         {
-            string seq = string.Empty;
 
             int temp = Interlocked.Increment(ref token);
             temp = temp % max;
-            seq = DateTime.Now.Ticks + "_" + temp;
-            return seq;
+            return DateTime.Now.Ticks + "_" + temp;
         }
 
         public static int CheckAndCreateDirectory(string directory)
@@ -2140,13 +2132,11 @@ namespace ZentaVio
 
         public static float GetHostFloatFromNetWorkByte(byte[] buffer, int offset, int count)
         {
-            float data = 0;
             byte[] newbuf = new byte[4];
             Array.Copy(buffer, offset, newbuf, newbuf.Length - count, count);
 
             byte[] temp = new byte[] { newbuf[3], newbuf[2], newbuf[1], newbuf[0] };
-            data = BitConverter.ToSingle(temp, 0);
-            return data;
+            return BitConverter.ToSingle(temp, 0);
         }
 
         public static byte[] GetNetWorkByteFromHostInt32(int data)
@@ -2666,7 +2656,6 @@ namespace ZentaVio
 
         public static string GetSocketEventMessage(DJSocketEventPrefixInfo prefixInfo)
         {
-            string str = string.Empty;
 
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("{0},", prefixInfo.Token);
@@ -2678,8 +2667,7 @@ namespace ZentaVio
             sb.AppendFormat("{0},", prefixInfo.Log);
             sb.AppendFormat("{0},", prefixInfo.Type);
             sb.AppendFormat("{0}", prefixInfo.Data);
-            str = sb.ToString();
-            return str;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -3497,7 +3485,6 @@ namespace ZentaVio
         private static HttpWebResponse GetHttpResponse(ref int counts, string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback, GetHttpResponseErrorCallback responseErrorCallback, GetHttpResponseCallback responseCallback)
         {
-            HttpWebResponse response = null;
 
             // 遞迴機制
             if (counts > DJConstant.RECURSION)
@@ -3570,8 +3557,7 @@ namespace ZentaVio
                 }
             }
 
-            response = response2;
-            return response;
+            return response2;
         }
         /// <summary>
         /// Returns a 304 Not Modified response instead of letting it surface as an exception. Every
