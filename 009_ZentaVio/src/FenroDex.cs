@@ -695,8 +695,7 @@ namespace ZentaVio
         /// </summary>
         public static bool GtSameFloat(double var1, double var2)
         {
-            bool val = (FenroDex.SameFloat(var1, var2) || (var1 > var2));
-            return val;
+            return (FenroDex.SameFloat(var1, var2) || (var1 > var2));
         }
 
         /// <summary>
@@ -704,8 +703,7 @@ namespace ZentaVio
         /// </summary>
         public static bool LtSameFloat(double var1, double var2)
         {
-            bool val = (FenroDex.SameFloat(var1, var2) || (var1 < var2));
-            return val;
+            return (FenroDex.SameFloat(var1, var2) || (var1 < var2));
         }
 
         /// <summary>
@@ -715,8 +713,7 @@ namespace ZentaVio
         {
             // Doubles are compared with an absolute tolerance of 1e-8, so 0.1 + 0.2 counts as
             // equal to 0.3.
-            bool val = Math.Abs(var1 - var2) < 1e-08;
-            return val;
+            return Math.Abs(var1 - var2) < 1e-08;
         }
 
         /// <summary>
@@ -724,8 +721,7 @@ namespace ZentaVio
         /// </summary>
         public static bool FloatIsZero(double var1)
         {
-            bool val = Math.Abs(var1) < 1e-08;
-            return val;
+            return Math.Abs(var1) < 1e-08;
         }
 
         /// <summary>
@@ -735,8 +731,7 @@ namespace ZentaVio
         {
             // True only at or above the 1e-8 tolerance, so values within 1e-8 of zero count as
             // neither positive nor negative.
-            bool val = var1 >= 1e-08;
-            return val;
+            return var1 >= 1e-08;
         }
 
         /// <summary>
@@ -744,8 +739,7 @@ namespace ZentaVio
         /// </summary>
         public static bool FloatIsNegative(double var1)
         {
-            bool val = var1 <= -1e-08;
-            return val;
+            return var1 <= -1e-08;
         }
 
         // (value * 10 ** square).ToString("F" + decimalSize.ToString())
@@ -1251,146 +1245,122 @@ namespace ZentaVio
         /// </summary>
         public static Int16 GetDataValueShort(XmlNode node, string name, string defValue)
         {
-            Int16 value = Convert.ToInt16(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt16(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static Int16 GetDataValueShort(Hashtable itemMap, string name, string defValue)
         {
-            Int16 value = Convert.ToInt16(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt16(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static Int16 GetDataValueShort(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            Int16 value = Convert.ToInt16(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt16(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static Int16 GetDataValueShort(string value, string defValue)
         {
-            Int16 data = Convert.ToInt16(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERINT));
-            return data;
+            return Convert.ToInt16(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERINT));
         }
 
         public static int GetDataValueInt(XmlNode node, string name, string defValue = "0")
         {
-            int value = Convert.ToInt32(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt32(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static int GetDataValueInt(Hashtable itemMap, string name, string defValue)
         {
-            int value = Convert.ToInt32(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt32(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static int GetDataValueInt(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            int value = Convert.ToInt32(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERINT));
-            return value;
+            return Convert.ToInt32(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERINT));
         }
 
         public static int GetDataValueInt(string value, string defValue = "0")
         {
-            int data = Convert.ToInt32(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERINT));
-            return data;
+            return Convert.ToInt32(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERINT));
         }
 
         public static float GetDataValueSingle(XmlNode node, string name, string defValue)
         {
-            float value = Convert.ToSingle(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERSINGLE));
-            return value;
+            return Convert.ToSingle(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERSINGLE));
         }
 
         public static float GetDataValueSingle(Hashtable itemMap, string name, string defValue)
         {
-            float value = Convert.ToSingle(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERSINGLE));
-            return value;
+            return Convert.ToSingle(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERSINGLE));
         }
 
         public static float GetDataValueSingle(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            float value = Convert.ToSingle(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERSINGLE));
-            return value;
+            return Convert.ToSingle(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERSINGLE));
         }
 
         public static float GetDataValueSingle(string value, string defValue = "0")
         {
-            float data = Convert.ToSingle(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERSINGLE));
-            return data;
+            return Convert.ToSingle(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERSINGLE));
         }
 
         public static double GetDataValueDouble(XmlNode node, string name, string defValue)
         {
-            double value = Convert.ToDouble(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERDOUBLE));
-            return value;
+            return Convert.ToDouble(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERDOUBLE));
         }
 
         public static double GetDataValueDouble(Hashtable itemMap, string name, string defValue)
         {
-            double value = Convert.ToDouble(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERDOUBLE));
-            return value;
+            return Convert.ToDouble(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERDOUBLE));
         }
 
         public static double GetDataValueDouble(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            double value = Convert.ToDouble(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERDOUBLE));
-            return value;
+            return Convert.ToDouble(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERDOUBLE));
         }
 
         public static double GetDataValueDouble(string value, string defValue = "0")
         {
-            double data = Convert.ToDouble(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDOUBLE));
-            return data;
+            return Convert.ToDouble(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDOUBLE));
         }
 
         public static decimal GetDataValueDecimal(XmlNode node, string name, string defValue)
         {
-            decimal value = Convert.ToDecimal(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERDECIMAL));
-            return value;
+            return Convert.ToDecimal(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERDECIMAL));
         }
 
         public static decimal GetDataValueDecimal(Hashtable itemMap, string name, string defValue)
         {
-            decimal value = Convert.ToDecimal(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERDECIMAL));
-            return value;
+            return Convert.ToDecimal(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERDECIMAL));
         }
 
         public static decimal GetDataValueDecimal(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            decimal value = Convert.ToDecimal(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERDECIMAL));
-            return value;
+            return Convert.ToDecimal(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERDECIMAL));
         }
 
         public static decimal GetDataValueDecimal(string value, string defValue = "0")
         {
-            decimal data = Convert.ToDecimal(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDECIMAL));
-            return data;
+            return Convert.ToDecimal(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERDECIMAL));
         }
 
         public static long GetDataValueLong(XmlNode node, string name, string defValue)
         {
-            long value = Convert.ToInt64(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERLONG));
-            return value;
+            return Convert.ToInt64(FenroDex.GetDataValue(node, name, defValue, DJConstant.NUMBERLONG));
         }
 
         public static long GetDataValueLong(Hashtable itemMap, string name, string defValue)
         {
-            long value = Convert.ToInt64(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERLONG));
-            return value;
+            return Convert.ToInt64(FenroDex.GetDataValue(itemMap, name, defValue, DJConstant.NUMBERLONG));
         }
 
         public static long GetDataValueLong(Dictionary<string, string> itemDic, string name, string defValue)
         {
-            long value = Convert.ToInt64(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERLONG));
-            return value;
+            return Convert.ToInt64(FenroDex.GetDataValue(itemDic, name, defValue, DJConstant.NUMBERLONG));
         }
 
         public static long GetDataValueLong(string value, string defValue = "0")
         {
-            long data = Convert.ToInt64(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERLONG));
-            return data;
+            return Convert.ToInt64(FenroDex.GetDataValue(value, defValue, DJConstant.NUMBERLONG));
         }
 
         /// <summary>
@@ -1688,8 +1658,7 @@ namespace ZentaVio
 
         public static string GetRecordString(string record, int index, int len)
         {
-            string str = FenroDex.GetSubstring(record, index, len).Replace(" ", "");
-            return str;
+            return FenroDex.GetSubstring(record, index, len).Replace(" ", "");
         }
 
         /// <summary>
