@@ -96,16 +96,14 @@ namespace ZentaVio
         /// <returns></returns>
         public virtual int Init()
         {
-            int ret = 1;
-            return ret;
+            return 1;
         }
         /// <summary>
         /// 送出请求
         /// </summary>
         public virtual int SendAsync(StringBuilder logSB, DJAsyncRequestPerfInfo perfInfo, DJAsyncRequestClient client)
         {
-            int ret = 0;
-            return ret;
+            return 0;
         }
 
         /// <summary>
@@ -123,8 +121,7 @@ namespace ZentaVio
         public virtual int GetResponseSeq()
         {
             // -1 means no response sequence is assigned.
-            int seq = -1;
-            return seq;
+            return -1;
         }
 
         #region 采 Callback 模式
@@ -134,8 +131,7 @@ namespace ZentaVio
         /// <returns></returns>
         public virtual string CreateMessage()
         {
-            string data = string.Empty;
-            return data;
+            return string.Empty;
         }
         public virtual void ParseResponse()
         {
@@ -169,8 +165,7 @@ namespace ZentaVio
         }
         public virtual string BaseConvertRsponse()
         {
-            string data = this.ReceiveData;
-            return data;
+            return this.ReceiveData;
         }
         #endregion 采 Callback 模式
 

@@ -37,8 +37,7 @@
          /// </summary>
          /// <returns></returns>
          public override int StartService() {
-             int retValue = DJError.FAILED;
-             return retValue;
+             return DJError.FAILED;
          }
          /// <summary>
          /// 暂挂
@@ -46,12 +45,10 @@
          /// <param name="value"></param>
          /// <returns></returns>
          public override int SuspendService(int value) {
-             int retValue = DJError.FAILED;
-             return retValue;
+             return DJError.FAILED;
          }
          public override int FinishService() {
-             int ret = DJError.FAILED;
-             return ret;
+             return DJError.FAILED;
          }
          public override int GetCommInfo(StringBuilder mesg, int type) {
              int ret = DJError.FAILED;
@@ -75,13 +72,11 @@
          }
          public virtual int GetCommInfoOther(StringBuilder mesg, int type)
          {
-             int ret = DJError.SUCCESS;
-             return ret;
+             return DJError.SUCCESS;
          }
          public virtual int ResetService()
          {
-             int ret = DJError.SUCCESS;
-             return ret;
+             return DJError.SUCCESS;
          }
          /// <summary>
          /// 检查资料
@@ -90,8 +85,7 @@
          /// <returns></returns>
          public virtual string CheckSeq(DJAsyncRequest request)
          {
-             string status = String.Empty;
-             return status;
+             return String.Empty;
          }
          public virtual void Clean()
          {

@@ -406,8 +406,7 @@ namespace ZentaVio
 
         protected virtual bool VerifyIP(Hashtable itemMap, string id)
         {
-            bool result = false;
-            return result;
+            return false;
         }
         #endregion
     }

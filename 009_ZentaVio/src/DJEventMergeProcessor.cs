@@ -68,8 +68,7 @@ namespace ZentaVio
 
         public bool Filter(DJEventHead head, Hashtable itemMap)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public void Update(DJEventHead head, Hashtable itemMap)

@@ -112,8 +112,7 @@ namespace ZentaVio
 
             // The configured "encrypt" value is used for any entry whose own EncryptType is "-1".
             m_encryptType = FenroDex.GetDataValue(this.Config.ConfNode, "encrypt", m_encryptType, 0);
-            int result = base.InitializeTask();
-            return result;
+            return base.InitializeTask();
         }
 
         /// <summary>

@@ -399,8 +399,7 @@ namespace ZentaVio
             
             public virtual List<DJBuffer> SplitReceiveMessageTCP(byte[] buffer, int offset, int count)
             {
-                List<DJBuffer> djBuffers=new List<DJBuffer>();
-                return djBuffers;
+                return new List<DJBuffer>();
             }
 
             public virtual int EndReceiveMessageTCP(DJBuffer djBuffer)
@@ -553,8 +552,7 @@ namespace ZentaVio
   
             public int DoAcceptProtocal()
             {
-                int ret=1;
-                return ret;
+                return 1;
             }
 
 

@@ -587,8 +587,7 @@ namespace ZentaVio {
         }
 
         public virtual long ProcessDefaultSetRequest(Hashtable itemMap, Stream stream, ZentaVio.WebService.DJWebServiceContext wsContent) {
-            long result = -1;
-            return result;
+            return -1;
         }
 
         public virtual byte[] ProcessDefaultGetRequest(Hashtable itemMap) {
@@ -713,8 +712,7 @@ namespace ZentaVio {
         }
 
         public virtual string GetContentType(string method, int type, Hashtable itemMap, string action) {
-            string result = "text/xml";
-            return result;
+            return "text/xml";
         }
         //----------------------------------
         public string GenReceiveUrl(Hashtable itemMap) {
@@ -764,8 +762,7 @@ namespace ZentaVio {
         /// <param name="id"></param>
         /// <returns></returns>
         public virtual bool VerifyIP(Hashtable itemMap, string id) {
-            bool result = false;
-            return result;
+            return false;
         }
 
         private void CreateLocalIPs() {

@@ -46,8 +46,7 @@ namespace MessageBasic
 
         public static string GetRefWatchListKey(string msgID, string msgKey)
         {
-            string refMsg = string.Format("{0}_{1}", msgID, msgKey);
-            return refMsg;
+            return string.Format("{0}_{1}", msgID, msgKey);
         }
 
         public static byte[] PackageMessageIntoFrame(byte[] messageBytes)
@@ -560,14 +559,12 @@ namespace IO
 
         public override int ProcessEventBefore()
         {
-            int ret = (int)DJConstant.PROC_RESULT.SUCCESS;
-            return ret;
+            return (int)DJConstant.PROC_RESULT.SUCCESS;
         }
 
         public override int ProcessEventAfter()
         {
-            int ret = (int)DJConstant.PROC_RESULT.SUCCESS;
-            return ret;
+            return (int)DJConstant.PROC_RESULT.SUCCESS;
         }
 
         public override void ProcessEvent(DJEventHead head, Hashtable itemMap)
@@ -876,8 +873,7 @@ namespace IO
     {
         public override DJHttpChunkedAsyncResponse CreateAcceptPeer()
         {
-            T ret = new T();
-            return ret;
+            return new T();
         }
     }
 
@@ -992,8 +988,7 @@ namespace IO
         {
             Hashtable itemMap = new Hashtable();
             DJEventHead head = FenroDex.CreateEventHead((int)DJEventSearchType.PLAIN, 0);
-            int ret = SendMessage(head, itemMap);
-            return ret;
+            return SendMessage(head, itemMap);
         }
 
         public override int SendMessage(DJEventHead head, Hashtable itemMap)

@@ -193,8 +193,7 @@ namespace ZentaVio.Business
         {
             // Hashtable returns null for an unknown key, so a missing bid gives null instead of
             // throwing; a null key would throw.
-            DJBranchItem RetValue = m_bidMap[bid] as DJBranchItem;
-            return RetValue;
+            return m_bidMap[bid] as DJBranchItem;
         }
 
         /// <summary>
@@ -204,8 +203,7 @@ namespace ZentaVio.Business
         /// <returns>BrenchItem</returns>
         public DJBranchItem GetBrenchItemBySBid(string bid)
         {
-            DJBranchItem RetValue = m_sBidMap[bid] as DJBranchItem;
-            return RetValue;
+            return m_sBidMap[bid] as DJBranchItem;
         }
         /// <summary>
         ///     依FutureBid取得BranchItem
@@ -214,8 +212,7 @@ namespace ZentaVio.Business
         /// <returns>BrenchItem</returns>
         public DJBranchItem GetBrenchItemByFBid(string bid)
         {
-            DJBranchItem RetValue = m_fBidMap[bid] as DJBranchItem;
-            return RetValue;
+            return m_fBidMap[bid] as DJBranchItem;
         }
         /// <summary>
         ///     依SecuritiesBid取得 Msg ID
@@ -280,8 +277,7 @@ namespace ZentaVio.Business
         /// <returns>BrenchItem</returns>
         public DJBranchItem GetBrenchItemBySBidSuffix(string bidSuffix)
         {
-            DJBranchItem RetValue = m_sBidSuffixMap[bidSuffix] as DJBranchItem;
-            return RetValue;
+            return m_sBidSuffixMap[bidSuffix] as DJBranchItem;
         }
         /// <summary>
         ///     依期貨Bid後碼取得BranchItem
@@ -290,8 +286,7 @@ namespace ZentaVio.Business
         /// <returns>BrenchItem</returns>
         public DJBranchItem GetBrenchItemByFBidSuffix(string bidSuffix)
         {
-            DJBranchItem RetValue = m_fBidSuffixMap[bidSuffix] as DJBranchItem;
-            return RetValue;
+            return m_fBidSuffixMap[bidSuffix] as DJBranchItem;
         }
         /// <summary>
         ///     依SecuritiesBid後碼取得 Msg ID

@@ -395,8 +395,7 @@ namespace ZentaVio.Business
         //5.實作 ProcessCache()
         public virtual int ProcessCache(string exchId)
         {
-            int retValue = 0;
-            return retValue;
+            return 0;
         }
 
         //6.輔助函數群        
@@ -901,8 +900,7 @@ namespace ZentaVio.Business
         //取得字串資料的筆數,由衍生類別實作
         public virtual int GetDataStringCount(DJSymbolSource source)
         {
-            int retValue = 0;
-            return retValue;
+            return 0;
         }
 
         public virtual void CheckExpireTime(DJSymbolSource source)

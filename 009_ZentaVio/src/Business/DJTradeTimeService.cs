@@ -279,8 +279,7 @@ namespace ZentaVio.Business
         {
             // Base implementation has no exchange data and returns 1 so the CalculateTradeTime
             // chain continues. Subclasses override it to fill ExchIDs.
-            int rc = 1;
-            return rc;
+            return 1;
         }
 
         /// <summary>
@@ -293,8 +292,7 @@ namespace ZentaVio.Business
             // Base implementation leaves m_tradeTimeSessions as it is and returns 1. Subclasses
             // override it to load sessions per code, keyed by session number, with key 0 as the
             // first session.
-            int rc = 1;
-            return rc;
+            return 1;
         }
 
         /// <summary>
@@ -1316,8 +1314,7 @@ namespace ZentaVio.Business
         /// <returns>处理结果</returns>
         public override int ProcessEventBefore()
         {
-            int rc = 1;
-            return rc;
+            return 1;
         }
         /// <summary>
         /// 处理业务之后
@@ -1325,8 +1322,7 @@ namespace ZentaVio.Business
         /// <returns>处理结果</returns>
         public override int ProcessEventAfter()
         {
-            int rc = 1;
-            return rc;
+            return 1;
         }
         /// <summary>
         /// 处理业务函数

@@ -300,8 +300,7 @@ namespace ZentaVio.Business
         public virtual int Init(string[] args)
         {
             // The base version ignores args and always reports success with 1.
-            int iReturn = 1;
-            return iReturn;
+            return 1;
         }
 
         /// <summary>

@@ -190,8 +190,7 @@ namespace ZentaVio.IO
     {
         public override DJSocketAsyncPeer CreateAcceptPeer()
         {
-            T peer = Activator.CreateInstance<T>();
-            return peer;
+            return Activator.CreateInstance<T>();
         }
     }
 }

@@ -542,8 +542,7 @@ namespace ZentaVio.IO
         {
             // The default splits nothing, so all data goes to the stream. Subclasses must override
             // this to frame messages.
-            List<DJBuffer> djBufferList = new List<DJBuffer>();
-            return djBufferList;
+            return new List<DJBuffer>();
         }
 
         // EndReceiveMessage 

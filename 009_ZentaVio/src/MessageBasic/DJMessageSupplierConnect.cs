@@ -112,8 +112,7 @@ namespace ZentaVio.MessageBasic
 
 		public int DoAcceptProtocal()
 		{
-			int ret = 1;
-			return ret;
+			return 1;
 		}
 
 		public override int Filter(DJEventHead head, Hashtable itemMap)

@@ -58,8 +58,7 @@ namespace ZentaVio.MessageBasic
 
 		public int DoAcceptProtocal()
 		{
-			int ret = 1;
-			return ret;
+			return 1;
 		}
 
         public override List<DJBuffer> SplitReceiveMessage(byte[] buffer, int offset, int count)

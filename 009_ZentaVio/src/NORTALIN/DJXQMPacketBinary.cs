@@ -229,8 +229,7 @@ namespace ZentaVio.NORTALIN
 
         public static DJXQMPacketMessage GetPacketMessage(DJBuffer djBuffer)
         {
-            DJXQMPacketMessage packetMessage = DJXQMPacketBinaryRead.GetPacketMessage(djBuffer);
-            return packetMessage;
+            return DJXQMPacketBinaryRead.GetPacketMessage(djBuffer);
         }
     }
 }

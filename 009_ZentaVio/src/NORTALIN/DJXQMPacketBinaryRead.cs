@@ -472,8 +472,7 @@ namespace ZentaVio.NORTALIN
 
         public static char GetDecimalCharFromString(string value)
         {
-            char result = Convert.ToChar(FenroDex.GetDataValueInt(value, "0"));
-            return result;
+            return Convert.ToChar(FenroDex.GetDataValueInt(value, "0"));
         }
 
         public static int GetIntFromDecimalString(string data)

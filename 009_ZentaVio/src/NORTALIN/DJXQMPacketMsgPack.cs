@@ -105,8 +105,7 @@ namespace ZentaVio.NORTALIN
     {
         static public DJXQMPacketMessage GetPacketMessage(DJBuffer djBuffer)
         {
-            DJXQMPacketMessage packetMessage = null;
-            return packetMessage;
+            return null;
         }
 
         static public DJXQMPacketValue GetPacketObj(DJBuffer djBuffer)

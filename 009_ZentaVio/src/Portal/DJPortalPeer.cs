@@ -46,8 +46,7 @@ namespace ZentaVio.Portal {
         #endregion
 
         public int DoAcceptProtocal() {
-            int nRet = 1;
-            return nRet;
+            return 1;
         }
 
         public override void BeginReceiveMessage(byte[] buffer, Int32 offset, Int32 count) {

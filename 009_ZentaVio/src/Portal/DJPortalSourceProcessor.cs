@@ -141,8 +141,7 @@ namespace ZentaVio.Portal {
             slotsValue["0"] = DJXQMPacketValue.CreatePacketValueNumber(this.Type.ToString(), 0, 0);
             slotsValue["1"] = DJXQMPacketValue.CreatePacketValueByte(this.Buffer, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
-            DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            return packetBuffer;
+            return DJXQMPacketMsgPack.SetPacketObj(packetValue);
         }
 
         public static Int32 CONNECT = 1;
@@ -175,8 +174,7 @@ namespace ZentaVio.Portal {
             slotsValue["1"] = DJXQMPacketValue.CreatePacketValueString(this.Date, 0, 0);
             slotsValue["2"] = DJXQMPacketValue.CreatePacketValueString(this.Time, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
-            DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            return packetBuffer;
+            return DJXQMPacketMsgPack.SetPacketObj(packetValue);
         }
 
     }
@@ -219,8 +217,7 @@ namespace ZentaVio.Portal {
             slotsValue["6"] = DJXQMPacketValue.CreatePacketValueString(this.ErrorMessage, 0, 0);
             slotsValue["7"] = DJXQMPacketValue.CreatePacketValueString(this.Response, 0, 0);
             DJXQMPacketValue packetValue = DJXQMPacketValue.CreatePacketValueObject(slotsValue, 0, 0);
-            DJBuffer packetBuffer = DJXQMPacketMsgPack.SetPacketObj(packetValue);
-            return packetBuffer;
+            return DJXQMPacketMsgPack.SetPacketObj(packetValue);
         }
 
         public PortalInfo Clone() {

@@ -599,8 +599,7 @@ namespace ZentaVio.WebService
         public string GetPoolProcessorId(string modelId)
         {
             modelId = GetModuleId(modelId);
-            string value = FenroDex.GetDataValue(m_moduleIDs, modelId, string.Empty);
-            return value;
+            return FenroDex.GetDataValue(m_moduleIDs, modelId, string.Empty);
         }
 
         public DJWebServiceModule GetModule(String moduleID)

@@ -27,8 +27,7 @@ public class DJWebServiceCountProcessor : DJEventAgendaProcessor,IDJObserver
     /// <returns></returns>
     public bool Filter(DJEventHead head, Hashtable itemMap)
     {
-        bool valid=true;
-        return valid;
+        return true;
     }
     public void Update(DJEventHead head, Hashtable itemMap)
     {

@@ -275,8 +275,7 @@ public class DJWebServiceDbModule:DJWebServiceModule
     {
         // Adapter that lets callers work with SqlDataReader directly by casting the generic reader
         // inside the callback.
-        int res = ExecuteSP(wsContent, spName, paraMap, new DJDBStoredProcedureHelpReaderCallback((setID, reader) => { callback(setID, reader as SqlDataReader); }));
-        return res;
+        return ExecuteSP(wsContent, spName, paraMap, new DJDBStoredProcedureHelpReaderCallback((setID, reader) => { callback(setID, reader as SqlDataReader); }));
     }
     public virtual int ExecuteSP(DJWebServiceContext wsContent, string spName, Hashtable paraMap, DJDBStoredProcedureHelpReaderCallback callback)
     {

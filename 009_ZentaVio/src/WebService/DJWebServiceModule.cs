@@ -119,8 +119,7 @@ namespace ZentaVio.WebService
 
         public virtual int PrepareResource(DJWebServiceContentProcessor processor)
         {
-            int result = 1;
-            return result;
+            return 1;
         }
 
         /// <summary>
@@ -131,8 +130,7 @@ namespace ZentaVio.WebService
         /// <param name="wsContent"></param>
         public virtual bool IsAsyncExecute(DJWebServiceContext wsContent, DJWebServiceContentExecuteCallback callback)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         /// <summary>
@@ -232,14 +230,12 @@ namespace ZentaVio.WebService
 
         public virtual bool IsStopOperation()
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         public virtual int CheckContent(DJWebServiceContext wsContent)
         {
-            int result = 1;
-            return result;
+            return 1;
         }
 
         public virtual void ProcessContentBegin(DJWebServiceContext wsContent)

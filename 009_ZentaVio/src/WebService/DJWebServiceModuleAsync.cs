@@ -116,8 +116,7 @@ namespace ZentaVio.WebService
 
         public virtual int CheckContentExt(DJWebServiceContext wsContent)
         {
-            int result = 1;
-            return result;
+            return 1;
         }
 
         public override void ProcessContent(DJWebServiceContext wsContent)
@@ -165,14 +164,12 @@ namespace ZentaVio.WebService
 
         public virtual string ReceiveResponse(string eventName, DJAsyncRequest request)
         {
-            string result = string.Empty;
-            return result;
+            return string.Empty;
         }
 
         public virtual string ReceiveResponses(string eventName, DJAsyncRequests requests)
         {
-            string result = string.Empty;
-            return result;
+            return string.Empty;
         }
 
         public void SendRequest(DJAsyncRequest request)
@@ -196,8 +193,7 @@ namespace ZentaVio.WebService
 
         public virtual bool CheckSendRequest(DJAsyncRequest request)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>
