@@ -231,9 +231,9 @@ namespace ZentaVio.IO
                     list.Add(item);
                 }
             }
-            foreach (string str2 in list)
+            foreach (string key in list)
             {
-                this.m_pathInfos.Remove(str2);
+                this.m_pathInfos.Remove(key);
             }
         }
 
@@ -271,8 +271,8 @@ namespace ZentaVio.IO
                 string head1 = (routing.SPath1 + ":" + routing.SPath2).PadRight(0x19, ' ');
                 string logId = routing.LogId;
                 string message = ZentaVio.NORTALIN.DJXQMPacketJson.ENCODING.GetString(bytes);
-                string str5 = message2.PacketName.PadRight(20, ' ');
-                message = string.Format("{0} {1} R ({2}){3}{4}", new object[] { FenroDex.GetCurrentTime(0), head1, str5, message, "\r\n" });
+                string packetName = message2.PacketName.PadRight(20, ' ');
+                message = string.Format("{0} {1} R ({2}){3}{4}", new object[] { FenroDex.GetCurrentTime(0), head1, packetName, message, "\r\n" });
                 FenroDex.LogToFile(message, "routing", logId, DJLogService.NOANY);
             }
             string key = routing.TPath2;
@@ -365,8 +365,8 @@ namespace ZentaVio.IO
                     string head1 = (routing.TPath1 + ":" + routing.TPath2).PadRight(0x19, ' ');
                     string logId = routing.LogId;
                     string message = ZentaVio.NORTALIN.DJXQMPacketJson.ENCODING.GetString(buffer);
-                    string str6 = packetMessage.PacketName.PadRight(20, ' ');
-                    message = string.Format("{0} {1} S ({2}){3}{4}", new object[] { FenroDex.GetCurrentTime(0), head1, str6, message, "\r\n" });
+                    string packetName = packetMessage.PacketName.PadRight(20, ' ');
+                    message = string.Format("{0} {1} S ({2}){3}{4}", new object[] { FenroDex.GetCurrentTime(0), head1, packetName, message, "\r\n" });
                     FenroDex.LogToFile(message, "routing", logId, DJLogService.NOANY);
                 }
             }
