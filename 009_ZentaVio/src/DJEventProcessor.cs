@@ -153,7 +153,6 @@ namespace ZentaVio
         /// </summary>
         private int ServiceContent(DJEventContent content)
         {
-
             int status = -1;
 
             try

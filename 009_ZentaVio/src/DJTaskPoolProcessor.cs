@@ -55,7 +55,6 @@ namespace ZentaVio
 
         public override int InitializeTask()
         {
-
             XmlNode node = base.Config.ConfNode;
             for (int i = 0; i < m_sendBuffer.Length; ++i)
             {

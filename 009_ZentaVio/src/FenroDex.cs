@@ -1460,7 +1460,6 @@ namespace ZentaVio
 
         public static string GetDataValueDoubleToString(double value)
         {
-
             // Prints up to 20 fraction digits with trailing zeros dropped and no exponent form,
             // for example 1.50 gives "1.5".
             return value.ToString("0.####################");
@@ -1837,7 +1836,6 @@ namespace ZentaVio
         /// </summary>
         public static string GetToken(ref int token, int max = (int)DJConstant.DJ_SEQU_NUM)
         {
-
             int temp = Interlocked.Increment(ref token);
             temp = temp % max;
             return DateTime.Now.Ticks + "_" + temp;
@@ -2625,7 +2623,6 @@ namespace ZentaVio
 
         public static string GetSocketEventMessage(DJSocketEventPrefixInfo prefixInfo)
         {
-
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("{0},", prefixInfo.Token);
             sb.AppendFormat("{0},", prefixInfo.Ip);
@@ -3454,7 +3451,6 @@ namespace ZentaVio
         private static HttpWebResponse GetHttpResponse(ref int counts, string hosts, string url, string method, byte[] postData, int timeout, CookieContainer cookieContainer, string contentType,
             Encoding dataEncoding, CreateHttpWebRequestCallback requestCallback, GetHttpResponseErrorCallback responseErrorCallback, GetHttpResponseCallback responseCallback)
         {
-
             // 遞迴機制
             if (counts > DJConstant.RECURSION)
             {

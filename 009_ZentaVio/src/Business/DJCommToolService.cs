@@ -493,7 +493,6 @@ namespace ZentaVio.Business
         /// <returns>交易所Id</returns>
         public string GetExchIdByExchCode(string exchCode)
         {
-            
             // An unknown code is returned unchanged, so callers may already pass an id and still
             // get it back.
             return FenroDex.GetDataValue(m_exchIds, exchCode, exchCode);
@@ -506,7 +505,6 @@ namespace ZentaVio.Business
         /// <returns>交易所Code</returns>
         public string GetExchCodeByExchId(string exchId)
         {
-            
             // An unknown id is returned unchanged.
             return FenroDex.GetDataValue(m_exchCodes, exchId, exchId);
         }

@@ -1143,7 +1143,6 @@ namespace ZentaVio.NORTALIN
         /// </summary>
         static public string GetPacketObjPT(DJXQMPacketValue packetValue)
         {
-
             string pt = string.Empty;
             if (packetValue != null && packetValue.Value != null && !packetValue.IsNull)
             {

@@ -21,7 +21,6 @@ namespace ZentaVio.Portal
 
         public override int InitializeTask()
 		{
-			
 			// <ZentaVioService initMethod="multiThread">
 			//	<Processor class="DJPortalSupplier.DJPortalSupplierProcessor" />
 			

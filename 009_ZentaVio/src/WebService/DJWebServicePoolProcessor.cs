@@ -230,7 +230,6 @@ namespace ZentaVio.WebService
 
 		public override int PrepareResource(DJWebServiceContentProcessor processor, DJEventContent content)
 		{
-
 			DJTaskContent taskContent = content.Obj as DJTaskContent;
 			DJWebServiceContext context = taskContent.Obj as DJWebServiceContext;
 			context.Processor = processor;
