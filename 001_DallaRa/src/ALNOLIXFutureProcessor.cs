@@ -807,12 +807,12 @@ namespace DallaRa
 			DateTime d = new DateTime();
 			DJDateInfo.ConvertDate(date, out d);
 			time = time.PadLeft(9, '0');
-			int h = Convert.ToInt32(time.Substring(0, 2));
-			int m = Convert.ToInt32(time.Substring(2, 2));
-			int s = Convert.ToInt32(time.Substring(4, 2));
-			int t = Convert.ToInt32(time.Substring(6, 3));
+			int hour = Convert.ToInt32(time.Substring(0, 2));
+			int minute = Convert.ToInt32(time.Substring(2, 2));
+			int second = Convert.ToInt32(time.Substring(4, 2));
+			int millisecond = Convert.ToInt32(time.Substring(6, 3));
 
-			DateTime dt = new DateTime(d.Year, d.Month, d.Day, h, m, s, t);
+			DateTime dt = new DateTime(d.Year, d.Month, d.Day, hour, minute, second, millisecond);
 			
 			return dt.Ticks;
 		}

@@ -713,11 +713,11 @@ namespace JalsaZo
             // The padding covers hours before 10 that come without a leading zero. A value longer
             // than 9 characters, or one that is not numeric, breaks the parsing.
             time = time.PadLeft(9, '0');
-            int slene = Convert.ToInt32(time.Substring(0, 2));
-            int slenm = Convert.ToInt32(time.Substring(2, 2));
-            int sens = Convert.ToInt32(time.Substring(4, 2));
-            int senms = Convert.ToInt32(time.Substring(6, 3));
-            DateTime t = new DateTime(day.Year, day.Month, day.Day, slene, slenm, sens, senms);
+            int hour = Convert.ToInt32(time.Substring(0, 2));
+            int minute = Convert.ToInt32(time.Substring(2, 2));
+            int second = Convert.ToInt32(time.Substring(4, 2));
+            int millisecond = Convert.ToInt32(time.Substring(6, 3));
+            DateTime t = new DateTime(day.Year, day.Month, day.Day, hour, minute, second, millisecond);
             tick = t.Ticks;
             return tick;
         }
