@@ -424,7 +424,7 @@ namespace DallaRa
                         string id = FenroDex.GetDataValue(rowNode, "id", string.Empty);
                         string key = FenroDex.GetDataValue(rowNode, "key", string.Empty);
                         string value = FenroDex.GetDataValue(rowNode, "value", string.Empty);
-                        string value2 = FenroDex.GetDataValue(rowNode, "min", string.Empty);
+                        string min = FenroDex.GetDataValue(rowNode, "min", string.Empty);
                         switch (id)
                         {
                             case "FEE":// 手續費
@@ -432,9 +432,9 @@ namespace DallaRa
                                 {
                                     this.FEE = FenroDex.GetDataValueDecimal(value, "0");
                                 }
-                                if (!string.IsNullOrEmpty(value2))
+                                if (!string.IsNullOrEmpty(min))
                                 {
-                                    this.FEE_VALUE_MIN = FenroDex.GetDataValueDecimal(value2, "0");
+                                    this.FEE_VALUE_MIN = FenroDex.GetDataValueDecimal(min, "0");
                                 }
                                 break;
                             case "TAX":// 證交稅
@@ -645,20 +645,20 @@ namespace DallaRa
             // rebuilt, and a positive value when the match can be settled on its own. A rebuild
             // discards this TradeId's statements for the type and replays every stored match in
             // sorted order.
-            int hadDupMacth = _match[tradeId].Add(match);
-            if (hadDupMacth == 0)
+            int ret = _match[tradeId].Add(match);
+            if (ret == 0)
             {
                 result = 0;
             }
-            else if (hadDupMacth == -1)
+            else if (ret == -1)
             {
-                hadDupMacth = this.SetStatementRedo(tradeId, type, 1);
-                result = (hadDupMacth == -1) ? -1 : 1;
+                ret = this.SetStatementRedo(tradeId, type, 1);
+                result = (ret == -1) ? -1 : 1;
             }
-            else if (hadDupMacth > 0)
+            else if (ret > 0)
             {
-                hadDupMacth = this.SetStatement(match, 1);
-                result = (hadDupMacth == -1) ? -1 : 1;
+                ret = this.SetStatement(match, 1);
+                result = (ret == -1) ? -1 : 1;
             }
             return result;
         }
@@ -1139,8 +1139,8 @@ namespace DallaRa
             // The loop walks positions in dictionary enumeration order and offsets each one until
             // the master quantity runs out. Returns the quantity still uncovered; any value above
             // 0 means the offset is incomplete.
-            int tdayiMaster = statementMaster.TDate;
-            decimal qyMaster = statementMaster.Qty;
+            int tdateMaster = statementMaster.TDate;
+            decimal qtyMaster = statementMaster.Qty;
             decimal netMaster = statementMaster.E50050;
             Dictionary<string, ALNOLIXStockPositionsInfo> _positions = this.FindPositions(orderType, bs);
             if (_positions != null)
@@ -1154,11 +1154,11 @@ namespace DallaRa
                         string sequenceKey = pair.Key;
                         ALNOLIXObjectStockPosition position = pair.Value;
                         int doOffset = 0;
-                        if (direction == 0 && position.TDate < tdayiMaster)
+                        if (direction == 0 && position.TDate < tdateMaster)
                         {
                             doOffset = 1;
                         }
-                        else if (direction == 1 && position.TDate == tdayiMaster)
+                        else if (direction == 1 && position.TDate == tdateMaster)
                         {
                             doOffset = 1;
                         }
@@ -1170,7 +1170,7 @@ namespace DallaRa
                         {
                             if (position.Qty > 0)
                             {
-                                decimal qty = Math.Min(position.Qty, qyMaster);
+                                decimal qty = Math.Min(position.Qty, qtyMaster);
                                 decimal qty2 = qty;
 
                                 // A partial offset removes a pro-rated share of each amount,
@@ -1200,10 +1200,10 @@ namespace DallaRa
                                 decimal qty3 = qty;
                                 // The master's net amount is split the same way, so the last piece
                                 // takes whatever rounding left over.
-                                decimal rate2 = (qty3 / qyMaster);
+                                decimal rate2 = (qty3 / qtyMaster);
                                 decimal net = rate2 == 1 ? netMaster : Math.Round(rate2 * netMaster, PRECISION);
                                 
-                                qyMaster -= qty3;
+                                qtyMaster -= qty3;
                                 netMaster -= net;
 
                                 // Profit is always the sell side minus the buy side. When bs is
@@ -1239,7 +1239,7 @@ namespace DallaRa
                                 
                                 this.AddOffsetStatement(offsetStatement);
 
-                                if (qyMaster <= 0)
+                                if (qtyMaster <= 0)
                                 {
                                     break;
                                 }
@@ -1257,7 +1257,7 @@ namespace DallaRa
                     }
                 }
             }
-            return qyMaster;
+            return qtyMaster;
         }
 
         /// <summary>
@@ -1272,8 +1272,8 @@ namespace DallaRa
             // This overload pairs a today's sell or short position (the master) against buy
             // positions. It uses each position's own stored amounts through GetOffsetValue instead
             // of a statement, and subtracts the tax on both legs from the profit.
-            int tdayiMaster = positionMaster.TDate;
-            decimal qyMaster = positionMaster.Qty;
+            int tdateMaster = positionMaster.TDate;
+            decimal qtyMaster = positionMaster.Qty;
             Dictionary<string, ALNOLIXStockPositionsInfo> _positions = this.FindPositions(orderType, bs);
             if (_positions != null)
             {
@@ -1286,11 +1286,11 @@ namespace DallaRa
                         string sequenceKey = pair.Key;
                         ALNOLIXObjectStockPosition position = pair.Value;
                         int doOffset = 0;
-                        if (direction == 0 && position.TDate < tdayiMaster)
+                        if (direction == 0 && position.TDate < tdateMaster)
                         {
                             doOffset = 1;
                         }
-                        else if (direction == 1 && position.TDate == tdayiMaster)
+                        else if (direction == 1 && position.TDate == tdateMaster)
                         {
                             doOffset = 1;
                         }
@@ -1302,7 +1302,7 @@ namespace DallaRa
                         {
                             if (position.Qty > 0)
                             {
-                                decimal qty = Math.Min(position.Qty, qyMaster);
+                                decimal qty = Math.Min(position.Qty, qtyMaster);
                                 
                                 decimal cost_statement1 = position.GetOffsetValue("E50081", qty);
                                 decimal net_position1 = position.GetOffsetValue("E50083", qty);
@@ -1367,9 +1367,9 @@ namespace DallaRa
                                 
                                 this.SetStatementDayTradeProfit(positionMaster, net_profit);
 
-                                qyMaster -= qty2;
+                                qtyMaster -= qty2;
 
-                                if (qyMaster <= 0)
+                                if (qtyMaster <= 0)
                                 {
                                     break;
                                 }
