@@ -361,20 +361,20 @@ namespace DallaRa
         /// </summary>
         private void SetExpenseB0()
         {
-            // E50001 and E50011 cover the whole fill. The eb values cover only the part not closed
-            // by day trading, and settlement is built from that part. For example, Qty 2000,
+            // E50001 and E50011 cover the whole fill. The delta values cover only the part not
+            // closed by day trading, and settlement is built from that part. For example, Qty 2000,
             // QtyDayTrade 1500 and Price 10.5 give a trade value of 21000 but a remaining value of
             // 500 × 10.5 = 5250.
             E50001 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, Qty * (decimal)Price);
             E50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, Qty * (decimal)Price);
-            var eb0 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var eb1 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50001 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
             // Settlement is the negated remaining value and fee, plus the day-trade profit already
             // booked.
-            E50050 = (-1 * eb0) + (-1 * eb1) + E50061;
-            E50081 = eb0 + eb1;
-            E50083 = eb0;
-            E50056 = eb1;
+            E50050 = (-1 * deltaE50001) + (-1 * deltaE50011) + E50061;
+            E50081 = deltaE50001 + deltaE50011;
+            E50083 = deltaE50001;
+            E50056 = deltaE50011;
         }
 
         /// <summary>
@@ -413,19 +413,19 @@ namespace DallaRa
             E50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, Qty * (decimal)Price);
             E50016 = CaleExpense(60016, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, Qty * (decimal)Price);
             E50026 = CaleExpense(50026, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es1 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es2 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es3 = CaleExpense(60016, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50001 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50016 = CaleExpense(60016, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
             // The day-trade closing fee is held at zero, so E50027 and E50056 reflect only value,
             // fee and halved tax.
-            var es4 = 0;//當沖沖銷手續費
-            E50027 = es1 - es2 - es3 - es4; //融券超額保證金=(50001) – (50011) – (60016) – (當沖沖銷手續費)
+            var dayTradeOffsetFee = 0;//當沖沖銷手續費
+            E50027 = deltaE50001 - deltaE50011 - deltaE50016 - dayTradeOffsetFee; //融券超額保證金=(50001) – (50011) – (60016) – (當沖沖銷手續費)
             // Settlement is the negated short-sale deposit plus any day-trade profit already
             // booked.
             E50050 = (-1 * E50026) + E50061;//交割金額= (-50026) + 當沖損益
             E50081 = E50026;//融券費用
-            E50083 = es1;//融資金額
-            E50056 = es2 + es3 + es4;//融資本金
+            E50083 = deltaE50001;//融資金額
+            E50056 = deltaE50011 + deltaE50016 + dayTradeOffsetFee;//融資本金
         }
 
         /// <summary>
@@ -438,14 +438,14 @@ namespace DallaRa
             // E50021 uses only the quantity not closed by day trading. It is floored to whole
             // thousands in CaleExpense.
             E50021 = CaleExpense(50021, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var eb0 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var eb1 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50001 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
             // E50021 is added to settlement and subtracted from E50081, so these two stay mirror
             // images.
-            E50050 = (-1 * eb0) + (-1 * eb1) + E50021 + E50061;//交割金額= (-50001) + (-50011) + 50021 + 當沖損益
-            E50081 = eb0 + eb1 - E50021;//融券費用
-            E50083 = eb0;//融資金額
-            E50056 = eb1;//融資本金
+            E50050 = (-1 * deltaE50001) + (-1 * deltaE50011) + E50021 + E50061;//交割金額= (-50001) + (-50011) + 50021 + 當沖損益
+            E50081 = deltaE50001 + deltaE50011 - E50021;//融券費用
+            E50083 = deltaE50001;//融資金額
+            E50056 = deltaE50011;//融資本金
         }
 
         /// <summary>
@@ -485,16 +485,16 @@ namespace DallaRa
             // Every figure after this point uses only the quantity not closed by day trading. The
             // full-fill figures above it use all of Qty.
             E50026 = CaleExpense(50026, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es1 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es2 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es3 = CaleExpense(50016, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            var es4 = CaleExpense(50012, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
-            E50027 = es1 - es2 - es3 - es4; //融券超額保證金
+            var deltaE50001 = CaleExpense(50001, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50011 = CaleExpense(50011, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50016 = CaleExpense(50016, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            var deltaE50012 = CaleExpense(50012, TSE, BS, TradeId, TradeIdType, TradeIdSubType, 0, 0, (Qty - QtyDayTrade) * (decimal)Price);
+            E50027 = deltaE50001 - deltaE50011 - deltaE50016 - deltaE50012; //融券超額保證金
             // This settlement is the unadjusted amount: the negated deposit plus day-trade profit.
             E50050 = (-1 * E50026) + E50061;//交割金額(未調整)= (-50026) + 當沖損益
             E50081 = E50026;//融券費用
-            E50083 = es1;//融資金額
-            E50056 = es2 + es3 + es4;//融資本金
+            E50083 = deltaE50001;//融資金額
+            E50056 = deltaE50011 + deltaE50016 + deltaE50012;//融資本金
         }
 
         /// <summary>
