@@ -233,7 +233,7 @@ namespace DallaRa
 				{
 					StringBuilder mesg = new StringBuilder();
 					mesg.AppendFormat("ALNOLIXServer::CloseOMSAllAgent OK ");
-					FenroDex.Log(mesg, 10, (string)null);
+					FenroDex.Log(mesg, 10, null);
 			
 					lock (m_lockObj)
 					{
