@@ -116,26 +116,26 @@ namespace JalsaZo
                         XmlNode node = server.Config.ConfNode;
                         XmlNode agentNode = node.SelectSingleNode("//Config/Agent");
 
-                        ALNOLIXClientAgent agent1 = new ALNOLIXClientAgent();
+                        ALNOLIXClientAgent newAgent = new ALNOLIXClientAgent();
                         // Agent names come from an increasing counter, so each agent in the
                         // dictionary gets a distinct key such as "1", "2", "3".
-                        agent1.AgentName = server.CheckoutAgentIndex().ToString();
-                        agent1.Config.SetConfig(agentNode);
-                        agent1.Server = server;
-                        agent1.InitializeTask();
-                        agent1.StartTask(1);
+                        newAgent.AgentName = server.CheckoutAgentIndex().ToString();
+                        newAgent.Config.SetConfig(agentNode);
+                        newAgent.Server = server;
+                        newAgent.InitializeTask();
+                        newAgent.StartTask(1);
 
                         // The agent is added only after it has started; if starting throws, it
                         // never enters the dictionary.
                         lock (m_lockObj)
                         {
-                            server.Agents[agent1.AgentName] = agent1;
+                            server.Agents[newAgent.AgentName] = newAgent;
                         }
 
-                        StringBuilder mesg1 = new StringBuilder();
-                        mesg1.AppendFormat("ALNOLIXClientServer::ALNOLIXClientAgent OK {0}", VERSION);
-                        FenroDex.Log(mesg1.ToString(), 10, "agent\\" + agent1.AgentName, "all");
-                        agent = agent1;
+                        StringBuilder mesg = new StringBuilder();
+                        mesg.AppendFormat("ALNOLIXClientServer::ALNOLIXClientAgent OK {0}", VERSION);
+                        FenroDex.Log(mesg.ToString(), 10, "agent\\" + newAgent.AgentName, "all");
+                        agent = newAgent;
                     }
                     catch (Exception exception)
                     {
@@ -192,9 +192,9 @@ namespace JalsaZo
                 {
                     if (agent.Server != null)
                     {
-                        StringBuilder mesg1 = new StringBuilder();
-                        mesg1.AppendFormat("ALNOLIXClientServer::CloseOMSClientAgent OK ({0})", agent.AgentName);
-                        FenroDex.Log(mesg1.ToString(), 10, "agent\\" + agent.AgentName, "all");
+                        StringBuilder mesg = new StringBuilder();
+                        mesg.AppendFormat("ALNOLIXClientServer::CloseOMSClientAgent OK ({0})", agent.AgentName);
+                        FenroDex.Log(mesg.ToString(), 10, "agent\\" + agent.AgentName, "all");
                         agent.FinishTask();
                         // The key check makes closing the same agent twice harmless for the
                         // dictionary, though FinishTask runs again.
@@ -223,9 +223,9 @@ namespace JalsaZo
             {
                 if (OMSServer != null)
                 {
-                    StringBuilder mesg1 = new StringBuilder();
-                    mesg1.AppendFormat("ALNOLIXClientServer::CloseOMSClientAllAgent OK ");
-                    FenroDex.Log(mesg1, 10, null);
+                    StringBuilder mesg = new StringBuilder();
+                    mesg.AppendFormat("ALNOLIXClientServer::CloseOMSClientAllAgent OK ");
+                    FenroDex.Log(mesg, 10, null);
                     lock (m_lockObj)
                     {
                         OMSServer.FinishService();
