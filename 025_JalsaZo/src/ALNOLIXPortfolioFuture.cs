@@ -914,10 +914,10 @@ namespace JalsaZo
                         string tradeId = statement.TradeId;
                         string bs = match.BS;
                         // A buy fill closes sell positions, and a sell fill closes buy positions.
-                        string sward = (bs == "B" ? "S" : "B");
+                        string oppositeBs = (bs == "B" ? "S" : "B");
                         // Leg 1 takes the statement's first-leg amounts and leg 2 its second-leg
                         // amounts, so a two-legged fill closes each leg against its own trade id.
-                        decimal qtyLeft = OffsetPosition(2, 1, tradeId, sward, statement);
+                        decimal qtyLeft = OffsetPosition(2, 1, tradeId, oppositeBs, statement);
                         if (qtyLeft > 0)
                         {
                             result = -1;
@@ -930,9 +930,9 @@ namespace JalsaZo
                     {
                         string tradeId2 = statement.TradeId2;
                         string bs2 = match.BS2;
-                        string sward2 = (bs2 == "B" ? "S" : "B");
+                        string oppositeBs2 = (bs2 == "B" ? "S" : "B");
 
-                        decimal qtyLeft2 = OffsetPosition(2, 2, tradeId2, sward2, statement);
+                        decimal qtyLeft2 = OffsetPosition(2, 2, tradeId2, oppositeBs2, statement);
                         if (qtyLeft2 > 0)
                         {
                             result = -1;
@@ -959,17 +959,17 @@ namespace JalsaZo
                 {
                     string tradeId = match.TradeId;
                     string bs = match.BS;
-                    string sward = (bs == "B" ? "S" : "B");
+                    string oppositeBs = (bs == "B" ? "S" : "B");
                     // The check only counts what could be closed, and changes nothing. The
                     // uncovered quantity is the one that becomes a new position.
-                    qtyLeftExt1 = CheckOffsetPosition(2, match.TDate, tradeId, sward, qty);
+                    qtyLeftExt1 = CheckOffsetPosition(2, match.TDate, tradeId, oppositeBs, qty);
                 }
                 if (!string.IsNullOrEmpty(match.TradeId2))
                 {
                     string tradeId2 = match.TradeId2;
                     string bs2 = match.BS2;
-                    string sward2 = (bs2 == "B" ? "S" : "B");
-                    qtyLeftExt2 = CheckOffsetPosition(2, match.TDate, tradeId2, sward2, qty);
+                    string oppositeBs2 = (bs2 == "B" ? "S" : "B");
+                    qtyLeftExt2 = CheckOffsetPosition(2, match.TDate, tradeId2, oppositeBs2, qty);
                 }
 
                 // With two legs, the leg with the smaller coverage limits the close. For example,
@@ -998,9 +998,9 @@ namespace JalsaZo
                             {
                                 string tradeId = statement.TradeId;
                                 string bs = match.BS;
-                                string sward = (bs == "B" ? "S" : "B");
+                                string oppositeBs = (bs == "B" ? "S" : "B");
 
-                                decimal qtyLeft2 = OffsetPosition(2, 1, tradeId, sward, statement);
+                                decimal qtyLeft2 = OffsetPosition(2, 1, tradeId, oppositeBs, statement);
                                 if (qtyLeft2 > 0)
                                 {
                                     result = -1;
@@ -1013,9 +1013,9 @@ namespace JalsaZo
                             {
                                 string tradeId2 = statement.TradeId2;
                                 string bs2 = match.BS2;
-                                string sward2 = (bs2 == "B" ? "S" : "B");
+                                string oppositeBs2 = (bs2 == "B" ? "S" : "B");
 
-                                decimal qtyLeftT = OffsetPosition(2, 2, tradeId2, sward2, statement);
+                                decimal qtyLeftT = OffsetPosition(2, 2, tradeId2, oppositeBs2, statement);
                                 if (qtyLeftT > 0)
                                 {
                                     result = -1;
