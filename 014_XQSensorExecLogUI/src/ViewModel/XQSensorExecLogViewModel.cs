@@ -85,8 +85,8 @@ namespace XQSensorExecLogUI.ViewModel
         private ICommand _atEndCommand;
         public ICommand AtTopCommand { get => _atTopCommand; set { _atTopCommand = value; RaisePropertyChanged("AtTopCommand"); } }
         private ICommand _atTopCommand;
-        public ICommand SetScrollViewerCommand { get => _initCommand; set { _initCommand = value; RaisePropertyChanged("SetScrollViewerCommand"); } }
-        private ICommand _initCommand;
+        public ICommand SetScrollViewerCommand { get => _setScrollViewerCommand; set { _setScrollViewerCommand = value; RaisePropertyChanged("SetScrollViewerCommand"); } }
+        private ICommand _setScrollViewerCommand;
         public ICommand ExportCommand { get => _exportCommand; set { _exportCommand = value; RaisePropertyChanged("ExportCommand"); } }
         private ICommand _exportCommand;
         public ICommand ResetGoEndCommand { get => _resetGoEnd; set { _resetGoEnd = value; RaisePropertyChanged("ResetGoEndCommand"); } }
