@@ -314,11 +314,11 @@ namespace XQSensorExecLogUI.ViewModel
             Sensors.Add(new Sensor(Properties.Resources.Sensor_Executing, Properties.Resources.Sensor_Executing, "", XQSensorType.SYSTEM, true));
 
             // List sensor history
-            if (XQSensorExecLogMgrInstance.Instance.XSSensorLogSvcWrapper.QuerySensorID(out var sensorIDList2) == ResultCode.SUCCESS)
+            if (XQSensorExecLogMgrInstance.Instance.XSSensorLogSvcWrapper.QuerySensorID(out var sensorIDList) == ResultCode.SUCCESS)
             {
-                if (sensorIDList2 != null && sensorIDList2.Count > 0)
+                if (sensorIDList != null && sensorIDList.Count > 0)
                 {
-                    SortSensor(sensorIDList2, out var sensorList);
+                    SortSensor(sensorIDList, out var sensorList);
                     FormatDisplaySensorName(ref sensorList);
 
                     foreach (var sensor in sensorList)
