@@ -554,13 +554,13 @@ namespace XQSensorExecLogUI.ViewModel
                     // With all dates selected, the first batch starts from the date of the first
                     // shown row, and later batches start from the date of the last exported row.
                     string time = newRows.Count <= 0 ? Rows.FirstOrDefault().Date : newRows.LastOrDefault()?.Date;
-                    char[] dotPair2 = { '/', ' ' };
-                    string[] partialTime2 = time.Split(dotPair2, 4);
-                    if (partialTime2.Length < 4) return;
+                    char[] dateSeparators = { '/', ' ' };
+                    string[] dateParts = time.Split(dateSeparators, 4);
+                    if (dateParts.Length < 4) return;
                     // Rebuilds a yyyyMMdd number from the row's Date text, for example "2024/3/5
                     // 09:10:11" becomes 20240305; the Split limit of 4 keeps the time as one
                     // piece, and fewer than 4 parts aborts.
-                    formattedDate = long.Parse("" + long.Parse(partialTime2[0]).ToString("D4") + long.Parse(partialTime2[1]).ToString("D2") + long.Parse(partialTime2[2]).ToString("D2"));
+                    formattedDate = long.Parse("" + long.Parse(dateParts[0]).ToString("D4") + long.Parse(dateParts[1]).ToString("D2") + long.Parse(dateParts[2]).ToString("D2"));
                     getAllDay = true;
                 }
                 #endregion
@@ -911,12 +911,12 @@ namespace XQSensorExecLogUI.ViewModel
             if (SelectedDate.DisplayString == Properties.Resources.Date_All)
             {
                 string time = rows.LastOrDefault().Date;
-                char[] dotPair2 = { '/', ' ' };
-                string[] partialTime2 = time.Split(dotPair2, 4);
-                if (partialTime2.Length < 4) return;
+                char[] dateSeparators = { '/', ' ' };
+                string[] dateParts = time.Split(dateSeparators, 4);
+                if (dateParts.Length < 4) return;
                 // Same yyyyMMdd conversion, taken from the newest shown row so that the "later"
                 // query starts from that row's day when all dates are shown.
-                formattedDate = long.Parse("" + long.Parse(partialTime2[0]).ToString("D4") + long.Parse(partialTime2[1]).ToString("D2") + long.Parse(partialTime2[2]).ToString("D2"));
+                formattedDate = long.Parse("" + long.Parse(dateParts[0]).ToString("D4") + long.Parse(dateParts[1]).ToString("D2") + long.Parse(dateParts[2]).ToString("D2"));
                 getAllDay = true;
             }
             #endregion
@@ -982,12 +982,12 @@ namespace XQSensorExecLogUI.ViewModel
             if (SelectedDate.DisplayString == Properties.Resources.Date_All)
             {
                 string time = rows.FirstOrDefault().Date;
-                char[] dotPair2 = { '/', ' ' };
-                string[] partialTime2 = time.Split(dotPair2, 4);
-                if (partialTime2.Length < 4) return;
+                char[] dateSeparators = { '/', ' ' };
+                string[] dateParts = time.Split(dateSeparators, 4);
+                if (dateParts.Length < 4) return;
                 // Same yyyyMMdd conversion, taken from the oldest shown row so that the "earlier"
                 // query continues back from its day.
-                formattedDate = long.Parse("" + long.Parse(partialTime2[0]).ToString("D4") + long.Parse(partialTime2[1]).ToString("D2") + long.Parse(partialTime2[2]).ToString("D2"));
+                formattedDate = long.Parse("" + long.Parse(dateParts[0]).ToString("D4") + long.Parse(dateParts[1]).ToString("D2") + long.Parse(dateParts[2]).ToString("D2"));
                 getAllDay = true;
             }
             #endregion
