@@ -40,7 +40,7 @@ namespace XQSensorExecLogUI.Behavior
         {
             get
             {
-                return (Object)GetValue(TopCommandParameterProperty);
+                return GetValue(TopCommandParameterProperty);
             }
             set
             {
@@ -52,7 +52,7 @@ namespace XQSensorExecLogUI.Behavior
         {
             get
             {
-                return (Object)GetValue(EndCommandParameterProperty);
+                return GetValue(EndCommandParameterProperty);
             }
             set
             {
@@ -64,7 +64,7 @@ namespace XQSensorExecLogUI.Behavior
         {
             get
             {
-                return (Object)GetValue(SetScrollViewerCommandParameterProperty);
+                return GetValue(SetScrollViewerCommandParameterProperty);
             }
             set
             {
