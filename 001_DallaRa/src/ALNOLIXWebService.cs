@@ -56,9 +56,9 @@ namespace DallaRa
 			string q_action = FenroDex.GetDataValue(wsContext.QueryMap, "query_action", string.Empty);
 			// Only the part before the first '.' selects the module, so "order.list" and "order"
 			// route the same way; with no '.' the whole action is used.
-			int p = q_action.IndexOf('.');
-			p = (p > -1) ? p : q_action.Length;
-			q_action = q_action.Substring(0,p);
+			int dotIndex = q_action.IndexOf('.');
+			dotIndex = (dotIndex > -1) ? dotIndex : q_action.Length;
+			q_action = q_action.Substring(0,dotIndex);
 			wsContext.QueryMap["_module"] = GetModuleId(q_action);		
 			
 			//_poolThreadIndex -->SourceId

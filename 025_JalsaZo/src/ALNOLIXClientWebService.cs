@@ -54,9 +54,9 @@ namespace JalsaZo
 			string actionCode = FenroDex.GetDataValue(wsContext.QueryMap, "query_action");
 			// Only the part before the first '.' selects the module, so "orders.create" routes as
 			// "orders"; without a '.', the whole code is used.
-			int pt1 = actionCode.IndexOf('.');
-			pt1 = pt1 > -1 ? pt1 : actionCode.Length;
-			actionCode = actionCode.Substring(0, pt1);
+			int dotIndex = actionCode.IndexOf('.');
+			dotIndex = dotIndex > -1 ? dotIndex : actionCode.Length;
+			actionCode = actionCode.Substring(0, dotIndex);
 			wsContext.QueryMap["_module"] = base.GetModuleId(actionCode);
 			// The request source id picks the pool worker, so requests from the same source go to
 			// the same thread index.
