@@ -707,7 +707,6 @@ namespace JalsaZo
         /// </summary>
         private long GetTimeTick(string date, string time)
         {
-            long tick = 0;
             DateTime day = new DateTime();
             DJDateInfo.ConvertDate(date, out day);
             // The padding covers hours before 10 that come without a leading zero. A value longer
@@ -718,8 +717,7 @@ namespace JalsaZo
             int second = Convert.ToInt32(time.Substring(4, 2));
             int millisecond = Convert.ToInt32(time.Substring(6, 3));
             DateTime t = new DateTime(day.Year, day.Month, day.Day, hour, minute, second, millisecond);
-            tick = t.Ticks;
-            return tick;
+            return t.Ticks;
         }
     }
 }

@@ -16,9 +16,7 @@ namespace JalsaZo
         {
             // A new content processor is created for each thread node, and the node itself is not
             // used.
-            ALNOLIXClientContentProcessor contentProc = null;
-            contentProc = new ALNOLIXClientContentProcessor();
-            return contentProc;
+            return new ALNOLIXClientContentProcessor();
         }
     }
 }

@@ -610,11 +610,9 @@ namespace JalsaZo
         //獲得IP地址
         public string GetIP(string address)
         {
-            string sResult = string.Empty;
             int iIndex = address.LastIndexOf(":");
             string sValue = (iIndex < 0) ? string.Empty : address.Substring(0, iIndex);
-            sResult = sValue;
-            return sResult;
+            return sValue;
         }
 
         //獲得jsonData文字

@@ -736,8 +736,6 @@ namespace JalsaZo
 
         private long GetTimeTick(string date, string time)
         {
-            long tick = 0;
-
             DateTime tDate = new DateTime();
             DJDateInfo.ConvertDate(date, out tDate);
             // Pads to nine digits as HHmmssfff, so a short time gains leading zeros: "93005120"
@@ -752,9 +750,7 @@ namespace JalsaZo
             // Ticks of the local date and time, with no time-zone conversion. Matches are ordered
             // by them, so every match time must use the same HHmmssfff layout.
             DateTime dateTime = new DateTime(tDate.Year, tDate.Month, tDate.Day, hour, min, sec, ms);
-            tick = dateTime.Ticks;
-
-            return tick;
+            return dateTime.Ticks;
         }
 
     }

@@ -33,9 +33,7 @@ namespace JalsaZo
 
 		public override DJWebServicePoolProcessor CreatePoolProcessor(XmlNode node)
 		{
-			ALNOLIXClientPoolProcessor detail = null;
-			detail = new ALNOLIXClientPoolProcessor();
-			return detail;
+			return new ALNOLIXClientPoolProcessor();
 		}
 
 		public override void PrepareExceptionContent(DJWebServiceContext wsContext, Exception ex, string extraMessage)

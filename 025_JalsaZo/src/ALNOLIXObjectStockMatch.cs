@@ -131,12 +131,10 @@ namespace JalsaZo
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			int result = 0;
 			ALNOLIXObjectStockMatch a = this;
 			// A null or non-match argument leaves b null, and reading b.SortKey then throws.
 			ALNOLIXObjectStockMatch b = obj as ALNOLIXObjectStockMatch;
-			result = a.SortKey.CompareTo(b.SortKey);
-			return result;
+			return a.SortKey.CompareTo(b.SortKey);
 		}
 	}
 }
