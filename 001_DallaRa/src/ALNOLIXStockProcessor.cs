@@ -367,9 +367,9 @@ namespace DallaRa
             foreach (var kvp in m_portfolios)
             {
                 string account = kvp.Key;
-                ALNOLIXPortfolioStock protofolio = kvp.Value;
+                ALNOLIXPortfolioStock portfolio = kvp.Value;
                 StringBuilder sb1 = new StringBuilder();
-                protofolio.GetRow(sb1);
+                portfolio.GetRow(sb1);
 
                 ALNOLIXData obj = new ALNOLIXData();
                 obj.AgentName = Agent.AgentName;
