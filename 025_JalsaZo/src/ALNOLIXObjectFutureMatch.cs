@@ -173,16 +173,12 @@ namespace JalsaZo
         /// </summary>
         public int CompareTo(object obj)
         {
-            int n = 0;
-
             var x = this;
             // The "as" cast yields null for a non-trade argument, and the next line then throws
             // NullReferenceException instead of ArgumentException.
             var y = obj as ALNOLIXObjectFutureMatch;
 
-            n = x.SortKey.CompareTo(y.SortKey);
-
-            return n;
+            return x.SortKey.CompareTo(y.SortKey);
         }
     }
 }
