@@ -28,7 +28,7 @@ namespace JalsaZo
         /// </summary>
         public int Add(ALNOLIXObjectFutureMatch match)
         {
-            int n = 0;
+            int result = 0;
 
             var key = match.RowKey;
 
@@ -41,12 +41,12 @@ namespace JalsaZo
                 var isMax = match.SortKey >= MaxSortTick ? 1 : 0;
 
 
-                n = (isMax == 1) ? 1 : -1;
+                result = (isMax == 1) ? 1 : -1;
 
                 MaxSortTick = Math.Max(MaxSortTick, match.SortKey);
             }
 
-            return n;
+            return result;
         }
 
         public static ALNOLIXFutureMatchsInfo Create(XmlNode node)
