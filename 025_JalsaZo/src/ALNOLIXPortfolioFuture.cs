@@ -767,23 +767,23 @@ namespace JalsaZo
                 foreach (ALNOLIXObjectFuturePosition position in positions)
                 {
                     string infoKey = position.InfoKey;
-                    int b = 0;
+                    int inScope = 0;
                     // Direction 0 offsets positions from earlier dates, 1 only those from the
                     // statement's date, and 2 any position regardless of date.
                     if (direction == 0 && position.TDate < tdate)
                     {
-                        b = 1;
+                        inScope = 1;
                     }
                     else if (direction == 1 && position.TDate == tdate)
                     {
-                        b = 1;
+                        inScope = 1;
                     }
                     else if (direction == 2)
                     {
-                        b = 1;
+                        inScope = 1;
                     }
 
-                    if (b == 1 && position.Qty > 0)
+                    if (inScope == 1 && position.Qty > 0)
                     {
                         // offsetPerc is the share of this position that is closed. For example,
                         // closing 2 of a 5-lot position gives 0.4, so 0.4 of its margin and tax is
