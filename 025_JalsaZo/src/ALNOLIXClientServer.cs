@@ -629,9 +629,9 @@ namespace JalsaZo
             }
             catch(Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataString Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataString Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return sResult;
         }
@@ -652,9 +652,9 @@ namespace JalsaZo
             }
             catch (Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataInt Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataInt Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return iResult;
         }
@@ -673,9 +673,9 @@ namespace JalsaZo
             }
             catch (Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataDouble Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataDouble Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return value;
         }
@@ -694,9 +694,9 @@ namespace JalsaZo
             }
             catch (Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataLong Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataLong Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return lResult;
         }
@@ -717,9 +717,9 @@ namespace JalsaZo
             }
             catch (Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataBool Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataBool Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return bResult;
         }
@@ -739,9 +739,9 @@ namespace JalsaZo
             }
             catch (Exception exception)
             {
-                StringBuilder mesg1 = new StringBuilder();
-                mesg1.AppendFormat("ALNOLIXClientServer::GetJsonDataJData Error ({0})", name);
-                FenroDex.LogException(mesg1, exception, 10, null);
+                StringBuilder mesg = new StringBuilder();
+                mesg.AppendFormat("ALNOLIXClientServer::GetJsonDataJData Error ({0})", name);
+                FenroDex.LogException(mesg, exception, 10, null);
             }
             return jResult;
         }
