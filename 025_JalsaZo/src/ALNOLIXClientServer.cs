@@ -77,12 +77,12 @@ namespace JalsaZo
             {
                 if (OMSServer == null)
                 {
-                    ALNOLIXClientServer service1 = new ALNOLIXClientServer();
-                    service1.Config.SetConfigStr(config, null);
-                    service1.InitializeService();
-                    service1.StartService();
+                    ALNOLIXClientServer newServer = new ALNOLIXClientServer();
+                    newServer.Config.SetConfigStr(config, null);
+                    newServer.InitializeService();
+                    newServer.StartService();
 
-                    OMSServer = service1;
+                    OMSServer = newServer;
                 }
             }
 
