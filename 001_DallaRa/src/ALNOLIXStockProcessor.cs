@@ -152,12 +152,12 @@ namespace DallaRa
             {
                 if (obj.Account != "DATA")
                 {
-                    DJXmlConfig xc1 = new DJXmlConfig();
-                    xc1.SetConfigStr(obj.Data);
-                    if (xc1.ConfNode != null)
+                    DJXmlConfig portfolioConfig = new DJXmlConfig();
+                    portfolioConfig.SetConfigStr(obj.Data);
+                    if (portfolioConfig.ConfNode != null)
                     {
                         var portfolio = new ALNOLIXPortfolioStock();
-                        portfolio.SetConfigNode(xc1.ConfNode);
+                        portfolio.SetConfigNode(portfolioConfig.ConfNode);
                         // Restored portfolios are rebuilt only from their saved XML, and
                         // SetExpenseArgs is not called for them here.
                         m_portfolios[obj.Account] = portfolio;
