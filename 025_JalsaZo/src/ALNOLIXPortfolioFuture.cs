@@ -832,29 +832,29 @@ namespace JalsaZo
                         // leg tax share are both subtracted from Profit.
                         decimal tmpProfit2 = tmpProfit - offsetTax7 - offsetE50056;
 
-                        ALNOLIXObjectFutureOffsetStatement info2 = new ALNOLIXObjectFutureOffsetStatement();
-                        info2.TDate = position.TDate;
-                        info2.TT = position.TT;
-                        info2.Bid = position.Bid;
-                        info2.Aid = position.Aid;
-                        info2.OrderNo = position.OrderNo;
-                        info2.MatchNo = position.MatchNo;
-                        info2.TradeId = position.TradeId;
-                        info2.BS = position.BS;
-                        info2.Qty = offsetQty;
-                        info2.Price = position.Price;
-                        info2.Cost = cost;
-                        info2.Profit = tmpProfit;
-                        info2.Profit2 = tmpProfit2;
-                        info2.TDate_Master = statementMaster.TDate;
-                        info2.OrderNo_Master = statementMaster.OrderNo;
-                        info2.MatchNo_Master = statementMaster.MatchNo;
-                        info2.BS_Master = statementMaster.BS;
-                        info2.Price_Master = statementMaster.Price;
-                        info2.SubAccount = position.SubAccount;
-                        info2.StatementRowKey = statementMaster.RowKey;
+                        ALNOLIXObjectFutureOffsetStatement offsetStatement = new ALNOLIXObjectFutureOffsetStatement();
+                        offsetStatement.TDate = position.TDate;
+                        offsetStatement.TT = position.TT;
+                        offsetStatement.Bid = position.Bid;
+                        offsetStatement.Aid = position.Aid;
+                        offsetStatement.OrderNo = position.OrderNo;
+                        offsetStatement.MatchNo = position.MatchNo;
+                        offsetStatement.TradeId = position.TradeId;
+                        offsetStatement.BS = position.BS;
+                        offsetStatement.Qty = offsetQty;
+                        offsetStatement.Price = position.Price;
+                        offsetStatement.Cost = cost;
+                        offsetStatement.Profit = tmpProfit;
+                        offsetStatement.Profit2 = tmpProfit2;
+                        offsetStatement.TDate_Master = statementMaster.TDate;
+                        offsetStatement.OrderNo_Master = statementMaster.OrderNo;
+                        offsetStatement.MatchNo_Master = statementMaster.MatchNo;
+                        offsetStatement.BS_Master = statementMaster.BS;
+                        offsetStatement.Price_Master = statementMaster.Price;
+                        offsetStatement.SubAccount = position.SubAccount;
+                        offsetStatement.StatementRowKey = statementMaster.RowKey;
 
-                        AddOffsetStatement(info2);
+                        AddOffsetStatement(offsetStatement);
 
                         // Stop once the statement's quantity is used up, so positions later in the
                         // sort order are left untouched.
