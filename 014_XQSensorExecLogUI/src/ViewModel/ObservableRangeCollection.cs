@@ -90,18 +90,18 @@ namespace XQSensorExecLogUI.ViewModel
         /// <summary>
         /// 上に挿入する
         /// </summary>
-        /// <param name="colllection"></param>
-        public void InsertTop(IEnumerable<T> colllection)
+        /// <param name="collection"></param>
+        public void InsertTop(IEnumerable<T> collection)
         {
-            if (colllection == null)
+            if (collection == null)
             {
                 throw new ArgumentNullException("collection");
             }
             // Inserting from the last element to the first at index 0 keeps the input order at the
             // top; ElementAt makes this repeat the enumeration for each element.
-            for (int i = colllection.Count() - 1; i >= 0; i--)
+            for (int i = collection.Count() - 1; i >= 0; i--)
             {
-                Items.Insert(0, colllection.ElementAt(i));
+                Items.Insert(0, collection.ElementAt(i));
             }
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
