@@ -179,7 +179,7 @@ namespace XQSensorExecLogUI.ViewModel
                 AddSensorCombo(id);
 
             // Get if satisfied conditions
-            if (Is_RowData_In_Condtions(rowData, state, statusCode, lDate))
+            if (Is_RowData_In_Conditions(rowData, state, statusCode, lDate))
                 AddRow(rowData);
         }
 
@@ -385,7 +385,7 @@ namespace XQSensorExecLogUI.ViewModel
             });
         }
 
-        private bool Is_RowData_In_Condtions(SensorLogRowData rowData, SENSOREXEC_STATE state, SENSOREXEC_STATUSCODE statusCode, long lDate)
+        private bool Is_RowData_In_Conditions(SensorLogRowData rowData, SENSOREXEC_STATE state, SENSOREXEC_STATUSCODE statusCode, long lDate)
         {
             Sensor selectedSensor = SelectedSensor ?? Sensors[0];
 
@@ -470,7 +470,7 @@ namespace XQSensorExecLogUI.ViewModel
             else if (selectedSensorID == Properties.Resources.Sensor_Executing)
             {
                 // For the executing filter, the query ID becomes the executing-sensor ID string
-                // from the service, and the same value is cached for Is_RowData_In_Condtions; an
+                // from the service, and the same value is cached for Is_RowData_In_Conditions; an
                 // empty result means nothing is executing, so no query runs.
                 _executingSensors = selectedSensorID = XQSensorExecLogMgrInstance.Instance.XQSensorSvcWrapper.GetExecutingSensorID();
                 if (selectedSensorID.Length == 0) return;
