@@ -154,8 +154,8 @@ namespace JalsaZo
                 StringBuilder sb = new StringBuilder();
                 sb.AppendFormat("{0} ALNOLIXClientServer::CreateOMSClientAgent Config Error ({1})", FenroDex.GetCurrentTime(1), config);
 
-                string sAssembleyPath = Assembly.GetExecutingAssembly().Location;
-                FileInfo fi = new FileInfo(sAssembleyPath);
+                string sAssemblyPath = Assembly.GetExecutingAssembly().Location;
+                FileInfo fi = new FileInfo(sAssemblyPath);
                 string sLogDir = string.Format("{0}\\LOG\\OMS\\{1}\\error", fi.Directory.FullName, FenroDex.GetCurrentDate(10));
                 string sFile = string.Format("{0}\\config.{1}", sLogDir, FenroDex.GetCurrentTime(2));
                 // Writing the error record is best effort; any failure here is swallowed so the
@@ -295,12 +295,12 @@ namespace JalsaZo
             // same root the config error files use.
             if (string.IsNullOrEmpty(sLogDir))
             {
-                string sAssembleyPath = Assembly.GetExecutingAssembly().Location;
-                FileInfo fi = new FileInfo(sAssembleyPath);
-                string sEmpLogDir = string.Format("{0}\\LOG\\OMS", fi.Directory.FullName);
+                string sAssemblyPath = Assembly.GetExecutingAssembly().Location;
+                FileInfo fi = new FileInfo(sAssemblyPath);
+                string defaultLogDir = string.Format("{0}\\LOG\\OMS", fi.Directory.FullName);
                 // The default is written back into the node before the log service reads it, so
                 // the log service sees the filled-in value.
-                FenroDex.SetAttribute(logNode, "logDir", sEmpLogDir);
+                FenroDex.SetAttribute(logNode, "logDir", defaultLogDir);
             }
             DJLogService logService = DJSingleton<DJLogService>.Instance();
             logService.Config.SetConfig(logNode);
