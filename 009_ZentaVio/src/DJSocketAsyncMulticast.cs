@@ -32,8 +32,7 @@ namespace ZentaVio
                 try
                 {
 
-                    // Socket errors are logged and not rethrown, so ret keeps the base.Init
-                    // result, or 0 if base.Init threw.
+                    // Socket errors are logged and not rethrown, and Init then returns 0.
                     ret=base.Init();
 
                     SocketBase.ConnConfig=ConnConfig;
@@ -60,13 +59,14 @@ namespace ZentaVio
                     StringBuilder log=new StringBuilder();
                     log.AppendFormat("DJSocketAsyncMulticast::Init Error ({0})({1})({2}:{3})",socketException.ErrorCode.ToString(),socketException.Message,remoteIP,remotePort.ToString());
                     FenroDex.LogException(log,socketException,10);
-                    
+                    ret=0;
                 }
                 catch(Exception ex)
                 {
                       StringBuilder log=new StringBuilder();
                       log.AppendFormat("DJSocketAsyncMulticast::Init Error ({0})({1}:{2})",ex.Message,remoteIP,remotePort.ToString());
                       FenroDex.LogException(log,ex,10);
+                      ret=0;
                 }
 
                 return ret;
