@@ -352,10 +352,9 @@ namespace ZentaVio
         }
         private void RespCallback(IAsyncResult asynchronousResult)
         {
+            DJHttpCommAsyncRequestStatus status = (DJHttpCommAsyncRequestStatus)asynchronousResult.AsyncState;
             try
             {
-                DJHttpCommAsyncRequestStatus status = (DJHttpCommAsyncRequestStatus)asynchronousResult.AsyncState;
-
                 HttpWebRequest request = status.Request;
                 int type = status.Type;
                 status.Response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
@@ -377,6 +376,8 @@ namespace ZentaVio
                 StringBuilder s = new StringBuilder();
                 s.AppendFormat("DJHttpComm::RespCallback() Error {0} ", ex.Message);
                 FenroDex.LogException(s, ex, 10);
+                // No response (error status, abort at timeout): the caller gets null, as the sync Request gives.
+                if (status.Response == null && status.Callback != null) status.Callback(null);
             }
             catch (Exception ex)
             {

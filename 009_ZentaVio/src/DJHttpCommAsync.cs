@@ -30,6 +30,13 @@ namespace ZentaVio
 
         public void Adapter(HttpWebResponse response)
         {
+            if (response == null)
+            {
+                // A request that got no response passes on a null document.
+                if ((Type == 1) && (XmlCallback != null)) XmlCallback(null);
+                if ((Type == 2) && (XPathCallback != null)) XPathCallback(null);
+                return;
+            }
             if ((Type == 1) && (XmlCallback != null))
             {
                 XmlDocument doc = new XmlDocument();

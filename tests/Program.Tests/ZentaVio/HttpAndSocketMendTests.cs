@@ -1,4 +1,8 @@
 using System;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Xml;
 using ZentaVio;
 using ZentaVio.IO;
 using Xunit;
@@ -7,6 +11,40 @@ namespace Program.Tests.ZentaVio
 {
     public class HttpAndSocketMendTests
     {
+        [Fact]
+        public void AsyncRequestCallbackGetsNullOnErrorStatusAndOnTimeout()
+        {
+            int port = DJWebServiceHttpTests.FreePort();
+            string prefix = "http://127.0.0.1:" + port + "/comm/";
+            using (HttpListener server = new HttpListener())
+            {
+                server.Prefixes.Add(prefix);
+                server.Start();
+                server.BeginGetContext(ar =>
+                {
+                    HttpListenerContext context = server.EndGetContext(ar);
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }, null);
+
+                DJHttpComm comm = new DJHttpComm();
+                XmlDocument got = new XmlDocument();
+                ManualResetEvent called = new ManualResetEvent(false);
+                DJLookupAsyncResponseCallback<XmlDocument> callback = doc => { got = doc; called.Set(); };
+
+                Assert.NotEqual(0, comm.RequestAsync(new StringBuilder(prefix + "a.xml"), "GET", 0, 5000, callback, null));
+                Assert.True(called.WaitOne(10000));
+                Assert.Null(got);
+
+                // the second request is never answered, so the timeout aborts it
+                got = new XmlDocument();
+                called.Reset();
+                Assert.NotEqual(0, comm.RequestAsync(new StringBuilder(prefix + "b.xml"), "GET", 0, 500, callback, null));
+                Assert.True(called.WaitOne(10000));
+                Assert.Null(got);
+            }
+        }
+
         [Fact]
         public void MulticastInitFailsWhenTheRemoteAddressDoesNotParse()
         {
