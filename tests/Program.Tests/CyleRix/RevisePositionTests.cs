@@ -42,5 +42,26 @@ namespace Program.Tests.CyleRix
             Assert.Equal(3, second.Position);
             Assert.Equal(100m, second.Price);
         });
+
+        [Fact]
+        public void ARowWithItsPriceClearedIsSavedWithPriceZero() => EngineFixture.Host(() =>
+        {
+            string id = StrategyTreeTests.AddStrategy("部位修正清空", "2330.TW");
+            var vm = new RevisePositionViewModel(id, "2330.TW", null, _ => { }, () => { });
+            var row = RevisePositionRowViewModel.CreateFrom(new global::CyleRix.StrategySettingWizard.Interface.CustomPositionRowData
+            {
+                SymbolID = "2330.TW", Position = 2, Price = 600, CreatePositionTime = "2024/05/01 00:00:00.000"
+            });
+            vm.Rows.Add(row);
+            // The user clears the price field before pressing exit.
+            row.Price = null;
+
+            vm.ExitCommand.Execute(null);
+
+            TradePosition saved = Engine.Instance.GetClonedStrategy(id).TradeParameter.InitPosition
+                .Single(p => p.Symbol == Engine.Instance.GetTradeSymbolID("2330.TW"));
+            Assert.Equal(2, saved.Position);
+            Assert.Equal(0m, saved.Price);
+        });
     }
 }

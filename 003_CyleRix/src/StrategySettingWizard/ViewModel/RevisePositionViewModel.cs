@@ -206,10 +206,9 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                     {
                         if (i.Symbol == inStrategySymbolID)
                         {
-                            // Position and Price must have values here. A cleared field makes
-                            // .Value throw.
-                            i.Position = row.Position.Value;
-                            i.Price = (decimal)row.Price.Value;
+                            // A cleared position or price field is saved as 0.
+                            i.Position = row.Position ?? 0;
+                            i.Price = (decimal)(row.Price ?? 0.0);
                             i.Entry = DateTime.Parse(row.CreatePositionTime).ToString("yyyy/MM/dd HH:mm:ss.fff");
                             added = true;
                         }
@@ -221,8 +220,8 @@ namespace CyleRix.StrategySettingWizard.ViewModel
                         var newPositionEntry = new BrideMex.Common.Trade.TradePosition()
                         {
                             Symbol = inStrategySymbolID,
-                            Position = row.Position.Value,
-                            Price = (decimal)row.Price.Value,
+                            Position = row.Position ?? 0,
+                            Price = (decimal)(row.Price ?? 0.0),
                             Entry = DateTime.Parse(row.CreatePositionTime).ToString("yyyy/MM/dd HH:mm:ss.fff"),
                             FromLastExecution = false
                         };
