@@ -387,10 +387,19 @@ namespace CyleRix.StrategyTreeView.UserControls
                 string msg = "";
                 // Export runs on a pool thread so the progress control can render; items is a
                 // ToList copy and msg is written through the closure, so both are read only after
-                // the await.
+                // the await. An exception from Export is reported as a failed export with its
+                // message, so the windows are enabled again and the dialog closes.
                 await System.Threading.Tasks.Task.Run(() =>
                 {
-                    success = JalriLia.JalriLia.Instance.Export(items, export_obj, hWnd.Handle, out msg);
+                    try
+                    {
+                        success = JalriLia.JalriLia.Instance.Export(items, export_obj, hWnd.Handle, out msg);
+                    }
+                    catch (Exception ex)
+                    {
+                        success = false;
+                        msg = ex.Message;
+                    }
                 });
 
                 uxProgress.Visibility = Visibility.Hidden;
