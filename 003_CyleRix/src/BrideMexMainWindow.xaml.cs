@@ -262,12 +262,13 @@ namespace CyleRix
                 // zero scale or a non-positive height is ignored.
                 var captionHeightActual = grid.RowDefinitions[0].ActualHeight * (e.NewDpiScale / SystemDpiScale);
                 if(captionHeightActual <= 0) { return; }
-                // A frozen WindowChrome cannot have CaptionHeight set after Freeze, so this
-                // assignment depends on the chrome not being frozen at this point.
+                // A frozen WindowChrome cannot have CaptionHeight set, so a frozen chrome is
+                // replaced by an unfrozen copy before the assignment.
                 var _chrome = WindowChrome.GetWindowChrome(this);
-                if (_chrome.CanFreeze)
+                if (_chrome.IsFrozen)
                 {
-                    _chrome.Freeze();
+                    _chrome = (WindowChrome)_chrome.Clone();
+                    WindowChrome.SetWindowChrome(this, _chrome);
                 }
                 _chrome.CaptionHeight = captionHeightActual;
             }
