@@ -145,10 +145,11 @@ namespace CyleRix.StrategyProfit.ViewModel
 
 			_addRowPCUtility.Clear(id => SameID(id));
 
-			// Snapshot taken off the UI thread; removal itself runs on the dispatcher.
-			var toRemoves = _rows.Where(i => i.StrategyID == strategyID).ToArray();
+			// The rows are looked up and removed on the dispatcher, so the lookup cannot race with
+			// a row being added there.
 			DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
 			{
+				var toRemoves = _rows.Where(i => i.StrategyID == strategyID).ToArray();
 				foreach (var toRemove in toRemoves)
 				{
 					_rows.Remove(toRemove);
