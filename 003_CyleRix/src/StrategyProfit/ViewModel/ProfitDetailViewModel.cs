@@ -218,11 +218,11 @@ namespace CyleRix.StrategyProfit.ViewModel
 		Utility.ProducerConsumerUtility<ProfitDetailID> _addRowPCUtility;
 		async Task ProcessNewID(ProfitDetailID searchingID)
 		{
-			// The search runs on the calling thread before the dispatcher hop, so a row added
-			// meanwhile can be added twice.
-			var targetRow = _rows.FirstOrDefault(r => MatchRow(r,searchingID));
+			// The search runs inside the dispatcher call, so it cannot race with rows being added
+			// or removed there.
 			await DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
 			{
+				var targetRow = _rows.FirstOrDefault(r => MatchRow(r,searchingID));
 				if (targetRow != null)
 				{
 					// Rows are only refreshed when the service still has data; otherwise they keep
@@ -251,9 +251,9 @@ namespace CyleRix.StrategyProfit.ViewModel
 			// Drops queued updates for the strategy so none recreates a removed row.
 			_addRowPCUtility.Clear(id => SameID(id));
 
-			var toRemoves = _rows.Where(i => SameID(i.ID)).ToArray();
 			DispatcherHelper.UIDispatcher?.InvokeAsync(() =>
 			{
+				var toRemoves = _rows.Where(i => SameID(i.ID)).ToArray();
 				foreach (var toRemove in toRemoves)
 				{
 					Delete(toRemove);
