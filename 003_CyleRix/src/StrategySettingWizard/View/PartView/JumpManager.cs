@@ -48,9 +48,8 @@ namespace CyleRix.StrategySettingWizard.View.PartView
         }
 
         /// <summary>
-        /// Finds the item whose range [its offset, next offset) contains currentOffset. Negative
-        /// offsets and offsets at or past the last item count as out of range, so the last item is
-        /// never chosen by scrolling.
+        /// Finds the item whose range [its offset, next offset) contains currentOffset; an offset
+        /// at or past the last item chooses the last item. Negative offsets count as out of range.
         /// </summary>
         private void CurrentIndexAt(out SelectedPointInfo resultInfo, double currentOffset)
         {
@@ -79,7 +78,7 @@ namespace CyleRix.StrategySettingWizard.View.PartView
                 previous = next;
             }
 
-            resultInfo = new SelectedPointInfo { IsOutOfRange = true };
+            resultInfo = previous.Offset <= currentOffset ? previous : new SelectedPointInfo { IsOutOfRange = true };
         }
 
         /// <summary>
