@@ -50,6 +50,8 @@ namespace CyleRix.Components.CustomerTabControl
 
       AddTabItem("交易設定", _settingPages.SettingPages);
       AddTabItem("交易監控", _settingPages.TradeMonitoring);
+      _favorButton = new XSPathButton(ImageType.FavorEnable, "常用");
+      _favorButton.Click += FavorButton_Click;
       AddButton(_favorButton);
       AddButton(new XSPathButton(IConType.Mobile, "手機同步"));
       AddButton(_tradeInformationView);
