@@ -6,21 +6,21 @@ namespace CyleRix.Themes
 {
     public class ExampleExtension
     {
-        private static System.Drawing.Brush CustomProperty = null;
+        private static Brush CustomProperty = null;
         /// <summary>
         /// The attached property is registered as "SpecialColor" to match its accessors
         /// GetSpecialColor and SetSpecialColor, and its default is the null static field.
         /// </summary>
         public static readonly DependencyProperty SpecialColorProperty = 
-            DependencyProperty.RegisterAttached("SpecialColor", typeof(System.Drawing.Brush), 
+            DependencyProperty.RegisterAttached("SpecialColor", typeof(Brush), 
                 typeof(ExampleExtension), new PropertyMetadata(CustomProperty));
         
-        public static System.Drawing.Brush GetSpecialColor(DependencyObject obj)
+        public static Brush GetSpecialColor(DependencyObject obj)
         {
-            return (System.Drawing.Brush)obj.GetValue(SpecialColorProperty);
+            return (Brush)obj.GetValue(SpecialColorProperty);
         }
 
-        public static void SetSpecialColor(DependencyObject obj, System.Drawing.Brush value)
+        public static void SetSpecialColor(DependencyObject obj, Brush value)
         {
             obj.SetValue(SpecialColorProperty, value);
         }
