@@ -169,6 +169,12 @@ namespace XSLynxDependentGraphParse
                     catch (AggregateException ae)
                     {
                         HandleAggregateException(ae, tcs);
+                        // A parse cancelled before it ran holds no ELException: its task ends
+                        // cancelled and the cancellation ends the build order.
+                        if (ctoken.IsCancellationRequested && tcs.TrySetCanceled())
+                        {
+                            ctoken.ThrowIfCancellationRequested();
+                        }
                     }
                     catch (Exception ex)
                     {

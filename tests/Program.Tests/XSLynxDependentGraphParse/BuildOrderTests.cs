@@ -151,6 +151,29 @@ namespace Program.Tests.XSLynxDependentGraphParse
             }
         }
 
+        // Cancelled while a script's parse is being queued (the token is cancelled as the parse
+        // reads its field priority): the build order ends cancelled, and so does the script's parse.
+        [Fact]
+        public void CancelWhileAParseIsQueuedEndsTheBuildOrderAndTheParse() => CompileDomain.Run(CancelWhileAParseIsQueuedIn);
+
+        private static void CancelWhileAParseIsQueuedIn()
+        {
+            string app = "G" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+            ScriptDoc script = ScriptCompilerTests.NewScript(app, "U1", ScriptType.Indicator, "Range", "plot1(High - Low);\n");
+            var tracker = new FunctionTracker(config) { Storage = new StorageSqlite() };
+
+            using (var cts = new CancellationTokenSource())
+            {
+                var parser = new DependentGraphParser(config) { FieldPriority = new[] { FieldType.None }.Select(f => { cts.Cancel(); return f; }) };
+                var order = parser.GetBuildOrderAsync(new[] { script }, tracker, cts.Token, false, true);
+
+                Assert.True(EndWithin(new[] { order }), "the build order did not end");
+                Assert.True(order.IsCanceled, order.Status.ToString());
+                Assert.True(script.ParsingTree.IsCanceled, script.ParsingTree.Status.ToString());
+            }
+        }
+
         private static bool EndWithin(IEnumerable<System.Threading.Tasks.Task> tasks) =>
             System.Threading.Tasks.Task.WhenAll(tasks).ContinueWith(_ => { }).Wait(TimeSpan.FromMinutes(2));
 
