@@ -12,7 +12,7 @@ namespace BrideMex.Utilities.Storage
 	{
 		private StrategyDataStorage<SettingPair> _internalStorage;
 
-		public StrategySettingStorage(string storagePath = "./", string name = "BrideMexSettings")
+		public StrategySettingStorage(string storagePath = "./BrideMex.sqlite", string name = "BrideMexSettings")
 		{
 			// An empty name would fall back to the type name as the table name, so it is rejected
 			// up front.

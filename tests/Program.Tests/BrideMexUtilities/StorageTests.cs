@@ -84,6 +84,16 @@ namespace Program.Tests.BrideMexUtilities
             Assert.Throws<ArgumentException>(() => new StrategySettingStorage(file, ""));
         }
 
+        // The default storage is a file (the program's ./BrideMex.sqlite), not a folder SQLite cannot open.
+        [Fact]
+        public void SettingStorageWithDefaultArgumentsKeepsSettings()
+        {
+            string key = "Key" + Guid.NewGuid().ToString("N");
+            Assert.True(new StrategySettingStorage().Save(key, "1"));
+            Assert.Equal("1", new StrategySettingStorage().Load(key));
+            Assert.True(new StrategySettingStorage().Delete(new[] { key }));
+        }
+
         /// <summary>The host with a cloud server that answers every sync request with the given reply.</summary>
         private class ReplyingHost : XQHost.XQAppInfoManager, BrideMex.Interface.Manager.IXQAppInfoManager
         {
