@@ -13,7 +13,7 @@ namespace BrideMex.Utilities.Storage
 
         private StrategyDataStorage<SettingPair> _versionStorage;
 
-        public VersionInfoReader(string storagePath = "./")
+        public VersionInfoReader(string storagePath = "./BrideMex.sqlite")
         {
             _versionStorage = new StrategyDataStorage<SettingPair>(storagePath, _sqlTableName);
         }
