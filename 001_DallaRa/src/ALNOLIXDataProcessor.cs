@@ -154,8 +154,8 @@ namespace DallaRa
                         }
                         if (checkHash != hash)
                         {
-                            this.m_checks[path] = hash;
                             File.WriteAllText(path, data.Data);
+                            this.m_checks[path] = hash;
                             StringBuilder mesg = new StringBuilder();
                             mesg.AppendFormat("ALNOLIXDataProcessor::SaveDataToFile OK (TDate:{0})(Aid:{1})(Name:{2})(Code:{3})",
                                 data.Date, data.Account, path, hash);

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using DallaRa;
+using ZentaVio;
 using Xunit;
 
 namespace Program.Tests.DallaRa
@@ -149,6 +151,25 @@ namespace Program.Tests.DallaRa
             OmsData.WaitFor(() => { agent.Server.DataProcessor.GetDataFromFile(data); return data.Data; }, d => d.Length > 0);
 
             Assert.StartsWith("<Configs>", data.Data);
+        }
+
+        [Fact]
+        public void DataSavedAgainAfterAFailedWriteReachesTheFile()
+        {
+            ALNOLIXAgent agent = CreateAgent();
+            ALNOLIXDataProcessor processor = agent.Server.DataProcessor;
+            ALNOLIXData data = new ALNOLIXData { AgentName = agent.AgentName, Type = "S", Account = "RETRY", Data = "<Configs />" };
+            string path = Path.Combine(DJSingleton<DJLogService>.Instance().WriteProcessor.LogDir, "data", agent.AgentName, "S", "RETRY");
+
+            // A folder where the file goes makes the first write fail; the same data saved once it is gone is written.
+            Directory.CreateDirectory(path);
+            processor.SaveData(data);
+            processor.GetData(new ALNOLIXData { AgentName = agent.AgentName, Type = "S", Account = "RETRY" });
+            Directory.Delete(path);
+            processor.SaveData(data);
+
+            ALNOLIXData read = new ALNOLIXData { AgentName = agent.AgentName, Type = "S", Account = "RETRY" };
+            Assert.Equal("<Configs />", OmsData.WaitFor(() => { processor.GetDataFromFile(read); return read.Data; }, d => d.Length > 0));
         }
 
         [Fact]
