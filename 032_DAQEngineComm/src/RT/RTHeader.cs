@@ -645,8 +645,8 @@ namespace DAQEngineComm.RT
         }
         /// <summary>
         /// Resets for a new trading date. A date of 0 or 19700101 is replaced by the local date as
-        /// yyyyMMdd, for example 20240105. The double map is not cleared, so double fields survive
-        /// this reset. With bSunrise false, nothing happens.
+        /// yyyyMMdd, for example 20240105. All three maps are cleared, as in the full reset. With
+        /// bSunrise false, nothing happens.
         /// </summary>
         public void Sunrise(int nDate,bool bSunrise)
         {
@@ -661,6 +661,7 @@ namespace DAQEngineComm.RT
                 {
                     m_mapNumHeader.Clear();
                     m_mapStrHeader.Clear();
+                    m_mapDblHeader.Clear();
                     m_nTickID1_CurrentTickIdx = -1;
                 }
                 finally

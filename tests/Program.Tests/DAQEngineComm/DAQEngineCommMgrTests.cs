@@ -143,6 +143,29 @@ namespace Program.Tests.DAQEngineComm
         }
 
         [Fact]
+        public void NewTradingDateStartsTheDoubleHighAfresh()
+        {
+            EngineHost.Connect();
+            RTHeader header = new RTHeader("2330,1", 0);
+            Dictionary<RTField, object> map = null;
+            List<RTField> list = null;
+            bool bNeedSunrise;
+            byte[] day1 = System.Text.Encoding.ASCII.GetBytes("3\u000620240104");
+            byte[] day2 = System.Text.Encoding.ASCII.GetBytes("3\u000620240105");
+
+            header.ProcFrame(day1, 0, day1.Length, false, false, ref map, ref list, out bNeedSunrise);
+            header.UpdateHeaderDoubleValue(1, RTField.DPrice, 600.5, false);
+            header.UpdateHeaderDoubleValue(2, RTField.DPrice, 610.0, false);
+            header.ProcFrame(day2, 0, day2.Length, false, false, ref map, ref list, out bNeedSunrise);
+            header.UpdateHeaderDoubleValue(1, RTField.DPrice, 590.0, false);
+
+            double dHigh;
+            Assert.True(bNeedSunrise);
+            Assert.True(header.GetSymbolHeaderDoubleValue(RTField.DHigh, out dHigh));
+            Assert.Equal(590.0, dHigh);
+        }
+
+        [Fact]
         public void InitStartsEngineWhenNotRunning()
         {
             EngineHost.Stop();
