@@ -3,6 +3,7 @@ namespace XQRTDExcelX64
     using Microsoft.Office.Interop.Excel;
     using System;
     using System.Collections.Generic;
+    using System.Runtime.InteropServices;
 
     /// <summary>
     /// Client side of the bridge: it starts the inner RTD server, receives that server's update
@@ -34,6 +35,15 @@ namespace XQRTDExcelX64
             this._server = instance as IRtdServer;
 
             return _server.ServerStart(this);
+        }
+
+        /// <summary>
+        /// Ends the inner server that ServerStart created and releases its COM object.
+        /// </summary>
+        public void ServerTerminate()
+        {
+            _server.ServerTerminate();
+            Marshal.ReleaseComObject(_server);
         }
 
         public void UpdateNotify()

@@ -92,6 +92,7 @@ namespace XQRTDExcelX64
         public void ServerTerminate()
         {
             rTDUpdateEvent.Disconnect();
+            rTDUpdateEvent.ServerTerminate();
             myTopics.Clear();
         }
     }
