@@ -524,7 +524,9 @@ namespace ZentaVio {
                         DJWCFDataStream stream = null;
                         if ((!string.IsNullOrEmpty(value2)) && (!string.IsNullOrEmpty(value3))) {
                             string fileName = value2 + ":\\" + value3.Replace(":", "\\");
-                            if (File.Exists(fileName)) {
+                            DJLogProcessor logProcessor = DJSingleton<DJLogService>.Instance().WriteProcessor;
+                            string logDir = (logProcessor != null) ? Path.GetFullPath(logProcessor.LogDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar : null;
+                            if (logDir != null && File.Exists(fileName) && Path.GetFullPath(fileName).StartsWith(logDir, StringComparison.OrdinalIgnoreCase)) {
                                 stream = new DJWCFDataStream();
                                 string removeFileName = string.Empty;
                                 FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
