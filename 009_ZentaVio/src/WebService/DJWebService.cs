@@ -799,7 +799,8 @@ namespace ZentaVio.WebService
             else
             {
                 bool passFilter = true;
-                string clientIP = wsContext.ClientIP;
+                HttpListenerContext context = wsContext.Context as HttpListenerContext;
+                string clientIP = (context != null) ? context.Request.RemoteEndPoint.ToString() : wsContext.ClientIP;
                 Hashtable queryMap = wsContext.QueryMap;
 
                 string poolProcessorId = GetPoolProcessorId(wsContext.ModuleID);

@@ -107,6 +107,29 @@ namespace Program.Tests.ZentaVio
         }
     
         [Fact]
+        public void IPFilterJudgesTheConnectionNotTheClientIPHeader()
+        {
+            int port = FreePort();
+            DJWebService webService = StartWebService(Config(port).Replace("</Config>", "<IPFilters><IPFilter id='0' private='0'><IP value='10.1.2.3' /></IPFilter></IPFilters></Config>"));
+            try
+            {
+                // the request comes from this machine, which the filter always lets in, whatever client a header names
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/ws/getMessage?_module=status&_command=800");
+                request.Headers["True-Client-IP"] = "10.1.2.4";
+                request.Timeout = 10000;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    Assert.Contains("<DJService clientIP='", reader.ReadToEnd());
+                }
+            }
+            finally
+            {
+                webService.FinishService();
+            }
+        }
+
+        [Fact]
         public void SocketListenerAnswersWebServiceClient()
         {
             int port = FreePort();
