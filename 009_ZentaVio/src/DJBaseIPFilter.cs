@@ -260,18 +260,21 @@ namespace ZentaVio
                 }
             }
 
-            result = flag;
+            // An IPv6 value matches no rule: the rules are IPv4.
+            result = flag && (sa1.Length >= 4);
             return result;
         }
 
         public bool CheckIPValues(Hashtable itemMap, string value)
         {
             bool result = true;
+            IPAddress address;
             int pos = value.IndexOf(':');
-            value = (pos < 0) ? value : value.Substring(0, pos);
+            // An IPv6 address (bare, or bracketed with its port) is read whole; an IPv4-mapped one is checked as IPv4.
+            value = (pos < 0) ? value : (IPAddress.TryParse(value, out address) ? (address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address).ToString() : value.Substring(0, pos));
 
             string[] sa = FenroDex.GetStringSplitArray(value, '.');
-            if (sa.Length == 4)
+            if (sa.Length == 4 || value.Contains(":"))
             {
                 bool flag = false;
 

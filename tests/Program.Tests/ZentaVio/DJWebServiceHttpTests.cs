@@ -205,6 +205,22 @@ namespace Program.Tests.ZentaVio
         }
 
         [Fact]
+        public void BaseIPFilterChecksIPv6Callers()
+        {
+            System.Xml.XmlDocument config = new System.Xml.XmlDocument();
+            config.LoadXml("<Config><IPFilters><IPFilter id='-1'><IP value='10.1.2.3' /></IPFilter><IPFilter id='0' private='0'><IP value='10.1.2.4' /></IPFilter></IPFilters></Config>");
+            DJBaseIPFilter filter = new DJBaseIPFilter();
+            filter.Init(config);
+
+            // a dual-stack listener reports IPv4 callers as IPv4-mapped addresses
+            Assert.True(filter.CheckIPValues(new System.Collections.Hashtable(), "::ffff:10.1.2.4"));
+            Assert.False(filter.CheckIPValues(new System.Collections.Hashtable(), "::ffff:10.1.2.3"));
+            // an IPv6 caller is not on the allowed list
+            Assert.False(filter.CheckIPValues(new System.Collections.Hashtable(), "2001:db8::1"));
+            Assert.True(filter.CheckIPValues(new System.Collections.Hashtable(), "::1"));
+        }
+
+        [Fact]
         public void BaseServerAnswersGetMessage()
         {
             int port = FreePort();
