@@ -820,11 +820,13 @@ namespace ZentaVio {
 
         public bool CheckIPValues(Hashtable itemMap, string value) {
             bool result = true;
+            IPAddress address;
             int index = value.IndexOf(':');
-            value = (index < 0 ? value : value.Substring(0, index));
+            // An IPv6 address (bare, or bracketed with its port) is read whole; an IPv4-mapped one is checked as IPv4.
+            value = (index < 0 ? value : (IPAddress.TryParse(value, out address) ? (address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address).ToString() : value.Substring(0, index)));
             string[] ipValues = FenroDex.GetStringSplitArray(value, '.');
             // 檢查 IP 檢查碼
-            if (ipValues.Length == 4) {
+            if (ipValues.Length == 4 || value.Contains(":")) {
                 // 自我開放的
                 bool isIPValueOK = false;
                 if (IsLocalIP(value)) {
@@ -997,7 +999,8 @@ namespace ZentaVio {
                     }
                 }
             }
-            return isIPValueOK;
+            // An IPv6 value matches no rule: the rules are IPv4.
+            return isIPValueOK && (valueItems.Length >= 4);
         }
 
         public delegate void ProcessRequestStreamCallback(int type, byte[] buffer, int offset, int count);

@@ -221,6 +221,21 @@ namespace Program.Tests.ZentaVio
         }
 
         [Fact]
+        public void ServiceIPFilterChecksIPv6Callers()
+        {
+            System.Xml.XmlDocument config = new System.Xml.XmlDocument();
+            config.LoadXml("<Config><IPFilters><IPFilter id='-1'><IP value='10.1.2.3' /></IPFilter><IPFilter id='0' private='0'><IP value='10.1.2.4' /></IPFilter></IPFilters></Config>");
+            DJWCFService server = new DJWCFService();
+            server.SetIPFilters(config.DocumentElement);
+
+            // the web service passes the caller's end point, as a dual-stack listener reports it
+            Assert.True(server.CheckIPValues(new System.Collections.Hashtable(), "[::ffff:10.1.2.4]:5678"));
+            Assert.False(server.CheckIPValues(new System.Collections.Hashtable(), "[::ffff:10.1.2.3]:5678"));
+            Assert.False(server.CheckIPValues(new System.Collections.Hashtable(), "[2001:db8::1]:5678"));
+            Assert.True(server.CheckIPValues(new System.Collections.Hashtable(), "10.1.2.4:5678"));
+        }
+
+        [Fact]
         public void BaseServerAnswersGetMessage()
         {
             int port = FreePort();
