@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Program.Tests.ZentaVio
 {
-    public class HttpAndSocketMendTests
+    public class DJHttpCommAndMulticastTests
     {
         [Fact]
         public void AsyncRequestCallbackGetsNullOnErrorStatusAndOnTimeout()
