@@ -77,7 +77,7 @@ namespace CyleRix.Components
                 }
 
                 var newVersionStorage = new VersionInfoReader(BrideMexMgr.Instance.UserConfig.UserDataPath);
-                newVersionStorage.Update(VersionInfoKey.SymbolProfitVersion, _currentSymbolProfitVersion.ToString());
+                newVersionStorage.Update(VersionInfoKey.SymbolProfitVersion, _currentStrategyOverViewVersion.ToString());
             }
         }
 
