@@ -1225,6 +1225,7 @@ namespace CyleRix
                 _tabControls.ForEach(r => r.Items.Clear());
             }));
             this._bInit = false;
+            _isLogin = false;
             var windows = DragWindowManager.Instance.AllWindows.ToList();
             for (int i = windows.Count - 1; i >= 0; --i)
             {
