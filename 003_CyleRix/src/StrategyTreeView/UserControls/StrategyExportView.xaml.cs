@@ -336,8 +336,8 @@ namespace CyleRix.StrategyTreeView.UserControls
                 System.Windows.MessageBox.Show("尚未挑選任何內容,請確認!!");
                 return;
             }
-            // With the password option on, an empty password is refused; with it off, whatever is
-            // in the box is still passed as ExportKey.
+            // With the password option on, an empty password is refused; with it off, no password
+            // is passed as ExportKey, whatever is in the box.
             if (_bean.IsPassword && UserPassword.Password == string.Empty) {
                 System.Windows.MessageBox.Show("密碼尚未設定!!");
                 return; }
@@ -365,7 +365,7 @@ namespace CyleRix.StrategyTreeView.UserControls
             {
                 XSTradeStrategyExportSetting export_obj = new XSTradeStrategyExportSetting();
                 export_obj.FilePath = exportfilePath;
-                export_obj.ExportKey = UserPassword.Password;
+                export_obj.ExportKey = _bean.IsPassword ? UserPassword.Password : string.Empty;
                 export_obj.RefDependencyFunction = _bean.RefDependencyFunction; //把關聯函式一起匯出
                 export_obj.CannotViewCode = _bean.CannotViewCode; //加密不可看到明細
                 export_obj.IncludeFilterStock = _bean.IncludeFilterStock; //加入篩選條件CAFE
