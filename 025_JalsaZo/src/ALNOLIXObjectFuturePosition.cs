@@ -292,16 +292,16 @@ namespace JalsaZo
             // TDate access below throw a NullReferenceException.
             ALNOLIXObjectFuturePosition oldMatch = this as ALNOLIXObjectFuturePosition;
             ALNOLIXObjectFuturePosition newMatch = obj as ALNOLIXObjectFuturePosition;
-            // On the same trade date, an OrderType 4 row sorts before an OrderType 0 row whatever
-            // their times. Every other pair is ordered by MatchTimTick. For example, a type-4 row
-            // at tick 900 sorts ahead of a type-0 row at tick 100 on the same day.
+            // On the same trade date, an OrderType 4 row sorts before a row of any other type
+            // whatever their times. Every other pair is ordered by MatchTimTick. For example, a
+            // type-4 row at tick 900 sorts ahead of a type-0 row at tick 100 on the same day.
             if (oldMatch.TDate == newMatch.TDate)
             {
-                if (oldMatch.OrderType == 4 && newMatch.OrderType == 0)
+                if (oldMatch.OrderType == 4 && newMatch.OrderType != 4)
                 {
                     result = -1;
                 }
-                else if (oldMatch.OrderType == 0 && newMatch.OrderType == 4)
+                else if (oldMatch.OrderType != 4 && newMatch.OrderType == 4)
                 {
                     result = 1;
                 }
