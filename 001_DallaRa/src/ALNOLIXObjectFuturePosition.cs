@@ -230,22 +230,22 @@ namespace DallaRa
             ALNOLIXObjectFuturePosition o1 = this;
             ALNOLIXObjectFuturePosition o2 = obj as ALNOLIXObjectFuturePosition;
 
-            // On the same trade date an Exprie leg always sorts before an Openning leg whatever
-            // their match times, so expiring legs are handled first.
+            // On the same trade date an Exprie leg always sorts before a leg of any other type
+            // whatever their match times, so expiring legs are handled first.
             if (o1.TDate == o2.TDate)
             {
-                if (o1.OrderType == (int)DJEOrderType.Exprie && o2.OrderType == (int)DJEOrderType.Openning)
+                if (o1.OrderType == (int)DJEOrderType.Exprie && o2.OrderType != (int)DJEOrderType.Exprie)
                 {
                     recordLinkInvs = -1;
                 }
-                else if (o1.OrderType == (int)DJEOrderType.Openning && o2.OrderType == (int)DJEOrderType.Exprie)
+                else if (o1.OrderType != (int)DJEOrderType.Exprie && o2.OrderType == (int)DJEOrderType.Exprie)
                 {
                     recordLinkInvs = 1;
                 }
                 else
                 {
                     // All other pairs, including those on different dates, sort by MatchTimTick
-                    // alone; TDate only decides whether the Exprie-before-Openning rule applies.
+                    // alone; TDate only decides whether the Exprie-first rule applies.
                     recordLinkInvs = o1.MatchTimTick.CompareTo(o2.MatchTimTick);
                 }
             }

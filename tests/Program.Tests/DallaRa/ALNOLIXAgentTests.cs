@@ -142,6 +142,20 @@ namespace Program.Tests.DallaRa
         }
 
         [Fact]
+        public void SameDayPositionsOfThreeTypesSortExpiryFirstThenByTime()
+        {
+            // An expiry (4) lot, then an opening (0) and a switch (1) lot in time order, all of one day.
+            List<ALNOLIXObjectFuturePosition> positions = new List<ALNOLIXObjectFuturePosition>
+            {
+                new ALNOLIXObjectFuturePosition { OrderNo = "E", TDate = 20261211, OrderType = 4, MatchTimTick = 900 },
+                new ALNOLIXObjectFuturePosition { OrderNo = "O", TDate = 20261211, OrderType = 0, MatchTimTick = 100 },
+                new ALNOLIXObjectFuturePosition { OrderNo = "S", TDate = 20261211, OrderType = 1, MatchTimTick = 500 },
+            };
+            positions.Sort();
+            Assert.Equal("EOS", string.Concat(positions.Select(p => p.OrderNo)));
+        }
+
+        [Fact]
         public void AgentSavesItsBooksWhereItReadsThemBack()
         {
             ALNOLIXAgent agent = CreateAgent();
