@@ -227,9 +227,9 @@ namespace BrideVo.Data
             if (db == null || string.Empty == sTable)
                 return -1;
             SqlCommand cmd;
-            // With no conditions the table itself is dropped, not just emptied.
+            // With no conditions every row is deleted; the table itself stays.
             if (queries == null || queries.Length == 0)
-                cmd = new SqlCommand(string.Format("DROP TABLE IF EXISTS {0}", sTable), db);
+                cmd = new SqlCommand(string.Format("DELETE FROM {0}", sTable), db);
             else
             {
                 cmd = new SqlCommand(string.Format("DELETE FROM {0} WHERE {1}", sTable, string.Join(" and ",
