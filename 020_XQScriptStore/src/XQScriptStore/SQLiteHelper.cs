@@ -236,18 +236,17 @@ namespace XQScriptStore
 		/// </summary>
 		/// <param name="db">SQLiteConnection</param>
 		/// <param name="sTable">Table名稱</param>
-		/// <param name="queries">搜尋條件，若為空白則砍掉整個Table</param>
+		/// <param name="queries">搜尋條件，若為空白則刪除Table中所有資料</param>
 		/// <returns>回傳執行後影響row數，失敗則回-1</returns>
 		public static int Delete(SQLiteConnection db, string sTable, params object[] queries)
 		{
 			if(null == db || string.Empty == sTable)
 				return -1;
 
-			// No queries drops the whole table, schema included, not just its rows; use Truncate
-			// to keep the schema.
+			// No queries deletes every row; the table and its schema stay.
 			if(null == queries || 0 == queries.Length)
 			{
-				return SQLiteDBHelper.ExecuteNonQuery(db, string.Format("DROP TABLE IF EXISTS {0}", sTable));
+				return SQLiteDBHelper.ExecuteNonQuery(db, string.Format("DELETE FROM {0}", sTable));
 			}
 
 			string strDrop = string.Format("DELETE FROM {0} WHERE {1}", sTable, string.Join(" and ", (from i in Enumerable.Range(0, queries.Length) where 0 == (i & 1) select string.Format("{0}=?", queries[i])).ToArray()));

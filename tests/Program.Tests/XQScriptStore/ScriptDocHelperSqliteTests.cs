@@ -68,6 +68,22 @@ namespace Program.Tests.XQScriptStore
             Assert.Throws<Exception>(() => scripts.FindScriptDocByGUID(app, "U", "", sensor.ID, (int)ScriptType.AutoTrade));
         }
 
+        [Fact]
+        public void RemoveAllScriptEmptiesTheTablesAndKeepsThem() => StoreConfig.Run(RemoveAllScriptEmptiesTheTablesIn);
+
+        private static void RemoveAllScriptEmptiesTheTablesIn()
+        {
+            string app = NewApp();
+            var scripts = Load<IScriptDocHelper>(GlobalConfig.scriptStoreAssemblyQualifiedName);
+            Assert.Equal(1, scripts.InsertScript(app, "U", "", NewSensor("First")));
+            Assert.Equal(1, Load<IFolderDocHelper>(GlobalConfig.folderStoreAssemblyQualifiedName).InsertFolder(app, "U", "", new FolderDoc { Name = "alerts", ScriptType = ScriptType.Sensor }));
+
+            Assert.Equal(2, scripts.RemoveAllScript(app, "U", ""));
+            ScriptDoc next = NewSensor("Next");
+            Assert.Equal(1, scripts.InsertScript(app, "U", "", next));
+            Assert.Equal(next.ID, scripts.FindScriptDocByName(app, "U", "", "Next", next.Scripttype).ID);
+        }
+
         private static string OldEncoding(string text)
         {
             IntPtr ptr = IntPtr.Zero;
