@@ -74,6 +74,34 @@ namespace Program.Tests.XSLynxCompile
         }
 
         [Fact]
+        public void UserScriptCompilesWhenTheProgramFolderHasASpaceInItsName() => CompileDomain.Run(FolderWithASpaceIn);
+
+        private static void FolderWithASpaceIn()
+        {
+            // The program's folder (the working folder) has a space in its name; its XS folder is the one g++ reads.
+            string dir = Path.Combine(Path.GetTempPath(), "xs compile " + Guid.NewGuid().ToString("N")) + "/";
+            Directory.CreateDirectory(dir);
+            Run("ln", $"-s \"{CompileDomain.Base}XS\" \"{dir}XS\"");
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                string app = "A" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var config = GlobalConfig.GetConfigAsync(app, "U1").Result;
+                ScriptDoc script = NewScript(config.AppID, config.UserID, ScriptType.Indicator, "Range", "plot1(High - Low);\n");
+
+                CompileResponse rsp = Compile(config, script, new StorageSqlite());
+
+                Assert.True(rsp.Status == CompileStatus.OK, rsp.Message);
+                Assert.True(File.Exists(script.EvalOutputPath(config.CreateWorkStage())));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = CompileDomain.Base;
+                Run("rm", $"-r \"{dir}\"");
+            }
+        }
+
+        [Fact]
         public void SyntaxErrorIsStoredAsParseErrorAndNoLibraryIsLeft() => CompileDomain.Run(SyntaxErrorIsStoredIn);
 
         private static void SyntaxErrorIsStoredIn()

@@ -84,10 +84,10 @@ namespace BrideVo.Common.Process
 
             if(toolset is ToolsetGcc)
             {
-                // Parts are joined by single spaces and paths are not quoted, so a path containing
-                // spaces splits into separate arguments.
+                // Parts are joined by single spaces; the paths are quoted, so a path containing
+                // spaces stays one argument.
                 return toolset.Options + " " + toolset.Predefine + " " + toolset.IncludePath + " "
-                    + string.Join(" ",in_files)  + " " + toolset.LibraryPath + " " + toolset.OutputSwitch + " " + output_file;
+                    + string.Join(" ",in_files.Select(f => $"\"{f}\""))  + " " + toolset.LibraryPath + " " + toolset.OutputSwitch + " \"" + output_file + "\"";
             }
 
 

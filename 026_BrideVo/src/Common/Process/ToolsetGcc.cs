@@ -33,8 +33,9 @@ namespace BrideVo.Common.Process
             }
         }
         public override string Predefine { get; } = "-DVALSATRO_EXPORTS -DNDEBUG";
-        public override string IncludePath { get; } = "-I" + GlobalConfig.workingDirectory + GlobalConfig.SystemDir + GlobalConfig.IncDir + " -include ScriptXS";
-        public override string LibraryPath { get; } = "-L" + GlobalConfig.workingDirectory + GlobalConfig.SystemDir + GlobalConfig.LibDir + " -lXSScriptLib";
+        // The folders are quoted without their trailing backslash, which would escape the closing quote.
+        public override string IncludePath { get; } = "-I\"" + (GlobalConfig.workingDirectory + GlobalConfig.SystemDir + GlobalConfig.IncDir).TrimEnd('\\') + "\" -include ScriptXS";
+        public override string LibraryPath { get; } = "-L\"" + (GlobalConfig.workingDirectory + GlobalConfig.SystemDir + GlobalConfig.LibDir).TrimEnd('\\') + "\" -lXSScriptLib";
 
         public override string OutputSwitch { get; } = "-shared -o";
 
