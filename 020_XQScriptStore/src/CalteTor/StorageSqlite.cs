@@ -589,7 +589,7 @@ namespace CalteTor
 
         /// <summary>
         /// Inserts scripts into the table named after each request's ScriptType. Every schema
-        /// column gets a parameter. A key that is missing binds null. Encrypted columns store the
+        /// column gets a parameter. A key that is missing or null binds null. Encrypted columns store the
         /// encrypted text of the value's ToString.
         /// </summary>
         public Task InsertScriptsAsync(object _q)
@@ -621,7 +621,7 @@ namespace CalteTor
                                             foreach (var o in cols.Where(o => !o.Encrypted))
                                                 cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}", o.Name, a.Item3), dict.ContainsKey(o.Name) ? dict[o.Name] : null);
                                             foreach (var o in cols.Where(o => o.Encrypted))
-                                                cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}", o.Name, a.Item3), dict.ContainsKey(o.Name) ? Utils.Encrypt(dict[o.Name].ToString()) : null);
+                                                cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}", o.Name, a.Item3), dict.ContainsKey(o.Name) && dict[o.Name] != null ? Utils.Encrypt(dict[o.Name].ToString()) : null);
                                         });
                                         return Tuple.Create(a.Item1, a.Item2, a.Item3 + 1);
                                     },
@@ -1019,11 +1019,11 @@ namespace CalteTor
                                          var enc_cols = cols.Where(o => o.Encrypted);
                                          // Each value binds to the parameter of the column that
                                          // owns the key. Values for encrypted columns are stored
-                                         // as the encrypted text of their ToString, so a null
-                                         // value for one of those columns throws.
+                                         // as the encrypted text of their ToString; a null
+                                         // value binds null.
                                          foreach (var k in update_cols)
                                              cmd_.Parameters.AddWithValue(string.Format(@"@{0}_{1}",update_cols_ref.First(o => o.Names.Contains(k.Key, StringComparer.OrdinalIgnoreCase)).Name, a.Item3),
-                                                 enc_cols.Any(o => o.Names.Contains(k.Key, StringComparer.OrdinalIgnoreCase)) ? Utils.Encrypt(k.Value.ToString()) : k.Value);
+                                                 k.Value != null && enc_cols.Any(o => o.Names.Contains(k.Key, StringComparer.OrdinalIgnoreCase)) ? Utils.Encrypt(k.Value.ToString()) : k.Value);
                                      });
                                      return Tuple.Create(a.Item1, a.Item2, a.Item3 + 1);
                                  },

@@ -68,6 +68,22 @@ namespace Program.Tests.XQScriptStore
         }).GetAwaiter().GetResult();
 
         [Fact]
+        public void NullValueOfAnEncryptedColumnIsStoredAsNull() => StoreConfig.Run(NullValueOfAnEncryptedColumnIn);
+
+        private static void NullValueOfAnEncryptedColumnIn() => Task.Run(async () =>
+        {
+            var storage = new StorageSqlite { WorkingDirectory = StoreConfig.NewWorkingDirectory() };
+            int type = (int)ScriptType.Function;
+            await storage.InsertScriptsAsync(new { AppId = "A", UserId = "U", Type = type, Id = "n-1", Name = "NoMask", Folder = "tools", XS = "value1 = close;", StatusMask = (string)null });
+            ScriptDoc found = (await storage.QueryScriptsAsync(new { AppId = "A", UserId = "U", Type = type, Id = "n-1" })).Single();
+            Assert.Equal("value1 = close;", found.XS);
+            Assert.Null(found.StatusMask);
+
+            await storage.UpdateScriptsAsync(new { AppId = "A", UserId = "U", Type = type, Id = "n-1", XS = (string)null });
+            Assert.Null((await storage.QueryScriptsAsync(new { AppId = "A", UserId = "U", Type = type, Id = "n-1" })).Single().XS);
+        }).GetAwaiter().GetResult();
+
+        [Fact]
         public void FolderIsAddedRenamedAndRemoved() => StoreConfig.Run(FolderIsAddedRenamedAndRemovedIn);
 
         private static void FolderIsAddedRenamedAndRemovedIn() => Task.Run(async () =>
