@@ -10,9 +10,9 @@ namespace BrideVo.Log
 		public static void WriteWithTime(string sFileName,
 			bool fMilliSecond, string sFormat,bool NeedEncrypt, params object[] arg)
 		{
-			// The message is passed through string.Format, so stray braces in sFormat throw here
-			// when arg is empty.
-			string sMsg = string.Format(sFormat, arg);
+			// The message is passed through string.Format only with arg; with no arg it is taken
+			// as it is.
+			string sMsg = arg.Length == 0 ? sFormat : string.Format(sFormat, arg);
 			System.DateTime Now = System.DateTime.Now;
 			string time;
 			if (!fMilliSecond) {
@@ -54,8 +54,11 @@ namespace BrideVo.Log
 					DJLibrary.Utility.FileHelper.EnsureFolderExists(sFileName);
 					writer = new StreamWriter(sFileName, true, Encoding.GetEncoding(950));
 				}
-				// Write formats sFormat with arg, so literal braces in sFormat must be escaped.
-				writer.WriteLine(sFormat, arg);
+				// Write formats sFormat with arg; with no arg the text is written as it is.
+				if (arg.Length == 0)
+					writer.WriteLine(sFormat);
+				else
+					writer.WriteLine(sFormat, arg);
 			}
 			finally
 			{
