@@ -639,11 +639,11 @@ namespace ZentaVio.Business
 									}
 									if ( data.Losh == DJTFEOptionsSymbol.DJOPTIONS_BUY && data.Sels == DJTFEOptionsSymbol.DJOPTIONS_SELL && data.Capu == DJTFEOptionsSymbol.DJOPTIONS_PUT )
 									{
-										ret["agls"] = DJTFEOptionsSymbol.DJOPTIONS_BUY;
+										ret["agls"] = DJTFEOptionsSymbol.DJOPTIONS_SELL;
 									}
 									if ( data.Losh == DJTFEOptionsSymbol.DJOPTIONS_SELL && data.Sels == DJTFEOptionsSymbol.DJOPTIONS_BUY && data.Capu == DJTFEOptionsSymbol.DJOPTIONS_PUT )
 									{
-										ret["agls"] = DJTFEOptionsSymbol.DJOPTIONS_SELL;
+										ret["agls"] = DJTFEOptionsSymbol.DJOPTIONS_BUY;
 									}
 								}
 								else

@@ -61,5 +61,22 @@ namespace Program.Tests.ZentaVio
             Assert.Equal(parsed.Kind, built.Kind);
             Assert.Equal("TXO17000C5-O5", built.Agsy);
         }
+
+        [Fact]
+        public void BuyPutCalendarSpreadIsComposedAsABuy()
+        {
+            // "/" code bought: the near (March) put leg sold, the far (April) put leg bought.
+            DJTFEOptions parsed = DJTFEOptionsSymbol.DJSetOption(1, "TXO17000O5/P5", 0, 0, 0, DJTFEOptionsSymbol.DJOPTIONS_BUY, 0, 0, 0, 0, 1);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_HSPREAD, parsed.Kind);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_SELL, parsed.Losh);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_BUY, parsed.Sels);
+
+            // The composer gives the same legs back the same code and side.
+            DJTFEOptions built = DJTFEOptionsSymbol.DJSetOption(3, parsed.Symb, parsed.Exdt, parsed.Stpr, parsed.Capu, parsed.Losh,
+                parsed.Sesy, parsed.Seed, parsed.Sesp, parsed.Secp, parsed.Sels, 1, 1);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_HSPREAD, built.Kind);
+            Assert.Equal("TXO17000O5/P5", built.Agsy);
+            Assert.Equal(DJTFEOptionsSymbol.DJOPTIONS_BUY, built.Agls);
+        }
     }
 }
