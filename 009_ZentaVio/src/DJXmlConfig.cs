@@ -19,6 +19,11 @@ namespace ZentaVio
         /// sets this to another value first.
         /// </summary>
         private int m_hasPrivateData = 1;
+        /// <summary>
+        /// Set once private data were merged into the loaded document, which then holds the
+        /// merged values and no longer the file's own content.
+        /// </summary>
+        private bool m_privateMerged;
         private XmlDocument m_doc;
         private XmlNode m_confNode;
         private string m_fileName;
@@ -92,6 +97,7 @@ namespace ZentaVio
                 }
                 m_fileName = fileName;
                 m_confNode = confNode;
+                m_privateMerged = false;
                 if (m_confNode != null)
                 {
                     // 用库里档来设置目录
@@ -163,6 +169,7 @@ namespace ZentaVio
                 {
                     // 装载档案
                     m_doc.LoadXml(str);
+                    m_privateMerged = false;
                     // 获取根节点
                     if (tagName == null)
                     {
@@ -231,7 +238,12 @@ namespace ZentaVio
         /// <param name="fileName"></param>
         public void SaveConfig(string fileName)
         {
-            // An empty name saves back to the last loaded path; m_doc must already exist.
+            // An empty name saves back to the last loaded path; m_doc must already exist. A
+            // document with private data merged in is never saved back over the loaded file.
+            if (string.IsNullOrEmpty(fileName) && m_privateMerged)
+            {
+                throw new InvalidOperationException("DJXMLConfig::SaveConfig() private data merged, no file name given");
+            }
             fileName = string.IsNullOrEmpty(fileName) ? m_fileName : fileName;
             m_doc.Save(fileName);
         }
@@ -534,6 +546,7 @@ namespace ZentaVio
                             // reloaded ConfNode is the former node's XML made the new root.
                             m_doc = null;
                             this.SetConfigStr(content, null);
+                            m_privateMerged = true;
                         }
                     }
                 }
@@ -580,6 +593,7 @@ namespace ZentaVio
                         {
                             m_doc = null;
                             this.SetConfigStr(content, null);
+                            m_privateMerged = true;
                         }
                     }
                 }

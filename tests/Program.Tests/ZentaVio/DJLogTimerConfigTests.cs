@@ -140,6 +140,42 @@ namespace Program.Tests.ZentaVio
                 }
             }
         }
+
+        [Fact]
+        public void SaveConfigKeepsLoadedFileOncePrivateDataAreMerged()
+        {
+            string dir = NewTempDir();
+            string processFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FenroDex.GetProcessName() + ".xml");
+            bool ownProcessFile = !File.Exists(processFile);
+            string privateRoot = DJConstant.PRIVATEROOT;
+            try
+            {
+                if (ownProcessFile)
+                {
+                    File.WriteAllText(processFile, "<Application />");
+                }
+                File.WriteAllText(Path.Combine(dir, "DJEnv.xml"),
+                    "<Messages><Message id='dbUser' value='trader' encrypt='0' /></Messages>");
+                string configFile = Path.Combine(dir, "app.xml");
+                string content = "<Config><Db user='{%dbUser%}' /></Config>";
+                File.WriteAllText(configFile, content);
+                DJConstant.PRIVATEROOT = dir;
+
+                DJXmlConfig config = new DJXmlConfig();
+                config.SetConfigFile(configFile);
+                Assert.Equal("trader", FenroDex.GetDataValue(config.ConfNode.SelectSingleNode("//Db"), "user"));
+                Assert.Throws<InvalidOperationException>(() => config.SaveConfig(null));
+                Assert.Equal(content, File.ReadAllText(configFile));
+            }
+            finally
+            {
+                DJConstant.PRIVATEROOT = privateRoot;
+                if (ownProcessFile)
+                {
+                    File.Delete(processFile);
+                }
+            }
+        }
     
         [Fact]
         public void SchedulerRunsCommandAtItsTimeAndJournalsTheResult()
