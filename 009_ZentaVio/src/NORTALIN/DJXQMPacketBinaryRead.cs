@@ -152,6 +152,8 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
+            // The counter holds the nesting depth, so siblings do not add up.
+            counts--;
             return packetValue;
         }
 

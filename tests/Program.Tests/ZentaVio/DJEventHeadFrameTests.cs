@@ -141,5 +141,24 @@ namespace Program.Tests.ZentaVio
             var read = global::ZentaVio.NORTALIN.DJXQMPacketMsgPack.GetPacketObj(new DJBuffer(packet));
             Assert.Equal("12345678901234567", read.GetPacketValueDictionary("5"));
         }
+
+        [Fact]
+        public void BinaryPacketWithLongFlatArrayIsRead()
+        {
+            // more values side by side than DJConstant.RECURSION, none nested deeper than one
+            var list = new System.Collections.Generic.List<global::ZentaVio.NORTALIN.DJXQMPacketValue>();
+            for (int i = 0; i < DJConstant.RECURSION + 2; i++)
+            {
+                list.Add(global::ZentaVio.NORTALIN.DJXQMPacketValue.CreatePacketValueNumber("7", 0, 0));
+            }
+            var map = new System.Collections.Generic.Dictionary<string, global::ZentaVio.NORTALIN.DJXQMPacketValue>();
+            map["5"] = global::ZentaVio.NORTALIN.DJXQMPacketValue.CreatePacketValueArray(list, 0, 0);
+            DJBuffer body = global::ZentaVio.NORTALIN.DJXQMPacketBinary.SetPacketObj("1", global::ZentaVio.NORTALIN.DJXQMPacketValue.CreatePacketValueObject(map, 0, 0));
+            var read = global::ZentaVio.NORTALIN.DJXQMPacketBinary.GetPacketObj("1", new DJBuffer(body.GetByte()));
+            var values = (System.Collections.Generic.Dictionary<string, global::ZentaVio.NORTALIN.DJXQMPacketValue>)read.Value;
+            var array = (System.Collections.Generic.List<global::ZentaVio.NORTALIN.DJXQMPacketValue>)values["5"].Value;
+            Assert.Equal(DJConstant.RECURSION + 2, array.Count);
+            Assert.Equal("7", array[DJConstant.RECURSION + 1].Value);
+        }
     }
 }
