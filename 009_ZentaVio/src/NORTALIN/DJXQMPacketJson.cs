@@ -142,8 +142,8 @@ namespace ZentaVio.NORTALIN
             // Top-level members become a KEY_VALUE map; a repeated key keeps the last value read.
             foreach (KeyValuePair<string, LitJson.JsonData> pair in jsonDatas)
             {
-                // One counter is shared by the whole tree, so it limits the total number of values
-                // read, not only the nesting depth.
+                // One counter is shared by the whole tree; it limits the nesting depth, not the
+                // number of values read.
                 packetObj[pair.Key] = ReadValue(pair.Value, ref counts);
             }
             packetValue = new DJXQMPacketValue();
@@ -155,8 +155,8 @@ namespace ZentaVio.NORTALIN
         public static DJXQMPacketValue ReadValue(LitJson.JsonData jsonData, ref int counts)
         {       
             DJXQMPacketValue packetValue = null;
-            // Throws once more values have been read than DJConstant.RECURSION allows, which caps
-            // work on deeply nested or very large input.
+            // Throws once values are nested deeper than DJConstant.RECURSION allows; the counter
+            // is given back on return, so values side by side do not add up.
             if (counts > DJConstant.RECURSION)
             {
                 throw new Exception();
@@ -186,6 +186,7 @@ namespace ZentaVio.NORTALIN
                     packetValue = ReadValueObject(jsonData, ref counts);
                 }
             }
+            --counts;
             return packetValue;
         }
         //获取数据包值-数字

@@ -135,7 +135,8 @@ namespace ZentaVio.NORTALIN
 
             int counts = 0;
             // The recursion counter starts at zero for each packet. Every nested ReadValue call
-            // adds one, and decoding stops once the counter passes DJConstant.RECURSION.
+            // adds one while it runs, and decoding stops once the counter passes
+            // DJConstant.RECURSION.
             packetValue = ReadValue(djBuffer, ref counts);
             // The flag read from the packet stays on the decoded root so the caller can see how it
             // was sent.
@@ -145,13 +146,13 @@ namespace ZentaVio.NORTALIN
 
         /// <summary>
         /// Decodes one value at the buffer's read position and moves the buffer past it. The
-        /// counter is shared across the whole tree and is only ever incremented, so it caps the
-        /// total number of values read, not just the nesting depth.
+        /// counter is shared across the whole tree and given back on return, so it caps the
+        /// nesting depth, not the number of values read.
         /// </summary>
         static public DJXQMPacketValue ReadValue(DJBuffer djBuffer, ref int counts)
         {
             DJXQMPacketValue packetValue = new DJXQMPacketValue();
-            // The check happens before the increment, so one more value than DJConstant.RECURSION
+            // The check happens before the increment, so one more level than DJConstant.RECURSION
             // can still be read before the throw.
             if (counts > DJConstant.RECURSION)
             {
@@ -243,6 +244,7 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
+            counts--;
             return packetValue;
         }
 
