@@ -41,6 +41,7 @@ namespace ZentaVio.NORTALIN
                         break;
                 }
             }
+            counts--;
         }
 
         public static void UpdatePacketsBCDCompress(DJXQMPacketValue packetValue, ref int counts)
@@ -79,6 +80,7 @@ namespace ZentaVio.NORTALIN
                         break;
                 }
             }
+            counts--;
         }
 
         public static void SetPacketsCompress(DJXQMPacketValue packetValue, int compress)

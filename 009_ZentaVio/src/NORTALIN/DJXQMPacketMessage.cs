@@ -221,8 +221,8 @@ namespace ZentaVio.NORTALIN
         //转换数据包内容
         public static DJXQMPacketValue ConvertReadPacketValue(DJXQMPacketValue packetValue, DJXQMPacketMetadata metadata, ref int counts)
         {
-            // One counter is shared through all nested sub-packets under "p"; going past
-            // DJConstant.RECURSION throws.
+            // One counter is shared through all nested sub-packets under "p" and given back on
+            // return; nesting deeper than DJConstant.RECURSION throws.
             if (counts > DJConstant.RECURSION)
             {
                 throw new Exception();
@@ -258,6 +258,7 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
+            --counts;
             return packetValue;
         }
         //转换包数据包内容
@@ -283,6 +284,7 @@ namespace ZentaVio.NORTALIN
                     }
                 }
             }
+            --counts;
             return packetValue;
         }
         //转换包数据包内容
@@ -330,6 +332,7 @@ namespace ZentaVio.NORTALIN
                 Dictionary<string, DJXQMPacketMetadata> childMetadata = metadata.ChildMetadatas[pt];
                 DJXQMPacketValue.ConvertWriteValue(packetValue, childMetadata);
             }
+            --counts;
             return packetValue;
         }
         //转换数据包内容
