@@ -60,7 +60,7 @@ namespace DAQEngineComm.RT
         }
 
         /// <summary>
-        /// With no default branch, an unmapped field returns true and the tick is left unchanged.
+        /// An unmapped field returns false and the tick is left unchanged.
         /// </summary>
         public override Boolean SetValue(IRTTick tickbase, RTField field, int value)
         {
@@ -92,6 +92,8 @@ namespace DAQEngineComm.RT
                 case RTField.TotalAskSize:
                     tick.lTotalAskSize = value;
                     break;
+                default:
+                    return false;
             }
             return true;
         }

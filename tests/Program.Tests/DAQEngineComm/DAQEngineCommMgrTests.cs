@@ -143,6 +143,17 @@ namespace Program.Tests.DAQEngineComm
         }
 
         [Fact]
+        public void TickBoxRefusesAFieldItsTickLacks()
+        {
+            // A type-9 tick holds the time and the total bid and ask counts, not an open price.
+            TickBox box = (TickBox)System.Activator.CreateInstance(typeof(TickBox).Assembly.GetType("DAQEngineComm.RT.TickBox_9"));
+            IRTTick tick = box.CreateRTTick();
+
+            Assert.True(box.SetValue(tick, RTField.TotalBidSize, 5));
+            Assert.False(box.SetValue(tick, RTField.Open, 5));
+        }
+
+        [Fact]
         public void NewTradingDateStartsTheDoubleHighAfresh()
         {
             EngineHost.Connect();
