@@ -434,11 +434,19 @@ namespace JalriLia
                 GetNowSchuduleSettings(nowMinute, _lastMinute, out var startSettings, out var stopSettings);
                 _lastMinute = nowMinute;
                 // Certificate reminders go out before starts and are not used to block execution.
-                // The returned statuses are ignored here.
+                // The returned statuses are ignored here, and a reminder that fails is logged without
+                // holding back the starts and stops.
                 if (startSettings.Count > 0)
                 {
                     var StrategyIds = startSettings.Select(s => s.StrategyID).ToList();
-                    RemindMultipleCAExpire(StrategyIds);
+                    try
+                    {
+                        RemindMultipleCAExpire(StrategyIds);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.Error(ex.ToString());
+                    }
                 }
                 foreach (var setting in startSettings)
                 {
