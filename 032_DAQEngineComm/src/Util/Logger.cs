@@ -355,7 +355,7 @@ namespace DAQEngineComm.Util
 		{
 			try
 			{
-				// Only levels above LOG_INFO reach the event log.
+				// Only levels above LEVEL_INFO reach the event log.
 				if(entry.Level > LogEntry.LEVEL_INFO )
 				{
 					Util.EventLogger.Report(entry);

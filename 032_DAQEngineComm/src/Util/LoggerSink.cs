@@ -96,7 +96,7 @@ namespace DAQEngineComm.Util
 				string s = node.Attributes["Level"].Value;
 				try
 				{
-					// An unparsable Level keeps the LOG_INFO default.
+					// An unparsable Level keeps the LEVEL_INFO default.
 					m_level = int.Parse(s);
 				}
 				catch
