@@ -39,6 +39,35 @@ namespace Program.Tests.ZentaVio
             return done();
         }
 
+        /// <summary>
+        /// Runs body with the process's own config file in place and private data read from a
+        /// new folder, then puts both back.
+        /// </summary>
+        private static void WithPrivateRoot(Action<string> body)
+        {
+            string dir = NewTempDir();
+            string processFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FenroDex.GetProcessName() + ".xml");
+            bool ownProcessFile = !File.Exists(processFile);
+            string privateRoot = DJConstant.PRIVATEROOT;
+            try
+            {
+                if (ownProcessFile)
+                {
+                    File.WriteAllText(processFile, "<Application />");
+                }
+                DJConstant.PRIVATEROOT = dir;
+                body(dir);
+            }
+            finally
+            {
+                DJConstant.PRIVATEROOT = privateRoot;
+                if (ownProcessFile)
+                {
+                    File.Delete(processFile);
+                }
+            }
+        }
+
         [Fact]
         public void LogServiceWritesServiceLogFile()
         {
@@ -100,17 +129,8 @@ namespace Program.Tests.ZentaVio
         [Fact]
         public void EncryptedPrivateMessageIsDecryptedIntoConfig()
         {
-            string dir = NewTempDir();
-            string processFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FenroDex.GetProcessName() + ".xml");
-            bool ownProcessFile = !File.Exists(processFile);
-            string privateRoot = DJConstant.PRIVATEROOT;
-            try
+            WithPrivateRoot(dir =>
             {
-                if (ownProcessFile)
-                {
-                    File.WriteAllText(processFile, "<Application />");
-                }
-
                 DJCrypt crypt = new DJCrypt();
                 crypt.Init("env-key");
                 string cipher = crypt.Encrypt("s3cret-pass", string.Empty);
@@ -123,58 +143,32 @@ namespace Program.Tests.ZentaVio
                     "</Messages>");
                 string configFile = Path.Combine(dir, "app.xml");
                 File.WriteAllText(configFile, "<Config><Db user='{%dbUser%}' pass='{%dbPass%}' /></Config>");
-                DJConstant.PRIVATEROOT = dir;
 
                 DJXmlConfig config = new DJXmlConfig();
                 config.SetConfigFile(configFile);
                 Assert.NotNull(config.ConfNode);
                 Assert.Equal("s3cret-pass", FenroDex.GetDataValue(config.ConfNode.SelectSingleNode("//Db"), "pass"));
                 Assert.Equal("trader", FenroDex.GetDataValue(config.ConfNode.SelectSingleNode("//Db"), "user"));
-            }
-            finally
-            {
-                DJConstant.PRIVATEROOT = privateRoot;
-                if (ownProcessFile)
-                {
-                    File.Delete(processFile);
-                }
-            }
+            });
         }
 
         [Fact]
         public void SaveConfigKeepsLoadedFileOncePrivateDataAreMerged()
         {
-            string dir = NewTempDir();
-            string processFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FenroDex.GetProcessName() + ".xml");
-            bool ownProcessFile = !File.Exists(processFile);
-            string privateRoot = DJConstant.PRIVATEROOT;
-            try
+            WithPrivateRoot(dir =>
             {
-                if (ownProcessFile)
-                {
-                    File.WriteAllText(processFile, "<Application />");
-                }
                 File.WriteAllText(Path.Combine(dir, "DJEnv.xml"),
                     "<Messages><Message id='dbUser' value='trader' encrypt='0' /></Messages>");
                 string configFile = Path.Combine(dir, "app.xml");
                 string content = "<Config><Db user='{%dbUser%}' /></Config>";
                 File.WriteAllText(configFile, content);
-                DJConstant.PRIVATEROOT = dir;
 
                 DJXmlConfig config = new DJXmlConfig();
                 config.SetConfigFile(configFile);
                 Assert.Equal("trader", FenroDex.GetDataValue(config.ConfNode.SelectSingleNode("//Db"), "user"));
                 Assert.Throws<InvalidOperationException>(() => config.SaveConfig(null));
                 Assert.Equal(content, File.ReadAllText(configFile));
-            }
-            finally
-            {
-                DJConstant.PRIVATEROOT = privateRoot;
-                if (ownProcessFile)
-                {
-                    File.Delete(processFile);
-                }
-            }
+            });
         }
     
         [Fact]
